@@ -1,0 +1,17 @@
+namespace QuaneniaSoftware.Windows.Controls.Navigation {
+	/// <summary>
+	/// Provides the target types used when converting breadcrumb items.
+	/// </summary>
+	public enum BreadcrumbConvertItemTargetType {
+
+		/// <summary>
+		/// Targets a path.
+		/// </summary>
+		Path,
+
+		/// <summary>
+		/// Targets a trail.
+		/// </summary>
+		Trail
+	}
+}

@@ -1,0 +1,52 @@
+namespace QuaneniaSoftware.Windows.Controls.Navigation.Themes
+{
+    using System;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Media.Animation;
+    
+    using QuaneniaSoftware.Windows.Themes;
+    
+    /// <summary>
+    /// Defines shared theme resources for the <see cref="Breadcrumb"/> control in the "AeroNormalColor" theme.
+    /// </summary>
+    public sealed class BreadcrumbAeroNormalColorDictionary : BreadcrumbCommonDictionary
+    {
+    	private static BreadcrumbAeroNormalColorDictionary instance;
+    	
+    	/// <summary>
+    	/// Gets the singleton instance of the themed resource dictionary.
+    	/// </summary>
+    	/// <value>The singleton instance of the themed resource dictionary.</value>
+    	public static BreadcrumbAeroNormalColorDictionary Instance
+    	{
+    		get
+    		{
+    			if (instance == null)
+    				instance = new BreadcrumbAeroNormalColorDictionary();
+    			return instance;
+    		}
+    	}
+    	
+    	/// <summary>
+    	/// Gets the location URI to resources that are inside the same assembly.
+    	/// </summary>
+    	/// <value>The source URI, which points to resources that are relative to the same assembly.</value>
+    	public override Uri LocationUri
+    	{
+    		get
+    		{
+    			return ThemedResourceDictionary.GetLocationUri(System.Reflection.Assembly.GetExecutingAssembly(), "Themes/BreadcrumbAeroNormalColorDictionary.xaml");
+    		}
+    	}
+    	
+    	/// <summary>
+    	/// Gets the name of the theme.
+    	/// </summary>
+    	/// <value>The name of the theme.</value>
+    	public override string Theme
+    	{
+    		get { return CommonThemeName.AeroNormalColor.ToString(); }
+    	}
+    }
+}

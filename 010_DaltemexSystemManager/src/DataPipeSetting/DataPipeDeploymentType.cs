@@ -1,0 +1,13 @@
+using Daltemex.Data;
+
+namespace Daltemex.SystemManager.DataPipeSetting
+{
+	/// <summary>
+	/// Selects whether data pipe settings apply globally or locally.
+	/// </summary>
+	public enum DataPipeDeploymentType
+	{
+		GlobalSettings,
+		LocalSettings,
+	}
+}

@@ -1,0 +1,11 @@
+namespace Daltemex.MapBuilder
+{
+    /// <summary>
+    /// Whether a selection picks points or the connections between them.
+    /// </summary>
+    public enum SelectionMode
+    {
+        SelectPoints,
+        SelectConnections
+    }
+}

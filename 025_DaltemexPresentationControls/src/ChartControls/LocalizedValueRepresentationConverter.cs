@@ -1,0 +1,50 @@
+namespace Daltemex.Presentation.Controls.ChartControls
+{
+    using System;
+    using System.Windows.Data;
+    using Infralution.Localization.Wpf;
+    using Daltemex.Presentation.Controls.Dialogs.Charting;
+
+    /// <summary>
+    /// Converter to help display UI for value representation
+    /// </summary>
+    public class LocalizedValueRepresentationConverter : IValueConverter
+    {
+        /// <summary>
+        /// Converts a value.
+        /// </summary>
+        /// <param name="value">The value produced by the binding source.</param>
+        /// <param name="targetType">The type of the binding target property.</param>
+        /// <param name="parameter">The converter parameter to use.</param>
+        /// <param name="culture">The culture to use in the converter.</param>
+        /// <returns>
+        /// A converted value.If the method returns null, the valid null value is used.
+        /// </returns>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            // The key is "ValueRepresentation_" followed by the value's ToString. It is looked up
+            // in the UI culture from CultureManager, not in the binding culture.
+            if (value != null && !String.IsNullOrEmpty(value.ToString()))
+                return GaugeControlResources.ResourceManager.GetString(
+                    string.Format("ValueRepresentation_{0}", value), CultureManager.UICulture);
+
+            // Null values, or values whose text is empty, pass through unchanged.
+            return value;
+        }
+
+        /// <summary>
+        /// Converts a value.
+        /// </summary>
+        /// <param name="value">The value that is produced by the binding target.</param>
+        /// <param name="targetType">The type to convert to.</param>
+        /// <param name="parameter">The converter parameter to use.</param>
+        /// <param name="culture">The culture to use in the converter.</param>
+        /// <returns>
+        /// A converted value.If the method returns null, the valid null value is used.
+        /// </returns>
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

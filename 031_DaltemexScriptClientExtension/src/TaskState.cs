@@ -1,0 +1,11 @@
+namespace Daltemex.ScriptClientExtension
+{
+    /// <summary>
+    /// Whether a task is still waiting for its script data.
+    /// </summary>
+    public enum TaskState
+    {
+        WaitingForScriptXml,
+        ScriptXmlReceived
+    }
+}

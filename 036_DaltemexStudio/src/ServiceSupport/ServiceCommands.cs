@@ -1,0 +1,11 @@
+namespace Daltemex.Studio.ServiceSupport
+{
+
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class ServiceCommands
+    {
+
+    }
+}

@@ -1,0 +1,116 @@
+using System.Windows.Controls;
+
+namespace Daltemex.Tasks.Common
+{
+	using System;
+	using System.Collections;
+	using System.Collections.Generic;
+	using System.ComponentModel;
+	using System.Text.RegularExpressions;
+
+	/// <summary>
+	/// Orders ScriptTask rows by each sort key in turn, using the next key only to break ties.
+	/// </summary>
+	public class TaskComparer : IComparer
+	{
+		/// <summary>
+		/// The field is static, so constructing a new comparer replaces the sort keys for every
+		/// existing instance.
+		/// </summary>
+		private static Dictionary<string, ListSortDirection?> _sortDescriptions;
+
+		public TaskComparer(Dictionary<string, ListSortDirection?> sortDescriptions)
+		{
+			_sortDescriptions = sortDescriptions;
+		}
+
+		int IComparer.Compare(object x, object y)
+		{
+			if ((x == null) && (y == null))
+			{
+			    return 0;
+			}
+			if (x == y)
+			{
+			    return 0;
+			}
+			if (x == null)
+			{
+			    return -1;
+			}
+			if (y == null)
+			{
+			    return 1;
+			}
+			var num = 0;
+			// Keys are visited in the dictionary's enumeration order, which decides column
+			// priority.
+			foreach (var str in _sortDescriptions.Keys)
+			{
+			    var childItemValue = this.GetChildItemValue((ScriptTask) x, str);
+			    var strA = this.GetChildItemValue((ScriptTask) y, str);
+			    var listSortDirection = _sortDescriptions[str];
+			    // Descending is handled by swapping the operands. A null direction sorts
+			    // ascending.
+			    num = (listSortDirection.HasValue && (listSortDirection.GetValueOrDefault() == ListSortDirection.Descending)) ? this.CompareTokens(strA, childItemValue) : this.CompareTokens(childItemValue, strA);
+			    if (num != 0)
+			    {
+			        break;
+			    }
+			}
+			return num;
+		}
+
+		private string CapturedStringFromMatch(Match match)
+		{
+			return match.Captures[0].Value;
+		}
+
+		/// <summary>
+		/// Numbers sort before text. Two numbers compare by value, and on equal value the longer
+		/// string sorts first, so "1.0" precedes "1".
+		/// </summary>
+		private int CompareTokens(string left, string right)
+		{
+			double num;
+			double num2;
+			var flag = double.TryParse(left, out num);
+			var flag2 = double.TryParse(right, out num2);
+			if (flag)
+			{
+				if (!flag2)
+				{
+					return -1;
+				}
+				if (num < num2)
+				{
+					return -1;
+				}
+				if (num2 < num)
+				{
+					return 1;
+				}
+				return Math.Sign(right.Length - left.Length);
+			}
+			if (flag2)
+			{
+				return 1;
+			}
+			// Non-numeric text compares ordinally ignoring case, so it is culture-independent.
+			var num4 = string.Compare(left, right, StringComparison.OrdinalIgnoreCase);
+			return num4;
+		}
+
+		private string GetChildItemValue(ScriptTask task, string itemToFind)
+		{
+			string str;
+			if (task.TryGetValue(itemToFind, out str))
+			{
+				return str;
+			}
+			// An unknown key gives an empty string, so that key makes the tasks compare as equal
+			// rather than throwing.
+			return string.Empty;
+		}
+	}
+}

@@ -1,0 +1,51 @@
+namespace Daltemex.Tasks.Common
+{
+	using System;
+	using System.Globalization;
+	using System.Windows.Data;
+	using Script.RunRequests;
+
+	public class TaskRunModeToImageConverter : IValueConverter
+	{
+		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			if (value != null)
+			{
+				try
+				{
+					var str = value.ToString();
+					if (str != null)
+					{
+						// Matching is by lowercase substring and checked in this order. Anything
+						// unmatched, or any exception, shows the Manual image.
+						if (str.ToLower().Contains("value"))
+						{
+							return AppImageHelper.GetImageForKnownType(ScriptRunMode.Value);
+						}
+						if (str.ToLower().Contains("timed"))
+						{
+							return AppImageHelper.GetImageForKnownType(ScriptRunMode.Timed);
+						}
+						if (str.ToLower().Contains("player"))
+						{
+							return AppImageHelper.GetImageForKnownType(ScriptRunMode.Player);
+						}
+						if (str.ToLower().Contains("start"))
+						{
+							return AppImageHelper.GetImageForKnownType(ScriptRunMode.OnStartup);
+						}
+					}
+				}
+				catch (Exception)
+				{
+				}
+			}
+			return AppImageHelper.GetImageForKnownType(ScriptRunMode.Manual);
+		}
+
+		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			return null;
+		}
+	}
+}

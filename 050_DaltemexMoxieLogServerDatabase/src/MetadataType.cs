@@ -1,0 +1,9 @@
+namespace Daltemex.Moxie.LogServer.Database
+{
+    public enum MetadataType
+    {
+        None,
+        Metadata,
+        ApplicationMetadata
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions
+{
+	/// <summary>
+	/// An edit action that searches forwards...
+	/// </summary>
+	public class IncrementalSearchAction : EditActionBase
+	{
+		/// <summary>
+		/// Executes the edit action.
+		/// </summary>
+		/// <param name="view">The <see cref="IEditorView"/>.</param>
+		public override void Execute(IEditorView view)
+		{
+		}
+	}
+}

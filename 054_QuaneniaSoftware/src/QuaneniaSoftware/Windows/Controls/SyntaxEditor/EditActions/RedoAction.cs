@@ -1,0 +1,38 @@
+using QuaneniaSoftware.Text;
+using System;
+namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions {
+
+	/////////////////////////////////////////////////////////////////////////////////////////////
+	/// <summary>
+	/// Redoes the last undone change.
+	/// </summary>
+	public class RedoAction : EditActionBase {
+
+		/////////////////////////////////////////////////////////////////////////////////////////////
+		/// <summary>
+		/// Indicates whether the action can be performed based on the position of the caret.
+		/// </summary>
+		/// <param name="view">Reference to the <see cref="IEditorView">parent editor view</see>.</param>
+		/// <returns>True if the action can be performed; otherwise false.</returns>
+		public override Boolean CanExecute(IEditorView view) {
+			return (view.SyntaxEditor.Document.UndoHistory.CanRedo) && (!view.SyntaxEditor.Document.IsReadOnly);
+		}
+
+		/////////////////////////////////////////////////////////////////////////////////////////////
+		/// <summary>
+		/// Executes the action.
+		/// </summary>
+		/// <param name="view">The instance of <see cref="IEditorView" /> that is targeted for the edit action.</param>
+		public override void Execute(IEditorView view) {
+			// See if the document is currently read-only
+			if (view.SyntaxEditor.Document.IsReadOnly) {
+				return;
+			}
+
+			// Redo the last action
+			view.SyntaxEditor.Document.UndoHistory.Redo();
+		}
+
+	}
+
+}

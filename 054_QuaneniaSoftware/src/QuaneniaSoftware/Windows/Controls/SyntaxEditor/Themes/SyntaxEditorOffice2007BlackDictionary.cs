@@ -1,0 +1,46 @@
+using System;
+using System.Globalization;
+using System.Reflection;
+using System.Windows;
+using QuaneniaSoftware.Windows.Themes;
+
+namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Themes
+{
+	/// <summary>
+	/// Provides the "Office 2007 Black" <see cref="ResourceDictionary"/> for styling the parent <see cref="SyntaxEditor"/>.
+	/// </summary>
+	public sealed class SyntaxEditorOffice2007BlackDictionary : SyntaxEditorCommonDictionary
+	{
+		private static SyntaxEditorOffice2007BlackDictionary instance;
+
+		/// <summary>
+		/// Returns the singleton instance of this class.
+		/// </summary>
+		public static SyntaxEditorOffice2007BlackDictionary Instance {
+			get {
+				if (instance == null) instance = new SyntaxEditorOffice2007BlackDictionary();
+				return instance;
+			}
+		}
+
+		/// <summary>
+		/// Returns the URI of the current theme dictionary.
+		/// </summary>
+		public override Uri LocationUri {
+			get {
+				#region CodeGeneration
+
+				return new Uri(String.Format(CultureInfo.InvariantCulture, @"/{0};component/Themes/Office2007Black.xaml", Assembly.GetExecutingAssembly()), UriKind.Relative);
+
+				#endregion // CodeGeneration
+			}
+		}
+
+		/// <summary>
+		/// Returns a user-friendly name that identifies the theme.
+		/// </summary>
+		public override string Theme {
+			get { return CommonThemeName.Office2007Black.ToString(); }
+		}
+	}
+}

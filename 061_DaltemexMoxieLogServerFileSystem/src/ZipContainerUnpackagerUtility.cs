@@ -1,0 +1,271 @@
+using Daltemex.Common.Diagnostics;
+using Daltemex.Moxie.ContentLogging.Packaging;
+using Daltemex.Moxie.ContentLogging.Status;
+using Daltemex.Moxie.LogServer.FileSystem.Properties;
+using Daltemex.Moxie.LogServer.PerformanceCounters;
+using Daltemex.Moxie.LogServer.Status;
+using Daltemex.Moxie.LogServer.Status.Database;
+using Daltemex.Moxie.Compression;
+using Daltemex.Moxie.Compression.GZip;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+
+namespace Daltemex.Moxie.LogServer.FileSystem
+{
+    /// <summary>
+    /// Unpacks one container next to itself, deletes it, and records the status of each log it
+    /// held, or records the container as corrupt.
+    /// </summary>
+    public sealed class ZipContainerUnpackagerUtility
+    {
+        private readonly string _RootPath;
+        private readonly ILogServerStatusRepository _StatusRepository;
+        private readonly IEventLogWriter _EventLogWriter = new EventLogWriter(true);
+        private readonly IFileCompressorService _FileCompressorService = new GZipFileCompressorService();
+        private readonly IContentLogFileStatusReader _LogFileStatusReader = new ContentLogFileStatusReader();
+        private readonly IContentLogFileReader _ContentLogFileReader = new ContentLogFileReader();
+
+        internal ZipContainerUnpackagerUtility(string rootPath, ILogServerStatusRepository statusRepository)
+        {
+            if (rootPath == null)
+            {
+                throw new ArgumentNullException("rootPath");
+            }
+            // IsNullOrWhiteSpace already covers empty strings. Together with the null check, any
+            // blank root throws ArgumentException.
+            if (String.IsNullOrEmpty(rootPath) || String.IsNullOrWhiteSpace(rootPath))
+            {
+                throw new ArgumentException("is empty or white spaces", "rootPath");
+            }
+
+            if (statusRepository == null)
+            {
+                throw new ArgumentNullException("statusRepository");
+            }
+
+            this._RootPath = rootPath;
+            this._StatusRepository = statusRepository;
+        }
+
+        public string MakeFileNameRelative(string rootPath, string logFileName)
+        {
+            if (rootPath == null)
+            {
+                throw new ArgumentNullException("rootPath");
+            }
+            if (logFileName == null)
+            {
+                throw new ArgumentNullException("logFileName");
+            }
+
+            if (logFileName.StartsWith(rootPath, StringComparison.OrdinalIgnoreCase))
+            {
+                // The "+ 1" skips the separator after the root, so "C:\logs" and "C:\logs\a\b.xml"
+                // give "a\b.xml". A root given with its own trailing separator loses the first
+                // character of the result.
+                var relative = logFileName.Substring(rootPath.Length + 1);
+                return relative;
+            }
+            // Paths outside the root come back unchanged, i.e. still absolute.
+            return logFileName;
+        }
+
+        public bool TryDeleteContainer(ContainerFile containerFile)
+        {
+            if (containerFile == null)
+            {
+                throw new ArgumentNullException("containerFile");
+            }
+
+            try
+            {
+                // File.Delete does not throw for a missing file, so an already removed container
+                // still counts as deleted.
+                File.Delete(containerFile.FileName);
+                LogServerFileSystemTraces.LogServerFileSystemTrace.TraceInformation("Deleting {0}", containerFile.FileName);
+                return true;
+            }
+            catch (OutOfMemoryException)
+            {
+                // throw on fatal
+                throw;
+            }
+            catch (Exception e)
+            {
+                LogServerFileSystemTraces.LogServerFileSystemTrace.TraceEvent(TraceEventType.Error, 0, "Deleting {0} exception {1}", containerFile.FileName, e);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The container is deleted before its logs are recorded. If AddContentLogStatuses throws,
+        /// the container is gone but the extracted files stay on disk.
+        /// </summary>
+        public bool TryUnpackAndDeleteContainer(ContainerFile containerFile, out ContentLogRecord[] contentLogRecords, CancellationToken cancellationToken)
+        {
+            if (containerFile == null)
+            {
+                throw new ArgumentNullException("containerFile");
+            }
+
+            var sw = new Stopwatch();
+            var sw2 = new Stopwatch();
+            string[] errors;
+
+            string[] unzipfiles = null;
+            FileDecompressionError error;
+
+            var cleanLogRecords = new List<ContentLogRecord>(50);
+
+            var allIsSuccess = false;
+            LogServerFileSystemTraces.LogServerFileSystemTrace.TraceInformation("Container Processor TryUnpack {0}", containerFile.FileName);
+
+            sw.Reset();
+            sw.Start();
+
+            bool tryDecompress = _FileCompressorService.TryDecompress(containerFile.FileName, Path.GetDirectoryName(containerFile.FileName), ref unzipfiles, out errors, out error);
+            if (!tryDecompress)
+            {
+                // A corrupt input or an unknown format returns false at once and the container is
+                // left on disk. Other decompress failures fall through, delete the container, and
+                // are recorded as corrupt.
+                if (error == FileDecompressionError.InputFileCorrupt || error == FileDecompressionError.FileFormatIsNeitherTarOrGZip)
+                {
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.MscuDecompressErrorsPerSec, 1);
+                    contentLogRecords = new ContentLogRecord[0];
+                    return false;
+                }
+            }
+
+            // The container is deleted before its logs are recorded. Failing to delete returns no
+            // records, even when the logs were unpacked.
+            bool deleteContainer = TryDeleteContainer(containerFile);
+            if (!deleteContainer)
+            {
+                LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.MscuDecompressErrorsPerSec, 1);
+                contentLogRecords = new ContentLogRecord[0];
+                return false;
+            }
+
+            sw.Stop();
+
+            if (tryDecompress)
+            {
+
+                if (unzipfiles != null)
+                {
+                    var clientActions = new List<ContentLogStatusType>();
+
+                    sw.Reset();
+                    sw.Start();
+
+                    var daySw = new Stopwatch();
+
+                    foreach (var unzipfile in unzipfiles)
+                    {
+                        // Cancellation throws partway through the list, after the container is
+                        // deleted and before any status is stored, so none of the extracted logs
+                        // are recorded.
+                        cancellationToken.ThrowIfCancellationRequested();
+
+                        if (unzipfile != null)
+                        {
+                            daySw.Start();
+
+                            Guid itemGuid;
+                            // Extracted files whose name is not an item GUID are left out of the
+                            // records and out of the status rows.
+                            if (this._LogFileStatusReader.TryGetItemGuid(unzipfile, out itemGuid))
+                            {
+                                ContentLogStatus status = ContentLogStatus.Collected;
+                                var logRecord = new ContentLogRecord(
+                                    itemGuid,
+                                    unzipfile,
+                                    status,
+                                    DateTime.Now,
+                                    0, // set after parse
+                                    0 // set after parse
+                                );
+
+                                cleanLogRecords.Add(logRecord);
+
+                                daySw.Stop();
+
+                                string relativeFileName = MakeFileNameRelative(this._RootPath, unzipfile);
+                                // The stored name is relative to the root so the status rows do
+                                // not depend on where the root is mounted.
+                                var action = new ContentLogStatusType(itemGuid, containerFile.ContainerId, relativeFileName, 1);
+                                clientActions.Add(action);
+                            }
+                        }
+                    }
+
+                    sw.Stop();
+
+                    sw2.Start();
+                    this._StatusRepository.AddContentLogStatuses(
+                        clientActions.ToArray(),
+                        containerFile.Forest,
+                        containerFile.Domain,
+                        containerFile.ComputerName
+                        );
+                    sw2.Stop();
+
+                    allIsSuccess = true;
+                }
+                else
+                {
+                    LogServerFileSystemTraces.LogServerFileSystemTrace.TraceInformation("Container Processor TryUnpack  container did not have any logs");
+                    // Decompression succeeded with no file list, so the container has been
+                    // deleted, no statuses are stored, and the call returns false.
+                    allIsSuccess = false;
+                }
+            }
+            else
+            {
+                this._StatusRepository.AddCorruptContainerStatus(
+                    containerFile.ContainerId,
+                    containerFile.FileName,
+                    containerFile.Forest,
+                    containerFile.Domain,
+                    containerFile.ComputerName
+                );
+
+                // Reporting failures are swallowed so the trace lines below still run and the
+                // method still returns false.
+                try
+                {
+                    string errMessage = string.Format(CultureInfo.InvariantCulture
+                        , Resources.ZipContainerUnpackagingContainerCorrupt,
+                            containerFile.FileName, containerFile.ContainerId
+                            , containerFile.Forest, containerFile.Domain
+                            , containerFile.ComputerName, string.Join("\r\n", errors)
+                            );
+                    this._EventLogWriter.Write(Resources.LogServerEventLogSourceName, errMessage, EventLogEntryType.Error, EventLogArea.LogServerContainerProcessor);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.MscuDecompressFilesErrorsPerSec, 1);
+                    LogServerPerformanceCounter.SendMessageToMonitor(0, errMessage);
+                }
+                catch { }
+
+                LogServerFileSystemTraces.LogServerFileSystemTrace.TraceInformation("Container Processor TryUnpack  container failed");
+
+                if (errors != null)
+                {
+                    foreach (var err in errors)
+                    {
+                        LogServerFileSystemTraces.LogServerFileSystemTrace.TraceInformation("Container Processor TryUnpack  decompress error {0}", err);
+                    }
+                }
+
+                allIsSuccess = false;
+            }
+
+            contentLogRecords = cleanLogRecords.ToArray();
+            return allIsSuccess;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace CustomBootstrapperShared
+{
+    /// <summary>
+    /// Install action. The default is None; New and Upgrade are the others.
+    /// </summary>
+    public enum InstallAction
+    {
+        None,
+        New,
+        Upgrade
+    }
+}

@@ -1,0 +1,11 @@
+namespace CustomBootstrapperShared
+{
+    /// <summary>
+    /// Moxie editions. default(InstallType) is Commercial.
+    /// </summary>
+    public enum InstallType
+    {
+        Commercial,
+        Enterprise
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+
+namespace Daltemex.Common
+{
+    /// <summary>
+    /// Every right except the two permission rights includes Read, so Delete is 0x21. Test a right
+    /// with (value &amp; flag) == flag.
+    /// </summary>
+    [Flags()]
+    public enum AccessAttributes
+    {
+        None = 0x00,            // No access
+        Read = 0x01,            // Overlying Items Available and ValueAttributes Available
+        ChangeName = Read | 0x02,            // Access to ChangeName
+        ChangeValue = Read | 0x04,            // Access to Value
+        Write = ChangeName | ChangeValue,
+        ChangeMetadata = Read | 0x08,            //Access to Modify Metadata
+        Copy = Read | 0x10,
+        Delete = Read | 0x20,            // Condition of deleting
+        Cut = Copy | Delete,
+        /// <summary>
+        /// Neither permission right includes Read. All works out to 0xFF.
+        /// </summary>
+        ViewPermission = 0x40,        // Access the permissions
+        ChangePermission = ViewPermission | 0x80,	    // Access to change Permissions
+        All = Write | Cut | ViewPermission | ChangePermission | ChangeMetadata
+    };
+
+    public static class AccessPermissionsCommon
+    {
+        public const string LocalDataServerAdminsLabel = "Data Server Admins";
+    }
+}

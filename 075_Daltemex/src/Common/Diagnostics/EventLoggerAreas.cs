@@ -1,0 +1,93 @@
+using System;
+using System.Diagnostics;
+
+
+namespace Daltemex.Common.Diagnostics
+{
+    /// <summary>
+    /// Every area has an explicit number. New areas take the next free value, currently 65.
+    /// </summary>
+    public enum EventLogArea
+    {
+        /// <summary>
+        /// None (0) means no specific area.
+        /// </summary>
+        None = 0,
+        AgentCommunicationChannelError = 1,
+        AgentServiceExecuteError = 2,
+        AgentServiceExecuteInfo = 3,
+        DataServerGenericInfo = 4,
+        DataServerGenericError = 5,
+        DataServerCommunicationError = 6,
+        DataServerDataPipeCommunicationInfo = 7,
+        DataServerDataPipeCommunicationError = 8,
+        DataServerDataPipeConnect = 9,
+        DataServerDataPipeDisconnect = 10,
+        DataServerHealthErrorSQLServer = 11,
+        DataServerHealthInfoSQLServer = 12,
+        DataServerHealthErrorFileCache = 13,
+        DataServerHealthInfoFileCache = 14,
+        DataServerHealthErrorImpersonation = 15,
+        DataServerLicenseError = 16,
+        DataServerLicenseInfo = 17,
+        DataServerFilePacketizerError = 18,
+        DataServerTransportError = 19,
+        DataServerSQLError = 20,
+        ServiceStart = 21,
+        ServiceStop = 22,
+        FileStorageWatcherError = 23,
+        FileStorageWatcherErrorDiskSpace = 24,
+        FileStorageWatcherInfoDiskSpace = 25,
+        ImportExportError = 26,
+        LogServerInfo = 27,
+        LogServerError = 28,
+        LogServerCorruptContainer = 29,
+        ZipUnZipInfo = 30,
+        ZipUnZipError = 31,
+        ContentLoggingInfo = 32,
+        ContentLoggingError = 33,
+        ContentLoggingWarning = 34,
+        SyncServiceError = 35,
+        SyncServiceInfo = 36,
+        SyncServiceWarning = 37,
+        ScriptEngineError = 38,
+        ScriptEngineInfo = 39,
+        ScriptEngineWarning = 40,
+        RemoteDeployInfo = 41,
+        LogServerZipContainerUnpackagingCriticalError = 42,
+        LogServerZipContainerUnpackagingSqlPermissionError = 43,
+        LogServerZipContainerUnpackagingSqlError = 44,
+        LogServerZipContainerUnpackagingError = 45,
+        LogServerZipContainerUnpackagingErrorUnpackagingContainerFile = 46,
+        LogServerZipContainerUnpackagingContainerCorrupt = 47,
+        LogServerFolderCleanupCriticalError = 48,
+        LogDatabaseUploaderStartError = 49,
+        LogDatabaseUploaderStopError = 50,
+        LogDatabaseUploaderCriticalErrorEventLog = 51,
+        LogDatabaseUploaderTaskWaitFailed = 52,
+        LogDatabaseUploaderStopFailed = 53,
+        StartupLogServerServiceFailed = 54,
+        LogServerConfigurationIsMissing = 55,
+        LogServerStatusRepositoryConnectionFailed = 56,
+        LogServerStatusFileWriterServiceCriticalErrorEventLog = 57,
+        LogServerStatusRequestFileReaderServiceCriticalErrorEventLog = 58,
+        LogServerLogFileReconciliationFileNameNotGuid = 59,
+        LogServerLogFileReconciliationFileNameNotRelative =60,
+        LogServerStatusDatabaseReconciliationWrittenToPermanentStorageStatusError = 61,
+        LogServerStatusDatabaseReconciliationLogFileCorruptStatusError = 62,
+        LogServerStatusDatabaseReconciliationBatchFailed = 63,
+        InvalidPassPhrase = 64      
+    };
+
+    public interface IEventLogWriter
+    {
+        /// <summary>
+        /// Raised for each message written, so observers can mirror log output.
+        /// </summary>
+        event EventHandler<EventLogEventArgs> MessageWritten;
+        /// <summary>
+        /// type sets the event log severity; area classifies the message by subsystem.
+        /// </summary>
+        void Write(string source, string message, EventLogEntryType type, EventLogArea area);
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.Globalization;
+using System.Windows.Controls;
+using System.Windows.Media;
+using Daltemex.Controls.Properties;
+
+namespace Daltemex.Controls
+{
+    /// <summary>
+    /// Sets the Palette Editor specific validation rules on the specified cell editor.
+    /// </summary>
+    public sealed class PaletteEditorValidationRule : ValidationRule
+    {
+        /// <summary>
+        /// Validate the inputted value.
+        /// </summary>
+        /// <param name="value">The value to validate.</param>
+        /// <param name="cultureInfo">Not used.</param>
+        /// <returns>Validation result</returns>
+        public override ValidationResult Validate(object value, CultureInfo cultureInfo)
+        {
+            // Empty or non-string input passes; only text that BrushConverter rejects or turns
+            // into null fails.
+            string validationString = value as string;
+
+            if (!string.IsNullOrEmpty(validationString))
+            {
+                bool error = false;
+                BrushConverter bc = new BrushConverter();
+
+                try
+                {
+                    error = bc.ConvertFromString(validationString) == null;
+                }
+                catch (FormatException)
+                {
+                    // Only FormatException is caught; other exceptions from the converter
+                    // propagate.
+                    error = true;
+                }
+
+                if (error)
+                {
+                    return new ValidationResult(false, Resources.PaletteEditorDialog_InvalidColorLabel);
+                }
+            }
+
+            return ValidationResult.ValidResult;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Daltemex.BackboneShared
+{
+    /// <summary>
+    /// Used by identity and group interfaces to say whether an entry is a group or a user.
+    /// </summary>
+    public enum GroupTypeEnum
+    {
+        Group,
+        User,
+    }
+}

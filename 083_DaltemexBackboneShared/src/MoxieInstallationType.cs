@@ -1,0 +1,11 @@
+namespace Daltemex.BackboneShared
+{
+    /// <summary>
+    /// Installation kind.
+    /// </summary>
+    public enum MoxieInstallationType
+    {
+        Enterprise = 0,
+        Commercial = 1
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daltemex.Moxie.ContentLogging.Factory
+{
+	/// <summary>
+	/// Returns a new, empty log for callers to fill in.
+	/// </summary>
+	public interface IContentLogFactory
+	{
+		IContentLog GetNewContentLog();
+	}
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+namespace Daltemex.Moxie.ContentLogging.Validation
+{
+    /// <summary>
+    /// Validates each entry and collects the errors per entry, prefixed by the entry's index.
+    /// </summary>
+    public class ContentLogKeyValuePairCollectionValidator : IContentLogKeyValuePairCollectionValidator
+    {
+        public bool IsValid(IContentLogKeyValuePairCollection obj, out string[] errors)
+        {
+            if (obj == null)
+            {
+                throw new ArgumentNullException("obj");
+            }
+            var allErrors = new List<string>();
+            var isValid = true;
+            var entryValidator = new ContentLogKeyValuePairValidator();
+            for (int i = 0; i < obj.Count; i++)
+            {
+                var keyValuePair = obj[i];
+                string[] localErrors = null;
+                bool localResult = entryValidator.IsValid(keyValuePair, out localErrors);
+                if (!localResult)
+                {
+                    var tempMessage = string.Format(CultureInfo.InvariantCulture,
+                        "IContentLogKeyValuePair object at index '{0}' is invalid.",
+                        i);
+                    allErrors.Add(tempMessage);
+                    allErrors.AddRange(localErrors);
+                }
+            }
+            errors = allErrors.ToArray();
+            // isValid is never set to false, so this always returns true. Callers have to inspect
+            // errors to detect failures.
+            return isValid;
+        }
+    }
+}
