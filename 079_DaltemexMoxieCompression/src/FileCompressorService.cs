@@ -350,7 +350,7 @@ namespace Daltemex.Moxie.Compression
 
         private bool IsPathValid(string path)
         {
-            var parts = path.Split('\\');
+            var parts = path.Split(System.IO.Path.DirectorySeparatorChar);
             for (var i = 0; i < parts.Length; i++) 
             {
                 var part = parts[i];

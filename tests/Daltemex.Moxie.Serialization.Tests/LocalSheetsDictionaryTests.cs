@@ -1,0 +1,30 @@
+using System.IO;
+using Daltemex.Moxie.Serialization;
+using Xunit;
+
+public class LocalSheetsDictionaryTests
+{
+    [Fact]
+    public void XmlRoundTrip()
+    {
+        var sheets = new LocalSheetsDictionary<string, string> { { "Prices", "a;b" }, { "Menu", "c & d" } };
+        var xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(LocalSheetsDictionary<string, string>));
+
+        var writer = new StringWriter();
+        xmlSerializer.Serialize(writer, sheets);
+        Assert.Contains("<LocalSheets", writer.ToString());
+        Assert.Contains("<Sheet SheetName=\"Prices\" Value=\"a;b\" />", writer.ToString());
+
+        var read = (LocalSheetsDictionary<string, string>)xmlSerializer.Deserialize(new StringReader(writer.ToString()));
+        Assert.Equal(2, read.Count);
+        Assert.Equal("c & d", read["Menu"]);
+    }
+
+    [Fact]
+    public void EmptyContainerReadsAsEmpty()
+    {
+        var xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(LocalSheetsDictionary<string, string>));
+        var read = (LocalSheetsDictionary<string, string>)xmlSerializer.Deserialize(new StringReader("<LocalSheets />"));
+        Assert.Empty(read);
+    }
+}
