@@ -25,7 +25,7 @@ namespace Daltemex.ErrorHandling.Common
 
         public IncidentReport ReportIncident(Incident incident)
         {
-            return null;
+            return Channel.ReportIncident(incident);
         }
 
         #endregion

@@ -18,6 +18,9 @@ namespace Daltemex.ListXml
 
         private const string GUIDFORMAT = "N";
         private const Int32 GUIDSIZE = 32;
+        // The line form is read back split on "\r\n" (TryParse7), so it is written with "\r\n" on
+        // every platform, not Environment.NewLine ("\n" under Mono on Linux).
+        private const string LINEBREAK = "\r\n";
 
         /// <summary>
         ///     A list of the surrounding children.
@@ -402,13 +405,13 @@ namespace Daltemex.ListXml
             if (_ItemChildren == null)
             {
                 return ("1"
-                    + System.Environment.NewLine
+                    + LINEBREAK
                     + "0"
-                    + System.Environment.NewLine);
+                    + LINEBREAK);
             }
 
             // look for the size of the object we have to build
-            Int32 capacity = 2 + 2 * System.Environment.NewLine.Length;
+            Int32 capacity = 2 + 2 * LINEBREAK.Length;
 
             // how many digits does count need?
             for (Int32 count = _ItemChildren.Count; count >= 10; count = count / 10)
@@ -417,21 +420,21 @@ namespace Daltemex.ListXml
             }
 
             // each guid
-            capacity += _ItemChildren.Count * (GUIDSIZE + System.Environment.NewLine.Length);
+            capacity += _ItemChildren.Count * (GUIDSIZE + LINEBREAK.Length);
 
             // create a StringBuilder large enough for the entire list.
             StringBuilder retval = new StringBuilder(capacity);
 
             // and build the string.
-            retval.AppendLine("1");
+            retval.Append("1").Append(LINEBREAK);
 
-            retval.AppendLine(_ItemChildren.Count.ToString());
+            retval.Append(_ItemChildren.Count.ToString()).Append(LINEBREAK);
 
             foreach (Child item in _ItemChildren.Values)
             {
                 // The "N" format writes 32 hex digits with no dashes, which matches GUIDSIZE in
                 // the capacity sum above. The text parser accepts this form back.
-                retval.AppendLine(item.ChildGuid.ToString(GUIDFORMAT));
+                retval.Append(item.ChildGuid.ToString(GUIDFORMAT)).Append(LINEBREAK);
             }
 
             return retval.ToString();

@@ -126,15 +126,15 @@ namespace Daltemex.QuickLink.DataPipe.Model
         /// <param name="extended">True if the final result should repeat the start cell in a single cell range</param>
         public string GetDataPipeRange(bool extended)
         {
-            string result = string.Format(CultureInfo.InvariantCulture, DataPipeFormat, Start.Sheet, Start.NumberToColumn(Start.Column), Start.Row);
+            string result = string.Format(CultureInfo.InvariantCulture, DataPipeFormat, Start.Sheet, Start.Column, Start.Row);
 
             // Same single-cell test as GetUserInterfaceRange: the sheet is not compared.
             if (Start.Row == End.Row && Start.Column == End.Column)
             {
-                if (extended) result += string.Format(CultureInfo.InvariantCulture, DataPipeFormat, Start.Sheet, Start.NumberToColumn(Start.Column), Start.Row);
+                if (extended) result += string.Format(CultureInfo.InvariantCulture, DataPipeFormat, Start.Sheet, Start.Column, Start.Row);
             }
             else
-                result += string.Format(CultureInfo.InvariantCulture, DataPipeFormat, End.Sheet, End.NumberToColumn(End.Column), End.Row);
+                result += string.Format(CultureInfo.InvariantCulture, DataPipeFormat, End.Sheet, End.Column, End.Row);
 
             return result;
 
