@@ -7,7 +7,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Threading;
 using System.Windows.Forms;
-using Daltemex.AppATGs;
+// using Daltemex.AppATGs; (kept out: that namespace is not shipped in the suite and nothing of it is used here)
 using Daltemex.Diagnostics;
 using Daltemex.ErrorHandling;
 using Application = System.Windows.Forms.Application;

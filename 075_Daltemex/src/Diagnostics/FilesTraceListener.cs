@@ -4,6 +4,7 @@ namespace Daltemex.Diagnostics
     using System.Diagnostics;
     using System.IO;
     using Daltemex.IO;
+    using Path = System.IO.Path;
 
     /// <summary>
     /// Trace listener that appends to one log file per calendar day and rolls over to a new file
@@ -19,11 +20,12 @@ namespace Daltemex.Diagnostics
         {
             if (!this._AttributesLoaded)
             {
-                // The default name puts the date first, e.g. a listener named "Main" writes
-                // "2024.03.05 - Main.log" in the working directory.
+                // Without a FilenameFormat attribute or a constructor format, the default name puts
+                // the date first, e.g. a listener named "Main" writes "2024.03.05 - Main.log" in the
+                // working directory.
                 if (this.Attributes.ContainsKey("FilenameFormat"))
                     this._FilenameFormat = this.Attributes["FilenameFormat"];
-                else
+                else if (this._FilenameFormat == null)
                     this._FilenameFormat = "{0} - " + this.Name + ".log";
 
                 bool excludeProcessHeader;

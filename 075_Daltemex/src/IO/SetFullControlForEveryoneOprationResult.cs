@@ -1,0 +1,12 @@
+namespace Daltemex.IO
+{
+    /// <summary>
+    /// Outcome of DirectoryPermissionHelper.SetFullPermissionForEveryone.
+    /// </summary>
+    public enum SetFullControlForEveryoneOprationResult
+    {
+        False,
+        True,
+        DoesNotExist
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daltemex.Reflection
+{
+    /// <summary>
+    /// Why the dependency walk did not extract a referenced assembly.
+    /// </summary>
+    public enum SkipAssemblyReasons
+    {
+        AssemblyAlreadyExtracted,
+        AssemblyIsGacAssembly,
+        AssemblyIsFrameworkAssembly
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Threading;
+using Daltemex.Common.IO.Watching;
+using Xunit;
+
+namespace Daltemex.Tests
+{
+    public class FileWatchingTests
+    {
+        [Fact]
+        public void Watcher_reports_a_file_created_after_the_first_scan()
+        {
+            using (var folder = new TempFolder())
+            {
+                File.WriteAllText(folder.File("existing.txt"), "x");
+                var created = new ManualResetEventSlim();
+                string name = null;
+                using (var watcher = new FileSystemWatcherService(folder.Path, TimeSpan.FromMilliseconds(50), TimeSpan.FromMilliseconds(50)))
+                {
+                    watcher.Created += (s, e) => { name = e.Name; created.Set(); };
+                    watcher.StartService();
+                    Thread.Sleep(300);
+                    File.WriteAllText(folder.File("new.txt"), "y");
+
+                    Assert.True(created.Wait(TimeSpan.FromSeconds(5)));
+                    Assert.Equal("new.txt", name);
+                    watcher.StopService();
+                }
+            }
+        }
+
+        [Fact]
+        public void Watcher_refuses_a_zero_frequency_and_a_second_start()
+        {
+            Assert.Throws<ArgumentOutOfRangeException>(() => new FileSystemWatcherService("/tmp", TimeSpan.Zero, TimeSpan.FromSeconds(1)));
+            using (var folder = new TempFolder())
+            using (var watcher = new FileSystemWatcherService(folder.Path, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1)))
+            {
+                watcher.StartService();
+                Assert.Throws<InvalidOperationException>(() => watcher.StartService());
+                watcher.StopService();
+            }
+        }
+    }
+}
