@@ -91,6 +91,9 @@ namespace Daltemex.BackboneShared
             // Cells with null or empty values are left out, and the header count matches what
             // follows, so Read gets a consistent count.
             var valueCells = cells.Where(c => !string.IsNullOrEmpty(c.Value));
+            // Read takes each value plus a two-character line break, so lines end in "\r\n" on
+            // every platform (Mono's default is "\n").
+            writer.NewLine = "\r\n";
             writer.WriteLine(_DefinitionGuid);
             writer.WriteLine(valueCells.Count());
 

@@ -29,7 +29,14 @@ namespace Daltemex.Moxie.ImageResources
         {
             RibbonBar,
             RibbonTab,
-            Ribbon
+            Ribbon,
+            // Names the callers use for the same sections (each sizes its first tab's bar panel).
+            Small = RibbonBar,
+            Standard = RibbonBar,
+            Main = RibbonBar,
+            PageCommandBar = RibbonBar,
+            None = RibbonBar,
+            Large = Ribbon
         }
 
         [DllImport("gdi32.dll", CharSet = CharSet.Auto, SetLastError = true, ExactSpelling = true)]
@@ -69,7 +76,7 @@ namespace Daltemex.Moxie.ImageResources
         /// Returns ribbon height in device-independent units plus 6 for the margin; at 120 DPI a
         /// bar is 90 + 6 = 96.
         /// </summary>
-        public static double RibbonBarHeight(RibbonSection section)
+        public static double RibbonBarHeight(RibbonSection section = RibbonSection.RibbonBar)
         {
             // Called only for its side effect of filling xDpiFactor.
             DetermineDpiFactor();

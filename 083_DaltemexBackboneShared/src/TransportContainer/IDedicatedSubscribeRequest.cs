@@ -1,6 +1,4 @@
 using System;
-using Daltemex.BackboneShared.Serialization;
-using Daltemex.BackboneShared.Serialization.Json;
 
 namespace Daltemex.BackboneShared.TransportContainer
 {
