@@ -101,7 +101,8 @@ namespace Daltemex.ErrorHandling.IReport
         internal static class Reporting
         {
             internal static TimeSpan UploadTimeout = TimeSpan.FromMinutes(5);
-            internal static Uri ServiceAddress = new Uri("http://services.example/IncidentReporting/ReportService.svc");
+            // The address comes from the "IncidentServiceAddress" app setting; the placeholder stays the default.
+            internal static Uri ServiceAddress = new Uri(ConfigurationManager.AppSettings["IncidentServiceAddress"] ?? "http://services.example/IncidentReporting/ReportService.svc");
         }
 
         internal static class RestartWindow

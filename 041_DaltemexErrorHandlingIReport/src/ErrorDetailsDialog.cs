@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows;
 using System.Windows.Input;
+using Daltemex.Common;
 
 namespace Daltemex.ErrorHandling.IReport
 {
