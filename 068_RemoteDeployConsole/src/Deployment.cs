@@ -319,7 +319,7 @@ namespace RemoteDeployConsole
                 foreach (string file in files)
                 {
                     // get the relative path of the file, and then create the destination filename
-                    string fileName = file.Substring(prefixLen).TrimStart(new char[] { '\\' });
+                    string fileName = file.Substring(prefixLen).TrimStart(new char[] { '\\', Path.DirectorySeparatorChar });
                     string destFileName = Path.Combine(installPath, fileName);
 
                     try
@@ -432,7 +432,7 @@ namespace RemoteDeployConsole
                 foreach (string dir in dirs)
                 {
                     // get the relative path of the folder, and then create the destination folder
-                    string tmpdir = dir.Substring(prefixLen).TrimStart(new char[] { '\\' });
+                    string tmpdir = dir.Substring(prefixLen).TrimStart(new char[] { '\\', Path.DirectorySeparatorChar });
                     string destDir = Path.Combine(path, tmpdir);
                     Directory.CreateDirectory(destDir);
                 }
@@ -440,7 +440,7 @@ namespace RemoteDeployConsole
                 foreach (string file in files)
                 {
                     // get the relative path of the file, and then create the destination filename
-                    string fileName = file.Substring(prefixLen).TrimStart(new char[] { '\\' });
+                    string fileName = file.Substring(prefixLen).TrimStart(new char[] { '\\', Path.DirectorySeparatorChar });
                     string destFileName = Path.Combine(path, fileName);
 
                     // Files ending in ".sdf" are never copied, so each secondary player keeps its
@@ -691,9 +691,8 @@ namespace RemoteDeployConsole
         /// </summary>
         public static bool ParseCommandLineParameters(string[] args)
         {
-            // Returns false only when "/?" is followed by text, because GetArg returns just the
-            // part after the tag; a bare "/?" gives an empty value.
-            if (!string.IsNullOrEmpty(GetArg(args, @"/?")))
+            // "/?" in any argument asks for the help.
+            if (args != null && args.Any(tag => tag.Contains(@"/?")))
             {
                 return false;
             }

@@ -184,7 +184,15 @@ namespace CleanSweep
         {
 
             ServiceController[] serviceControllers;
-            serviceControllers = ServiceController.GetServices();
+            try
+            {
+                serviceControllers = ServiceController.GetServices();
+            }
+            catch (NotImplementedException)
+            {
+                // No service control manager (Mono on Linux): no product service is installed.
+                serviceControllers = new ServiceController[0];
+            }
 
             for (int i = 0; i < serviceControllers.Length; i++)
             {

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using Daltemex.Common.ApplicationSignaling;
 using Daltemex.StudioUpgradeMonitor;
 using Daltemex.StudioUpgradeMonitor.Utils;
 using Daltemex.StudioUpgradeMonitor.VM;
@@ -76,7 +77,7 @@ namespace StudioUpgradeMonitor
         {
             try
             {
-                _installCompleteSignalObject = Util.BuildApplicationCommandSignalingSemaphore(AgentStatusChecker.UpgradeCompletedSignalingObjectName);
+                _installCompleteSignalObject = ApplicationSignalingFactory.BuildApplicationCommandSignalingSemaphore(AgentStatusChecker.UpgradeCompletedSignalingObjectName);
                 // While this handle stays open, pollers in other processes can open the named
                 // object and report the upgrade as completed.
                 await Task.Delay(TimeSpan.FromSeconds(seconds));
