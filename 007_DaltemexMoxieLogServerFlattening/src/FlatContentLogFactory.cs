@@ -130,7 +130,7 @@ namespace Daltemex.Moxie.LogServer.Flattening
 
             //  VALIDATE contentLog
             String[] validateContentLogErrors = null;
-            Boolean validateContentLogResult = provider.ContentLogValidator.IsValid(contentLog, ref validateContentLogErrors);
+            Boolean validateContentLogResult = provider.ContentLogValidator.IsValid(contentLog, out validateContentLogErrors);
             if (!validateContentLogResult)
             {
                 String errorMessage = String.Format(CultureInfo.InvariantCulture, "Validation failed for IContentLog.");
@@ -174,8 +174,8 @@ namespace Daltemex.Moxie.LogServer.Flattening
             String[] dynamicValueSerializationErrors = null;
             Boolean dynamicValueXmlResult = provider.SerializerService.TrySerializeToXmlString(
                 dynamicValueWrapperCollection,
-                ref dynamicValueXml,
-                ref dynamicValueSerializationErrors,
+                out dynamicValueXml,
+                out dynamicValueSerializationErrors,
                 new RootElementNameContext(DynamicValuesRootElementName));
 
             if (!dynamicValueXmlResult)
@@ -215,8 +215,8 @@ namespace Daltemex.Moxie.LogServer.Flattening
                 String[] applicationMetaDataSerializationErrors = null;
                 Boolean applicationMetaDataXmlResult = provider.SerializerService.TrySerializeToXmlString(
                     applicationMetaDataWrapperCollection,
-                    ref applicationMetaDataXml,
-                    ref applicationMetaDataSerializationErrors,
+                    out applicationMetaDataXml,
+                    out applicationMetaDataSerializationErrors,
                     new RootElementNameContext(ApplicationMetadataRootElementName));
 
                 if (!applicationMetaDataXmlResult)
@@ -252,8 +252,8 @@ namespace Daltemex.Moxie.LogServer.Flattening
                 String[] itemMetaDataSerializationErrors = null;
                 Boolean itemMetaDataXmlResult = provider.SerializerService.TrySerializeToXmlString(
                     itemMetadataWrapperCollection,
-                    ref itemMetaDataXml,
-                    ref itemMetaDataSerializationErrors,
+                    out itemMetaDataXml,
+                    out itemMetaDataSerializationErrors,
                     new RootElementNameContext(ItemMetadataRootElementName));
 
 

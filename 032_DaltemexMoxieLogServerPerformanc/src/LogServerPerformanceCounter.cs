@@ -213,6 +213,7 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                     // that counter. A name placed under the wrong category is not found there.
                     case PerfCounterName.LogUnpacked:
                     case PerfCounterName.LogCorrupt:
+                    case PerfCounterName.FilesConverted:
                         _LogsCategory.Counters[cname].IncrementBy(value);
                         break;
                     case PerfCounterName.ContainerReceived:
@@ -220,6 +221,11 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                     case PerfCounterName.ContainerCorrupt:
                     case PerfCounterName.ContainerUnpackagingTime: //the time it took to unpackage: difference between packaging time and unpackaging time
                     case PerfCounterName.ContainerIOException:
+                    case PerfCounterName.ContainerUnpackageEvents:
+                    case PerfCounterName.ContainersConverted:
+                    case PerfCounterName.MscuDecompressErrorsPerSec:
+                    case PerfCounterName.MscuDecompressFilesErrorsPerSec:
+                    case PerfCounterName.NumberOfUploadedContainers:
                         _ContainerCategory.Counters[cname].IncrementBy(value);
                         break;
 
@@ -230,6 +236,16 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                     case PerfCounterName.DatabaseStatusTransactionDeadlock:
                     case PerfCounterName.DatabaseStatusTransactionDeadlockRetry:
                     case PerfCounterName.DatabaseStatusTransactionDeadlockCancel:
+                    case PerfCounterName.DatabaseConnectionFailed:
+                    case PerfCounterName.NumberOfSuccessfulConnectionsToMSSQLServer:
+                    case PerfCounterName.NumberOfFailedConnectionsToMSSQLServer:
+                    case PerfCounterName.TimeToBulkCopyInTicks:
+                    case PerfCounterName.SendStatusDatabaseConnectSucceeded:
+                    case PerfCounterName.SendStatusDatabaseConnectFailed:
+                    case PerfCounterName.SendStatusDatabaseDeadlock:
+                    case PerfCounterName.SendStatusDatabaseDeadlockFailure:
+                    case PerfCounterName.SendStatusDatabaseDeadlockRetry:
+                    case PerfCounterName.StatusInsertionFails:
 
                     case PerfCounterName.DatabaseProcessingCycles:
                     case PerfCounterName.DatabaseRecordsToProcess:
@@ -263,6 +279,18 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                     case PerfCounterName.LogProcessingDataTableRecords:
                     case PerfCounterName.LogProcessingDatabaseBulkInsertTime:
                     case PerfCounterName.LogProcessingDatabaseSerialInsertTime:
+                    case PerfCounterName.Hashes:
+                    case PerfCounterName.TicksHashing:
+                    case PerfCounterName.SerialFlatContentLogFactory_TotalTicksToFlattenLogs:
+                    case PerfCounterName.SerialFlatContentLogFactory_TotalNumberOfContentLogsFlattened:
+                    case PerfCounterName.FlatContentLogDataTableFactory_TotalTicksToCreateDataTable:
+                    case PerfCounterName.FlatContentLogDataTableFactory_TotalNumberOfContentLogsConvertedToData:
+                    case PerfCounterName.LogServerXmlFileLoadTotalTime:
+                    case PerfCounterName.LogServerXmlDeserializationTotalTime:
+                    case PerfCounterName.LogServerLogFileReaderTotalTime:
+                    case PerfCounterName.LogSvrReconcileContentLogXMLParseTime:
+                    case PerfCounterName.LogSvrReconcileContentLogExtractFieldsTime:
+                    case PerfCounterName.LogSvrReconcileContentLogTime:
                         _RecordProcessingCategory.Counters[cname].IncrementBy(value);
                         break;
 
@@ -273,6 +301,14 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                     case PerfCounterName.StatusRecordsWritten:
                     case PerfCounterName.StatusRecordsDeleted:
                     case PerfCounterName.StatusRecordDeleteTime:
+                    case PerfCounterName.StatusFileAlreadyExists:
+                    case PerfCounterName.StatusFileCreateAttempts:
+                    case PerfCounterName.StatusFileCreateFailures:
+                    case PerfCounterName.StatusFileCreateSuccesses:
+                    case PerfCounterName.StatusFileLastWriteTime:
+                    case PerfCounterName.StatusFileRecordsDeleted:
+                    case PerfCounterName.StatusFileRecordsWritten:
+                    case PerfCounterName.StatusFileSumTimeOfDbQueryAndDeletes:
                         _StatusCategory.Counters[cname].IncrementBy(value);
                         break;
 
@@ -280,6 +316,10 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                     case PerfCounterName.StatusRequestProcessingSucceeded:
                     case PerfCounterName.StatusRequestProcessingFailed:
                     case PerfCounterName.StatusRequestProcessingTime:
+                    case PerfCounterName.AverageStatusRequestFileProcessingTime:
+                    case PerfCounterName.AverageStatusRequestFileProcessingTimeBase:
+                    case PerfCounterName.FilesCsvProcessed:
+                    case PerfCounterName.InternalErrorsCsvProcessing:
                         _StatusRequestCategory.Counters[cname].IncrementBy(value);
                         break;
 
@@ -397,6 +437,7 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                 // switch, under the same category.
                 _LogsCategory.Counters.Add(PerfCounterName.LogUnpacked.ToString());
                 _LogsCategory.Counters.Add(PerfCounterName.LogCorrupt.ToString());
+                _LogsCategory.Counters.Add(PerfCounterName.FilesConverted.ToString());
 
                 // Containers
                 _ContainerCategory = _PerformanceCountersManager.Categories.Add(PerfCategoryName.Containers.ToString());
@@ -405,6 +446,11 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                 _ContainerCategory.Counters.Add(PerfCounterName.ContainerCorrupt.ToString());
                 _ContainerCategory.Counters.Add(PerfCounterName.ContainerUnpackagingTime.ToString());
                 _ContainerCategory.Counters.Add(PerfCounterName.ContainerIOException.ToString());
+                _ContainerCategory.Counters.Add(PerfCounterName.ContainerUnpackageEvents.ToString());
+                _ContainerCategory.Counters.Add(PerfCounterName.ContainersConverted.ToString());
+                _ContainerCategory.Counters.Add(PerfCounterName.MscuDecompressErrorsPerSec.ToString());
+                _ContainerCategory.Counters.Add(PerfCounterName.MscuDecompressFilesErrorsPerSec.ToString());
+                _ContainerCategory.Counters.Add(PerfCounterName.NumberOfUploadedContainers.ToString());
 
                 // Record Processing Steps
                 _RecordProcessingCategory = _PerformanceCountersManager.Categories.Add(PerfCategoryName.LogProcessing.ToString());
@@ -427,6 +473,18 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                 _RecordProcessingCategory.Counters.Add(PerfCounterName.LogProcessingDataTableRecords.ToString());
                 _RecordProcessingCategory.Counters.Add(PerfCounterName.LogProcessingDatabaseBulkInsertTime.ToString());
                 _RecordProcessingCategory.Counters.Add(PerfCounterName.LogProcessingDatabaseSerialInsertTime.ToString());
+                _RecordProcessingCategory.Counters.Add(PerfCounterName.Hashes.ToString());
+                _RecordProcessingCategory.Counters.Add(PerfCounterName.TicksHashing.ToString());
+                _RecordProcessingCategory.Counters.Add(PerfCounterName.SerialFlatContentLogFactory_TotalTicksToFlattenLogs.ToString());
+                _RecordProcessingCategory.Counters.Add(PerfCounterName.SerialFlatContentLogFactory_TotalNumberOfContentLogsFlattened.ToString());
+                _RecordProcessingCategory.Counters.Add(PerfCounterName.FlatContentLogDataTableFactory_TotalTicksToCreateDataTable.ToString());
+                _RecordProcessingCategory.Counters.Add(PerfCounterName.FlatContentLogDataTableFactory_TotalNumberOfContentLogsConvertedToData.ToString());
+                _RecordProcessingCategory.Counters.Add(PerfCounterName.LogServerXmlFileLoadTotalTime.ToString());
+                _RecordProcessingCategory.Counters.Add(PerfCounterName.LogServerXmlDeserializationTotalTime.ToString());
+                _RecordProcessingCategory.Counters.Add(PerfCounterName.LogServerLogFileReaderTotalTime.ToString());
+                _RecordProcessingCategory.Counters.Add(PerfCounterName.LogSvrReconcileContentLogXMLParseTime.ToString());
+                _RecordProcessingCategory.Counters.Add(PerfCounterName.LogSvrReconcileContentLogExtractFieldsTime.ToString());
+                _RecordProcessingCategory.Counters.Add(PerfCounterName.LogSvrReconcileContentLogTime.ToString());
 
                 // Database
                 _DatabaseCategory = _PerformanceCountersManager.Categories.Add(PerfCategoryName.Database.ToString());
@@ -450,6 +508,16 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                 _DatabaseCategory.Counters.Add(PerfCounterName.DatabaseStatusTransactionDeadlock.ToString());
                 _DatabaseCategory.Counters.Add(PerfCounterName.DatabaseStatusTransactionDeadlockRetry.ToString());
                 _DatabaseCategory.Counters.Add(PerfCounterName.DatabaseStatusTransactionDeadlockCancel.ToString());
+                _DatabaseCategory.Counters.Add(PerfCounterName.DatabaseConnectionFailed.ToString());
+                _DatabaseCategory.Counters.Add(PerfCounterName.NumberOfSuccessfulConnectionsToMSSQLServer.ToString());
+                _DatabaseCategory.Counters.Add(PerfCounterName.NumberOfFailedConnectionsToMSSQLServer.ToString());
+                _DatabaseCategory.Counters.Add(PerfCounterName.TimeToBulkCopyInTicks.ToString());
+                _DatabaseCategory.Counters.Add(PerfCounterName.SendStatusDatabaseConnectSucceeded.ToString());
+                _DatabaseCategory.Counters.Add(PerfCounterName.SendStatusDatabaseConnectFailed.ToString());
+                _DatabaseCategory.Counters.Add(PerfCounterName.SendStatusDatabaseDeadlock.ToString());
+                _DatabaseCategory.Counters.Add(PerfCounterName.SendStatusDatabaseDeadlockFailure.ToString());
+                _DatabaseCategory.Counters.Add(PerfCounterName.SendStatusDatabaseDeadlockRetry.ToString());
+                _DatabaseCategory.Counters.Add(PerfCounterName.StatusInsertionFails.ToString());
 
                 // Status handling
                 _StatusCategory = _PerformanceCountersManager.Categories.Add(PerfCategoryName.Status.ToString());
@@ -460,6 +528,14 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                 _StatusCategory.Counters.Add(PerfCounterName.StatusRecordsWritten.ToString());
                 _StatusCategory.Counters.Add(PerfCounterName.StatusRecordsDeleted.ToString());
                 _StatusCategory.Counters.Add(PerfCounterName.StatusRecordDeleteTime.ToString());
+                _StatusCategory.Counters.Add(PerfCounterName.StatusFileAlreadyExists.ToString());
+                _StatusCategory.Counters.Add(PerfCounterName.StatusFileCreateAttempts.ToString());
+                _StatusCategory.Counters.Add(PerfCounterName.StatusFileCreateFailures.ToString());
+                _StatusCategory.Counters.Add(PerfCounterName.StatusFileCreateSuccesses.ToString());
+                _StatusCategory.Counters.Add(PerfCounterName.StatusFileLastWriteTime.ToString());
+                _StatusCategory.Counters.Add(PerfCounterName.StatusFileRecordsDeleted.ToString());
+                _StatusCategory.Counters.Add(PerfCounterName.StatusFileRecordsWritten.ToString());
+                _StatusCategory.Counters.Add(PerfCounterName.StatusFileSumTimeOfDbQueryAndDeletes.ToString());
 
                 // Status Reqeust handling
                 _StatusRequestCategory = _PerformanceCountersManager.Categories.Add(PerfCategoryName.StatusRequest.ToString());
@@ -467,6 +543,10 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                 _StatusRequestCategory.Counters.Add(PerfCounterName.StatusRequestProcessingSucceeded.ToString());
                 _StatusRequestCategory.Counters.Add(PerfCounterName.StatusRequestProcessingFailed.ToString());
                 _StatusRequestCategory.Counters.Add(PerfCounterName.StatusRequestProcessingTime.ToString());
+                _StatusRequestCategory.Counters.Add(PerfCounterName.AverageStatusRequestFileProcessingTime.ToString());
+                _StatusRequestCategory.Counters.Add(PerfCounterName.AverageStatusRequestFileProcessingTimeBase.ToString());
+                _StatusRequestCategory.Counters.Add(PerfCounterName.FilesCsvProcessed.ToString());
+                _StatusRequestCategory.Counters.Add(PerfCounterName.InternalErrorsCsvProcessing.ToString());
             }
         }
 

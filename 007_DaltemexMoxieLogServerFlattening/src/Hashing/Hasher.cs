@@ -60,7 +60,7 @@ namespace Daltemex.Moxie.LogServer.Flattening.Hashing
 				var converter = new StringToByteConverter();
 				var validator = GetValidator();
 				string[] validationErrors = null;
-				var isValid = validator.IsValid(obj, ref validationErrors);
+				var isValid = validator.IsValid(obj, out validationErrors);
 				if (isValid == false)
 				{
 					var suppliedObjectInvalid = string.Format(CultureInfo.InvariantCulture,

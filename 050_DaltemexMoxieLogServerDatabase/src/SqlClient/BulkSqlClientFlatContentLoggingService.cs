@@ -82,7 +82,7 @@ namespace Daltemex.Moxie.LogServer.Database.SqlClient
                         this.OnEstablishConnectionSucceeded();
 
                         //+++++++performance counters+++++++
-                        LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.NumberOfSuccessfulConnectionsToMSSQLServer);
+                        LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.NumberOfSuccessfulConnectionsToMSSQLServer, 1);
                     }
                     catch (Exception ex)
                     {
@@ -92,7 +92,7 @@ namespace Daltemex.Moxie.LogServer.Database.SqlClient
                         this.OnEstablishConnectionFailed(ex);
 
                         //+++++++performance counters+++++++
-                        LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.NumberOfFailedConnectionsToMSSQLServer);
+                        LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.NumberOfFailedConnectionsToMSSQLServer, 1);
                         throw;//if we have failed to open the connection; there is no need to continue
                     }
 

@@ -168,12 +168,12 @@ namespace Daltemex.Moxie.LogServer.Database.SqlClient
                     this.OnEstablishConnectionSucceeded();
 
                     //+++++++performance counters+++++++
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.NumberOfSuccessfulConnectionsToMSSQLServer);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.NumberOfSuccessfulConnectionsToMSSQLServer, 1);
                 }
                 catch (Exception ex)
                 {
                     //+++++++performance counters+++++++
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.NumberOfFailedConnectionsToMSSQLServer);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.NumberOfFailedConnectionsToMSSQLServer, 1);
 
                     this.OnEstablishConnectionFailed(ex);
                     // Connection failures keep the full exception text, while write failures below

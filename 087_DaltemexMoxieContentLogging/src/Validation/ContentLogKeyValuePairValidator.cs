@@ -26,7 +26,7 @@ namespace Daltemex.Moxie.ContentLogging.Validation
                 isValid = false;
             }
             // The Unknown data type is treated as invalid.
-            if (obj.DataType == ContentLogKeyValueDataType.Unknown)
+            if (obj.DataType == LogKeyValuePairDataType.Unknown)
             {
                 allErrors.Add("DataType property has a value of 'Unknown'.");
                 isValid = false;

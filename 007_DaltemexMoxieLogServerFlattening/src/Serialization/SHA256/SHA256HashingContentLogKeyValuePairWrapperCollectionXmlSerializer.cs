@@ -121,7 +121,7 @@ namespace Daltemex.Moxie.LogServer.Flattening.Serialization.SHA256
 				string[] subErrors = null;
 				// Each entry goes back through the serializer service, so the registered wrapper
 				// serializer decides its element format.
-				var success = serializerService.TrySerializeToXElement(kvp, ref subElement, ref subErrors);
+				var success = serializerService.TrySerializeToXElement(kvp, out subElement, out subErrors);
 				if (success)
 				{
 					element.Add(subElement);

@@ -102,7 +102,7 @@ namespace Daltemex.Moxie.LogServer.Flattening.Serialization.SHA256
 			//<KeyValuePair>
 			//	<Name>Item001-01</Name>
 			//	<Value>I0001001-01</Value>
-			//	<DataType>SingleLineTextType</DataType>
+			//	<DataType>Text</DataType>
 			//	<Hash>BA78162C2BB2DAA402FE5F17FB08F48AF478757DB0D9JC40686D37C5ACB1B465</Hash>
 			//</KeyValuePair>
 			var element = new XElement(HashingContentLogKeyValuePairWrapperRootElementName,
@@ -113,14 +113,12 @@ namespace Daltemex.Moxie.LogServer.Flattening.Serialization.SHA256
 			return element;
 		}
 
-		//There is no way to handle MultiLineTextType, so return SingleLineTextType.
+		//Text entries (single- and multi-line alike in this version of the enum) are written as Text.
 		private string GetDataTypeString(LogKeyValuePairDataType dataType)
 		{
-			// MultiLineTextType is written as SingleLineTextType, so reading the XML cannot
-			// recover the original type of such entries.
-			if (dataType == LogKeyValuePairDataType.MultiLineTextType)
+			if (dataType == LogKeyValuePairDataType.Text)
 			{
-				return LogKeyValuePairDataType.SingleLineTextType.ToString();
+				return LogKeyValuePairDataType.Text.ToString();
 			}
 			return dataType.ToString();
 		}

@@ -77,7 +77,7 @@ namespace Daltemex.Moxie.LogServer.Flattening.Serialization.SHA256
 			{
 				var dv = dvArray[i];
 				string[] errors = null;
-				var isValid = validator.IsValid(dv, ref errors);
+				var isValid = validator.IsValid(dv, out errors);
 				if (isValid == false)
 				{
 					var joinedErrors = string.Empty;

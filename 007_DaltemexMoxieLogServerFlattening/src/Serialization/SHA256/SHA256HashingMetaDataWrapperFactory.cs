@@ -62,7 +62,7 @@ namespace Daltemex.Moxie.LogServer.Flattening.Serialization.SHA256
 
                 //  VALIDATE
                 String[] itemValidationErrors = null;
-                if (!validator.IsValid(item, ref itemValidationErrors))
+                if (!validator.IsValid(item, out itemValidationErrors))
                 {
                     String itemValidationErrorString = String.Empty;
                     if (itemValidationErrors != null && itemValidationErrors.Length > 0)

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Daltemex.Moxie.ContentLogging.Configuration;
 using Daltemex.Moxie.ContentLogging.Configuration.SqlClient;
-using Daltemex.Moxie.ContentLogging.Logging.Trace;
-using Daltemex.Moxie.LogServer.Database.Management.Database;
 using Daltemex.Moxie.LogServer.Database.Management.Diagnostics;
 using Daltemex.Moxie.ContentLogging.Storage.Sql.Helpers.SqlClient;
 using Daltemex.Moxie.LogServer.Database.Management.Versioning.SqlClient;

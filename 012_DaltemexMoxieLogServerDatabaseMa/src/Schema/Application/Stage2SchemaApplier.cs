@@ -12,7 +12,6 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
     using Daltemex.Moxie.ContentLogging.Configuration.SqlClient;
     using Daltemex.Moxie.ContentLogging.Configuration.Validation;
     using Daltemex.Moxie.ContentLogging.Storage.Sql.Helpers.SqlClient;
-    using Daltemex.Moxie.Database.Factory.Sql;
     using Daltemex.Moxie.LogServer.Database.Management.Naming;
 
     /// <summary>
