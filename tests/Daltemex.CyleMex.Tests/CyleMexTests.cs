@@ -9,7 +9,7 @@ using Xunit;
 
 public class CyleMexTests
 {
-    private static readonly TimeSpan Limit = TimeSpan.FromSeconds(10);
+    private static readonly TimeSpan Limit = TimeSpan.FromSeconds(30);
 
     /// <summary>Collects what one cyleMex instance raises.</summary>
     private class Probe

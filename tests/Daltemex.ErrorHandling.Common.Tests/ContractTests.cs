@@ -23,7 +23,7 @@ public class ContractTests
     }
 
     [Fact]
-    public void IncidentCarriesIdAndXmlData()
+    public void IncidentAndReportCrossTheWireWithTheirData()
     {
         var incident = new Incident { IncidentId = Guid.NewGuid(), Data = new XElement("Crash", new XAttribute("app", "Studio"), "stack") };
         var copy = RoundTrip(incident);
@@ -31,14 +31,10 @@ public class ContractTests
         Assert.Equal("Crash", copy.Data.Name.LocalName);
         Assert.Equal("Studio", (string)copy.Data.Attribute("app"));
         Assert.Equal("stack", copy.Data.Value);
-    }
 
-    [Fact]
-    public void IncidentReportCarriesApplicationInformation()
-    {
-        var copy = RoundTrip(new IncidentReport { WorkItemId = 4711, ApplicationInformation = new ApplicationInformation { Path = @"C:\Apps\Studio.exe" } });
-        Assert.Equal(4711, copy.WorkItemId);
-        Assert.Equal(@"C:\Apps\Studio.exe", copy.ApplicationInformation.Path);
+        var report = RoundTrip(new IncidentReport { WorkItemId = 4711, ApplicationInformation = new ApplicationInformation { Path = @"C:\Apps\Studio.exe" } });
+        Assert.Equal(4711, report.WorkItemId);
+        Assert.Equal(@"C:\Apps\Studio.exe", report.ApplicationInformation.Path);
     }
 
     [Fact]

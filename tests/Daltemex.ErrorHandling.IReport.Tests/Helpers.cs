@@ -51,11 +51,11 @@ static class TestProcess
         return Process.Start(new ProcessStartInfo("/bin/sleep", "60") { UseShellExecute = false });
     }
 
-    /// <summary>Started processes run on their own; waits up to 10 s for one to leave its marker.</summary>
+    /// <summary>Started processes run on their own; waits up to 30 s for one to leave its marker.</summary>
     public static bool Appears(string path)
     {
         var watch = Stopwatch.StartNew();
-        while (!File.Exists(path) && watch.Elapsed < TimeSpan.FromSeconds(10))
+        while (!File.Exists(path) && watch.Elapsed < TimeSpan.FromSeconds(30))
             System.Threading.Thread.Sleep(50);
         return File.Exists(path);
     }

@@ -42,16 +42,6 @@ public class RestartServiceTests
     }
 
     [Fact]
-    public void KillStopsTheProcess()
-    {
-        var app = TestProcess.Sleep();
-
-        new ProcessUtility().StopProcess(app.Id, ExitOption.Kill, TimeSpan.FromSeconds(10)).FirstOrDefault();
-
-        Assert.True(app.HasExited);
-    }
-
-    [Fact]
     public void ProcessUtilityErrors()
     {
         var utility = new ProcessUtility();

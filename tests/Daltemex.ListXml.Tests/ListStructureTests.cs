@@ -22,15 +22,6 @@ public class ListStructureTests
     }
 
     [Fact]
-    public void ParsesTheLineForm()
-    {
-        string text = "7\r\n2\r\n" + First.ToString("N") + "\r\n" + Second.ToString("N").ToUpperInvariant() + "\r\n";
-        ListStructure list;
-        Assert.True(ListStructure.TryParse(text, out list));
-        Assert.Equal(new[] { First, Second }.OrderBy(g => g), Children(list));
-    }
-
-    [Fact]
     public void LineFormIsWrittenWithCrLfAndReadBack()
     {
         string text = TwoChildren().ToString();

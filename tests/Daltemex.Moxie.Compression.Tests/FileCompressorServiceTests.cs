@@ -7,9 +7,8 @@ using Daltemex.Moxie.Compression.Zip;
 using Xunit;
 
 /// <summary>
-/// FileCompressorService's path check is Windows-style: it splits on '\' and refuses '/' inside a
-/// part, so on Linux the tests work in a temporary current directory with bare file names.
-/// One class, so its tests never change the current directory at the same time.
+/// The tests work in a temporary current directory with bare file names. One class, so its tests
+/// never change the current directory at the same time.
 /// </summary>
 public class FileCompressorServiceTests : IDisposable
 {

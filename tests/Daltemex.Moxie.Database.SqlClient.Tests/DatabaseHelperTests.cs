@@ -32,7 +32,6 @@ public class DatabaseHelperTests
         {
             Assert.False(DatabaseHelper.IsConnectionOpen(connection));
         }
-        Assert.Throws<ArgumentNullException>(() => DatabaseHelper.IsConnectionOpen(null));
     }
 
     [Fact]
@@ -52,6 +51,7 @@ public class DatabaseHelperTests
     {
         Assert.Throws<ArgumentNullException>(() => DatabaseHelper.Execute("SELECT 1", null));
         Assert.Throws<ArgumentNullException>(() => DatabaseHelper.TableExists("Log", null));
+        Assert.Throws<ArgumentNullException>(() => DatabaseHelper.IsConnectionOpen(null));
     }
 
     [Fact]

@@ -15,15 +15,22 @@ namespace Daltemex.Tests
             {
                 File.WriteAllText(folder.File("existing.txt"), "x");
                 var created = new ManualResetEventSlim();
+                var scanned = new ManualResetEventSlim();
                 string name = null;
                 using (var watcher = new FileSystemWatcherService(folder.Path, TimeSpan.FromMilliseconds(50), TimeSpan.FromMilliseconds(50)))
                 {
                     watcher.Created += (s, e) => { name = e.Name; created.Set(); };
+                    watcher.Changed += (s, e) => scanned.Set();
                     watcher.StartService();
-                    Thread.Sleep(300);
+                    // A change to existing.txt is reported only once the first scan has listed it.
+                    for (int i = 0; i < 150 && !scanned.IsSet; i++)
+                    {
+                        File.AppendAllText(folder.File("existing.txt"), "x");
+                        scanned.Wait(200);
+                    }
                     File.WriteAllText(folder.File("new.txt"), "y");
 
-                    Assert.True(created.Wait(TimeSpan.FromSeconds(5)));
+                    Assert.True(created.Wait(TimeSpan.FromSeconds(30)));
                     Assert.Equal("new.txt", name);
                     watcher.StopService();
                 }

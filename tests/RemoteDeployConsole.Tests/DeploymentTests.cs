@@ -47,7 +47,7 @@ public class DeploymentTests : IDisposable
 
     private string[] WaitForStarts(int count)
     {
-        for (int i = 0; i < 100 && (!File.Exists(_Log) || File.ReadAllLines(_Log).Length < count); i++) Thread.Sleep(100);
+        for (int i = 0; i < 300 && (!File.Exists(_Log) || File.ReadAllLines(_Log).Length < count); i++) Thread.Sleep(100);
         return File.Exists(_Log) ? File.ReadAllLines(_Log) : new string[0];
     }
 

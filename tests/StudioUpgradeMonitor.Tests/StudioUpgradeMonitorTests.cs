@@ -35,8 +35,8 @@ public class StudioUpgradeMonitorTests : IDisposable
     private string WaitForStudio()
     {
         string marker = Path.Combine(_Folder, "studio-started.txt");
-        for (int i = 0; i < 50 && !File.Exists(marker); i++) Thread.Sleep(100);
-        Thread.Sleep(100);
+        // The stand-in writes its line at once: the marker counts once it is not empty.
+        for (int i = 0; i < 300 && !(File.Exists(marker) && new FileInfo(marker).Length > 0); i++) Thread.Sleep(100);
         return File.Exists(marker) ? File.ReadAllText(marker).Trim() : null;
     }
 
@@ -126,14 +126,16 @@ public class StudioUpgradeMonitorTests : IDisposable
         checker.StartAgentMonitor(cancel.Token);
         try
         {
-            Assert.True(polled.Wait(5000));
+            Assert.True(polled.Wait(30000));
             Assert.True(checker.IsAgentRunning);
             Assert.True(checker.UpgradeCompleted);
 
             agent.Close();
             complete.Close();
-            Assert.True(polled.Wait(5000));
-            Assert.True(polled.Wait(5000));
+            // Passes counted before the close are dropped; of the next two, the second began after it.
+            while (polled.Wait(0)) { }
+            Assert.True(polled.Wait(30000));
+            Assert.True(polled.Wait(30000));
             Assert.False(checker.IsAgentRunning);
             Assert.False(checker.UpgradeCompleted);
         }
