@@ -15,17 +15,20 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Common
     {
         [FaultContract(typeof(InvalidOperationException))]
         [WebInvoke(UriTemplate = "UploadContainer/{fileName}")]
+        [OperationContract]
         [Description("Upload a container file")]
         [FaultContract(typeof(LogServerFault))]
         void UploadContainer(string fileName, Stream fileContents);
 
         [FaultContract(typeof(LogServerFault))]
         [FaultContract(typeof(InvalidOperationException))]
+        [OperationContract]
         [Description("Upload a container file")]
         [WebInvoke(UriTemplate = "UploadContainer/{fileName}/{forest}/{domain}/{clientIdentifier}/{passphrase}")]
         void UploadContainerSecure(string fileName, Stream fileContents, string forest, string domain, string clientIdentifier, string passphrase);
 
         [FaultContract(typeof(LogServerFault))]
+        [OperationContract]
         [Description("Get Status")]
         [WebInvoke(UriTemplate = "GetStatus/{forest}/{domain}/{clientIdentifier}")]
         Stream GetStatus(string forest, string domain, string clientIdentifier);
@@ -37,22 +40,25 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Common
         /// </summary>
         [WebInvoke(UriTemplate = "GetStatus/{forest}/{domain}/{clientIdentifier}/{passphrase}")]
         [FaultContract(typeof(LogServerFault))]
+        [OperationContract]
         [Description("Get Status")]
         Stream GetStatusSecure(string forest, string domain, string clientIdentifier, string passphrase);
 
-
+        [OperationContract]
         [Description("Delete the status file.")]
         [WebInvoke(UriTemplate = "DeleteStatus/{forest}/{domain}/{clientIdentifier}", Method = "DELETE")]
         [FaultContract(typeof(LogServerFault))]
         void DeleteStatus(string forest, string domain, string clientIdentifier);
 
         [FaultContract(typeof(LogServerFault))]
+        [OperationContract]
         [Description("Delete the status file.")]
         [WebInvoke(UriTemplate = "DeleteStatus/{forest}/{domain}/{clientIdentifier}/{passphrase}", Method = "DELETE")]
         void DeleteStatusSecure(string forest, string domain, string clientIdentifier, string passphrase);
 
         [FaultContract(typeof(LogServerFault))]
         [FaultContract(typeof(InvalidOperationException))]
+        [OperationContract]
         [Description("Upload a status request file")]
         [WebInvoke(UriTemplate = "UploadStatusRequest/{fileName}")]
         void UploadStatusRequest(string fileName, Stream fileContents);
@@ -60,6 +66,7 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Common
         [FaultContract(typeof(InvalidOperationException))]
         [FaultContract(typeof(LogServerFault))]
         [WebInvoke(UriTemplate = "UploadStatusRequestSecure/{fileName}/{forest}/{domain}/{clientIdentifier}/{passphrase}")]
+        [OperationContract]
         [Description("Upload a status request file with https passphrase")]
         void UploadStatusRequestSecure(string fileName, Stream fileContents, string forest, string domain, string clientIdentifier, string passphrase);
     }

@@ -3,7 +3,6 @@ using Daltemex.Moxie.ContentLogging.Serialization;
 using Daltemex.Moxie.ContentLogging.Status;
 using Daltemex.Moxie.LogServer.PerformanceCounters;
 using Daltemex.Moxie.Serialization;
-using Daltemex.Moxie.Serialization.Interfaces;
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -25,7 +24,7 @@ namespace Daltemex.Moxie.LogServer.FileSystem
         public ContentLogFileReader()
         {
             this._SerializerService = new SerializerService(
-                new ContentLogSerializer()
+                new ISerializer[] { new ContentLogSerializer() }
                 );
             this._FileStatusReader = new ContentLogFileStatusReader();
         }

@@ -78,7 +78,7 @@ namespace Daltemex.Moxie.LogServer.FileSystem
         public bool TryGetNextLogs(int count, ContentLogStatus ofStatus, ContentLogStatus changeStatusTo, out ContentLogRecord[] logRecords, out string[] errors)
         {
             // The status change is made under the same lock as adds and updates, so two callers
-            // can never be handed the same New record.
+            // can never be handed the same NewContentLog record.
             lock (_SyncObject)
             {
                 return GetNextFilesInternal(count, ofStatus, changeStatusTo, out logRecords, out errors);
@@ -129,9 +129,9 @@ namespace Daltemex.Moxie.LogServer.FileSystem
         {
             ContentLogRecord[] results = null;
 
-            // Only New is served; for any other filter the method still returns true but with null
+            // Only NewContentLog is served; for any other filter the method still returns true but with null
             // records instead of an empty array.
-            if (ofStatus == ContentLogStatus.New)
+            if (ofStatus == ContentLogStatus.NewContentLog)
             {
                 Dictionary<Guid, ContentLogRecord>.ValueCollection records = _ContentLogRecordCache.Values;
                 // Dictionary value order is not defined, so which records fill the batch is
@@ -191,7 +191,7 @@ namespace Daltemex.Moxie.LogServer.FileSystem
                 if (_ContentLogRecordCache.TryGetValue(guid, out cr))
                 {
                     // Completed records are removed from the cache.
-                    if (status != ContentLogStatus.Complete)
+                    if (status != ContentLogStatus.SuccessfulUploadToDB)
                     {
                         cr.SetStatus(status);
                         crs[i] = cr;
@@ -227,11 +227,11 @@ namespace Daltemex.Moxie.LogServer.FileSystem
             {
                 // Runs under the same lock as the batch fetch and add, keeping the cache and file
                 // renames consistent.
-                if (status == ContentLogStatus.Failed
-                    || status == ContentLogStatus.New
-                    || status == ContentLogStatus.Complete
-                    || status == ContentLogStatus.Invalid
-                    || status == ContentLogStatus.Pending)
+                if (status == ContentLogStatus.UnsuccessfulUploadToDB
+                    || status == ContentLogStatus.NewContentLog
+                    || status == ContentLogStatus.SuccessfulUploadToDB
+                    || status == ContentLogStatus.UnsuccessfulBatchUnpack
+                    || status == ContentLogStatus.ReadContentLog)
                 {
                     UpdateFileStatus(guids, status);
                 }

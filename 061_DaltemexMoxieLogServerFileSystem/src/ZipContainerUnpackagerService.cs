@@ -19,6 +19,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using T = System.Threading.Tasks;
 using Daltemex.Moxie.LogServer.Status.Reconciliation;
+using ContentLogStatus = Daltemex.Moxie.ContentLogging.Status.ContentLogStatus;
 
 
 namespace Daltemex.Moxie.LogServer.FileSystem
@@ -689,9 +690,9 @@ namespace Daltemex.Moxie.LogServer.FileSystem
             ContainerFile[] containerFiles;
             string[] actions = null;
             
-            // Asks for up to the batch size of containers in Received status; Converted is passed
+            // Asks for up to the batch size of containers in Packaged status; SuccessfulBatchUnpack is passed
             // as the second status, and actions are not used afterwards.
-            bool success = _ContainerRepositoryService.TryGetNextContainers(_ContainerRequestBatchSize, ContentLogStatus.Received, ContentLogStatus.Converted, out containerFiles, out actions);
+            bool success = _ContainerRepositoryService.TryGetNextContainers(_ContainerRequestBatchSize, ContentLogStatus.Packaged, ContentLogStatus.SuccessfulBatchUnpack, out containerFiles, out actions);
             generalStopWatch.Stop();
 
             // Timing is reported only when the fetch succeeded; the elapsed time is rounded to
@@ -763,7 +764,7 @@ namespace Daltemex.Moxie.LogServer.FileSystem
 
             if (success)
             {
-                operationStatus = ContentLogStatus.Converted;
+                operationStatus = ContentLogStatus.SuccessfulBatchUnpack;
                 //Update the stats counter for the unpacked containers
                 try
                 {
@@ -815,10 +816,10 @@ namespace Daltemex.Moxie.LogServer.FileSystem
             else
             {
                 //unsuccessful
-                operationStatus = ContentLogStatus.PermanentlyFailed;
+                operationStatus = ContentLogStatus.UnsuccessfulBatchUnpack;
                 // On failure the container is marked permanently failed and an error event names
                 // its file and provider details.
-                container.Status = ContentLogStatus.PermanentlyFailed;
+                container.Status = ContentLogStatus.UnsuccessfulBatchUnpack;
                 if (LogServerPerformanceCounter.MonitorIsConnected())
                 {
                     //Just send the container name its self...
@@ -830,7 +831,7 @@ namespace Daltemex.Moxie.LogServer.FileSystem
                 _EventLogWriter.Write(Properties.Resources.ApplicationName, message, EventLogEntryType.Error, EventLogArea.ZipContainerUnpackagingFailures);
             }
 
-            // Converted on success, PermanentlyFailed otherwise; ProcessContainers ignores this
+            // SuccessfulBatchUnpack on success, UnsuccessfulBatchUnpack otherwise; ProcessContainers ignores this
             // value.
             return operationStatus;
         }

@@ -13,6 +13,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using ContentLogStatus = Daltemex.Moxie.ContentLogging.Status.ContentLogStatus;
 
 namespace Daltemex.Moxie.LogServer.FileSystem
 {
@@ -127,7 +128,7 @@ namespace Daltemex.Moxie.LogServer.FileSystem
             sw.Reset();
             sw.Start();
 
-            bool tryDecompress = _FileCompressorService.TryDecompress(containerFile.FileName, Path.GetDirectoryName(containerFile.FileName), ref unzipfiles, out errors, out error);
+            bool tryDecompress = _FileCompressorService.TryDecompress(containerFile.FileName, Path.GetDirectoryName(containerFile.FileName), out unzipfiles, out errors, out error);
             if (!tryDecompress)
             {
                 // A corrupt input or an unknown format returns false at once and the container is
@@ -181,7 +182,7 @@ namespace Daltemex.Moxie.LogServer.FileSystem
                             // records and out of the status rows.
                             if (this._LogFileStatusReader.TryGetItemGuid(unzipfile, out itemGuid))
                             {
-                                ContentLogStatus status = ContentLogStatus.Collected;
+                                ContentLogStatus status = ContentLogStatus.NewContentLog;
                                 var logRecord = new ContentLogRecord(
                                     itemGuid,
                                     unzipfile,

@@ -647,7 +647,7 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Client
                 // MarkFileAsWritting sets fp to the path to write to. The stream is saved there
                 // and then marked final, so readers of StatusFileName do not see a partly written
                 // file.
-                FileStatusManager.MarkFileAsWritting(GetFileStoragePath(), StatusFileName, ref fp);
+                FileStatusManager.MarkFileAsWritting(GetFileStoragePath(), StatusFileName, out fp);
 
                 var fs = new FileStreamSaver(fp, sourceStream);
                 fs.DoSaveOperation();

@@ -376,7 +376,7 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Server
                 {
                     var fileStoragePath = GetFileStoragePath(fileName);
                   
-                    FileStatusManager.MarkFileAsWritting(fileName, ref containerTimeStamp);
+                    FileStatusManager.MarkFileAsWritting(fileName, out containerTimeStamp);
 
                     //call FileStreamSaver
                     saverOperation = new FileStreamSaver(fileStoragePath, containerTimeStamp, fileContents);

@@ -1,4 +1,4 @@
-using Daltemex.Moxie.ContentLogging.Communications.Common.CommunicationsTraces;
+using static Daltemex.Moxie.ContentLogging.Communications.Common.CommunicationsTraces;
 using System;
 using System.Collections;
 using System.Globalization;

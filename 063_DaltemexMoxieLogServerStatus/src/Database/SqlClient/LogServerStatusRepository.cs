@@ -55,7 +55,7 @@ namespace Daltemex.Moxie.LogServer.Status.Database.SqlClient
 
             ILogServerStatusDatabaseConfigurationValidator validator = new LogServerStatusDatabaseConfigurationValidator();
             string[] validationErrors = null;
-            if ( !validator.IsValid( configuration, ref validationErrors ) )
+            if ( !validator.IsValid( configuration, out validationErrors ) )
             {
                 string message = String.Format( CultureInfo.InvariantCulture, "Logging Server status database configuration is invalid.\r\n{0}", String.Join( "\r\n", validationErrors ) );
                 throw new ArgumentException( message, "configuration" );

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Threading;
-using Daltemex.Tornelor.ContentLogging.Status.Request;
-using Daltemex.Tornelor.LogServer.Status.Database;
+using Daltemex.Moxie.ContentLogging.Status.Request;
+using Daltemex.Moxie.LogServer.Status.Database;
 
-namespace Daltemex.Tornelor.LogServer.Status.FileSystem
+namespace Daltemex.Moxie.LogServer.Status.FileSystem
 {
     /// <summary>
     /// Records a content log status for each requested log, trying the archive first and searching
@@ -87,9 +87,9 @@ namespace Daltemex.Tornelor.LogServer.Status.FileSystem
                 if (!found)
                 {
                     ContentLogStatus logStatus = _StatusRepository.GetContentLogStatusFromArchive(logId);
-                    // Unknown means the archive has no status for this log, so processing falls
+                    // LogFileNotFound is what the repository returns when the archive has no status for this log, so processing falls
                     // through to the container checks.
-                    if (logStatus != ContentLogStatus.Unknown)
+                    if (logStatus != ContentLogStatus.LogFileNotFound)
                     {
                         _StatusRepository.AddRequestedContentLogStatus(
                             logId,

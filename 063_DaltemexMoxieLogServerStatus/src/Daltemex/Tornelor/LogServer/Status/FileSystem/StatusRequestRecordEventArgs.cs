@@ -1,7 +1,7 @@
 using System;
-using Daltemex.Tornelor.ContentLogging.Status.Request;
+using Daltemex.Moxie.ContentLogging.Status.Request;
 
-namespace Daltemex.Tornelor.LogServer.Status.FileSystem
+namespace Daltemex.Moxie.LogServer.Status.FileSystem
 {
     /// <summary>
     /// Carries a batch of status request records together with the file it was read from.
