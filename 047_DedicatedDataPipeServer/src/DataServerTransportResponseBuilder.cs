@@ -156,8 +156,8 @@ namespace DedicatedDataPipeServer
             // BatchResponse. Both carry the same items, and ItemCount must match the list count.
             if (!isResolveRequest)
             {
-                container.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.BatchResponse);
-                container.DataType = DedicatedTransportDataType.BatchResponse;
+                container.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.DataPipeBatchResponse);
+                container.DataType = DedicatedTransportDataType.DataPipeBatchResponse;
 
                 // If the factory yields an unexpected type, the container is sent without items
                 // rather than failing.
@@ -171,8 +171,8 @@ namespace DedicatedDataPipeServer
             }
             else
             {
-                container.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.ResolveResponse);
-                container.DataType = DedicatedTransportDataType.ResolveResponse;
+                container.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.DataPipeBatchResolveResponse);
+                container.DataType = DedicatedTransportDataType.DataPipeBatchResolveResponse;
                 DedicatedBatchResolveResponse brs = container.TelvidorDataTypeFactory.TelvidorType as DedicatedBatchResolveResponse;
                 if (brs != null)
                 {
@@ -193,8 +193,8 @@ namespace DedicatedDataPipeServer
             }
 
             ITransportContainer container = new DedicatedTransportContainer(rid, initiatingMachine);
-            container.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.Sheet);
-            container.DataType = DedicatedTransportDataType.Sheet;
+            container.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.DataPipeSheet);
+            container.DataType = DedicatedTransportDataType.DataPipeSheet;
             DedicatedTransportSheet ts = container.TelvidorDataTypeFactory.TelvidorType as DedicatedTransportSheet;
             if (ts != null)
             {

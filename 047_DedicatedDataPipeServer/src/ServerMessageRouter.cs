@@ -127,7 +127,7 @@ namespace DedicatedDataPipeServer
 
                 switch (container.DataType)
                 {
-                    case DedicatedTransportDataType.Sheet:
+                    case DedicatedTransportDataType.DataPipeSheet:
                         DedicatedTransportSheet sheet = container.TelvidorDataTypeFactory.TelvidorType as DedicatedTransportSheet;
                         if (_sheetUpdateProcessor != null && sheet != null)
                         {
@@ -136,7 +136,7 @@ namespace DedicatedDataPipeServer
                             _sheetUpdateProcessor(guid, cells, cd);
                         }
                         break;
-                    case DedicatedTransportDataType.Unsubscribe:
+                    case DedicatedTransportDataType.DataPipeBatchUnsubscribe:
                         DedicatedCommand command = container.TelvidorDataTypeFactory.TelvidorType as DedicatedCommand;
                         if (_unsubscribeProcessor != null && command != null)
                         {                            
@@ -147,14 +147,14 @@ namespace DedicatedDataPipeServer
                             _unsubscribeProcessor(guids, cd);
                         }
                         break;
-                    case DedicatedTransportDataType.ResolveSubscribe:
+                    case DedicatedTransportDataType.DataPipeBatchResolveSubscribe:
                         DedicatedTransportResolveSubscribe dedicatedTransportResolveSubscribe = container.TelvidorDataTypeFactory.TelvidorType as DedicatedTransportResolveSubscribe;
                         if(dedicatedTransportResolveSubscribe != null && _resolveProcessor != null)
                         {
                             _resolveProcessor(dedicatedTransportResolveSubscribe.SubscribeRequest.ToArray(), cd);
                         }
                         break;
-                    case DedicatedTransportDataType.Subscribe:
+                    case DedicatedTransportDataType.DataPipeBatchSubscribe:
                         DedicatedTransportSubscribe dedicatedTransportSubscribe = container.TelvidorDataTypeFactory.TelvidorType as DedicatedTransportSubscribe;
                         if(dedicatedTransportSubscribe != null && _subscribeProcessor != null)
                         {

@@ -59,7 +59,7 @@ namespace DedicatedDataPipeServer
         public void EnqueueMessage(ServerReceivedDataEventArgs rawDataArgs)
         {
            
-            DataPipeMessageQueueP1.Enqueue(MessagePriority.Middle,
+            DataPipeMessageQueueP1.Enqueue(MessagePriority.Normal,
              () =>
              {               
                  // This should be invoked on pump 1               

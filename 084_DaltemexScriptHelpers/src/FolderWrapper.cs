@@ -401,7 +401,7 @@ namespace Daltemex.Script.Helpers
                                     var backboneItem = new BackboneDataItem(itemName, string.Empty, BackboneDataType.StringDataType);
 
                                     Connection.AppendPublishItem(Folder, backboneItem);
-                                    backboneItem.SetAccessAttributes(Daltemex.Common.AccessAttributes.Always);
+                                    backboneItem.SetAccessAttributes(Daltemex.Common.AccessAttributes.All);
                                     // ItemCreated is raised before the property is assigned, so
                                     // its handlers still see the property as null. ItemFound
                                     // follows for the same name.
@@ -505,7 +505,7 @@ namespace Daltemex.Script.Helpers
                                     // on the returned instance afterwards.
                                     var backboneFolder = Connection.AppendPublishFolder(Folder, FolderName);
 
-                                    backboneFolder.SetAccessAttributes(Daltemex.Common.AccessAttributes.Always);
+                                    backboneFolder.SetAccessAttributes(Daltemex.Common.AccessAttributes.All);
                                     // FolderCreated is raised before the property is assigned.
                                     // FolderFound follows for the same name.
                                     OnFolderCreated(FolderName);

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using System.Collections;
-using Daltemex.QuickLink.DataPipe.Interfaces;
+using Daltemex.QuickLink.DataPipe;
 using Daltemex.QuickLink.DataPipe.Model;
 using Daltemex.QuickLink.Logging.Interfaces;
 using System.Reflection;
@@ -88,7 +88,7 @@ namespace Daltemex.QuickLink.DataPipe
 		/// <returns>Cell value in string.</returns>
 		public string GetCellValue(string cellLocation)
 		{
-			DataPipeCell dataPipeCell = new DataPipeCell(cellLocation, CellLocationType.DEFAULT);
+			DataPipeCell dataPipeCell = new DataPipeCell(cellLocation, CellLocationType.UserInterfaceCellLocation);
 			return GetCellValue(dataPipeCell.Sheet, dataPipeCell.Row, dataPipeCell.Column);
 		}
 
@@ -133,7 +133,7 @@ namespace Daltemex.QuickLink.DataPipe
 		/// <param name="value">Value to be updated.</param>
 		public bool UpdateCell(string cellLocation, string value)
 		{
-			DataPipeCell dataPipeCell = new DataPipeCell(cellLocation, CellLocationType.DEFAULT);
+			DataPipeCell dataPipeCell = new DataPipeCell(cellLocation, CellLocationType.UserInterfaceCellLocation);
 			return UpdateCell(dataPipeCell.Sheet, dataPipeCell.Row, dataPipeCell.Column, value);
 		}
 

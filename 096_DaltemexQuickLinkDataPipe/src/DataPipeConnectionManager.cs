@@ -125,7 +125,7 @@ namespace Daltemex.QuickLink.DataPipe
                     _BackupDataPipe.ApplicationName = _dataPipeConfig.ApplicationName;
                     _BackupDataPipe.UniqueIdentifier = _dataPipeConfig.ClientIdentifier;
                     _BackupDataPipe.VersionString = Convert.ToString(Assembly.GetExecutingAssembly().GetName().Version, CultureInfo.InvariantCulture);
-                    _BackupDataPipe.InitializeSocket();
+                    _BackupDataPipe.InitializeSocket(false, new Dictionary<int, string>());
                 }
                 else
                 {
@@ -276,7 +276,7 @@ namespace Daltemex.QuickLink.DataPipe
             _PrimaryDataPipe.ApplicationName = _dataPipeConfig.ApplicationName;
             _PrimaryDataPipe.UniqueIdentifier = _dataPipeConfig.ClientIdentifier;
             _PrimaryDataPipe.VersionString = Convert.ToString(Assembly.GetExecutingAssembly().GetName().Version, CultureInfo.InvariantCulture);
-            _PrimaryDataPipe.InitializeSocket();
+            _PrimaryDataPipe.InitializeSocket(false, new Dictionary<int, string>());
 
             if (_dataPipeConfig.UseSecondary)
             {
@@ -289,7 +289,7 @@ namespace Daltemex.QuickLink.DataPipe
                 _BackupDataPipe.ApplicationName = _dataPipeConfig.ApplicationName;
                 _BackupDataPipe.UniqueIdentifier = _dataPipeConfig.ClientIdentifier;
                 _BackupDataPipe.VersionString = Convert.ToString(Assembly.GetExecutingAssembly().GetName().Version, CultureInfo.InvariantCulture);
-                _BackupDataPipe.InitializeSocket();
+                _BackupDataPipe.InitializeSocket(false, new Dictionary<int, string>());
             }
         }
 

@@ -153,7 +153,7 @@ namespace DedicatedDataPipeClient
                 {
                     // A message type with no processor set, or whose payload is not of the
                     // expected type, is ignored.
-                    case DedicatedTransportDataType.Sheet:
+                    case DedicatedTransportDataType.DataPipeSheet:
                         {
                             DedicatedTransportSheet sheet = transCont.TelvidorDataTypeFactory.TelvidorType as DedicatedTransportSheet;
                             if (_sheetUpdateProcessor != null && sheet != null)
@@ -166,7 +166,7 @@ namespace DedicatedDataPipeClient
                             break;
                         }
 
-                    case DedicatedTransportDataType.BatchResponse:
+                    case DedicatedTransportDataType.DataPipeBatchResponse:
                         {
                             DedicatedBatchResponse resp = transCont.TelvidorDataTypeFactory.TelvidorType as DedicatedBatchResponse;
                             if (resp != null && _batchResponseProcessor != null)
@@ -179,12 +179,12 @@ namespace DedicatedDataPipeClient
                         }
 
                     // Command messages are accepted and ignored.
-                    case DedicatedTransportDataType.Command:
+                    case DedicatedTransportDataType.DataPipeCommand:
                         {
                             break;
                         }
 
-                    case DedicatedTransportDataType.BatchResolveResponse:
+                    case DedicatedTransportDataType.DataPipeBatchResolveResponse:
                         {
                             DedicatedBatchResolveResponse resp = transCont.TelvidorDataTypeFactory.TelvidorType as DedicatedBatchResolveResponse;
                             if (resp != null && _batchResolveResponseProcessor != null)
@@ -243,8 +243,8 @@ namespace DedicatedDataPipeClient
             // same request list and rid.
             if (!isResolveRequest)
             {
-                tc.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.SubscribeRequest);
-                tc.DataType = DedicatedTransportDataType.SubscribeRequest;
+                tc.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.DataPipeBatchSubscribe);
+                tc.DataType = DedicatedTransportDataType.DataPipeBatchSubscribe;
                 DedicatedTransportSubscribe sub = tc.TelvidorDataTypeFactory.TelvidorType as DedicatedTransportSubscribe;
                 if (sub != null)
                 {
@@ -254,8 +254,8 @@ namespace DedicatedDataPipeClient
             }
             else
             {
-                tc.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.SubscribeResolveRequest);
-                tc.DataType = DedicatedTransportDataType.SubscribeResolveRequest;
+                tc.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.DataPipeBatchResolveSubscribe);
+                tc.DataType = DedicatedTransportDataType.DataPipeBatchResolveSubscribe;
                 DedicatedTransportResolveSubscribe sub = tc.TelvidorDataTypeFactory.TelvidorType as DedicatedTransportResolveSubscribe;
                 if (sub != null)
                 {
@@ -279,8 +279,8 @@ namespace DedicatedDataPipeClient
             }
 
             ITransportContainer tc = new DedicatedTransportContainer(rid, initiatingMachine);
-            tc.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.UnsubscribeRequest);
-            tc.DataType = DedicatedTransportDataType.UnsubscribeRequest;
+            tc.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.DataPipeBatchUnsubscribe);
+            tc.DataType = DedicatedTransportDataType.DataPipeBatchUnsubscribe;
             DedicatedCommand cmd = tc.TelvidorDataTypeFactory.TelvidorType as DedicatedCommand;
             List<IDedicatedCommandData> cmdData = cmd.CmdInfo.CommandData;
             foreach (string guid in guids)
@@ -303,8 +303,8 @@ namespace DedicatedDataPipeClient
             }
 
             ITransportContainer tc = new DedicatedTransportContainer(rid, initiatingMachine);
-            tc.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.Sheet);
-            tc.DataType = DedicatedTransportDataType.Sheet;
+            tc.TelvidorDataTypeFactory = new DedicatedFactory(DedicatedTransportDataType.DataPipeSheet);
+            tc.DataType = DedicatedTransportDataType.DataPipeSheet;
             DedicatedTransportSheet ds = tc.TelvidorDataTypeFactory.TelvidorType as DedicatedTransportSheet;
             // CellCount is set from the list at build time, so the list must not change before it
             // is written.

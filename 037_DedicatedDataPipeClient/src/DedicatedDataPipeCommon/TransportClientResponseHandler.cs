@@ -94,8 +94,8 @@ namespace DedicatedDataPipeCommon
                 HandleMessageOnNonCommThread(data);
             };
 
-            // Received data is queued at deprioritized priority.
-            MessageQueue.Enqueue(MessagePriority.deprioritized, receivedMsgHandler);
+            // Received data is queued at Low priority.
+            MessageQueue.Enqueue(MessagePriority.Low, receivedMsgHandler);
         }
 
         /// <summary>

@@ -205,7 +205,7 @@ namespace Daltemex.Moxie.ServiceProcess
 
 						_TraceSource.TraceEvent(TraceEventType.Information, 0, "Posting request on Connection thread");
 
-						Connection.Dispatcher.BeginInvoke((Action)Shutdown, DispatcherPriority.Normal, new object[] { });
+						Connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)Shutdown);
 
 						return;
 					}
@@ -414,7 +414,7 @@ namespace Daltemex.Moxie.ServiceProcess
 
 				if (_MoxieCommonProperties != null)
 				{
-					_MoxieCommonProperties.UpdateCurrentStatus(MoxieCommonLocalized.GetStatusStateString(MoxieCommonLocalized.StatusState.SHUTTING_DOWN));
+					_MoxieCommonProperties.UpdateCurrentStatus(MoxieCommonLocalized.GetStatusStateString(MoxieCommonLocalized.StatusState.ServiceStopped));
 					_MoxieCommonProperties.Shutdown();
 				}
 
@@ -599,7 +599,7 @@ namespace Daltemex.Moxie.ServiceProcess
 
 		private void ServerCommonDataItemsArePublished()
 		{
-			_MoxieCommonProperties.UpdateCurrentStatus(MoxieCommonLocalized.GetStatusStateString(MoxieCommonLocalized.StatusState.RUNNING));
+			_MoxieCommonProperties.UpdateCurrentStatus(MoxieCommonLocalized.GetStatusStateString(MoxieCommonLocalized.StatusState.ServiceStarted));
 
 			// All of these flags are reported together in a single call.
 			OnConnectionStateChanged(ConnectionState.Connecting | ConnectionState.Connected | ConnectionState.Pairing | ConnectionState.Paired | ConnectionState.Initializing);

@@ -131,7 +131,7 @@ namespace Daltemex.Moxie.ServiceProcess
 
 			// Queued before Run, so OnCreateComponent is the first work item once the message loop
 			// starts on the execution thread.
-			var t = Dispatcher.CurrentDispatcher.BeginInvoke(action, DispatcherPriority.Normal, new object[] { });
+			var t = Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, action);
 
 			try
 			{
