@@ -16,7 +16,7 @@ fi
 dotnet build Daltemex.slnx -nologo -v:q -clp:ErrorsOnly || { echo "build failed"; exit 1; }
 
 log=$(mktemp)
-xvfb-run -a dotnet test Daltemex.slnx --no-build -nologo 2>&1 | tee "$log"
+xvfb-run -a dotnet test Daltemex.slnx --no-build -nologo -m:1 2>&1 | tee "$log"
 rc=${PIPESTATUS[0]}
 passed=$(grep -oE 'Passed: +[0-9]+' "$log" | awk '{s+=$2} END {print s+0}')
 failed=$(grep -oE 'Failed: +[0-9]+' "$log" | awk '{s+=$2} END {print s+0}')
