@@ -322,6 +322,8 @@ namespace Daltemex.Script.Helpers
             _FindCreateTimer.Enabled = false;
             try
             {
+                FindCreateFolders();
+                FindCreateItems();
             }
             finally
             {

@@ -1,0 +1,472 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows.Threading;
+using System.Xml.Linq;
+using Daltemex.Common;
+using Daltemex.Data.Protocol;
+
+namespace Daltemex.Data
+{
+    /// <summary>
+    /// A connection to one data server, made by LocalBackboneServer.Connect. It loads the server's
+    /// tree, keeps it up to date with the changes other clients make, and writes the changes made
+    /// through it. Its events are raised on the dispatcher of the thread that made the local
+    /// server (Dispatcher), so they never arrive before a handler attached in the same turn.
+    /// </summary>
+    public class BackboneConnection : IDataStore
+    {
+        private static readonly TimeSpan ConnectTimeout = TimeSpan.FromSeconds(10);
+
+        private readonly List<BackboneDataPointer> _WaitingPointers = new List<BackboneDataPointer>();
+        private readonly DataServerChannel _Channel = new DataServerChannel();
+        private BackboneDataFolder _Root;
+        private ConnectionState _State;
+        private volatile bool _Disconnecting;
+
+        internal BackboneConnection(LocalBackboneServer localServer, BackboneServerIdentifier serverIdentifier, Dispatcher dispatcher)
+        {
+            LocalServer = localServer;
+            ServerIdentifier = serverIdentifier;
+            Dispatcher = dispatcher;
+            _Channel.EventReceived += fields => Post(() => ApplyEvent(fields));
+            _Channel.Closed += (s, e) => Post(() => OnLost());
+        }
+
+        public event EventHandler<StateEventArgs> StateChanged;
+
+        public event EventHandler Initialized;
+
+        public event EventHandler<OperationResultEventArgs<bool>> IsLatestQueryCompleted;
+
+        public Dispatcher Dispatcher { get; private set; }
+
+        public LocalBackboneServer LocalServer { get; private set; }
+
+        public BackboneServerIdentifier ServerIdentifier { get; private set; }
+
+        public ConnectionState State
+        {
+            get { return _State; }
+        }
+
+        public bool IsInitialized { get; private set; }
+
+        public bool IsConnected
+        {
+            get { return _Channel.IsOpen; }
+        }
+
+        /// <summary>The name the data server gave of itself.</summary>
+        public string ServerName { get; private set; }
+
+        /// <summary>The root folder ("||") of the server's tree; null until initialized.</summary>
+        public BackboneDataFolder Root
+        {
+            get { return _Root; }
+        }
+
+        /// <summary>The path of the folder this application keeps its own items in on the server.</summary>
+        public string ApplicationRemoteFolderLocator
+        {
+            get
+            {
+                var name = LocalServer.ApplicationName;
+                return string.IsNullOrEmpty(name) ? null : "||System|Installed|" + name;
+            }
+        }
+
+        public BackboneDataFolder ApplicationRemoteFolder
+        {
+            get
+            {
+                var locator = ApplicationRemoteFolderLocator;
+                return locator == null ? null : DataTree.Find(_Root, new BackboneDataPointer(locator)) as BackboneDataFolder;
+            }
+        }
+
+        /// <summary>The folder, item, cell or range a resolved pointer points at.</summary>
+        /// <exception cref="ArgumentException">The pointer does not point at anything of this server.</exception>
+        public BackboneData this[BackboneDataPointer pointer]
+        {
+            get
+            {
+                var data = pointer == null ? null : DataTree.Find(_Root, pointer);
+                if (data == null)
+                {
+                    throw new ArgumentException("'" + pointer + "' does not point at data of this data server.", "pointer");
+                }
+                return data;
+            }
+        }
+
+        public BackboneData this[string path]
+        {
+            get { return this[new BackboneDataPointer(path)]; }
+        }
+
+        /// <summary>
+        /// A pointer for the path: valid at once when its target exists; otherwise it raises
+        /// PointerResolved when the target appears. A found target also raises PointerResolved
+        /// on the dispatcher, for handlers attached after this call.
+        /// </summary>
+        public BackboneDataPointer ResolvePointer(string path)
+        {
+            var pointer = new BackboneDataPointer(path);
+            if (!pointer.IsWellFormed)
+            {
+                return pointer;
+            }
+            var data = DataTree.Find(_Root, pointer);
+            if (data != null)
+            {
+                Post(() => pointer.Resolve(data));
+                pointer.SetTarget(data);
+            }
+            else
+            {
+                lock (_WaitingPointers)
+                {
+                    _WaitingPointers.Add(pointer);
+                }
+            }
+            return pointer;
+        }
+
+        /// <summary>
+        /// The data at the path, given once to the subscriber (null when there is none), then
+        /// completed.
+        /// </summary>
+        /// <exception cref="ArgumentException">The path is null or empty.</exception>
+        public IObservable<BackboneData> GetDataFromPath(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                throw new ArgumentException("A path is needed.", "path");
+            }
+            return new SingleValueObservable<BackboneData>(() => DataTree.Find(_Root, new BackboneDataPointer(path)));
+        }
+
+        /// <summary>
+        /// The data-sheet item at the path (null when the path holds no sheet), once, then
+        /// completed.
+        /// </summary>
+        public IObservable<BackboneData> GetSheetDataFromDataServer(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                throw new ArgumentException("A path is needed.", "path");
+            }
+            return new SingleValueObservable<BackboneData>(() =>
+            {
+                var item = DataTree.Find(_Root, new BackboneDataPointer(path)) as BackboneDataItem;
+                return item != null && item.Value is BackboneDataSheet ? item : null;
+            });
+        }
+
+        /// <summary>
+        /// Asks the server whether the local copy of the item is the latest; the answer comes as
+        /// IsLatestQueryCompleted with the user state.
+        /// </summary>
+        public void IsLatest(BackboneData data, object userState)
+        {
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                bool result = false;
+                Exception error = null;
+                try
+                {
+                    var answer = _Channel.Request("GET", data.FullPath);
+                    var item = data as BackboneDataItem;
+                    result = item != null && answer.Length > 0 && answer[0] == item.ValueText;
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+                Post(() => IsLatestQueryCompleted?.Invoke(this, new OperationResultEventArgs<bool>(result, error, userState)));
+            });
+        }
+
+        /// <summary>Creates the folder under the parent on the server (or gives the one there).</summary>
+        public BackboneDataFolder AppendPublishFolder(BackboneDataFolder parent, string name)
+        {
+            var existing = parent.FindChild(name);
+            if (existing != null)
+            {
+                return existing;
+            }
+            var folder = new BackboneDataFolder(name);
+            parent.AddChild(folder);
+            CreateFolder(folder);
+            OnAdded(folder);
+            return folder;
+        }
+
+        /// <summary>Adds the item to the folder and creates it on the server.</summary>
+        public void AppendPublishItem(BackboneDataFolder folder, BackboneDataItem item)
+        {
+            folder.AddItem(item);
+            CreateItem(item);
+            OnAdded(item);
+        }
+
+        /// <summary>Deletes the folder or item from the tree and the server.</summary>
+        public void Delete(BackboneData data)
+        {
+            if (data.Parent != null && data.Parent.Remove(data))
+            {
+                ((IDataStore)this).Delete(data);
+            }
+        }
+
+        /// <summary>
+        /// Asks the data server for the licence; the stand-in of this suite always refuses, so
+        /// this raises DataServerRefusedException.
+        /// </summary>
+        public LicenseInformation RequestLicenseInformation()
+        {
+            _Channel.Request("LICENSE", LocalServer.ApplicationName ?? string.Empty);
+            return null;
+        }
+
+        public void Disconnect()
+        {
+            _Disconnecting = true;
+            _Channel.Dispose();
+            Post(() => SetState(ConnectionState.Disconnected));
+        }
+
+        /// <summary>Connects, loads the tree and initializes, on a worker thread.</summary>
+        internal void Start()
+        {
+            var thread = new Thread(Run) { IsBackground = true, Name = "Data server connect" };
+            thread.Start();
+        }
+
+        private void Run()
+        {
+            var state = ConnectionState.Connecting;
+            Post(() => SetState(ConnectionState.Connecting));
+            try
+            {
+                _Channel.Open(ServerIdentifier.Name, ServerIdentifier.Port, ConnectTimeout);
+                state |= ConnectionState.Connected;
+                var connected = state;
+                Post(() => SetState(connected));
+
+                state |= ConnectionState.Pairing;
+                var pairing = state;
+                Post(() => SetState(pairing));
+                var hello = _Channel.Request("HELLO", LocalServer.ApplicationName ?? string.Empty, Environment.MachineName);
+                ServerName = hello.Length > 0 ? hello[0] : ServerIdentifier.Name;
+                state |= ConnectionState.Paired;
+                var paired = state;
+                Post(() => SetState(paired));
+
+                state |= ConnectionState.Initializing;
+                var tree = XElement.Parse(_Channel.Request("TREE")[0]);
+                var root = new BackboneDataFolder(string.Empty) { Store = this };
+                DataTree.Load(root, tree);
+                var initializing = state;
+                Post(() => Initialize(root, initializing));
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.TraceWarning("Connection to data server {0} failed: {1}", ServerIdentifier, ex.Message);
+                _Channel.Dispose();
+                Post(() => SetState(ConnectionState.Disconnected));
+            }
+        }
+
+        private void Initialize(BackboneDataFolder root, ConnectionState state)
+        {
+            _Root = root;
+            SetState(state);
+            var locator = ApplicationRemoteFolderLocator;
+            if (locator != null)
+            {
+                var folder = _Root;
+                foreach (var name in new BackboneDataPointer(locator).Names)
+                {
+                    folder = AppendPublishFolder(folder, name);
+                }
+            }
+            ResolveWaiting(_Root);
+            IsInitialized = true;
+            Initialized?.Invoke(this, EventArgs.Empty);
+            LocalServer.OnConnectionInitialized(this);
+        }
+
+        private void SetState(ConnectionState state)
+        {
+            if (_State == state && state != ConnectionState.Connecting)
+            {
+                return;
+            }
+            _State = state;
+            StateChanged?.Invoke(this, new StateEventArgs(state));
+        }
+
+        private void OnLost()
+        {
+            if (!_Disconnecting)
+            {
+                SetState(ConnectionState.Disconnected);
+            }
+        }
+
+        private void Post(Action action)
+        {
+            Dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
+        }
+
+        /// <summary>A change made by another client, applied to the tree without writing it back.</summary>
+        private void ApplyEvent(string[] fields)
+        {
+            if (_Root == null || fields.Length < 2)
+            {
+                return;
+            }
+            var pointer = new BackboneDataPointer(fields[1]);
+            if (!pointer.IsWellFormed || pointer.Names.Length == 0)
+            {
+                return;
+            }
+            var data = DataTree.Find(_Root, pointer);
+            var parent = _Root.Find(pointer.Names.Take(pointer.Names.Length - 1).ToArray()) as BackboneDataFolder;
+            switch (fields[0])
+            {
+                case "MKDIR":
+                    if (data == null && parent != null)
+                    {
+                        var folder = new BackboneDataFolder(pointer.Name);
+                        parent.AddChild(folder);
+                        OnAdded(folder);
+                    }
+                    break;
+                case "PUT":
+                    if (data == null && parent != null)
+                    {
+                        var type = BackboneDataType.GetDataType(int.Parse(fields[2]));
+                        var item = new BackboneDataItem(pointer.Name, type.ConvertFromString(fields[3]), type);
+                        parent.AddItem(item);
+                        OnAdded(item);
+                    }
+                    break;
+                case "SET":
+                    var changed = data as BackboneDataItem;
+                    if (changed != null)
+                    {
+                        changed.SetValueFromStore(fields[2]);
+                    }
+                    break;
+                case "META":
+                    if (data != null)
+                    {
+                        data.IsLoading = true;
+                        try
+                        {
+                            (fields[2] == "user" ? data.UserMetadata : data.SystemMetadata).LoadXml(fields[3]);
+                        }
+                        finally
+                        {
+                            data.IsLoading = false;
+                        }
+                    }
+                    break;
+                case "DEL":
+                    if (data != null && data.Parent != null)
+                    {
+                        data.Parent.Remove(data);
+                    }
+                    break;
+            }
+        }
+
+        private void ResolveWaiting(BackboneData added)
+        {
+            List<Tuple<BackboneDataPointer, BackboneData>> resolved = new List<Tuple<BackboneDataPointer, BackboneData>>();
+            lock (_WaitingPointers)
+            {
+                for (int i = _WaitingPointers.Count - 1; i >= 0; i--)
+                {
+                    var data = DataTree.Find(_Root, _WaitingPointers[i]);
+                    if (data != null)
+                    {
+                        resolved.Add(Tuple.Create(_WaitingPointers[i], data));
+                        _WaitingPointers.RemoveAt(i);
+                    }
+                }
+            }
+            foreach (var pair in resolved)
+            {
+                pair.Item1.Resolve(pair.Item2);
+            }
+        }
+
+        #region IDataStore
+
+        private void CreateFolder(BackboneDataFolder folder)
+        {
+            _Channel.Request("MKDIR", folder.FullPath);
+            if (folder.SystemMetadata.Count > 0 || folder.UserMetadata.Count > 0)
+            {
+                WriteMetadata(folder);
+            }
+        }
+
+        internal void CreateItem(BackboneDataItem item)
+        {
+            _Channel.Request("PUT", item.FullPath, item.DataType.Id.ToString(), item.ValueText);
+            if (item.SystemMetadata.Count > 0 || item.UserMetadata.Count > 0)
+            {
+                WriteMetadata(item);
+            }
+        }
+
+        void IDataStore.CreateFolder(BackboneDataFolder folder)
+        {
+            CreateFolder(folder);
+        }
+
+        void IDataStore.CreateItem(BackboneDataItem item)
+        {
+            CreateItem(item);
+        }
+
+        void IDataStore.WriteValue(BackboneDataItem item)
+        {
+            _Channel.Request("SET", item.FullPath, item.ValueText);
+        }
+
+        void IDataStore.WriteMetadata(BackboneData data)
+        {
+            WriteMetadata(data);
+        }
+
+        private void WriteMetadata(BackboneData data)
+        {
+            _Channel.Request("META", data.FullPath, "system", data.SystemMetadata.ToXml());
+            _Channel.Request("META", data.FullPath, "user", data.UserMetadata.ToXml());
+        }
+
+        void IDataStore.Delete(BackboneData data)
+        {
+            _Channel.Request("DEL", data.FullPath);
+        }
+
+        void IDataStore.OnAdded(BackboneData data)
+        {
+            OnAdded(data);
+        }
+
+        private void OnAdded(BackboneData data)
+        {
+            ResolveWaiting(data);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.ComponentModel;
+using Daltemex.Common;
+
+namespace Daltemex.Data
+{
+    /// <summary>
+    /// A folder, item or cell of the data server's tree: its name, place in the tree, metadata and
+    /// access attributes.
+    /// </summary>
+    public abstract class BackboneData : INotifyPropertyChanged
+    {
+        internal const string AccessAttributesMetadataName = "AccessAttributes";
+
+        private readonly MetaDataDictionary _SystemMetadata = new MetaDataDictionary();
+        private readonly MetaDataDictionary _UserMetadata = new MetaDataDictionary();
+
+        protected BackboneData(string name)
+        {
+            Name = name;
+            Guid = Guid.NewGuid();
+            _SystemMetadata.Changed += Metadata_Changed;
+            _UserMetadata.Changed += Metadata_Changed;
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string Name { get; internal set; }
+
+        public Guid Guid { get; internal set; }
+
+        /// <summary>The folder holding this one; null for a root and for cells.</summary>
+        public BackboneDataFolder Parent { get; internal set; }
+
+        public abstract object Value { get; set; }
+
+        /// <summary>The store the object is kept in once it joined a tree; null before.</summary>
+        internal IDataStore Store { get; set; }
+
+        /// <summary>True while changes come from the store itself and must not be written back.</summary>
+        internal bool IsLoading { get; set; }
+
+        public MetaDataDictionary SystemMetadata { get { return _SystemMetadata; } }
+
+        public MetaDataDictionary UserMetadata { get { return _UserMetadata; } }
+
+        public virtual string FullPath
+        {
+            get
+            {
+                if (Parent == null)
+                {
+                    return BackboneDataPointer.RootPath + (string.IsNullOrEmpty(Name) ? string.Empty : Name);
+                }
+                var parentPath = Parent.FullPath;
+                return parentPath == BackboneDataPointer.RootPath ? parentPath + Name : parentPath + BackboneDataPointer.Separator + Name;
+            }
+        }
+
+        public virtual BackboneDataPointer Pointer
+        {
+            get { return new BackboneDataPointer(FullPath, PointerType, this); }
+        }
+
+        internal abstract PointerType PointerType { get; }
+
+        /// <summary>
+        /// The access attributes kept in the system metadata; All when none were set.
+        /// </summary>
+        public AccessAttributes AccessAttributes
+        {
+            get
+            {
+                MetaDataField field;
+                if (SystemMetadata.TryGetValue(AccessAttributesMetadataName, out field) && field.Value != null)
+                {
+                    return (AccessAttributes)Enum.Parse(typeof(AccessAttributes), field.Value.ToString());
+                }
+                return AccessAttributes.All;
+            }
+        }
+
+        public void SetAccessAttributes(AccessAttributes accessAttributes)
+        {
+            MetaDataField field;
+            if (SystemMetadata.TryGetValue(AccessAttributesMetadataName, out field))
+            {
+                field.Value = accessAttributes.ToString();
+            }
+            else
+            {
+                SystemMetadata.Add(AccessAttributesMetadataName, new MetaDataField(AccessAttributesMetadataName, accessAttributes.ToString(), BackboneDataType.AccessAttributesDataType));
+            }
+        }
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        private void Metadata_Changed(object sender, EventArgs e)
+        {
+            if (!IsLoading && Store != null)
+            {
+                Store.WriteMetadata(this);
+            }
+            OnPropertyChanged(sender == _SystemMetadata ? "SystemMetadata" : "UserMetadata");
+        }
+
+        public override string ToString()
+        {
+            return FullPath;
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+
+namespace Daltemex.Data
+{
+    /// <summary>
+    /// The steps of a connection to a data server; a connection ready for work has all of
+    /// Connecting, Connected, Pairing, Paired and Initializing. Disconnected is none of them.
+    /// </summary>
+    [Flags]
+    public enum ConnectionState
+    {
+        Disconnected = 0,
+        Connecting = 1,
+        Connected = 2,
+        Pairing = 4,
+        Paired = 8,
+        Initializing = 16
+    }
+
+    public class StateEventArgs : EventArgs
+    {
+        public StateEventArgs(ConnectionState stateChange)
+        {
+            StateChange = stateChange;
+        }
+
+        /// <summary>The state the connection is in now.</summary>
+        public ConnectionState StateChange { get; private set; }
+    }
+
+    /// <summary>The result of a request answered later, with the caller's user state.</summary>
+    public class OperationResultEventArgs<T> : EventArgs
+    {
+        public OperationResultEventArgs(T result, Exception error, object userState)
+        {
+            Result = result;
+            Error = error;
+            UserState = userState;
+        }
+
+        public T Result { get; private set; }
+
+        public Exception Error { get; private set; }
+
+        public object UserState { get; private set; }
+    }
+}
