@@ -6,6 +6,7 @@ using System.Windows.Threading;
 using System.Xml.Linq;
 using Daltemex.Common;
 using Daltemex.Data.Protocol;
+using Daltemex.IdType.IdTypeConstants;
 
 namespace Daltemex.Data
 {
@@ -15,11 +16,12 @@ namespace Daltemex.Data
     /// through it. Its events are raised on the dispatcher of the thread that made the local
     /// server (Dispatcher), so they never arrive before a handler attached in the same turn.
     /// </summary>
-    public class BackboneConnection : IDataStore
+    public class BackboneConnection : IDataStore, IDataSource
     {
         private static readonly TimeSpan ConnectTimeout = TimeSpan.FromSeconds(10);
 
         private readonly List<BackboneDataPointer> _WaitingPointers = new List<BackboneDataPointer>();
+        private readonly Dictionary<IdTypeConstant, BackboneDynamicList> _DynamicLists = new Dictionary<IdTypeConstant, BackboneDynamicList>();
         private readonly DataServerChannel _Channel = new DataServerChannel();
         private BackboneDataFolder _Root;
         private ConnectionState _State;
@@ -113,7 +115,21 @@ namespace Daltemex.Data
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path)
         {
+            return ResolvePointer(path, false, true);
+        }
+
+        /// <summary>
+        /// A pointer for the path. createPath first creates the folders of the path that are
+        /// missing (all its names are taken as folders); waitForTarget keeps a pointer whose
+        /// target is missing waiting for it (PointerResolved), otherwise it stays invalid.
+        /// </summary>
+        public BackboneDataPointer ResolvePointer(string path, bool createPath, bool waitForTarget)
+        {
             var pointer = new BackboneDataPointer(path);
+            if (createPath && pointer.IsWellFormed && pointer.CellPart == null && _Root != null)
+            {
+                EnsureFullPath(path);
+            }
             if (!pointer.IsWellFormed)
             {
                 return pointer;
@@ -124,7 +140,7 @@ namespace Daltemex.Data
                 Post(() => pointer.Resolve(data));
                 pointer.SetTarget(data);
             }
-            else
+            else if (waitForTarget)
             {
                 lock (_WaitingPointers)
                 {
@@ -132,6 +148,87 @@ namespace Daltemex.Data
                 }
             }
             return pointer;
+        }
+
+        IDataPointer IDataSource.ResolvePointer(string path)
+        {
+            return ResolvePointer(path);
+        }
+
+        object IDataSource.this[IDataPointer pointer]
+        {
+            get { return pointer == null ? null : DataTree.Find(_Root, pointer as BackboneDataPointer ?? new BackboneDataPointer(pointer.FullPath)); }
+        }
+
+        /// <summary>
+        /// A pointer for the first count tokens of a locator; null when they point at nothing
+        /// of this server.
+        /// </summary>
+        public BackboneDataPointer ResolveTokens(LocatorTokenCollection tokens, int count)
+        {
+            if (tokens == null || count <= 0 || count > tokens.Count)
+            {
+                return null;
+            }
+            var pointer = ResolvePointer(tokens.Subset(0, count).ToString(), false, false);
+            return pointer.IsValid ? pointer : null;
+        }
+
+        /// <summary>The folder the pointer points at, or null.</summary>
+        public BackboneDataFolder GetFolder(BackboneDataPointer pointer)
+        {
+            return DataTree.Find(_Root, pointer) as BackboneDataFolder;
+        }
+
+        /// <summary>Creates the folders of the path that are missing; gives the last one.</summary>
+        /// <exception cref="ArgumentException">The path is not a folder path, or names an item on the way.</exception>
+        public BackboneDataFolder EnsureFullPath(string path)
+        {
+            var pointer = new BackboneDataPointer(path);
+            if (!pointer.IsWellFormed || pointer.CellPart != null)
+            {
+                throw new ArgumentException("'" + path + "' is not a folder path.", "path");
+            }
+            var folder = _Root;
+            foreach (var name in pointer.Names)
+            {
+                if (folder.FindItem(name) != null)
+                {
+                    throw new ArgumentException("'" + path + "' passes through the item '" + name + "'.", "path");
+                }
+                folder = AppendPublishFolder(folder, name);
+            }
+            return folder;
+        }
+
+        /// <summary>
+        /// The live list of the tree's folders of the kind (one list per kind and connection);
+        /// it fills once the connection is initialized.
+        /// </summary>
+        public BackboneDynamicList GetDynamicList(IdTypeConstant idType)
+        {
+            BackboneDynamicList list;
+            if (!_DynamicLists.TryGetValue(idType, out list))
+            {
+                list = new BackboneDynamicList(idType);
+                _DynamicLists.Add(idType, list);
+                if (_Root != null)
+                {
+                    list.Attach(_Root);
+                }
+            }
+            return list;
+        }
+
+        /// <summary>Stops keeping the list of the kind up to date and forgets it.</summary>
+        public void RemoveDynamicList(IdTypeConstant idType)
+        {
+            BackboneDynamicList list;
+            if (_DynamicLists.TryGetValue(idType, out list))
+            {
+                list.Detach();
+                _DynamicLists.Remove(idType);
+            }
         }
 
         /// <summary>
@@ -231,11 +328,25 @@ namespace Daltemex.Data
             return null;
         }
 
+        /// <summary>
+        /// Asks the data server to register the licence for the computer and queue; gives its
+        /// answer. The stand-in of this suite always refuses (DataServerRefusedException).
+        /// </summary>
+        public string RequestRegistration(string computer, string queue)
+        {
+            var answer = _Channel.Request("REGISTER", computer ?? string.Empty, queue ?? string.Empty);
+            return answer.Length > 0 ? answer[0] : string.Empty;
+        }
+
         public void Disconnect()
         {
             _Disconnecting = true;
             _Channel.Dispose();
-            Post(() => SetState(ConnectionState.Disconnected));
+            Post(() =>
+            {
+                SetState(ConnectionState.Disconnected);
+                LocalServer.OnServerStatus(null);
+            });
         }
 
         /// <summary>Connects, loads the tree and initializes, on a worker thread.</summary>
@@ -261,6 +372,16 @@ namespace Daltemex.Data
                 Post(() => SetState(pairing));
                 var hello = _Channel.Request("HELLO", LocalServer.ApplicationName ?? string.Empty, Environment.MachineName);
                 ServerName = hello.Length > 0 ? hello[0] : ServerIdentifier.Name;
+                var status = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
+                foreach (var field in hello.Skip(1))
+                {
+                    var equals = field.IndexOf('=');
+                    if (equals > 0)
+                    {
+                        status[field.Substring(0, equals)] = field.Substring(equals + 1) == "1";
+                    }
+                }
+                Post(() => LocalServer.OnServerStatus(status));
                 state |= ConnectionState.Paired;
                 var paired = state;
                 Post(() => SetState(paired));
@@ -292,6 +413,14 @@ namespace Daltemex.Data
                 {
                     folder = AppendPublishFolder(folder, name);
                 }
+                if (BackboneDynamicList.KindOf(folder) == IdTypeConstant.None)
+                {
+                    folder.SystemMetadata[IdTypeConstants.MetadataName] = new MetaDataField(IdTypeConstants.MetadataName, (int)IdTypeConstant.ApplicationId, BackboneDataType.IntegerDataType);
+                }
+            }
+            foreach (var list in _DynamicLists.Values)
+            {
+                list.Attach(_Root);
             }
             ResolveWaiting(_Root);
             IsInitialized = true;
@@ -314,6 +443,7 @@ namespace Daltemex.Data
             if (!_Disconnecting)
             {
                 SetState(ConnectionState.Disconnected);
+                LocalServer.OnServerStatus(null);
             }
         }
 
@@ -374,6 +504,7 @@ namespace Daltemex.Data
                         {
                             data.IsLoading = false;
                         }
+                        data.OnMetadataLoaded(fields[2] == "user");
                     }
                     break;
                 case "DEL":

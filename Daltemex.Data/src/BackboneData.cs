@@ -8,7 +8,7 @@ namespace Daltemex.Data
     /// A folder, item or cell of the data server's tree: its name, place in the tree, metadata and
     /// access attributes.
     /// </summary>
-    public abstract class BackboneData : INotifyPropertyChanged
+    public abstract class BackboneData : INotifyPropertyChanged, ISupportsMetadata
     {
         internal const string AccessAttributesMetadataName = "AccessAttributes";
 
@@ -91,6 +91,12 @@ namespace Daltemex.Data
             {
                 SystemMetadata.Add(AccessAttributesMetadataName, new MetaDataField(AccessAttributesMetadataName, accessAttributes.ToString(), BackboneDataType.AccessAttributesDataType));
             }
+        }
+
+        /// <summary>Tells the users that metadata written by someone else was loaded.</summary>
+        internal void OnMetadataLoaded(bool user)
+        {
+            OnPropertyChanged(user ? "UserMetadata" : "SystemMetadata");
         }
 
         protected void OnPropertyChanged(string propertyName)

@@ -7,7 +7,7 @@ namespace Daltemex.Data
     /// One cell of a data sheet. Its pointer is the sheet item's path, '!', and the cell location
     /// (e.g. "||Data|Sheet!B3").
     /// </summary>
-    public class BackboneDataCell : BackboneData
+    public class BackboneDataCell : BackboneData, IDataItem
     {
         private object _Value;
 
@@ -43,6 +43,11 @@ namespace Daltemex.Data
         internal override PointerType PointerType
         {
             get { return PointerType.Cell; }
+        }
+
+        IDataPointer IDataItem.Pointer
+        {
+            get { return Pointer; }
         }
 
         internal void SetValue(object value, bool publish)

@@ -6,7 +6,7 @@ namespace Daltemex.Data
     /// A named, typed value of the data server. Setting Value converts it to the item's type,
     /// writes it to the store the item is kept in and raises ValueChanged.
     /// </summary>
-    public class BackboneDataItem : BackboneData
+    public class BackboneDataItem : BackboneData, IDataItem
     {
         private object _Value;
 
@@ -66,6 +66,11 @@ namespace Daltemex.Data
         internal override PointerType PointerType
         {
             get { return PointerType.Item; }
+        }
+
+        IDataPointer IDataItem.Pointer
+        {
+            get { return Pointer; }
         }
 
         /// <summary>The value as text, as the data server stores it.</summary>

@@ -8,7 +8,7 @@ namespace Daltemex.Data
     /// A rectangle of cells of a data sheet, e.g. "||Data|Sheet!A1:C3". Its value is the cells'
     /// values by row.
     /// </summary>
-    public class BackboneDataSheetRange : BackboneData
+    public class BackboneDataSheetRange : BackboneData, IDataItem
     {
         internal BackboneDataSheetRange(BackboneDataSheet sheet, CellLocation start, CellLocation end)
             : base(start + ":" + end)
@@ -16,6 +16,32 @@ namespace Daltemex.Data
             Sheet = sheet;
             Start = new CellLocation(Math.Min(start.Row, end.Row), Math.Min(start.Column, end.Column));
             End = new CellLocation(Math.Max(start.Row, end.Row), Math.Max(start.Column, end.Column));
+        }
+
+        private EventHandler _ValueChanged;
+
+        /// <summary>
+        /// Raised when a cell inside the range is created or changes its value; the range watches
+        /// its sheet only while someone listens.
+        /// </summary>
+        public event EventHandler ValueChanged
+        {
+            add
+            {
+                if (_ValueChanged == null)
+                {
+                    Sheet.CellChanged += Sheet_CellChanged;
+                }
+                _ValueChanged += value;
+            }
+            remove
+            {
+                _ValueChanged -= value;
+                if (_ValueChanged == null)
+                {
+                    Sheet.CellChanged -= Sheet_CellChanged;
+                }
+            }
         }
 
         public BackboneDataSheet Sheet { get; private set; }
@@ -80,6 +106,21 @@ namespace Daltemex.Data
         internal override PointerType PointerType
         {
             get { return PointerType.Range; }
+        }
+
+        IDataPointer IDataItem.Pointer
+        {
+            get { return Pointer; }
+        }
+
+        private void Sheet_CellChanged(object sender, CellChangedEventArgs e)
+        {
+            var location = e.Cell.Location;
+            if (location.Row >= Start.Row && location.Row <= End.Row && location.Column >= Start.Column && location.Column <= End.Column)
+            {
+                OnPropertyChanged("Value");
+                _ValueChanged?.Invoke(this, EventArgs.Empty);
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using Daltemex.Configuration;
 
 namespace Daltemex.Data
 {
@@ -68,6 +69,22 @@ namespace Daltemex.Data
         public void UpdateScriptStatus(string status)
         {
             SetItem(ScriptStatusItemName, status);
+        }
+
+        public void UpdateScriptStatus(CurrentStatusData status)
+        {
+            SetItem(ScriptStatusItemName, status == null ? string.Empty : status.Value);
+        }
+
+        /// <summary>The script status as published (an empty status before anything was).</summary>
+        public CurrentStatusData ScriptStatus
+        {
+            get
+            {
+                var item = _Folder == null ? null : _Folder.FindItem(ScriptStatusItemName);
+                var text = item == null ? null : item.Value as string;
+                return string.IsNullOrEmpty(text) ? new CurrentStatusData() : new CurrentStatusData(text);
+            }
         }
 
         /// <summary>Stops publishing; later updates are dropped.</summary>

@@ -52,6 +52,59 @@ namespace Daltemex.Data
 
         public event EventHandler LicenseInformationChanged;
 
+        public event EventHandler IsDataServerSqlConnectedChanged;
+
+        public event EventHandler IsDataServerFileCacheConnectedChanged;
+
+        public event EventHandler IsLicensedChanged;
+
+        /// <summary>
+        /// Whether the data server's database is up, as its last connection reported; null until
+        /// a connection told, false after the connection went.
+        /// </summary>
+        public bool? IsDataServerSqlConnected { get; private set; }
+
+        /// <summary>Whether the data server's file cache is up; null until known.</summary>
+        public bool? IsDataServerFileCacheConnected { get; private set; }
+
+        /// <summary>Whether the data server granted a licence; false once it refused, null until asked.</summary>
+        public bool? IsLicensed { get; private set; }
+
+        /// <summary>The data server's rule that players must be admitted by player id.</summary>
+        public bool PlayerMustUsePlayerId { get; private set; }
+
+        /// <summary>The data server's rule that clients must give the pass phrase.</summary>
+        public bool ClientMustUsePassphrase { get; private set; }
+
+        /// <summary>The data server's rule that players show the default content.</summary>
+        public bool PlayersUseDefaultContent { get; private set; }
+
+        /// <summary>Set by a tool that wants the local data purged at the next start.</summary>
+        public bool IsPurgeRequested { get; set; }
+
+        /// <summary>The metadata field definitions of the data server; null until a connection is initialized.</summary>
+        public MetaDataStorage MetaDataStorage { get; private set; }
+
+        /// <summary>Whether data goes over the dedicated data pipe (setting UsingDedicatedDatapipe, DALTEMEX_DEDICATED_DATAPIPE).</summary>
+        public static bool UsingDedicatedDatapipe
+        {
+            get
+            {
+                bool value;
+                return bool.TryParse(Setting("UsingDedicatedDatapipe", "DALTEMEX_DEDICATED_DATAPIPE"), out value) && value;
+            }
+        }
+
+        /// <summary>The identifier of the application whose folder this is.</summary>
+        public static IApplicationIdentifier GetApplicationIdentifier(BackboneDataFolder folder)
+        {
+            if (folder == null)
+            {
+                throw new ArgumentNullException("folder");
+            }
+            return new ApplicationIdentifier(folder.FullPath);
+        }
+
         /// <summary>The configured data servers; the first is the default.</summary>
         public IList<BackboneServerIdentifier> DataServers { get; private set; }
 
@@ -219,15 +272,51 @@ namespace Daltemex.Data
 
         internal void OnConnectionInitialized(BackboneConnection connection)
         {
+            if (MetaDataStorage == null)
+            {
+                MetaDataStorage = new MetaDataStorage(connection);
+            }
+            bool licensed;
             try
             {
                 LicenseInformation = connection.RequestLicenseInformation();
+                licensed = LicenseInformation != null;
                 LicenseInformationChanged?.Invoke(this, EventArgs.Empty);
             }
             catch (DataServerException ex)
             {
                 // The licence stays unknown (null): the code's licence checks stay in force.
                 System.Diagnostics.Trace.TraceWarning("Licence request refused by the data server: {0}", ex.Message);
+                licensed = false;
+            }
+            if (IsLicensed != licensed)
+            {
+                IsLicensed = licensed;
+                IsLicensedChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Takes the state the data server reported when a connection paired (its "name=0|1"
+        /// fields); null when the connection went, which leaves database and file cache down.
+        /// </summary>
+        internal void OnServerStatus(IDictionary<string, bool> status)
+        {
+            bool value;
+            PlayerMustUsePlayerId = status != null && status.TryGetValue("playerid", out value) && value;
+            ClientMustUsePassphrase = status != null && status.TryGetValue("passphrase", out value) && value;
+            PlayersUseDefaultContent = status != null && status.TryGetValue("defaultcontent", out value) && value;
+            var sql = status != null && status.TryGetValue("database", out value) && value;
+            if (IsDataServerSqlConnected != sql)
+            {
+                IsDataServerSqlConnected = sql;
+                IsDataServerSqlConnectedChanged?.Invoke(this, EventArgs.Empty);
+            }
+            var fileCache = status != null && status.TryGetValue("filecache", out value) && value;
+            if (IsDataServerFileCacheConnected != fileCache)
+            {
+                IsDataServerFileCacheConnected = fileCache;
+                IsDataServerFileCacheConnectedChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 

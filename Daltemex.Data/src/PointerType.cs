@@ -1,7 +1,9 @@
 namespace Daltemex.Data
 {
     /// <summary>
-    /// What a data-server pointer points at.
+    /// What a pointer points at. Pointers of this library resolve to Folder, Item, Cell and
+    /// Range; the other kinds name the targets of the callers' own data sources (files, media,
+    /// method results, metadata fields ...), which pointers carry through unchanged.
     /// </summary>
     public enum PointerType
     {
@@ -11,6 +13,48 @@ namespace Daltemex.Data
         Cell,
         Range,
         Spreadsheet,
-        Path
+        Path,
+        Root,
+        SystemPath,
+        Backbone,
+        BackboneObject,
+        BackboneDataFolder,
+        BackboneDataItem,
+        BackboneDataCell,
+        BackboneDataSheet,
+        BackboneDataSheetRange,
+        DataFolder,
+        DataItem,
+        DataCell,
+        DataSheet,
+        DataSheetRange,
+        DataValue,
+        DataFile,
+        DataFolderRevision,
+        DataItemRevision,
+        DataItemListIndexed,
+        TransientDataItem,
+        VirtualItem,
+        MetaDataField,
+        CollectionObject,
+        Custom,
+        Datapoint,
+        Device,
+        Element,
+        ElementVariant,
+        FeedTable,
+        GenericTable,
+        File,
+        ImageFolder,
+        KeyListing,
+        Media,
+        MethodResult,
+        RequestResult,
+        Playlist,
+        RegistryRoot,
+        Schedule,
+        Stream,
+        TemplateLayout,
+        ThisZoneProperty
     }
 }

@@ -118,7 +118,11 @@ namespace DataServerStandIn
                 switch (request[0])
                 {
                     case "HELLO":
-                        return Wire.Join("OK", ServerName);
+                        // The server's state: its store (standing in for the database and the
+                        // file cache) is up while its folder is there; the stand-in enforces no
+                        // player ids, pass phrases or default content.
+                        var up = Directory.Exists(_Store.Root) ? "1" : "0";
+                        return Wire.Join("OK", ServerName, "database=" + up, "filecache=" + up, "playerid=0", "passphrase=0", "defaultcontent=0");
                     case "TREE":
                         return Wire.Join("OK", _Store.Tree().ToString(SaveOptions.DisableFormatting));
                     case "GET":
