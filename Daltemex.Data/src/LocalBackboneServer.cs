@@ -85,13 +85,13 @@ namespace Daltemex.Data
         /// <summary>The metadata field definitions of the data server; null until a connection is initialized.</summary>
         public MetaDataStorage MetaDataStorage { get; private set; }
 
-        /// <summary>Whether data goes over the dedicated data pipe (setting UsingDedicatedDatapipe, DALTEMEX_DEDICATED_DATAPIPE).</summary>
+        /// <summary>Whether data goes over the dedicated data pipe (setting UsingDedicatedDatapipe).</summary>
         public static bool UsingDedicatedDatapipe
         {
             get
             {
                 bool value;
-                return bool.TryParse(Setting("UsingDedicatedDatapipe", "DALTEMEX_DEDICATED_DATAPIPE"), out value) && value;
+                return bool.TryParse(ConfigurationManager.AppSettings["UsingDedicatedDatapipe"], out value) && value;
             }
         }
 

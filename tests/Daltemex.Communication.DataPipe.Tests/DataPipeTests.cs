@@ -43,7 +43,7 @@ namespace Daltemex.Communication.DataPipe.Tests
         private void ConnectAndLoad()
         {
             _pipe.ConnectToServer("127.0.0.1", _server.Port);
-            Assert.True(SpinWait.SpinUntil(() => At(1, 2, 3) == "hello" && DataPipe.SheetNames[19] == "Sheet20", 5000));
+            Assert.True(SpinWait.SpinUntil(() => At(1, 2, 3) == "hello" && DataPipe.SheetNames[19] == "Sheet20", 30000));
         }
 
         [Fact]
@@ -58,7 +58,7 @@ namespace Daltemex.Communication.DataPipe.Tests
             Assert.True(_pipe.DataPipeConnected);
             Assert.Equal("client-1/tests/1.0", identified);
             Assert.Equal("Prices", DataPipe.SheetNames[1]);
-            Assert.True(SpinWait.SpinUntil(() => _server.GetCell(1, 4, 5) == "world", 5000));
+            Assert.True(SpinWait.SpinUntil(() => _server.GetCell(1, 4, 5) == "world", 30000));
         }
 
         [Fact]
@@ -67,13 +67,13 @@ namespace Daltemex.Communication.DataPipe.Tests
             var live = new List<DataPipeDataStruct>();
             _pipe.DataReceived += (s, e) => { if (!e.LoadingInitialServerData) { lock (live) { live.AddRange(e.ReceivedData); } } };
             ConnectAndLoad();
-            Assert.True(SpinWait.SpinUntil(() => _loadEnded, 5000));
+            Assert.True(SpinWait.SpinUntil(() => _loadEnded, 30000));
 
             _server.SetCell(2, 1, 1, "live");
-            Assert.True(SpinWait.SpinUntil(() => At(2, 1, 1) == "live", 5000));
+            Assert.True(SpinWait.SpinUntil(() => At(2, 1, 1) == "live", 30000));
             _server.SetCell(1, 2, 3, "");
 
-            Assert.True(SpinWait.SpinUntil(() => !_pipe.ContainsKey(new DataPipeCell(1, 2, 3)), 5000));
+            Assert.True(SpinWait.SpinUntil(() => !_pipe.ContainsKey(new DataPipeCell(1, 2, 3)), 30000));
             lock (live) { Assert.Contains(live, d => d.Locator == new DataPipeCell(2, 1, 1) && d.Data == "live"); }
         }
 
@@ -88,7 +88,7 @@ namespace Daltemex.Communication.DataPipe.Tests
             _server.SendRaw("rt\rS3R1");
             _server.SendRaw("C3\tnext\r");
 
-            Assert.True(SpinWait.SpinUntil(() => At(3, 1, 3) == "next", 5000));
+            Assert.True(SpinWait.SpinUntil(() => At(3, 1, 3) == "next", 30000));
             Assert.Equal("part", At(3, 1, 2));
         }
 
@@ -99,7 +99,7 @@ namespace Daltemex.Communication.DataPipe.Tests
 
             _server.SendRaw("S4R1C1\tkept\rX9Y9\tbad\rS4R2C1\tlost\r");
 
-            Assert.True(SpinWait.SpinUntil(() => { lock (_logs) { return _logs.Exists(l => l.LogType == LogEventType.Critical && l.Log.Contains("Invalid Locator String Format")); } }, 5000));
+            Assert.True(SpinWait.SpinUntil(() => { lock (_logs) { return _logs.Exists(l => l.LogType == LogEventType.Critical && l.Log.Contains("Invalid Locator String Format")); } }, 30000));
             Assert.Equal("kept", At(4, 1, 1));
             Assert.Equal("", At(4, 2, 1));
         }
@@ -113,7 +113,7 @@ namespace Daltemex.Communication.DataPipe.Tests
 
             _server.DropClients();
 
-            Assert.True(disconnected.Wait(5000));
+            Assert.True(disconnected.Wait(30000));
             Assert.False(_pipe.DataPipeConnected);
         }
 

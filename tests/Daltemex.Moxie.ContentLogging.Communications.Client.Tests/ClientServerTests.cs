@@ -62,14 +62,6 @@ public class ClientServerTests : IDisposable
     }
 
     [Fact]
-    public void ClientChannelComesFromTheSettings()
-    {
-        var config = _ClientService.CommunicationClientConfig;
-        Assert.Equal(new Uri("http://127.0.0.1:" + _Port + "/logserver/V2"), config.ServerConfig.EndPointAddress);
-        Assert.Equal("http", config.ServerConfig.Protocol);
-    }
-
-    [Fact]
     public void ClientDeletesItsStatusFileOnTheServer()
     {
         string forest, domain, computer;

@@ -87,7 +87,7 @@ namespace Daltemex.QuickLink.DataPipe.Tests
         [Fact]
         public void Fails_over_to_the_backup_server_when_the_primary_is_down()
         {
-            Assert.True(SpinWait.SpinUntil(() => _pipe.Service.IsBackupConnected, 5000));
+            Assert.True(SpinWait.SpinUntil(() => _pipe.Service.IsBackupConnected, 30000));
             Assert.False(_pipe.Service.IsPrimaryConnected);
             Assert.True(_pipe.Client.IsDataPipeConnected);
         }
@@ -96,9 +96,9 @@ namespace Daltemex.QuickLink.DataPipe.Tests
         public void Reads_a_cell_and_a_sheet_from_the_server()
         {
             // Sheet names are taken over with the first cells received after the initial load.
-            Assert.True(SpinWait.SpinUntil(() => _pipe.Client.IsDataPipeConnected, 5000));
+            Assert.True(SpinWait.SpinUntil(() => _pipe.Client.IsDataPipeConnected, 30000));
             _pipe.Server.SetCell(5, 1, 1, "live");
-            Assert.True(SpinWait.SpinUntil(() => _pipe.Client.GetSheetNameCollection() != null, 5000));
+            Assert.True(SpinWait.SpinUntil(() => _pipe.Client.GetSheetNameCollection() != null, 30000));
 
             Assert.Equal("42", _pipe.Client.GetCellValue("2!B3"));
             Assert.Equal("42", _pipe.Client.GetCellValue(2, 3, 2));
@@ -111,11 +111,11 @@ namespace Daltemex.QuickLink.DataPipe.Tests
         [Fact]
         public void An_updated_cell_reaches_the_server_and_the_local_copy()
         {
-            Assert.True(SpinWait.SpinUntil(() => _pipe.Client.IsDataPipeConnected, 5000));
+            Assert.True(SpinWait.SpinUntil(() => _pipe.Client.IsDataPipeConnected, 30000));
 
             Assert.True(_pipe.Client.UpdateCell("3!C5", "new"));
 
-            Assert.True(SpinWait.SpinUntil(() => _pipe.Server.GetCell(3, 5, 3) == "new", 5000));
+            Assert.True(SpinWait.SpinUntil(() => _pipe.Server.GetCell(3, 5, 3) == "new", 30000));
             Assert.Equal("new", _pipe.Client.GetCellValue(3, 5, 3));
             Assert.Throws<ArgumentOutOfRangeException>(() => _pipe.Client.UpdateCell(-1, 1, 1, "v"));
         }

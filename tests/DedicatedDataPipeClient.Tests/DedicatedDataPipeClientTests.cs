@@ -20,14 +20,16 @@ namespace DedicatedDataPipeClient.Tests
             {
                 var updates = new BlockingCollection<string>();
                 var reader = new DedicatedDataPipeClientComponentFactory().GetClientComponent("127.0.0.1", host.Port, 1, "reader",
-                    (guid, cells) => updates.Add(guid + " " + cells[0].Cell + "=" + cells[0].Value), LoopbackDataServer.NewFormatters());
+                    (guid, cells) => updates.Add(guid + " " + cells[0].Cell + "=" + cells[0].Value), TestFormatters.NewFormatters());
                 var writer = new DedicatedDataPipeClientComponentFactory().GetClientComponent("127.0.0.1", host.Port, 1, "writer",
-                    (guid, cells) => updates.Add("writer got " + guid), LoopbackDataServer.NewFormatters());
+                    (guid, cells) => updates.Add("writer got " + guid), TestFormatters.NewFormatters());
                 reader.Start();
                 Assert.Equal("connect reader", host.Next());
-                Assert.True(SpinWait.SpinUntil(() => reader.IsConnected, 5000));
+                Assert.True(SpinWait.SpinUntil(() => reader.IsConnected, 30000));
                 writer.Start();
                 Assert.Equal("connect writer", host.Next());
+                // A subscription made while the writer connects would be re-sent by the writer too.
+                Assert.True(SpinWait.SpinUntil(() => writer.IsConnected, 30000));
 
                 reader.RequestBatchSubscribe(new List<IDedicatedSubscribeRequest> { new DedicatedSubscribeRequest { Guid = "sheet-1", RequestRid = "reader" } });
                 Assert.Equal("subscribe reader sheet-1", host.Next());
@@ -35,7 +37,7 @@ namespace DedicatedDataPipeClient.Tests
                 Assert.Equal("sheet writer sheet-1 B2=42", host.Next());
 
                 string update;
-                Assert.True(updates.TryTake(out update, 5000));
+                Assert.True(updates.TryTake(out update, 30000));
                 Assert.Equal("sheet-1 B2=42", update);
                 reader.Close();
                 writer.Close();

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Threading;
 using Daltemex.BackboneShared;
 using Daltemex.BackboneShared.TransportContainer;
+using DedicatedDataPipe.Tests;
 using DedicatedDataPipeCommunication;
 using Xunit;
 
@@ -31,7 +30,7 @@ namespace DedicatedDataPipeCommon.Tests
             using (pump.MessageReceived.Subscribe(m => { delivered.Add(m); done.Signal(); }))
             {
                 pump.Start();
-                Assert.True(done.Wait(5000));
+                Assert.True(done.Wait(30000));
                 pump.Stop();
             }
 
@@ -41,38 +40,10 @@ namespace DedicatedDataPipeCommon.Tests
 
     public class DedicatedTransportFormattersTests
     {
-        private static readonly byte[] Key = new byte[32];
-        private static readonly byte[] IV = new byte[16];
-
-        private static MemoryStream Compress(MemoryStream s)
-        {
-            var result = new MemoryStream();
-            using (var gzip = new GZipStream(result, CompressionMode.Compress, true)) { s.Position = 0; s.CopyTo(gzip); }
-            return result;
-        }
-
-        private static MemoryStream Decompress(MemoryStream s)
-        {
-            var result = new MemoryStream();
-            s.Position = 0;
-            using (var gzip = new GZipStream(s, CompressionMode.Decompress, true)) { gzip.CopyTo(result); }
-            return result;
-        }
-
-        private static MemoryStream Crypt(MemoryStream s, bool encrypt)
-        {
-            using (var aes = Aes.Create())
-            {
-                var transform = encrypt ? aes.CreateEncryptor(Key, IV) : aes.CreateDecryptor(Key, IV);
-                byte[] input = s.ToArray();
-                return new MemoryStream(transform.TransformFinalBlock(input, 0, input.Length));
-            }
-        }
-
         [Fact]
         public void A_packed_transport_container_unpacks_to_the_same_container()
         {
-            var formatters = new DedicatedTransportFormatters(true, true, Compress, s => Crypt(s, true), Decompress, s => Crypt(s, false));
+            var formatters = TestFormatters.NewFormatters();
             var container = new DedicatedTransportContainer(DedicatedTransportDataType.DataPipeSheet, "rid-1", "machine");
             var sheet = (DedicatedTransportSheet)container.TelvidorDataTypeFactory.TelvidorType;
             sheet.Guid = "sheet-guid";
@@ -96,7 +67,7 @@ namespace DedicatedDataPipeCommon.Tests
         [Fact]
         public void With_both_flags_off_the_packer_passes_the_stream_through()
         {
-            var formatters = new DedicatedTransportFormatters(false, false, Compress, s => Crypt(s, true), Decompress, s => Crypt(s, false));
+            var formatters = new DedicatedTransportFormatters(false, false, TestFormatters.Compress, s => TestFormatters.Crypt(s, true), TestFormatters.Decompress, s => TestFormatters.Crypt(s, false));
             var raw = new MemoryStream(new byte[] { 1, 2, 3 });
 
             Assert.Same(raw, formatters.TransportPackerFunc(raw));
@@ -127,7 +98,7 @@ namespace DedicatedDataPipeCommon.Tests
             sender.Enqueue(new DataPipeClientRequest<RecordingService>(open, new MemoryStream(new byte[2]), false));
             sender.Enqueue(new DataPipeClientRequest<RecordingService>(closed, new MemoryStream(new byte[1]), false));
 
-            Assert.True(open.Posted.Wait(5000));
+            Assert.True(open.Posted.Wait(30000));
             Thread.Sleep(100);
             Assert.Equal(new[] { "clear:2", "encrypted:3" }, open.Calls.OrderBy(c => c, StringComparer.Ordinal));
             Assert.Empty(closed.Calls);

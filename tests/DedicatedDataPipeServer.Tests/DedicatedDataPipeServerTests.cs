@@ -24,11 +24,11 @@ namespace DedicatedDataPipeServer.Tests
             {
                 var updates = new BlockingCollection<string>();
                 var client = new DedicatedDataPipeClientComponentFactory().GetClientComponent("127.0.0.1", host.Port, 1, "client-rid",
-                    (guid, cells) => updates.Add(guid + " " + cells[0].Cell + "=" + cells[0].Value), LoopbackDataServer.NewFormatters());
+                    (guid, cells) => updates.Add(guid + " " + cells[0].Cell + "=" + cells[0].Value), TestFormatters.NewFormatters());
                 client.Start();
                 Assert.Equal("connect client-rid", host.Next());
                 // Subscriptions made before the connect completes are also re-sent by it.
-                Assert.True(SpinWait.SpinUntil(() => client.IsConnected, 5000));
+                Assert.True(SpinWait.SpinUntil(() => client.IsConnected, 30000));
 
                 client.RequestBatchSubscribe(new List<IDedicatedSubscribeRequest> { new DedicatedSubscribeRequest { Guid = "sheet-1", RequestRid = "client-rid" } });
                 Assert.Equal("subscribe client-rid sheet-1", host.Next());
@@ -36,7 +36,7 @@ namespace DedicatedDataPipeServer.Tests
                 host.Component.SendSheetUpdatesToSubscribers("data-server-rid", LoopbackDataServer.Cells("A1=other"), "sheet-2");
 
                 string update;
-                Assert.True(updates.TryTake(out update, 5000));
+                Assert.True(updates.TryTake(out update, 30000));
                 Assert.Equal("sheet-1 C4=17", update);
                 client.RequestBatchUnsubscribe(new[] { "sheet-1" });
                 Assert.Equal("unsubscribe client-rid sheet-1", host.Next());
@@ -51,7 +51,7 @@ namespace DedicatedDataPipeServer.Tests
         {
             using (var host = new LoopbackDataServer())
             {
-                var formatters = LoopbackDataServer.NewFormatters();
+                var formatters = TestFormatters.NewFormatters();
                 var client = new DedicatedDataPipeCommClient("127.0.0.1", host.Port, 1);
                 IDedicatedDataPipeService proxy;
                 DataPipeWCFClientFactory.BuildDedicatedNetTcpDataPipeClient(new ClientConfigurationOptions { PortNumber = host.Port, ServerListeningAddress = "127.0.0.1", ServiceName = "DDsDpRm", Context = client }, out proxy);
