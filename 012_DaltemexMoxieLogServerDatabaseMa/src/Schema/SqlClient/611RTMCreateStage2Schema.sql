@@ -1,4 +1,4 @@
--- Stage 2 schema (6.11 RTM): 6.10 plus an index on the source hash, used by the log database import.
+-- Stage 2 schema (6.11 RTM, also 7.08 RTM): 6.10 plus an index on the source hash, used by the log database import.
 -- Batches are separated by GO lines; the schema appliers split on them and run all batches in one transaction.
 
 -- The log server bulk-copies flattened content logs into this table (columns matched by name).
