@@ -121,6 +121,9 @@ namespace CustomBootstrapper
             // Captured before the pages are built so every later BeginInvoke targets the thread
             // that owns the window.
             BootstrapperDispatcher = Dispatcher.CurrentDispatcher;
+            // Bootstrapper_Error reaches the window through Application.Current: this is that
+            // application, and the first window built becomes its MainWindow.
+            new System.Windows.Application();
             BuildViewModels();
             BuildPages();
             WireSequence();

@@ -7,6 +7,9 @@ namespace CustomBootstrapperShared
     {
         None,
         New,
-        Upgrade
+        Upgrade,
+        Install = New,
+        Modify,
+        Uninstall
     }
 }

@@ -13,6 +13,9 @@ namespace CustomBootstrapperShared
         ComponentSelection,
         Installation,
         Progress,
-        Done
+        Done,
+        // The names the suite's bootstrapper (080) gives the same stages.
+        Eula = LicenseAgreement,
+        Install = Installation
     }
 }

@@ -6,6 +6,8 @@ namespace CustomBootstrapperShared
     public enum InstallType
     {
         Commercial,
-        Enterprise
+        Enterprise,
+        Custom,
+        Complete
     }
 }

@@ -118,7 +118,7 @@ namespace CustomBootstrapperShared
                 if (value != null)
                 {
                     this._ClientPackage = value;
-                    this.MSIVersion = UpdateVersionifMinorNumberIsSingleDigit(_ClientPackage.Version);
+                    this.MSIVersion = VersionText.UpdateVersionifMinorNumberIsSingleDigit(_ClientPackage.Version);
                     this.OnPropertyChanged("ClientPackage");
                 }
             }
@@ -585,24 +585,6 @@ namespace CustomBootstrapperShared
             }
 
             return osVersion;
-        }
-
-        /// <summary>
-        /// Pads a one-digit second component with a zero: "4.2.1" becomes "4.02.1", while "4.12.1"
-        /// is returned unchanged. The version needs at least one dot, or nums[1] throws. A null
-        /// version throws too.
-        /// </summary>
-        private string UpdateVersionifMinorNumberIsSingleDigit(string version)
-        {
-            char[] delim = { '.' };
-            var nums = version.Split(delim);
-            if (nums[1].Length == 1)
-            {
-                nums[1] = "0" + nums[1];
-                version = string.Join(delim[0].ToString(), nums);
-            }
-
-            return version;
         }
 
         #endregion Methods

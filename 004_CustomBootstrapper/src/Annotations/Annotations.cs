@@ -49,4 +49,10 @@ namespace CustomBootstrapper.Annotations
         public string ParameterName { get; private set; }
     }
 
+    /// <summary>
+    /// Marks an attribute whose targets count as used though no code refers to them.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Parameter, AllowMultiple = false, Inherited = true)]
+    public sealed class MeansImplicitUseAttribute : Attribute { }
+
 }
