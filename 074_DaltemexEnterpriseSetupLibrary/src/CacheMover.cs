@@ -341,7 +341,7 @@ namespace Daltemex.EnterpriseSetupLibrary
             // The Datasource setting chooses between SQL Server and the local embedded database.
             // Anything IsLocalEmbeddedDatabase recognises counts as SQL Ce.
             string settingValue = ParseDatabaseSetting("Datasource");
-            if (EnterpriseShared.IsLocalEmbeddedDatabase(settingValue)) return true;
+            if (BackboneShared.EnterpriseShared.IsLocalEmbeddedDatabase(settingValue)) return true;
 
             return false;
         }
@@ -396,7 +396,7 @@ namespace Daltemex.EnterpriseSetupLibrary
                 // surface later from EstimateWork.
                 return true;
             }
-            else if (EnterpriseShared.IsLocalEmbeddedDatabase(settingValue))
+            else if (BackboneShared.EnterpriseShared.IsLocalEmbeddedDatabase(settingValue))
             {
                 // local embedded database can be connected only when services are not running
                 return !IsDataServerRunning();
@@ -1195,7 +1195,7 @@ namespace Daltemex.EnterpriseSetupLibrary
             {
                 telvidorData = this.GetSQLServer();
             }
-            else if (EnterpriseShared.IsLocalEmbeddedDatabase(dataSourceLabel))
+            else if (BackboneShared.EnterpriseShared.IsLocalEmbeddedDatabase(dataSourceLabel))
             {
                 try
                 {

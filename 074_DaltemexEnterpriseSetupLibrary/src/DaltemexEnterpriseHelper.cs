@@ -27,6 +27,9 @@ namespace Daltemex.EnterpriseSetupLibrary
 		/// </summary>
 		FULL_Install,
 		ADP,
-		none
+		none,
+		// all stops and starts every product service; Default the agent, data servers and data proxies.
+		all,
+		Default
 	}
 }

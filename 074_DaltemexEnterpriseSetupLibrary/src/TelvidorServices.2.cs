@@ -86,7 +86,16 @@ namespace Daltemex.EnterpriseSetupLibrary
 		{		   
 			// Unlike the start and stop methods, this appends to the caller's lists, so they must
 			// be non-null. Both lists grow in step, keeping names and statuses index-aligned.
-			ServiceController[] services = ServiceController.GetServices();
+			ServiceController[] services;
+			try
+			{
+				services = ServiceController.GetServices();
+			}
+			catch (NotImplementedException)
+			{
+				// No service control manager (Mono on Linux): no product service is installed.
+				services = new ServiceController[0];
+			}
 
 			for (int j = 0; j < services.Length; j++)
 			{
@@ -167,7 +176,16 @@ namespace Daltemex.EnterpriseSetupLibrary
 		{		   
 			// The search order fixes the list order: agent first, then data servers, proxies,
 			// sync, script, log server and client logging agent.
-			ServiceController[] services = ServiceController.GetServices();
+			ServiceController[] services;
+			try
+			{
+				services = ServiceController.GetServices();
+			}
+			catch (NotImplementedException)
+			{
+				// No service control manager (Mono on Linux): no product service is installed.
+				services = new ServiceController[0];
+			}
 
 			for (int i = 0; i < services.Length; i++)
 			{

@@ -45,7 +45,7 @@ namespace Daltemex.Backbone.Common
     }
 
     /// <summary>Machine names as the backbone uses them.</summary>
-    public class TelvidorBackboneCommon
+    public partial class TelvidorBackboneCommon
     {
         /// <summary>This machine's name.</summary>
         public static string TelvidorMachineName
