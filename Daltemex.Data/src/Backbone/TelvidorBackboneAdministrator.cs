@@ -44,7 +44,7 @@ namespace Daltemex.BackboneHelper
     /// may refuse them: then the licence stays unknown and OnUpdatedLicenseEventHandler gives
     /// false.
     /// </summary>
-    public class TelvidorBackboneAdministrator : IDisposable, ITelvidorHeartbeatConnection
+    public partial class TelvidorBackboneAdministrator : IDisposable, ITelvidorHeartbeatConnection
     {
         public delegate void ConnectExtendedDelegate(ITelvidorCommandInfo commandInformation, int serverPort);
         public delegate void AliasSnapShotDelegate(string sourceMachine, string sourceQueue, List<IDataFolder> items, List<Daltemex.BackboneShared.IDataItem> values);
@@ -141,6 +141,7 @@ namespace Daltemex.BackboneHelper
             _LocalServer = new LocalBackboneServer();
             var name = assembly.GetName();
             _LocalServer.StartServer(Guid.Empty, assembly, name.Name, name.Version);
+            UseProxyDataServer();
         }
 
         /// <summary>Tries to reach the data server over TCP; Success when it answers in time.</summary>
@@ -200,6 +201,7 @@ namespace Daltemex.BackboneHelper
 
         public void Dispose()
         {
+            StopProxyListener();
             if (_Connection != null)
             {
                 _Connection.StateChanged -= Connection_StateChanged;
