@@ -454,7 +454,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 				// PropertyChanged handlers until a commit attaches them.
 				this.innerOriginalCollection = this.innerCollection;
 				this.innerCollection = new SimpleDateRangeCollection(this.innerOriginalCollection);
-				this.innerCollection.BeginUpdate();
+				this.innerCollection.SuspendPropertyChanged();
 			}
 		}
 
@@ -544,7 +544,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 			// OnPropertyChanged pass that notification on.
 			this.innerCollection.CollectionChanged += this.OnInnerItemsCollectionChanged;
 			this.innerCollection.PropertyChanged += this.OnInnerCollectionPropertyChanged;
-			this.innerCollection.EndUpdate();
+			this.innerCollection.ResumePropertyChanged();
 
 			// The changed event is built from the pre-batch snapshot saved above, because the
 			// field has already been cleared.

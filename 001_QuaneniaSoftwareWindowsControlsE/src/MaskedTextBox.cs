@@ -132,7 +132,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 			if (maskedTextBox != null) {
 				MaskedTextBoxAutomationPeer automationPeer = System.Windows.Automation.Peers.UIElementAutomationPeer.FromElement(maskedTextBox) as MaskedTextBoxAutomationPeer;
 				if (automationPeer != null) {
-					automationPeer.RaiseIsReadOnlyChanged((bool)e.OldValue, (bool)e.NewValue);
+					automationPeer.RaiseValueAutomationEvents((bool)e.OldValue, (bool)e.NewValue);
 				}
 			}
 		}
@@ -199,15 +199,15 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 
 				MaskedTextBoxAutomationPeer automationPeer = System.Windows.Automation.Peers.UIElementAutomationPeer.FromElement(maskedTextBox) as MaskedTextBoxAutomationPeer;
 				if (automationPeer != null) {
-					automationPeer.RaiseValueChanged((string)e.OldValue, (string)e.NewValue);
+					automationPeer.RaiseValueAutomationEvents((string)e.OldValue, (string)e.NewValue);
 				}
 			}
 		}
 
 		private void UpdateInputStateProvider(string text) {
-			DfaInputStateProvider provider = this.inputStateProvider.ShallowCopy(text, this.IsCaseSensitive);
+			DfaInputStateProvider provider = this.inputStateProvider.Append(text, this.IsCaseSensitive);
 			if ((provider == null) || (DfaMatchType.NoMatch == provider.MatchType)) {
-				provider = this.inputStateProvider.ShallowCopy(string.Empty, this.IsCaseSensitive);
+				provider = this.inputStateProvider.Append(string.Empty, this.IsCaseSensitive);
 			}
 			if ((provider != null) && (DfaMatchType.NoMatch != provider.MatchType)) {
 				this.raiseTextChangingEvent = false;
@@ -404,7 +404,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 		protected override bool ReplaceText(int startIndex, int length, string text) {
 			if ((!this.IsReadOnly) && (this.inputStateProvider != null)) {
 				int caretIndex;
-				DfaInputStateProvider provider = this.inputStateProvider.TryAppend(startIndex, length, text, this.IsCaseSensitive, out caretIndex);
+				DfaInputStateProvider provider = this.inputStateProvider.Merge(startIndex, length, text, this.IsCaseSensitive, out caretIndex);
 				if ((provider == null) || (DfaMatchType.NoMatch == provider.MatchType)) {
 					return false;
 				}
@@ -415,7 +415,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 					return false;
 				}
 				if (string.Compare(e.NewValue, provider.Text, StringComparison.CurrentCulture) != 0) {
-					provider = this.inputStateProvider.ShallowCopy(e.NewValue, this.IsCaseSensitive);
+					provider = this.inputStateProvider.Append(e.NewValue, this.IsCaseSensitive);
 					if ((provider == null) || (DfaMatchType.NoMatch == provider.MatchType)) {
 						return false;
 					}

@@ -36,7 +36,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 	[StyleTypedProperty(Property="NextViewButtonStyle", StyleTargetType=typeof(CalendarButton))]
 	[StyleTypedProperty(Property="MonthItemStyle", StyleTargetType=typeof(MonthItem))]
 	[StyleTypedProperty(Property="PreviousViewButtonStyle", StyleTargetType=typeof(CalendarButton))]
-	public class MonthCalendar : Control {
+	public partial class MonthCalendar : Control {
 
 		// Events
 		/// <summary>Occurs when the SelectedDates collection is changed.</summary>
@@ -308,7 +308,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 		}
 
 		private void ClearViewSelectionCacheItems() {
-			this.selectedDates.InvalidateCache();
+			this.selectedDates.AddHandler();
 		}
 
 		/// <summary>
@@ -1322,7 +1322,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 
 				// Multiple
 				else if ((CalendarSelectionMode.Multiple == mode) || ((CalendarSelectionMode.Extended == mode) && IsControlPressed()))
-					selectedDates.ToggleRange(dateRanges, available);
+					selectedDates.FilterDateRanges(dateRanges, available);
 
 				// Extend
 				else if ((CalendarSelectionMode.Extended == mode) && IsShiftPressed())

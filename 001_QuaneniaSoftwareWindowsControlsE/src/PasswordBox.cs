@@ -65,7 +65,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors
             PasswordBox control = d as PasswordBox;
             if (control != null) {
                 PasswordBoxAutomationPeer automationPeer = UIElementAutomationPeer.FromElement(control) as PasswordBoxAutomationPeer;
-                if (automationPeer != null) automationPeer.RaiseIsReadOnlyPropertyChangedEvent((bool)e.OldValue, (bool)e.NewValue);
+                if (automationPeer != null) automationPeer.OnIsReadOnlyChanged((bool)e.OldValue, (bool)e.NewValue);
             }
         }
         

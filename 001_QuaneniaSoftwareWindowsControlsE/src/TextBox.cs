@@ -90,7 +90,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors
 			{
 				TextBoxAutomationPeer peer = UIElementAutomationPeer.FromElement(textBox) as TextBoxAutomationPeer;
 				if (peer != null)
-					peer.RaiseIsReadOnlyChange((bool)e.OldValue, (bool)e.NewValue);
+					peer.OnIsReadOnlyChanged((bool)e.OldValue, (bool)e.NewValue);
 			}
 		}
 
@@ -108,7 +108,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors
 				textBox.OnTextChanged(new StringPropertyChangedRoutedEventArgs(TextBox.TextChangedEvent, (string)e.OldValue, (string)e.NewValue) { Source = textBox });
 				TextBoxAutomationPeer peer = UIElementAutomationPeer.FromElement(textBox) as TextBoxAutomationPeer;
 				if (peer != null)
-					peer.RaiseValueChange((string)e.OldValue, (string)e.NewValue);
+					peer.OnValueChanged((string)e.OldValue, (string)e.NewValue);
 			}
 		}
 

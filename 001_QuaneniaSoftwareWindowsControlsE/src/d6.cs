@@ -129,7 +129,7 @@ internal class d6 : System.ICloneable
 			result.d(this.e()[1].GetFirstPositions());
 			return result;
 		}
-		if ((global::g.g == this.l() || global::g.h == this.l()) && this.f())
+		if ((global::g.Star == this.l() || global::g.h == this.l()) && this.f())
 		{
 			return this.e()[0].GetFirstPositions();
 		}
@@ -170,7 +170,7 @@ internal class d6 : System.ICloneable
 			}
 			return this.e()[1].g();
 		}
-		if (global::g.g == this.l())
+		if (global::g.Star == this.l())
 		{
 			return true;
 		}
@@ -208,7 +208,7 @@ internal class d6 : System.ICloneable
 			result.d(this.e()[1].c());
 			return result;
 		}
-		if ((global::g.g == this.l() || global::g.h == this.l()) && this.f())
+		if ((global::g.Star == this.l() || global::g.h == this.l()) && this.f())
 		{
 			return this.e()[0].c();
 		}
@@ -245,7 +245,7 @@ internal class d6 : System.ICloneable
 			}
 			followPositions.d(this.e()[1].GetFirstPositions());
 		}
-		else if (global::g.g == this.l())
+		else if (global::g.Star == this.l())
 		{
 			cb lastPositions = this.c();
 			if (!lastPositions.Contains(targetPosition))
@@ -279,7 +279,7 @@ internal class d6 : System.ICloneable
 			return;
 		case global::g.d:
 		case global::g.e:
-		case global::g.g:
+		case global::g.Star:
 		case global::g.h:
 			if (!this.f())
 			{
@@ -614,7 +614,7 @@ internal class d6 : System.ICloneable
 
 		if (int.MaxValue == maximum)
 		{
-			d6 star = new d6(global::g.g);
+			d6 star = new d6(global::g.Star);
 			star.e().Add(this);
 			result = d6.Concatenate(result, star);
 			return result;

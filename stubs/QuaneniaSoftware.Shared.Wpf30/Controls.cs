@@ -147,6 +147,15 @@ namespace QuaneniaSoftware.Windows.Controls {
 	}
 }
 
+namespace QuaneniaSoftware.Windows.Controls.Primitives {
+
+	/// <summary>Characters with a meaning in the vendor's masks.</summary>
+	public static class UnicodeCharacters {
+		/// <summary>The number sign: an optional digit in a mask.</summary>
+		public const char NumberSign = '#';
+	}
+}
+
 namespace QuaneniaSoftware.Windows.Controls.ColorSelection {
 
 	/// <summary>A colour picker; its selected colour starts at <see cref="InitialColor"/>.</summary>

@@ -26,6 +26,14 @@ namespace QuaneniaSoftware.Windows.Data {
 			return value is int && (int)value >= 0;
 		}
 
+		public static bool ValidateInt32IsGreaterThanOrEqual(object value, int minimum) {
+			return value is int && (int)value >= minimum;
+		}
+
+		public static bool ValidateInt32IsBetweenInclusive(object value, int minimum, int maximum) {
+			return value is int && (int)value >= minimum && (int)value <= maximum;
+		}
+
 		public static bool ValidateDoubleIsPositive(object value) {
 			return value is double && !double.IsNaN((double)value) && (double)value >= 0;
 		}
@@ -66,6 +74,15 @@ namespace QuaneniaSoftware.Windows.Data {
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
 			return Binding.DoNothing;
+		}
+	}
+
+	/// <summary>Binding of a dependency property on a target object.</summary>
+	public static class DependencyPropertyExtensions {
+
+		/// <summary>Binds <paramref name="property"/> of <paramref name="target"/> to <paramref name="binding"/>.</summary>
+		public static BindingExpressionBase SetBinding(this DependencyProperty property, DependencyObject target, BindingBase binding) {
+			return BindingOperations.SetBinding(target, property, binding);
 		}
 	}
 

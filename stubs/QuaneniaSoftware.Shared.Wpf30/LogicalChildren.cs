@@ -14,11 +14,16 @@ namespace QuaneniaSoftware.Windows {
 		void RemoveLogicalChild(object child);
 	}
 
-	/// <summary>An observable collection whose items are made logical children of its parent.</summary>
+	/// <summary>
+	/// An observable collection whose items are made logical children of its parent; its notifications can be held
+	/// back between <see cref="BeginUpdate"/> and <see cref="EndUpdate"/> (one reset is raised at the end).
+	/// </summary>
 	public class LogicalChildrenCollection<T> : ObservableCollection<T> {
 
 		private readonly ILogicalParent parent;
 		private readonly bool allowNull;
+		private int updateLevel;
+		private bool changedDuringUpdate;
 
 		public LogicalChildrenCollection(ILogicalParent parent) : this(parent, true) {
 		}
@@ -62,6 +67,38 @@ namespace QuaneniaSoftware.Windows {
 				Release(item);
 		}
 
+		/// <summary>Holds back change notifications until the matching <see cref="EndUpdate"/>.</summary>
+		public void BeginUpdate() {
+			updateLevel++;
+		}
+
+		/// <summary>Ends a <see cref="BeginUpdate"/>; the last one raises one reset when the items changed.</summary>
+		public void EndUpdate() {
+			if (updateLevel == 0) throw new InvalidOperationException("EndUpdate without BeginUpdate.");
+			if (--updateLevel > 0 || !changedDuringUpdate)
+				return;
+			changedDuringUpdate = false;
+			OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+			OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
+			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+		}
+
+		protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e) {
+			if (updateLevel > 0) {
+				changedDuringUpdate = true;
+				return;
+			}
+			base.OnCollectionChanged(e);
+		}
+
+		protected override void OnPropertyChanged(PropertyChangedEventArgs e) {
+			if (updateLevel > 0) {
+				changedDuringUpdate = true;
+				return;
+			}
+			base.OnPropertyChanged(e);
+		}
+
 		private void Adopt(T item) {
 			if (parent != null && item != null)
 				parent.AddLogicalChild(item);
@@ -70,6 +107,25 @@ namespace QuaneniaSoftware.Windows {
 		private void Release(T item) {
 			if (parent != null && item != null)
 				parent.RemoveLogicalChild(item);
+		}
+	}
+
+	/// <summary>Walks of the logical tree.</summary>
+	public static class LogicalTreeHelperExtended {
+
+		/// <summary>Returns one enumerator over the items of each source in turn (each an enumerator or an enumerable).</summary>
+		public static System.Collections.IEnumerator Merge(params object[] sources) {
+			if (sources == null)
+				yield break;
+			foreach (object source in sources) {
+				System.Collections.IEnumerator enumerator = source as System.Collections.IEnumerator;
+				if (enumerator == null && source is System.Collections.IEnumerable)
+					enumerator = ((System.Collections.IEnumerable)source).GetEnumerator();
+				if (enumerator == null)
+					continue;
+				while (enumerator.MoveNext())
+					yield return enumerator.Current;
+			}
 		}
 	}
 

@@ -97,14 +97,14 @@ namespace QuaneniaSoftware.Windows.Media {
 		}
 
 		/// <summary>Returns the focusable element after <paramref name="current"/> inside <paramref name="area"/>, in document order.</summary>
-		public static DependencyObject GetNextFocusable(DependencyObject current, DependencyObject area) {
+		public static UIElement GetNextFocusable(DependencyObject current, DependencyObject area) {
 			List<UIElement> focusables = GetFocusables(area);
 			int index = focusables.IndexOf(current as UIElement);
 			return index + 1 < focusables.Count ? focusables[index + 1] : null;
 		}
 
 		/// <summary>Returns the focusable element before <paramref name="current"/> inside <paramref name="area"/>, in document order.</summary>
-		public static DependencyObject GetPreviousFocusable(DependencyObject current, DependencyObject area) {
+		public static UIElement GetPreviousFocusable(DependencyObject current, DependencyObject area) {
 			List<UIElement> focusables = GetFocusables(area);
 			int index = focusables.IndexOf(current as UIElement);
 			if (index == -1)

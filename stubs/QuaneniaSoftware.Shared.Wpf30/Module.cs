@@ -13,3 +13,13 @@ public static class Module {
 		return text;
 	}
 }
+
+namespace QuaneniaSoftware.ProductInformation {
+
+	/// <summary>Stands in for the vendor's keyed string decoder; like <see cref="global::Module"/>, it hands back the text it is given.</summary>
+	public static class ProductHelper {
+		public static string GetKeyedResult(string text, int key) {
+			return text;
+		}
+	}
+}

@@ -8,9 +8,9 @@ using System.Windows.Automation.Peers;
 using QuaneniaSoftware.Windows.Controls.Editors.Primitives;
 using QuaneniaSoftware.Windows.Controls.Editors.Parts.Primitives;
 
-using Media = System.Windows.Media;
 
 namespace QuaneniaSoftware.Windows.Controls.Editors.Parts {
+	using Media = System.Windows.Media;
 
 	/// <summary>
 	/// Represents a group of a color parts.
@@ -176,7 +176,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts {
 		protected override void GenerateDefaultItems(SlottedItemCollection defaultItems) {
 			base.GenerateDefaultItems(defaultItems);
 
-			defaultItems.AddRange(ColorHelper.CreateParts(this, this.Format));
+			defaultItems.AddItemRange(ColorHelper.CreateParts(this, this.Format));
 		}
 
 		/// <summary>

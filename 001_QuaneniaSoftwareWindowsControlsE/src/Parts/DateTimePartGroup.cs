@@ -165,7 +165,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts {
 		/// <param name="defaultItems">A collection that will contain the default items.</param>
 		protected override void GenerateDefaultItems(SlottedItemCollection defaultItems) {
 			base.GenerateDefaultItems(defaultItems);
-			defaultItems.AddRange(DateTimeHelper.GetDateTimeParts(this, this.Format));
+			defaultItems.AddItemRange(DateTimeHelper.GetDateTimeParts(this, this.Format));
 		}
 
 	}

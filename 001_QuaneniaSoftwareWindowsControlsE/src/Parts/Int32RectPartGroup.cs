@@ -96,7 +96,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 			base.GenerateDefaultItems(defaultItems);
 
 			// Setup the move-focus characters
-			var moveFocusCharacters = Int32Helper.NumberDecimalSeparator + Resources.RectPartGroupDefaultMoveCharacters;
+			var moveFocusCharacters = Int32Helper.NumberDecimalSeparator + Editors.Primitives.Resources.RectPartGroupDefaultMoveCharacters;
 
 			// Add the X part
 			var xPart = new Int32RectXPart() {

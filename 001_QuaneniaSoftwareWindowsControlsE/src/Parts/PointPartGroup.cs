@@ -119,7 +119,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 			base.GenerateDefaultItems(defaultItems);
 
 			// Setup the move-focus characters
-			var moveFocusCharacters = DoubleHelper.NumberDecimalSeparator + Resources.PointPartGroupDefaultMoveCharacters;
+			var moveFocusCharacters = DoubleHelper.NumberDecimalSeparator + Editors.Primitives.Resources.PointPartGroupDefaultMoveCharacters;
 
 			// Add the X part
 			var xPart = new PointXPart() {

@@ -199,7 +199,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 		{
 			base.GenerateDefaultItems(defaultItems);
 
-            defaultItems.Add(TimeSpanHelper.GenerateDefaultItem(this, this.Format));
+            defaultItems.AddItemRange(TimeSpanHelper.ParseSequence(this, this.Format));
 		}
 
 		#endregion

@@ -10,7 +10,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 	/// <summary>
 	/// Represents a <see cref="PartGroup">PartGroup</see> implementation that provides for viewing a textual value.
 	/// </summary>
-	public class TextBlockPartGroup : Parts.PartGroup
+	public class TextBlockPartGroup : PartGroup
 	{
 		/// <summary>
 		/// Identifies the <see cref="Text">Text</see> dependency property.

@@ -122,7 +122,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 			base.GenerateDefaultItems(defaultItems);
 
 			// Build a decimal string that will be used as the MoveFocus character of each part
-			var decimalString = DoubleHelper.NumberDecimalSeparator + AppendDecimalString;
+			var decimalString = DoubleHelper.NumberDecimalSeparator + Editors.Primitives.Resources.VectorPartGroupDefaultMoveCharacters;
 
 			// Create the X part
 			var part = new VectorXPart();

@@ -14,7 +14,7 @@ using QuaneniaSoftware.Windows.Controls.Editors.Parts.Primitives;
 
 namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 
-	internal static class ColorHelper {
+	internal static partial class ColorHelper {
 
 		#region Static Fields
 

@@ -45,7 +45,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 		/// </summary>
 		/// <param name="format">The format for which to check.  See the <see cref="DataFormats"/> class for common predefined formats.</param>
 		/// <returns><b>true</b> if data stored in this data object is in, or can be converted to, the specified format; otherwise, <b>false</b>.</returns>
-		public bool GetDataPresent(string format) {
+		public bool ContainsData(string format) {
 			return this.dataObject.GetDataPresent(format);
 		}
 

@@ -16,7 +16,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 	/// <summary>
 	/// Provides a set of static (Shared in Visual Basic) methods for <see cref="DateTime"/> operations.
 	/// </summary>
-	public static class DateTimeHelper
+	public static partial class DateTimeHelper
 	{
 		#region Static Fields
 

@@ -11,13 +11,11 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using QuaneniaSoftware.Windows;
-using QuaneniaSoftware.Windows.Automation.Peers;
 using QuaneniaSoftware.Windows.Media;
 using QuaneniaSoftware.Windows.Media.Animation;
-using QuaneniaSoftware.Windows.Media.Effects;
 
 namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
-	internal static class DoubleHelper {
+	internal static partial class DoubleHelper {
 
 		private static Regex regex;
 

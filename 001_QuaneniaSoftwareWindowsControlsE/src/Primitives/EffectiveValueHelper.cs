@@ -7,7 +7,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 	/// <summary>
 	/// Provides helper functionality related to the effective value of a specified value.
 	/// </summary>
-	internal static class EffectiveValueHelper
+	internal static partial class EffectiveValueHelper
 	{
 
 		/// <summary>

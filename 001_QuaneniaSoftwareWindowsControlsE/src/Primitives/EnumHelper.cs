@@ -9,7 +9,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 	/// <summary>
 	/// Provides helper methods for working with enums.
 	/// </summary>
-	internal static class EnumHelper {
+	internal static partial class EnumHelper {
 
 		/// <summary>
 		/// Returns a friendly <see cref="String"/> representation of the specified <see cref="Enum"/> value.

@@ -6,7 +6,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 	/// <summary>
 	/// Provides supplemental functionality to exception handling.
 	/// </summary>
-	internal static class ExceptionHelper
+	internal static partial class ExceptionHelper
 	{
 
 		/// <summary>

@@ -8,7 +8,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 	/// <summary>
 	/// Provides helper functionality for focus, including keyboard focus-navigation.
 	/// </summary>
-	internal static class FocusHelper
+	internal static partial class FocusHelper
 	{
 
 		/// <summary>

@@ -7,7 +7,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 	/// <summary>
 	/// Provides supplemental functionality to the <see cref="Guid"/> structure.
 	/// </summary>
-	internal static class GuidHelper
+	internal static partial class GuidHelper
 	{
 
 		/// <summary>

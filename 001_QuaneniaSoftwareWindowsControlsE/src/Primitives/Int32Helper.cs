@@ -10,7 +10,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 	/// <summary>
 	/// Provides string helper methods for <see cref="IntegerEditBox"/> controls.
 	/// </summary>
-	internal static class Int32Helper
+	internal static partial class Int32Helper
 	{
 		#region Static Fields
 

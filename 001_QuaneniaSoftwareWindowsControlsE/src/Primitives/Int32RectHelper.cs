@@ -6,7 +6,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 {
-	internal static class Int32RectHelper
+	internal static partial class Int32RectHelper
 	{
 		public static Int32Rect? Parse(string text, string propertyName)
 		{

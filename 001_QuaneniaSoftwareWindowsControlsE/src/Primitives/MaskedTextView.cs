@@ -148,7 +148,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 			index = base.GetBackspaceCaretIndex(index);
 			IList<DfaInputState> inputStates = ((this.Provider != null) ? this.Provider.InputStates : null);
 			if (inputStates != null) {
-				while ((index > CaretMinimum) && (!inputStates[index].IsEditable()))
+				while ((index > CaretMinimum) && (!inputStates[index].IsEditable))
 					index = base.GetBackspaceCaretIndex(index);
 			}
 			return index;
@@ -169,7 +169,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 				int firstEmptyEditPosition = this.Provider.FirstEmptyEditPosition;
 				if (inputStates != null) {
 					while ((index < this.CaretMaximum) && (index != firstEmptyEditPosition)) {
-						if ((inputStates[index].IsEditable()) && (inputStates[index].HasCharacter()))
+						if ((inputStates[index].IsEditable) && (inputStates[index].HasCharacter()))
 							break;
 						index++;
 					}
@@ -193,7 +193,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 				int firstEmptyEditPosition = this.Provider.FirstEmptyEditPosition;
 				if (inputStates != null) {
 					while ((index > this.CaretMinimum) && (index != firstEmptyEditPosition)) {
-						if ((inputStates[index].IsEditable()) && (inputStates[index].HasCharacter()))
+						if ((inputStates[index].IsEditable) && (inputStates[index].HasCharacter()))
 							break;
 						index = base.GetPreviousCaretIndex(index, editableOnly);
 					}
@@ -240,7 +240,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 				return inputStates[index - 1].CanAppend();
 			}
 			// Normal case, if the state at index is editable, text can be inserted at the location (and return true)
-			return inputStates[index].IsEditable();
+			return inputStates[index].IsEditable;
 		}
 
 		/// <summary>
@@ -303,7 +303,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 						source = new MaskedTextSource(inputStates, runProperties);
 
 					TextFormatter text = TextFormatter.Create();
-					_textLine = text.FormatLine(source, 0, TextLineViewBase.PositiveInfinity, new GenericTextParagraphProperties(runProperties), null);
+					_textLine = text.FormatLine(source, 0, TextLineViewBase.Infinity, new GenericTextParagraphProperties(runProperties), null);
 				}
 				return _textLine;
 			}

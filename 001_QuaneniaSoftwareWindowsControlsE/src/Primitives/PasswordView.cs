@@ -132,7 +132,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 						textSource = new GeometryTextSource(PasswordGeometry, Length, false, textRunProps);
 
 					TextFormatter textFormatter = TextFormatter.Create();
-					this.textLine = textFormatter.FormatLine(textSource, 0, TextLineViewBase.MaxLineWidth, new GenericTextParagraphProperties(textRunProps), null);
+					this.textLine = textFormatter.FormatLine(textSource, 0, TextLineViewBase.Infinity, new GenericTextParagraphProperties(textRunProps), null);
 				}
 
 				return this.textLine;

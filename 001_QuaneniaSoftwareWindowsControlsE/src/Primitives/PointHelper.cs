@@ -13,7 +13,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 	/// <summary>
 	/// Provides helpful methods for working with <see cref="Point"/> instances.
 	/// </summary>
-	internal static class PointHelper {
+	internal static partial class PointHelper {
 
 		/// <summary>
 		/// Creates and returns a new <see cref="Point"/> by attempting to parse the specified string.

@@ -1,6 +1,6 @@
 namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 {
-	internal static class MinMaxHelper
+	internal static partial class MinMaxHelper
 	{
 		/// <summary>
 		/// Clamps each ARGB channel independently against the matching channel of the limits. For

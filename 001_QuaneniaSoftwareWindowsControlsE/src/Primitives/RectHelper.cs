@@ -13,7 +13,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 	/// <summary>
 	/// Provides helpful methods for working with <see cref="Rect"/> instances.
 	/// </summary>
-	internal static class RectHelper {
+	internal static partial class RectHelper {
 
 		/// <summary>
 		/// Creates and returns a new <see cref="Rect"/> by attempting to parse the specified string.

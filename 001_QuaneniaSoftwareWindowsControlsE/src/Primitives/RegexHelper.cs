@@ -10,7 +10,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 	/// <summary>
 	/// Provides helpful methods for working with regular expressions.
 	/// </summary>
-	internal static class RegexHelper {
+	internal static partial class RegexHelper {
 
 		/// <summary>
 		/// Escapes the input string by replacing characters that have special meaning in regular expressions

@@ -13,7 +13,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 	/// <summary>
 	/// Provides helpful methods for working with <see cref="Size"/> instances.
 	/// </summary>
-	internal static class SizeHelper {
+	internal static partial class SizeHelper {
 
 		/// <summary>
 		/// Creates and returns a new <see cref="Size"/> by attempting to parse the specified string.

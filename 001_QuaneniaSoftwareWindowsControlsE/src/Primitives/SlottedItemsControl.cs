@@ -216,7 +216,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
                     this.internalItemsSource = new SlottedItemCollection(this);
                 else
                     this.internalItemsSource.Clear();
-                this.internalItemsSource.AddRange(ConvertToObjectEnumerable(this.ItemsSource));
+                this.internalItemsSource.AddItemRange(ConvertToObjectEnumerable(this.ItemsSource).GetEnumerator());
             }
         }
 
@@ -423,7 +423,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 
             this.ItemsPresenter = this.GetTemplateChild(PART_ItemsPresenter) as SlottedItemsPresenter;
             if (this.ItemsPresenter != null)
-                this.ItemsPresenter.SetSlottedItemsControl(this);
+                this.ItemsPresenter.OnOwnerChanged(this);
         }
 
         /// <summary>
@@ -432,7 +432,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
         protected override void OnTemplateChanged(ControlTemplate oldTemplate, ControlTemplate newTemplate) {
             base.OnTemplateChanged(oldTemplate, newTemplate);
             if (this.ItemsPresenter != null) {
-                this.ItemsPresenter.ClearSlottedItemsControl();
+                this.ItemsPresenter.OnOwnerChanged(null);
                 this.ItemsPresenter = null;
             }
         }

@@ -12,7 +12,6 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 	using System.Windows.Data;
 	using System.Windows.Media;
 
-	using QuaneniaSoftware.ComponentModel;
 	using QuaneniaSoftware.Windows.Controls.Editors.Parts;
 	using QuaneniaSoftware.Windows.Controls.Editors.Parts.Primitives;
 	using QuaneniaSoftware.Windows.Data;
@@ -20,7 +19,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 	/// <summary>
 	/// Provides helper methods for dealing with <see cref="TimeSpan"/>s.
 	/// </summary>
-	internal static class TimeSpanHelper {
+	internal static partial class TimeSpanHelper {
 	
 		/// <summary>
 		/// The number of ticks contained within a millisecond.
@@ -271,15 +270,15 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 					return String.Format(
 						System.Globalization.CultureInfo.CurrentCulture, 
 						"[{0}{1}]",
-						RegexHelper.RegexEscape(RegexHelper.ModifierChoiceValue(NumberFormatInfo.CurrentInfo.PositiveSign)),
-						RegexHelper.RegexEscape(RegexHelper.ModifierChoiceValue(NumberFormatInfo.CurrentInfo.NegativeSign)));
+						RegexHelper.EscapeInput(NumberFormatInfo.CurrentInfo.PositiveSign),
+						RegexHelper.EscapeInput(NumberFormatInfo.CurrentInfo.NegativeSign));
 				case "ticks":
 				case "trimmedTicks":
 					return @"(?<ticks>\d+)";
 				case "literal":
-					return RegexHelper.RegexEscape(RegexHelper.ModifierChoiceValue(value));
+					return RegexHelper.EscapeInput(value);
 				case "separator":
-					return RegexHelper.RegexEscape(RegexHelper.ModifierChoiceValue(DateTimeFormatInfo.CurrentInfo.TimeSeparator));
+					return RegexHelper.EscapeInput(DateTimeFormatInfo.CurrentInfo.TimeSeparator);
 				default:
 					return null;
 			}

@@ -304,7 +304,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
       // Notify peer that value changed
       var peer = Automation.Peers.UIElementAutomationPeer.FromElement(part) as TypeSpecificEditBoxBaseAutomationPeer<T>;
       if (peer != null)
-        peer.RaiseValueChangedEvent((T)e.OldValue, (T)e.NewValue);
+        peer.OnValueChanged((T)e.OldValue, (T)e.NewValue);
     }
 
     private static void OnStringValueConverterPropertyChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)

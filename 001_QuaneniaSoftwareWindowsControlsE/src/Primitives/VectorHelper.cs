@@ -4,7 +4,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows;
 using QuaneniaSoftware.Windows.Controls.Editors;
-using QuaneniaSoftware.Windows.Markup;
 #if CODE_ANALYSIS
 using System.Diagnostics.CodeAnalysis;
 #endif
@@ -13,7 +12,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 	/// <summary>
 	/// Provides helper methods related to <see cref="Vector"/>.
 	/// </summary>
-	internal static class VectorHelper {
+	internal static partial class VectorHelper {
 		/// <summary>
 		/// Parses a <see cref="Vector"/> value from a culture-aware string.
 		/// </summary>

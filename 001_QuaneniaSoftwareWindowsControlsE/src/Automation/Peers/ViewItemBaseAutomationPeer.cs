@@ -37,7 +37,7 @@ public class ViewItemBaseAutomationPeer : ViewContentControlBaseAutomationPeer, 
 		ViewItemBase item = Owner as ViewItemBase;
 		if (item is DayItem) return String.Format(CultureInfo.CurrentCulture, "Day {0:dddd MMMM d, yyyy}.", ((DayItem)item).Date);
 		else if (item is DayOfWeekItem) return String.Format(CultureInfo.CurrentCulture, "{0} {1:ddd. MMMM d, yyyy}.", ((DayOfWeekItem)item).DayOfWeek, ((DayOfWeekItem)item).Date);
-		else if (item is DecadeItem) return String.Format(CultureInfo.CurrentCulture, "Decade {0}.", DecadeView.FormatDecade(((DecadeItem)item).Date, false));
+		else if (item is DecadeItem) return String.Format(CultureInfo.CurrentCulture, "Decade {0}.", DecadeView.GetText(((DecadeItem)item).Date, false));
 		else if (item is MonthItem) return String.Format(CultureInfo.CurrentCulture, "Month {0:MMMM yyyy}.", ((MonthItem)item).Date);
 		else if (item is WeekNumberItem) return String.Format(CultureInfo.CurrentCulture, "Week {0}.", ((WeekNumberItem)item).Week);
 		else if (item is YearItem) return String.Format(CultureInfo.CurrentCulture, "Year {0:yyyy}.", ((YearItem)item).Date);

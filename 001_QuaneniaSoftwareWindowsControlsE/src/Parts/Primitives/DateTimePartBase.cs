@@ -8,7 +8,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts.Primitives{
 	/// Represents a masked editor part that stores its value in a specific data type.
 	/// </summary>
 	[DesignTimeVisible(false)]
-	public abstract class DateTimePartBase : RangeTypeSpecificPartBase<DateTime?> {
+	public abstract partial class DateTimePartBase : RangeTypeSpecificPartBase<DateTime?> {
 
 		// Fields
 		/// <summary>

@@ -94,12 +94,12 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts.Primitives {
 
 			string stringValue = this.ConvertToString(this.Value);
 			if (!String.IsNullOrEmpty(stringValue)) {
-				dataStore.Set(DataFormats.UnicodeText, stringValue, true);
-				dataStore.Set(DataFormats.Text, stringValue, true);
+				dataStore.SetData(DataFormats.UnicodeText, stringValue, true);
+				dataStore.SetData(DataFormats.Text, stringValue, true);
 			}
 
 			if (this.IsTypeSerializable)
-				dataStore.Set(DataFormats.Serializable, this.Value, false);
+				dataStore.SetData(DataFormats.Serializable, this.Value, false);
 
 			ClipboardAccessor.SetDataObject(dataStore);
 			return true;
@@ -110,7 +110,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts.Primitives {
 		/// </summary>
 		internal override bool Cut() {
 			if (this.IsNullAllowed && this.Copy()) {
-				this.CompleteEdit();
+				this.CommitValueBinding();
 				this.Value = default(T);
 				return true;
 			}
@@ -166,7 +166,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts.Primitives {
 				peer.OnValueChanged((T)e.OldValue, (T)e.NewValue);
 
 				if (UIElementAutomationPeer.FromElement(peer) is TypeSpecificPartGroupBaseAutomationPeer<T> peerAutomationPeer) {
-					peerAutomationPeer.RaisePropertyChangedEvent((T)e.OldValue, (T)e.NewValue);
+					peerAutomationPeer.OnValueChanged((T)e.OldValue, (T)e.NewValue);
 				}
 			}
 		}
@@ -307,7 +307,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts.Primitives {
 
 			if ((ApplicationCommands.Delete == e.Command) || (EditCommands.Backspace == e.Command)) {
 				if (this.IsNullAllowed && (this.Value != null)) {
-					this.CompleteEdit();
+					this.CommitValueBinding();
 					this.Value = default(T);
 					e.Handled = true;
 				}
@@ -345,7 +345,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts.Primitives {
 					}
 
 					if (e.Handled)
-						this.CompleteEdit();
+						this.CommitValueBinding();
 				}
 				return;
 			} 

@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using QuaneniaSoftware.Products.Editors;
-using QuaneniaSoftware.Utilities;
 
 namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives.Calendar {
 	/// <summary>

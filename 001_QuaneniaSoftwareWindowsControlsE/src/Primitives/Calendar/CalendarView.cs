@@ -116,11 +116,11 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives.Calendar {
 					break;
 
 				case CalendarViewMode.Decade:
-					Title = DecadeView.GetTitleText(Date, false);
+					Title = DecadeView.GetText(Date, false);
 					break;
 
 				case CalendarViewMode.Century:
-					Title = CenturyView.GetTitleText(Date);
+					Title = CenturyView.GetTextForCenturyRange(Date);
 					break;
 			}
 		}

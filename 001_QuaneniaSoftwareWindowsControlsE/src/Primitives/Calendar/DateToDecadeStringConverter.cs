@@ -34,7 +34,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives.Calendar {
 				}
 			}
 			
-			return DecadeView.GetTextForDecadeRange((DateTime)value, shorten);
+			return DecadeView.GetText((DateTime)value, shorten);
 		}
 		
 		/// <summary>

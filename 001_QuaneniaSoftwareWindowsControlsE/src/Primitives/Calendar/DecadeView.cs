@@ -145,7 +145,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives.Calendar
 			try {
 
 				// Create the grid for the years
-				QuaneniaSoftware.Windows.Controls.Editors.Primitives.Calendar.MonthCalendar monthCalendar = null;
+				QuaneniaSoftware.Windows.Controls.Editors.MonthCalendar monthCalendar = null;
 				Grid gridMonths = new Grid();
 				gridMonths.ColumnDefinitions.Add(new ColumnDefinition());
 				gridMonths.ColumnDefinitions.Add(new ColumnDefinition());
@@ -157,8 +157,8 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives.Calendar
 
 				// Move focus to the month calendar
 				if (this.IsKeyboardFocusWithin) {
-					monthCalendar = VisualTreeHelperExtended.GetAncestor(this, typeof(QuaneniaSoftware.Windows.Controls.Editors.Primitives.Calendar.MonthCalendar))
-						as QuaneniaSoftware.Windows.Controls.Editors.Primitives.Calendar.MonthCalendar;
+					monthCalendar = VisualTreeHelperExtended.GetAncestor(this, typeof(QuaneniaSoftware.Windows.Controls.Editors.MonthCalendar))
+						as QuaneniaSoftware.Windows.Controls.Editors.MonthCalendar;
 					if (monthCalendar != null)
 						monthCalendar.Focus();
 				}

@@ -11,7 +11,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives.Calendar
 	/// Represents the base class for a view item.
 	/// </summary>
 	[System.ComponentModel.DesignTimeVisible(false)]
-	public abstract class ViewItemBase : ViewContentControlBase
+	public abstract partial class ViewItemBase : ViewContentControlBase
 	{
 		
 		private static readonly DependencyPropertyKey containsTodayPropertyKey			= DependencyProperty.RegisterReadOnly("ContainsToday", typeof(bool), typeof(ViewItemBase), new FrameworkPropertyMetadata(false, null, new CoerceValueCallback(OnCoerceContainsToday)));
@@ -37,7 +37,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives.Calendar
 		/// </summary>
 		[SuppressMessage("Microsoft.Performance", "CA1810:InitializeReferenceTypeStaticFieldsInline")]
 		static ViewItemBase() {
-			MonthCalendar.StateProviderProperty.OverrideMetadata(typeof(ViewItemBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits, new PropertyChangedCallback(OnStateProviderChanged)), MonthCalendar.ValidateStateProvider);
+			MonthCalendar.StateProviderProperty.OverrideMetadata(typeof(ViewItemBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits, new PropertyChangedCallback(OnStateProviderChanged)), MonthCalendar.StateProviderPropertyKey);
 			KeyboardNavigation.AcceptsReturnProperty.OverrideMetadata(typeof(ViewItemBase), new FrameworkPropertyMetadata(true));
 			UIElement.IsEnabledProperty.OverrideMetadata(typeof(ViewItemBase), new FrameworkPropertyMetadata(true, null, new CoerceValueCallback(OnCoerceIsEnabled)));
 		}

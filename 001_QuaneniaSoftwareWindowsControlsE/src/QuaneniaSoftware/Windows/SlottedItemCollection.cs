@@ -1,12 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 
-namespace QuaneniaSoftware.Windows
+namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 {
 	/// <summary>
 	/// Represents a collection of slotted items.
 	/// </summary>
-	public class SlottedItemCollection : LogicalChildrenCollection<object> 
+	public partial class SlottedItemCollection : LogicalChildrenCollection<object> 
 	{
 		// Constructors
 		/// <summary>
