@@ -77,12 +77,12 @@ namespace QuaneniaSoftware.Windows {
 
 namespace QuaneniaSoftware.Windows.Controls {
 
-	/// <summary>A button that, when clicked, drops down its <see cref="PopupMenu"/>.</summary>
+	/// <summary>A button whose <see cref="PopupMenu"/> drops down while <see cref="IsPopupOpen"/> is set; a click toggles it.</summary>
 	public class PopupButton : Button {
 
 		public static readonly RoutedEvent PopupOpeningEvent = EventManager.RegisterRoutedEvent("PopupOpening", RoutingStrategy.Bubble, typeof(EventHandler<CancelRoutedEventArgs>), typeof(PopupButton));
 
-		public static readonly DependencyProperty IsPopupOpenProperty = DependencyProperty.Register("IsPopupOpen", typeof(bool), typeof(PopupButton), new FrameworkPropertyMetadata(false));
+		public static readonly DependencyProperty IsPopupOpenProperty = DependencyProperty.Register("IsPopupOpen", typeof(bool), typeof(PopupButton), new FrameworkPropertyMetadata(false, OnIsPopupOpenChanged));
 
 		public static readonly DependencyProperty PopupIndicatorProperty = DependencyProperty.Register("PopupIndicator", typeof(object), typeof(PopupButton), new FrameworkPropertyMetadata(null));
 
@@ -94,6 +94,7 @@ namespace QuaneniaSoftware.Windows.Controls {
 			remove { RemoveHandler(PopupOpeningEvent, value); }
 		}
 
+		/// <summary>Gets or sets whether the popup menu is dropped down.</summary>
 		public bool IsPopupOpen {
 			get { return (bool)GetValue(IsPopupOpenProperty); }
 			set { SetValue(IsPopupOpenProperty, value); }
@@ -113,27 +114,36 @@ namespace QuaneniaSoftware.Windows.Controls {
 
 		protected override void OnClick() {
 			base.OnClick();
-			OpenPopup();
-		}
-
-		/// <summary>Raises <see cref="PopupOpening"/>; unless it is cancelled, drops down the <see cref="PopupMenu"/>.</summary>
-		protected void OpenPopup() {
-			CancelRoutedEventArgs e = new CancelRoutedEventArgs(PopupOpeningEvent, this);
-			OnPopupOpening(e);
-			ContextMenu menu = PopupMenu;
-			if (e.Cancel || menu == null)
-				return;
-			menu.PlacementTarget = this;
-			menu.Placement = PlacementMode.Bottom;
-			menu.Closed -= OnPopupMenuClosed;
-			menu.Closed += OnPopupMenuClosed;
-			menu.IsOpen = true;
-			IsPopupOpen = true;
+			IsPopupOpen = !IsPopupOpen;
 		}
 
 		/// <summary>Raises the <see cref="PopupOpening"/> event.</summary>
 		protected virtual void OnPopupOpening(CancelRoutedEventArgs e) {
 			RaiseEvent(e);
+		}
+
+		private static void OnIsPopupOpenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
+			PopupButton button = (PopupButton)d;
+			if ((bool)e.NewValue)
+				button.OpenPopup();
+			else if (button.PopupMenu != null && button.PopupMenu.IsOpen)
+				button.PopupMenu.IsOpen = false;
+		}
+
+		/// <summary>Raises <see cref="PopupOpening"/>; unless it is cancelled or there is no menu, drops the menu down below the button.</summary>
+		private void OpenPopup() {
+			CancelRoutedEventArgs e = new CancelRoutedEventArgs(PopupOpeningEvent, this);
+			OnPopupOpening(e);
+			ContextMenu menu = PopupMenu;
+			if (e.Cancel || menu == null) {
+				IsPopupOpen = false;
+				return;
+			}
+			menu.PlacementTarget = this;
+			menu.Placement = PlacementMode.Bottom;
+			menu.Closed -= OnPopupMenuClosed;
+			menu.Closed += OnPopupMenuClosed;
+			menu.IsOpen = true;
 		}
 
 		private void OnPopupMenuClosed(object sender, RoutedEventArgs e) {

@@ -12,6 +12,16 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation {
 		/// <summary>
 		/// Targets a trail.
 		/// </summary>
-		Trail
+		Trail,
+
+		/// <summary>
+		/// Targets a path (the name the product's parts use).
+		/// </summary>
+		String = Path,
+
+		/// <summary>
+		/// Targets a trail (the name the product's parts use).
+		/// </summary>
+		TreeNode = Trail
 	}
 }
