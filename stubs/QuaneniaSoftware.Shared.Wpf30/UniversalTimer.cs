@@ -33,11 +33,6 @@ namespace QuaneniaSoftware.Windows {
 			timer.Change(dueTime > 0 ? dueTime : period, period);
 		}
 
-		/// <summary>Stops the timer.</summary>
-		public void Stop() {
-			timer.Change(Timeout.Infinite, Timeout.Infinite);
-		}
-
 		public void Dispose() {
 			timer.Dispose();
 		}
