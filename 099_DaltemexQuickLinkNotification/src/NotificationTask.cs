@@ -1,7 +1,7 @@
 using Daltemex.QuickLink.Notification.Interfaces;
 using Daltemex.QuickLink.DataObjects;
 using System;
-using Microsoft.Practices.Unity;
+using Unity;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -3,7 +3,6 @@ using Daltemex.QuickLink.DataObjects;
 using Daltemex.QuickLink.Logging.Interfaces;
 using Daltemex.QuickLink.Notification.Interfaces;
 using Daltemex.QuickLink.Notification.Service;
-using Daltemex.QuickLink.Notification.Service.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,0 +1,12 @@
+namespace Daltemex.QuickLink.AuditLog.Interfaces
+{
+    /// <summary>
+    /// What an audited user did.
+    /// </summary>
+    public enum AuditLogActionPerformed
+    {
+        Create = 1,
+        Update = 2,
+        Delete = 3
+    }
+}

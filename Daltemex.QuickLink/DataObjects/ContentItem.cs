@@ -1,0 +1,28 @@
+using System;
+
+namespace Daltemex.QuickLink.DataObjects
+{
+    /// <summary>
+    /// A file shown in a content zone; PendingApproval while its zone's approval is awaited.
+    /// </summary>
+    public class ContentItem
+    {
+        public long Id { get; set; }
+
+        public long ZoneId { get; set; }
+
+        public string FileName { get; set; }
+
+        public string Description { get; set; }
+
+        public string MetadataXml { get; set; }
+
+        public string MimeType { get; set; }
+
+        public bool PendingApproval { get; set; }
+
+        public string CreatedBy { get; set; }
+
+        public DateTime Created { get; set; }
+    }
+}
