@@ -61,6 +61,7 @@ namespace System.Data.SqlServerCe
             }
 
             string path = ResolvePath(DataSource);
+            SQLiteNativeLibrary.EnsurePlaced();
             if (!File.Exists(path))
             {
                 throw new SqlCeException("The database file cannot be found. Check the path to the database. [ Data Source = " + path + " ]");

@@ -26,6 +26,7 @@ namespace System.Data.SqlServerCe
                 throw new SqlCeException("File already exists. Try using a different database name. [ File name = " + path + " ]");
             }
 
+            SQLiteNativeLibrary.EnsurePlaced();
             SQLiteConnection.CreateFile(path);
         }
 
