@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Daltemex.QuickLink.DataObjects;
-using Daltemex.QuickLink.DataObjects.Interfaces;
 
 namespace Daltemex.QuickLink.Configuration.Models
 {

@@ -248,7 +248,7 @@ namespace Daltemex.QuickLink.Configuration.ViewModels
             {
                 return _selectedAdministrator;
             }
-            private set
+            set
             {
                 // IsAddToAdminListEnabled is derived from this value, so its change is raised here
                 // as well.
