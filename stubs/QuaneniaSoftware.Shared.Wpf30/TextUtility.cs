@@ -142,7 +142,7 @@ namespace QuaneniaSoftware.Text.Utility {
 	}
 
 	/// <summary>A bag of properties keyed by any object.</summary>
-	public class PropertyDictionary {
+	public partial class PropertyDictionary {
 
 		private readonly Dictionary<object, object> values = new Dictionary<object, object>();
 
@@ -184,7 +184,7 @@ namespace QuaneniaSoftware.Text.Utility {
 	}
 
 	/// <summary>An observable list with overridable hooks for each item added or removed.</summary>
-	public class SimpleObservableCollection<T> : Collection<T>, INotifyCollectionChanged, INotifyPropertyChanged {
+	public partial class SimpleObservableCollection<T> : Collection<T>, INotifyCollectionChanged, INotifyPropertyChanged {
 
 		public event NotifyCollectionChangedEventHandler CollectionChanged;
 
@@ -222,11 +222,13 @@ namespace QuaneniaSoftware.Text.Utility {
 
 		/// <summary>Called after <paramref name="value"/> was added at <paramref name="index"/>.</summary>
 		protected virtual void OnItemAdded(int index, T value) {
+			RaiseItemAdded(index, value);
 			OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, value, index));
 		}
 
 		/// <summary>Called after <paramref name="value"/> was removed from <paramref name="index"/>.</summary>
 		protected virtual void OnItemRemoved(int index, T value) {
+			RaiseItemRemoved(index, value);
 			OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, value, index));
 		}
 
