@@ -88,7 +88,7 @@ internal abstract class HtmlExporterBase : TextExporterBase, IHtmlTextExporter {
             highlightingStyle = null;
         }
         else {
-            highlightingStyle = AmbientHighlightingStyleRegistry.Resolve(classificationTag, classification);
+            highlightingStyle = AmbientHighlightingStyleRegistry.ResolveStyle(classificationTag, classification);
         }
 
         if (highlightingStyle != prevHighlightingStyle) {

@@ -59,8 +59,8 @@ internal class PlainTextExporter : HtmlExporterBase
 	/// <returns>
 	/// <c>true</c> if the exported content should be wrapped in a body; otherwise, <c>false</c>.
 	/// </returns>
-	protected override bool ShouldWrapBody() {
-		return false;
+	protected override bool ShouldWrapBody {
+		get { return false; }
 	}
 
 	/// <summary>
@@ -69,7 +69,7 @@ internal class PlainTextExporter : HtmlExporterBase
 	/// <returns>
 	/// <c>true</c> if a header should be emitted; otherwise, <c>false</c>.
 	/// </returns>
-	protected override bool ShouldEmitHeader() {
-		return true;
+	protected override bool ShouldEmitHeader {
+		get { return true; }
 	}
 }

@@ -13,6 +13,8 @@ internal interface ITextRangeHighlighting : QuaneniaSoftware.Text.ITextRangeProv
 	/// </summary>
 	/// <param name="range">The range to examine.</param>
 	/// <returns><c>true</c> if the ranges intersect; otherwise, <c>false</c>.</returns>
+	new QuaneniaSoftware.Text.TextRange TextRange { get; set; }
+
 	bool Intersects(ITextRangeHighlighting range);
 
 	/// <summary>

@@ -19,6 +19,11 @@ internal class IntraTextSpacer {
 		return Length - 1;
 	}
 
+	public int GetOffsetAdjustment() => GetEndIndex();
+	public int GetOffset() => Offset;
+	public int GetLength() => Length;
+	public TagSnapshotRange<IIntraTextSpacerTag> GetTagRange() => Spacers;
+
 	/// <summary>
 	/// Gets or sets the intra-text spacer tag range.
 	/// </summary>

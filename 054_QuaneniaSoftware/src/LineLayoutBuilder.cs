@@ -84,8 +84,8 @@ internal static class LineLayoutBuilder {
       double lineHeight = paragraphProperties.LineHeight;
 
       SnapshotTextSource textSource = new SnapshotTextSource(textView.CurrentSnapshot, range.StartOffset, range.Length, options, renderingCache);
-      IList<IntraTextSpacer> textRunSource = textSource.GetIntraTextSpacerAwareTextRuns();
-      int realLenFromTextRunSource = textSource.GetRealLength();
+      IList<IntraTextSpacer> textRunSource = textSource.IntraTextSpacers;
+      int realLenFromTextRunSource = textSource.GetSpacerLength();
 
       double maxWidth = Math.Max(1, textView.TransformToTextArea(textView.TextAreaViewportBounds).Width);
       bool wrapped = textView.ViewLineFormattingOptions.WordWrapMode == WordWrapMode.Word;

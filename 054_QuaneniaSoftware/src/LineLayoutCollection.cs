@@ -9,6 +9,7 @@ using System.Diagnostics.CodeAnalysis;
 /// </summary>
 internal class LineLayoutCollection : SimpleObservableCollection<TextViewLineLayout>, IIndexedTextRangeProviderCollection {
 	private int version;
+	private int fullyVisibleLineCount;
 
 	#region IIndexedTextRangeProviderCollection Implementation
 
@@ -39,6 +40,14 @@ internal class LineLayoutCollection : SimpleObservableCollection<TextViewLineLay
 	/// Gets or sets the version of the collection.
 	/// </summary>
 	/// <value>The version of the collection.</value>
+	internal int FullyVisibleLineCount() {
+		return fullyVisibleLineCount;
+	}
+
+	internal void SetFullyVisibleLineCount(int value) {
+		fullyVisibleLineCount = value;
+	}
+
 	internal int Version {
 		get { return version; }
 		set { version = value; }

@@ -8,7 +8,6 @@ using System.Globalization;
 using System.Text;
 using QuaneniaSoftware.Text.Tagging;
 using System.Windows.Media;
-using QuaneniaSoftware.Text.Implementation.Classification;
 
 internal class RtfExporter : TextExporterBase, IRtfTextExporter
 {
@@ -57,7 +56,7 @@ internal class RtfExporter : TextExporterBase, IRtfTextExporter
 
 	private static IHighlightingStyle GetCleanCascadingStyle(StringBuilder rtfBuilder, IHighlightingStyle prevCascadingStyle, IClassificationTag tag, List<Color> colors) {
 		IClassificationType classificationType = (tag != null ? tag.ClassificationType : null);
-		var cascadingStyle = (classificationType != null ? AmbientHighlightingStyleRegistry.GetForegroundHighlightingStyle(tag, classificationType) : null);
+		var cascadingStyle = (classificationType != null ? AmbientHighlightingStyleRegistry.ResolveStyle(tag, classificationType) : null);
 
 		if (prevCascadingStyle == cascadingStyle)
 			return cascadingStyle;

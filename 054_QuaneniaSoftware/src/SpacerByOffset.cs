@@ -19,21 +19,21 @@ internal class SpacerByOffset : ITextRangeHighlighting
 
     public bool Contains(ITextRangeHighlighting other) => false;
 
-    public bool IsHighlightingStyleSet() => false;
+    public bool IsHighlightingStyleSet => false;
 
-    public TagSnapshotRange<IIntraTextSpacerTag> IntraTextSpacers() => this.intraTextSpacers;
+    public TagSnapshotRange<IIntraTextSpacerTag> IntraTextSpacers => this.intraTextSpacers;
 
     private void SetIntraTextSpacers(TagSnapshotRange<IIntraTextSpacerTag> value) => this.intraTextSpacers = value;
 
-    public bool HasTextDecorations() => false;
+    public bool HasTextDecorations => false;
 
     public void SetHighlightingStyle(IHighlightingStyle style, bool overwrite) => throw new NotSupportedException();
 
     public ITextRangeHighlighting GetSubRange(int offset) => throw new NotSupportedException();
 
-    public IHighlightingStyle HighlightingStyle() => null;
+    public IHighlightingStyle HighlightingStyle => null;
 
-    public TextDecorationCollection TextDecorations() => null;
+    public TextDecorationCollection TextDecorations => null;
 
     public TextRange TextRange
     {

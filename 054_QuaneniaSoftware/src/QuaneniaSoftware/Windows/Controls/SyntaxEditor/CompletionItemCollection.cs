@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using QuaneniaSoftware.ComponentModel;
 using QuaneniaSoftware.Text.Utility;
 
 namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor

@@ -51,7 +51,13 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor {
 		/// <summary>
 		/// The upper left view.
 		/// </summary>
-		UpperLeft = 4
+		UpperLeft = 4,
+
+		// The names of the same views in another version (automation peer): 1 to 4.
+		TopLeft = 1,
+		TopRight = 2,
+		BottomLeft = 3,
+		BottomRight = 4
 
 	}
 

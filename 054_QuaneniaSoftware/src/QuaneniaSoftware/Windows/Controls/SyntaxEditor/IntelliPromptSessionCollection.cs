@@ -2,14 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using QuaneniaSoftware.ComponentModel;
 using QuaneniaSoftware.Text.Implementation;
-using QuaneniaSoftware.Text.Shared.Extensions;
 using QuaneniaSoftware.Text.Utility;
-using QuaneniaSoftware.UI;
 using QuaneniaSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt;
 using QuaneniaSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation;
-using QuaneniaSoftware.Windows.Shapes;
 
 namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor
 {

@@ -1,3 +1,4 @@
+using QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation;
 using System.Windows.Controls;
 
 namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions

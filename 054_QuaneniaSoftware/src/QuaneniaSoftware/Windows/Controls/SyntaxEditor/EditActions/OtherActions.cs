@@ -518,7 +518,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions
 					{
 						// Delete the text
 						ITextSnapshot snapshot = reader.Snapshot;
-						ITextChange textChange = snapshot.CreateTextChange(TextChangeTypes.Outdent, new EditorViewTextChangeOptions(this) { CheckReadOnly = true });
+						ITextChange textChange = snapshot.CreateTextChange(TextChangeTypes.Outdent, new EditorViewTextChangeOptions(view) { CheckReadOnly = true });
 						textChange.DeleteText(new TextRange(startOffset, endOffset));
 						textChange.Apply();
 					}

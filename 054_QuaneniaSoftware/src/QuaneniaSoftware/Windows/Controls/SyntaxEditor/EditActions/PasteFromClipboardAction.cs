@@ -68,7 +68,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions
             {
                 blockSelectionData = dataStore.GetData(typeof(global::BlockSelectionData).FullName) as global::BlockSelectionData;
             }
-            if (blockSelectionData != null && blockSelectionData.b())
+            if (blockSelectionData != null && blockSelectionData.LeadingFlag)
             {
                 if (!view.Selection.IsReadOnly)
                 {
@@ -100,7 +100,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions
                     }
                 }
             }
-            else if (blockSelectionData != null && blockSelectionData.a())
+            else if (blockSelectionData != null && blockSelectionData.TrailingFlag)
             {
                 view.ReplaceSelectedText(TextChangeTypes.Paste, pasteDragDropEventArgs.Text, new EditorViewTextChangeOptions(view)
                 {

@@ -1,3 +1,4 @@
+using QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation;
 using QuaneniaSoftware.Text;
 using System;
 namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions {

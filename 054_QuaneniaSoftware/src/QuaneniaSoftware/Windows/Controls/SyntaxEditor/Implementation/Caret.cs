@@ -1,7 +1,6 @@
 using System;
 using QuaneniaSoftware.Text;
 using QuaneniaSoftware.Windows.Controls.SyntaxEditor.Highlighting;
-using QuaneniaSoftware.Windows.Controls.SyntaxEditor.ObjectModel;
 using QuaneniaSoftware.Products.SyntaxEditor;
 
 namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation {

@@ -163,7 +163,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation {
 
 				// Replace indentation
 				ITextChange textChange = this.View.CurrentSnapshot.CreateTextChange(TextChangeTypes.AutoIndent, new EditorViewTextChangeOptions(this.View) { RetainSelection = true });
-				textChange.ReplaceText(new TextRange(this.StartOffset, this.FirstNonWhitespaceOffset), indentText);
+				textChange.ReplaceText(new QuaneniaSoftware.Text.TextRange(this.StartOffset, this.FirstNonWhitespaceOffset), indentText);
 				textChange.Apply();
 			}
 		}

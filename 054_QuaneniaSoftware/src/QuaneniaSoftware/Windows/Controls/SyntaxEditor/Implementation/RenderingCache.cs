@@ -58,7 +58,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation {
 			// A styled range that intersects an unstyled predecessor therefore extends the last
 			// recorded result.
 			foreach (ITextRangeHighlighting range in ranges) {
-				if (range.IsHighlightingStyleSet()) {
+				if (range.IsHighlightingStyleSet) {
 					// If there is a previous range, see if these two can be consolidated
 					if ((previousRange != null) && (previousRange.Intersects(range))) {
 						ITextRangeHighlighting lastRange = results[results.Count - 1];
@@ -159,7 +159,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation {
 						if (classificationTagRange.SnapshotRange.StartOffset < previousEndOffset)
 							lineTransitionIndex = -1;
 
-						IHighlightingStyle style = AmbientHighlightingStyleRegistry.TryGetCachedStyle(tag, classificationType);
+						IHighlightingStyle style = AmbientHighlightingStyleRegistry.ResolveStyle(tag, classificationType);
 						if ((style == null) || (style.HasDefaultFormatting))
 							continue;
 
@@ -388,7 +388,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation {
 		/// <returns>A <see cref="TextFormattingRunProperties"/> instance.</returns>
 		internal TextFormattingRunProperties GetRunProperties(ITextRangeHighlighting range) {
 			// Ranges without a style share the single default properties instance.
-			IHighlightingStyle style = range.HighlightingStyle();
+			IHighlightingStyle style = range.HighlightingStyle;
 			if (style == null)
 				return defaultTextRunProperties;
 
@@ -409,7 +409,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation {
 				style.FontSize > 0d ? style.FontSize : this.DefaultTextRunProperties.FontRenderingEmSize,
 				style.Foreground ?? this.DefaultTextRunProperties.ForegroundBrush,
 				null,
-				range.TextDecorations()
+				range.TextDecorations
 			);
 
 			// Cache the text property wrapper

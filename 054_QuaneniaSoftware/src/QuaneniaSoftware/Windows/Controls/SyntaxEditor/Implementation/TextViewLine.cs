@@ -281,7 +281,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation {
 		/// <typeparam name="TTag">The type of tags to iterate.</typeparam>
 		/// <returns>An <see cref="IEnumerable"/> that is used to iterate the collection of <see cref="IIntraTextSpacerTag"/> instances from the line.</returns>
 		public IEnumerable<TagSnapshotRange<TTag>> GetIntraTextSpacerTags<TTag>() where TTag: IIntraTextSpacerTag {
-			foreach (TagSnapshotRange<TTag> tagRange in this.Layout.GetIntraTextSpacerTags<TTag>())
+			foreach (TagSnapshotRange<TTag> tagRange in this.Layout.GetIntraTextSpacerTagSnapshotRanges<TTag>())
 				yield return tagRange;
 		}
 

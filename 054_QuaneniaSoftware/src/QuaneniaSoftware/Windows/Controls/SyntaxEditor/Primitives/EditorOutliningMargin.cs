@@ -307,7 +307,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Primitives {
 			if (e.Handled) return;
 			
 			TimeSpan diff = DateTime.Now.Subtract(this.lastMouseLeftButtonDown);
-			bool isDblClick = diff.TotalMilliseconds < DispatcherHelper.LongTimeoutMs(); 
+			bool isDblClick = diff.TotalMilliseconds < DispatcherHelper.LongTimeoutMs; 
 			
 			IOutliningManager outliningManager = this.view.SyntaxEditor.Document.OutliningManager;
 			if (outliningManager == null) return;

@@ -53,7 +53,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Primitives
 		{
 			if (!e.Handled)
 			{
-				bool fireDoubleClick = ((DateTime.Now.Subtract(this.lastDoubleClickTime).TotalMilliseconds < DispatcherHelper.LongTimeoutMs()));
+				bool fireDoubleClick = ((DateTime.Now.Subtract(this.lastDoubleClickTime).TotalMilliseconds < DispatcherHelper.LongTimeoutMs));
 				this.lastDoubleClickTime = DateTime.Now;
 				
 				if (fireDoubleClick)

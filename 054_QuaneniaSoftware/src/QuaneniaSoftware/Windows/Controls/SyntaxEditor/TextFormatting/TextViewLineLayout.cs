@@ -657,7 +657,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.TextFormatting {
 							IList<TextBounds> boundsList = this.owner.GetBounds(lineRenderBounds, new Range(this.owner.ToLocalOffset(Math.Max(this.owner.StartOffset, runRange.StartOffset)), this.owner.ToLocalOffset(Math.Min(this.owner.EndOffset, runRange.EndOffset))), true);
 							if (boundsList != null) {
 								foreach (TextBounds bounds in boundsList)
-									context.DrawRectangle(this.owner.runs[index].GetStyle().Background, null, bounds.Rect);
+									context.DrawRectangle(this.owner.runs[index].HighlightingStyle.Background, null, bounds.Rect);
 							}
 						}
 						context.Close();
@@ -705,17 +705,17 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.TextFormatting {
 				Brush visibleWhitespaceForeground = view.SyntaxEditor.VisibleWhitespaceForeground;
 				if (visibleWhitespaceForeground == null) return;
 
-				TaggedTextRun lastRun = null;
+				StyledText lastRun = null;
 				int runTextIndex = 0;
 				foreach (TextSpan<TextRun> span in spanList) {
-					TaggedTextRun run = span.Value as TaggedTextRun;
+					StyledText run = span.Value as StyledText;
 					if (run != null) {
 						if (run != lastRun) {
 							lastRun = run;
 							runTextIndex = 0;
 						}
 
-						string runLayoutText = run.GetText();
+						string runLayoutText = run.Source;
 						int runLayoutLength = runLayoutText.Length;
 						for (int k = runTextIndex; k < runLayoutLength; k++) {
 							if (lineOffset + k >= runLayout.Length)

@@ -60,7 +60,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.TextFormatting
 
 		private void EnsureBatchedInvalidationsAreProcessed()
 		{
-			if (this.layoutCache.LayoutCount() > 0)
+			if (this.layoutCache.LayoutCount > 0)
 			{
 				if (this.HasPendingInvalidateAll)
 				{
@@ -203,7 +203,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.TextFormatting
 
 				foreach (LineLayout lineLayout in lineLayouts)
 				{
-					foreach (TextViewLineLayout existingVisualLine in lineLayout.LineLayouts())
+					foreach (TextViewLineLayout existingVisualLine in lineLayout.LineLayouts)
 					{
 						if (existingVisualLine.EndOffset <= scrollOffset)
 							continue;
