@@ -20,7 +20,7 @@ internal class HtmlExporter : FullHtmlExporter
 	/// <param name="textRanges">An <see cref="ICollection{TextRange}"/> containing the ranges of text to export; specify null to export the entire snapshot.</param>
 	/// <returns>A string representation of the <i>snapshot</i>.</returns>
 	public override string Export(QuaneniaSoftware.Text.ITextSnapshot snapshot, ICollection<QuaneniaSoftware.Text.TextRange> textRanges) {
-		string headerTemplate = "Version:0.9\r\nStartHTML:<{0}>\r\nEndHTML:<{1}>\r\nStartFragment:<{2}>\r\nEndFragment:<{3}>\r\n";
+		string headerTemplate = "Version:0.9\r\nStartHTML:<{0}>-----\r\nEndHTML:<{1}>-----\r\nStartFragment:<{2}>-----\r\nEndFragment:<{3}>-----\r\n";
 		string startFragment = "\r\n<!--StartFragment-->";
 		string bodyStart = "<html>\r\n<body>" + startFragment + "\r\n";
 		string endFragment = "\r\n<!--EndFragment-->\r\n</body>\r\n</html>";
@@ -35,10 +35,10 @@ internal class HtmlExporter : FullHtmlExporter
 		int fragmentEndOffset = str.Length;
 		str.Append(endFragment);
 		int htmlContentEndOffset = str.Length;
-		str.Replace("<{0}>", String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0000000000}", htmlContentStartOffset));
-		str.Replace("<{1}>", String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0000000000}", htmlContentEndOffset));
-		str.Replace("<{2}>", String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0000000000}", fragmentStartOffset));
-		str.Replace("<{3}>", String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0000000000}", fragmentEndOffset));
+		str.Replace("<{0}>-----", String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0000000000}", htmlContentStartOffset));
+		str.Replace("<{1}>-----", String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0000000000}", htmlContentEndOffset));
+		str.Replace("<{2}>-----", String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0000000000}", fragmentStartOffset));
+		str.Replace("<{3}>-----", String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0000000000}", fragmentEndOffset));
 		return str.ToString();
 	}
 }
