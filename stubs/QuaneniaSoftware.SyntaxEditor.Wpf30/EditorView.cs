@@ -257,13 +257,27 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Primitives {
 		}
 
 		protected override int VisualChildrenCount {
-			get { return 1 + MarginCount; }
+			get { return 1 + MarginCount + (VerticalScrollBarElement != null ? 1 : 0) + (HorizontalScrollBarElement != null ? 1 : 0); }
 		}
 
 		protected override Visual GetVisualChild(int index) {
 			if (index == 0)
 				return layers;
-			return GetMargin(index - 1);
+			if (index <= MarginCount)
+				return GetMargin(index - 1);
+			if (index == MarginCount + 1 && VerticalScrollBarElement != null)
+				return VerticalScrollBarElement;
+			return HorizontalScrollBarElement;
+		}
+
+		/// <summary>Gets the scroll bar shown right of the text area, or null.</summary>
+		protected virtual FrameworkElement VerticalScrollBarElement {
+			get { return null; }
+		}
+
+		/// <summary>Gets the scroll bar shown below the text area, or null.</summary>
+		protected virtual FrameworkElement HorizontalScrollBarElement {
+			get { return null; }
 		}
 
 		/// <summary>Gets the number of margins shown left of the text area.</summary>
@@ -283,19 +297,33 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Primitives {
 				marginsWidth += margin.DesiredSize.Width;
 			}
 			layers.Measure(availableSize);
+			if (VerticalScrollBarElement != null)
+				VerticalScrollBarElement.Measure(availableSize);
+			if (HorizontalScrollBarElement != null)
+				HorizontalScrollBarElement.Measure(availableSize);
 			double width = double.IsInfinity(availableSize.Width) ? marginsWidth + 200 : availableSize.Width;
 			double height = double.IsInfinity(availableSize.Height) ? 200 : availableSize.Height;
 			return new Size(width, height);
 		}
 
 		protected override Size ArrangeOverride(Size finalSize) {
+			FrameworkElement verticalScrollBar = VerticalScrollBarElement;
+			FrameworkElement horizontalScrollBar = HorizontalScrollBarElement;
+			double right = finalSize.Width - (verticalScrollBar != null && verticalScrollBar.Visibility == Visibility.Visible ? verticalScrollBar.DesiredSize.Width : 0);
+			double bottom = finalSize.Height - (horizontalScrollBar != null && horizontalScrollBar.Visibility == Visibility.Visible ? horizontalScrollBar.DesiredSize.Height : 0);
+			right = Math.Max(0, right);
+			bottom = Math.Max(0, bottom);
+			if (verticalScrollBar != null)
+				verticalScrollBar.Arrange(new Rect(right, 0, finalSize.Width - right, bottom));
+			if (horizontalScrollBar != null)
+				horizontalScrollBar.Arrange(new Rect(0, bottom, right, finalSize.Height - bottom));
 			double x = 0;
 			for (int index = 0; index < MarginCount; index++) {
 				FrameworkElement margin = GetMargin(index);
-				margin.Arrange(new Rect(x, 0, margin.DesiredSize.Width, finalSize.Height));
+				margin.Arrange(new Rect(x, 0, margin.DesiredSize.Width, bottom));
 				x += margin.DesiredSize.Width;
 			}
-			textAreaBounds = new Rect(x, 0, Math.Max(0, finalSize.Width - x), finalSize.Height);
+			textAreaBounds = new Rect(x, 0, Math.Max(0, right - x), bottom);
 			layers.Arrange(textAreaBounds);
 			layers.RenderTransform = new TranslateTransform(-HorizontalScrollOffset, 0);
 			LayOutText(textAreaBounds.Size);
@@ -343,6 +371,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Primitives {
 		private EditorViewSelectionEventArgs pendingSelectionEvent;
 		private bool isMouseSelecting;
 		private System.Windows.Shapes.Rectangle caretElement;
+		private readonly EditorViewScrollBarManager scrollBarManager;
 
 		private static readonly AdornmentLayerDefinition CaretLayerDefinition = new AdornmentLayerDefinition("Caret", new Ordering("Selection", OrderPlacement.After));
 
@@ -361,6 +390,9 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Primitives {
 			selection = new EditorViewSelection(this);
 			ScrollToCaretOnSelectionChange = true;
 			CreateMargins();
+			scrollBarManager = new EditorViewScrollBarManager(this);
+			AddVisualChild(scrollBarManager.GetVerticalScrollBar());
+			AddVisualChild(scrollBarManager.GetHorizontalScrollBar());
 			caretElement = new System.Windows.Shapes.Rectangle { Fill = SystemColors.WindowTextBrush, IsHitTestVisible = false, Visibility = Visibility.Collapsed };
 			GetAdornmentLayer(CaretLayerDefinition).AddAdornment(caretElement, new Point(), this, null);
 			TextAreaLayout += delegate { UpdateCaret(); };
@@ -843,6 +875,24 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Primitives {
 			LineLayoutCollection layouts = GetVisibleLayouts(textAreaSize, firstVisiblePosition);
 			visibleViewLines.SetLayouts(layouts, layouts != null ? layouts.FullyVisibleLineCount() : 0);
 			ShowLayouts(layouts != null ? (IList<TextViewLineLayout>)layouts : new TextViewLineLayout[0]);
+			UpdateScrollBars();
+		}
+
+		/// <summary>Sets the ranges and values of the scroll bars from the last layout (054's scroll bar manager).</summary>
+		private void UpdateScrollBars() {
+			scrollBarManager.UpdateScrollBarLayout();
+			scrollBarManager.GetHorizontalScrollBar().Visibility = SyntaxEditor.IsWordWrapEnabled ? Visibility.Collapsed : Visibility.Visible;
+			scrollBarManager.UpdateScrollRanges(true, true);
+			scrollBarManager.SetHorizontalScrollValue(firstVisibleX);
+			scrollBarManager.SyncVerticalScrollToPosition(firstVisiblePosition);
+		}
+
+		protected override FrameworkElement VerticalScrollBarElement {
+			get { return scrollBarManager != null ? scrollBarManager.GetVerticalScrollBar() : null; }
+		}
+
+		protected override FrameworkElement HorizontalScrollBarElement {
+			get { return scrollBarManager != null ? scrollBarManager.GetHorizontalScrollBar() : null; }
 		}
 
 		protected override void OnSnapshotChanged(ITextSnapshot snapshot, ITextChange change) {
