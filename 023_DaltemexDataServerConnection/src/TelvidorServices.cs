@@ -178,7 +178,16 @@ namespace Daltemex.DataServer.Connection
         {
             // Matching is done on ServiceName and ignores case. Results are appended without
             // clearing, and omniServices[i] and statuses[i] describe the same service.
-            var allServices = System.ServiceProcess.ServiceController.GetServices();
+            ServiceController[] allServices;
+            try
+            {
+                allServices = System.ServiceProcess.ServiceController.GetServices();
+            }
+            catch (NotImplementedException)
+            {
+                // No service control manager (Mono on Linux): no product service is installed.
+                allServices = new ServiceController[0];
+            }
 
             for (int i = 0; i < allServices.Length; i++)
             {

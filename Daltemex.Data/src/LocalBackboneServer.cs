@@ -158,7 +158,7 @@ namespace Daltemex.Data
 
         internal static string ConfiguredDataServerName
         {
-            get { return Setting("DataServerName", "DALTEMEX_DATASERVER_NAME") ?? "127.0.0.1"; }
+            get { return Setting("DataServerName", "DALTEMEX_DATASERVER_NAME") ?? DataServerConnectionSettings.SavedMachine ?? "127.0.0.1"; }
         }
 
         internal static int ConfiguredDataServerPort
@@ -167,7 +167,7 @@ namespace Daltemex.Data
             {
                 int port;
                 var text = Setting("DataServerPort", "DALTEMEX_DATASERVER_PORT");
-                return text != null && int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out port) ? port : DefaultDataServerPort;
+                return text != null && int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out port) ? port : DataServerConnectionSettings.SavedPort ?? DefaultDataServerPort;
             }
         }
 
