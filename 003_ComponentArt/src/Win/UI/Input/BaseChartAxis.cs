@@ -181,6 +181,8 @@ namespace ComponentArt.Win.UI.Input
 
         public virtual event EventHandler AxisChanged;
 
+        public virtual event EventHandler<SliderAxisBeforeTickMarkShown> BeforeTickMarkShown;
+
         internal virtual void fireAxisChanged(EventArgs e)
         {
             if (this.AxisChanged != null)

@@ -319,10 +319,10 @@ namespace ComponentArt.Win.UI.Input
             base.drawTickMarks();
 
             //if not displayed, exit
-            if (this.TickMarkPosition == TickMarkPosition.Nowhere)
+            if (this.TickMarkPosition == SliderAxisTickMarkPositions.None)
                 return;
 
-            DateTime initDateTime = this.ShowEndTickMarks ? this.Minimum : this.addInterval(this.Minimum, this.TickMarkInterval, this.TickMarkIntervalMultiplier);
+            DateTime initDateTime = this.ShowEndTickMarks ? this.Minimum : addInterval(this.Minimum, this.TickMarkInterval, this.TickMarkIntervalMultiplier);
             // With end marks on, the end limit is pushed a year past Maximum, so the Maximum check
             // in the loop is what stops drawing. This lets a tick land exactly on Maximum.
             DateTime endDateTime = this.ShowEndTickMarks ? this.Maximum.AddYears(1) : this.Maximum;
@@ -350,7 +350,7 @@ namespace ComponentArt.Win.UI.Input
 
                 this.drawSingleTickMark(initDateTime, this.GetPositionForAxisValue(initDateTime, SliderAxisValueRangeEdges.Center), tickMarkLabel);
 
-                dateTime = this.addInterval(initDateTime, this.TickMarkInterval, this.TickMarkIntervalMultiplier);
+                dateTime = addInterval(initDateTime, this.TickMarkInterval, this.TickMarkIntervalMultiplier);
             }
         }
 
@@ -458,7 +458,7 @@ namespace ComponentArt.Win.UI.Input
             if (direction == SliderTickMarkTraversalDirection.Previous)
                 multiplier = -multiplier;
 
-            DateTime returnDate = this.addInterval(fromDate, interval, multiplier);
+            DateTime returnDate = addInterval(fromDate, interval, multiplier);
 
             returnDate = roundDateTime(returnDate, interval);
 

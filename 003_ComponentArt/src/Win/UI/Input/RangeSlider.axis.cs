@@ -22,7 +22,12 @@ namespace ComponentArt.Win.UI.Input
     {
         Start,
         End,
-        Both
+        Both,
+        StartEdge = Start,
+        EndEdge = End,
+        AllEdges = Both,
+        Center,
+        Equal
     }
 
     /// <summary>
