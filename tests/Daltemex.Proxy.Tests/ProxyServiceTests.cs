@@ -53,7 +53,7 @@ namespace Daltemex.Proxy.Tests
             DataServerPortSettings.Edit("Port", port.ToString(CultureInfo.InvariantCulture));
             DataServerPortSettings.Save();
             // Mono writes a key's values to its files when the key is closed (else 3 seconds later); the settings keep theirs open.
-            foreach (var key in new[] { @"Proxy\ProxyDataServer", @"Proxy\ProxyDataServerPort", @"DataServerCommunication\Port" })
+            foreach (var key in new[] { @"Proxy\UseProxy", @"Proxy\ProxyDataServer", @"Proxy\ProxyDataServerPort", @"DataServerCommunication\Port" })
             {
                 Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Daltemex\Moxie\" + key).Close();
             }
