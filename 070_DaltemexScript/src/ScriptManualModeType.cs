@@ -25,5 +25,15 @@ public enum ScriptManualModeType
     /// <summary>
     /// Represents a script action item type.
     /// </summary>
-    ScriptAction = 3
+    ScriptAction = 3,
+
+    /// <summary>
+    /// The names the client task engine (031) uses for the same modes: a script action run is
+    /// Hard, a manual run Soft, a player manager run Player; Undefined is a run whose mode the
+    /// request did not say.
+    /// </summary>
+    Hard = ScriptAction,
+    Soft = Manual,
+    Player = PlayerManager,
+    Undefined = 4
 }

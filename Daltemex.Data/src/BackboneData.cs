@@ -8,7 +8,7 @@ namespace Daltemex.Data
     /// A folder, item or cell of the data server's tree: its name, place in the tree, metadata and
     /// access attributes.
     /// </summary>
-    public abstract class BackboneData : INotifyPropertyChanged, ISupportsMetadata
+    public abstract partial class BackboneData : INotifyPropertyChanged, ISupportsMetadata
     {
         internal const string AccessAttributesMetadataName = "AccessAttributes";
 

@@ -10,7 +10,7 @@ namespace Daltemex.Data
     /// The value of a data-sheet item: cells by location. Changing a cell writes the sheet to the
     /// data server through the item holding it.
     /// </summary>
-    public class BackboneDataSheet
+    public partial class BackboneDataSheet
     {
         private readonly Dictionary<CellLocation, BackboneDataCell> _Cells = new Dictionary<CellLocation, BackboneDataCell>();
 

@@ -12,7 +12,7 @@ namespace Daltemex.Data
     /// the set of fields or to a field's value, raises Changed; the owning data object writes the
     /// metadata to the data server then.
     /// </summary>
-    public class MetaDataDictionary : IDictionary<string, MetaDataField>
+    public partial class MetaDataDictionary : IDictionary<string, MetaDataField>
     {
         private readonly Dictionary<string, MetaDataField> _Fields = new Dictionary<string, MetaDataField>(StringComparer.OrdinalIgnoreCase);
 

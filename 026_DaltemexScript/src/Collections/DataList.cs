@@ -34,7 +34,7 @@ namespace Daltemex.Script.Collections
             }
         }
 
-        public DataList(string[] columnNames)
+        public DataList(params string[] columnNames)
         {
             ColumnNames = columnNames;
         }

@@ -22,7 +22,7 @@ namespace Daltemex.Script.Extensions
             }
         }
 
-        public static object ValueOrDefault(this MetaDataDictionary dict, string key, object defaultValue)
+        public static object ValueOrDefault(this MetaDataDictionary dict, string key, object defaultValue = null)
         {
             if (dict.ContainsKey(key))
             {

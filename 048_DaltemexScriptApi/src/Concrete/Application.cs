@@ -6,10 +6,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 
-using Daltemex.Common.KnownMoxieFullTrustApps;
+using static Daltemex.Common.KnownMoxieFullTrustApps;
 
 using Daltemex.Data;
-using Daltemex.IdTypeConstants;
+using Daltemex.IdType.IdTypeConstants;
 using Daltemex.Script.Api.Concrete.V3;
 using Daltemex.Script.Api.Properties;
 using Daltemex.Script.Common;

@@ -278,7 +278,7 @@ namespace Daltemex.Script.Api.Concrete
         /// </summary>
         public void WriteException(Exception ex, string additionalInfo)
         {
-            string fullException = ex.GetFullDetails() + Environment.NewLine + "Additional Info: " + additionalInfo;
+            string fullException = ex.GetFullDetails() + System.Environment.NewLine + "Additional Info: " + additionalInfo;
             this.Append(fullException);
         }
 
@@ -314,7 +314,7 @@ namespace Daltemex.Script.Api.Concrete
 
         private string GetPersonalFolder(Assembly assembly)
         {
-            string rootFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            string rootFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
             string driveDesignator = "Drive ";
 
             if (rootFolder.Length > 0)

@@ -113,11 +113,11 @@ namespace Daltemex.Script.Api.Concrete
         {
             get
             {
-                CellLocation cell = default;
+                Daltemex.BackboneShared.CellLocation cell = default;
 
                 // An address that does not parse, or that parses but is not valid, throws an
                 // ArgumentException that carries no message.
-                if (!CellLocation.TryParse(name, out cell))
+                if (!Daltemex.BackboneShared.CellLocation.TryParse(name, out cell))
                     throw new ArgumentException();
 
                 if (!cell.IsValid)

@@ -23,7 +23,9 @@ namespace Daltemex.Common
         /// </summary>
         ViewPermission = 0x40,        // Access the permissions
         ChangePermission = ViewPermission | 0x80,	    // Access to change Permissions
-        All = Write | Cut | ViewPermission | ChangePermission | ChangeMetadata
+        All = Write | Cut | ViewPermission | ChangePermission | ChangeMetadata,
+        /// <summary>The rights of an administrator: all of them.</summary>
+        Administrator = All
     };
 
     public static class AccessPermissionsCommon

@@ -59,7 +59,14 @@ namespace Daltemex.Common
 			SystemManagerModule,
 			LogServerService,
             DataConverter,
-            Unknown
+            Unknown,
+            // The names the script API (048) gives the same applications.
+            Uknown = Unknown,
+            DataServer = DataServerService,
+            ScriptEngine = ScriptEngineService,
+            LogServer = LogServerService,
+            Studio = StudioApplication,
+            Player = PlayerApplication
 		}
 
 		#region move KnownMoxieApp

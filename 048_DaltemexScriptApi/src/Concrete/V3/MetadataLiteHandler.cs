@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Daltemex.Backbone.Utilities;
+
 using Daltemex.Data;
 using Daltemex.Script.Api.Properties;
 

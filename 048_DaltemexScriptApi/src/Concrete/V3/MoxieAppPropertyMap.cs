@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Daltemex.Backbone.Utilities;
-using Daltemex.IdTypeConstants;
+
+using Daltemex.IdType.IdTypeConstants;
 using System.Linq;
 
 namespace Daltemex.Script.Api.Concrete.V3

@@ -1,0 +1,335 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Diagnostics;
+using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+using Daltemex.BackboneShared;
+
+namespace Daltemex.Data
+{
+    /// <summary>How the value of a data type is kept: as text, as an XML object, or as a list sheet of cells.</summary>
+    public enum StorageType
+    {
+        XmlString = 0,
+        XObject,
+        ListSheet
+    }
+
+    public sealed partial class BackboneDataType
+    {
+        /// <summary>Data sheets are list sheets (their cells change one by one); every other type is kept as text.</summary>
+        public StorageType StorageType
+        {
+            get { return ValueType == typeof(BackboneDataSheet) ? StorageType.ListSheet : StorageType.XmlString; }
+        }
+
+        /// <summary>The type of the given name (case ignored) kept in the given way; null when there is none.</summary>
+        public static BackboneDataType GetDataType(string name, StorageType storageType)
+        {
+            BackboneDataType type;
+            return name != null && _ByName.TryGetValue(name, out type) && type.StorageType == storageType ? type : null;
+        }
+
+        /// <summary>The value of the stored text; false when the text is not a value of this type.</summary>
+        public bool TryDeserializeFromString(string text, out object value)
+        {
+            try
+            {
+                value = ConvertFromString(text);
+                return true;
+            }
+            catch (FormatException)
+            {
+                value = null;
+                return false;
+            }
+            catch (OverflowException)
+            {
+                value = null;
+                return false;
+            }
+        }
+    }
+
+    public abstract partial class BackboneData
+    {
+        /// <summary>True once the folder or item was taken out of the tree (itself or a folder above it).</summary>
+        public bool IsDeleted
+        {
+            get
+            {
+                if (Parent == null)
+                {
+                    return false;
+                }
+                var folder = this as BackboneDataFolder;
+                var inParent = folder != null ? Parent.Children.Contains(folder) : Parent.Items.Contains(this as BackboneDataItem);
+                return !inParent || Parent.IsDeleted;
+            }
+        }
+    }
+
+    public partial class BackboneDataItem
+    {
+        /// <summary>An item whose type follows its value (text, number, flag, date or time span).</summary>
+        public BackboneDataItem(string name, object value)
+            : this(name, value, value == null ? BackboneDataType.StringDataType : MetaDataField.TypeOf(value))
+        {
+        }
+    }
+
+    public partial class MetaDataDictionary
+    {
+        public MetaDataDictionary()
+        {
+        }
+
+        public MetaDataDictionary(int capacity)
+            : this()
+        {
+        }
+    }
+
+    public partial class BackboneDataSheet
+    {
+        private readonly HashSet<CellLocation> _KnownCells = new HashSet<CellLocation>();
+        private NotifyCollectionChangedEventHandler _CollectionChanged;
+
+        /// <summary>Raised after a cell's value changed (or the cell was created with a value).</summary>
+        public event EventHandler<CellChangedEventArgs> CellValueChanged
+        {
+            add { CellChanged += value; }
+            remove { CellChanged -= value; }
+        }
+
+        /// <summary>Raised (Add) when a cell the listeners had not seen joins the sheet.</summary>
+        public event NotifyCollectionChangedEventHandler CollectionChanged
+        {
+            add
+            {
+                if (_CollectionChanged == null)
+                {
+                    lock (_KnownCells)
+                    {
+                        _KnownCells.Clear();
+                        _KnownCells.UnionWith(Cells.Select(c => c.Location));
+                    }
+                    CellChanged += Sheet_CellChanged;
+                }
+                _CollectionChanged += value;
+            }
+            remove
+            {
+                _CollectionChanged -= value;
+                if (_CollectionChanged == null)
+                {
+                    CellChanged -= Sheet_CellChanged;
+                }
+            }
+        }
+
+        private void Sheet_CellChanged(object sender, CellChangedEventArgs e)
+        {
+            bool added;
+            lock (_KnownCells)
+            {
+                added = _KnownCells.Add(e.Cell.Location);
+            }
+            var handler = _CollectionChanged;
+            if (added && handler != null)
+            {
+                handler(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, e.Cell));
+            }
+        }
+    }
+
+    /// <summary>Subscriptions to many pointers sent to the data server in batches (Begin starts a batch).</summary>
+    public interface IDeferredConnection : IDisposable
+    {
+        void Begin();
+
+        void Subscribe(BackboneDataPointer pointer);
+    }
+
+    public partial class BackboneConnection
+    {
+        /// <summary>The user metadata of the folder or item, as the XML the server keeps.</summary>
+        public string GetRawMetadata(BackboneData data)
+        {
+            return data == null ? null : data.UserMetadata.ToXml();
+        }
+
+        /// <summary>The system metadata of the folder or item, as the XML the server keeps.</summary>
+        public string GetRawSystemMetadata(BackboneData data)
+        {
+            return data == null ? null : data.SystemMetadata.ToXml();
+        }
+
+        /// <summary>A pointer for each locator, in order (see ResolvePointer).</summary>
+        public List<BackboneDataPointer> ResolvePointersViaBatchV2(List<string> locators)
+        {
+            return locators.Select(ResolvePointer).ToList();
+        }
+
+        public IDeferredConnection CreateDeferredConnection()
+        {
+            return new DeferredConnection(this);
+        }
+
+        /// <summary>The number of sub-folders and items the folder holds on the server, once, then completed.</summary>
+        public IObservable<int> GetServerFolderItemCount(BackboneDataFolder folder)
+        {
+            if (folder == null)
+            {
+                throw new ArgumentNullException("folder");
+            }
+            return new SingleValueObservable<int>(() => folder.Children.Count + folder.Items.Count);
+        }
+
+        /// <summary>Deletes the folder or item the pointer points at.</summary>
+        /// <exception cref="ArgumentException">The pointer points at nothing of this server.</exception>
+        public void Delete(BackboneDataPointer pointer)
+        {
+            Delete(this[pointer]);
+        }
+
+        private sealed class DeferredConnection : IDeferredConnection
+        {
+            private readonly BackboneConnection _Connection;
+
+            public DeferredConnection(BackboneConnection connection)
+            {
+                _Connection = connection;
+            }
+
+            public void Begin()
+            {
+            }
+
+            /// <summary>Items are kept up to date with the server (their changes come as events).</summary>
+            public void Subscribe(BackboneDataPointer pointer)
+            {
+                var item = DataTree.Find(_Connection.Root, pointer) as BackboneDataItem;
+                if (item != null)
+                {
+                    item.SubscribeToFile();
+                }
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+    }
+
+    /// <summary>A metadata field read from the stored XML: its name, type name and value text.</summary>
+    public class TelvidorMetaDataField
+    {
+        public string Name { get; set; }
+
+        public string DataType { get; set; }
+
+        public string Value { get; set; }
+    }
+
+    /// <summary>The metadata fields of stored metadata XML (MetaDataDictionary's form).</summary>
+    public class TelvidorMetaDataCollection
+    {
+        private readonly List<TelvidorMetaDataField> _Fields = new List<TelvidorMetaDataField>();
+
+        public IList<TelvidorMetaDataField> MetaDataFields
+        {
+            get { return _Fields; }
+        }
+
+        /// <summary>False when the text is not metadata XML.</summary>
+        public static bool TryParse(string text, out TelvidorMetaDataCollection collection)
+        {
+            collection = null;
+            if (string.IsNullOrWhiteSpace(text))
+            {
+                return false;
+            }
+            try
+            {
+                var result = new TelvidorMetaDataCollection();
+                foreach (var element in XElement.Parse(text).Elements("field"))
+                {
+                    int id;
+                    var type = (string)element.Attribute("type");
+                    result._Fields.Add(new TelvidorMetaDataField
+                    {
+                        Name = (string)element.Attribute("name"),
+                        DataType = int.TryParse(type, out id) ? BackboneDataType.GetDataType(id).Name : type,
+                        Value = element.Value
+                    });
+                }
+                collection = result;
+                return true;
+            }
+            catch (XmlException)
+            {
+                return false;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The type and format of a metadata field as the data server's field definitions give them
+    /// (MetaDataStorage: &lt;Group&gt; elements holding elements with name, type and format attributes).
+    /// </summary>
+    public class MetadataFieldTypeFormat
+    {
+        public string FieldName { get; private set; }
+
+        public BackboneDataType FieldType { get; private set; }
+
+        public string FieldFormat { get; private set; }
+
+        /// <summary>The definition of the field in the default, additional or favourite fields; null when none defines it.</summary>
+        public static MetadataFieldTypeFormat GetFieldTypeFormat(string fieldName, MetaDataStorage storage)
+        {
+            if (storage == null || string.IsNullOrEmpty(fieldName))
+            {
+                return null;
+            }
+            foreach (var root in new[] { storage.DefaultFieldsMetaData, storage.AdditionalFieldsMetaData, storage.FavoriteFieldsMetaData })
+            {
+                var field = root == null ? null : root.Elements().Where(g => string.Equals(g.Name.LocalName, "Group", StringComparison.OrdinalIgnoreCase))
+                    .SelectMany(g => g.Elements())
+                    .FirstOrDefault(e => string.Equals((string)e.Attribute("name"), fieldName, StringComparison.OrdinalIgnoreCase));
+                if (field != null)
+                {
+                    int id;
+                    var type = (string)field.Attribute("type");
+                    return new MetadataFieldTypeFormat
+                    {
+                        FieldName = fieldName,
+                        FieldType = string.IsNullOrEmpty(type) ? BackboneDataType.StringDataType
+                            : int.TryParse(type, out id) ? BackboneDataType.GetDataType(id) : BackboneDataType.GetDataType(type),
+                        FieldFormat = (string)field.Attribute("format") ?? string.Empty
+                    };
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The type of the field; null when no definition names it.</summary>
+        public static BackboneDataType GetFieldType(string fieldName, MetaDataStorage storage)
+        {
+            var format = GetFieldTypeFormat(fieldName, storage);
+            return format == null ? null : format.FieldType;
+        }
+    }
+
+    /// <summary>The data library's trace output.</summary>
+    public static class LogMessage
+    {
+        public static void WriteTrace(string message)
+        {
+            Trace.WriteLine(message, "Daltemex.Data");
+        }
+    }
+}
