@@ -4,8 +4,6 @@ using System.Threading;
 using Daltemex.BackboneShared;
 using Daltemex.Data;
 using Daltemex.Script.Decorators;
-using Daltemex.Script.Execution.ExecutionRequest;
-using Daltemex.Script.ScriptControl;
 
 namespace Daltemex.Script.Execution.Management
 {

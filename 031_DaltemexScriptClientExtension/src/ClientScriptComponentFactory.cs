@@ -74,6 +74,7 @@ namespace Daltemex.ScriptClientExtension
 
             if (_instance == null) 
             {
+                _watchedConnection = connection;
                 //Construct DataSources 
                 ApiDataSourcesBootstrap.BuildDataSources(connection);
                 // The API helpers are captured once for the whole process, and later helpers are

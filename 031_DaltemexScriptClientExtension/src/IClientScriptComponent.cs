@@ -1,6 +1,4 @@
-using Daltemex.Script.ActionContext;
 using Daltemex.Script.RunRequests;
-using Daltemex.Script.TaskDefinitions;
 
 namespace Daltemex.ScriptClientExtension
 {

@@ -1,5 +1,4 @@
 using Daltemex.Script.Execution;
-using Daltemex.Script.Execution.Api.Responses;
 using Daltemex.Script.RunRequests;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,4 +1,3 @@
-using Daltemex.Script.TaskDefinitions;
 
 namespace Daltemex.ScriptClientExtension
 {

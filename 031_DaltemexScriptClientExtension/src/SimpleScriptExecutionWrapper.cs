@@ -10,7 +10,6 @@ namespace Daltemex.ScriptClientExtension
     using Daltemex.Script.Api.Concrete;
     using Daltemex.Script.Common;
     using Daltemex.Script.Execution;
-    using Daltemex.Script.Mediator;
     using System.Xml.Linq;
 
     /// <summary>
@@ -109,7 +108,7 @@ namespace Daltemex.ScriptClientExtension
                 {
                     // Records the error and runs cleanup here, since RunEnded may never fire when
                     // the call throws.
-                    _errorOutput.Add(Environment.NewLine + "Run Generated an Unhandled Exception: " + ex.Message);
+                    _errorOutput.Add(System.Environment.NewLine + "Run Generated an Unhandled Exception: " + ex.Message);
                     RunEndCleanUp();
                 }
 

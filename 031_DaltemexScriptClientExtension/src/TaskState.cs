@@ -6,6 +6,8 @@ namespace Daltemex.ScriptClientExtension
     public enum TaskState
     {
         WaitingForScriptXml,
-        ScriptXmlReceived
+        ScriptXmlReceived,
+        // The name ScriptTaskItem gives a task whose script has come.
+        TaskCanRun = ScriptXmlReceived
     }
 }

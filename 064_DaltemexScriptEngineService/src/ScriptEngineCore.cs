@@ -7,7 +7,6 @@ using System.Reactive.Linq;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using Daltemex.Diagnostics;
-using Daltemex.Util;
 using Daltemex.Common;
 using Daltemex.Configuration;
 using Daltemex.Data;

@@ -6,7 +6,6 @@ using System.Timers;
 using Daltemex.Configuration;
 using Daltemex.Data;
 using Daltemex.ScriptClientExtension;
-using Daltemex.Util;
 
 namespace Daltemex.ScriptEngine.Service
 {

@@ -125,7 +125,7 @@ namespace Daltemex.Data
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path, bool createPath, bool waitForTarget)
         {
-            var pointer = new BackboneDataPointer(path);
+            var pointer = BackboneDataPointer.Create(path);
             if (createPath && pointer.IsWellFormed && pointer.CellPart == null && _Root != null)
             {
                 EnsureFullPath(path);
@@ -184,7 +184,7 @@ namespace Daltemex.Data
         /// <exception cref="ArgumentException">The path is not a folder path, or names an item on the way.</exception>
         public BackboneDataFolder EnsureFullPath(string path)
         {
-            var pointer = new BackboneDataPointer(path);
+            var pointer = BackboneDataPointer.Create(path);
             if (!pointer.IsWellFormed || pointer.CellPart != null)
             {
                 throw new ArgumentException("'" + path + "' is not a folder path.", "path");
@@ -506,6 +506,9 @@ namespace Daltemex.Data
                         }
                         data.OnMetadataLoaded(fields[2] == "user");
                     }
+                    break;
+                case "CMD":
+                    OnCommand(fields);
                     break;
                 case "DEL":
                     if (data != null && data.Parent != null)

@@ -142,6 +142,10 @@ namespace DataServerStandIn
                     case "DEL":
                         _Store.Delete(Path(request));
                         break;
+                    case "CMD":
+                        // A command for another application (CMD target source type data): passed on.
+                        Path(request);
+                        break;
                     case "LICENSE":
                     case "REGISTER":
                         return Wire.Join("REFUSED", "This data server stand-in grants no licence and takes no registration.");

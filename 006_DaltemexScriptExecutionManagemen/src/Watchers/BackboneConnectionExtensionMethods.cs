@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 
 using Daltemex.BackboneShared;
 using Daltemex.Data;
+using IDataItem = Daltemex.Data.IDataItem;
 using Daltemex.Script.Common;
 
 namespace Daltemex.Script.Execution.Management.Watchers
@@ -231,7 +232,7 @@ namespace Daltemex.Script.Execution.Management.Watchers
 				var dynamicValue = backboneConnection[bdp];
 				if (dynamicValue is BackboneDataCell)
 				{
-					return new DataItemScriptValueMonitorWrapper(dynamicValue);
+					return new DataItemScriptValueMonitorWrapper((IDataItem)dynamicValue);
 				}
 				if (dynamicValue is BackboneDataSheetRange)
 				{

@@ -1,5 +1,6 @@
 using Daltemex.BackboneShared;
 using Daltemex.Data;
+using IDataItem = Daltemex.Data.IDataItem;
 using System;
 using System.Collections.Specialized;
 using System.Text;

@@ -6,7 +6,8 @@ namespace Daltemex.Script.RunRequests
     /// tasks as ManuallyRun, both taken as Manual; timed runs are requested as Timed and queued
     /// as Scheduled; the 031 engine's value watch (CommWatchOnTime) is ValueChanged.
     /// ScheduledPlatformTime, RunWithPresentation and UseLastRun run once when the task is
-    /// given to the engine.
+    /// given to the 031 engine; its manual and script-action requests (ManuallyRun, and the
+    /// default mode) must run that way, so ScheduledPlatformTime is Manual too.
     /// </summary>
     public enum ScriptRunMode
     {
@@ -18,9 +19,9 @@ namespace Daltemex.Script.RunRequests
         ValueChanged = 2,
         CommWatchOnTime = ValueChanged,
         Procedural = 3,
-        ScheduledPlatformTime = 4,
-        RunWithPresentation = 5,
-        UseLastRun = 6,
-        deleted = 7
+        ScheduledPlatformTime = Manual,
+        RunWithPresentation = 4,
+        UseLastRun = 5,
+        deleted = 6
     }
 }
