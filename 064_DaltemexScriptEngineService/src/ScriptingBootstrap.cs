@@ -59,7 +59,7 @@ namespace Daltemex.ScriptEngine.Service
         #endregion
 
         #region Command Implementations
-        public BackboneData GetScriptEngineOffset(string propertyName)
+        public IDataItem GetScriptEngineOffset(string propertyName)
         {
             return null;
         }

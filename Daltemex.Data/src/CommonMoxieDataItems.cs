@@ -9,7 +9,7 @@ namespace Daltemex.Data
     /// log, script status, version, machine and start time. Publishing waits for the connection
     /// to be initialized; CommomPropertiesInitialized tells when the items are there.
     /// </summary>
-    public class CommonMoxieDataItems
+    public partial class CommonMoxieDataItems
     {
         public const string CurrentStatusItemName = "Current Status";
         public const string LogItemName = "Log";

@@ -45,6 +45,37 @@ namespace Daltemex.Script.Decorators
             set { SetMetaDataValue(IsMarkedForDeletionMetaDataKey, value); }
         }
 
+        /// <summary>When the task's last run started, kept in the metadata (UTC, shown in local time).</summary>
+        public DateTime? LastRunStart
+        {
+            get { return GetMetaDataDateTimeValue("LastRunStart"); }
+            set { SetMetaDataValue("LastRunStart", value); }
+        }
+
+        public DateTime? LastRunEnd
+        {
+            get { return GetMetaDataDateTimeValue("LastRunEnd"); }
+            set { SetMetaDataValue("LastRunEnd", value); }
+        }
+
+        public DateTime? LastRunSucceed
+        {
+            get { return GetMetaDataDateTimeValue("LastRunSucceed"); }
+            set { SetMetaDataValue("LastRunSucceed", value); }
+        }
+
+        public DateTime? LastRunFail
+        {
+            get { return GetMetaDataDateTimeValue("LastRunFail"); }
+            set { SetMetaDataValue("LastRunFail", value); }
+        }
+
+        public string LastRunFailErrorMessage
+        {
+            get { return GetMetaDataStringValue("LastRunFailErrorMessage"); }
+            set { SetMetaDataValue("LastRunFailErrorMessage", (object)(value ?? string.Empty)); }
+        }
+
         protected override ScriptEvent GetItem(BackboneDataItem backboneDataItem)
         {
             return ScriptEventProcessor.GetScriptTask(backboneDataItem.Pointer.FullPath, backboneDataItem.Value.ToString());

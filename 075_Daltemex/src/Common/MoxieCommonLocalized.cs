@@ -13,7 +13,10 @@ namespace Daltemex.Common
             ServiceStopped,
             UserLoggedOn,
             UnserLoggedOff,
-            Unknown
+            Unknown,
+            // The script engine's states (064).
+            Ready,
+            NotReady
         }
 
         /// <summary>
