@@ -126,7 +126,7 @@ namespace Daltemex.Script.Api.Concrete.V3
             {
                 // The call is posted again on the connection's Dispatcher and this call returns,
                 // so the subscription happens later.
-                this._connection.Dispatcher.BeginInvoke(new Action(StartApplicationListMonitor), DispatcherPriority.Normal);
+                this._connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(StartApplicationListMonitor));
                 return;
             }
 
@@ -161,7 +161,7 @@ namespace Daltemex.Script.Api.Concrete.V3
             // onto the UI thread. This ensures the Backbone data is not crossthreaded.
             if (!this._connection.Dispatcher.CheckAccess())
             {
-                this._connection.Dispatcher.BeginInvoke(new Action<Guid>(CancelDataRequest), DispatcherPriority.Normal, operationId);
+                this._connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<Guid>(CancelDataRequest), operationId);
                 return;
             }
 
@@ -195,7 +195,7 @@ namespace Daltemex.Script.Api.Concrete.V3
             // onto the UI thread. This ensures the Backbone data is not crossthreaded.
             if (!this._connection.Dispatcher.CheckAccess())
             {
-                this._connection.Dispatcher.BeginInvoke(new Action<string[], string[], Action<object>, Guid>(GetApplicationsByLocators), DispatcherPriority.Normal,
+                this._connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string[], string[], Action<object>, Guid>(GetApplicationsByLocators),
                     locators, applicationPropertyList, completion, opId);
                 return;
             }
@@ -242,7 +242,7 @@ namespace Daltemex.Script.Api.Concrete.V3
             // onto the UI thread. This ensures the Backbone data is not crossthreaded.
             if (!this._connection.Dispatcher.CheckAccess())
             {
-                this._connection.Dispatcher.BeginInvoke(new Action<string, string[], Action<object>, Guid>(GetApplications), DispatcherPriority.Normal, typeName, applicationPropertyList, completion, opId);
+                this._connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string, string[], Action<object>, Guid>(GetApplications), typeName, applicationPropertyList, completion, opId);
                 return;
             }
 

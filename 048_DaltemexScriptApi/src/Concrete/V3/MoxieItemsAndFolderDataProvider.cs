@@ -55,9 +55,8 @@ namespace Daltemex.Script.Api.Concrete.V3
             {
                 // BeginInvoke queues the call and returns at once, so callers on other threads
                 // cannot assume the reference is added when this method returns.
-                _connection.Dispatcher.BeginInvoke(new Action<IEnumerable<BackboneDataItem>, IEnumerable<BackboneDataFolder>>(AddReference),
-                                                   DispatcherPriority.Normal,
-                                                   new object[]{itemLocators, folderLocators});
+                _connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<IEnumerable<BackboneDataItem>, IEnumerable<BackboneDataFolder>>(AddReference),
+                                                   itemLocators, folderLocators);
                 return;
             }
 
@@ -73,9 +72,8 @@ namespace Daltemex.Script.Api.Concrete.V3
         {
             if (!_connection.Dispatcher.CheckAccess())
             {
-                _connection.Dispatcher.BeginInvoke(new Action<IEnumerable<string>, IEnumerable<string>>(ReleaseReference),
-                                                   DispatcherPriority.Normal,
-                                                   new object[] { itemLocators, folderLocators });
+                _connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<IEnumerable<string>, IEnumerable<string>>(ReleaseReference),
+                                                   itemLocators, folderLocators);
                 return;
             }
 
@@ -93,9 +91,8 @@ namespace Daltemex.Script.Api.Concrete.V3
         {
             if (!_connection.Dispatcher.CheckAccess())
             {
-                _connection.Dispatcher.BeginInvoke(new Action<string[], Action<object>, Guid>(GetItems),
-                                                   DispatcherPriority.Normal,
-                                                   new object[]{locators, signalScriptExecution, operationId});
+                _connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string[], Action<object>, Guid>(GetItems),
+                                                   locators, signalScriptExecution, operationId);
                 return;
             }
 
@@ -113,9 +110,8 @@ namespace Daltemex.Script.Api.Concrete.V3
         {
             if (!_connection.Dispatcher.CheckAccess())
             {
-                _connection.Dispatcher.BeginInvoke(new Action<string[], Action<object>, Guid>(GetFolders),
-                                                   DispatcherPriority.Normal,
-                                                   new object[] { locators, signalScriptExecution, operationId});
+                _connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<string[], Action<object>, Guid>(GetFolders),
+                                                   locators, signalScriptExecution, operationId);
                 return;
             }
 
@@ -133,9 +129,8 @@ namespace Daltemex.Script.Api.Concrete.V3
         {
             if (!_connection.Dispatcher.CheckAccess())
             {
-                _connection.Dispatcher.BeginInvoke(new Action<Guid>(CancelDataRequest),
-                                                   DispatcherPriority.Normal,
-                                                   new object[] { operationId});
+                _connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<Guid>(CancelDataRequest),
+                                                   operationId);
                 return;
             }
 
