@@ -87,7 +87,7 @@ namespace Daltemex.Script.Execution.Management
 			{
 				// Queued rather than run inline; a second queued call is a no-op once _isDestroyed
 				// is set.
-				_dispatcher.BeginInvoke(new Action(Destroy));
+				_dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(Destroy));
 				return;
 			}
 
@@ -123,7 +123,7 @@ namespace Daltemex.Script.Execution.Management
 			}
 			if(!IsRunningOnSafeThread())
 			{
-				_dispatcher.BeginInvoke(new Action<LocatorCollection>(ReplaceWatchedLocators), watchedLocators);
+				_dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<LocatorCollection>(ReplaceWatchedLocators), watchedLocators);
 				return;
 			}
 			if(_isDestroyed)
@@ -162,7 +162,7 @@ namespace Daltemex.Script.Execution.Management
 		{
 			if(!IsRunningOnSafeThread())
 			{
-				_dispatcher.BeginInvoke(new Action(StartMonitoring));
+				_dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(StartMonitoring));
 				return;
 			}
 
@@ -182,7 +182,7 @@ namespace Daltemex.Script.Execution.Management
 		{
 			if(!IsRunningOnSafeThread())
 			{
-				_dispatcher.BeginInvoke(new Action(StopMonitoring));
+				_dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(StopMonitoring));
 				return;
 			}
 

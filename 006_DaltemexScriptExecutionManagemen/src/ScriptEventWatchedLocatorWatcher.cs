@@ -199,7 +199,7 @@ namespace Daltemex.Script.Execution.Management
                         {
                             HookLocatorNoLock(locator);
                         };
-                        dispatcher.Invoke(noArgumentDelegate, DispatcherPriority.Normal);
+                        dispatcher.InvokeAndWait(noArgumentDelegate);
                     }
                 }
                 catch (Exception)

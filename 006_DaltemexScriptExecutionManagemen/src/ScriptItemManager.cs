@@ -138,7 +138,7 @@ namespace Daltemex.Script.Execution.Management
 							};
 						}
 
-						_Connection.Dispatcher.Invoke(action);
+						_Connection.Dispatcher.InvokeAndWait(action);
 					}
 						#region try catch
 					catch(TimeoutException)

@@ -212,7 +212,7 @@ namespace Daltemex.Script.Execution.Management
                     var taskFullPath = task.BackboneDataItem.Pointer.FullPath;
 
                     // If we don't do this as high priority, synchrnous, the folder might fill with these!
-                    Connection.Dispatcher.Invoke(new System.Action(() =>
+                    Connection.Dispatcher.InvokeAndWait(new System.Action(() =>
                     {
                         _TraceSource.TraceData(TraceEventType.Information, 0, 
                                                "Deleting Task " + taskFullPath);
@@ -342,7 +342,7 @@ namespace Daltemex.Script.Execution.Management
                 }
             };
 
-            dispatcher.Invoke(action, DispatcherPriority.Normal);
+            dispatcher.InvokeAndWait(action);
         }
 
         private void UnhookScriptTasks(System.Collections.IList scriptTasks)
@@ -368,7 +368,7 @@ namespace Daltemex.Script.Execution.Management
                 scriptTask.IsMarkedForDeletionChanged -= scriptEvent_IsMarkedForDeletionChanged;
             };
 
-            dispatcher.Invoke(action, DispatcherPriority.Normal);
+            dispatcher.InvokeAndWait(action);
         }
 
 

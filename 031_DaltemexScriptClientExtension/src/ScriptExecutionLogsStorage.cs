@@ -64,9 +64,9 @@ namespace Daltemex.ScriptClientExtension
                     // the private value changes later, not on return.
                     _dispatcher.BeginInvoke
                         (
-                           new SavePrivateValueDelegate(SavePrivateValue),
                            DispatcherPriority.Normal,
-                           new object[]{ScriptExecutionsLogsDataItem, serializedXmlExecutionLogs});
+                           new SavePrivateValueDelegate(SavePrivateValue),
+                           ScriptExecutionsLogsDataItem, serializedXmlExecutionLogs);
 
                 }
                 else

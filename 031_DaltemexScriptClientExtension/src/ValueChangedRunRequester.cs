@@ -407,7 +407,7 @@ namespace Daltemex.ScriptClientExtension
             // list, dispatcher stays null and nothing is queued.
             if (dispatcher != null)
             {
-                dispatcher.BeginInvoke(stopAction, DispatcherPriority.Normal, new object[0]);
+                dispatcher.BeginInvoke(DispatcherPriority.Normal, stopAction);
             }
         }
 
@@ -495,7 +495,7 @@ namespace Daltemex.ScriptClientExtension
             // If nothing was collected, nothing is queued.
             if (dispatcher != null)
             {
-                dispatcher.BeginInvoke(startAction, DispatcherPriority.Normal, new object[0]);
+                dispatcher.BeginInvoke(DispatcherPriority.Normal, startAction);
             }
         }
     }

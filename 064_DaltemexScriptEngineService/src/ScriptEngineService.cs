@@ -4,6 +4,7 @@ using System.ServiceProcess;
 using System.Threading;
 using Daltemex.Common.Diagnostics;
 using Daltemex.Diagnostics;
+using Daltemex.Data;
 
 namespace Daltemex.ScriptEngine.Service
 {
@@ -184,7 +185,7 @@ namespace Daltemex.ScriptEngine.Service
 			{
 				// StartUp is queued before Run is called, so it executes on this thread as the
 				// first work item once the loop starts.
-				System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(runMyCollection, System.Windows.Threading.DispatcherPriority.Normal);
+				System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, runMyCollection);
 
 				ServiceHelpers.TraceSource.TraceData(System.Diagnostics.TraceEventType.Information, 0, "Dispatcher will be started");
 
@@ -253,7 +254,7 @@ namespace Daltemex.ScriptEngine.Service
 					ScriptEngineComponentDelegate runMyCollection = _scriptEngineServiceCore.ShutDown;
 					// Invoke at Send priority runs ShutDown on the component thread ahead of
 					// queued work, and blocks the caller until it returns.
-					System.Windows.Threading.Dispatcher.FromThread(_ServiceComponentThread).Invoke(runMyCollection, System.Windows.Threading.DispatcherPriority.Send);
+					System.Windows.Threading.Dispatcher.FromThread(_ServiceComponentThread).InvokeAndWait(runMyCollection);
 				}
 			}
 		}

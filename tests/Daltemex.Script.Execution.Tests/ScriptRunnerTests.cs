@@ -29,11 +29,11 @@ namespace Daltemex.Script.Execution.Tests
         {
             var connection = _Fixture.Connect();
             Publish(connection, "Source", "hello");
-            Publish(connection, "Target", "");
+            Publish(connection, "Sheet1", new BackboneDataSheet());
             var runner = new ScriptRunner(
                 "from System import Array, String\n" +
-                "items = Application.GetMoxieItems(Array[String](['||Data|Source', '||Data|Target']))\n" +
-                "items[1].UpdateItemValue(items[0].Value.upper() + ' from ' + str(Context.ChangedItem))\n");
+                "source = Application.GetMoxieItems(Array[String](['||Data|Source']))[0]\n" +
+                "Application.Data.GetSheet('||Data|Sheet1')['B2'].Value = source.Value.upper() + ' from ' + str(Context.ChangedItem)\n");
             string[] errors = null;
             runner.RunFailed += (s, e) => errors = e.Errors;
 
@@ -41,8 +41,8 @@ namespace Daltemex.Script.Execution.Tests
 
             Assert.True(errors == null, errors == null ? null : string.Join("\n", errors));
             var reader = _Fixture.Connect();
-            DataServerFixture.WaitFor(() => (string)reader["||Data|Target"].Value != "");
-            Assert.Equal("HELLO from ||Data|Source", reader["||Data|Target"].Value);
+            DataServerFixture.WaitFor(() => reader.ResolvePointer("||Data|Sheet1!B2").IsValid);
+            Assert.Equal("HELLO from ||Data|Source", reader["||Data|Sheet1!B2"].Value);
         }
     }
 }

@@ -114,7 +114,7 @@ namespace Daltemex.Script.Execution.Management.RunRequests
 					};
 					// Invoke blocks until the delete has run on the connection's dispatcher;
 					// exceptions from it reach the NotifyScriptTaskRunEnded caller.
-					this.Connection.Dispatcher.Invoke(deletItem, DispatcherPriority.Normal);
+					this.Connection.Dispatcher.InvokeAndWait(deletItem);
 				}
 			}
 		}

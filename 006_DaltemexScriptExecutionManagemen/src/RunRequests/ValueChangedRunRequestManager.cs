@@ -90,7 +90,7 @@ namespace Daltemex.Script.Execution.Management.RunRequests
                     };
             // Invoke is synchronous, so it blocks until the dispatcher runs the action; calling it
             // from a thread the dispatcher is waiting on will deadlock.
-            Connection.Dispatcher.Invoke( action, System.Windows.Threading.DispatcherPriority.Normal );
+            Connection.Dispatcher.InvokeAndWait( action );
         }
 
         private void UnhookScriptEvents( IList scriptEvents )
@@ -116,7 +116,7 @@ namespace Daltemex.Script.Execution.Management.RunRequests
                             _ScriptEventWatchers.Remove( scriptTask );
                         }
                     };
-            Connection.Dispatcher.Invoke( action, System.Windows.Threading.DispatcherPriority.Normal );
+            Connection.Dispatcher.InvokeAndWait( action );
         }
 
         #endregion //Watcher Stuff

@@ -156,14 +156,14 @@ namespace Daltemex.Script.Api.Concrete
                 {
                     return copyDic();
                 }
-                var asyncResult = _dispatcher.BeginInvoke(copyDic, DispatcherPriority.Normal);
+                var asyncResult = _dispatcher.BeginInvoke(DispatcherPriority.Normal, copyDic);
                 if (asyncResult.Status == DispatcherOperationStatus.Aborted)
                 {
                     return null;
                 }
                 // A wait that ends without completion is turned into a TimeoutException, which the
                 // catch below rethrows.
-                asyncResult.Wait(Application.CrossThreadOperationTimeOut);
+                asyncResult.WaitForCompletion(Application.CrossThreadOperationTimeOut);
                 if (asyncResult.Status != DispatcherOperationStatus.Completed)
                 {
                     throw new TimeoutException("The operation has timed out while trying to get application metadata");

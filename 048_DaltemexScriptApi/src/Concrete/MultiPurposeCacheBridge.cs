@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Windows.Threading;
+using Daltemex.Data;
 
 namespace Daltemex.Script.Api.Concrete
 {
@@ -86,14 +87,14 @@ namespace Daltemex.Script.Api.Concrete
                 // The functor is wrapped so an exception in it on the dispatcher thread becomes a
                 // null result, which the check below reports as a TimeoutException.
                 Func<object> wrapFuncToReturnVoid = () => WrappedFuncExecution(func);
-                DispatcherOperation asyncResult = _dispatcher.BeginInvoke(wrapFuncToReturnVoid, DispatcherPriority.Normal);
+                DispatcherOperation asyncResult = _dispatcher.BeginInvoke(DispatcherPriority.Normal, wrapFuncToReturnVoid);
                 if (asyncResult.Status == DispatcherOperationStatus.Aborted)
                 {
                     // An aborted operation leaves the value unset, so the next call will try
                     // again.
                     return;
                 }
-                asyncResult.Wait(Application.CrossThreadOperationTimeOut);
+                asyncResult.WaitForCompletion(Application.CrossThreadOperationTimeOut);
                 if (asyncResult.Status != DispatcherOperationStatus.Completed || !(asyncResult.Result is bool))
                 {
                     throw new TimeoutException("The operation has timed out while trying to get the requested data.");

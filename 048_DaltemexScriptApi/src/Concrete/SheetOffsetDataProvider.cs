@@ -169,7 +169,7 @@ namespace Daltemex.Script.Api.Concrete
 					Func<bool> action = CopyOffsetValuesOnDispacher;
 					// Queuing and then waiting avoids a deadlock check, but it blocks this thread
 					// until the UI thread runs the copy or the timeout passes.
-					DispatcherOperation operation = _dispatcher.BeginInvoke(action, DispatcherPriority.Normal);
+					DispatcherOperation operation = _dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
 					if (operation.Status == DispatcherOperationStatus.Aborted)
 					{
 						// An aborted operation is treated as done, so the offsets stay at their
@@ -180,7 +180,7 @@ namespace Daltemex.Script.Api.Concrete
 
 					// The wait is capped so a busy or stalled UI thread cannot block a script
 					// forever.
-					operation.Wait(Application.CrossThreadOperationTimeOut);
+					operation.WaitForCompletion(Application.CrossThreadOperationTimeOut);
 
 					if (operation.Status != DispatcherOperationStatus.Completed)
 						throw new TimeoutException("The operation has timed out while trying to get application offsets");

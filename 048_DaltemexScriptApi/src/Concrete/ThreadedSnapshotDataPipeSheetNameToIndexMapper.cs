@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
+using Daltemex.Data;
 
 namespace Daltemex.Script.Api.Concrete
 {
@@ -159,11 +160,11 @@ namespace Daltemex.Script.Api.Concrete
 				}
 				else
 				{
-					var operation = _dispatcher.BeginInvoke(copySheetIndexData, DispatcherPriority.Normal);
+					var operation = _dispatcher.BeginInvoke(DispatcherPriority.Normal, copySheetIndexData);
 
 					if (operation.Status == DispatcherOperationStatus.Aborted) { return; }
 
-					operation.Wait(Application.CrossThreadOperationTimeOut);
+					operation.WaitForCompletion(Application.CrossThreadOperationTimeOut);
 
 					if (operation.Status != DispatcherOperationStatus.Completed)
 					{

@@ -73,9 +73,9 @@ namespace Daltemex.Data
 
     public partial class BackboneDataItem
     {
-        /// <summary>An item whose type follows its value (text, number, flag, date or time span).</summary>
+        /// <summary>An item whose type follows its value (text, number, flag, date, time span or data sheet).</summary>
         public BackboneDataItem(string name, object value)
-            : this(name, value, value == null ? BackboneDataType.StringDataType : MetaDataField.TypeOf(value))
+            : this(name, value, value == null ? BackboneDataType.StringDataType : value is BackboneDataSheet ? BackboneDataType.DataSheetDataType : MetaDataField.TypeOf(value))
         {
         }
     }

@@ -44,7 +44,7 @@ namespace Daltemex.Script.Common.Synchronous {
             // Must be detached through CleanUp, or the connection keeps this instance alive.
             connection.IsLatestQueryCompleted += Connection_IsLatestQueryCompleted;
             // Every query is started on the connection's dispatcher thread.
-            _Connection = Observable.Return(connection, new DispatcherScheduler(connection.Dispatcher));
+            _Connection = Observable.Return(connection, new ConnectionDispatcherScheduler(connection.Dispatcher));
         }
         #endregion Contrructors
 

@@ -58,30 +58,13 @@ namespace Daltemex.Script.Api.Concrete.V3
 			return value;
 		}
 
-		/// <summary>
-		/// Waits until the operation has run (or was aborted), at most the timeout; waits through
-		/// the operation's events, which every dispatcher (Mono's too) raises.
-		/// </summary>
-		private static void WaitForCompletion(DispatcherOperation operation, TimeSpan timeout)
-		{
-			using (var done = new System.Threading.ManualResetEventSlim(false))
-			{
-				operation.Completed += (s, e) => done.Set();
-				operation.Aborted += (s, e) => done.Set();
-				if (operation.Status == DispatcherOperationStatus.Pending || operation.Status == DispatcherOperationStatus.Executing)
-				{
-					done.Wait(timeout);
-				}
-			}
-		}
-
 		private static void SetupActionProcessors(BackboneConnection connection)
 		{
 			MoxieFolder.DataFolderAccessor = action =>
 			{
 				var operation = connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
 				// After a timeout the Result is read while the operation may still be pending.
-				WaitForCompletion(operation, WaitTimeSecondsForDispatcherWork);
+				operation.WaitForCompletion(WaitTimeSecondsForDispatcherWork);
 				return operation.Result;
 			};
 
@@ -102,7 +85,7 @@ namespace Daltemex.Script.Api.Concrete.V3
 			Func<Func<Exception>, Exception> func = function =>
 			{
 				var operation = connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, function);
-				WaitForCompletion(operation, WaitTimeSecondsForDispatcherWork);
+				operation.WaitForCompletion(WaitTimeSecondsForDispatcherWork);
 				// The function returns the error it caught; a null result means it succeeded.
 				return operation.Result as Exception;
 			};
@@ -114,7 +97,7 @@ namespace Daltemex.Script.Api.Concrete.V3
 			Action<Action> updateAction = action =>
 			{
 				var operation = connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
-				WaitForCompletion(operation, WaitTimeSecondsForDispatcherWork);
+				operation.WaitForCompletion(WaitTimeSecondsForDispatcherWork);
 			};
 			MoxieItem.DataItemUpdateDispatcherAction = updateAction;
 
