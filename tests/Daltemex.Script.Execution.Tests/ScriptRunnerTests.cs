@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using Daltemex.Script.Execution.ScriptExecutionLogs;
 using Daltemex.Data;
 using Daltemex.Data.Tests;
 using Daltemex.Script.Execution.Validation;
@@ -8,13 +10,37 @@ using Xunit;
 
 namespace Daltemex.Script.Execution.Tests
 {
-    public class ScriptRunnerTests : IDisposable
+    /// <summary>
+    /// One data server and connection for all the runs: the script API keeps its data sources
+    /// for the process's connection, as a script engine has one.
+    /// </summary>
+    public sealed class ScriptServerFixture : IDisposable
     {
-        private readonly DataServerFixture _Fixture = new DataServerFixture();
+        public ScriptServerFixture()
+        {
+            Server = new DataServerFixture();
+            Connection = Server.Connect();
+        }
+
+        public DataServerFixture Server { get; private set; }
+
+        public BackboneConnection Connection { get; private set; }
 
         public void Dispose()
         {
-            _Fixture.Dispose();
+            Server.Dispose();
+        }
+    }
+
+    public class ScriptRunnerTests : IClassFixture<ScriptServerFixture>
+    {
+        private readonly DataServerFixture _Fixture;
+        private readonly BackboneConnection _Connection;
+
+        public ScriptRunnerTests(ScriptServerFixture fixture)
+        {
+            _Fixture = fixture.Server;
+            _Connection = fixture.Connection;
         }
 
         private BackboneDataItem Publish(BackboneConnection connection, string name, object value)
@@ -27,7 +53,7 @@ namespace Daltemex.Script.Execution.Tests
         [Fact]
         public void Run_ScriptReadsOneItemAndWritesAnother_SeenByOtherClients()
         {
-            var connection = _Fixture.Connect();
+            var connection = _Connection;
             Publish(connection, "Source", "hello");
             Publish(connection, "Sheet1", new BackboneDataSheet());
             var runner = new ScriptRunner(
@@ -43,6 +69,73 @@ namespace Daltemex.Script.Execution.Tests
             var reader = _Fixture.Connect();
             DataServerFixture.WaitFor(() => reader.ResolvePointer("||Data|Sheet1!B2").IsValid);
             Assert.Equal("HELLO from ||Data|Source", reader["||Data|Sheet1!B2"].Value);
+        }
+
+        [Fact]
+        public void Validator_SyntaxError_ReportedWithItsLine()
+        {
+            var messages = IronPythonScriptValidator.GetAllErrors("x = 1\nif x == 1:\n    y = = 2\n");
+
+            var error = messages.First(m => m.Type == ValidationMessageType.Error);
+            Assert.Equal(ValidationMessageCategory.Syntax, error.Category);
+            Assert.Equal(3, error.StartLine);
+            Assert.Empty(IronPythonScriptValidator.GetAllErrors("x = 1\nif x == 1:\n    y = 2\n"));
+        }
+
+        [Fact]
+        public void Validator_MixedIndentation_Warned()
+        {
+            var messages = IronPythonScriptValidator.GetAllErrors("if True:\n    a = 1\nif True:\n \t b = 2\nif True:\n      c = 3\n");
+
+            Assert.Contains(messages, m => m.Category == ValidationMessageCategory.Indentation && m.StartLine == 4);
+            Assert.Contains(messages, m => m.Category == ValidationMessageCategory.Indentation && m.StartLine == 6 && m.Type == ValidationMessageType.Warning);
+        }
+
+        [Fact]
+        public void Run_FailedScript_WritesExecutionLogWithItsError()
+        {
+            var logs = Path.Combine(_Fixture.Folder, "logs");
+            System.Environment.SetEnvironmentVariable("DALTEMEX_SCRIPT_EXECUTION_LOGS", logs);
+            var connection = _Connection;
+            ScriptExecutionLoggerInstanceManager.BuildScriptExecutionLoggerInstance(connection);
+            try
+            {
+                var runner = new ScriptRunner("Debug.WriteLine('before')\nraise ValueError('broken input')\n");
+                var ended = false;
+                runner.RunEnded += (s, e) => ended = true;
+
+                runner.Run(connection, null, "||Data|Scripts|Broken", false);
+
+                Assert.True(ended);
+                var file = Directory.GetFiles(logs, "*.contentlog", SearchOption.AllDirectories).Single();
+                var text = File.ReadAllText(file);
+                Assert.Contains("ScriptExecution", text);
+                Assert.Contains("broken input", text);
+                Assert.Contains("before", text);
+            }
+            finally
+            {
+                ScriptExecutionLoggerInstanceManager.StopScriptExecutionLoggerInstance();
+                System.Environment.SetEnvironmentVariable("DALTEMEX_SCRIPT_EXECUTION_LOGS", null);
+            }
+        }
+
+        [Fact]
+        public void Run_Cancelled_StopsEndlessScriptAndReportsFailure()
+        {
+            var connection = _Connection;
+            var runner = new ScriptRunner("n = 0\nwhile True:\n    n = n + 1\n");
+            var source = new CancellationTokenSource();
+            runner.ScriptCancellationToken = source.Token;
+            string[] errors = null;
+            runner.RunFailed += (s, e) => errors = e.Errors;
+            source.CancelAfter(500);
+
+            runner.Run(connection, null, null, false);
+
+            Assert.NotNull(errors);
+            Assert.True(runner.RunEnd.HasValue);
+            Assert.Contains(runner.FinalVariableValues, v => v.StartsWith("n = "));
         }
     }
 }
