@@ -180,11 +180,14 @@ namespace Daltemex.Data
             return DataTree.Find(_Root, pointer) as BackboneDataFolder;
         }
 
-        /// <summary>Creates the folders of the path that are missing; gives the last one.</summary>
+        /// <summary>
+        /// Creates the folders of the path that are missing; gives the last one (for the path of
+        /// an existing item, the folder holding it).
+        /// </summary>
         /// <exception cref="ArgumentException">The path is not a folder path, or names an item on the way.</exception>
         public BackboneDataFolder EnsureFullPath(string path)
         {
-            var pointer = BackboneDataPointer.Create(path);
+            var pointer = new BackboneDataPointer(path);
             if (!pointer.IsWellFormed || pointer.CellPart != null)
             {
                 throw new ArgumentException("'" + path + "' is not a folder path.", "path");
@@ -192,6 +195,10 @@ namespace Daltemex.Data
             var folder = _Root;
             foreach (var name in pointer.Names)
             {
+                if (folder.FindItem(name) != null && name == pointer.Names[pointer.Names.Length - 1])
+                {
+                    return folder;
+                }
                 if (folder.FindItem(name) != null)
                 {
                     throw new ArgumentException("'" + path + "' passes through the item '" + name + "'.", "path");
