@@ -10,8 +10,6 @@ namespace Daltemex.Moxie.ContentLogging
 		Unknown = 0,
 		#region Datatypes supported by the Model
 		Text = 2,
-		// The name the script execution log (052) gives text values.
-		String = Text,
 		Integer = 1,
 		ShortInteger = 9,
 		LongInteger = 12,

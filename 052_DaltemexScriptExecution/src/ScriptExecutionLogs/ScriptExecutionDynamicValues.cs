@@ -58,21 +58,21 @@ namespace Daltemex.Script.Execution.ScriptExecutionLogs
             // each value.
             return new List<IContentLogKeyValuePair>
             {
-                new ContentLogKeyValuePair( "ScriptDescription", ScriptDescription, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "Item", Item, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "ItemName", ItemName, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "Subject", Subject, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "Script", Script, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "Task", Task, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "TaskName", TaskName, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "Exception", Exception, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "Errors", Errors, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "RunDetails", RunDetails, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "ScriptEngine", ScriptEngine, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "ScriptEngineHostName", ScriptEngineHostName, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "DebugLines", DebugLines, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "Variables", Variables, LogKeyValuePairDataType.String ),
-                new ContentLogKeyValuePair( "ChangedBackboneDataItem", ChangedBackboneDataItem, LogKeyValuePairDataType.String )
+                new ContentLogKeyValuePair( "ScriptDescription", ScriptDescription, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "Item", Item, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "ItemName", ItemName, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "Subject", Subject, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "Script", Script, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "Task", Task, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "TaskName", TaskName, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "Exception", Exception, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "Errors", Errors, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "RunDetails", RunDetails, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "ScriptEngine", ScriptEngine, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "ScriptEngineHostName", ScriptEngineHostName, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "DebugLines", DebugLines, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "Variables", Variables, LogKeyValuePairDataType.Text ),
+                new ContentLogKeyValuePair( "ChangedBackboneDataItem", ChangedBackboneDataItem, LogKeyValuePairDataType.Text )
             }.ToArray();
         }
     }

@@ -816,7 +816,7 @@ namespace Daltemex.Script.Decorators
                                 // Access attributes are set between appending the folder and
                                 // publishing it.
                                 BackboneDataFolder newFolder = Connection.AppendPublishFolder(parentFolder, subFolderName);
-                                newFolder.SetAccessAttributes(Daltemex.Common.AccessAttributes.Administrator);
+                                newFolder.SetAccessAttributes(Daltemex.Common.AccessAttributes.All);
                                 Connection.PublishFolder(newFolder);
                                 subFolder = newFolder;
 
@@ -938,7 +938,7 @@ namespace Daltemex.Script.Decorators
                                 var newItem = new BackboneDataItem(itemName, defaultValue,
                                     BackboneDataType.StringDataType);
                                 Connection.AppendPublishItem(parentFolder, newItem);
-                                newItem.SetAccessAttributes(Daltemex.Common.AccessAttributes.Administrator);
+                                newItem.SetAccessAttributes(Daltemex.Common.AccessAttributes.All);
                                 // The item is appended and given its access attributes, and then
                                 // the parent folder is published.
                                 Connection.PublishFolder(parentFolder);

@@ -23,9 +23,7 @@ namespace Daltemex.Common
         /// </summary>
         ViewPermission = 0x40,        // Access the permissions
         ChangePermission = ViewPermission | 0x80,	    // Access to change Permissions
-        All = Write | Cut | ViewPermission | ChangePermission | ChangeMetadata,
-        /// <summary>The rights of an administrator: all of them.</summary>
-        Administrator = All
+        All = Write | Cut | ViewPermission | ChangePermission | ChangeMetadata
     };
 
     public static class AccessPermissionsCommon

@@ -59,14 +59,7 @@ namespace Daltemex.Common
 			SystemManagerModule,
 			LogServerService,
             DataConverter,
-            Unknown,
-            // The names the script API (048) gives the same applications.
-            Uknown = Unknown,
-            DataServer = DataServerService,
-            ScriptEngine = ScriptEngineService,
-            LogServer = LogServerService,
-            Studio = StudioApplication,
-            Player = PlayerApplication
+            Unknown
 		}
 
 		#region move KnownMoxieApp

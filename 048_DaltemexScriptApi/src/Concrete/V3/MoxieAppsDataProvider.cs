@@ -93,7 +93,7 @@ namespace Daltemex.Script.Api.Concrete.V3
                 return KnownMoxieFullTrustApps.GetApplicationTypeFromGuid(field.Value.ToString());
             }
 
-            return KnownMoxieFullTrustApps.KnownMoxieApp.Uknown;
+            return KnownMoxieFullTrustApps.KnownMoxieApp.Unknown;
         }
 
         /// <summary>
@@ -261,15 +261,15 @@ namespace Daltemex.Script.Api.Concrete.V3
                 {
                     coreApps.Add(appData);
                 }
-                else if (typeName == MoxieApplicationType.Instance.Player && appType == KnownMoxieFullTrustApps.KnownMoxieApp.Player)
+                else if (typeName == MoxieApplicationType.Instance.Player && appType == KnownMoxieFullTrustApps.KnownMoxieApp.PlayerApplication)
                 {
                     coreApps.Add(appData);
                 }
-                else if (typeName == MoxieApplicationType.Instance.Studio && appType == KnownMoxieFullTrustApps.KnownMoxieApp.Studio)
+                else if (typeName == MoxieApplicationType.Instance.Studio && appType == KnownMoxieFullTrustApps.KnownMoxieApp.StudioApplication)
                 {
                     coreApps.Add(appData);
                 }
-                else if (typeName == MoxieApplicationType.Instance.ScriptEngine && appType == KnownMoxieFullTrustApps.KnownMoxieApp.ScriptEngine)
+                else if (typeName == MoxieApplicationType.Instance.ScriptEngine && appType == KnownMoxieFullTrustApps.KnownMoxieApp.ScriptEngineService)
                 {
                     coreApps.Add(appData);
                 }
@@ -277,11 +277,11 @@ namespace Daltemex.Script.Api.Concrete.V3
                 {
                     coreApps.Add(appData);
                 }
-                else if (typeName == MoxieApplicationType.Instance.LogServer && appType == KnownMoxieFullTrustApps.KnownMoxieApp.LogServer)
+                else if (typeName == MoxieApplicationType.Instance.LogServer && appType == KnownMoxieFullTrustApps.KnownMoxieApp.LogServerService)
                 {
                     coreApps.Add(appData);
                 }
-                else if (typeName == MoxieApplicationType.Instance.DataServer && appType == KnownMoxieFullTrustApps.KnownMoxieApp.DataServer)
+                else if (typeName == MoxieApplicationType.Instance.DataServer && appType == KnownMoxieFullTrustApps.KnownMoxieApp.DataServerService)
                 {
                     coreApps.Add(appData);
                 }
@@ -334,7 +334,7 @@ namespace Daltemex.Script.Api.Concrete.V3
                 // This filter keeps only removed folders of a known type; null entries are left
                 // out.
                 BackboneDataFolder[] removedFolders = e.OldItems.Cast<BackboneDataFolder>().Where(f => f != null
-                    && GetFolderKnownApplicationType(f) != KnownMoxieFullTrustApps.KnownMoxieApp.Uknown).ToArray<BackboneDataFolder>();
+                    && GetFolderKnownApplicationType(f) != KnownMoxieFullTrustApps.KnownMoxieApp.Unknown).ToArray<BackboneDataFolder>();
                 if (removedFolders.Length > 0)
                 {
                     ProcessApplicationRemove(removedFolders, e.Action);
@@ -507,12 +507,12 @@ namespace Daltemex.Script.Api.Concrete.V3
                         // application that is neither a player nor a script engine keeps the
                         // previous list. For example, after a player, a data server also uses the
                         // player union list.
-                        if (type == KnownMoxieFullTrustApps.KnownMoxieApp.Player)
+                        if (type == KnownMoxieFullTrustApps.KnownMoxieApp.PlayerApplication)
                         {
                             applicationProperties = this._playerPropertyUnionList;
                         }
 
-                        if (type == KnownMoxieFullTrustApps.KnownMoxieApp.ScriptEngine)
+                        if (type == KnownMoxieFullTrustApps.KnownMoxieApp.ScriptEngineService)
                         {
                             applicationProperties = this._scritpEnginePropertyUnionList;
                         }
@@ -611,7 +611,7 @@ namespace Daltemex.Script.Api.Concrete.V3
                 {
                     BackboneDataFolder folder = this._connection.GetFolder(p);
                     KnownMoxieFullTrustApps.KnownMoxieApp appType = GetFolderKnownApplicationType(folder);
-                    if (appType != KnownMoxieFullTrustApps.KnownMoxieApp.Uknown)
+                    if (appType != KnownMoxieFullTrustApps.KnownMoxieApp.Unknown)
                     {
                         // Folders of an unknown type are not stored, so an entry that
                         // GetApplicationsByLocators set up for such a locator stays null.
@@ -1001,7 +1001,7 @@ namespace Daltemex.Script.Api.Concrete.V3
         /// <returns>MoxieCoreAppData or null if invalid type</returns>
         private MoxieCoreAppData BuildMoxieCoreAppToSource(BackboneDataFolder folder, KnownMoxieFullTrustApps.KnownMoxieApp type)
         {
-            if (type == KnownMoxieFullTrustApps.KnownMoxieApp.Uknown)
+            if (type == KnownMoxieFullTrustApps.KnownMoxieApp.Unknown)
             {
                 return null;
             }
@@ -1096,11 +1096,11 @@ namespace Daltemex.Script.Api.Concrete.V3
             string targetObjectType = null;
             switch (appType)
             {
-                case KnownMoxieFullTrustApps.KnownMoxieApp.DataServer:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.DataServerService:
                     targetObjectType = MoxieApplicationType.Instance.DataServer;
                     break;
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.ScriptEngine:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.ScriptEngineService:
                     targetObjectType = MoxieApplicationType.Instance.ScriptEngine;
                     break;
 
@@ -1108,15 +1108,15 @@ namespace Daltemex.Script.Api.Concrete.V3
                     targetObjectType = MoxieApplicationType.Instance.SyncService;
                     break;
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.LogServer:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.LogServerService:
                     targetObjectType = MoxieApplicationType.Instance.LogServer;
                     break;
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.Studio:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.StudioApplication:
                     targetObjectType = MoxieApplicationType.Instance.Studio;
                     break;
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.Player:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.PlayerApplication:
                     targetObjectType = MoxieApplicationType.Instance.Player;
                     break;
 
