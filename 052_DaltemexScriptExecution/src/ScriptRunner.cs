@@ -273,11 +273,15 @@ namespace Daltemex.Script.Execution
             return values.ToArray();
         }
 
+        /// <summary>The display text of the run mode (or manual mode) name the engine gives; other names stay as they are.</summary>
         private static string GetRunModeText(string mode)
         {
             switch (mode)
             {
                 case "Manual":
+                case "ManuallyRun":
+                case "Simulation":
+                case "ScheduledPlatformTime":
                 case "Soft":
                     return Resources.RunModeManual;
                 case "Hard":
@@ -287,10 +291,11 @@ namespace Daltemex.Script.Execution
                 case "PlayerManager":
                     return Resources.RunModePlayerManager;
                 case "Timed":
+                case "Scheduled":
                     return Resources.RunModeTimed;
                 case "ValueChanged":
+                case "CommWatchOnTime":
                     return Resources.RunModeValueChange;
-                case "ScheduledPlatformTime":
                 case "RunWithPresentation":
                 case "UseLastRun":
                     return Resources.RunModeOnStartup;

@@ -16,6 +16,8 @@ namespace Daltemex.Script.Execution.Management.Tests
         public EngineFixture()
         {
             Server = new DataServerFixture();
+            // The engine writes each run to the script execution log: here, into the test's folder.
+            Environment.SetEnvironmentVariable("DALTEMEX_SCRIPT_EXECUTION_LOGS", System.IO.Path.Combine(Server.Folder, "logs"));
             Connection = Server.Connect();
         }
 
@@ -25,6 +27,7 @@ namespace Daltemex.Script.Execution.Management.Tests
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("DALTEMEX_SCRIPT_EXECUTION_LOGS", null);
             Server.Dispose();
         }
     }
