@@ -6,7 +6,6 @@ using System.Timers;
 using Daltemex.Configuration;
 using Daltemex.Data;
 using Daltemex.ScriptClientExtension;
-using Daltemex.Util;
 
 namespace Daltemex.ScriptEngine.Service
 {
@@ -60,7 +59,7 @@ namespace Daltemex.ScriptEngine.Service
         #endregion
 
         #region Command Implementations
-        public BackboneData GetScriptEngineOffset(string propertyName)
+        public IDataItem GetScriptEngineOffset(string propertyName)
         {
             return null;
         }

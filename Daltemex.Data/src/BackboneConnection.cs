@@ -16,7 +16,7 @@ namespace Daltemex.Data
     /// through it. Its events are raised on the dispatcher of the thread that made the local
     /// server (Dispatcher), so they never arrive before a handler attached in the same turn.
     /// </summary>
-    public class BackboneConnection : IDataStore, IDataSource
+    public partial class BackboneConnection : IDataStore, IDataSource
     {
         private static readonly TimeSpan ConnectTimeout = TimeSpan.FromSeconds(10);
 
@@ -125,7 +125,7 @@ namespace Daltemex.Data
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path, bool createPath, bool waitForTarget)
         {
-            var pointer = new BackboneDataPointer(path);
+            var pointer = BackboneDataPointer.Create(path);
             if (createPath && pointer.IsWellFormed && pointer.CellPart == null && _Root != null)
             {
                 EnsureFullPath(path);
@@ -180,7 +180,10 @@ namespace Daltemex.Data
             return DataTree.Find(_Root, pointer) as BackboneDataFolder;
         }
 
-        /// <summary>Creates the folders of the path that are missing; gives the last one.</summary>
+        /// <summary>
+        /// Creates the folders of the path that are missing; gives the last one (for the path of
+        /// an existing item, the folder holding it).
+        /// </summary>
         /// <exception cref="ArgumentException">The path is not a folder path, or names an item on the way.</exception>
         public BackboneDataFolder EnsureFullPath(string path)
         {
@@ -192,6 +195,10 @@ namespace Daltemex.Data
             var folder = _Root;
             foreach (var name in pointer.Names)
             {
+                if (folder.FindItem(name) != null && name == pointer.Names[pointer.Names.Length - 1])
+                {
+                    return folder;
+                }
                 if (folder.FindItem(name) != null)
                 {
                     throw new ArgumentException("'" + path + "' passes through the item '" + name + "'.", "path");
@@ -506,6 +513,9 @@ namespace Daltemex.Data
                         }
                         data.OnMetadataLoaded(fields[2] == "user");
                     }
+                    break;
+                case "CMD":
+                    OnCommand(fields);
                     break;
                 case "DEL":
                     if (data != null && data.Parent != null)

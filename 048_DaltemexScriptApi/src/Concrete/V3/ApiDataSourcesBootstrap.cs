@@ -64,7 +64,7 @@ namespace Daltemex.Script.Api.Concrete.V3
 			{
 				var operation = connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
 				// After a timeout the Result is read while the operation may still be pending.
-				operation.Wait(WaitTimeSecondsForDispatcherWork);
+				operation.WaitForCompletion(WaitTimeSecondsForDispatcherWork);
 				return operation.Result;
 			};
 
@@ -85,7 +85,7 @@ namespace Daltemex.Script.Api.Concrete.V3
 			Func<Func<Exception>, Exception> func = function =>
 			{
 				var operation = connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, function);
-				operation.Wait(WaitTimeSecondsForDispatcherWork);
+				operation.WaitForCompletion(WaitTimeSecondsForDispatcherWork);
 				// The function returns the error it caught; a null result means it succeeded.
 				return operation.Result as Exception;
 			};
@@ -97,7 +97,7 @@ namespace Daltemex.Script.Api.Concrete.V3
 			Action<Action> updateAction = action =>
 			{
 				var operation = connection.Dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
-				operation.Wait(WaitTimeSecondsForDispatcherWork);
+				operation.WaitForCompletion(WaitTimeSecondsForDispatcherWork);
 			};
 			MoxieItem.DataItemUpdateDispatcherAction = updateAction;
 
