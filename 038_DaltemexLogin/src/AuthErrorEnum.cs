@@ -13,6 +13,7 @@ namespace Daltemex.Login
         None,
         InvalidCredentials,
         ConnectionProblem,
-        Waiting
+        Waiting,
+        Good
     }
 }

@@ -13,7 +13,7 @@ using Daltemex.Data.Protocol;
 
 namespace DataServerStandIn
 {
-    public sealed class StandInServer
+    public sealed partial class StandInServer
     {
         public const string ServerName = "Daltemex data server stand-in";
 
@@ -146,7 +146,7 @@ namespace DataServerStandIn
                     case "REGISTER":
                         return Wire.Join("REFUSED", "This data server stand-in grants no licence and takes no registration.");
                     default:
-                        return Wire.Join("ERR", "Unknown request '" + request[0] + "'.");
+                        return HandleBackbone(request) ?? Wire.Join("ERR", "Unknown request '" + request[0] + "'.");
                 }
                 Broadcast(request, from);
                 return "OK";

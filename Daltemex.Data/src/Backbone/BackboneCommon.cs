@@ -2,48 +2,6 @@ using System;
 
 namespace Daltemex.Backbone.Common
 {
-    /// <summary>The steps of a tool's connection to the data server, as the login dialog shows them.</summary>
-    public enum ConnectStatusNotification
-    {
-        Unknown = 0,
-        Connecting,
-        Validating,
-        Success,
-        Failed
-    }
-
-    /// <summary>The data server's answer to the credentials of a login.</summary>
-    public enum LoginResponse
-    {
-        Unknown = 0,
-        Success,
-        Failed
-    }
-
-    /// <summary>
-    /// The login settings of this process, shared by the login dialog, the connection wizard and
-    /// the tools: the data server's machine and port, the user's domain and name, the Azure AD
-    /// ids, whether Windows authentication is used without asking, and the data server's rule
-    /// on permissions.
-    /// </summary>
-    public static class TelvidorLoginSettings
-    {
-        public static string LoginDomain { get; set; }
-        public static string LoginDsComputer { get; set; }
-        public static string LoginPort { get; set; }
-        public static string LoginUsername { get; set; }
-        public static string LoginUseWinAuthDontShowDlg { get; set; }
-        public static string AzureAdClientId { get; set; }
-        public static string AzureAdTenantId { get; set; }
-        public static bool UsePermissions { get; set; }
-
-        /// <summary>Set by the connection wizard when the user changed the settings.</summary>
-        public static bool Changed { get; set; }
-
-        /// <summary>Set when the data server's machine or port changed.</summary>
-        public static bool DataServerValuesChanged { get; set; }
-    }
-
     /// <summary>Machine names as the backbone uses them.</summary>
     public partial class TelvidorBackboneCommon
     {

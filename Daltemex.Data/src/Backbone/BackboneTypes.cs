@@ -38,7 +38,7 @@ namespace Daltemex.Backbone
     }
 
     /// <summary>An application registered with the data server, as the server lists them.</summary>
-    public class TelvidorRegisteredApplicationData
+    public partial class TelvidorRegisteredApplicationData
     {
         public string ApplicationName { get; set; }
 

@@ -29,10 +29,10 @@ namespace Daltemex.BackboneHelper
             get { return _DataCacheHelper; }
         }
 
-        /// <summary>The data server the proxy stands for.</summary>
-        public BackboneServerIdentifier BackboneReference
+        /// <summary>The data server the proxy stands for, with this process's backbone.</summary>
+        public TelvidorBackboneReference BackboneReference
         {
-            get { return _LocalServer == null || _LocalServer.DataServers.Count == 0 ? null : _LocalServer.DataServers[0]; }
+            get { return _LocalServer == null || _LocalServer.DataServers.Count == 0 ? null : new TelvidorBackboneReference(this, _LocalServer.DataServers[0], _LocalServer.ApplicationName, _LocalServer.ApplicationGuid); }
         }
 
         /// <summary>The port the proxy listens on; 0 until ProxyListener succeeded.</summary>

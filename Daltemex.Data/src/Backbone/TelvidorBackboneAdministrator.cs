@@ -61,10 +61,10 @@ namespace Daltemex.BackboneHelper
         private BackboneConnection _Connection;
         private bool _WasConnected;
 
-        /// <summary>The data server answered and the tree is loaded (data server machine and port in the command info).</summary>
+        /// <summary>The data server answered and the tree is loaded (see CreateConnectInformation for the command info).</summary>
         public event ConnectExtendedDelegate ConnectExtendedEventHandler;
 
-        /// <summary>A snapshot of the server aliases; the data server stand-in keeps none, so it is not raised here.</summary>
+        /// <summary>A snapshot of the aliases of the applications registered with the data server, after ConnectExtended.</summary>
         public event AliasSnapShotDelegate OnAliasSnapShotEventHandler;
 
         /// <summary>True when the connection to the data server is ready, false when it failed or went.</summary>
@@ -76,13 +76,13 @@ namespace Daltemex.BackboneHelper
         /// <summary>The link to the data server changed (connected, licence known, lost).</summary>
         public event ConnectionChangedDelegate ConnectionChangedEventHandler;
 
-        /// <summary>The data server's answer to posted credentials; the data server stand-in takes no logons.</summary>
+        /// <summary>The data server's answer to credentials posted with PostLogon.</summary>
         public event LoginCredentialResponseDelegate LoginCredentialResponseEventHandler;
 
         /// <summary>The steps of the connection: Connecting, Validating, then Success or Failed.</summary>
         public event DataServerConnectionInitDelegate DataServerConnectionInitEventHandler;
 
-        /// <summary>The same steps, for the login dialog.</summary>
+        /// <summary>The same steps for the login dialog, which stop at Validating: the data server takes credentials.</summary>
         public event LoginDlgDataServerConnectionInitDelegate LoginDlgDataServerConnectionInitEventHandler;
 
         public LocalBackboneServer LocalServer
@@ -238,20 +238,19 @@ namespace Daltemex.BackboneHelper
             Raise(ConnectStatusNotification.Success);
             OnDataServerConnectEventHandler?.Invoke(true);
             var server = _Connection.ServerIdentifier;
-            ConnectExtendedEventHandler?.Invoke(new TelvidorCommandInfo
-            {
-                ApplicationName = _Connection.ServerName,
-                IsDataServer = true,
-                MachineName = server.Name,
-                QueueName = server.QueueName
-            }, server.Port);
+            var information = CreateConnectInformation(server);
+            ConnectExtendedEventHandler?.Invoke(information, server.Port);
+            RaiseAliasSnapShot(information);
             ConnectionChangedEventHandler?.Invoke(this, this);
         }
 
         private void Raise(ConnectStatusNotification step)
         {
             DataServerConnectionInitEventHandler?.Invoke(step);
-            LoginDlgDataServerConnectionInitEventHandler?.Invoke(step);
+            if (step != ConnectStatusNotification.Success)
+            {
+                LoginDlgDataServerConnectionInitEventHandler?.Invoke(step);
+            }
         }
     }
 }

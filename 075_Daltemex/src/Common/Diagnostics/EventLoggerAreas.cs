@@ -5,7 +5,7 @@ using System.Diagnostics;
 namespace Daltemex.Common.Diagnostics
 {
     /// <summary>
-    /// Every area has an explicit number. New areas take the next free value, currently 98.
+    /// Every area has an explicit number. New areas take the next free value, currently 99.
     /// </summary>
     public enum EventLogArea
     {
@@ -80,6 +80,7 @@ namespace Daltemex.Common.Diagnostics
         DatabaseOperations = 65, DatabaseConnectionMonitoring = 66, DatabaseConnectionMonitoringError = 67, DatabaseConnectionMonitoringWarning = 68, LogServerDatabaseFound = 69, LogServerDatabaseNotFound = 70 // used by 050
         , ExceptionEvents = 71, Status_FileSystem = 72, Status = 73, ProblemEvents = 74, ConfigurationProblemEvents = 75, PermanentStorageProblemEvents = 76, ConfigurationValidationProblemEvents = 77, ReportingJob = 78, ReconciliationProblemEvents = 79, LOGSRV_FILE_RECONCILE_FOLDER = 80, LOGSRV_FILE_RECONCILE_FILE = 81, LOGSRV_FILE_RECONCILE_FILENAME = 82, LOGSRV_FILE_RECONCILE_RELATIVENAME = 83, Communication = 84 // used by 063
         , Boot = 85, Shutdown = 86, Critical = 87, Exceptions = 88, LogServerContainerProcessor = 89, LogServerContainerRepository = 90, LogServerContentProcessor = 91, ZipContainerUnpackaging = 92, ZipContainerUnpackagingFailures = 93, ZipContainerUnpackagingSql = 94, ZipContainerUnagingSqlPermission = 95, ZipContainerUnpackagingSqlPermissionCorrected = 96, ZipContainerUnpackingException = 97 // used by 061
+        , Core = 98 // used by 019
     };
 
     public interface IEventLogWriter
