@@ -245,7 +245,8 @@ namespace Daltemex.LicensingCallHome
             binding.BypassProxyOnLocal = false;
             binding.UseDefaultWebProxy = true;
 
-            _ChannelFactory = new ChannelFactory<IRegistrationRequest>(binding, new EndpointAddress("https://licensing.vendor.example:443/RegistrationRequest"));
+            // The address comes from the "RegistrationServiceAddress" app setting; the maker's address stays the default.
+            _ChannelFactory = new ChannelFactory<IRegistrationRequest>(binding, new EndpointAddress(System.Configuration.ConfigurationManager.AppSettings["RegistrationServiceAddress"] ?? "https://licensing.vendor.example:443/RegistrationRequest"));
 
 
             // ServicePointManager is process-wide, so this check applies to every HTTPS connection
