@@ -14,6 +14,8 @@ namespace Daltemex.Login.Tests
         private const string LoginFolder = "3CCFA7E9-CE8B-40a4-8920-CD5299D0FD05";
         private readonly DataServerFixture _Fixture = new DataServerFixture();
         private readonly List<TelvidorBackboneConnection> _Connections = new List<TelvidorBackboneConnection>();
+        private readonly List<ConnectStatusNotification> _DataServerSteps = new List<ConnectStatusNotification>();
+        private readonly List<ConnectStatusNotification> _LoginSteps = new List<ConnectStatusNotification>();
 
         public void Dispose()
         {
@@ -28,6 +30,8 @@ namespace Daltemex.Login.Tests
             var connection = _Fixture.On(() =>
             {
                 var c = new TelvidorBackboneConnection();
+                c.DsConnectEventHandler += step => _DataServerSteps.Add(step);
+                c.LoginConnectRepsonseEventHandler += step => _LoginSteps.Add(step);
                 c.ConnectEventHandler += () => connected.Set();
                 c.Startup();
                 return c;
@@ -42,6 +46,9 @@ namespace Daltemex.Login.Tests
         {
             var connection = Start();
             Assert.False(TelvidorLoginSettings.UsePermissions);
+            // What Studio waits for before it logs in: the data server connected, its login queue answering.
+            Assert.Equal(ConnectStatusNotification.Success, _DataServerSteps[_DataServerSteps.Count - 1]);
+            Assert.Equal(ConnectStatusNotification.Validating, _LoginSteps[_LoginSteps.Count - 1]);
 
             _Fixture.On(() => connection.Validate("DOMAIN", "someone", "secret", "False"));
 

@@ -35,8 +35,8 @@ namespace Daltemex.BackboneHelper
         }
 
         /// <summary>
-        /// Posts the licence to the program (computer and queue) through the data server; a data
-        /// server that refuses it is written to the trace.
+        /// Posts the licence to the program (computer and queue) through the data server; a licence
+        /// that does not go (not connected, refused) is written to the trace.
         /// </summary>
         public void PostLicenseInformation(string computer, string queue, TelvidorLicenseInformation licenseInformation)
         {
@@ -49,7 +49,7 @@ namespace Daltemex.BackboneHelper
                 ConnectedConnection().PostCommand(addressing.Address, LicenseInformationCommand,
                     new List<ITelvidorCommandData> { new TelvidorCommandData { Item = LicenseInformationCommand, Value = text.ToString() } });
             }
-            catch (DataServerException ex)
+            catch (Exception ex) when (ex is DataServerException || ex is InvalidOperationException || ex is TimeoutException)
             {
                 Trace.TraceWarning("The licence for {0} was not taken: {1}", addressing.Address, ex.Message);
             }
