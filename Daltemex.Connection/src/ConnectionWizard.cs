@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using Daltemex.Backbone.Common;
+using Daltemex.BackboneHelper;
 using Daltemex.Data;
 
 namespace Daltemex.Connection

@@ -4,6 +4,7 @@ using System.Net;
 using System.Threading;
 using System.Windows.Threading;
 using Daltemex.Backbone.Common;
+using Daltemex.BackboneHelper;
 using Daltemex.Data;
 using DataServerStandIn;
 using Xunit;
