@@ -13,7 +13,7 @@ namespace Daltemex.Moxie.LogServer.Service
     /// Windows service wrapper that starts the log broker after a short delay and stops it at most
     /// once, on either stop or system shutdown.
     /// </summary>
-    public class LogServerService : ServiceBase
+    public partial class LogServerService : ServiceBase
     {
         /// <summary>
         /// Startup delay in milliseconds before the broker is started.

@@ -8,7 +8,6 @@ using Daltemex.Common;
 using Daltemex.Moxie.ContentLogging.Configuration;
 using Daltemex.Moxie.LogServer;
 using Res = Daltemex.Moxie.LogServer.Properties.Resources;
-using Daltemex.Moxie.Serialization.Interfaces;
 
 namespace Daltemex.Moxie.LogServer
 {

@@ -3,14 +3,12 @@ using System.ServiceModel;
 using System.ServiceModel.Description;
 using Daltemex.Moxie.ContentLogging;
 using Daltemex.Moxie.ContentLogging.CommServer;
-using Daltemex.Moxie.ContentLogging.CommShared.Wcf;
 using Daltemex.Moxie.ContentLogging.Configuration;
 using Daltemex.Moxie.LogServer.Database;
 using Daltemex.Moxie.LogServer.FileSystem;
 using Daltemex.Moxie.LogServer.LogProcessing;
 using Daltemex.Moxie.LogServer.Properties;
 using Daltemex.Moxie.LogServer.Status;
-using Daltemex.Moxie.LogServer.Wcf;
 
 namespace Daltemex.Moxie.LogServer
 {

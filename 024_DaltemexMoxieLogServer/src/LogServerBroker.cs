@@ -588,7 +588,7 @@ namespace Daltemex.Moxie.LogServer
 			Dispatcher dispatcher = Dispatcher.CurrentDispatcher;
 
 			MoxieClientServiceDelegate moxieClientServiceDelegate = delegate { _MoxieClientService.Startup(); };
-			dispatcher.BeginInvoke(moxieClientServiceDelegate, DispatcherPriority.Normal);
+			dispatcher.BeginInvoke(DispatcherPriority.Normal, moxieClientServiceDelegate);
 
 			try
 			{

@@ -5,7 +5,6 @@ using Daltemex.Moxie.ContentLogging;
 using Daltemex.Moxie.ContentLogging.Configuration;
 using Daltemex.Moxie.LogServer.Properties;
 using Daltemex.Moxie.NamedPipes;
-using Daltemex.Moxie.NamedPipes.Messages;
 
 namespace Daltemex.Moxie.LogServer
 {
@@ -32,5 +31,18 @@ namespace Daltemex.Moxie.LogServer
         /// numbers.
         /// </summary>
         NewConnection = 20,
+        /// <summary>
+        /// The key of the answer to ConfigRequest, and of the configuration pushed when it changes.
+        /// </summary>
+        ConfigResponse = ConfigRequest,
+        /// <summary>
+        /// The key of the answer to ConfigurationUpdate (value "ACK") and to unknown requests ("NAK").
+        /// </summary>
+        ACK = 5,
+        // The names the log server monitor (049) gives the same messages.
+        Status = StatusMessage,
+        ConfigurationText = ConfigRequest,
+        RequestCountersStatsText = RunningStats,
+        GetLogServerRunnningTime = RunningTime,
     }
 }

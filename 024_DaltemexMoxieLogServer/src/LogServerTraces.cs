@@ -5,7 +5,7 @@ namespace Daltemex.Moxie.LogServer
     /// <summary>
     /// This class contains all the .NET TraceSources used by the LogServer
     /// </summary>
-    public static class LogServerTraces
+    public static partial class LogServerTraces
     {
         /// <summary>
         /// Each field is built by its own initializer when the class is first touched, in

@@ -9,6 +9,8 @@ namespace Daltemex.Moxie.LogServer.Database
         Success,
         Fail,
         PartialSuccess,
-        ConnectionFailed//if we have failed to open the connection; there is no need to continue
+        ConnectionFailed,//if we have failed to open the connection; there is no need to continue
+        /// <summary>The name the log server's uploader (024) gives a write that failed as a whole.</summary>
+        Failed = ConnectionFailed,
     }
 }

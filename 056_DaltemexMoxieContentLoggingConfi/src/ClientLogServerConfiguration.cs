@@ -80,6 +80,11 @@ namespace Daltemex.Moxie.ContentLogging.Configuration
         public bool DefaultContentLoggingSetting { get; set; }
 
         /// <summary>
+        /// Send content logs over the pipe rather than through the data server.
+        /// </summary>
+        public bool LogToPipe { get; set; }
+
+        /// <summary>
         /// This is the file path where logs are saved.
         /// </summary>
         public string DefaultLogServerPath

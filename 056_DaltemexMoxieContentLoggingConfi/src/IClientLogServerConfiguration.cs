@@ -48,5 +48,11 @@ namespace Daltemex.Moxie.ContentLogging.Configuration
         TimeSpan StatusRequestFrequency { get; set; }
         TimeSpan ContainerPackageFrequency { get; set; }
         bool DefaultContentLoggingSetting { get; set; }
+
+        /// <summary>
+        /// Whether the client sends its content logs over the pipe rather than through the data
+        /// server (the log server's ExcludeDataServerLogging).
+        /// </summary>
+        bool LogToPipe { get; set; }
     }
 }

@@ -42,6 +42,12 @@ namespace Daltemex.Moxie.ContentLogging.Configuration
         /// </summary>
         string DatabaseNamesPrefix { get; set; }
 
+        /// <summary>
+        /// Gets or sets whether the clients' content logging is kept off the data server; it is
+        /// handed on to the clients' default configuration as LogToPipe.
+        /// </summary>
+        bool ExcludeDataServerLogging { get; set; }
+
         #endregion Public Properties
     }
 }

@@ -46,5 +46,11 @@ namespace Daltemex.Moxie.ContentLogging.Configuration
             get;
             set;
         }
+
+        public bool ExcludeDataServerLogging
+        {
+            get;
+            set;
+        }
     }
 }

@@ -16,7 +16,7 @@ namespace Daltemex.Data
     /// through it. Its events are raised on the dispatcher of the thread that made the local
     /// server (Dispatcher), so they never arrive before a handler attached in the same turn.
     /// </summary>
-    public class BackboneConnection : IDataStore, IDataSource
+    public partial class BackboneConnection : IDataStore, IDataSource
     {
         private static readonly TimeSpan ConnectTimeout = TimeSpan.FromSeconds(10);
 
@@ -512,6 +512,9 @@ namespace Daltemex.Data
                     {
                         data.Parent.Remove(data);
                     }
+                    break;
+                case "CMD":
+                    OnCommand(fields);
                     break;
             }
         }

@@ -176,7 +176,7 @@ namespace Daltemex.Data
         }
     }
 
-    public class PointerResolvedEventArgs : EventArgs
+    public partial class PointerResolvedEventArgs : EventArgs
     {
         public PointerResolvedEventArgs(BackboneDataPointer pointer, BackboneData data)
         {

@@ -13,7 +13,7 @@ using Daltemex.Data.Protocol;
 
 namespace DataServerStandIn
 {
-    public sealed class StandInServer
+    public sealed partial class StandInServer
     {
         public const string ServerName = "Daltemex data server stand-in";
 
@@ -105,6 +105,7 @@ namespace DataServerStandIn
                     lock (_Gate)
                     {
                         _Clients.Remove(writer);
+                        _Applications.Remove(writer);
                     }
                 }
             }
@@ -118,6 +119,7 @@ namespace DataServerStandIn
                 switch (request[0])
                 {
                     case "HELLO":
+                        Hello(request, from);
                         // The server's state: its store (standing in for the database and the
                         // file cache) is up while its folder is there; the stand-in enforces no
                         // player ids, pass phrases or default content.
@@ -142,6 +144,9 @@ namespace DataServerStandIn
                     case "DEL":
                         _Store.Delete(Path(request));
                         break;
+                    case "CMD":
+                        PassOnCommand(request, from);
+                        return "OK";
                     case "LICENSE":
                     case "REGISTER":
                         return Wire.Join("REFUSED", "This data server stand-in grants no licence and takes no registration.");

@@ -402,7 +402,7 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
                     stopwatch.Stop();
                     var databaseTime = stopwatch.Elapsed;
                     // The lookup time is recorded in ticks, at 10,000 ticks per millisecond.
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingRecordLookupDisplay, databaseTime.Ticks);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.LogProcessingGetStatusRecordsTime, databaseTime.Ticks);
                     stopwatch = null;
 
                     // Increase the database processing records counter.
@@ -474,7 +474,7 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
                         // contentLogList can be empty when every file in the batch was corrupt.
                         var result = _LoggingService.TryWriteLogs(contentLogList.ToArray(), out successfulLogs, out failedLogs, out errors);
                         stopwatch3.Stop();
-                        LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingRecordProcessingWriteDisplay, stopwatch3.Elapsed.Ticks);
+                        LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.LogProcessingWriteLogsTime, stopwatch3.Elapsed.Ticks);
 
                         // Start a stopwatch.
                         var stopwatch4 = new Stopwatch();
@@ -504,7 +504,7 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
                             UpdateStatusesAndDeleteFiles(statusRecords, successfulLogs, failedLogs);
                         }
                         stopwatch4.Stop();
-                        LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingRecordProcessingStatusFileDisplay, stopwatch4.Elapsed.Ticks);
+                        LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.LogProcessingCleanupTime, stopwatch4.Elapsed.Ticks);
 
                         stopwatch2.Stop();
                         // Both arrays come from TryWriteLogs and may be null. The counters skip
@@ -584,10 +584,10 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
             switch (_StatusType)
             {
                 case ContentLogStatus.OkToStore:
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingCyclesOkToStore, 1);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseProcessingCycles, 1);
                     break;
                 case ContentLogStatus.ErrorWritingToPermanentStorage:
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingCyclesErrorWritingToPermanentStorage, 1);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseProcessingCyclesRetry, 1);
                     break;
             }
         }
@@ -603,10 +603,10 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
             switch (_StatusType)
             {
                 case ContentLogStatus.OkToStore:
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingRecordsProcessedOkToStore, statusRecords.Length);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseRecordsToProcess, statusRecords.Length);
                     break;
                 case ContentLogStatus.ErrorWritingToPermanentStorage:
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingRecordsProcessedErrorWritingToPermanentStorage, statusRecords.Length);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseRecordsToProcessRetry, statusRecords.Length);
                     break;
             }
         }
@@ -614,7 +614,7 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
 
         private void IncrementLogCorrupt()
         {
-            LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderProcessingPermanentStorageRecordsError, 1);
+            LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.LogCorrupt, 1);
         }
 
 
@@ -626,10 +626,10 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
             switch (_StatusType)
             {
                 case ContentLogStatus.OkToStore:
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingRecordsSuccessfulOkToStore, successfulLogs.Length);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseLogsSuccessful, successfulLogs.Length);
                     break;
                 case ContentLogStatus.ErrorWritingToPermanentStorage:
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingRecordsSuccessfulErrorWritingToPermanentStorage, successfulLogs.Length);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseLogsSuccessfulRetry, successfulLogs.Length);
                     break;
             }
         }
@@ -643,10 +643,10 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
             switch (_StatusType)
             {
                 case ContentLogStatus.OkToStore:
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingRecordsFailedOkToStore, failedLogs.Length);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseLogsFailed, failedLogs.Length);
                     break;
                 case ContentLogStatus.ErrorWritingToPermanentStorage:
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingRecordsFailedErrorWritingToPermanentStorage, failedLogs.Length);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseLogsFailedRetry, failedLogs.Length);
                     break;
             }
         }
@@ -660,10 +660,10 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
             switch (_StatusType)
             {
                 case ContentLogStatus.OkToStore:
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingTimeOkToStore, ticks);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseProcessingTime, ticks);
                     break;
                 case ContentLogStatus.ErrorWritingToPermanentStorage:
-                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseUploaderDatabaseProcessingTimeErrorWritingToPermanentStorage, ticks);
+                    LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.DatabaseProcessingTimeRetry, ticks);
                     break;
             }
         }

@@ -49,7 +49,7 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
 
         public int BatchSize
         {
-            get { return _BatchSize = DefaultBatchSize; }
+            get { return _BatchSize; }
             set
             {
                 // Zero would produce empty batches, so only counts of 1 or more are accepted.

@@ -200,7 +200,7 @@ namespace Daltemex.Moxie.LogServer.Moxie
         {
             if (Connection != null && !Connection.Dispatcher.CheckAccess())
             {
-                Connection.Dispatcher.BeginInvoke(new Action(SendRequesterInfoInternal), System.Windows.Threading.DispatcherPriority.Normal);
+                Connection.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(SendRequesterInfoInternal));
                 return;
             }
 

@@ -13,5 +13,14 @@ namespace Daltemex.Moxie.LogServer.Status.Database
         ContainerFileCorrupt, // The container file is corrupt.
         ErrorWritingToPermanentStorage, // The log server tried to downloaded the file from the client logging agent and it happened to be corrupt.
         ContainerFileNotUnpacked, // The container file required by this file is not unpacked.
+
+        // The names the log server's uploaders (024) give the same states: a log the unpacker has
+        // just added (status 1) is New/OkToStore; a failed first write leaves it FirstAttempt; a
+        // failed retry leaves it NextAttempt, corrupt; a written one is LogFileProcessed.
+        New = Unpackaged,
+        OkToStore = Unpackaged,
+        FirstAttempt = ErrorWritingToPermanentStorage,
+        NextAttempt = LogFileCorrupt,
+        LogFileProcessed = WrittenToPermanentStorage,
     }
 }

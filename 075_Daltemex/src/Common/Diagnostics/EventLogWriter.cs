@@ -21,6 +21,11 @@ namespace Daltemex.Common.Diagnostics
         private readonly bool _IgnoreExceptions;
 
         /// <summary>
+        /// False when Information entries are left out (EventLogWriter(logInformational: false)).
+        /// </summary>
+        private readonly bool _LogInformational = true;
+
+        /// <summary>
         /// Resources that map each area name to its event log id.
         /// </summary>
         private static ResourceManager idResources;
@@ -66,6 +71,15 @@ namespace Daltemex.Common.Diagnostics
             _IgnoreExceptions = ignoreExceptions;
         }
 
+        /// <summary>
+        /// Sets whether exceptions are ignored and whether Information entries are written at all.
+        /// </summary>
+        public EventLogWriter(bool ignoreExceptions = true, bool logInformational = true)
+            : this(ignoreExceptions)
+        {
+            _LogInformational = logInformational;
+        }
+
         #endregion Constructor(s)
 
         #region WriteEntry overloads
@@ -101,6 +115,10 @@ namespace Daltemex.Common.Diagnostics
         /// <param name="eventId">The Event log Event ID (must be in the 0-65,000) range</param>
         private void Write(string source, string message, EventLogEntryType type, int eventId)
         {
+            if (!_LogInformational && type == EventLogEntryType.Information)
+            {
+                return;
+            }
             try
             {
                 EventLog.WriteEntry(source, message, type, eventId);
