@@ -11,6 +11,7 @@ using Daltemex.Moxie.Compression;
 using Daltemex.Moxie.Compression.GZip;
 using Daltemex.Moxie.ContentLogging;
 using Daltemex.Moxie.ContentLogging.ActiveDirectory;
+using Daltemex.Moxie.ContentLogging.CommClient;
 using Daltemex.Moxie.ContentLogging.Communications.Client;
 using Daltemex.Moxie.ContentLogging.Communications.Common;
 using Daltemex.Moxie.ContentLogging.IO;
@@ -396,7 +397,7 @@ namespace Daltemex.ClientLoggingAgent
             string[] decompressedFiles = null;
             string[] decompressionErrors = null;
             FileDecompressionError topLevelDecompressionError = 0;
-            bool decompressed = dcs.TryDecompress(compressedStatusFilePath, extractionPath, ref decompressedFiles, ref decompressionErrors, ref topLevelDecompressionError);
+            bool decompressed = dcs.TryDecompress(compressedStatusFilePath, extractionPath, out decompressedFiles, out decompressionErrors, out topLevelDecompressionError);
 
             // Delete the compressed file
             CommonMethods.TryDeleteFile(compressedStatusFilePath);
@@ -880,7 +881,7 @@ namespace Daltemex.ClientLoggingAgent
 
             var converter = new ActiveDirectoryFileNameConverter();
             string[] errors = null;
-            converter.TryConvert(containerGuid, ActiveDirectoryHelper.GetForestName(), ActiveDirectoryHelper.GetCurrentDomain(), _ComputerName, ref containerFileName, ref errors);
+            converter.TryConvert(containerGuid, ActiveDirectoryHelper.GetForestName(), ActiveDirectoryHelper.GetCurrentDomain(), _ComputerName, out containerFileName, out errors);
             var message = string.Format(CultureInfo.CurrentCulture, "{0} {1} {2}.{3}", Resources.EventLogCorruptContainer, Resources.ID, containerFileName, Resources.ContainerExtension);
             CommonMethods.UpdateEventLog(EventLogEntryType.Warning, message, EventLogArea.CommunicationLoggingClient);
             SendStatusToMonitorApplication(new IPCMessageData { Value = message });
@@ -1345,7 +1346,7 @@ namespace Daltemex.ClientLoggingAgent
 
         private void SetupDefaultSettingsFromAppConfig()
         {
-            Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             if (config != null)
             {
                 KeyValueConfigurationCollection settings = config.AppSettings.Settings;
@@ -1827,7 +1828,7 @@ namespace Daltemex.ClientLoggingAgent
                         {
 
                             compressedFilePath = null;
-                            client.GetStatus(ref compressedFilePath);
+                            client.GetStatus(out compressedFilePath);
                             client.DeleteStatus();
 
                             if (IsEmptyStatusFile(compressedFilePath))
@@ -1910,7 +1911,7 @@ namespace Daltemex.ClientLoggingAgent
 
                                 var compressorService = new GZipFileCompressorService();
                                 string[] resultFiles = null;
-                                var success = compressorService.TryCompress(new[] { statusRequestFileName }, compressedFile, ref resultFiles);                                
+                                var success = compressorService.TryCompress(new[] { statusRequestFileName }, compressedFile, out resultFiles);                                
                                 CommonMethods.TryDeleteFile(statusRequestFileName);
 
                                 if (success == false)

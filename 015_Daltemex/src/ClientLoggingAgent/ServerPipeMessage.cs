@@ -75,6 +75,23 @@ namespace Daltemex.ClientLoggingAgent {
         /// <summary>
         /// The status frequency
         /// </summary>
-        StatusFrequency
+        StatusFrequency,
+        /// <summary>
+        /// The service's start time, sent with each upload cycle
+        /// </summary>
+        ServiceStartTime = StartTime,
+
+        // The names the agent's monitor (076) gives the same messages.
+        InformationMessage = StatusMessage,
+        Configuration = ConfigRequest,
+        LogWritten = LogsProcessed,
+        LogsWritten = LogsSuccessful,
+        CorruptLogs = LogsCorrupt,
+        CorruptContainers = ContainersCorrupt,
+        FailedContainers = ContainerRequestsFailed,
+        FailedStatus = StatusRequestsFailed,
+        StatusRequestFrequency = StatusFrequency,
+        UploadContainerFrequency = UploadFrequency,
+        ResponseContactTime = StartTime,
     }
 }

@@ -16,5 +16,12 @@ namespace Daltemex.Moxie.ContentLogging.Status
 		SuccessfulUploadToDB = 6,
 		UnsuccessfulUploadToDB = 7,
 		Packaged = 8,
+
+		// The client logging agent's (015) statuses in its status database: sent to the log server,
+		// reported new by it, already stored there, failed there.
+		Sent = 9,
+		New = 10,
+		PreExisting = 11,
+		Failed = 12,
 	}
 }

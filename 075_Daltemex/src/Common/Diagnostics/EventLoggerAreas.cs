@@ -5,7 +5,7 @@ using System.Diagnostics;
 namespace Daltemex.Common.Diagnostics
 {
     /// <summary>
-    /// Every area has an explicit number. New areas take the next free value, currently 98.
+    /// Every area has an explicit number. New areas take the next free value, currently 124.
     /// </summary>
     public enum EventLogArea
     {
@@ -82,6 +82,7 @@ namespace Daltemex.Common.Diagnostics
         , Boot = 85, Shutdown = 86, Critical = 87, Exceptions = 88, LogServerContainerProcessor = 89, LogServerContainerRepository = 90, LogServerContentProcessor = 91, ZipContainerUnpackaging = 92, ZipContainerUnpackagingFailures = 93, ZipContainerUnpackagingSql = 94, ZipContainerUnagingSqlPermission = 95, ZipContainerUnpackagingSqlPermissionCorrected = 96, ZipContainerUnpackingException = 97 // used by 061
         , DaltemexMoxieLogservice = 98, DaltemexMoxieLogserviceWarning = 99, DaltemexMoxieLogserviceError = 100, LogServer = 101, ContentLogControl = 102, ContentLoggingLogProcessingServiceStart = 103, ContentLoggingLogProcessingServiceStartError = 104, ContentLoggingLogProcessingComponentFault = 105, ContentLoggingDatabaseUploaderStartError = 106, ContentLoggingDatabaseUploaderStopError = 107, MoxieLogServerDatabaseUploaderDatabaseUpload = 108, MoxieLogServerDatabaseUploaderShutdownTaskWait = 109, MoxieLogServerDatabaseUploaderShutdown = 110 // used by 024
         , LogServerStart = 111, LogServerStop = 112 // used by 021
+        , ClaService = 113, ClaServiceStart = 114, ClientLoggingAgent = 115, CommunicationLoggingClient = 116, ContentLogging = 117, Config = 118, IO = 119, Other = 120, LogServerConfig = 121, ServiceRegistry = 122, LoadConfigFromRegistry = 123 // used by 015
     };
 
     public interface IEventLogWriter
