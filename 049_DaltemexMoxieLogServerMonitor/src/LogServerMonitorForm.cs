@@ -11,8 +11,6 @@ using Daltemex.Moxie.LogServer;
 using Daltemex.Moxie.LogServer.PerformanceCounters;
 using Daltemex.Moxie.NamedPipes;
 using Daltemex.Moxie.Serialization;
-using Daltemex.Moxie.Serialization.Interfaces;
-using Daltemex.Moxie.PerformanceCounters.Interfaces;
 using Daltemex.Moxie.PerformanceCounters.Snapshotting;
 using Daltemex.Moxie.PerformanceCounters.Snapshotting.Serialization;
 
@@ -94,21 +92,21 @@ namespace Daltemex.Moxie.LogServerMonitor
             {
                 #region  Container Stats
 
-                if (string.Compare(counter.Name, PerfCounterName.ReceivedContainers.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                if (string.Compare(counter.Name, PerfCounterName.ContainerReceived.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelContainersReceived.Text = counter.Value.ToString();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.ContainersUnpacked.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.ContainerProcessed.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelContainersProcessed.Text = counter.Value.ToString();
                     _LastContainersUnpacked = counter.Value;
                     CalculateAverageLogsPerContainer();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.CorruptContainers.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.ContainerCorrupt.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelContainersCorrupt.Text = counter.Value.ToString();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.ContainerIOExceptions.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.ContainerIOException.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelContainerIOException.Text = counter.Value.ToString();
                 }
@@ -117,25 +115,25 @@ namespace Daltemex.Moxie.LogServerMonitor
 
                 #region Log Stats
 
-                else if (string.Compare(counter.Name, PerfCounterName.ParsedLogEntries.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.LogUnpacked.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelLogUnpacked.Text = counter.Value.ToString();
                     _LastLogsUnpacked = counter.Value;
                     CalculateAverageLogsPerContainer();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.InvalidLogEntries.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.LogCorrupt.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelLogCorrupt.Text = counter.Value.ToString();
                 }
                 #endregion
 
                 #region Stage 0 Statistics
-                else if (string.Compare(counter.Name, PerfCounterName.MainDBConnectedSuccessfully.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseConnectionStatusSuccess.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseConnectionStatusSuccess.Text = GetTimeString(counter.LastSample);
                     toolTip1.SetToolTip(labelDatabaseConnectionStatusSuccess, GetDateTimeString(counter.LastSample));
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.MainDBDidNotConnect.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseConnectionStatusFailure.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseConnectionStatusFailure.Text = GetTimeString(counter.LastSample);
                     toolTip1.SetToolTip(labelDatabaseConnectionStatusFailure, GetDateTimeString(counter.LastSample));
@@ -144,36 +142,36 @@ namespace Daltemex.Moxie.LogServerMonitor
 
                 #region Stage 1 Statistics
 
-                else if (string.Compare(counter.Name, PerfCounterName.Stage1DBConnectedSuccessfully.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseConnectionStage1Success.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseConnectionStage1Success.Text = GetTimeString(counter.LastSample);
                     toolTip1.SetToolTip(labelDatabaseConnectionStage1Success, GetDateTimeString(counter.LastSample));
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.Stage1DBDidNotConnect.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseConnectionStage1Failure.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseConnectionStage1Failure.Text = GetTimeString(counter.LastSample);
                     toolTip1.SetToolTip(labelDatabaseConnectionStage1Failure, GetDateTimeString(counter.LastSample));
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.ProcessingCycles.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseProcessingCycles.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseProcessingCycles.Text = GetTimeString(counter.LastSample);
                     toolTip1.SetToolTip(labelDatabaseProcessingCycles, GetDateTimeString(counter.LastSample));
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.RecordsToProcess.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseRecordsToProcess.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseRecordsToProcess.Text = counter.Value.ToString();
                     _LastStage1RecordsToProcess = counter.Value;
                     CalculateRecordsPerSecond();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.LogsProcessedSuccessfully.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseLogsSuccessful.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseLogsSuccessful.Text = counter.Value.ToString();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.LogsFailed.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseLogsFailed.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseLogsFailed.Text = counter.Value.ToString();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.ProcessingTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseProcessingTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseProcessingTime.Text = TimeSpan.FromTicks(counter.Value).ToString(TimeSpanFormat);
                     toolTip1.SetToolTip(labelDatabaseProcessingTime, counter.Value.ToString(CultureInfo.InvariantCulture) + " Ticks");
@@ -184,26 +182,26 @@ namespace Daltemex.Moxie.LogServerMonitor
 
                 #region Stage 1 Retry Statistics
 
-                else if (string.Compare(counter.Name, PerfCounterName.ProcessingRetryCycles.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseProcessingCyclesRetry.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseProcessingCyclesRetry.Text = GetTimeString(counter.LastSample);
                     toolTip1.SetToolTip(labelDatabaseProcessingCyclesRetry, GetDateTimeString(counter.LastSample));
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.RetryRecordsProcessed.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseRecordsToProcessRetry.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseRecordsToProcessRetry.Text = counter.Value.ToString();
                     _LastStage1RecordsToProcessRetry = counter.Value;
                     CalculateRecordsPerSecondRetry();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.RetryLogsProcessedSuccessfully.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseLogsSuccessfulRetry.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseLogsSuccessfulRetry.Text = counter.Value.ToString();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.RetryLogsFailed.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseLogsFailedRetry.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseLogsFailedRetry.Text = counter.Value.ToString();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.RetryProcessingTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseProcessingTimeRetry.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDatabaseProcessingTimeRetry.Text = TimeSpan.FromTicks(counter.Value).ToString(TimeSpanFormat);
                     toolTip1.SetToolTip(labelDatabaseProcessingTimeRetry, counter.Value.ToString(CultureInfo.InvariantCulture) + " Ticks");
@@ -213,15 +211,15 @@ namespace Daltemex.Moxie.LogServerMonitor
                 #endregion
 
                 #region Deadlocks
-                else if (string.Compare(counter.Name, PerfCounterName.Deadlocks.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseStatusTransactionDeadlock.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDeadlocks.Text = counter.Value.ToString();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.DeadlockRetries.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseStatusTransactionDeadlockRetry.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDeadlockRetries.Text = counter.Value.ToString();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.DeadlockFailures.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.DatabaseStatusTransactionDeadlockCancel.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelDeadlockFailures.Text = counter.Value.ToString();
                 }
@@ -229,7 +227,7 @@ namespace Daltemex.Moxie.LogServerMonitor
 
                 #region Status Files
 
-                else if (string.Compare(counter.Name, PerfCounterName.StatusFilesAlreadyExist.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.StatusFileAlreadyExists.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelStatusFileAlreadyExist.Text = counter.Value.ToString();
                 }
@@ -241,12 +239,12 @@ namespace Daltemex.Moxie.LogServerMonitor
                 {
                     labelStatusFilesFailed.Text = counter.Value.ToString();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.StatusFilesWriteTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.StatusFileWriteTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelStatusFileWriteTime.Text = TimeSpan.FromTicks(counter.Value).ToString(TimeSpanFormat);
                     toolTip1.SetToolTip(labelStatusFileWriteTime, counter.Value.ToString() + " Ticks");
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.StatusFilesDeleteTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.StatusRecordDeleteTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelStatusRecordDeleteTime.Text = TimeSpan.FromTicks(counter.Value).ToString(TimeSpanFormat);
                     toolTip1.SetToolTip(labelStatusRecordDeleteTime, counter.Value.ToString() + " Ticks");
@@ -255,46 +253,46 @@ namespace Daltemex.Moxie.LogServerMonitor
 
                 #region Log Processing
 
-                else if (string.Compare(counter.Name, PerfCounterName.ProcessLogsGetStatusRecordsTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.LogProcessingGetStatusRecordsTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelLogProcessingGetStatusRecordsTime.Text = TimeSpan.FromTicks(counter.Value).ToString(TimeSpanFormat);
                     toolTip1.SetToolTip(labelLogProcessingGetStatusRecordsTime, counter.Value.ToString() + " Ticks");
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.ProcessLogsFileReadTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.LogProcessingFileReadTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelLogProcessingFileReadTime.Text = TimeSpan.FromTicks(counter.Value).ToString(TimeSpanFormat);
                     toolTip1.SetToolTip(labelLogProcessingFileReadTime, counter.Value.ToString() + " Ticks");
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.ProcessLogsFileReadContentsTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.LogProcessingFileReadContentsTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelLogProcessingFileReadContentsTime.Text = TimeSpan.FromTicks(counter.Value).ToString(TimeSpanFormat);
                     toolTip1.SetToolTip(labelLogProcessingFileReadContentsTime, counter.Value.ToString() + " Ticks");
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.ProcessLogsFileParseXmlTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.LogProcessingFileParseXmlTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelLogProcessingFileParseXmlTime.Text = TimeSpan.FromTicks(counter.Value).ToString(TimeSpanFormat);
                     toolTip1.SetToolTip(labelLogProcessingFileParseXmlTime, counter.Value.ToString() + " Ticks");
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.ProcessLogsFileDeserializeTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.LogProcessingFileDeserializeTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelLogProcessingFileDeserializeTime.Text = TimeSpan.FromTicks(counter.Value).ToString(TimeSpanFormat);
                     toolTip1.SetToolTip(labelLogProcessingFileDeserializeTime, counter.Value.ToString() + " Ticks");
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.ProcessLogsHashesComputed.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.LogProcessingHashesComputed.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelLogProcessingHashesComputed.Text = counter.Value.ToString();
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.ProcessLogsHashTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.LogProcessingHashTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelLogProcessingHashTime.Text = TimeSpan.FromTicks(counter.Value).ToString(TimeSpanFormat);
                     toolTip1.SetToolTip(labelLogProcessingHashTime, counter.Value.ToString(CultureInfo.InvariantCulture) + " Ticks");
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.ProcessLogsSaveTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.LogProcessingWriteLogsTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelLogProcessingWriteLogsTime.Text = TimeSpan.FromTicks(counter.Value).ToString(TimeSpanFormat);
                     toolTip1.SetToolTip(labelLogProcessingWriteLogsTime, counter.Value.ToString(CultureInfo.InvariantCulture) + " Ticks");
                 }
-                else if (string.Compare(counter.Name, PerfCounterName.ProcessLogsCleanupTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(counter.Name, PerfCounterName.LogProcessingCleanupTime.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     labelLogProcessingCleanupTime.Text = TimeSpan.FromTicks(counter.Value).ToString(TimeSpanFormat);
                     toolTip1.SetToolTip(labelLogProcessingCleanupTime, counter.Value.ToString(CultureInfo.InvariantCulture) + " Ticks");
