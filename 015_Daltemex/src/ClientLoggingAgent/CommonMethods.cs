@@ -245,9 +245,8 @@ namespace Daltemex.ClientLoggingAgent
 
             if (!string.IsNullOrEmpty(logRecord.FileName))
             {
-                // FileName must contain a backslash; the folder is everything before the last one.
-                // For example, "D:\x\y.contentlog" gives "D:\x".
-                string folderPath = logRecord.FileName.Substring(0, logRecord.FileName.LastIndexOf("\\", StringComparison.OrdinalIgnoreCase));
+                // The folder of the file: "D:\x\y.contentlog" gives "D:\x" (and "/x/y.contentlog" "/x").
+                string folderPath = Path.GetDirectoryName(logRecord.FileName);
                 // The "$"-prefixed name is tried first. The plain "<guid>.contentlog" name is
                 // tried only if that delete fails or the file is absent, so at most one of the two
                 // is removed.

@@ -1207,7 +1207,7 @@ namespace Daltemex.ClientLoggingAgent
             {
                 if (RemoveContentLogFromDatabase(log.Guid))
                 {
-                    string folder = log.FileName.Substring(0, log.FileName.LastIndexOf("\\", StringComparison.OrdinalIgnoreCase));
+                    string folder = Path.GetDirectoryName(log.FileName);
                     if (!folders.Contains(folder))
                     {
                         folders.Add(folder);
