@@ -67,7 +67,8 @@ public class LoggingBrokerTests : IDisposable
             var statusFile = Path.Combine(_Root, "status.csv");
             File.WriteAllLines(statusFile, stored.Select(id => id + "," + (int)ServerStatusCodes.Success));
             typeof(LoggingBroker).GetMethod("ProcessStatusFileImmediately", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(broker, new object[] { statusFile });
-            ContentLogContainerServiceTests.WaitFor(() => !Directory.GetFiles(Path.Combine(_Logs, "sub"), "*.contentlog").Any(), _Logs);
+            var folder = Path.Combine(_Logs, "sub");
+            ContentLogContainerServiceTests.WaitFor(() => !Directory.Exists(folder) || !Directory.GetFiles(folder, "*.contentlog").Any(), _Logs);
             Assert.False(File.Exists(statusFile));
         }
         finally

@@ -6,6 +6,7 @@ using System.Net;
 using System.Threading;
 using Daltemex.Moxie.LogServer;
 using DataServerStandIn;
+using Microsoft.Win32;
 using Xunit;
 
 /// <summary>
@@ -73,6 +74,11 @@ public class LogServerServiceTests : IDisposable
         var configuration = File.ReadAllText("LogServerConfiguration.xml").Replace("/tmp/MoxieLogServerCache", Path.Combine(_Folder, "cache"))
             .Replace("PASSWORD", ConfigurationHelpers.EncryptPassword("secret"));
         ConfigurationHelpers.SaveConfigToRegistry("Daltemex Moxie Log Server", configuration);
+        // Mono writes a registry key's file a while after a change; the service reads it at once.
+        using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Daltemex\Moxie\Daltemex Moxie Log Server"))
+        {
+            key.Flush();
+        }
 
         var program = AppDomain.CurrentDomain.BaseDirectory;
         var lockFile = Path.Combine(_Folder, "logserver.lock");
