@@ -523,6 +523,9 @@ namespace Daltemex.Data
                         data.Parent.Remove(data);
                     }
                     break;
+                case "CMD":
+                    OnCommand(fields);
+                    break;
             }
         }
 

@@ -37,6 +37,16 @@ namespace Daltemex.Data
                 commandDataType.ToString(CultureInfo.InvariantCulture), data ?? string.Empty);
         }
 
+        /// <summary>Sends a command to the application through the data server.</summary>
+        public void SendCommand(IApplicationIdentifier application, int commandDataType, string data)
+        {
+            if (application == null)
+            {
+                throw new ArgumentNullException("application");
+            }
+            SendCommand(application.ToString(), commandDataType, data);
+        }
+
         /// <summary>EVT CMD target source type data: raised when the target is this application's folder.</summary>
         private void OnCommand(string[] fields)
         {

@@ -5,7 +5,7 @@ using System.Diagnostics;
 namespace Daltemex.Common.Diagnostics
 {
     /// <summary>
-    /// Every area has an explicit number. New areas take the next free value, currently 99.
+    /// Every area has an explicit number. New areas take the next free value, currently 129.
     /// </summary>
     public enum EventLogArea
     {
@@ -80,8 +80,11 @@ namespace Daltemex.Common.Diagnostics
         DatabaseOperations = 65, DatabaseConnectionMonitoring = 66, DatabaseConnectionMonitoringError = 67, DatabaseConnectionMonitoringWarning = 68, LogServerDatabaseFound = 69, LogServerDatabaseNotFound = 70 // used by 050
         , ExceptionEvents = 71, Status_FileSystem = 72, Status = 73, ProblemEvents = 74, ConfigurationProblemEvents = 75, PermanentStorageProblemEvents = 76, ConfigurationValidationProblemEvents = 77, ReportingJob = 78, ReconciliationProblemEvents = 79, LOGSRV_FILE_RECONCILE_FOLDER = 80, LOGSRV_FILE_RECONCILE_FILE = 81, LOGSRV_FILE_RECONCILE_FILENAME = 82, LOGSRV_FILE_RECONCILE_RELATIVENAME = 83, Communication = 84 // used by 063
         , Boot = 85, Shutdown = 86, Critical = 87, Exceptions = 88, LogServerContainerProcessor = 89, LogServerContainerRepository = 90, LogServerContentProcessor = 91, ZipContainerUnpackaging = 92, ZipContainerUnpackagingFailures = 93, ZipContainerUnpackagingSql = 94, ZipContainerUnagingSqlPermission = 95, ZipContainerUnpackagingSqlPermissionCorrected = 96, ZipContainerUnpackingException = 97 // used by 061
-        , Core = 98 // used by 019
-        , TimedRunManager = 120, ScriptEngine = 121, Service = 122, ServiceStartStop = 123 // used by 006, 064
+        , DaltemexMoxieLogservice = 98, DaltemexMoxieLogserviceWarning = 99, DaltemexMoxieLogserviceError = 100, LogServer = 101, ContentLogControl = 102, ContentLoggingLogProcessingServiceStart = 103, ContentLoggingLogProcessingServiceStartError = 104, ContentLoggingLogProcessingComponentFault = 105, ContentLoggingDatabaseUploaderStartError = 106, ContentLoggingDatabaseUploaderStopError = 107, MoxieLogServerDatabaseUploaderDatabaseUpload = 108, MoxieLogServerDatabaseUploaderShutdownTaskWait = 109, MoxieLogServerDatabaseUploaderShutdown = 110 // used by 024
+        , LogServerStart = 111, LogServerStop = 112 // used by 021
+        , ClaService = 113, ClaServiceStart = 114, ClientLoggingAgent = 115, CommunicationLoggingClient = 116, ContentLogging = 117, Config = 118, IO = 119, Other = 120, LogServerConfig = 121, ServiceRegistry = 122, LoadConfigFromRegistry = 123 // used by 015
+        , Core = 124 // used by 019
+        , TimedRunManager = 125, ScriptEngine = 126, Service = 127, ServiceStartStop = 128 // used by 006, 064
     };
 
     public interface IEventLogWriter
