@@ -2,7 +2,7 @@ using Infralution.Localization.Wpf;
 using LogicNP.ShellObjects;
 using Daltemex.Common.Interfaces.Controls;
 using Daltemex.Controls.Dialogs.Properties;
-using Daltemex.Controls.Resources;
+using Daltemex.Controls.Resource;
 using Daltemex.Controls.StandardGrid;
 using Daltemex.Data;
 using Daltemex.Metadata.Interfaces;

@@ -6,7 +6,7 @@ namespace Daltemex.Controls
 
     using Infralution.Localization.Wpf;
     using Daltemex.Controls.Localization;
-    using Daltemex.Controls.Localisation;
+    using Daltemex.Controls.Localization;
     using Daltemex.Data;
     using System;
     using System.Collections.Generic;

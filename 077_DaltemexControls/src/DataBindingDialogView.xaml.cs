@@ -12,7 +12,7 @@ using QuaneniaSoftware.Windows.Controls.Navigation;
 
 using Daltemex.Common;
 using Daltemex.Data;
-using Daltemex.Controls.BreadcumbBar;
+using Daltemex.Controls.BreadcrumbBar;
 using DevComponents.WpfDock;
 
 namespace Daltemex.Controls

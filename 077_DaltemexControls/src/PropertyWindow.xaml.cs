@@ -147,7 +147,7 @@ namespace Daltemex.Controls
             // Builds a title such as "<title>: A, B, C" from the context strings, in order.
             if (propertyWindowContext.Count() > 0)
             {
-                StringBuilder titleText = new StringBuilder(Daltemex.Controls.Resources.PropertyWindow.PropertyWindow_Title);
+                StringBuilder titleText = new StringBuilder(Daltemex.Controls.Resource.PropertyWindow.PropertyWindow_Title);
                 titleText.Append(": ");
                 titleText.Append(propertyWindowContext.First());
                 foreach (string s in propertyWindowContext.Skip(1))

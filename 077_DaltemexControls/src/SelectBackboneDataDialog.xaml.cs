@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using QuaneniaSoftware.Windows.Controls.Navigation;
 using DevComponents.WpfDock;
 using Daltemex.Data;
-using Daltemex.Controls.BreadcumbBar;
+using Daltemex.Controls.BreadcrumbBar;
 using System.Windows.Data;
 using Daltemex.Common;
 

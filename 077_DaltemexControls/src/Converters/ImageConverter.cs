@@ -4,7 +4,7 @@ using System.Windows.Data;
 using System.Windows.Media.Imaging;
 using Daltemex.Common;
 using Daltemex.Moxie.ImageResources;
-using Localized = Daltemex.Common.Localized;
+using Localized = Daltemex.Controls.Localized;
 
 
 namespace Daltemex.Controls.Converters

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Daltemex.Controls.Resources;
+using Daltemex.Controls.Resource;
 
 namespace Daltemex.Controls.Localization
 {

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 
 #pragma warning disable 1591
 
-namespace Daltemex.Controls.Resources
+namespace Daltemex.Controls.Resource
 {
   /// <summary>
   ///   A strongly-typed resource class, for looking up localized strings, etc.
