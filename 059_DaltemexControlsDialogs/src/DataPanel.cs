@@ -14,6 +14,7 @@ using Daltemex.BackboneShared;
 using System.Windows.Input;
 using System.Threading;
 using System.Diagnostics;
+using Daltemex.PlayerView.Common;
 namespace Daltemex.Controls.Dialogs
 {
     /// <summary>

@@ -8,6 +8,7 @@ using System.Windows.Threading;
 
 using Daltemex.Data;
 using Daltemex.Common;
+using Daltemex.BackboneShared;
 
 
 namespace Daltemex.Controls.Dialogs

@@ -34,7 +34,9 @@ namespace Daltemex.Controls.Dialogs
             Details,
             SmallIcon,
             List,
-            Thumbnails
+            Thumbnails,
+            // The file-system tab's name for the list view.
+            ListView = List
         }
 
         #region [Fields]

@@ -160,3 +160,10 @@ namespace Daltemex.Controls.Views
     {
     }
 }
+
+namespace DialogControl
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
-using Localized;
+using static Daltemex.Controls.Localized;
 using Daltemex.Moxie.ImageResources;
 
 namespace Daltemex.Controls.Dialogs

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 
 using Daltemex.Common;
+using Daltemex.Controls.Dialogs;
 
 namespace Daltemex.Controls
 {

@@ -14,6 +14,7 @@ using Daltemex.Common;
 using Daltemex.Data;
 using Daltemex.Controls.BreadcrumbBar;
 using DevComponents.WpfDock;
+using Daltemex.Controls.Dialogs;
 
 namespace Daltemex.Controls
 {

@@ -5,6 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Moxie = Daltemex.Moxie;
 using Daltemex.Data;
+using Daltemex.Controls.Dialogs;
+using Daltemex.BackboneShared;
 
 namespace Daltemex.Controls
     {

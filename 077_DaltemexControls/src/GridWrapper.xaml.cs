@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Daltemex.PlayerView.Common;
 
 namespace Daltemex.Controls
 {

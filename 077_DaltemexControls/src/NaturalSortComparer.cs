@@ -17,6 +17,11 @@ namespace Daltemex.Controls
 		private static readonly string DataPipePath = DataPathUtils.DefaultDataServerPath(DataPathUtils.DestinationType.Server);
 		private static readonly string DataPipeLocalPath = DataPathUtils.DefaultDataServerPath(DataPathUtils.DestinationType.Local);
 
+		public NaturalSortComparer(System.ComponentModel.ListSortDirection direction)
+			: base(direction)
+		{
+		}
+
 		int IComparer.Compare(object x, object y)
 		{
 			//if x and y are both null, they are equal

@@ -9,7 +9,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Xml.Linq;
 using Daltemex.Common;
-using Daltemex.Controls.Resources;
+using Daltemex.Controls.Resource;
 using Daltemex.Data;
 using ControlResources = Daltemex.Controls.Properties.Resources;
 

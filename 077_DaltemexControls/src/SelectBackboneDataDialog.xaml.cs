@@ -8,6 +8,7 @@ using Daltemex.Data;
 using Daltemex.Controls.BreadcrumbBar;
 using System.Windows.Data;
 using Daltemex.Common;
+using Daltemex.Controls.Dialogs;
 
 namespace Daltemex.Controls
 {

@@ -290,6 +290,15 @@ namespace Daltemex.Controls.Properties {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Metadata.
+        /// </summary>
+        internal static string MoxieCommon_Metadata {
+            get {
+                return ResourceManager.GetString("MoxieCommon_Metadata", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to New.
         /// </summary>
         internal static string MoxieCommon_New {
@@ -340,6 +349,24 @@ namespace Daltemex.Controls.Properties {
         internal static string NewMetadataGroup {
             get {
                 return ResourceManager.GetString("NewMetadataGroup", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Overwrite Field.
+        /// </summary>
+        internal static string OverwriteField {
+            get {
+                return ResourceManager.GetString("OverwriteField", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to  already exists. Do you want to overwrite it?.
+        /// </summary>
+        internal static string OverwriteFieldMessage {
+            get {
+                return ResourceManager.GetString("OverwriteFieldMessage", resourceCulture);
             }
         }
 

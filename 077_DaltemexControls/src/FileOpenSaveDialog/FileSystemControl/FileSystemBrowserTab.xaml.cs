@@ -8,9 +8,13 @@ using System.Windows.Threading;
 using System.IO;
 using LogicNP.FileViewControl;
 using LogicNP.FolderViewControl;
+using Daltemex.Controls.Dialogs;
 
 namespace Daltemex.Controls.FileOpenSaveDialog.FileSystemControl
     {
+    // The dialog class, not the namespace Daltemex.Controls.FileOpenSaveDialog of the same name.
+    using FileOpenSaveDialog = Daltemex.Controls.Dialogs.FileOpenSaveDialog;
+
     public class FileSystemBrowserTab : FileOpenSaveTabPanel
         {
         private enum _selectFolderState
