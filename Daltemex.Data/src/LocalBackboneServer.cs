@@ -25,7 +25,7 @@ namespace Daltemex.Data
     /// default 8790), LocalBackboneCacheFolder (DALTEMEX_LOCALBACKBONE_CACHE, default
     /// LocalApplicationData/Daltemex/LocalBackbone).
     /// </remarks>
-    public class LocalBackboneServer : IDataStore
+    public partial class LocalBackboneServer : IDataStore
     {
         public const int DefaultDataServerPort = 8790;
         private static readonly TimeSpan ProbeInterval = TimeSpan.FromSeconds(3);

@@ -394,7 +394,7 @@ namespace Daltemex.Controls.BreadcrumbBar
             try
             {
                 _FavoritesItemCollection.Clear();
-                _LocalConfig.TryGetSetting(FavoritesSectionName, FavoritesKeyName, SettingsVersion, ref favoriteIdString);
+                _LocalConfig.TryGetSetting(FavoritesSectionName, FavoritesKeyName, SettingsVersion, out favoriteIdString);
 
                 if (string.IsNullOrEmpty(favoriteIdString))
                 {

@@ -5,6 +5,9 @@ using System.Windows.Data;
 
 namespace Daltemex.Controls.Localization
 {
+    // The resource manager of System.Resources, not Daltemex.Controls.ResourceManager (the property templates).
+    using ResourceManager = System.Resources.ResourceManager;
+
     /// <summary>
     /// One-way binding converter that treats the bound value as a resource key and returns the text
     /// for the binding's culture.

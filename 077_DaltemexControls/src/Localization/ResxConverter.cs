@@ -8,6 +8,9 @@ using Infralution.Localization.Wpf;
 
 namespace Daltemex.Controls.Localization
 {
+    // The resource manager of System.Resources, not Daltemex.Controls.ResourceManager (the property templates).
+    using ResourceManager = System.Resources.ResourceManager;
+
     public sealed class ResxConverter : IValueConverter
     {
         #region Members

@@ -407,6 +407,15 @@ namespace Daltemex.Controls.Properties {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Do you want to save the changes to {0}?.
+        /// </summary>
+        internal static string SaveChangesTo0 {
+            get {
+                return ResourceManager.GetString("SaveChangesTo0", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Sheet {0}: {1}.
         /// </summary>
         internal static string SheetIndexToolTipFormat {

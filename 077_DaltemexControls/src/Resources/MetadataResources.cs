@@ -14,7 +14,7 @@ namespace Daltemex.Controls.Resource
   [DebuggerNonUserCode]
   internal class MetadataResources
   {
-    private static ResourceManager resourceMan;
+    private static System.Resources.ResourceManager resourceMan;
 
     private static CultureInfo resourceCulture;
 
@@ -23,13 +23,13 @@ namespace Daltemex.Controls.Resource
     }
 
     [EditorBrowsable(EditorBrowsableState.Advanced)]
-    internal static ResourceManager ResourceManager
+    internal static System.Resources.ResourceManager ResourceManager
     {
       get
       {
         if(object.ReferenceEquals(resourceMan, null))
         {
-          resourceMan = new ResourceManager("Daltemex.Controls.Resources.MetadataResources", typeof(MetadataResources).Assembly);
+          resourceMan = new System.Resources.ResourceManager("Daltemex.Controls.Resources.MetadataResources", typeof(MetadataResources).Assembly);
         }
 
         return resourceMan;

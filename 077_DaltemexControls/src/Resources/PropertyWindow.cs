@@ -9,6 +9,9 @@ using System.Runtime.CompilerServices;
 
 namespace Daltemex.Controls.Resource
 {
+  // The resource manager of System.Resources, not Daltemex.Controls.ResourceManager (the property templates).
+  using ResourceManager = System.Resources.ResourceManager;
+
   /// <summary>
   ///   A strongly-typed resource class, for looking up localized strings, etc.
   /// </summary>

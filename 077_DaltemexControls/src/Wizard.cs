@@ -1,0 +1,110 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace Daltemex.Controls
+{
+    /// <summary>
+    /// A wizard: a chain of pages that starts at FirstPage; each page names its successor (Next), its
+    /// predecessor (Previous) and what Finish does (Done). ShowWizard shows it in a WizardWindow as a dialog.
+    /// </summary>
+    public class Wizard : DependencyObject
+    {
+        /// <summary>Finishes the wizard: runs the current page's Done handler and closes the window with true.</summary>
+        public static readonly RoutedCommand FinishWizard = new RoutedCommand("FinishWizard", typeof(Wizard));
+
+        public WizardPage FirstPage { get; set; }
+
+        public bool? ShowWizard()
+        {
+            return ShowWizard(null);
+        }
+
+        /// <summary>Shows the wizard as a dialog over the owner; true when it was finished.</summary>
+        public virtual bool? ShowWizard(Window owner)
+        {
+            var window = new WizardWindow { Wizard = this };
+            if (owner != null)
+            {
+                window.Owner = owner;
+            }
+            return window.ShowDialog();
+        }
+    }
+
+    /// <summary>
+    /// A page of a Wizard: its Content under a Header, the window's Title while it shows, and which of the
+    /// Back, Next, Finish and Cancel buttons it offers; Next and Finish are enabled while CanContinue.
+    /// </summary>
+    public class WizardPage : ContentControl
+    {
+        public static readonly DependencyProperty TitleProperty =
+            DependencyProperty.Register("Title", typeof(string), typeof(WizardPage), new UIPropertyMetadata(string.Empty));
+
+        public static readonly DependencyProperty HeaderProperty =
+            DependencyProperty.Register("Header", typeof(object), typeof(WizardPage), new UIPropertyMetadata(null));
+
+        public static readonly DependencyProperty CanContinueProperty =
+            DependencyProperty.Register("CanContinue", typeof(bool), typeof(WizardPage), new UIPropertyMetadata(true));
+
+        public static readonly DependencyProperty HasNextProperty =
+            DependencyProperty.Register("HasNext", typeof(bool), typeof(WizardPage), new UIPropertyMetadata(false));
+
+        public static readonly DependencyProperty HasPreviousProperty =
+            DependencyProperty.Register("HasPrevious", typeof(bool), typeof(WizardPage), new UIPropertyMetadata(false));
+
+        public static readonly DependencyProperty HasDoneProperty =
+            DependencyProperty.Register("HasDone", typeof(bool), typeof(WizardPage), new UIPropertyMetadata(false));
+
+        public static readonly DependencyProperty HasCancelProperty =
+            DependencyProperty.Register("HasCancel", typeof(bool), typeof(WizardPage), new UIPropertyMetadata(false));
+
+        public string Title
+        {
+            get { return (string)GetValue(TitleProperty); }
+            set { SetValue(TitleProperty, value); }
+        }
+
+        public object Header
+        {
+            get { return GetValue(HeaderProperty); }
+            set { SetValue(HeaderProperty, value); }
+        }
+
+        public bool CanContinue
+        {
+            get { return (bool)GetValue(CanContinueProperty); }
+            set { SetValue(CanContinueProperty, value); }
+        }
+
+        public bool HasNext
+        {
+            get { return (bool)GetValue(HasNextProperty); }
+            set { SetValue(HasNextProperty, value); }
+        }
+
+        public bool HasPrevious
+        {
+            get { return (bool)GetValue(HasPreviousProperty); }
+            set { SetValue(HasPreviousProperty, value); }
+        }
+
+        public bool HasDone
+        {
+            get { return (bool)GetValue(HasDoneProperty); }
+            set { SetValue(HasDoneProperty, value); }
+        }
+
+        public bool HasCancel
+        {
+            get { return (bool)GetValue(HasCancelProperty); }
+            set { SetValue(HasCancelProperty, value); }
+        }
+
+        public NextPageHandler Next { get; set; }
+
+        public PrevPageHandler Previous { get; set; }
+
+        public WizardCompleteHandler Done { get; set; }
+    }
+}
