@@ -23,6 +23,7 @@ using Daltemex.Moxie.ImageResources;
 using FileView = LogicNP.FileViewControl.FileView;
 using Daltemex.Controls.Controls;
 using Daltemex.Controls.Properties;
+using Daltemex.Controls.FileOpenSaveDialog.FileSystemControl;
 
 namespace Daltemex.Controls.Dialogs
 {

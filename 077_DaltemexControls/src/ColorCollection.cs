@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Xml;
 using System.IO;
-using Daltemex.Controls.Dialogs;
 
 namespace Daltemex.Controls
     {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 
 using Daltemex.Common;
-using Daltemex.Controls.Dialogs;
 
 namespace Daltemex.Controls
 {

@@ -12,9 +12,8 @@ using QuaneniaSoftware.Windows.Controls.Navigation;
 
 using Daltemex.Common;
 using Daltemex.Data;
-using Daltemex.Controls.BreadcrumbBar;
+using Daltemex.Controls.BreadcumbBar;
 using DevComponents.WpfDock;
-using Daltemex.Controls.Dialogs;
 
 namespace Daltemex.Controls
 {

@@ -11,8 +11,6 @@ using System.Windows.Threading;
 using Daltemex.BackboneShared;
 using Daltemex.Data;
 using Syncfusion.Windows.Controls.Grid;
-using Daltemex.Controls.Dialogs;
-using Daltemex.PlayerView.Common;
 
 namespace Daltemex.Controls
 {

@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Moxie = Daltemex.Moxie;
 using Daltemex.Data;
-using Daltemex.Controls.Dialogs;
-using Daltemex.BackboneShared;
 
 namespace Daltemex.Controls
     {

@@ -102,7 +102,7 @@ namespace Daltemex.Controls
             }
         }
 
-        public static string GetStringFromEnum<T>(T value)
+        public static string GetStringFromEnum<T>(this T value)
             where T : struct
         {
             return GetStringFromEnum(value, value.ToString());
@@ -112,7 +112,7 @@ namespace Daltemex.Controls
         /// Any converter failure or an empty result falls back to defaultValue; the overload above
         /// passes the enum name.
         /// </summary>
-        public static string GetStringFromEnum<T>(T value, string defaultValue)
+        public static string GetStringFromEnum<T>(this T value, string defaultValue)
             where T : struct
         {
             var converter = TypeDescriptor.GetConverter(typeof(T));

@@ -7,7 +7,7 @@ namespace Daltemex.Controls
 	/// <summary>
 	/// With no peer for the grid, no row or cell peers are created beneath it.
 	/// </summary>
-	public class NoAutomationPeerDataGrid : DataGrid
+	public class NoAutomationPeerDataGrid : System.Windows.Controls.DataGrid
 	{
 		protected override AutomationPeer OnCreateAutomationPeer()
 		{

@@ -5,10 +5,9 @@ using System.Collections.Generic;
 using QuaneniaSoftware.Windows.Controls.Navigation;
 using DevComponents.WpfDock;
 using Daltemex.Data;
-using Daltemex.Controls.BreadcrumbBar;
+using Daltemex.Controls.BreadcumbBar;
 using System.Windows.Data;
 using Daltemex.Common;
-using Daltemex.Controls.Dialogs;
 
 namespace Daltemex.Controls
 {

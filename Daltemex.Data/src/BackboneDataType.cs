@@ -8,7 +8,7 @@ namespace Daltemex.Data
     /// The named data types of data-server items. Each type has a fixed id (the number stored by
     /// the data server) and converts an item value to and from the text the server keeps.
     /// </summary>
-    public sealed class BackboneDataType
+    public sealed partial class BackboneDataType
     {
         private static readonly Dictionary<int, BackboneDataType> _ById = new Dictionary<int, BackboneDataType>();
         private static readonly Dictionary<string, BackboneDataType> _ByName = new Dictionary<string, BackboneDataType>(StringComparer.OrdinalIgnoreCase);
