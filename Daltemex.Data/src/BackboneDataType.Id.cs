@@ -32,3 +32,36 @@ namespace Daltemex.Data
         MapBuilder = 32
     }
 }
+
+namespace Daltemex.Data
+{
+    /// <summary>The data types under the names the offset preview gives them (BackboneDataType ids).</summary>
+    public enum _DataServerDataType
+    {
+        Sheet = 7,
+        Mergedlayout = 21,
+        MergedPlaylist = 22,
+        MergedSchedule = 23,
+        ExecutableScript = 27,
+        AssignedTask = 28,
+        DataPump = 29,
+        SpectrumMapDefinition = 32
+    }
+
+    /// <summary>
+    /// The kinds of rows of the reference lists: a data item (BackboneDataType DataItem) or a cell of a
+    /// container such as a sheet (30, a row that only locates).
+    /// </summary>
+    public enum _ItemInfoTypes
+    {
+        BackboneDataItem = 12,
+        ContainerStructure = 30
+    }
+
+    /// <summary>The locator types of reference rows that show a cell range: scenes (events) and live sheet highlights.</summary>
+    public enum ConstantType
+    {
+        SceneType = 14,
+        LiveXLSHighlightType = 30
+    }
+}

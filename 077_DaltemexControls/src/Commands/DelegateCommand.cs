@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Input;
+using DPServerAuthConfig.ViewModel;
 
 namespace Daltemex.Controls.Commands
 {
