@@ -70,13 +70,6 @@ namespace Daltemex.Data.Utilities
     }
 }
 
-namespace Daltemex.Data.Enums
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
 namespace Daltemex.Data.DataModels
 {
     internal static class NamespaceMarker

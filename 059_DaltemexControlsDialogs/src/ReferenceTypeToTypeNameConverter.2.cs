@@ -6,7 +6,7 @@ using System.Windows.Data;
 using Daltemex.Data.Enums;
 using System.Reflection;
 using Daltemex.Controls.Dialogs.Properties;
-using Daltemex.BackboneShared;
+using static Daltemex.BackboneShared.Helpers;
 #endregion
 
 namespace Daltemex.Controls.Dialogs

@@ -16,7 +16,9 @@ namespace Daltemex.LogViewer.FilterParser
     {
         Single,
         Range,
-        Multiple
+        Multiple,
+        // The name 077's filter line gives Range.
+        RANGE = Range
     }
 
     /// <summary>

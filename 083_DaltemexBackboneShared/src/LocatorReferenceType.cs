@@ -6,6 +6,9 @@ namespace Daltemex.BackboneShared
     public enum LocatorReferenceType
     {
         ReferencedByLocator = 0,
-        UsedByLocator = 1
+        UsedByLocator = 1,
+        // The names 059's reference lists give a referencing item.
+        Internal = ReferencedByLocator,
+        LocatorRefTypeReferencedBy = ReferencedByLocator
     }
 }

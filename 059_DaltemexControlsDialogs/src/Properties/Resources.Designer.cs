@@ -977,5 +977,158 @@ namespace Daltemex.Controls.Dialogs.Properties {
                 return ResourceManager.GetString("WorkspacesInitialPath", resourceCulture);
             }
         }
+    
+        /// <summary>
+        ///   Looks up a localized string similar to Access Denied.
+        /// </summary>
+        internal static string AccessDenied {
+            get {
+                return ResourceManager.GetString("AccessDenied", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The command cannot be completed on the Data Server..
+        /// </summary>
+        internal static string CanNotCompleteDataServerCommand {
+            get {
+                return ResourceManager.GetString("CanNotCompleteDataServerCommand", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you want to overwrite this file?.
+        /// </summary>
+        internal static string DoYouWantToOverwriteThisFile {
+            get {
+                return ResourceManager.GetString("DoYouWantToOverwriteThisFile", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to File Already Exists.
+        /// </summary>
+        internal static string FileAlreadyExists {
+            get {
+                return ResourceManager.GetString("FileAlreadyExists", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to All Files.
+        /// </summary>
+        internal static string MoxieCommon_AllFiles {
+            get {
+                return ResourceManager.GetString("MoxieCommon_AllFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to All Media Files.
+        /// </summary>
+        internal static string MoxieCommon_AllMediaFiles {
+            get {
+                return ResourceManager.GetString("MoxieCommon_AllMediaFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Audio.
+        /// </summary>
+        internal static string MoxieCommon_Audio {
+            get {
+                return ResourceManager.GetString("MoxieCommon_Audio", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Images.
+        /// </summary>
+        internal static string MoxieCommon_Images {
+            get {
+                return ResourceManager.GetString("MoxieCommon_Images", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Movie Files.
+        /// </summary>
+        internal static string MoxieCommon_MovieFiles {
+            get {
+                return ResourceManager.GetString("MoxieCommon_MovieFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to PDF Files.
+        /// </summary>
+        internal static string MoxieCommon_PDFFiles {
+            get {
+                return ResourceManager.GetString("MoxieCommon_PDFFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Windows Media.
+        /// </summary>
+        internal static string MoxieCommon_WindowsMedia {
+            get {
+                return ResourceManager.GetString("MoxieCommon_WindowsMedia", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Not Connected to the Data Server.
+        /// </summary>
+        internal static string NotConnectedToDataServer {
+            get {
+                return ResourceManager.GetString("NotConnectedToDataServer", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Not Connected to the Data Server Database.
+        /// </summary>
+        internal static string NotConnectedToSqlServer {
+            get {
+                return ResourceManager.GetString("NotConnectedToSqlServer", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save it locally instead..
+        /// </summary>
+        internal static string SaveLocally {
+            get {
+                return ResourceManager.GetString("SaveLocally", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Save it again when the connection is restored..
+        /// </summary>
+        internal static string SaveWhenConnectionRestored {
+            get {
+                return ResourceManager.GetString("SaveWhenConnectionRestored", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unable to save to the Data Server..
+        /// </summary>
+        internal static string UnableToSaveDataServer {
+            get {
+                return ResourceManager.GetString("UnableToSaveDataServer", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unable to save the file to the currently selected folder..
+        /// </summary>
+        internal static string UnableToSaveFileToTheCurrentlySelectedFolder {
+            get {
+                return ResourceManager.GetString("UnableToSaveFileToTheCurrentlySelectedFolder", resourceCulture);
+            }
+        }
     }
 }

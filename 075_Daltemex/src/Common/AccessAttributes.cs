@@ -23,7 +23,14 @@ namespace Daltemex.Common
         /// </summary>
         ViewPermission = 0x40,        // Access the permissions
         ChangePermission = ViewPermission | 0x80,	    // Access to change Permissions
-        All = Write | Cut | ViewPermission | ChangePermission | ChangeMetadata
+        All = Write | Cut | ViewPermission | ChangePermission | ChangeMetadata,
+        // The names 077's and 059's permission checks give these rights.
+        AllAccess = All,
+        Rename = ChangeName,
+        WriteOrCreate = ChangeValue,
+        Execute = 0x20,
+        CanAddItems = ChangeValue,
+        CanAddFolders = ChangeName
     };
 
     public static class AccessPermissionsCommon
