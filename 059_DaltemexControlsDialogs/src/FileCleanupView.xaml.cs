@@ -390,24 +390,24 @@ namespace Daltemex.Controls.Dialogs
 
             GradientStop _temp;
             _temp = new GradientStop();
-            _temp.Color = (Color)ColorConverter.ConvertFromString("#FFF2F9FD");
+            _temp.Color = (Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFF2F9FD");
             _temp.Offset = 0;
             backgroundBrush.GradientStops.Add(_temp);
 
 
             _temp = new GradientStop();
-            _temp.Color = (Color)ColorConverter.ConvertFromString("#FFDEF1FC");
+            _temp.Color = (Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFDEF1FC");
             _temp.Offset = .3;
             backgroundBrush.GradientStops.Add(_temp);
 
             _temp = new GradientStop();
-            _temp.Color = (Color)ColorConverter.ConvertFromString("#FFC8E8FA");
+            _temp.Color = (Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFC8E8FA");
             // The stops at .965 and .966 are almost at the same offset, which makes a hard colour
             // step near the bottom instead of a blend.
             _temp.Offset = .965;
             backgroundBrush.GradientStops.Add(_temp);
             _temp = new GradientStop();
-            _temp.Color = (Color)ColorConverter.ConvertFromString("#FFDEF1FC");
+            _temp.Color = (Color)System.Windows.Media.ColorConverter.ConvertFromString("#FFDEF1FC");
             _temp.Offset = .966;
             backgroundBrush.GradientStops.Add(_temp);
 

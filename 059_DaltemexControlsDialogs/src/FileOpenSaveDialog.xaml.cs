@@ -515,7 +515,7 @@ namespace Daltemex.Controls.Dialogs
 
             _MoxieTabControl.AddMoxieTab(dw, true, true);
             _MoxieTabControl.EnableImageViewButton();
-            _MoxieTabControl.FileView = FileView;
+            _MoxieTabControl.FileView = (ViewStyles)FileView;
             _MoxieTabControl.OnViewChangeClicked += _MoxieTabControl_OnViewChangeClicked;
 
             return dw;

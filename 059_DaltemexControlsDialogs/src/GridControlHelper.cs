@@ -34,7 +34,7 @@ namespace Daltemex.Controls.Dialogs
                 locatorPath,
                 locatorReference.Cell,
                 30, false,
-                locatorDetail: locatorReference.Name)
+                details: locatorReference.Name)
             {
                 ViewPermissionDenied = false,
                 ThumbnailImagePath = imageSource
@@ -53,7 +53,7 @@ namespace Daltemex.Controls.Dialogs
 
             return new ReferenceItem(locatorReference.Name, locatorReference.Cell, locatorReference.FullText,
                                      30, false,
-                                     locatorDetail: locatorReference.Name)
+                                     details: locatorReference.Name)
             {
                 ViewPermissionDenied = false,
                 ThumbnailImagePath = imageSource
@@ -222,7 +222,7 @@ namespace Daltemex.Controls.Dialogs
                 // The item is marked missing only when the data type is UnknownDataType. It always
                 // gets the lock icon.
                 return new ReferenceItem(
-                    locatorReference.ReferenceItemFullPath, locatorReference.DataType, (locatorReference.LocatorReferenceType == LocatorReferenceType.Internal), string.Empty, string.Empty, hasPermission: true, itemMissing: locatorReference.DataType == (int)BackboneDataType.UnknownDataType)
+                    locatorReference.ReferenceItemFullPath, locatorReference.DataType, (locatorReference.LocatorReferenceType == LocatorReferenceType.Internal), string.Empty, string.Empty, missing: locatorReference.DataType == (int)BackboneDataType.UnknownDataType, permissionDenied: false)
                 {
                     ThumbnailImagePath = "Modules/MapBuilder/PositionLock/Lock_Small"
                 };

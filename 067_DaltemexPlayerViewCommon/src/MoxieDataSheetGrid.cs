@@ -935,7 +935,7 @@ namespace Daltemex.PlayerView.Common
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(Resources.AnErrorWasEncounteredWhileAccessingTheClipboardTheErrorWas + "\n" + ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Hand);
+                    MessageBox.Show(Daltemex.Controls.Properties.Resources.AnErrorWasEncounteredWhileAccessingTheClipboardTheErrorWas + "\n" + ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Hand);
                     return;
                 }
                 // Copy mode is recorded only after the clipboard write has succeeded.
@@ -965,7 +965,7 @@ namespace Daltemex.PlayerView.Common
             }
             catch (Exception ex)
             {
-                MessageBox.Show(Resources.AnErrorWasEncounteredWhileAccessingTheClipboardTheErrorWas + "\n" + ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Hand);
+                MessageBox.Show(Daltemex.Controls.Properties.Resources.AnErrorWasEncounteredWhileAccessingTheClipboardTheErrorWas + "\n" + ex.Message, "", MessageBoxButton.OK, MessageBoxImage.Hand);
                 return;
             }
 

@@ -6,6 +6,7 @@ using Infralution.Localization.Wpf;
 using Daltemex.Controls.Properties;
 using Daltemex.Data;
 using Resources = Daltemex.Controls.Properties.Resources;
+using Daltemex.Common;
 
 namespace Daltemex.Controls
 {

@@ -31,6 +31,8 @@ namespace Daltemex.Controls
         Date = 1,
         TimeHHMM = 2,
         TimeHHMMSS = 3,
-        TimeMMSS = 4
+        TimeMMSS = 4,
+        // The name the time-span editor gives its days-to-seconds form, shown as hours to seconds.
+        TimeDDHHMMSS = TimeHHMMSS
     }
 }

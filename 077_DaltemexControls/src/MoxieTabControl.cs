@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using FileViews = Daltemex.Controls.Dialogs.FileOpenSaveDialog.FileViews;
+using LogicNP.FileViewControl;
 using DevComponents.WpfDock;
 
 namespace Daltemex.Controls
@@ -17,7 +17,7 @@ namespace Daltemex.Controls
     public class MoxieTabControl : ContentControl
     {
         private readonly Button _viewButton;
-        private FileViews _fileView = FileViews.Details;
+        private ViewStyles _fileView = ViewStyles.Report;
 
         public MoxieTabControl()
         {
@@ -85,8 +85,8 @@ namespace Daltemex.Controls
             get { return Items.OfType<DockWindow>().Count(dw => dw.Visibility == Visibility.Visible); }
         }
 
-        /// <summary>The file view the view button shows and switches (details or thumbnails).</summary>
-        public FileViews FileView
+        /// <summary>The view of the file lists that the view button switches (report or thumbnails).</summary>
+        public ViewStyles FileView
         {
             get { return _fileView; }
             set { _fileView = value; }
@@ -172,9 +172,7 @@ namespace Daltemex.Controls
 
         private void ViewButton_Click(object sender, RoutedEventArgs e)
         {
-            FileView = FileView == FileViews.Thumbnails
-                ? FileViews.Details
-                : FileViews.Thumbnails;
+            FileView = FileView == ViewStyles.Thumbnails ? ViewStyles.Report : ViewStyles.Thumbnails;
             OnViewChangeClicked?.Invoke(this, EventArgs.Empty);
         }
 

@@ -2,6 +2,7 @@ using System.Globalization;
 using System.Windows.Data;
 using Daltemex.Data;
 using System;
+using Daltemex.BackboneShared;
 
 namespace Daltemex.Controls
 {

@@ -16,7 +16,7 @@ namespace Daltemex.Data
     /// through it. Its events are raised on the dispatcher of the thread that made the local
     /// server (Dispatcher), so they never arrive before a handler attached in the same turn.
     /// </summary>
-    public class BackboneConnection : IDataStore, IDataSource
+    public partial class BackboneConnection : IDataStore, IDataSource
     {
         private static readonly TimeSpan ConnectTimeout = TimeSpan.FromSeconds(10);
 
@@ -125,7 +125,7 @@ namespace Daltemex.Data
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path, bool createPath, bool waitForTarget)
         {
-            var pointer = new BackboneDataPointer(path);
+            var pointer = BackboneDataPointer.Create(path);
             if (createPath && pointer.IsWellFormed && pointer.CellPart == null && _Root != null)
             {
                 EnsureFullPath(path);

@@ -21,6 +21,8 @@ namespace Daltemex.Data
             Guid = Guid.NewGuid();
             _SystemMetadata.Changed += Metadata_Changed;
             _UserMetadata.Changed += Metadata_Changed;
+            _SystemMetadata.Owner = this;
+            _UserMetadata.Owner = this;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -8,7 +8,7 @@ namespace Daltemex.Data
     /// A folder of the data server: its sub-folders (Children) and items (Items), each kept in
     /// the order they were added, with change events for both.
     /// </summary>
-    public class BackboneDataFolder : BackboneData
+    public partial class BackboneDataFolder : BackboneData
     {
         private readonly ObservableCollection<BackboneDataFolder> _Children = new ObservableCollection<BackboneDataFolder>();
         private readonly ObservableCollection<BackboneDataItem> _Items = new ObservableCollection<BackboneDataItem>();

@@ -6,7 +6,7 @@ namespace Daltemex.Data
     /// A named, typed value of the data server. Setting Value converts it to the item's type,
     /// writes it to the store the item is kept in and raises ValueChanged.
     /// </summary>
-    public class BackboneDataItem : BackboneData, IDataItem
+    public partial class BackboneDataItem : BackboneData, IDataItem
     {
         private object _Value;
 
@@ -24,7 +24,7 @@ namespace Daltemex.Data
 
         public event EventHandler ValueChanged;
 
-        public BackboneDataType DataType { get; private set; }
+        public BackboneDataType DataType { get; set; }
 
         public override object Value
         {

@@ -10,7 +10,7 @@ namespace Daltemex.Data
     /// range ("!A1:C3"). A pointer that was resolved against a tree knows its target; one whose
     /// target does not exist yet raises PointerResolved when it appears.
     /// </summary>
-    public class BackboneDataPointer : IDataPointer
+    public partial class BackboneDataPointer : IDataPointer
     {
         public const string RootPath = "||";
         public const char Separator = '|';
@@ -176,7 +176,7 @@ namespace Daltemex.Data
         }
     }
 
-    public class PointerResolvedEventArgs : EventArgs
+    public partial class PointerResolvedEventArgs : EventArgs
     {
         public PointerResolvedEventArgs(BackboneDataPointer pointer, BackboneData data)
         {

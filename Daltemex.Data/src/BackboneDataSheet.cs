@@ -10,7 +10,7 @@ namespace Daltemex.Data
     /// The value of a data-sheet item: cells by location. Changing a cell writes the sheet to the
     /// data server through the item holding it.
     /// </summary>
-    public class BackboneDataSheet
+    public partial class BackboneDataSheet
     {
         private readonly Dictionary<CellLocation, BackboneDataCell> _Cells = new Dictionary<CellLocation, BackboneDataCell>();
 
@@ -72,15 +72,21 @@ namespace Daltemex.Data
                 throw new ArgumentOutOfRangeException("location", "'" + location + "' is not a cell of a sheet.");
             }
             BackboneDataCell cell;
+            bool added = false;
             lock (_Cells)
             {
                 if (!_Cells.TryGetValue(location, out cell))
                 {
                     cell = new BackboneDataCell(this, location);
                     _Cells.Add(location, cell);
+                    added = true;
                 }
             }
             cell.SetValue(value, publish);
+            if (added)
+            {
+                OnCellAdded(cell);
+            }
             return cell;
         }
 

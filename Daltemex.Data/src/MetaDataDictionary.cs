@@ -12,7 +12,7 @@ namespace Daltemex.Data
     /// the set of fields or to a field's value, raises Changed; the owning data object writes the
     /// metadata to the data server then.
     /// </summary>
-    public class MetaDataDictionary : IDictionary<string, MetaDataField>
+    public partial class MetaDataDictionary : IDictionary<string, MetaDataField>
     {
         private readonly Dictionary<string, MetaDataField> _Fields = new Dictionary<string, MetaDataField>(StringComparer.OrdinalIgnoreCase);
 
@@ -29,7 +29,7 @@ namespace Daltemex.Data
                     old.PropertyChanged -= Field_PropertyChanged;
                 }
                 _Fields[key] = value;
-                value.PropertyChanged += Field_PropertyChanged;
+                Adopt(value);
                 OnChanged();
             }
         }
@@ -45,7 +45,7 @@ namespace Daltemex.Data
         public void Add(string key, MetaDataField value)
         {
             _Fields.Add(key, value);
-            value.PropertyChanged += Field_PropertyChanged;
+            Adopt(value);
             OnChanged();
         }
 
@@ -150,7 +150,7 @@ namespace Daltemex.Data
                 var type = BackboneDataType.GetDataType((int)element.Attribute("type"));
                 var field = new MetaDataField((string)element.Attribute("name"), type.ConvertFromString(element.Value), type);
                 _Fields[field.Name] = field;
-                field.PropertyChanged += Field_PropertyChanged;
+                Adopt(field);
             }
         }
     }

@@ -6,7 +6,7 @@ namespace Daltemex.Data
     /// <summary>
     /// One named metadata value of a data-server folder or item.
     /// </summary>
-    public class MetaDataField : INotifyPropertyChanged
+    public partial class MetaDataField : INotifyPropertyChanged
     {
         private object _Value;
 
@@ -28,7 +28,7 @@ namespace Daltemex.Data
 
         public string Name { get; private set; }
 
-        public BackboneDataType DataType { get; private set; }
+        public BackboneDataType DataType { get; set; }
 
         public object Value
         {

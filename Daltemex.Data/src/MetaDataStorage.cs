@@ -9,7 +9,7 @@ namespace Daltemex.Data
     /// AdditionalFields of the folder "||System|Metadata". Each property is null while its item
     /// is missing or holds no XML.
     /// </summary>
-    public class MetaDataStorage
+    public partial class MetaDataStorage
     {
         public const string FolderPath = "||System|Metadata";
 
@@ -28,11 +28,13 @@ namespace Daltemex.Data
         public XElement DefaultFieldsMetaData
         {
             get { return Read("DefaultFields"); }
+            set { Write("DefaultFields", value); }
         }
 
         public XElement AdditionalFieldsMetaData
         {
             get { return Read("AdditionalFields"); }
+            set { Write("AdditionalFields", value); }
         }
 
         private XElement Read(string itemName)

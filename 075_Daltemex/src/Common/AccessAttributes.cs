@@ -30,7 +30,10 @@ namespace Daltemex.Common
         WriteOrCreate = ChangeValue,
         Execute = 0x20,
         CanAddItems = ChangeValue,
-        CanAddFolders = ChangeName
+        CanAddFolders = ChangeName,
+        CanRead = Read,
+        CanCreateAndModify = Write,
+        Full = All
     };
 
     public static class AccessPermissionsCommon

@@ -47,6 +47,15 @@ namespace Daltemex.Controls.Properties {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to An error was encountered while accessing the clipboard. The error was:.
+        /// </summary>
+        internal static string AnErrorWasEncounteredWhileAccessingTheClipboardTheErrorWas {
+            get {
+                return ResourceManager.GetString("AnErrorWasEncounteredWhileAccessingTheClipboardTheErrorWas", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Custom.
         /// </summary>
         internal static string CustomGroupName {

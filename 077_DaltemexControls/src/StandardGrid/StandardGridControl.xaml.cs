@@ -1046,6 +1046,11 @@ namespace Daltemex.Controls.StandardGrid {
         public enum InitialTextMode {
             RemoveOnBinding = 0,
             RemoveOnNewData = 1,
+            // The names the dialogs give the text kept until data arrives.
+            TextControl = RemoveOnNewData,
+            Custom = RemoveOnNewData,
+            ShowText = RemoveOnNewData,
+            DataCount = RemoveOnNewData,
         }
     }
 }

@@ -139,6 +139,14 @@ namespace Daltemex.Controls.FileOpenSaveDialog.FileSystemControl
                 }
             }
 
+        /// <summary>
+        /// Shows the files in the view style (the tab strip's view button).
+        /// </summary>
+        public void SetView(ViewStyles viewStyle)
+            {
+            _FileItems.View.ViewStyle = viewStyle;
+            }
+
         public FileSystemBrowserTab()
             {
             _FileItems = new FileListControlWPF();
