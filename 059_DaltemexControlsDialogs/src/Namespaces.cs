@@ -160,3 +160,10 @@ namespace DialogControl
     {
     }
 }
+
+namespace Daltemex.Data.Model
+{
+    internal static class NamespaceMarker
+    {
+    }
+}

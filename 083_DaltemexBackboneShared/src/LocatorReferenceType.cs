@@ -9,6 +9,7 @@ namespace Daltemex.BackboneShared
         UsedByLocator = 1,
         // The names 059's reference lists give a referencing item.
         Internal = ReferencedByLocator,
-        LocatorRefTypeReferencedBy = ReferencedByLocator
+        LocatorRefTypeReferencedBy = ReferencedByLocator,
+        Used = ReferencedByLocator
     }
 }

@@ -1,3 +1,4 @@
+using Daltemex.Controls.Dialogs;
 namespace Daltemex.Controls.RelationshipLookup {
     using System;
     using System.CodeDom.Compiler;
@@ -352,7 +353,7 @@ namespace Daltemex.Controls.RelationshipLookup {
                 var grid = sender as StandardGridControl;
                 if (grid != null &&
                     grid.SelectedItem != null &&
-                    ItemReferenceViewModel.CanShowRelationships(grid)) {
+                    GridControlHelper.CanShowRelationships(grid)) {
                     string locator = string.Empty;
                     // A row that is not a ReferenceItem, or that fails while being read, leaves
                     // the locator empty, so nothing is opened. Rows without view permission are

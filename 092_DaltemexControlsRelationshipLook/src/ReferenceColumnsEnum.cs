@@ -1,3 +1,4 @@
+using Daltemex.Controls.Dialogs;
 namespace Daltemex.Controls.RelationshipLookup {
     using Infralution.Localization.Wpf;
 

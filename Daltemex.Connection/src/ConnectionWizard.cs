@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using Daltemex.Backbone.Common;
+using Daltemex.Controls;
 using Daltemex.Data;
 
 namespace Daltemex.Connection
@@ -13,7 +14,7 @@ namespace Daltemex.Connection
     /// LocalBackboneServer) and in the login settings. Connect runs on the thread of a running
     /// dispatcher (the window's); ConnectCompleted tells when the connection is ready or failed.
     /// </summary>
-    public class ConnectionWizard
+    public class ConnectionWizard : Wizard
     {
         private LocalBackboneServer _LocalServer;
 
@@ -57,13 +58,8 @@ namespace Daltemex.Connection
             return DataServerConnectionSettings.IsSaved;
         }
 
-        public bool? ShowWizard()
-        {
-            return ShowWizard(null);
-        }
-
         /// <summary>Shows the wizard's window; true when the user finished with a working connection.</summary>
-        public bool? ShowWizard(Window owner)
+        public override bool? ShowWizard(Window owner)
         {
             var window = new ConnectionWizardWindow(this);
             if (owner != null)

@@ -1051,6 +1051,7 @@ namespace Daltemex.Controls.StandardGrid {
             Custom = RemoveOnNewData,
             ShowText = RemoveOnNewData,
             DataCount = RemoveOnNewData,
+            Always = RemoveOnNewData,
         }
     }
 }
