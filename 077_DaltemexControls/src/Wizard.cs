@@ -10,10 +10,23 @@ namespace Daltemex.Controls
     /// </summary>
     public class Wizard : DependencyObject
     {
-        /// <summary>Finishes the wizard: runs the current page's Done handler and closes the window with true.</summary>
-        public static readonly RoutedCommand FinishWizard = new RoutedCommand("FinishWizard", typeof(Wizard));
+        // The fields hold their values as object: a field of a PresentationCore or PresentationFramework type would
+        // make the type (and ConnectionWizard, which derives from it) fail to load where those assemblies are
+        // missing (Mono), although the connection wizard works below its window there.
+        private static object _finishWizard;
+        private object _firstPage;
 
-        public WizardPage FirstPage { get; set; }
+        /// <summary>Finishes the wizard: runs the current page's Done handler and closes the window with true.</summary>
+        public static RoutedCommand FinishWizard
+        {
+            get { return (RoutedCommand)(_finishWizard ?? (_finishWizard = new RoutedCommand("FinishWizard", typeof(Wizard)))); }
+        }
+
+        public WizardPage FirstPage
+        {
+            get { return (WizardPage)_firstPage; }
+            set { _firstPage = value; }
+        }
 
         public bool? ShowWizard()
         {
@@ -21,12 +34,22 @@ namespace Daltemex.Controls
         }
 
         /// <summary>Shows the wizard as a dialog over the owner; true when it was finished.</summary>
-        public virtual bool? ShowWizard(Window owner)
+        public bool? ShowWizard(Window owner)
+        {
+            return ShowWindow(owner);
+        }
+
+        /// <summary>
+        /// Shows the wizard's window over the owner window (or none); a wizard with a window of its own overrides
+        /// it. The owner is passed as object so that the type loads where WPF is missing (see the fields).
+        /// </summary>
+        protected virtual bool? ShowWindow(object owner)
         {
             var window = new WizardWindow { Wizard = this };
-            if (owner != null)
+            var ownerWindow = owner as Window;
+            if (ownerWindow != null)
             {
-                window.Owner = owner;
+                window.Owner = ownerWindow;
             }
             return window.ShowDialog();
         }

@@ -59,9 +59,10 @@ namespace Daltemex.Connection
         }
 
         /// <summary>Shows the wizard's window; true when the user finished with a working connection.</summary>
-        public override bool? ShowWizard(Window owner)
+        protected override bool? ShowWindow(object ownerWindow)
         {
             var window = new ConnectionWizardWindow(this);
+            var owner = ownerWindow as Window;
             if (owner != null)
             {
                 window.Owner = owner;
