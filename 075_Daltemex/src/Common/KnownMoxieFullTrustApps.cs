@@ -60,27 +60,9 @@ namespace Daltemex.Common
 			LogServerService,
             DataConverter,
             Unknown,
-            // The names 077's icon helper gives the same applications; DataManagerQuickEdit and
-            // PlayerDisplayMode have no counterpart above.
-            None = Unknown,
-            DataManagerView = DataManagerModule,
-            DataManagerQuickEdit = Unknown + 1,
-            PlayerID = PlayerManagerModule,
-            LayoutDesignerManage = LayoutDesignerModule,
-            Mapbuilder = MapBuilderModule,
-            PermissionsManager = PermissionManagerModule,
-            Player = PlayerApplication,
-            PlayerDisplayMode = Unknown + 2,
-            PlaylistBuilder = PlaylistBuilderModule,
-            ScheduleBuilder = ScheduleBuilderModule,
-            ScriptEditor = ScriptEditorModule,
-            ScriptManagerStudio = ScriptManagerModule,
-            ScriptManagerEngine = ScriptEngineService,
-            Studio = StudioApplication,
-            SyncManagerView = SyncManagerModule,
-            SyncManagerAdmin = SyncService,
-            SystemManagerView = SystemManagerModule,
-            LogServerUI = LogViewerModule
+            // Two kinds 077's icon helper names that have no other name here.
+            DataManagerQuickEdit,
+            PlayerDisplayMode
 		}
 
 		#region move KnownMoxieApp

@@ -24,51 +24,51 @@ namespace Daltemex.Controls.Converters
         {
             switch (appType)
             {
-                case KnownMoxieFullTrustApps.KnownMoxieApp.DataManagerView:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.DataManagerModule:
                 case KnownMoxieFullTrustApps.KnownMoxieApp.DataManagerQuickEdit:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/DataManager_Small");
 
                 // PlayerID shares the data-manager icon.
-                case KnownMoxieFullTrustApps.KnownMoxieApp.PlayerID:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.PlayerManagerModule:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/DataManager_Small");
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.LayoutDesignerManage:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.LayoutDesignerModule:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/LayoutDesigner_Small");
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.Mapbuilder:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.MapBuilderModule:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/MapBuilder_Small");
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.PermissionsManager:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.PermissionManagerModule:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/PermissionManager_Small");
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.Player:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.PlayerApplication:
                 case KnownMoxieFullTrustApps.KnownMoxieApp.PlayerDisplayMode:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/Player_Small");
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.PlaylistBuilder:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.PlaylistBuilderModule:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/PlaylistBuilder_Small");
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.ScheduleBuilder:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.ScheduleBuilderModule:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/ScheduleBuilder_Small");
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.ScriptEditor:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.ScriptEditorModule:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/ScriptEditor_Small");
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.ScriptManagerStudio:
-                case KnownMoxieFullTrustApps.KnownMoxieApp.ScriptManagerEngine:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.ScriptManagerModule:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.ScriptEngineService:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/ScriptManager_Small");
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.Studio:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.StudioApplication:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/Studio_Small");
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.SyncManagerView:
-                case KnownMoxieFullTrustApps.KnownMoxieApp.SyncManagerAdmin:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.SyncManagerModule:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.SyncService:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/SyncManager_Small");
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.SystemManagerView:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.SystemManagerModule:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/SystemManager_Small");
 
-                case KnownMoxieFullTrustApps.KnownMoxieApp.LogServerUI:
+                case KnownMoxieFullTrustApps.KnownMoxieApp.LogViewerModule:
                     return ImageDpiHelper.GetImageResourse("Common/ModuleImages/LogServer_Small");
 
                 case KnownMoxieFullTrustApps.KnownMoxieApp.DataConverter:
@@ -135,7 +135,7 @@ namespace Daltemex.Controls.Converters
                 return AppImageHelper.GetImageForKnownType(appType);
             }
 
-            return AppImageHelper.GetImageForKnownType(KnownMoxieFullTrustApps.KnownMoxieApp.None);
+            return AppImageHelper.GetImageForKnownType(KnownMoxieFullTrustApps.KnownMoxieApp.Unknown);
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace Daltemex.Controls.Converters
                 return AppImageHelper.GetImageForKnownType(appType);
             }
 
-            return AppImageHelper.GetImageForKnownType(KnownMoxieFullTrustApps.KnownMoxieApp.None);
+            return AppImageHelper.GetImageForKnownType(KnownMoxieFullTrustApps.KnownMoxieApp.Unknown);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
