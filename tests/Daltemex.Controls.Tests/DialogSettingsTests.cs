@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using Daltemex.Controls.Dialogs;
+using Daltemex.Data;
+using Xunit;
+
+namespace Daltemex.Controls.Tests
+{
+    /// <summary>
+    /// What 059's reference dialogs keep in the local server: their sizes, per dialog, for the next start. (Their
+    /// models build their rows through WPF converters, which Mono lacks; the reference lookups they run on are
+    /// tested in Daltemex.Data.Tests.)
+    /// </summary>
+    public sealed class DialogSettingsTests : IDisposable
+    {
+        private readonly string _Cache = Path.Combine(Path.GetTempPath(), "dialogsettings-" + Guid.NewGuid().ToString("N"));
+
+        public DialogSettingsTests()
+        {
+            Environment.SetEnvironmentVariable("DALTEMEX_LOCALBACKBONE_CACHE", _Cache);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("DALTEMEX_LOCALBACKBONE_CACHE", null);
+            try { Directory.Delete(_Cache, true); } catch (IOException) { }
+        }
+
+        [Fact]
+        public void DialogSizes_AreKeptPerDialog_ForTheNextStart()
+        {
+            var server = new LocalBackboneServer();
+            var sizes = new BachelorModeService(server, "RelationShipDialog");
+            Assert.Equal(400, sizes.GetValue("Width", 400));
+            sizes.SetValue("Width", 640);
+            sizes.SetValue("Width", 720);
+            Assert.Equal(400, new BachelorModeService(server, "FileCleanupDialog").GetValue("Width", 400));
+
+            Assert.Equal(720, new BachelorModeService(new LocalBackboneServer(), "RelationShipDialog").GetValue("Width", 400));
+        }
+
+        [Fact]
+        public void WithoutALocalServer_DefaultsAreGivenAndNothingIsKept()
+        {
+            var sizes = new BachelorModeService(null, "RelationShipDialog");
+            sizes.SetValue("Width", 720);
+            Assert.Equal(400, sizes.GetValue("Width", 400));
+        }
+    }
+}
