@@ -128,3 +128,53 @@ namespace Daltemex.Controls.Tests
         }
     }
 }
+
+namespace Daltemex.Controls.Tests
+{
+    /// <summary>077's rules about workspace folders and file kinds (DataUtil), as the open/save dialogs use them.</summary>
+    public class DataUtilTests
+    {
+        private static BackboneDataFolder Workspace(params BackboneDataFolder[] children)
+        {
+            var workspace = new BackboneDataFolder("Workspace 1");
+            var addChild = typeof(BackboneDataFolder).GetMethod("AddChild", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            foreach (var child in children)
+            {
+                addChild.Invoke(workspace, new object[] { child });
+            }
+            return workspace;
+        }
+
+        [Fact]
+        public void ReleaseFolder_IsFoundByItsMarker_AndATextMarkerBecomesTheNumber()
+        {
+            var draft = new BackboneDataFolder("Draft");
+            var release = new BackboneDataFolder("Release");
+            release.SystemMetadata.Add("Release", new MetaDataField("Release", "telvidor_release_folder", BackboneDataType.StringDataType));
+            Workspace(draft, release);
+
+            Assert.Same(release, DataUtil.GetReleaseFolder(draft));
+            Assert.Equal((int)FolderTypes.Release, release.SystemMetadata["Release"].Value);
+            Assert.Equal(BackboneDataType.IntegerDataType, release.SystemMetadata["Release"].DataType);
+            Assert.Same(release, DataUtil.GetReleaseFolder(draft));
+            Assert.Null(DataUtil.GetReleaseFolder(new BackboneDataFolder("Alone")));
+        }
+
+        [Fact]
+        public void MediaAndImageFiles_AreKnownByTheirExtension()
+        {
+            var movie = new BackboneDataItem("a.mp4", "file", BackboneDataType.UnknownFileDataType);
+            movie.SystemMetadata.Add("Extension", new MetaDataField("Extension", "MP4", BackboneDataType.StringDataType));
+            var picture = new BackboneDataItem("b.png", "file", BackboneDataType.UnknownFileDataType);
+            picture.SystemMetadata.Add("Extension", new MetaDataField("Extension", "png", BackboneDataType.StringDataType));
+            var text = new BackboneDataItem("c.txt", "file", BackboneDataType.UnknownFileDataType);
+            text.SystemMetadata.Add("Extension", new MetaDataField("Extension", "txt", BackboneDataType.StringDataType));
+
+            Assert.True(DataUtil.IsMultiMediaContent(movie));
+            Assert.True(DataUtil.IsMultiMediaContent(picture));
+            Assert.False(DataUtil.IsMultiMediaContent(text));
+            Assert.False(DataUtil.IsValidMediaExtension(null));
+            Assert.Null(DataUtil.GetFileExtension(new BackboneDataItem("d", "x", BackboneDataType.StringDataType)));
+        }
+    }
+}
