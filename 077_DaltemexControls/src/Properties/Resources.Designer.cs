@@ -380,15 +380,6 @@ namespace Daltemex.Controls.Properties {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Invalid color..
-        /// </summary>
-        internal static string PaletteEditorDialog_InvalidColorLabel {
-            get {
-                return ResourceManager.GetString("PaletteEditorDialog_InvalidColorLabel", resourceCulture);
-            }
-        }
-
-        /// <summary>
         ///   Looks up a localized string similar to Remove Field.
         /// </summary>
         internal static string RemoveField {
