@@ -23,6 +23,7 @@ using Daltemex.Moxie.ImageResources;
 using FileView = LogicNP.FileViewControl.FileView;
 using Daltemex.Controls.Controls;
 using Daltemex.Controls.Properties;
+using Daltemex.Controls.FileOpenSaveDialog.FileSystemControl;
 
 namespace Daltemex.Controls.Dialogs
 {
@@ -34,7 +35,9 @@ namespace Daltemex.Controls.Dialogs
             Details,
             SmallIcon,
             List,
-            Thumbnails
+            Thumbnails,
+            // The file-system tab's name for the list view.
+            ListView = List
         }
 
         #region [Fields]
@@ -512,7 +515,7 @@ namespace Daltemex.Controls.Dialogs
 
             _MoxieTabControl.AddMoxieTab(dw, true, true);
             _MoxieTabControl.EnableImageViewButton();
-            _MoxieTabControl.FileView = FileView;
+            _MoxieTabControl.FileView = (ViewStyles)FileView;
             _MoxieTabControl.OnViewChangeClicked += _MoxieTabControl_OnViewChangeClicked;
 
             return dw;

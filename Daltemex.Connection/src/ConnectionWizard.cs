@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Windows;
 using Daltemex.Backbone.Common;
 using Daltemex.BackboneHelper;
+using Daltemex.Controls;
 using Daltemex.Data;
 
 namespace Daltemex.Connection
@@ -14,7 +15,7 @@ namespace Daltemex.Connection
     /// LocalBackboneServer) and in the login settings. Connect runs on the thread of a running
     /// dispatcher (the window's); ConnectCompleted tells when the connection is ready or failed.
     /// </summary>
-    public class ConnectionWizard
+    public class ConnectionWizard : Wizard
     {
         private LocalBackboneServer _LocalServer;
 
@@ -58,15 +59,11 @@ namespace Daltemex.Connection
             return DataServerConnectionSettings.IsSaved;
         }
 
-        public bool? ShowWizard()
-        {
-            return ShowWizard(null);
-        }
-
         /// <summary>Shows the wizard's window; true when the user finished with a working connection.</summary>
-        public bool? ShowWizard(Window owner)
+        protected override bool? ShowWindow(object ownerWindow)
         {
             var window = new ConnectionWizardWindow(this);
+            var owner = ownerWindow as Window;
             if (owner != null)
             {
                 window.Owner = owner;

@@ -24,7 +24,7 @@ namespace Daltemex.Data
 
         public event EventHandler ValueChanged;
 
-        public BackboneDataType DataType { get; private set; }
+        public BackboneDataType DataType { get; set; }
 
         public override object Value
         {

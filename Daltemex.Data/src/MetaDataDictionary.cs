@@ -29,7 +29,7 @@ namespace Daltemex.Data
                     old.PropertyChanged -= Field_PropertyChanged;
                 }
                 _Fields[key] = value;
-                value.PropertyChanged += Field_PropertyChanged;
+                Adopt(value);
                 OnChanged();
             }
         }
@@ -45,7 +45,7 @@ namespace Daltemex.Data
         public void Add(string key, MetaDataField value)
         {
             _Fields.Add(key, value);
-            value.PropertyChanged += Field_PropertyChanged;
+            Adopt(value);
             OnChanged();
         }
 
@@ -150,7 +150,7 @@ namespace Daltemex.Data
                 var type = BackboneDataType.GetDataType((int)element.Attribute("type"));
                 var field = new MetaDataField((string)element.Attribute("name"), type.ConvertFromString(element.Value), type);
                 _Fields[field.Name] = field;
-                field.PropertyChanged += Field_PropertyChanged;
+                Adopt(field);
             }
         }
     }

@@ -59,7 +59,10 @@ namespace Daltemex.Common
 			SystemManagerModule,
 			LogServerService,
             DataConverter,
-            Unknown
+            Unknown,
+            // Two kinds 077's icon helper names that have no other name here.
+            DataManagerQuickEdit,
+            PlayerDisplayMode
 		}
 
 		#region move KnownMoxieApp

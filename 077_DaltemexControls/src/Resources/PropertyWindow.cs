@@ -7,8 +7,11 @@ using System.Runtime.CompilerServices;
 
 #pragma warning disable 1591
 
-namespace Daltemex.Controls.Resources
+namespace Daltemex.Controls.Resource
 {
+  // The resource manager of System.Resources, not Daltemex.Controls.ResourceManager (the property templates).
+  using ResourceManager = System.Resources.ResourceManager;
+
   /// <summary>
   ///   A strongly-typed resource class, for looking up localized strings, etc.
   /// </summary>

@@ -8,9 +8,13 @@ using System.Windows.Threading;
 using System.IO;
 using LogicNP.FileViewControl;
 using LogicNP.FolderViewControl;
+using Daltemex.Controls.Dialogs;
 
 namespace Daltemex.Controls.FileOpenSaveDialog.FileSystemControl
     {
+    // The dialog class, not the namespace Daltemex.Controls.FileOpenSaveDialog of the same name.
+    using FileOpenSaveDialog = Daltemex.Controls.Dialogs.FileOpenSaveDialog;
+
     public class FileSystemBrowserTab : FileOpenSaveTabPanel
         {
         private enum _selectFolderState
@@ -133,6 +137,14 @@ namespace Daltemex.Controls.FileOpenSaveDialog.FileSystemControl
                 _DefaultView = value;
                 _FileItems.View.ViewStyle = (LogicNP.FileViewControl.ViewStyles)(int)value;
                 }
+            }
+
+        /// <summary>
+        /// Shows the files in the view style (the tab strip's view button).
+        /// </summary>
+        public void SetView(ViewStyles viewStyle)
+            {
+            _FileItems.View.ViewStyle = viewStyle;
             }
 
         public FileSystemBrowserTab()
