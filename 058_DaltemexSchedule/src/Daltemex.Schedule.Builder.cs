@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using DevComponents.WpfRibbon;
-using ModuleCommon;
+using static Daltemex.Schedule.ModuleCommon;
 using Daltemex.Controls.Dialogs;
 using Daltemex.Module;
 using Daltemex.Moxie.ImageResources;

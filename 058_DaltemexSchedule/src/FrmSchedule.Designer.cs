@@ -15,7 +15,6 @@ namespace Daltemex.Schedule
     using System.Windows.Forms;
     using System.Windows.Input;
     using SchedulerCommands = Daltemex.Schedule.ScheduleCommands;
-    using ModuleCommon = Schedule.ModuleCommon;
     using Color= System.Drawing.Color;
     using TimeSpan= System.TimeSpan;
     using System.Diagnostics.Contracts;

@@ -37,7 +37,9 @@ namespace Daltemex.Controls.Dialogs
             List,
             Thumbnails,
             // The file-system tab's name for the list view.
-            ListView = List
+            ListView = List,
+            // 058's item dialog's name for the plain list.
+            Simple = List
         }
 
         #region [Fields]

@@ -74,7 +74,10 @@ namespace Daltemex.Controls
             MediaFile, MediaFiles, MediaFileTypes, MegaBytes, Metadata, Modify, MovieFiles, MoxieLayout, MoxiePlaylist,
             MoxieSchedule, MoxieSchedules, Name, New, Next, Note, OK, Open, Paste, PlayerNotRunning, Playlist, PressF1, 
             Preview, Properties, QuickTime, Redo, Remove, Replace, Reset, Restore, Row, Save, SaveAs, Schedule, Select, 
-            SelectAll, Sheet, To, True, Undo, Unknown, Value, Version, View, Width, WindowsMedia
+            SelectAll, Sheet, To, True, Undo, Unknown, Value, Version, View, Width, WindowsMedia,
+            // The names 058's schedule and item dialogs give.
+            AllFilesFilter, Important, KeywordDisplayAll, KeywordDisplayDM, KeywordDisplayLayout, KeywordDisplayMedia,
+            NewItemDefaultName, None, ScheduleFilter, SchedulesFilter, SearchButtonToolTip
         }
 
         /// <summary>

@@ -33,7 +33,9 @@ namespace Daltemex.Common
         CanAddFolders = ChangeName,
         CanRead = Read,
         CanCreateAndModify = Write,
-        Full = All
+        Full = All,
+        // The name 058's save check gives the right to write into a folder.
+        NonInheritedWriteAccess = Write
     };
 
     public static class AccessPermissionsCommon
