@@ -51,6 +51,8 @@ namespace DevExpress.XtraScheduler
             get { return _start; }
             set
             {
+                if (_start == value)
+                    return;
                 TimeSpan duration = _end - _start;
                 Change(() => { _start = value; _end = value + duration; });
             }
@@ -59,7 +61,7 @@ namespace DevExpress.XtraScheduler
         public DateTime End
         {
             get { return _end; }
-            set { Change(() => _end = value < _start ? _start : value); }
+            set { if (_end != (value < _start ? _start : value)) Change(() => _end = value < _start ? _start : value); }
         }
 
         public TimeSpan Duration
@@ -71,37 +73,37 @@ namespace DevExpress.XtraScheduler
         public bool AllDay
         {
             get { return _allDay; }
-            set { Change(() => _allDay = value); }
+            set { if (_allDay != value) Change(() => _allDay = value); }
         }
 
         public string Subject
         {
             get { return _subject; }
-            set { Change(() => _subject = value ?? string.Empty); }
+            set { if (_subject != (value ?? string.Empty)) Change(() => _subject = value ?? string.Empty); }
         }
 
         public string Location
         {
             get { return _location; }
-            set { Change(() => _location = value ?? string.Empty); }
+            set { if (_location != (value ?? string.Empty)) Change(() => _location = value ?? string.Empty); }
         }
 
         public string Description
         {
             get { return _description; }
-            set { Change(() => _description = value ?? string.Empty); }
+            set { if (_description != (value ?? string.Empty)) Change(() => _description = value ?? string.Empty); }
         }
 
         public int LabelId
         {
             get { return _labelId; }
-            set { Change(() => _labelId = value); }
+            set { if (_labelId != value) Change(() => _labelId = value); }
         }
 
         public int StatusId
         {
             get { return _statusId; }
-            set { Change(() => _statusId = value); }
+            set { if (_statusId != value) Change(() => _statusId = value); }
         }
 
         public CustomFieldCollection CustomFields { get; private set; }
@@ -237,7 +239,8 @@ namespace DevExpress.XtraScheduler
             CustomFields.CopyFrom(source.CustomFields);
         }
 
-        /// <summary>Applies a change; a change to an occurrence makes it an exception of its series.</summary>
+        /// <summary>Applies a change (setters call it only when the value differs, as a changed value is reported and
+        /// the report's handlers may set values again); a change to an occurrence makes it an exception of its series.</summary>
         private void Change(Action change)
         {
             change();
@@ -278,6 +281,9 @@ namespace DevExpress.XtraScheduler
             }
             set
             {
+                object old;
+                if (_values.TryGetValue(name, out old) && Equals(old, value))
+                    return;
                 _values[name] = value;
                 _owner.NotifyChanged();
             }

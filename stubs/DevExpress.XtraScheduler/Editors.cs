@@ -194,7 +194,7 @@ namespace DevExpress.XtraEditors.Mask
 namespace DevExpress.XtraEditors.Repository
 {
     /// <summary>The settings of an editor.</summary>
-    public class RepositoryItem
+    public partial class RepositoryItem
     {
         public RepositoryItem()
         {
@@ -391,11 +391,17 @@ namespace DevExpress.XtraEditors
             get { return _properties; }
         }
 
+        /// <summary>Takes the settings' bounds and places first; each is set only when it differs, since setting one
+        /// updates the text again.</summary>
         protected override void UpdateEditText()
         {
-            Minimum = _properties.MinValue;
-            Maximum = _properties.MaxValue;
-            DecimalPlaces = _properties.IsFloatValue ? 2 : 0;
+            if (Minimum != _properties.MinValue)
+                Minimum = _properties.MinValue;
+            if (Maximum != _properties.MaxValue)
+                Maximum = _properties.MaxValue;
+            int places = _properties.IsFloatValue ? 2 : 0;
+            if (DecimalPlaces != places)
+                DecimalPlaces = places;
             base.UpdateEditText();
         }
     }

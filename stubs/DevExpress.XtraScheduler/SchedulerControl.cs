@@ -15,7 +15,7 @@ using DevExpress.XtraScheduler.Drawing;
 
 namespace DevExpress.XtraScheduler
 {
-    public class SchedulerControl : Control
+    public partial class SchedulerControl : Control
     {
         private const int RulerWidth = 50;
         private const int HeaderHeight = 20;

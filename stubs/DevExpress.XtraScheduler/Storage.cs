@@ -304,7 +304,7 @@ namespace DevExpress.XtraScheduler
 
     public delegate void PersistentObjectsEventHandler(object sender, PersistentObjectsEventArgs e);
 
-    public class SchedulerStorage : Component
+    public partial class SchedulerStorage : Component
     {
         public SchedulerStorage()
         {
