@@ -468,7 +468,7 @@ namespace DevExpress.XtraScheduler
             Invalidate();
         }
 
-        private void OnVisibleIntervalChanged()
+        internal void OnVisibleIntervalChanged()
         {
             Invalidate();
             if (VisibleIntervalChanged != null)

@@ -309,8 +309,21 @@ namespace DevExpress.XtraScheduler
         {
         }
 
-        /// <summary>Shows all seven days instead of the five work days.</summary>
-        public bool ShowFullWeek { get; set; }
+        private bool _showFullWeek;
+
+        /// <summary>Shows all seven days instead of the five work days; the change of the days shown is reported.</summary>
+        public bool ShowFullWeek
+        {
+            get { return _showFullWeek; }
+            set
+            {
+                if (_showFullWeek == value)
+                    return;
+                _showFullWeek = value;
+                if (Control.ActiveView == this)
+                    Control.OnVisibleIntervalChanged();
+            }
+        }
 
         internal override int VisibleDays
         {
