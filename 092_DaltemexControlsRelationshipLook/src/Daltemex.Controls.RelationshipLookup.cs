@@ -247,7 +247,7 @@ namespace Daltemex.Controls.RelationshipLookup {
             frameworkElementFactory.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.CharacterEllipsis);
             frameworkElementFactory.SetBinding(TextBlock.TextProperty, new Binding {
                                 Mode = BindingMode.OneWay,
-                                Converter = new LocalizedEnumConverter(typeof(ReferenceColumnsEnum))});
+                                Converter = new Dialogs.LocalizedEnumConverter(typeof(ReferenceColumnsEnum))});
             if (_toolTipStyle != null) {
                 frameworkElementFactory.SetValue(FrameworkElement.StyleProperty, _toolTipStyle);
             }
