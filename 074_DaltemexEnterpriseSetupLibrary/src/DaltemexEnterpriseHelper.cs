@@ -15,6 +15,8 @@ namespace Daltemex.EnterpriseSetupLibrary
 		ConnectingToDatabase,
 		RetrievingRecords,
 		UpdateRecordsAndMoveFiles,
+		// A file is being copied (the wizard's progress window keeps its last other step shown).
+		Copying,
 	}
 
 	/// <summary>
@@ -30,6 +32,8 @@ namespace Daltemex.EnterpriseSetupLibrary
 		none,
 		// all stops and starts every product service; Default the agent, data servers and data proxies.
 		all,
-		Default
+		Default,
+		// The wizard's name for ADP (its /install option).
+		ADRestart = ADP
 	}
 }

@@ -153,7 +153,7 @@ namespace Daltemex.Moxie.DSConfiguration
 
         private void ShowCommercialDataBaseSetupPage()
         {
-            _mainWindow.Title = Resources.Lbl_WindowTitleDataServerConfig;
+            _mainWindow.Title = Properties.Resources.Lbl_WindowTitleDataServerConfig;
 
             _mainWindow.ConfigPageHolder.Children.Clear();
             _mainWindow.ConfigPageHolder.Children.Add(_databaseSetupPageUI);
@@ -346,8 +346,8 @@ namespace Daltemex.Moxie.DSConfiguration
                 else
                 {
                     // Without SQL Server the credentials page is skipped. The analyzer still runs,
-                    // with database analysis turned off, before the ports page.
-                    _databaseCredentialsBL.RunAnalyzer(_mainWindow, _restartOptions, skipDatabaseAnalysis: true);
+                    // on the embedded database, before the ports page.
+                    _databaseCredentialsBL.RunAnalyzer(_mainWindow, _restartOptions, isSqlCe: true);
                     ShowCommercialPortsPage();
                 }
             }
@@ -375,7 +375,7 @@ namespace Daltemex.Moxie.DSConfiguration
                 // Credentials are saved before the analyzer, which here includes the database
                 // analysis.
                 _databaseCredentialsBL.SaveStateToRepository();
-                _databaseCredentialsBL.RunAnalyzer(_mainWindow, _restartOptions, skipDatabaseAnalysis: false);
+                _databaseCredentialsBL.RunAnalyzer(_mainWindow, _restartOptions, isSqlCe: false);
                 ShowCommercialPortsPage();
             }
             catch (Exception exc)
@@ -400,7 +400,7 @@ namespace Daltemex.Moxie.DSConfiguration
                 // The owner window for the restart is read from Application.Current, not from
                 // _mainWindow.
                 var appWindow = Application.Current.MainWindow;
-                string serviceRestartText = Resources.Lbl_WindowTitleRestartingDataServer;
+                string serviceRestartText = Properties.Resources.Lbl_WindowTitleRestartingDataServer;
                 RestartServices.RestartDataServer(serviceRestartText, appWindow, _restartOptions);
 
                 // The help file is closed before shutdown so it is not left open after the wizard

@@ -171,7 +171,7 @@ namespace Daltemex.Moxie.DSConfiguration
 
         private void ShowEnterpriseDataBaseSetupPage()
         {
-            _mainWindow.Title = Resources.Lbl_WindowTitleDataServerConfig;
+            _mainWindow.Title = Properties.Resources.Lbl_WindowTitleDataServerConfig;
             _mainWindow.ConfigPageHolder.Children.Clear();
             _mainWindow.ConfigPageHolder.Children.Add(_databaseSetupPageUI);
         }
@@ -512,7 +512,7 @@ namespace Daltemex.Moxie.DSConfiguration
 
                 var parent = System.Windows.Application.Current.MainWindow;
 
-                string key = Resources.Lbl_WindowTitleRestartingDataServer;
+                string key = Properties.Resources.Lbl_WindowTitleRestartingDataServer;
 
                 RestartServices.RestartDataServer(key, parent, _restartOptions);
 

@@ -133,7 +133,7 @@ namespace Daltemex.Moxie.DSConfiguration
             catch (Exception e)
             {
                 Trace.TraceError("Run and parse {0}", e);
-                MessageBox.Show(Resources.InvalidParameters);
+                MessageBox.Show(Properties.Resources.InvalidParameters);
             }
         }
 

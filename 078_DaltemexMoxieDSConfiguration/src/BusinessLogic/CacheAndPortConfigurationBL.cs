@@ -5,6 +5,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
+using Daltemex.BackboneShared;
 using Daltemex.Controls.Commands;
 using Daltemex.EnterpriseSetupLibrary;
 using Daltemex.Moxie.DSConfiguration.Resources;
@@ -267,7 +268,7 @@ namespace Daltemex.Moxie.DSConfiguration.BusinessLogic
             try
             {
                 // Asks about the original location, since files there are what would need moving.
-                _isCacheMoveRequired = Utils.CacheMover.CacheMoveIsRequired(_originalCacheLocation);
+                _isCacheMoveRequired = CacheMover.CacheMoveIsRequired(_originalCacheLocation);
             }
             catch (Exception ex)
             {

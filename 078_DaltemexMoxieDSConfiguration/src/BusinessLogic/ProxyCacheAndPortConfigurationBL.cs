@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
+using Daltemex.BackboneShared;
 using Daltemex.Controls.Commands;
 using Daltemex.EnterpriseSetupLibrary;
 using Daltemex.Moxie.DSConfiguration.Resources;

@@ -121,7 +121,7 @@ namespace Daltemex.Moxie.DSConfiguration.Utils
                 {
                     try
                     {
-                        BackboneSqlCEConnection sqlReader = new BackboneSqlCEConnection(dbLocation);
+                        BackboneSQLiteConnection sqlReader = new BackboneSQLiteConnection(dbLocation);
                         returnValue = DoAnalysis(sqlReader, repair);
                     }
                     catch (Exception e)

@@ -28,7 +28,7 @@ namespace Daltemex.Moxie.DSConfiguration.Utils
             // Create the view model
             var vm = new ServicesViewModel();
             vm.Title = caption;
-            vm.ProgressStatus = Resources.Txt_ServiceStatus_Stopping;
+            vm.ProgressStatus = Properties.Resources.Txt_ServiceStatus_Stopping;
 
             ServiceProgressDialog view = new ServiceProgressDialog();
             view.DataContext = vm;
@@ -88,7 +88,7 @@ namespace Daltemex.Moxie.DSConfiguration.Utils
                 // Create the view model
                 var vm = new ServicesViewModel();
                 vm.Title = caption;
-                vm.ProgressStatus = Resources.Txt_ServiceStatus_Starting;
+                vm.ProgressStatus = Properties.Resources.Txt_ServiceStatus_Starting;
 
                 // Create the service helper
                 AsyncServiceControlHelper serviceControlHelper = new AsyncServiceControlHelper(configuration);

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Forms;
 using Daltemex.BackboneShared;
+using EnterpriseShared = Daltemex.BackboneShared.EnterpriseShared;
 using Daltemex.Moxie.DSConfiguration.Properties;
 using Daltemex.Moxie.DSConfiguration.Resources;
 using Daltemex.EnterpriseSetupLibrary;

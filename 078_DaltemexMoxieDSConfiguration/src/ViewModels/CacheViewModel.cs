@@ -278,7 +278,7 @@ namespace Daltemex.Moxie.DSConfiguration.ViewModels
             // Goes through the property setters so the Test button, status text and colour all
             // update.
             CacheAccessIsValid = false;
-            FileCacheAccessStatus = Resources.TestButton;
+            FileCacheAccessStatus = Properties.Resources.TestButton;
 
             OnPropertyChanged("CacheLocation");
         }

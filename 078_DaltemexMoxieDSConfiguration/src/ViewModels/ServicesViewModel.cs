@@ -70,8 +70,8 @@ namespace Daltemex.Moxie.DSConfiguration.ViewModels
         {
             // Defaults to the restarting texts; StopAllServices and RestartDataServer overwrite
             // both right after construction.
-            ProgressStatus = Resources.Txt_ServiceStatus_Starting;
-            Title = Resources.Lbl_WindowTitleRestartingDataServer;
+            ProgressStatus = Properties.Resources.Txt_ServiceStatus_Starting;
+            Title = Properties.Resources.Lbl_WindowTitleRestartingDataServer;
         }
 
         #endregion Constructors 
