@@ -114,6 +114,11 @@ namespace Daltemex.Moxie.DSConfiguration
             _databaseSetupPageUI = new DatabaseSetupPage();
             _databaseSetupPageUI.DataContext = _databaseConfigurationBL.ViewModel;
 
+            // The page tells its view model where to focus and what password was typed (a password box does not bind).
+            var databaseOptions = (ViewModels.DatabaseConfigOptionsViewModel)_databaseConfigurationBL.ViewModel;
+            databaseOptions.View = _databaseSetupPageUI;
+            _databaseSetupPageUI.SetSQLAuthPasswordChangedAction(password => databaseOptions.SQLAuthPassword = password);
+
             _dbCredentials = new DatabaseCredentialOptionsPage();
             _dbCredentials.DataContext = _databaseCredentialsBL.ViewModel;
 

@@ -120,6 +120,10 @@ namespace Daltemex.Moxie.DSConfiguration
         private void BuildEnterpriseUI()
         {
             _databaseSetupPageUI = new DatabaseSetupPage { DataContext = _databaseConfigurationBL.ViewModel };
+            // The page tells its view model where to focus and what password was typed (a password box does not bind).
+            var databaseOptions = (ViewModels.DatabaseConfigOptionsViewModel)_databaseConfigurationBL.ViewModel;
+            databaseOptions.View = _databaseSetupPageUI;
+            _databaseSetupPageUI.SetSQLAuthPasswordChangedAction(password => databaseOptions.SQLAuthPassword = password);
             _dbCredentials = new DatabaseCredentialOptionsPage { DataContext = _databaseCredentialsBL.ViewModel };
             _portsUI = new PortsOptionsPage { DataContext = _portConfigurationBL.ViewModel };
             _cacheUI = new CacheOptionsPage { DataContext = _cacheConfigurationBL.ViewModel };

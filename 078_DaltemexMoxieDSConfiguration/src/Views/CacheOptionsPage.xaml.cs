@@ -1,6 +1,4 @@
-using System.Windows;
 using System.Windows.Controls;
-using Daltemex.Moxie.DSConfiguration.ViewModels;
 
 namespace Daltemex.Moxie.DSConfiguration.Views
 {
@@ -12,16 +10,6 @@ namespace Daltemex.Moxie.DSConfiguration.Views
         public CacheOptionsPage()
         {
             InitializeComponent();
-        }
-
-        /// <summary>A password box does not bind: its text goes to the view model as it is typed.</summary>
-        private void PasswordChanged(object sender, RoutedEventArgs e)
-        {
-            var viewModel = DataContext as CacheViewModel;
-            if (viewModel != null)
-            {
-                viewModel.Password = _passwordEditor.Password;
-            }
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Daltemex.Moxie.DSConfiguration.Views
     public partial class CommEncryptionOptionsPage : UserControl
     {
         /// <summary>
-        /// This only builds the XAML tree. The page's Grid is empty and the class holds no state or
+        /// This only builds the XAML tree, bound to the page's view model; the class holds no state or
         /// handlers.
         /// </summary>
         public CommEncryptionOptionsPage()

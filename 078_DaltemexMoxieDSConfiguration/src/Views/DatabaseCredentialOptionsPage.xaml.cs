@@ -15,7 +15,7 @@ namespace Daltemex.Moxie.DSConfiguration.Views
     {
 
         /// <summary>
-        /// This only loads the XAML. The page's Grid is empty, and the class keeps no fields and
+        /// This only loads the XAML, bound to the page's view model; the class keeps no fields and
         /// handles no events.
         /// </summary>
         public DatabaseCredentialOptionsPage()
