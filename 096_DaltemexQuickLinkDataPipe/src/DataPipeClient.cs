@@ -88,7 +88,10 @@ namespace Daltemex.QuickLink.DataPipe
 		/// <returns>Cell value in string.</returns>
 		public string GetCellValue(string cellLocation)
 		{
-			DataPipeCell dataPipeCell = new DataPipeCell(cellLocation, CellLocationType.UserInterfaceCellLocation);
+			// The zones keep their cells as "S1R2C3"; both notations are read.
+			CellLocationType locationType;
+			DataPipeCell.TryParse(cellLocation, out locationType);
+			DataPipeCell dataPipeCell = new DataPipeCell(cellLocation, locationType);
 			return GetCellValue(dataPipeCell.Sheet, dataPipeCell.Row, dataPipeCell.Column);
 		}
 
@@ -133,7 +136,9 @@ namespace Daltemex.QuickLink.DataPipe
 		/// <param name="value">Value to be updated.</param>
 		public bool UpdateCell(string cellLocation, string value)
 		{
-			DataPipeCell dataPipeCell = new DataPipeCell(cellLocation, CellLocationType.UserInterfaceCellLocation);
+			CellLocationType locationType;
+			DataPipeCell.TryParse(cellLocation, out locationType);
+			DataPipeCell dataPipeCell = new DataPipeCell(cellLocation, locationType);
 			return UpdateCell(dataPipeCell.Sheet, dataPipeCell.Row, dataPipeCell.Column, value);
 		}
 

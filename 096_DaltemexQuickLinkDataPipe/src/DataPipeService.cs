@@ -39,10 +39,19 @@ namespace Daltemex.QuickLink.DataPipe
             get { return DataPipeConnectionManager.IsBackupConnected; }
         }
 
+        /// <summary>
+        /// A missing configuration, or one that does not use the data pipe, opens nothing.
+        /// </summary>
         public void Open()
         {
+            var dataPipeConfig = _dataPipeConfigSource();
+            if (dataPipeConfig == null || !dataPipeConfig.UseDataPipe)
+            {
+                return;
+            }
+
             DataPipeConnectionManager.TaskRunning = true;
-            DataPipeConnectionManager.Open(_dataPipeConfigSource());
+            DataPipeConnectionManager.Open(dataPipeConfig);
         }
 
         /// <summary>

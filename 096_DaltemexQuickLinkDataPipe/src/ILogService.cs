@@ -4,8 +4,8 @@ using System.Reflection;
 namespace Daltemex.QuickLink.Logging.Interfaces
 {
     /// <summary>
-    /// Logging service of the QuickLink programs (implemented by 107's LogService; 096's
-    /// DataPipeClient and 106's controllers log through it).
+    /// Logging service of the QuickLink programs (implemented by Daltemex.QuickLink's and 107's LogService;
+    /// 096's DataPipeClient, the QuickLink managers and 106's controllers log through it).
     /// </summary>
     public interface ILogService
     {

@@ -1,5 +1,7 @@
 using System.Web.Mvc;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
 using Unity.Mvc4;
 using Daltemex.QuickLink.AuditLog.Interfaces;
 using Daltemex.QuickLink.AuditLog.SqlServerCE;
@@ -158,6 +160,9 @@ namespace Daltemex.QuickLink.WebSite
            
             container.RegisterType<IDataPipeClient, DataPipeClient>();
             container.RegisterType<IDataPipeService, DataPipeService>();
+            // DataPipeService reads the stored data pipe settings through a Func<DataPipeConfig>, which the
+            // container answers with this factory each time the pipe is opened.
+            container.RegisterFactory<DataObjects.DataPipeConfig>(c => c.Resolve<IDataPipeManager>().GetDataPipeConfig());
 
             container.RegisterType<IThumbnailFileService, ThumbnailFileService>();
             container.RegisterType<IFileNameProvider, ThumbnailNameProvider>();
@@ -179,7 +184,7 @@ namespace Daltemex.QuickLink.WebSite
             // Every controller is registered under a name, not as a default. Each name has to
             // match the controller name that MVC asks for, or the controller will not be found
             // this way.
-            container.RegisterType<IController, HomeController>("Home");
+            container.RegisterType<IController, Controllers.HomeController>("Home");
             container.RegisterType<IController, HomePageItemsController>("HomePageItems");
             container.RegisterType<IController, AccountController>("Account");
             container.RegisterType<IController, ErrorController>("Error");

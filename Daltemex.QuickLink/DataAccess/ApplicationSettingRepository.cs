@@ -12,7 +12,7 @@ namespace Daltemex.QuickLink.DataAccess
 {
     /// <summary>
     /// The site's settings, kept as named values in the main QuickLink database (seeded by
-    /// ApplicationSettingData.sql).
+    /// ApplicationSettingData.sql); a group of settings is read as missing when none of its names is stored.
     /// </summary>
     public class ApplicationSettingRepository : SqlCeRepositoryBase, IApplicationSettingRepository
     {
@@ -76,9 +76,106 @@ namespace Daltemex.QuickLink.DataAccess
                 throw new ArgumentNullException("mediaFolder");
             }
 
-            return Run(() => Execute(DataAccessSql.UpdateApplicationSetting, "@NAME", name, "@VALUE", mediaFolder.FolderLocation) > 0
-                    || Execute(DataAccessSql.InsertApplicationSetting, "@NAME", name, "@VALUE", mediaFolder.FolderLocation) > 0,
-                method, mediaFolder);
+            return Run(() => Save(name, mediaFolder.FolderLocation), method, mediaFolder);
+        }
+
+        public bool SaveSmtpConfig(SmtpConfig smtpConfig)
+        {
+            if (smtpConfig == null)
+            {
+                throw new ArgumentNullException("smtpConfig");
+            }
+
+            return Run(() => Save("SmtpUseEmail", smtpConfig.UseEmail.ToString()) & Save("SmtpHost", smtpConfig.Host) & Save("SmtpPort", smtpConfig.Port)
+                    & Save("SmtpFromEmail", smtpConfig.FromEmail) & Save("SmtpFromName", smtpConfig.FromName)
+                    & Save("SmtpUseCredentials", smtpConfig.UseCredentials.ToString()) & Save("SmtpUserName", smtpConfig.UserName)
+                    & Save("SmtpPassword", smtpConfig.Password),
+                MethodBase.GetCurrentMethod(), smtpConfig);
+        }
+
+        public DataPipeConfig GetDataPipeConfig()
+        {
+            return Run(() =>
+                {
+                    var settings = ReadSettings();
+                    if (!settings.Keys.Any(k => k.StartsWith("DataPipe", StringComparison.Ordinal)))
+                    {
+                        return null;
+                    }
+
+                    return new DataPipeConfig
+                    {
+                        UseDataPipe = Flag(settings, "DataPipeUse"),
+                        ClientIdentifier = Value(settings, "DataPipeClientIdentifier"),
+                        ApplicationName = Value(settings, "DataPipeApplicationName"),
+                        Host = Value(settings, "DataPipeHost"),
+                        Port = Value(settings, "DataPipePort"),
+                        UseSecondary = Flag(settings, "DataPipeUseSecondary"),
+                        SecondaryHost = Value(settings, "DataPipeSecondaryHost"),
+                        SecondaryPort = Value(settings, "DataPipeSecondaryPort"),
+                        StayConnected = Flag(settings, "DataPipeStayConnected")
+                    };
+                },
+                MethodBase.GetCurrentMethod());
+        }
+
+        public bool SaveDataPipeConfig(DataPipeConfig dataPipeConfig)
+        {
+            if (dataPipeConfig == null)
+            {
+                throw new ArgumentNullException("dataPipeConfig");
+            }
+
+            return Run(() => Save("DataPipeUse", dataPipeConfig.UseDataPipe.ToString()) & Save("DataPipeClientIdentifier", dataPipeConfig.ClientIdentifier)
+                    & Save("DataPipeApplicationName", dataPipeConfig.ApplicationName) & Save("DataPipeHost", dataPipeConfig.Host)
+                    & Save("DataPipePort", dataPipeConfig.Port) & Save("DataPipeUseSecondary", dataPipeConfig.UseSecondary.ToString())
+                    & Save("DataPipeSecondaryHost", dataPipeConfig.SecondaryHost) & Save("DataPipeSecondaryPort", dataPipeConfig.SecondaryPort)
+                    & Save("DataPipeStayConnected", dataPipeConfig.StayConnected.ToString()),
+                MethodBase.GetCurrentMethod(), dataPipeConfig);
+        }
+
+        public RssFeed GetNewsRssFeed()
+        {
+            return Run(() =>
+                {
+                    var settings = ReadSettings();
+                    Uri link;
+                    Uri.TryCreate(Value(settings, "RssFeedLink"), UriKind.Absolute, out link);
+                    return new RssFeed { FeedTitle = Value(settings, "RssFeedTitle"), FeedLink = link };
+                },
+                MethodBase.GetCurrentMethod());
+        }
+
+        public bool SaveNewsRssFeed(RssFeed rssFeed)
+        {
+            if (rssFeed == null)
+            {
+                throw new ArgumentNullException("rssFeed");
+            }
+
+            return Run(() => Save("RssFeedTitle", rssFeed.FeedTitle) & Save("RssFeedLink", rssFeed.FeedLink == null ? null : rssFeed.FeedLink.ToString()),
+                MethodBase.GetCurrentMethod(), rssFeed);
+        }
+
+        public Branding GetBranding()
+        {
+            return Run(() => new Branding { LogoFileName = Value(ReadSettings(), "BrandingLogoFileName") }, MethodBase.GetCurrentMethod());
+        }
+
+        public bool SaveBranding(Branding branding)
+        {
+            if (branding == null)
+            {
+                throw new ArgumentNullException("branding");
+            }
+
+            return Run(() => Save("BrandingLogoFileName", branding.LogoFileName), MethodBase.GetCurrentMethod(), branding);
+        }
+
+        private bool Save(string name, string value)
+        {
+            return Execute(DataAccessSql.UpdateApplicationSetting, "@NAME", name, "@VALUE", value) > 0
+                || Execute(DataAccessSql.InsertApplicationSetting, "@NAME", name, "@VALUE", value) > 0;
         }
 
         private IDictionary<string, string> ReadSettings()

@@ -115,6 +115,39 @@ namespace Daltemex.QuickLink.DataAccess
             return Run(() => Execute(DataAccessSql.DeleteUserGroup, "@USERID", userId, "@GROUPID", groupId) > 0, MethodBase.GetCurrentMethod(), userId, groupId);
         }
 
+        public IEnumerable<Group> GetAllGroups()
+        {
+            return Run(() => Read(DataAccessSql.GetAllGroups, ReadGroup).ToArray(), MethodBase.GetCurrentMethod());
+        }
+
+        public bool UpdateGroup(Group group)
+        {
+            if (group == null)
+            {
+                throw new ArgumentNullException("group");
+            }
+
+            return Run(() => Execute(DataAccessSql.UpdateGroup, "@NAME", group.Name, "@PERMISSIONLEVELID", group.PermissionLevelId, "@GROUPID", group.Id) > 0,
+                MethodBase.GetCurrentMethod(), group);
+        }
+
+        public bool DeleteGroup(long groupId)
+        {
+            return Run(() =>
+                {
+                    Execute(DataAccessSql.DeleteUserGroupsByGroupId, "@GROUPID", groupId);
+                    return Execute(DataAccessSql.DeleteGroup, "@GROUPID", groupId) > 0;
+                },
+                MethodBase.GetCurrentMethod(), groupId);
+        }
+
+        public IEnumerable<KeyValuePair<string, string>> GetPermissionLevels()
+        {
+            return Run(() => Read(DataAccessSql.GetPermissionLevels, reader => new KeyValuePair<string, string>(
+                    Convert.ToString(reader["Id"], CultureInfo.InvariantCulture), Text(reader, "Name"))).ToArray(),
+                MethodBase.GetCurrentMethod());
+        }
+
         private static Group ReadGroup(SqlCeDataReader reader)
         {
             return new Group

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Data.SqlServerCe;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -21,14 +23,29 @@ namespace Daltemex.QuickLink.DataAccess
 
         public Layout GetLayoutById(long layoutId)
         {
-            return Run(() => Read(DataAccessSql.GetLayoutById, reader => new Layout
-                {
-                    Id = Convert.ToInt64(reader["Id"], CultureInfo.InvariantCulture),
-                    Name = Text(reader, "Name"),
-                    Description = Text(reader, "Description"),
-                    ImageName = Text(reader, "ImageName")
-                }, "@LAYOUTID", layoutId).FirstOrDefault(),
-                MethodBase.GetCurrentMethod(), layoutId);
+            return Run(() => Read(DataAccessSql.GetLayoutById, ReadLayout, "@LAYOUTID", layoutId).FirstOrDefault(), MethodBase.GetCurrentMethod(), layoutId);
+        }
+
+        public IEnumerable<Layout> GetAllLayouts()
+        {
+            return Run(() => Read(DataAccessSql.GetAllLayouts, ReadLayout).ToArray(), MethodBase.GetCurrentMethod());
+        }
+
+        public bool UpdateLayout(Layout layout)
+        {
+            if (layout == null)
+            {
+                throw new ArgumentNullException("layout");
+            }
+
+            return Run(() => Execute(DataAccessSql.UpdateLayout, "@NAME", layout.Name, "@DESCRIPTION", layout.Description, "@IMAGENAME", layout.ImageName,
+                    "@LAYOUTID", layout.Id) > 0,
+                MethodBase.GetCurrentMethod(), layout);
+        }
+
+        public bool DeleteLayout(long layoutId)
+        {
+            return Run(() => Execute(DataAccessSql.DeleteLayout, "@LAYOUTID", layoutId) > 0, MethodBase.GetCurrentMethod(), layoutId);
         }
 
         public Layout AddLayout(Layout layout)
@@ -44,6 +61,17 @@ namespace Daltemex.QuickLink.DataAccess
                     return layout;
                 },
                 MethodBase.GetCurrentMethod(), layout);
+        }
+
+        private static Layout ReadLayout(SqlCeDataReader reader)
+        {
+            return new Layout
+            {
+                Id = Convert.ToInt64(reader["Id"], CultureInfo.InvariantCulture),
+                Name = Text(reader, "Name"),
+                Description = Text(reader, "Description"),
+                ImageName = Text(reader, "ImageName")
+            };
         }
     }
 }

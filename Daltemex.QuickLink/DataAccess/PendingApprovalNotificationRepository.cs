@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Data.SqlServerCe;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -21,20 +23,7 @@ namespace Daltemex.QuickLink.DataAccess
 
         public PendingApprovalNotification GetPedningApprovalNotificationById(long id)
         {
-            return Run(() => Read(DataAccessSql.GetPendingApprovalNotificationById, reader => new PendingApprovalNotification
-                {
-                    Id = Convert.ToInt64(reader["Id"], CultureInfo.InvariantCulture),
-                    ZoneId = Convert.ToInt64(reader["ZoneId"], CultureInfo.InvariantCulture),
-                    AssetName = Text(reader, "AssetName"),
-                    ActionPerformed = (ActionPerformed)Convert.ToInt32(reader["ActionPerformed"], CultureInfo.InvariantCulture),
-                    EditorActionPerformed = (ChangeApprovalType)Convert.ToInt32(reader["EditorActionPerformed"], CultureInfo.InvariantCulture),
-                    PendingApprovalCreatedBy = Text(reader, "PendingApprovalCreatedBy"),
-                    CreatedByUniqueIdentifier = Text(reader, "CreatedByUniqueIdentifier"),
-                    ApprovedBy = Text(reader, "ApprovedBy"),
-                    Comment = Text(reader, "Comment"),
-                    Created = Convert.ToDateTime(reader["Created"], CultureInfo.InvariantCulture),
-                    EmailSent = Convert.ToBoolean(reader["EmailSent"], CultureInfo.InvariantCulture)
-                }, "@ID", id).FirstOrDefault(),
+            return Run(() => Read(DataAccessSql.GetPendingApprovalNotificationById, ReadNotification, "@ID", id).FirstOrDefault(),
                 MethodBase.GetCurrentMethod(), id);
         }
 
@@ -66,6 +55,37 @@ namespace Daltemex.QuickLink.DataAccess
 
             return Run(() => Execute(string.Format(CultureInfo.InvariantCulture, DataAccessSql.UpdateEmailSentById, IdList(idList))) > 0,
                 MethodBase.GetCurrentMethod(), idList);
+        }
+
+        public IEnumerable<PendingApprovalNotification> GetRejectedPendingApprovalNotifications(string uniqueIdentifier)
+        {
+            return Run(() => Read(DataAccessSql.GetRejectedPendingApprovalNotifications, ReadNotification, "@UNIQUEIDENTIFIER", uniqueIdentifier,
+                    "@DENIED", (int)ChangeApprovalType.Denied).ToArray(),
+                MethodBase.GetCurrentMethod(), uniqueIdentifier);
+        }
+
+        public bool UpdateUserNotificationDismissed(string uniqueIdentifier)
+        {
+            return Run(() => Execute(DataAccessSql.UpdateUserNotificationDismissed, "@UNIQUEIDENTIFIER", uniqueIdentifier, "@DENIED", (int)ChangeApprovalType.Denied) > 0,
+                MethodBase.GetCurrentMethod(), uniqueIdentifier);
+        }
+
+        private static PendingApprovalNotification ReadNotification(SqlCeDataReader reader)
+        {
+            return new PendingApprovalNotification
+            {
+                Id = Convert.ToInt64(reader["Id"], CultureInfo.InvariantCulture),
+                ZoneId = Convert.ToInt64(reader["ZoneId"], CultureInfo.InvariantCulture),
+                AssetName = Text(reader, "AssetName"),
+                ActionPerformed = (ActionPerformed)Convert.ToInt32(reader["ActionPerformed"], CultureInfo.InvariantCulture),
+                EditorActionPerformed = (ChangeApprovalType)Convert.ToInt32(reader["EditorActionPerformed"], CultureInfo.InvariantCulture),
+                PendingApprovalCreatedBy = Text(reader, "PendingApprovalCreatedBy"),
+                CreatedByUniqueIdentifier = Text(reader, "CreatedByUniqueIdentifier"),
+                ApprovedBy = Text(reader, "ApprovedBy"),
+                Comment = Text(reader, "Comment"),
+                Created = Convert.ToDateTime(reader["Created"], CultureInfo.InvariantCulture),
+                EmailSent = Convert.ToBoolean(reader["EmailSent"], CultureInfo.InvariantCulture)
+            };
         }
     }
 }

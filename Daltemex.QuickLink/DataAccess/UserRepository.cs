@@ -120,6 +120,61 @@ namespace Daltemex.QuickLink.DataAccess
             return Run(() => Execute(DataAccessSql.DeleteUserById, "@USERID", userId) > 0, MethodBase.GetCurrentMethod(), userId);
         }
 
+        public IUser GetUserById(long userId)
+        {
+            return Run(() => Read(DataAccessSql.GetUserById, ReadUser, "@USERID", userId).FirstOrDefault(), MethodBase.GetCurrentMethod(), userId);
+        }
+
+        public IEnumerable<IUser> GetGroupAccounts()
+        {
+            return Run(() => Read(DataAccessSql.GetGroupAccounts, ReadUser).ToArray(), MethodBase.GetCurrentMethod());
+        }
+
+        public void SaveGroupUsersCache(long userId, IEnumerable<GroupUsersCache> members)
+        {
+            if (members == null)
+            {
+                throw new ArgumentNullException("members");
+            }
+
+            Run(() =>
+                {
+                    Execute(DataAccessSql.DeleteGroupUsersCacheByUserId, "@USERID", userId);
+                    foreach (var member in members)
+                    {
+                        member.UserId = userId;
+                        member.Id = Insert(DataAccessSql.InsertGroupUsersCache, "@USERID", userId, "@NAME", member.Name, "@EMAILADDRESS", member.EmailAddress,
+                            "@UNIQUEIDENTIFIER", member.UniqueIdentifier);
+                    }
+
+                    return true;
+                },
+                MethodBase.GetCurrentMethod(), userId, members);
+        }
+
+        public bool SaveUserPreferences(UserPreference preference)
+        {
+            if (preference == null)
+            {
+                throw new ArgumentNullException("preference");
+            }
+
+            if (string.IsNullOrEmpty(preference.UniqueIdentifier))
+            {
+                throw new ArgumentException("The preferences must name their user.", "preference");
+            }
+
+            var values = new object[]
+            {
+                "@SENDEMAILS", preference.SendEmails, "@SENDZONECHANGES", preference.SendZoneChanges, "@SENDLAYOUTCHANGES", preference.SendLayoutChanges,
+                "@SENDPERMISSIONCHANGES", preference.SendPermissionChanges, "@SENDOPTIONSCHANGES", preference.SendOptionsChanges,
+                "@SENDPURGEAUDITLOG", preference.SendPurgeAuditLog, "@SENDPENDINGAPPROVAL", preference.SendPendingApproval,
+                "@SENDAPPROVALREJECTIONS", preference.SendApprovalRejections, "@UNIQUEIDENTIFIER", preference.UniqueIdentifier
+            };
+            return Run(() => Execute(DataAccessSql.UpdateUserPreferences, values) > 0 || Execute(DataAccessSql.InsertUserPreferences, values) > 0,
+                MethodBase.GetCurrentMethod(), preference);
+        }
+
         internal static User ReadUser(SqlCeDataReader reader)
         {
             return new User

@@ -3,7 +3,7 @@ using System;
 namespace Daltemex.QuickLink.DataObjects
 {
     /// <summary>
-    /// A file shown in a content zone; PendingApproval while its zone's approval is awaited.
+    /// A file shown in a content zone; PendingApproval holds its change awaiting approval (null when none).
     /// </summary>
     public class ContentItem
     {
@@ -19,7 +19,7 @@ namespace Daltemex.QuickLink.DataObjects
 
         public string MimeType { get; set; }
 
-        public bool PendingApproval { get; set; }
+        public PendingApproval PendingApproval { get; set; }
 
         public string CreatedBy { get; set; }
 

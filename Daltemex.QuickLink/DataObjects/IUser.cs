@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Daltemex.QuickLink.DataObjects
 {
     /// <summary>
@@ -16,5 +18,11 @@ namespace Daltemex.QuickLink.DataObjects
         bool IsGroup { get; set; }
 
         string Provider { get; set; }
+
+        /// <summary>The highest level of the QuickLink groups the account is in, directly or through a directory group.</summary>
+        PermissionLevel PermissionLevel { get; set; }
+
+        /// <summary>The ids of the directory-group accounts through which the account is in QuickLink groups.</summary>
+        IEnumerable<long> InheritedUserIdList { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Daltemex.QuickLink.DataObjects
 {
     /// <summary>
@@ -16,5 +18,9 @@ namespace Daltemex.QuickLink.DataObjects
         public bool IsGroup { get; set; }
 
         public string Provider { get; set; }
+
+        public PermissionLevel PermissionLevel { get; set; }
+
+        public IEnumerable<long> InheritedUserIdList { get; set; } = new long[0];
     }
 }

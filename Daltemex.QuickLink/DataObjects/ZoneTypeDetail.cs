@@ -1,20 +1,29 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Daltemex.QuickLink.DataObjects
 {
     /// <summary>
     /// What a zone shows: for a content zone its destination (synchronization) and library folders and
-    /// metadata, for a text zone its data-pipe sheet and cell range.
+    /// metadata field names, for a text zone its data-pipe sheet, cell range and the mapping of its cells.
     /// </summary>
     public class ZoneTypeDetail
     {
+        public ZoneTypeDetail()
+        {
+            Metadata = new string[0];
+            DataPipeMappingCollection = new ZoneDataPipeMapping[0];
+        }
+
         public long Id { get; set; }
 
         public string DestinationFolder { get; set; }
 
         public string LibraryFolder { get; set; }
 
-        public string Metadata { get; set; }
+        public IEnumerable<string> Metadata { get; set; }
 
-        public string Sheet { get; set; }
+        public int Sheet { get; set; }
 
         public int StartingColumn { get; set; }
 
@@ -23,5 +32,12 @@ namespace Daltemex.QuickLink.DataObjects
         public int EndingColumn { get; set; }
 
         public int EndingRow { get; set; }
+
+        public IEnumerable<ZoneDataPipeMapping> DataPipeMappingCollection { get; set; }
+
+        public void AddMapping(ZoneDataPipeMapping mapping)
+        {
+            DataPipeMappingCollection = DataPipeMappingCollection.Concat(new[] { mapping }).ToArray();
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Daltemex.QuickLink.DataObjects;
 
 namespace Daltemex.QuickLink.Security
@@ -18,5 +19,9 @@ namespace Daltemex.QuickLink.Security
         public bool IsGroup { get; set; }
 
         public string Provider { get; set; }
+
+        public PermissionLevel PermissionLevel { get; set; }
+
+        public IEnumerable<long> InheritedUserIdList { get; set; } = new long[0];
     }
 }

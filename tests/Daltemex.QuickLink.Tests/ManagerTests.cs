@@ -1,7 +1,8 @@
+using System.IO;
 using System.Linq;
 using Daltemex.QuickLink.BusinessLogic.Interfaces;
 using Daltemex.QuickLink.DataObjects;
-using Daltemex.QuickLink.Exceptions;
+using Daltemex.QuickLink.DataAccess.Interfaces;
 using Xunit;
 
 /// <summary>
@@ -63,12 +64,13 @@ public class ManagerTests
             var zone = new Zone { LayoutId = layout.Id, Name = "Ticker", ZoneType = ZoneType.Content };
             zone.AddGroupPermission(new GroupPermission { Asset = PermissionedAsset.ContentZone, GroupId = 3, Permission = GroupPermissionType.View });
             zone.AddZonePermission(new ZonePermission { UserGroupId = 3, Permission = ZonePermissionType.Add });
-            Assert.True(zones.CreateZone(context, zone, new ZoneTypeDetail { DestinationFolder = "/srv/sync", LibraryFolder = "/srv/library" }));
+            var folders = site.ContentFolders("welcome.png");
+            Assert.True(zones.CreateZone(context, zone, folders));
 
             var storedZone = zones.GetZoneById(zone.Id);
             Assert.Equal("Ticker", storedZone.Name);
             Assert.Equal(layout.Id, storedZone.LayoutId);
-            Assert.Equal("/srv/sync", storedZone.ZoneTypeDetail.DestinationFolder);
+            Assert.Equal(folders.DestinationFolder, storedZone.ZoneTypeDetail.DestinationFolder);
             Assert.Equal(3, storedZone.GroupPermissions.Single().GroupId);
             Assert.Equal(ZonePermissionType.CanUploadFile, storedZone.ZonePermissions.Single().Permission);
 
@@ -81,7 +83,8 @@ public class ManagerTests
             Assert.Equal("welcome.png", storedItem.FileName);
             Assert.Equal("<Metadata />", storedItem.MetadataXml);
             Assert.Equal("admin", storedItem.CreatedBy);
-            Assert.False(storedItem.PendingApproval);
+            Assert.Null(storedItem.PendingApproval);
+            Assert.True(File.Exists(Path.Combine(folders.DestinationFolder, "welcome.png")));
         }
     }
 

@@ -33,7 +33,7 @@ public class NotificationTests
             var error = new CustomError();
             var item = new ContentItem { ZoneId = zone.Id, FileName = "menu.png" };
             Assert.True(site.Resolve<IContentManager>().CreateContent(carl, item, "menu.png", ref error));
-            Assert.True(site.Resolve<IContentManager>().GetContentItemById(item.Id).PendingApproval);
+            Assert.NotNull(site.Resolve<IContentManager>().GetContentItemById(item.Id).PendingApproval);
 
             var sender = site.Resolve<IEmailSenderTask>();
             sender.SendEmails();
@@ -159,7 +159,7 @@ public class NotificationTests
         site.Resolve<ILayoutManager>().AddLayout(layout, "canteen.png", context);
         var zone = new Zone { LayoutId = layout.Id, Name = "Menu", ZoneType = ZoneType.Content, RequiresApproval = true, AllEditorsApprove = true };
         zone.AddGroupPermission(new GroupPermission { Asset = PermissionedAsset.ContentZone, GroupId = Contributors, Permission = GroupPermissionType.View });
-        site.Resolve<IZoneManager>().CreateZone(context, zone, new ZoneTypeDetail());
+        site.Resolve<IZoneManager>().CreateZone(context, zone, site.ContentFolders("menu.png"));
         return zone;
     }
 

@@ -75,6 +75,19 @@ internal sealed class QuickLinkSite : IDisposable
         }
     }
 
+    /// <summary>A zone's folders in the temporary folder: the library, holding the files named, and the destination.</summary>
+    public ZoneTypeDetail ContentFolders(params string[] libraryFiles)
+    {
+        var detail = new ZoneTypeDetail { LibraryFolder = Path.Combine(_folder, "library"), DestinationFolder = Path.Combine(_folder, "sync") };
+        Directory.CreateDirectory(detail.LibraryFolder);
+        foreach (var file in libraryFiles)
+        {
+            File.WriteAllText(Path.Combine(detail.LibraryFolder, file), file);
+        }
+
+        return detail;
+    }
+
     /// <summary>Stores a user in a group; a user of the directory, with an e-mail address.</summary>
     public IUser AddMember(long groupId, string name)
     {
@@ -134,6 +147,8 @@ internal sealed class QuickLinkSite : IDisposable
         Repository<IContentRepository, ContentRepository>(c);
         Repository<IPageVisitRepository, PageVisitRepository>(c);
         Repository<IPendingApprovalNotificationRepository, PendingApprovalNotificationRepository>(c);
+        Repository<IPendingApprovalRepository, PendingApprovalRepository>(c);
+        Repository<IMediaFolderRepository, MediaFolderRepository>(c);
         Repository<IApplicationSettingRepository, ApplicationSettingRepository>(c);
         Repository<ISystemIconSignatureRepository, SystemIconSignatureRepository>(c);
         c.RegisterType<IEmailRepository, EmailRepository>(new InjectionConstructor(typeof(ILogService), new ResolvedParameter<IQuickLinkConnectionString>("NotificationsConnection")));
@@ -146,6 +161,9 @@ internal sealed class QuickLinkSite : IDisposable
         c.RegisterType<IContentManager, ContentManager>();
         c.RegisterType<ISmtpManager, EmailManager>();
         c.RegisterType<IPageVisitManager, PageVisitManager>();
+        c.RegisterType<IMediaFolderManager, MediaFolderManager>();
+        c.RegisterType<IMetadataManager, MetadataManager>();
+        c.RegisterType<Daltemex.QuickLink.MimeTypes.IMimeTypeProvider, Daltemex.QuickLink.MimeTypes.MimeTypeProvider>();
         c.RegisterType<IActiveDirectoryQuerier, ActiveDirectoryQuerier>();
         c.RegisterType<IZonePermissionService, ZonePermissionService>();
         c.RegisterType<ILayoutPermissionService, LayoutPermissionService>();

@@ -7,6 +7,8 @@ namespace Daltemex.QuickLink.AuditLog.Interfaces
     {
         Create = 1,
         Update = 2,
-        Delete = 3
+        Delete = 3,
+        Approve = 4,
+        Reject = 5
     }
 }

@@ -9,6 +9,9 @@ namespace Daltemex.QuickLink.AuditLog.Interfaces
         Groups = 2,
         Layouts = 3,
         Zones = 4,
-        Content = 5
+        Content = 5,
+        Options = 6,
+        AuditLog = 7,
+        MediaFolders = 8
     }
 }

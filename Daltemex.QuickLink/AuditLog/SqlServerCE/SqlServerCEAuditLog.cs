@@ -10,7 +10,7 @@ namespace Daltemex.QuickLink.AuditLog.SqlServerCE
     /// <summary>
     /// Writes audit entries into the audit log database, stamped with the time in UTC.
     /// </summary>
-    public class SqlServerCEAuditLog : SqlCeRepositoryBase, IAuditLogWriter
+    public partial class SqlServerCEAuditLog : SqlCeRepositoryBase, IAuditLogWriter
     {
         private const string InsertEntry = "INSERT INTO [AuditLog] ([Created], [UserName], [ActionPerformed], [Section], [ObjectName], [PropertyName], [OldValue], [NewValue], [Comment]) VALUES (@CREATED, @USERNAME, @ACTION, @SECTION, @OBJECTNAME, @PROPERTYNAME, @OLDVALUE, @NEWVALUE, @COMMENT)";
 

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using Daltemex.QuickLink.DataObjects;
+
 namespace Daltemex.QuickLink.BusinessLogic.Interfaces
 {
     /// <summary>
@@ -5,5 +8,9 @@ namespace Daltemex.QuickLink.BusinessLogic.Interfaces
     /// </summary>
     public interface IPageVisitManager
     {
+        void CreatePageVisit(PageVisit pageVisit);
+
+        /// <summary>The user's latest visits, one a page, latest first.</summary>
+        IEnumerable<PageVisit> GetPageVisitByUserId(IRequestContext context);
     }
 }

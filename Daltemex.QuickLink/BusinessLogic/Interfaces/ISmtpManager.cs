@@ -8,5 +8,8 @@ namespace Daltemex.QuickLink.BusinessLogic.Interfaces
     public interface ISmtpManager
     {
         SmtpConfig GetSmtpConfig();
+
+        /// <summary>An empty password keeps the stored one.</summary>
+        bool SaveSmtpConfig(SmtpConfig smtpConfig, IRequestContext context);
     }
 }

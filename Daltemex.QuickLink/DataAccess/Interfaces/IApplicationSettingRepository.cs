@@ -3,7 +3,7 @@ using Daltemex.QuickLink.DataObjects;
 namespace Daltemex.QuickLink.DataAccess.Interfaces
 {
     /// <summary>
-    /// The settings of the QuickLink site: mail settings and the library and synchronization folders.
+    /// The settings of the QuickLink site: mail, data pipe, news feed, logo, and the library and synchronization folders.
     /// </summary>
     public interface IApplicationSettingRepository
     {
@@ -17,5 +17,21 @@ namespace Daltemex.QuickLink.DataAccess.Interfaces
         bool SaveLibraryFolder(MediaFolder mediaFolder);
 
         bool SaveSyncFolder(MediaFolder mediaFolder);
+
+        bool SaveSmtpConfig(SmtpConfig smtpConfig);
+
+        /// <summary>Null when no data pipe settings are stored.</summary>
+        DataPipeConfig GetDataPipeConfig();
+
+        bool SaveDataPipeConfig(DataPipeConfig dataPipeConfig);
+
+        /// <summary>The news feed of the home page; its link is null when none is stored.</summary>
+        RssFeed GetNewsRssFeed();
+
+        bool SaveNewsRssFeed(RssFeed rssFeed);
+
+        Branding GetBranding();
+
+        bool SaveBranding(Branding branding);
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Daltemex.QuickLink.DataObjects;
 
 namespace Daltemex.QuickLink.DataAccess.Interfaces
@@ -12,5 +13,13 @@ namespace Daltemex.QuickLink.DataAccess.Interfaces
 
         /// <summary>Null when there is no such item.</summary>
         ContentItem GetContentItemById(long contentItemId);
+
+        /// <summary>The zone's items by file name, each with its change awaiting approval.</summary>
+        IEnumerable<ContentItem> GetContentItemsByZoneId(long zoneId);
+
+        /// <summary>Stores the description and metadata of the item.</summary>
+        bool UpdateContentItem(ContentItem contentItem);
+
+        bool DeleteContentItem(long contentItemId);
     }
 }

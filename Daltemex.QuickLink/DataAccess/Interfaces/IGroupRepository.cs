@@ -23,5 +23,15 @@ namespace Daltemex.QuickLink.DataAccess.Interfaces
         bool AddUserToGroup(long userId, long groupId);
 
         bool DeleteUserFromGroup(long userId, long groupId);
+
+        IEnumerable<Group> GetAllGroups();
+
+        bool UpdateGroup(Group group);
+
+        /// <summary>Removes the group and its memberships.</summary>
+        bool DeleteGroup(long groupId);
+
+        /// <summary>Id and name of each permission level.</summary>
+        IEnumerable<KeyValuePair<string, string>> GetPermissionLevels();
     }
 }

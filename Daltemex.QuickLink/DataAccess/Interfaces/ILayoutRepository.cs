@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Daltemex.QuickLink.DataObjects;
 
 namespace Daltemex.QuickLink.DataAccess.Interfaces
@@ -12,5 +13,11 @@ namespace Daltemex.QuickLink.DataAccess.Interfaces
 
         /// <summary>Stores the layout and returns it with its new id.</summary>
         Layout AddLayout(Layout layout);
+
+        IEnumerable<Layout> GetAllLayouts();
+
+        bool UpdateLayout(Layout layout);
+
+        bool DeleteLayout(long layoutId);
     }
 }

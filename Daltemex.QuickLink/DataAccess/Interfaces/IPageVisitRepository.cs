@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using Daltemex.QuickLink.DataObjects;
+
 namespace Daltemex.QuickLink.DataAccess.Interfaces
 {
     /// <summary>
@@ -5,5 +8,9 @@ namespace Daltemex.QuickLink.DataAccess.Interfaces
     /// </summary>
     public interface IPageVisitRepository
     {
+        PageVisit AddPageVisit(PageVisit pageVisit);
+
+        /// <summary>The user's visits, latest first.</summary>
+        IEnumerable<PageVisit> GetPageVisitsByUserId(long userId);
     }
 }

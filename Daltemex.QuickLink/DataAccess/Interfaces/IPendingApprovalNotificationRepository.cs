@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Daltemex.QuickLink.DataObjects;
 
 namespace Daltemex.QuickLink.DataAccess.Interfaces
@@ -14,5 +15,10 @@ namespace Daltemex.QuickLink.DataAccess.Interfaces
         PendingApprovalNotification AddPendingApprovalNotification(PendingApprovalNotification notification);
 
         bool UpdateEmailSentById(long[] idList);
+
+        /// <summary>The denied changes of the user that the user has not dismissed, latest first.</summary>
+        IEnumerable<PendingApprovalNotification> GetRejectedPendingApprovalNotifications(string uniqueIdentifier);
+
+        bool UpdateUserNotificationDismissed(string uniqueIdentifier);
     }
 }

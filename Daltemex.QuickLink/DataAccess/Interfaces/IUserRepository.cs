@@ -30,5 +30,17 @@ namespace Daltemex.QuickLink.DataAccess.Interfaces
         IUser AddUser(IUser user);
 
         bool DeleteUserById(long userId);
+
+        /// <summary>Null when there is no such account.</summary>
+        IUser GetUserById(long userId);
+
+        /// <summary>The directory groups added to QuickLink as accounts.</summary>
+        IEnumerable<IUser> GetGroupAccounts();
+
+        /// <summary>Replaces the members cached for a directory-group account.</summary>
+        void SaveGroupUsersCache(long userId, IEnumerable<GroupUsersCache> members);
+
+        /// <summary>Stores the preferences of the user they name, over any saved before.</summary>
+        bool SaveUserPreferences(UserPreference preference);
     }
 }

@@ -15,5 +15,8 @@ namespace Daltemex.QuickLink.Security.Interfaces
 
         /// <summary>The user when the password is right; null otherwise.</summary>
         IUser ValidateUser(string userName, string password);
+
+        /// <summary>The users in the directory group; empty for no such group.</summary>
+        List<IUser> GetGroupMembers(string groupUniqueIdentifier);
     }
 }

@@ -1,4 +1,5 @@
--- The main QuickLink database (QuickLink.sdf): accounts, groups, layouts, zones, permissions, content, approvals, settings.
+-- The main QuickLink database (QuickLink.sdf): accounts, groups, layouts, zones and their cells, permissions, content,
+-- approvals, page visits, media folders, settings.
 CREATE TABLE [PermissionLevels] (
     [Id] INT NOT NULL PRIMARY KEY,
     [Name] NVARCHAR(50) NOT NULL)
@@ -62,7 +63,7 @@ CREATE TABLE [ZoneTypeDetails] (
     [DestinationFolder] NVARCHAR(1000) NULL,
     [LibraryFolder] NVARCHAR(1000) NULL,
     [Metadata] NTEXT NULL,
-    [Sheet] NVARCHAR(256) NULL,
+    [Sheet] INT NULL,
     [StartingColumn] INT NULL,
     [StartingRow] INT NULL,
     [EndingColumn] INT NULL,
@@ -88,7 +89,6 @@ CREATE TABLE [ContentItems] (
     [Description] NVARCHAR(1000) NULL,
     [MetadataXml] NTEXT NULL,
     [MimeType] NVARCHAR(100) NULL,
-    [PendingApproval] BIT NOT NULL DEFAULT 0,
     [CreatedBy] NVARCHAR(256) NULL,
     [Created] DATETIME NOT NULL)
 GO
@@ -103,7 +103,43 @@ CREATE TABLE [PendingApprovalNotifications] (
     [ApprovedBy] NVARCHAR(256) NULL,
     [Comment] NVARCHAR(1000) NULL,
     [Created] DATETIME NOT NULL,
-    [EmailSent] BIT NOT NULL DEFAULT 0)
+    [EmailSent] BIT NOT NULL DEFAULT 0,
+    [UserNotificationDismissed] BIT NOT NULL DEFAULT 0)
+GO
+CREATE TABLE [ZoneDataPipeMappings] (
+    [Id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ZoneId] INT NOT NULL,
+    [Name] NVARCHAR(256) NOT NULL,
+    [CellDataType] INT NOT NULL,
+    [CellLocation] NVARCHAR(50) NOT NULL)
+GO
+CREATE TABLE [PendingApprovals] (
+    [Id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ZoneId] INT NOT NULL,
+    [ContentItemId] INT NULL,
+    [ActionPerformed] INT NOT NULL,
+    [CreatedBy] NVARCHAR(256) NULL,
+    [CreatedByUniqueIdentifier] NVARCHAR(256) NULL,
+    [Created] DATETIME NOT NULL)
+GO
+CREATE TABLE [ContentDataPipes] (
+    [Id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ZoneId] INT NOT NULL,
+    [ZoneDataPipeMappingId] INT NOT NULL,
+    [PendingValue] NTEXT NULL,
+    [PendingApprovalId] INT NOT NULL)
+GO
+CREATE TABLE [PageVisits] (
+    [Id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [UserId] INT NOT NULL,
+    [PageTitle] NVARCHAR(256) NULL,
+    [Url] NVARCHAR(1000) NOT NULL,
+    [Visited] DATETIME NOT NULL)
+GO
+CREATE TABLE [MediaFolders] (
+    [Id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [FolderLocation] NVARCHAR(1000) NOT NULL,
+    [FolderType] INT NOT NULL)
 GO
 CREATE TABLE [ApplicationSettings] (
     [Name] NVARCHAR(100) NOT NULL PRIMARY KEY,

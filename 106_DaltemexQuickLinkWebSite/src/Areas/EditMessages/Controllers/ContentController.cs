@@ -240,11 +240,11 @@ namespace Daltemex.QuickLink.WebSite.Areas.EditMessages.Controllers
                 fileList.Add(new KeyValuePair<string, string>(fileName,
                     Url.Action("Index", "Thumbnail", new
                     {
-                        url = "",
-                        width = 1,
-                        height = 0,
-                        zoneId = zoneId,
-                        fileName = fileName
+                        area = "",
+                        operation = (int)ThumbnailFileSource.Zone,
+                        location = (long)FolderType.Library,
+                        id = zoneId,
+                        file = fileName
                     })));
             }
 

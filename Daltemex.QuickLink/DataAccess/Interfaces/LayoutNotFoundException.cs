@@ -1,9 +1,9 @@
 using System;
 
-namespace Daltemex.QuickLink.Exceptions
+namespace Daltemex.QuickLink.DataAccess.Interfaces
 {
     /// <summary>
-    /// A layout asked for by id does not exist.
+    /// A layout (or a zone) asked for by id does not exist.
     /// </summary>
     [Serializable]
     public class LayoutNotFoundException : Exception

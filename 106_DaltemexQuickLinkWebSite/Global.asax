@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="Daltemex.QuickLink.WebSite.MvcApplication" Language="C#" %>
