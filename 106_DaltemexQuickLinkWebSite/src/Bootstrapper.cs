@@ -166,12 +166,6 @@ namespace Daltemex.QuickLink.WebSite
 
             container.RegisterType<IThumbnailFileService, ThumbnailFileService>();
             container.RegisterType<IFileNameProvider, ThumbnailNameProvider>();
-            // This repeats the earlier default mapping for ISystemIconSignatureRepository but with
-            // no InjectionConstructor. Unity keeps only the last default registration for a type,
-            // so this one decides how the repository is built, and its constructor arguments are
-            // then chosen by Unity rather than pinned to "QuickLinkConnection". Moving or removing
-            // either line changes which connection is used.
-            container.RegisterType<ISystemIconSignatureRepository, SystemIconSignatureRepository>();
             container.RegisterType<ISystemIconService, SystemIconService>();
             container.RegisterType<IThumbnailManager, ThumbnailManager>();
             container.RegisterType<IThumbnailTask, ThumbnailTask>();

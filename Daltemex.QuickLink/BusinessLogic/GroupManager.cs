@@ -23,21 +23,24 @@ namespace Daltemex.QuickLink.BusinessLogic
         private readonly IGroupRepository _groupRepository;
         private readonly IUserRepository _userRepository;
         private readonly Permission.Interfaces.IZonePermissionService _zonePermissionService;
+        private readonly Security.Interfaces.IActiveDirectoryQuerier _activeDirectoryQuerier;
 
         public GroupManager(ILogService logService, IAuditLogWriter auditLog, IGroupRepository groupRepository, IUserRepository userRepository,
-            Permission.Interfaces.IZonePermissionService zonePermissionService)
+            Permission.Interfaces.IZonePermissionService zonePermissionService, Security.Interfaces.IActiveDirectoryQuerier activeDirectoryQuerier)
         {
             if (logService == null) throw new ArgumentNullException("logService");
             if (auditLog == null) throw new ArgumentNullException("auditLog");
             if (groupRepository == null) throw new ArgumentNullException("groupRepository");
             if (userRepository == null) throw new ArgumentNullException("userRepository");
             if (zonePermissionService == null) throw new ArgumentNullException("zonePermissionService");
+            if (activeDirectoryQuerier == null) throw new ArgumentNullException("activeDirectoryQuerier");
 
             _logService = logService;
             _auditLog = auditLog;
             _groupRepository = groupRepository;
             _userRepository = userRepository;
             _zonePermissionService = zonePermissionService;
+            _activeDirectoryQuerier = activeDirectoryQuerier;
         }
 
         /// <summary>
@@ -75,8 +78,8 @@ namespace Daltemex.QuickLink.BusinessLogic
         }
 
         /// <summary>
-        /// The account is looked up by its unique identifier and stored as given when it is new; the
-        /// stored id is set on the user passed in.
+        /// The account is looked up by its unique identifier; when it is new it is stored, with the name and
+        /// address the directory gives it when it comes without them. The stored id is set on the user passed in.
         /// </summary>
         public bool AssociateUserToGroup(IUser user, Group group, string userName)
         {
@@ -85,7 +88,7 @@ namespace Daltemex.QuickLink.BusinessLogic
 
             try
             {
-                var stored = _userRepository.GetUserByUniqueIdentifier(user.UniqueIdentifier) ?? _userRepository.AddUser(user);
+                var stored = _userRepository.GetUserByUniqueIdentifier(user.UniqueIdentifier) ?? _userRepository.AddUser(Described(user));
                 user.Id = stored.Id;
                 if (!_groupRepository.AddUserToGroup(stored.Id, group.Id))
                 {
@@ -243,6 +246,25 @@ namespace Daltemex.QuickLink.BusinessLogic
             var inherited = _userRepository.GetGroupUsersCacheByUserUniqueIdentifier(claim.Value)
                 .Select(c => _userRepository.GetUserById(c.UserId)).Where(a => a != null).Select(a => a.UniqueIdentifier).ToArray();
             return users.Any(u => u.UniqueIdentifier == claim.Value || inherited.Contains(u.UniqueIdentifier));
+        }
+
+        private IUser Described(IUser user)
+        {
+            if (!string.IsNullOrEmpty(user.DisplayName))
+            {
+                return user;
+            }
+
+            var member = (user.IsGroup ? _activeDirectoryQuerier.SearchGroupsByName("*") : _activeDirectoryQuerier.SearchUsers("*", false))
+                .FirstOrDefault(m => m.UniqueIdentifier == user.UniqueIdentifier);
+            if (member != null)
+            {
+                user.DisplayName = member.DisplayName;
+                user.EmailAddress = member.EmailAddress;
+                user.Provider = member.Provider;
+            }
+
+            return user;
         }
 
         private static bool Error(CustomError customError, string code, string message)

@@ -189,7 +189,11 @@ namespace Daltemex.QuickLink.BusinessLogic
 
         public IDictionary<string, string> GetZoneType()
         {
-            return new[] { ZoneType.Content, ZoneType.Text }.ToDictionary(t => ((int)t).ToString(CultureInfo.InvariantCulture), t => t.ToString());
+            return new Dictionary<string, string>
+            {
+                { ((int)ZoneType.Content).ToString(CultureInfo.InvariantCulture), nameof(ZoneType.Content) },
+                { ((int)ZoneType.Text).ToString(CultureInfo.InvariantCulture), nameof(ZoneType.Text) }
+            };
         }
 
         public IDictionary<string, string> GetCellDataType()

@@ -35,9 +35,10 @@ namespace Daltemex.QuickLink.Security
             _logService = logService;
         }
 
+        /// <summary>Users whose display name or account name matches.</summary>
         public List<IUser> SearchUsers(string searchTerm, bool exactMatch)
         {
-            return Users().Select(u => (IUser)u.Member).Where(member => Matches(member.DisplayName, searchTerm, exactMatch)).ToList();
+            return Users().Where(u => Matches(u.Member.DisplayName, searchTerm, exactMatch) || Matches(u.Name, searchTerm, exactMatch)).Select(u => (IUser)u.Member).ToList();
         }
 
         public List<IUser> SearchGroupsByName(string searchTerm)

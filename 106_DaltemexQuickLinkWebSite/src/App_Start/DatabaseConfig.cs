@@ -30,6 +30,7 @@ namespace Daltemex.QuickLink.WebSite.App_Start
 
         public static void EnsureDatabases(IUnityContainer container, string siteFolder)
         {
+            var mainCreated = false;
             foreach (var database in Databases)
             {
                 var connectionString = ConfigurationManager.ConnectionStrings[database[0]].ConnectionString;
@@ -42,10 +43,12 @@ namespace Daltemex.QuickLink.WebSite.App_Start
                 }
 
                 Create(connectionString, database.Skip(1));
-                if (database[0] == "QuickLinkConnection")
-                {
-                    Configure(container, siteFolder);
-                }
+                mainCreated |= database[0] == "QuickLinkConnection";
+            }
+
+            if (mainCreated)
+            {
+                Configure(container, siteFolder);
             }
         }
 

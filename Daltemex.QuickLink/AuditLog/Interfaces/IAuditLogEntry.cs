@@ -8,6 +8,7 @@ namespace Daltemex.QuickLink.AuditLog.Interfaces
     /// </summary>
     public interface IAuditLogEntry
     {
+        [DisplayName("Id")]
         long Id { get; }
 
         [DisplayName("Date (UTC)")]
