@@ -23,6 +23,9 @@ namespace Daltemex.QuickLink.Security
     {
         private const string Provider = "ActiveDirectory";
 
+        /// <summary>The setting is read once, when the stand-in is first used.</summary>
+        private static readonly string DirectoryFile = ConfigurationManager.AppSettings["ActiveDirectoryFile"];
+
         private readonly ILogService _logService;
 
         public ActiveDirectoryQuerier(ILogService logService)
@@ -122,7 +125,7 @@ namespace Daltemex.QuickLink.Security
         /// <summary>The directory file's root; null without the setting. "~/" is the application's folder.</summary>
         private XElement Load()
         {
-            var file = ConfigurationManager.AppSettings["ActiveDirectoryFile"];
+            var file = DirectoryFile;
             if (string.IsNullOrEmpty(file))
             {
                 return null;
