@@ -1584,7 +1584,7 @@ namespace Daltemex.Studio
         private static void DeletePDFCache()
         {
             var cachePath = MoxiePaths.ApplicationCachePdfPath;
-            DirectoryManager.DeleteDirectory(cachePath, recursive: true);
+            DirectoryManager.DeleteDirectory(cachePath, isDeleteAll: true);
         }
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]

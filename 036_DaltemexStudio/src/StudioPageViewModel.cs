@@ -9,8 +9,9 @@ using Daltemex.Common;
 using Daltemex.Studio.Properties;
 using Daltemex.Studio.RecentItems;
 using Daltemex.Studio.SimplifiedUi;
-using Daltemex.Studio.SimplifiedUi.SimplifiedUiCommands;
+using static Daltemex.Studio.SimplifiedUi.SimplifiedUiCommands;
 using DataPointer = Daltemex.Data.BackboneDataPointer;
+using DataPipeConnectionStatus = Daltemex.Common.DataPipeConnectionStatus;
 using CommandId = Daltemex.Studio.SimplifiedUi.SimplifiedUiCommands.CommandId;
 
 namespace Daltemex.Studio

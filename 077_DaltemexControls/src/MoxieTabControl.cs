@@ -14,7 +14,7 @@ namespace Daltemex.Controls
     /// with an owner, the owner's tab commands (TabCommands) act on it. MoxieTabActivatedEvent tells which dock
     /// window was activated (the sender).
     /// </summary>
-    public class MoxieTabControl : ContentControl
+    public partial class MoxieTabControl : ContentControl
     {
         private readonly Button _viewButton;
         private ViewStyles _fileView = ViewStyles.Report;
@@ -129,9 +129,15 @@ namespace Daltemex.Controls
         /// <summary>The tab's header is its name; the description (a path, for a file) is its tooltip.</summary>
         public void SetMoxieTabName(DockWindow dockWindow, string name, string description)
         {
+            var oldName = dockWindow.Header as string;
+            var oldDescription = dockWindow.Description;
             dockWindow.Header = name;
             dockWindow.Description = description;
             dockWindow.ToolTip = string.IsNullOrEmpty(description) ? name : description;
+            if (Items.Contains(dockWindow))
+            {
+                OnTabRenamed(dockWindow, oldName, oldDescription);
+            }
         }
 
         public void SelectMoxieTab(DockWindow dockWindow)

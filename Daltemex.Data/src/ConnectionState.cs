@@ -14,7 +14,11 @@ namespace Daltemex.Data
         Connected = 2,
         Pairing = 4,
         Paired = 8,
-        Initializing = 16
+        Initializing = 16,
+        // The Studio's names of the same steps: the data server took the client (paired), and the tree it
+        // loads while initializing carries the permissions.
+        Authenticated = Paired,
+        SecurityLoaded = Initializing
     }
 
     public class StateEventArgs : EventArgs
@@ -29,7 +33,7 @@ namespace Daltemex.Data
     }
 
     /// <summary>The result of a request answered later, with the caller's user state.</summary>
-    public class OperationResultEventArgs<T> : EventArgs
+    public partial class OperationResultEventArgs<T> : EventArgs
     {
         public OperationResultEventArgs(T result, Exception error, object userState)
         {

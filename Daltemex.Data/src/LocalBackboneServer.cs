@@ -294,6 +294,7 @@ namespace Daltemex.Data
                 IsLicensed = licensed;
                 IsLicensedChanged?.Invoke(this, EventArgs.Empty);
             }
+            CheckDataServerIdentity(connection);
         }
 
         /// <summary>

@@ -68,6 +68,11 @@ namespace Daltemex.Studio.ChildItems
             Reset();
         }
 
+        public ChildItem(BasicItem item)
+            : this(item, item.Icon)
+        {
+        }
+
         public ChildItem(BasicItem item, System.Windows.Media.Imaging.BitmapImage icon)
         {
             ModuleName = item.ModuleName;
@@ -77,6 +82,13 @@ namespace Daltemex.Studio.ChildItems
             Tag = item.Tag;
             // Reset runs after copying so the new item always starts with the default style.
             Reset();
+        }
+
+        /// <summary>Takes the renamed document's text and path.</summary>
+        public void Rename(BasicItem item)
+        {
+            Text = item.Text;
+            Path = item.Path;
         }
 
         #region implement INotice

@@ -12,7 +12,7 @@ using Daltemex.Controls;
 using Daltemex.Module;
 using Daltemex.Studio.Modules;
 using Daltemex.Studio.SimplifiedUi;
-using Daltemex.Studio.SimplifiedUi.SimplifiedUiCommands;
+using static Daltemex.Studio.SimplifiedUi.SimplifiedUiCommands;
 using Localization = DevComponents.WpfRibbon.Localization;
 
 namespace Daltemex.Studio.Options

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using Daltemex.Studio.Modules;
 using Daltemex.Studio.SimplifiedUi;
-using Daltemex.Studio.SimplifiedUi.SimplifiedUiCommands;
+using static Daltemex.Studio.SimplifiedUi.SimplifiedUiCommands;
 
 namespace Daltemex.Studio.Options
 {

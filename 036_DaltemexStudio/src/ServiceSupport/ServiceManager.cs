@@ -26,7 +26,7 @@ namespace Daltemex.Studio.ServiceSupport
             serviceList.Add(NewService(typeof(ITabItemsService), typeof(TabItemsService)));
             serviceList.Add(NewService(typeof(IZoomService), typeof(ZoomService)));
 
-            serviceList.Add(NewService(typeof(ICustomMenuService), typeof(CustomMenu)));
+            serviceList.Add(NewService(typeof(ICustomMenuService), typeof(CustomMenuService)));
             serviceList.Add(NewService(typeof(IDataService), typeof(DataService)));
             serviceList.Add(NewService(typeof(IHostExtrasService), typeof(HostExtrasService)));
             serviceList.Add(NewService(typeof(IUndoService), typeof(Services.UndoService)));

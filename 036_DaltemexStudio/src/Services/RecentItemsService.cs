@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using OX = Daltemex;
 using OMS = Daltemex.Studio;
-using OMSS = Daltemex.Studio.Modules;
+using OMSS = Daltemex.Studio;
 using OMST = Daltemex.Studio.RecentItems;
 
 namespace Daltemex.Studio.Services

@@ -8,7 +8,11 @@ namespace Daltemex.Common
         Connected = 0,
         Disconnected = 1,
         NotConfigured = 2,
-        Unknown = 3
+        Unknown = 3,
+        // Studio's names of the same states: a pipe it does not use, one it uses but is not connected to.
+        NotUsing = NotConfigured,
+        OFF = NotConfigured,
+        NotConnected = Disconnected
     }
 
     public enum DataPipeServerId

@@ -7,7 +7,7 @@ namespace Daltemex.Data.Configuration
     /// private section (folder "Configuration", a folder per section, an item per key and version): a setting
     /// saved under another version is not read back.
     /// </summary>
-    public class LocalConfig
+    public partial class LocalConfig
     {
         private const string FolderName = "Configuration";
 

@@ -31,6 +31,17 @@ namespace Daltemex.Data.Protocol
 
         public void Open(string host, int port, TimeSpan timeout)
         {
+            // A channel opened again (a connection reconnecting) waits for its last link's reader to end and
+            // drops what that link left.
+            if (_ReadThread != null)
+            {
+                _ReadThread.Join(timeout);
+            }
+            _Closing = false;
+            string stale;
+            while (_Answers.TryTake(out stale))
+            {
+            }
             _Client = new TcpClient();
             var connect = _Client.BeginConnect(host, port, null, null);
             if (!connect.AsyncWaitHandle.WaitOne(timeout))
