@@ -37,9 +37,10 @@ namespace Daltemex.Studio
 
         public MainForm()
         {
-            InitializeComponent();
-            // The modules the window sets up below already reach it through App.MainForm.
+            // The zoom control (made by InitializeComponent) and the modules set up below reach the window through
+            // App.MainForm.
             App.MainForm = this;
+            InitializeComponent();
 
             var profile = Profile.Current;
             if (!profile.LoadProfile())
@@ -114,11 +115,16 @@ namespace Daltemex.Studio
 
         #region Module lifecycle
 
-        /// <summary>A loaded module joins the sidebar, with its recent items, last use and favourite mark.</summary>
+        /// <summary>A loaded module the user may see joins the sidebar, with its recent items, last use and favourite mark.</summary>
         public void ModuleProperties_PreLoaded(object sender, ModuleEventArgs e)
         {
             var properties = (ModuleProperties)e.Properties;
             properties.Form = this;
+            // A module the user may not see (ModuleFactory.IsUserAvailable) is set up but not listed.
+            if (!ModuleManager.ModuleProperties.Contains(properties))
+            {
+                return;
+            }
             properties.IsFavorite = Profile.Current.Favorites.Contains(properties.Name);
             var lastUsed = Profile.Current.GetLastUsed(properties.Name);
             if (lastUsed != null)
