@@ -1,5 +1,7 @@
 using System.Web.Mvc;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
 using Unity.Mvc4;
 using Daltemex.QuickLink.AuditLog.Interfaces;
 using Daltemex.QuickLink.AuditLog.SqlServerCE;
@@ -158,15 +160,12 @@ namespace Daltemex.QuickLink.WebSite
            
             container.RegisterType<IDataPipeClient, DataPipeClient>();
             container.RegisterType<IDataPipeService, DataPipeService>();
+            // DataPipeService reads the stored data pipe settings through a Func<DataPipeConfig>, which the
+            // container answers with this factory each time the pipe is opened.
+            container.RegisterFactory<DataObjects.DataPipeConfig>(c => c.Resolve<IDataPipeManager>().GetDataPipeConfig());
 
             container.RegisterType<IThumbnailFileService, ThumbnailFileService>();
             container.RegisterType<IFileNameProvider, ThumbnailNameProvider>();
-            // This repeats the earlier default mapping for ISystemIconSignatureRepository but with
-            // no InjectionConstructor. Unity keeps only the last default registration for a type,
-            // so this one decides how the repository is built, and its constructor arguments are
-            // then chosen by Unity rather than pinned to "QuickLinkConnection". Moving or removing
-            // either line changes which connection is used.
-            container.RegisterType<ISystemIconSignatureRepository, SystemIconSignatureRepository>();
             container.RegisterType<ISystemIconService, SystemIconService>();
             container.RegisterType<IThumbnailManager, ThumbnailManager>();
             container.RegisterType<IThumbnailTask, ThumbnailTask>();
@@ -179,7 +178,7 @@ namespace Daltemex.QuickLink.WebSite
             // Every controller is registered under a name, not as a default. Each name has to
             // match the controller name that MVC asks for, or the controller will not be found
             // this way.
-            container.RegisterType<IController, HomeController>("Home");
+            container.RegisterType<IController, Controllers.HomeController>("Home");
             container.RegisterType<IController, HomePageItemsController>("HomePageItems");
             container.RegisterType<IController, AccountController>("Account");
             container.RegisterType<IController, ErrorController>("Error");

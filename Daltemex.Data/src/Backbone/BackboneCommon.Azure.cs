@@ -4,9 +4,6 @@ namespace Daltemex.Backbone.Common
 {
     public partial class TelvidorBackboneCommon
     {
-        /// <summary>Whether the users sign in with Azure Active Directory (set with the data server's permission settings).</summary>
-        public static bool UseAzureActiveDirectory { get; set; }
-
         /// <summary>The Azure AD application (client) id: the one of the login settings.</summary>
         public static string AzureAdClientId
         {
