@@ -48,20 +48,53 @@ namespace Daltemex.Data
         }
 
         /// <summary>
-        /// The definition of the field (name compared ignoring case) in the default, then the additional field
-        /// definitions; a field defined nowhere is text without a format.
+        /// The definition of the field (name compared ignoring case) in the default, additional, then favourite field
+        /// definitions (a "field" element, or an element of a "Group"); a field defined nowhere is text without a format.
         /// </summary>
         public static MetadataFieldTypeFormat GetFieldTypeFormat(string fieldName, MetaDataStorage storage)
         {
-            var field = storage == null ? null : new[] { storage.DefaultFieldsMetaData, storage.AdditionalFieldsMetaData }
-                .Where(definitions => definitions != null)
-                .SelectMany(definitions => definitions.Descendants("field"))
-                .FirstOrDefault(f => string.Equals((string)f.Attribute("name"), fieldName, StringComparison.OrdinalIgnoreCase));
+            var field = FindField(fieldName, storage);
             if (field == null)
             {
                 return new MetadataFieldTypeFormat(BackboneDataType.StringDataType, string.Empty);
             }
-            return new MetadataFieldTypeFormat(DataTypeOf((string)field.Attribute("type")), (string)field.Attribute("format"));
+            return new MetadataFieldTypeFormat(TypeOf((string)field.Attribute("type")), (string)field.Attribute("format"));
+        }
+
+        /// <summary>The type of the field; null when no definition names it.</summary>
+        public static BackboneDataType GetFieldType(string fieldName, MetaDataStorage storage)
+        {
+            var field = FindField(fieldName, storage);
+            return field == null ? null : TypeOf((string)field.Attribute("type"));
+        }
+
+        private static XElement FindField(string fieldName, MetaDataStorage storage)
+        {
+            if (storage == null || string.IsNullOrEmpty(fieldName))
+            {
+                return null;
+            }
+            return new[] { storage.DefaultFieldsMetaData, storage.AdditionalFieldsMetaData, storage.FavoriteFieldsMetaData }
+                .Where(definitions => definitions != null)
+                .SelectMany(definitions => definitions.Descendants())
+                .Where(e => e.Name.LocalName == "field" || (e.Parent != null && string.Equals(e.Parent.Name.LocalName, "Group", StringComparison.OrdinalIgnoreCase)))
+                .FirstOrDefault(f => string.Equals((string)f.Attribute("name"), fieldName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>A type given by id, by a data type's name, or by a field definition's type name.</summary>
+        private static BackboneDataType TypeOf(string type)
+        {
+            int id;
+            if (string.IsNullOrEmpty(type))
+            {
+                return BackboneDataType.StringDataType;
+            }
+            if (int.TryParse(type, out id))
+            {
+                return BackboneDataType.GetDataType(id);
+            }
+            var named = BackboneDataType.GetDataType(type);
+            return named != BackboneDataType.UnknownDataType ? named : DataTypeOf(type);
         }
     }
 }
