@@ -36,9 +36,10 @@ namespace Daltemex.Moxie.LogServer
         /// </summary>
         ConfigResponse = ConfigRequest,
         /// <summary>
-        /// The key of the answer to ConfigurationUpdate (value "ACK") and to unknown requests ("NAK").
+        /// The key of the answer to ConfigurationUpdate (value "ACK") and to unknown requests ("NAK"): the
+        /// configuration wizard (060) reads it as its UpdateConfigurationComplete.
         /// </summary>
-        ACK = 5,
+        ACK = 99,
         // The names the log server monitor (049) gives the same messages.
         Status = StatusMessage,
         ConfigurationText = ConfigRequest,

@@ -2,7 +2,7 @@ using Daltemex.Moxie.ContentLogging.Configuration.Model;
 using Daltemex.Moxie.ContentLogging.Configuration.Repository;
 using Daltemex.Moxie.ContentLogging.Configuration.ViewModels;
 using Daltemex.Moxie.ContentLogging.Configuration.Views;
-using Daltemex.Moxie.Serialization.Interfaces;
+using Daltemex.Moxie.Serialization;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

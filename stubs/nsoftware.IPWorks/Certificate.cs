@@ -6,7 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace nsoftware.IPWorks
 {
-  public class Certificate
+  public partial class Certificate
   {
     public Certificate(CertStoreTypes storeType, string store, string storePassword, byte[] encoded)
     {

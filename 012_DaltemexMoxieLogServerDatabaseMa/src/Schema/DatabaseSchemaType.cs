@@ -24,6 +24,11 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema
         /// <summary>
         /// The daltemex log production schema.
         /// </summary>
-        DaltemexLog
+        DaltemexLog,
+        // The names the configuration wizard (060) gives the schemas above.
+        Status = DaltemexLogStatus,
+        Stage1 = DaltemexLogStage1,
+        Stage2 = DaltemexLogStage2,
+        Log = DaltemexLog
     }
 }

@@ -60,6 +60,23 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Security
         /// Signals that we are in as least okay shape as we have to be at
         /// time we have to perform required update.
         /// </summary>
-        DbUpdateNeededGoodTogo
+        DbUpdateNeededGoodTogo,
+        /// <summary>
+        /// The SQL Server version is not one the log server supports (set by the configuration wizard's own check).
+        /// </summary>
+        SqlServerVersionNotSupported,
+        /// <summary>
+        /// The configuration wizard's state before its first check.
+        /// </summary>
+        DatabaseNamePrefix_Has_Extra_Underscore,
+        // The names the configuration wizard (060) gives the responses above.
+        General_Error = ErrorAscertainingDbPermissions,
+        General_ErrorSupportServerPermissions = ErrorAscertainingServerPermissions,
+        NotReachable_RemoteServer_Or_Instance = CouldNotConnectToServer,
+        CannotConnect_ToExistingDatabase = ErrorVerifyingDbExistence,
+        no_CreationCapability_Missing = LacksDbCreationPermissions,
+        no_UpdateCreate_Permissions_Missing = LacksDbUpdatePermissions,
+        Does_not_exist_SQL_Server_DatabaseCreationNeeded = DbCreationNeededGoodTogo,
+        Exists_SQL_Server_DatabaseCreationNeeded_But_All_Good = DbUpdateNeededGoodTogo
     }
 }

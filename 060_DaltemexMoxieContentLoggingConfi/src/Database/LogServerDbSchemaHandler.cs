@@ -136,7 +136,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Database
                 result = DatabaseStatusCheckResult.DatabaseNotFound;
             else {
                 string[] errorMessages = null;
-                bool canBeApplied = _DefaultSchemaApplier.CanApplySchemaToClean ( _SchemaType , databaseName , connStringNoCatalog , ref errorMessages );
+                bool canBeApplied = _DefaultSchemaApplier.CanApplySchemaToClean ( _SchemaType , databaseName , connStringNoCatalog , out errorMessages );
                 if ( canBeApplied )
                     result = DatabaseStatusCheckResult.DatabaseFoundAndNeedsSchema;
                 else {
@@ -147,7 +147,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Database
                     if ( foundSchemaType != _SchemaType )
                         result = DatabaseStatusCheckResult.DatabaseFoundAndNotCompatible;
                     else {
-                        bool canBeUpgraded = _DefaultSchemaApplier.CanApplySchemaToUpgrade ( _SchemaType , databaseName , connStringNoCatalog , ref errorMessages );
+                        bool canBeUpgraded = _DefaultSchemaApplier.CanApplySchemaToUpgrade ( _SchemaType , databaseName , connStringNoCatalog , out errorMessages );
 
                         if ( canBeUpgraded )
                             result = DatabaseStatusCheckResult.DatabaseFoundAndNeedsSchemaUpgrade;
@@ -217,7 +217,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Database
 
                 // Error messages are filled only on failure and may stay null, hence the null
                 // check before tracing them.
-                bool canBeApplied = _DefaultSchemaApplier.TryApplySchemaToClean ( _SchemaType , configDetails.DatabaseName , connStrWithCatalog , ref errorMessages );
+                bool canBeApplied = _DefaultSchemaApplier.TryApplySchemaToClean ( _SchemaType , configDetails.DatabaseName , connStrWithCatalog , out errorMessages );
 
                 if ( !canBeApplied ) {
                     if ( errorMessages != null )
@@ -258,7 +258,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Database
 
                 // The return value is not checked, so a failed upgrade is neither traced nor
                 // thrown.
-                _DefaultSchemaApplier.TryApplySchemaToUpgrade ( _SchemaType , configDetails.DatabaseName , connStrWithCatalog , ref errorMessages );
+                _DefaultSchemaApplier.TryApplySchemaToUpgrade ( _SchemaType , configDetails.DatabaseName , connStrWithCatalog , out errorMessages );
 
                 sqlConn.Close ();
                 sqlConn = null;

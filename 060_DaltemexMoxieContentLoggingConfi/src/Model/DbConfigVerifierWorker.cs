@@ -29,7 +29,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Model
             string[] missingPermissions = null;
 
             DatabaseAccessVerifierResponse lastDbAccessResponse =
-                DatabaseAccessVerifier.VerifyDatabaseAccess( dbConfig, databaseNames,ref missingPermissions);
+                DatabaseAccessVerifier.VerifyDatabaseAccess( dbConfig, databaseNames,out missingPermissions);
 
             _TraceSource.TraceInformation("VerifyAdminConfiguration for {0}  lastDbAccessResponse:{1}", dbConfig.DatabaseName,lastDbAccessResponse);
 
@@ -48,7 +48,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Model
         {
             missingPermissionString = null;
             string[] missingPermissions = null;
-            bool result = DatabaseAccessVerifier.VerifyWriterReaderDatabaseAccess( dbConfig, ref missingPermissions, out response );
+            bool result = DatabaseAccessVerifier.VerifyWriterReaderDatabaseAccess( dbConfig, out missingPermissions, out response );
             _TraceSource.TraceInformation("VerifyReaderWriterConfiguration for {0}  result:{1} response: {2}", dbConfig.DatabaseName, result, response);
 
             if (missingPermissions != null)

@@ -27,8 +27,8 @@ internal static class ModelUtilities
             errors               = null;
             bool retVal          = ConfigurationUtility.TryGetLogServerConfiguration(service, 
                                                                                      xmlString,  
-                                                                                     ref config, 
-                                                                                     ref errors);
+                                                                                     out config, 
+                                                                                     out errors);
             return retVal;
         }
 
@@ -49,8 +49,8 @@ internal static class ModelUtilities
                 throw new ArgumentNullException("config");
             }
 
-            bool retVal = ConfigurationUtility.TrySerializeToString(service, config, ref result, 
-                                                                    ref errors);
+            bool retVal = ConfigurationUtility.TrySerializeToString(service, config, out result, 
+                                                                    out errors);
             return retVal;
         }
 
@@ -66,7 +66,7 @@ internal static class ModelUtilities
             errors    = null;
             bool flag = false;
 
-            flag      = ConfigurationUtility.GetStringFromClientConfig(instance, ref xmlString, ref errors);
+            flag      = ConfigurationUtility.GetStringFromClientConfig(instance, out xmlString, out errors);
 
             return flag;
         }
@@ -77,7 +77,7 @@ internal static class ModelUtilities
             bool flag = false;
             errors    = null;
 
-            flag      = ConfigurationUtility.GetClientConfigFromString(xmlString, ref instance, ref errors);
+            flag      = ConfigurationUtility.GetClientConfigFromString(xmlString, out instance, out errors);
 
             return flag;
         }

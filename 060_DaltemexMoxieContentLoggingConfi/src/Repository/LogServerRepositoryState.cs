@@ -45,5 +45,11 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Repository
         /// The log server connection waiting state.
         /// </summary>
         LogServerConnectionWaiting,
+
+        /// <summary>
+        /// The retrieve current log server configuration state, asking the log server to stop processing logs
+        /// (the log server's ConfigRequestWithStopProcessing).
+        /// </summary>
+        GetLogServerStateAndShutdownLogProcessing = 10,
     }
 }

@@ -3,7 +3,7 @@ using Daltemex.Moxie.ContentLogging.Configuration.Converters;
 using Daltemex.Moxie.ContentLogging.Configuration.Enums;
 using Daltemex.Moxie.ContentLogging.Configuration.Model;
 using Daltemex.Moxie.ContentLogging.Configuration.Repository;
-using Daltemex.Moxie.ContentLogging.Configuration.Resources;
+using Daltemex.Moxie.ContentLogging.Configuration.Properties;
 using Daltemex.Moxie.ContentLogging.Configuration.Utilities;
 using Daltemex.Moxie.Serialization;
 using System;
