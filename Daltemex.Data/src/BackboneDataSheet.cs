@@ -125,7 +125,8 @@ namespace Daltemex.Data
                     var location = new CellLocation((int)element.Attribute("r"), (int)element.Attribute("c"));
                     seen.Add(location);
                     var cell = this[location];
-                    if (cell == null)
+                    bool added = cell == null;
+                    if (added)
                     {
                         cell = new BackboneDataCell(this, location);
                         lock (_Cells)
@@ -134,6 +135,11 @@ namespace Daltemex.Data
                         }
                     }
                     cell.SetValueFromStore(element.Value);
+                    if (added)
+                    {
+                        // Cells the data server adds are announced like the ones created here.
+                        OnCellAdded(cell);
+                    }
                 }
             }
             lock (_Cells)
