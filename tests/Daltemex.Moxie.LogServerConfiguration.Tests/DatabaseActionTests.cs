@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -53,13 +54,27 @@ public class DatabaseActionTests : IDisposable
             worker.DatabaseDiscoveryCompleted += (sender, e) => { if (e.ActionRecordTrail == null) { done.Set(); } };
             worker.StartDiscovery();
             Assert.True(done.Wait(TimeSpan.FromSeconds(60)));
+            // The failed check's own report comes from its task's continuation, which may follow the end of discovery.
+            var end = DateTime.UtcNow.AddSeconds(10);
+            while (Count(failed) < 2 && DateTime.UtcNow < end)
+            {
+                Thread.Sleep(50);
+            }
         }
 
         Assert.Equal(2, failed.Count);
-        Assert.Equal(LogServerDatabaseType.StatusDatabase, failed[0].ActionRecordTrail.DatabaseType);
-        Assert.Equal(DatabaseStatusCheckResult.UnexpectedErrorStatusCheckFailed, failed[0].ActionRecordTrail.DatabaseStatusCheckResult);
-        Assert.Equal(DatabaseAction.NoFurtherActionIsAllowed, failed[0].ActionRecordTrail.NextAction);
-        Assert.Null(failed[1].ActionRecordTrail);
-        Assert.NotNull(failed[1].ExceptionEncountered);
+        var database = failed.Single(e => e.ActionRecordTrail != null).ActionRecordTrail;
+        Assert.Equal(LogServerDatabaseType.StatusDatabase, database.DatabaseType);
+        Assert.Equal(DatabaseStatusCheckResult.UnexpectedErrorStatusCheckFailed, database.DatabaseStatusCheckResult);
+        Assert.Equal(DatabaseAction.NoFurtherActionIsAllowed, database.NextAction);
+        Assert.NotNull(failed.Single(e => e.ActionRecordTrail == null).ExceptionEncountered);
+    }
+
+    private static int Count(List<DbActionWorkerEventArgs> failed)
+    {
+        lock (failed)
+        {
+            return failed.Count;
+        }
     }
 }
