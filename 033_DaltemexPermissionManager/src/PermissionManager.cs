@@ -20,6 +20,7 @@ using Button = DevComponents.WpfRibbon.ButtonItem;
 using GroupTypeEnum = Daltemex.BackboneShared.GroupTypeEnum;
 using Identity = Daltemex.BackboneShared.Identity;
 using IIdentity = Daltemex.BackboneShared.IIdentity;
+using PermissionEntry = Daltemex.BackboneShared.PermissionEntry;
 using Daltemex.Permission.Manager.Properties;
 
 namespace Daltemex.Permission.Manager
@@ -2343,7 +2344,7 @@ namespace Daltemex.Permission.Manager
                             bool? result2 = null;
                             // An ApplyToAllDescendants value that does not parse, or parses to
                             // null (mixed), keeps the tab's default.
-                            if (AccessAtributesContainer.TryParseNullable(pmtItem.Value, out result2))
+                            if (AccessAtributesContainer.TryParseNullable(pmtItem.Value, ref result2))
                             {
                                 if (result2 != null)
                                 {
@@ -2475,7 +2476,7 @@ namespace Daltemex.Permission.Manager
 					    if (pmtItem.PermissionType == PermissionType.ApplyToAllDescendants)
 					    {
 						    bool? result2 = null;
-						    if (AccessAtributesContainer.TryParseNullable(pmtItem.Value, out result2))
+						    if (AccessAtributesContainer.TryParseNullable(pmtItem.Value, ref result2))
 						    {
 							    if (result2 != null)
 							    {
@@ -2633,7 +2634,7 @@ namespace Daltemex.Permission.Manager
         private void RefreshPermissionsForObject(Guid dataGuid, DataItemPermissions dt,
                                                  PermissionEntry[] listOfPermissions)
         {
-            var permissionList = listOfPermissions.Where(pe => pe.Location.Guid == dataGuid);
+            var permissionList = listOfPermissions.Where(pe => pe.Guid == dataGuid.ToString());
             if (permissionList == null)
             {
                 return;
@@ -2690,7 +2691,7 @@ namespace Daltemex.Permission.Manager
                     else
                     {
                         var identityPermission = identityPermissionHolder.Permission;
-                        AccessAtributesContainer.ConvertFromAccessAttributes(permissionItem.Access, out identityPermission);
+                        AccessAtributesContainer.ConvertFromAccessAttributes(permissionItem.Access, ref identityPermission);
                     }
                 }
             }

@@ -188,7 +188,7 @@ namespace Daltemex.Permission.Manager
       // behave normally elsewhere.
       if (e.Key == Key.Delete || (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.C)) {
         if (((Keyboard.FocusedElement is DataGridCell) ||
-           (Keyboard.FocusedElement is DataGrid))) {
+           (Keyboard.FocusedElement is System.Windows.Controls.DataGrid))) {
           if (e.Key == Key.Delete) {
             ApplicationCommands.Delete.Execute(null, null);
             e.Handled = true;

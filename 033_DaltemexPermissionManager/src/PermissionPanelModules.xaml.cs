@@ -1,6 +1,7 @@
 using Infralution.Localization.Wpf;
 using Daltemex.Controls;
 using Daltemex.Controls.StandardGrid;
+using Daltemex.Common;
 using Daltemex.Data;
 using System;
 using System.Collections;
@@ -277,7 +278,7 @@ namespace Daltemex.Permission.Manager
             if (e.Key == Key.Delete || (
                 (Keyboard.Modifiers == ModifierKeys.Control) && e.Key == Key.C))
             {
-                if ((Keyboard.FocusedElement is DataGridCell) || (Keyboard.FocusedElement is DataGrid))
+                if ((Keyboard.FocusedElement is DataGridCell) || (Keyboard.FocusedElement is System.Windows.Controls.DataGrid))
                 {
                     if (e.Key == Key.Delete)
                     {

@@ -319,7 +319,7 @@ namespace Daltemex.Permission.Manager
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             string filter = parameter as string;
-            Daltemex.Data.PermissionEntry sender = value as Daltemex.Data.PermissionEntry;
+            Daltemex.BackboneShared.PermissionEntry sender = value as Daltemex.BackboneShared.PermissionEntry;
             if (sender == null || string.IsNullOrEmpty(filter) )
             {
                 return null;

@@ -160,7 +160,7 @@ namespace Daltemex.Permission.Manager
             if (e.Key == Key.Delete || (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.C))
             {
                 var currentFocusControl = Keyboard.FocusedElement;
-                if (currentFocusControl is DataGridCell || currentFocusControl is DataGrid)
+                if (currentFocusControl is DataGridCell || currentFocusControl is System.Windows.Controls.DataGrid)
                 {
                     if (e.Key == Key.Delete)
                     {

@@ -310,7 +310,7 @@ namespace Daltemex.Permission.Manager
 			MetaDataField systemMetadataName;
 			if (folder.SystemMetadata.TryGetValue(name, out systemMetadataName))
 			{
-				return Observable.Return(systemMetadataName);
+				return Observable.Return((BackboneData)systemMetadataName);
 			}
 			// Never, not Empty, so a missing field cannot complete the merged name sequence.
 			return Observable.Never<BackboneData>();
@@ -441,7 +441,7 @@ namespace Daltemex.Permission.Manager
 				// Only handled while focus is in the grid, so Delete and Ctrl+C keep their usual
 				// meaning in other controls.
 				if ((System.Windows.Input.Keyboard.FocusedElement is DataGridCell) ||
-					(System.Windows.Input.Keyboard.FocusedElement is DataGrid))
+					(System.Windows.Input.Keyboard.FocusedElement is System.Windows.Controls.DataGrid))
 				{
 					if (e.Key == Key.Delete)
 					{

@@ -251,7 +251,7 @@ namespace Daltemex.Permission.Manager
       if ( e.Key == Key.Delete || ( Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.C ) )
       {
         if ( Keyboard.FocusedElement is DataGridCell ||
-          Keyboard.FocusedElement is DataGrid )
+          Keyboard.FocusedElement is System.Windows.Controls.DataGrid )
         {
           // Delete is marked handled so the DataGrid's own row deletion does not run as well;
           // Ctrl+C is left unhandled.

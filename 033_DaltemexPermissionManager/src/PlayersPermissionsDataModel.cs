@@ -184,7 +184,7 @@ namespace Daltemex.Permission.Manager
             {
                 // This subscription is not stored, so Dispose does not detach it. It lasts as long
                 // as the data item holds the handler.
-                var o = Observable.FromEventPattern(h => dataItem.ValueChanged += h, h => dataItem.ValueChanged -= h);
+                var o = Observable.FromEventPattern(h => ((IDataItem)dataItem).ValueChanged += h, h => ((IDataItem)dataItem).ValueChanged -= h);
                 o.Subscribe(e => DataItemValueChanged(propertyName, dataItem.Value));
                 // _name is set directly instead of through Name, so the combined display text is
                 // never written back into the data item.

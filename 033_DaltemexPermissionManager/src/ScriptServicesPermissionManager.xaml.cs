@@ -198,7 +198,7 @@ namespace Daltemex.Permission.Manager
 			MetaDataField field;
 			if (folder.SystemMetadata.TryGetValue(name, out field))
 			{
-				return Observable.Return(field);
+				return Observable.Return((BackboneData)field);
 			}
 			else
 			{

@@ -267,7 +267,7 @@ namespace Daltemex.Permission.Manager
 
                 // Targett
                 // Can we convert the context to the search enum group? If not it means we are searching everything which is the default anyway
-                IdentitySearchTargetTypesEnum searchTargetType = IdentitySearchTargetTypes.GetEnumType(textBoxObjectTypes.Text);  // Combination of those values
+                var searchTargetType = IdentitySearchTargetTypes.GetEnumType(textBoxObjectTypes.Text);  // Combination of those values
 
                 // 1) Mark all alredy identified items
                 foreach (var item in _IdentityValidationList)
@@ -410,7 +410,7 @@ namespace Daltemex.Permission.Manager
                         if (pItem.PermissionType == PermissionType.ApplyToAllDescendants)
                         {
                             bool? value = null;
-                            if (AccessAtributesContainer.TryParseNullable(pItem.Value, out value) && value.HasValue)
+                            if (AccessAtributesContainer.TryParseNullable(pItem.Value, ref value) && value.HasValue)
                             {
                                 _ApplyToExstingDescendants = value.Value;
                             }

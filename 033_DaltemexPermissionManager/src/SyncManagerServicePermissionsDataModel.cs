@@ -188,7 +188,7 @@ namespace Daltemex.Permission.Manager
             MetaDataField title;
             if (folder.SystemMetadata.TryGetValue(name, out title) == true)
             {
-                return Observable.Return(title);
+                return Observable.Return((BackboneData)title);
             }
 
             // A missing metadata field never yields, so the merged name waits on the other

@@ -14,7 +14,7 @@ namespace Daltemex.Controls
     /// with an owner, the owner's tab commands (TabCommands) act on it. MoxieTabActivatedEvent tells which dock
     /// window was activated (the sender).
     /// </summary>
-    public class MoxieTabControl : ContentControl
+    public partial class MoxieTabControl : ContentControl
     {
         private readonly Button _viewButton;
         private ViewStyles _fileView = ViewStyles.Report;

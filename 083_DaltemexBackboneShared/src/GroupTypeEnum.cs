@@ -7,5 +7,7 @@ namespace Daltemex.BackboneShared
     {
         Group,
         User,
+        // The data server's own groups ("Data Server Admins"), as 033 names them.
+        System,
     }
 }

@@ -33,7 +33,14 @@ namespace Daltemex.Common
         CanAddFolders = ChangeName,
         CanRead = Read,
         CanCreateAndModify = Write,
-        Full = All
+        Full = All,
+        // The names 033's permission editor gives these rights.
+        ReadAccess = Read,
+        UpdateAccess = ChangeMetadata,
+        DeleteAccess = Delete,
+        GetPermissions = ViewPermission,
+        BackboneCoreSystemReadPermission = ViewPermission,
+        BackboneCoreSystemUpdatePermission = ChangePermission
     };
 
     public static class AccessPermissionsCommon
