@@ -150,7 +150,7 @@ namespace DataServerStandIn
                     case "REGISTER":
                         return Wire.Join("REFUSED", "This data server stand-in grants no licence and takes no registration.");
                     default:
-                        return HandleBackbone(request) ?? Wire.Join("ERR", "Unknown request '" + request[0] + "'.");
+                        return HandleBackbone(request) ?? HandlePermissions(request) ?? Wire.Join("ERR", "Unknown request '" + request[0] + "'.");
                 }
                 Broadcast(request, from);
                 return "OK";
