@@ -109,6 +109,12 @@ namespace Daltemex.Data
             return HasAccess(pointer, AccessAttributes.ChangePermission);
         }
 
+        /// <summary>Whether the user of this connection may add items to the folder.</summary>
+        public bool CanAppendPublish(BackboneDataFolder folder)
+        {
+            return HasAccess(folder, AccessAttributes.CanAddItems);
+        }
+
         /// <summary>Asks for the permissions of the object; the answer comes as RequestPermissionsCompleted.</summary>
         public void RequestAllPermissions(BackboneDataPointer pointer, object userState)
         {

@@ -44,6 +44,8 @@ namespace Daltemex.Data
         public static readonly BackboneDataType MatrixMapDataType = new BackboneDataType(32, "MatrixMap", typeof(string));
         public static readonly BackboneDataType PlayerViewDataType = new BackboneDataType(33, "PlayerView", typeof(string));
         public static readonly BackboneDataType LogViewDataType = new BackboneDataType(34, "LogView", typeof(string));
+        // A Guid value (the metadata "ApplicationType" of an application's folder, which the modules compare with Guids).
+        public static readonly BackboneDataType GuidDataType = new BackboneDataType(16, "Guid", typeof(Guid));
         public static readonly BackboneDataType EndOfDataType = new BackboneDataType(99, "EndOf", typeof(string));
 
         private BackboneDataType(int id, string name, Type valueType)
@@ -143,6 +145,10 @@ namespace Daltemex.Data
             if (ValueType == typeof(TimeSpan))
             {
                 return TimeSpan.Parse(text, CultureInfo.InvariantCulture);
+            }
+            if (ValueType == typeof(Guid))
+            {
+                return Guid.Parse(text);
             }
             return BackboneDataSheet.FromXml(text);
         }

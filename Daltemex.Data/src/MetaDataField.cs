@@ -53,6 +53,7 @@ namespace Daltemex.Data
             if (value is bool) return BackboneDataType.BooleanDataType;
             if (value is DateTime) return BackboneDataType.DateTimeDataType;
             if (value is TimeSpan) return BackboneDataType.TimeSpanDataType;
+            if (value is Guid) return BackboneDataType.GuidDataType;
             return BackboneDataType.StringDataType;
         }
 
