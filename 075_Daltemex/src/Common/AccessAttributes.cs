@@ -34,6 +34,8 @@ namespace Daltemex.Common
         CanRead = Read,
         CanCreateAndModify = Write,
         Full = All,
+        // The name 058's save check gives the right to write into a folder.
+        NonInheritedWriteAccess = Write,
         // The names 033's permission editor gives these rights.
         ReadAccess = Read,
         UpdateAccess = ChangeMetadata,
