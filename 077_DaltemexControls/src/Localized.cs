@@ -77,7 +77,9 @@ namespace Daltemex.Controls
             SelectAll, Sheet, To, True, Undo, Unknown, Value, Version, View, Width, WindowsMedia,
             // The names 058's schedule and item dialogs give.
             AllFilesFilter, Important, KeywordDisplayAll, KeywordDisplayDM, KeywordDisplayLayout, KeywordDisplayMedia,
-            NewItemDefaultName, None, ScheduleFilter, SchedulesFilter, SearchButtonToolTip
+            NewItemDefaultName, None, ScheduleFilter, SchedulesFilter, SearchButtonToolTip,
+            // The name 033's context menu gives.
+            AddUser
         }
 
         /// <summary>

@@ -35,7 +35,14 @@ namespace Daltemex.Common
         CanCreateAndModify = Write,
         Full = All,
         // The name 058's save check gives the right to write into a folder.
-        NonInheritedWriteAccess = Write
+        NonInheritedWriteAccess = Write,
+        // The names 033's permission editor gives these rights.
+        ReadAccess = Read,
+        UpdateAccess = ChangeMetadata,
+        DeleteAccess = Delete,
+        GetPermissions = ViewPermission,
+        BackboneCoreSystemReadPermission = ViewPermission,
+        BackboneCoreSystemUpdatePermission = ChangePermission
     };
 
     public static class AccessPermissionsCommon
