@@ -86,12 +86,6 @@ namespace Daltemex.Data
             return data != null && data != _Root && (data.AccessAttributes & AccessAttributes.Delete) == AccessAttributes.Delete;
         }
 
-        /// <summary>Deletes the folder or item the pointer points at, here and on the data server.</summary>
-        public void Delete(BackboneDataPointer pointer)
-        {
-            Delete(this[pointer]);
-        }
-
         /// <summary>
         /// Brings the folder and its children up to date with the data server. The connection keeps its whole
         /// tree in step with the server's changes, so they are current already.

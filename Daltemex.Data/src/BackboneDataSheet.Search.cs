@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Linq;
 using Daltemex.BackboneShared;
 
@@ -8,16 +7,7 @@ namespace Daltemex.Data
 {
     public partial class BackboneDataSheet
     {
-        /// <summary>Raised after a cell was created or its value changed (the same as CellChanged).</summary>
-        public event EventHandler<CellChangedEventArgs> CellValueChanged
-        {
-            add { CellChanged += value; }
-            remove { CellChanged -= value; }
-        }
-
-        /// <summary>Raised when a cell was added to the sheet.</summary>
-        public event NotifyCollectionChangedEventHandler CollectionChanged;
-
+        // CellValueChanged and CollectionChanged are in ScriptApi/ScriptApiSupport.cs.
         /// <summary>Creates the cell (or takes the one there) with the value and writes the sheet to the data server.</summary>
         public BackboneDataCell CreateCell(CellLocation location, object value)
         {
@@ -43,9 +33,5 @@ namespace Daltemex.Data
                 .ToList();
         }
 
-        private void OnCellAdded(BackboneDataCell cell)
-        {
-            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, cell));
-        }
     }
 }

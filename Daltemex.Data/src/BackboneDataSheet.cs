@@ -72,21 +72,15 @@ namespace Daltemex.Data
                 throw new ArgumentOutOfRangeException("location", "'" + location + "' is not a cell of a sheet.");
             }
             BackboneDataCell cell;
-            bool added = false;
             lock (_Cells)
             {
                 if (!_Cells.TryGetValue(location, out cell))
                 {
                     cell = new BackboneDataCell(this, location);
                     _Cells.Add(location, cell);
-                    added = true;
                 }
             }
             cell.SetValue(value, publish);
-            if (added)
-            {
-                OnCellAdded(cell);
-            }
             return cell;
         }
 

@@ -47,21 +47,52 @@ namespace Daltemex.Data
             }
         }
 
+        public string FieldName { get; private set; }
+
         /// <summary>
-        /// The definition of the field (name compared ignoring case) in the default, then the additional field
-        /// definitions; a field defined nowhere is text without a format.
+        /// The definition of the field (name compared ignoring case) in the default, the additional, then the favourite
+        /// field definitions; a field defined nowhere is text without a format.
         /// </summary>
         public static MetadataFieldTypeFormat GetFieldTypeFormat(string fieldName, MetaDataStorage storage)
         {
-            var field = storage == null ? null : new[] { storage.DefaultFieldsMetaData, storage.AdditionalFieldsMetaData }
+            return Find(fieldName, storage) ?? new MetadataFieldTypeFormat(BackboneDataType.StringDataType, string.Empty) { FieldName = fieldName };
+        }
+
+        /// <summary>The type of the field; null when no definition names it.</summary>
+        public static BackboneDataType GetFieldType(string fieldName, MetaDataStorage storage)
+        {
+            var format = Find(fieldName, storage);
+            return format == null ? null : format.FieldType;
+        }
+
+        /// <summary>
+        /// A definition is a "field" element, or an element of a "Group", with name, type (a type id, a data type's
+        /// name or a definition's type name) and format attributes.
+        /// </summary>
+        private static MetadataFieldTypeFormat Find(string fieldName, MetaDataStorage storage)
+        {
+            if (storage == null || string.IsNullOrEmpty(fieldName))
+            {
+                return null;
+            }
+            var field = new[] { storage.DefaultFieldsMetaData, storage.AdditionalFieldsMetaData, storage.FavoriteFieldsMetaData }
                 .Where(definitions => definitions != null)
-                .SelectMany(definitions => definitions.Descendants("field"))
-                .FirstOrDefault(f => string.Equals((string)f.Attribute("name"), fieldName, StringComparison.OrdinalIgnoreCase));
+                .SelectMany(definitions => definitions.Descendants())
+                .Where(e => e.Name.LocalName == "field" || (e.Parent != null && string.Equals(e.Parent.Name.LocalName, "Group", StringComparison.OrdinalIgnoreCase)))
+                .FirstOrDefault(e => string.Equals((string)e.Attribute("name"), fieldName, StringComparison.OrdinalIgnoreCase));
             if (field == null)
             {
-                return new MetadataFieldTypeFormat(BackboneDataType.StringDataType, string.Empty);
+                return null;
             }
-            return new MetadataFieldTypeFormat(DataTypeOf((string)field.Attribute("type")), (string)field.Attribute("format"));
+            int id;
+            var type = (string)field.Attribute("type");
+            var dataType = string.IsNullOrEmpty(type) ? BackboneDataType.StringDataType
+                : int.TryParse(type, out id) ? BackboneDataType.GetDataType(id) : BackboneDataType.GetDataType(type);
+            if (dataType == BackboneDataType.UnknownDataType)
+            {
+                dataType = DataTypeOf(type);
+            }
+            return new MetadataFieldTypeFormat(dataType, (string)field.Attribute("format")) { FieldName = fieldName };
         }
     }
 }

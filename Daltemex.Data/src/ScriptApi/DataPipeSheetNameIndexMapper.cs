@@ -7,7 +7,7 @@ namespace Daltemex.Data
         private DataPipeSheetNameIndexMapper _DataPipeSheetNameIndexMapper;
 
         /// <summary>The names of the data pipe's sheets by index, read from the first initialized connection.</summary>
-        public IDataPipeSheetNameToIndexMapper DataPipeSheetNameIndexMapper
+        public DataPipeSheetNameIndexMapper DataPipeSheetNameIndexMapper
         {
             get
             {
@@ -35,14 +35,14 @@ namespace Daltemex.Data
     /// The sheets of the global data pipe (the data sheet items of "||Data|Sources|DataPipe") and
     /// of the local one ("||Data|Sources|Local") by index: index n is the n-th sheet item there.
     /// </summary>
-    internal sealed class DataPipeSheetNameIndexMapper : IDataPipeSheetNameToIndexMapper
+    public sealed class DataPipeSheetNameIndexMapper : IDataPipeSheetNameToIndexMapper
     {
         public const string GlobalDataPipePath = "||Data|Sources|DataPipe";
         public const string LocalDataPipePath = "||Data|Sources|Local";
 
         private readonly LocalBackboneServer _Server;
 
-        public DataPipeSheetNameIndexMapper(LocalBackboneServer server)
+        internal DataPipeSheetNameIndexMapper(LocalBackboneServer server)
         {
             _Server = server;
         }
@@ -55,6 +55,14 @@ namespace Daltemex.Data
         public string GetLocalSheetNameForIndex(int index)
         {
             return GetSheetName(LocalDataPipePath, index);
+        }
+
+        /// <summary>The sheet's index (the sheet item's SheetIndex); -1 when the locator names no sheet item of the data server.</summary>
+        public int GetIndexForSheetLocator(string sheetLocator)
+        {
+            var pointer = _Server.ResolvePointer(sheetLocator);
+            var item = pointer == null ? null : pointer.Data as BackboneDataItem;
+            return item == null ? -1 : item.GetSheetIndex();
         }
 
         /// <summary>The name of the index-th sheet (from 1) of the folder; null when there is none.</summary>

@@ -276,53 +276,7 @@ namespace Daltemex.Data
         }
     }
 
-    /// <summary>
-    /// The type and format of a metadata field as the data server's field definitions give them
-    /// (MetaDataStorage: &lt;Group&gt; elements holding elements with name, type and format attributes).
-    /// </summary>
-    public class MetadataFieldTypeFormat
-    {
-        public string FieldName { get; private set; }
-
-        public BackboneDataType FieldType { get; private set; }
-
-        public string FieldFormat { get; private set; }
-
-        /// <summary>The definition of the field in the default, additional or favourite fields; null when none defines it.</summary>
-        public static MetadataFieldTypeFormat GetFieldTypeFormat(string fieldName, MetaDataStorage storage)
-        {
-            if (storage == null || string.IsNullOrEmpty(fieldName))
-            {
-                return null;
-            }
-            foreach (var root in new[] { storage.DefaultFieldsMetaData, storage.AdditionalFieldsMetaData, storage.FavoriteFieldsMetaData })
-            {
-                var field = root == null ? null : root.Elements().Where(g => string.Equals(g.Name.LocalName, "Group", StringComparison.OrdinalIgnoreCase))
-                    .SelectMany(g => g.Elements())
-                    .FirstOrDefault(e => string.Equals((string)e.Attribute("name"), fieldName, StringComparison.OrdinalIgnoreCase));
-                if (field != null)
-                {
-                    int id;
-                    var type = (string)field.Attribute("type");
-                    return new MetadataFieldTypeFormat
-                    {
-                        FieldName = fieldName,
-                        FieldType = string.IsNullOrEmpty(type) ? BackboneDataType.StringDataType
-                            : int.TryParse(type, out id) ? BackboneDataType.GetDataType(id) : BackboneDataType.GetDataType(type),
-                        FieldFormat = (string)field.Attribute("format") ?? string.Empty
-                    };
-                }
-            }
-            return null;
-        }
-
-        /// <summary>The type of the field; null when no definition names it.</summary>
-        public static BackboneDataType GetFieldType(string fieldName, MetaDataStorage storage)
-        {
-            var format = GetFieldTypeFormat(fieldName, storage);
-            return format == null ? null : format.FieldType;
-        }
-    }
+    // MetadataFieldTypeFormat is in ../MetadataFieldTypeFormat.cs.
 
     /// <summary>The data library's trace output.</summary>
     public static class LogMessage
