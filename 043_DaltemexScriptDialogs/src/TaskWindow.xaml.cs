@@ -9,7 +9,7 @@ using System.Windows.Media;
 using Daltemex.Controls.Dialogs;
 using Daltemex.Data;
 using Daltemex.Module;
-using Daltemex.Controls.Localized;
+using static Daltemex.Controls.Localized;
 using Daltemex.Script.Common;
 using Daltemex.Script.Module.Core;
 using Daltemex.Script.RunRequests;

@@ -37,7 +37,10 @@ namespace Daltemex.Controls.Dialogs
             List,
             Thumbnails,
             // The file-system tab's name for the list view.
-            ListView = List
+            ListView = List,
+            // The script dialogs' (043) names of the small and large icon views.
+            Small = SmallIcon,
+            Normal = LargeIcon
         }
 
         #region [Fields]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
@@ -11,10 +12,11 @@ namespace Daltemex.Script.RunRequests
     /// TimedSettings, WatchedLocators) and whether it is active. Its stored form is the XML
     /// ScriptEventProcessor reads.
     /// </summary>
-    public class ScriptEvent
+    public class ScriptEvent : ICloneable
     {
         private readonly ScriptTimedSettings _TimedSettings = new ScriptTimedSettings();
         private readonly LocatorCollection _WatchedLocators = new LocatorCollection();
+        private readonly ObservableCollection<string> _IgnoreValues = new ObservableCollection<string>();
 
         public ScriptEvent()
         {
@@ -42,6 +44,27 @@ namespace Daltemex.Script.RunRequests
         public LocatorCollection WatchedLocators
         {
             get { return _WatchedLocators; }
+        }
+
+        /// <summary>Values of a watched item that do not start a ValueChanged task (the task dialog edits them).</summary>
+        public ObservableCollection<string> IgnoreValues
+        {
+            get { return _IgnoreValues; }
+        }
+
+        /// <summary>When the task was first saved and last changed, and by whom (the task dialog stamps them).</summary>
+        public string CreatedDateTime { get; set; }
+
+        public string LastModifiedDateTime { get; set; }
+
+        public string ModifiedBy { get; set; }
+
+        /// <summary>A copy of the whole task, its TaskId too, that can be edited apart from it.</summary>
+        public object Clone()
+        {
+            var copy = new ScriptEvent();
+            CopyTo(this, copy);
+            return copy;
         }
 
         /// <summary>Copies the definition into the target; the target keeps its TaskId.</summary>
@@ -72,6 +95,14 @@ namespace Daltemex.Script.RunRequests
             {
                 target.WatchedLocators.Add(locator);
             }
+            target.IgnoreValues.Clear();
+            foreach (var value in IgnoreValues)
+            {
+                target.IgnoreValues.Add(value);
+            }
+            target.CreatedDateTime = CreatedDateTime;
+            target.LastModifiedDateTime = LastModifiedDateTime;
+            target.ModifiedBy = ModifiedBy;
         }
 
         /// <summary>Copies the whole task, its TaskId too.</summary>
@@ -93,6 +124,8 @@ namespace Daltemex.Script.RunRequests
     ///   &lt;TimedSettings Interval="60000" AllDay="true" StartTime="00:00:00" EndTime="23:59:59"
     ///        Monday="true" ... Sunday="true"/&gt;
     ///   &lt;WatchedLocators&gt;&lt;WatchedLocator&gt;||Data|Sheet!A1&lt;/WatchedLocator&gt;&lt;/WatchedLocators&gt;
+    ///   &lt;IgnoreValues&gt;&lt;IgnoreValue&gt;0&lt;/IgnoreValue&gt;&lt;/IgnoreValues&gt;
+    ///   &lt;CreatedDateTime/&gt; &lt;LastModifiedDateTime/&gt; &lt;ModifiedBy/&gt;
     /// &lt;/ScriptEvent&gt;
     /// </code>
     /// Missing elements keep their defaults (active, Manual, every day all day every minute).
@@ -154,7 +187,66 @@ namespace Daltemex.Script.RunRequests
                     parsed.WatchedLocators.Add(new Locator(locator));
                 }
             }
+            var ignored = root.Element("IgnoreValues");
+            if (ignored != null)
+            {
+                foreach (var value in ignored.Elements("IgnoreValue"))
+                {
+                    parsed.IgnoreValues.Add(value.Value);
+                }
+            }
+            parsed.CreatedDateTime = (string)root.Element("CreatedDateTime");
+            parsed.LastModifiedDateTime = (string)root.Element("LastModifiedDateTime");
+            parsed.ModifiedBy = (string)root.Element("ModifiedBy");
             parsed.CopyTo(task);
+        }
+
+        /// <summary>The task's stored form (the XML GetScriptTask reads); empty for no task.</summary>
+        public static string GetXml(ScriptEvent task)
+        {
+            if (task == null)
+            {
+                return string.Empty;
+            }
+            var timed = task.TimedSettings;
+            var days = timed.DaysOfWeek;
+            var root = new XElement("ScriptEvent",
+                new XElement("ScriptName", task.ScriptName ?? string.Empty),
+                new XElement("RunMode", task.RunMode.ToString()),
+                new XElement("IsActive", task.IsActive ? "true" : "false"),
+                new XElement("Description", task.Description ?? string.Empty),
+                new XElement("TimedSettings",
+                    new XAttribute("Interval", timed.Interval.ToString(CultureInfo.InvariantCulture)),
+                    new XAttribute("AllDay", Text(timed.AllDay)),
+                    new XAttribute("StartTime", timed.StartTime.ToString("c", CultureInfo.InvariantCulture)),
+                    new XAttribute("EndTime", timed.EndTime.ToString("c", CultureInfo.InvariantCulture)),
+                    new XAttribute("Monday", Text(days.Monday)),
+                    new XAttribute("Tuesday", Text(days.Tuesday)),
+                    new XAttribute("Wednesday", Text(days.Wednesday)),
+                    new XAttribute("Thursday", Text(days.Thursday)),
+                    new XAttribute("Friday", Text(days.Friday)),
+                    new XAttribute("Saturday", Text(days.Saturday)),
+                    new XAttribute("Sunday", Text(days.Sunday))),
+                new XElement("WatchedLocators", task.WatchedLocators.Select(l => new XElement("WatchedLocator", l.Path))),
+                new XElement("IgnoreValues", task.IgnoreValues.Select(v => new XElement("IgnoreValue", v))));
+            if (task.CreatedDateTime != null)
+            {
+                root.Add(new XElement("CreatedDateTime", task.CreatedDateTime));
+            }
+            if (task.LastModifiedDateTime != null)
+            {
+                root.Add(new XElement("LastModifiedDateTime", task.LastModifiedDateTime));
+            }
+            if (task.ModifiedBy != null)
+            {
+                root.Add(new XElement("ModifiedBy", task.ModifiedBy));
+            }
+            return root.ToString();
+        }
+
+        private static string Text(bool value)
+        {
+            return value ? "true" : "false";
         }
 
         private static string Read(XElement element, string name)

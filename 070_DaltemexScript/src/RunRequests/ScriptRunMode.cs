@@ -8,6 +8,10 @@ namespace Daltemex.Script.RunRequests
     /// ScheduledPlatformTime, RunWithPresentation and UseLastRun run once when the task is
     /// given to the 031 engine; its manual and script-action requests (ManuallyRun, and the
     /// default mode) must run that way, so ScheduledPlatformTime is Manual too.
+    /// The task dialogs and lists (043, 039) name Timed also Time, ValueChanged also Change, ValueChange
+    /// and Value, a task that does not run by itself Off (Manual), and add the modes of player-manager
+    /// tasks run by command (PlayerManager, also Player and CommandEvent), of tasks run at start-up, of
+    /// tasks run both on a value change and timed, of reporting and of file-import tasks.
     /// </summary>
     public enum ScriptRunMode
     {
@@ -22,6 +26,18 @@ namespace Daltemex.Script.RunRequests
         ScheduledPlatformTime = Manual,
         RunWithPresentation = 4,
         UseLastRun = 5,
-        deleted = 6
+        deleted = 6,
+        Time = Timed,
+        Change = ValueChanged,
+        ValueChange = ValueChanged,
+        Value = ValueChanged,
+        Off = Manual,
+        PlayerManager = 7,
+        Player = PlayerManager,
+        CommandEvent = PlayerManager,
+        OnStartup = 8,
+        ValueChangeAndTimed = 9,
+        Reporting = 10,
+        FileImport = 11
     }
 }

@@ -30,6 +30,7 @@ namespace Daltemex.Common
         WriteOrCreate = ChangeValue,
         Execute = 0x20,
         CanAddItems = ChangeValue,
+        Create = ChangeValue,
         CanAddFolders = ChangeName,
         CanRead = Read,
         CanCreateAndModify = Write,
