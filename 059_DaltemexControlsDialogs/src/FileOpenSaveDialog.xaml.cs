@@ -40,7 +40,9 @@ namespace Daltemex.Controls.Dialogs
             ListView = List,
             // The script dialogs' (043) names of the small and large icon views.
             Small = SmallIcon,
-            Normal = LargeIcon
+            Normal = LargeIcon,
+            // The player views' (067) name of the file list's detail view.
+            FileView = Details
         }
 
         #region [Fields]

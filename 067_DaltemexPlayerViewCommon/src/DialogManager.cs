@@ -92,10 +92,10 @@ namespace Daltemex.PlayerView.Common
                 id,
                 PlayerViewResources.OpenAPlayerView,
                 PlayerViewResources.Open,
+                showLocalFileSystem: true,
                 isOpenDialog: true,
-                isFileView: true,
-                server: LocalServer,
-                mode: FileOpenSaveDialog.FileViews.FileView);
+                localBackboneConnection: LocalServer,
+                defaultView: FileOpenSaveDialog.FileViews.FileView);
             openDialog.InitialDirectory = DataPathUtils.DefaultDataServerPath(DataPathUtils.DestinationType.Views);
             openDialog.DefaultDirectory = DataPathUtils.DefaultDataServerPath(DataPathUtils.DestinationType.Views);
             openDialog.AllowMultiSelect = true;
@@ -140,10 +140,10 @@ namespace Daltemex.PlayerView.Common
                 id,
                 PlayerViewResources.SavePlayerView,
                 PlayerViewResources.Save,
-                isOpenDialog: true,
-                isFileView: false,
-                server: isDataServerConnected ? LocalServer : null,
-                mode: FileOpenSaveDialog.FileViews.FileView);
+                showLocalFileSystem: true,
+                isOpenDialog: false,
+                localBackboneConnection: isDataServerConnected ? LocalServer : null,
+                defaultView: FileOpenSaveDialog.FileViews.FileView);
 
             if (!string.IsNullOrEmpty(name))
             {
@@ -1745,8 +1745,8 @@ namespace Daltemex.PlayerView.Common
                     string.Empty,
                     isSpotAssignment ? PlayerViewResources.AssignSpot : PlayerViewResources.AssignSchedule,
                     PlayerViewResources.Assign,
-                    isOpenDialog: false, isFileView: true,                    
-                    server: LocalServer, mode: FileOpenSaveDialog.FileViews.FileView);
+                    showLocalFileSystem: false, isOpenDialog: true,                    
+                    localBackboneConnection: LocalServer, defaultView: FileOpenSaveDialog.FileViews.FileView);
 
             openDialog.ModuleReference = ModuleRef;
             openDialog.DefaultDirectory = DataPathUtils.DefaultDataServerPath(DataPathUtils.DestinationType.Schedules);
@@ -1773,8 +1773,8 @@ namespace Daltemex.PlayerView.Common
             FileOpenSaveDialog openDialog = new FileOpenSaveDialog(string.Empty,
                                                                     PlayerViewResources.AssignLayout,
                                                                      PlayerViewResources.Assign,
-                                                                     isOpenDialog: false, isFileView: true,
-                                                                     server: LocalServer, mode: FileOpenSaveDialog.FileViews.FileView);
+                                                                     showLocalFileSystem: false, isOpenDialog: true,
+                                                                     localBackboneConnection: LocalServer, defaultView: FileOpenSaveDialog.FileViews.FileView);
 
             openDialog.DefaultDirectory = DataPathUtils.DefaultDataServerPath(DataPathUtils.DestinationType.Layouts);
             openDialog.AddFileFilter(PlayerViewResources.Layouts + @"| *.layout");
@@ -1797,10 +1797,10 @@ namespace Daltemex.PlayerView.Common
                 string.Empty,
                 PlayerViewResources.AssignPlaylist,
                 PlayerViewResources.Assign,
-                isOpenDialog: false,
-                isFileView: true,
-                server: LocalServer,
-                mode: FileOpenSaveDialog.FileViews.FileView);
+                showLocalFileSystem: false,
+                isOpenDialog: true,
+                localBackboneConnection: LocalServer,
+                defaultView: FileOpenSaveDialog.FileViews.FileView);
 
             openDialog.DefaultDirectory = DataPathUtils.DefaultDataServerPath(DataPathUtils.DestinationType.Playlists);
             openDialog.AddFileFilter(PlayerViewResources.Playlist + @"| *.play");
@@ -1822,8 +1822,8 @@ namespace Daltemex.PlayerView.Common
             FileOpenSaveDialog openDialog = new FileOpenSaveDialog(string.Empty,
                                                                     PlayerViewResources.AssignMediaFile,
                                                                      PlayerViewResources.Assign,
-                                                                     isOpenDialog: false, isFileView: true,
-                                                                     server: LocalServer, mode: FileOpenSaveDialog.FileViews.FileView);
+                                                                     showLocalFileSystem: false, isOpenDialog: true,
+                                                                     localBackboneConnection: LocalServer, defaultView: FileOpenSaveDialog.FileViews.FileView);
 
             openDialog.DefaultDirectory = DataPathUtils.DefaultDataServerPath(DataPathUtils.DestinationType.MediaFiles);
             openDialog.AddMediaFilters();

@@ -1,7 +1,8 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Daltemex.Controls.Localized;
+using static Daltemex.Controls.Localized;
+using Localized = Daltemex.Controls.Localized;
 using Daltemex.Moxie.ImageResources;
 using System.Windows.Media.Imaging;
 

@@ -25,6 +25,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using System.Xml.Serialization;
+using XmlSerializer = System.Xml.Serialization.XmlSerializer;
 
 namespace Daltemex.PlayerView.Common
 {
@@ -3084,12 +3085,12 @@ namespace Daltemex.PlayerView.Common
 
             if (this.Folder.SystemMetadata.TryGetValue(name, out field))
             {
-                return Observable.Return(field);
+                return Observable.Return((BackboneData)field);
             }
 
             if (this.Folder.UserMetadata.TryGetValue(name, out field))
             {
-                return Observable.Return(field);
+                return Observable.Return((BackboneData)field);
             }
 
             // A missing name gives a sequence that never completes, so no callback ever runs.

@@ -2,7 +2,8 @@ using System;
 using System.Windows.Data;
 using Daltemex.Data;
 using System.Globalization;
-using Daltemex.Controls.Localized;
+using static Daltemex.Controls.Localized;
+using Localized = Daltemex.Controls.Localized;
 
 namespace Daltemex.PlayerView.Common
 {

@@ -27,11 +27,12 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Xml = System.Xml.Linq;
 using Forms = System.Windows.Forms;
 
 namespace Daltemex.PlayerView.Common
 {
+    using Xml = System.Xml.Linq;
+    using DataGrid = System.Windows.Controls.DataGrid;
 	/// <summary>
 	/// Interaction logic for PlayersView.xaml
 	/// </summary>

@@ -846,9 +846,9 @@ namespace Daltemex.PlayerView.Common
             LocatorTokenCollection args = locatorTokenCollection.Subset(0, num - 1);
             args.ToString();
             CellLocation start = default(CellLocation);
-            CellLocation.TryParse(name.Substring(0, name.IndexOf(":")), ref start);
+            CellLocation.TryParse(name.Substring(0, name.IndexOf(":")), out start);
             CellLocation end = default(CellLocation);
-            CellLocation.TryParse(name.Substring(name.IndexOf(":") + 1), ref end);
+            CellLocation.TryParse(name.Substring(name.IndexOf(":") + 1), out end);
             try
             {
                 BackboneDataSheetRange backboneDataSheetRange = sheet.CreateRange(start, end);
@@ -1130,7 +1130,7 @@ namespace Daltemex.PlayerView.Common
                 CellLocation start = default(CellLocation);
                 // A single cell is tried first. When the reference does not parse as a cell, it is
                 // treated as a range.
-                CellLocation.TryParse(ApplyOffsetsToCell(_selectedReference.CellRange), ref start);
+                CellLocation.TryParse(ApplyOffsetsToCell(_selectedReference.CellRange), out start);
                 BackboneDataCell cell = _dataSheetGrid.DataSheet[start];
                 if (cell != null)
                 {
@@ -1147,9 +1147,9 @@ namespace Daltemex.PlayerView.Common
                     // Each end of the range has the offsets applied separately, so a range shifts
                     // as a whole.
                     string range = _selectedReference.CellRange.Substring(0, _selectedReference.CellRange.IndexOf(":"));
-                    CellLocation.TryParse(ApplyOffsetsToCell(range), ref start2);
+                    CellLocation.TryParse(ApplyOffsetsToCell(range), out start2);
                     string range2 = _selectedReference.CellRange.Substring(_selectedReference.CellRange.IndexOf(":") + 1, _selectedReference.CellRange.Length - _selectedReference.CellRange.IndexOf(":") - 1);
-                    CellLocation.TryParse(ApplyOffsetsToCell(range2), ref end);
+                    CellLocation.TryParse(ApplyOffsetsToCell(range2), out end);
                     BackboneDataSheetRange range3 = _dataSheetGrid.DataSheet.CreateRange(start2, end);
                     if (range3 != null && _dataSheetGrid != null)
                     {

@@ -74,7 +74,7 @@ namespace Daltemex.Controls
             MediaFile, MediaFiles, MediaFileTypes, MegaBytes, Metadata, Modify, MovieFiles, MoxieLayout, MoxiePlaylist,
             MoxieSchedule, MoxieSchedules, Name, New, Next, Note, OK, Open, Paste, PlayerNotRunning, Playlist, PressF1, 
             Preview, Properties, QuickTime, Redo, Remove, Replace, Reset, Restore, Row, Save, SaveAs, Schedule, Select, 
-            SelectAll, Sheet, To, True, Undo, Unknown, Value, Version, View, Width, WindowsMedia, HelpCommonInit
+            SelectAll, Sheet, To, True, Undo, Unknown, Value, Version, View, Width, WindowsMedia, HelpCommonInit, ViewMenu, PlayerStatusNotRunning
         }
 
         /// <summary>

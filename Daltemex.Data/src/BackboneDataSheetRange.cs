@@ -8,7 +8,7 @@ namespace Daltemex.Data
     /// A rectangle of cells of a data sheet, e.g. "||Data|Sheet!A1:C3". Its value is the cells'
     /// values by row.
     /// </summary>
-    public class BackboneDataSheetRange : BackboneData, IDataItem
+    public partial class BackboneDataSheetRange : BackboneData, IDataItem
     {
         internal BackboneDataSheetRange(BackboneDataSheet sheet, CellLocation start, CellLocation end)
             : base(start + ":" + end)
