@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Daltemex.Data;
+using Daltemex.Data.Tests;
+using Daltemex.Script.RunRequests;
+using Xunit;
+
+namespace Daltemex.Script.Dialogs.Tests
+{
+    /// <summary>TaskUtils: what the task window saves and loads, on the data server and on disk.</summary>
+    public sealed class TaskStorageTests : IDisposable
+    {
+        private const string Path = "||Data|Tasks|Lobby refresh";
+        private readonly DataServerFixture _Fixture = new DataServerFixture();
+
+        public void Dispose()
+        {
+            _Fixture.Dispose();
+        }
+
+        /// <summary>A connection of a running local server (the Studio's), once it found the data server reachable.</summary>
+        private BackboneConnection StartStudio()
+        {
+            var initialized = new ManualResetEvent(false);
+            var connection = _Fixture.On(() =>
+            {
+                var local = new LocalBackboneServer();
+                local.StartServer(Guid.NewGuid(), Assembly.GetExecutingAssembly(), "Studio", new Version(1, 0));
+                var c = local.Connect(local.DataServers[0]);
+                c.Initialized += (s, e) => initialized.Set();
+                return c;
+            });
+            Assert.True(initialized.WaitOne(TimeSpan.FromSeconds(20)));
+            DataServerFixture.WaitFor(() => _Fixture.On(() => connection.LocalServer.IsDataServerConnected));
+            return connection;
+        }
+
+        private static ScriptEvent Task()
+        {
+            var task = new ScriptEvent { ScriptName = "||Data|Scripts|Refresh", RunMode = ScriptRunMode.PlayerManager, IsActive = false, ModifiedBy = "editor" };
+            task.WatchedLocators.Add("||Data|Sources|DataPipe|Sheet 1!A1");
+            task.IgnoreValues.Add("0");
+            task.IgnoreValues.Add("n/a");
+            return task;
+        }
+
+        private static void AssertSame(ScriptEvent expected, ScriptEvent actual)
+        {
+            Assert.Equal(expected.ScriptName, actual.ScriptName);
+            Assert.Equal(expected.RunMode, actual.RunMode);
+            Assert.Equal(expected.IsActive, actual.IsActive);
+            Assert.Equal(expected.ModifiedBy, actual.ModifiedBy);
+            Assert.Equal(expected.WatchedLocators.Select(l => l.Path), actual.WatchedLocators.Select(l => l.Path));
+            Assert.Equal(expected.IgnoreValues, actual.IgnoreValues);
+        }
+
+        [Fact]
+        public void ATaskIsSavedOverItsDataServerItem_AndLoadedBackWhole_ButNoItemIsMadeForIt()
+        {
+            var studio = StartStudio();
+            _Fixture.On(() =>
+            {
+                var folder = studio.EnsureFullPath("||Data|Tasks");
+                // The rights the data server gives; the stand-in gives none, so they are granted as the permission
+                // manager grants them.
+                Daltemex.Controls.BackboneDataPermissions.ApplyAllPermissions(folder);
+                studio.AppendPublishItem(folder, new BackboneDataItem("Lobby refresh", "<ScriptEvent />", BackboneDataType.StringDataType));
+            });
+
+            Assert.True(_Fixture.On(() => TaskUtils.SaveTaskData(Path, studio, Task())));
+
+            var other = _Fixture.Connect();
+            DataServerFixture.WaitFor(() => _Fixture.On(() => ((string)other[Path].Value).Contains("Refresh")));
+            string data = null;
+            Assert.True(_Fixture.On(() => TaskUtils.LoadTask(other, Path, out data)));
+            AssertSame(Task(), ScriptEventProcessor.GetScriptTask(Path, data));
+            Assert.Equal(BackboneDataType.ScriptTaskDataType, _Fixture.On(() => ((BackboneDataItem)other[Path]).DataType));
+
+            Assert.False(_Fixture.On(() => TaskUtils.SaveTaskData("||Data|Tasks|Unknown", studio, Task())));
+            Assert.False(_Fixture.On(() => TaskUtils.LoadTask(other, "||Data|Tasks|Unknown", out data)));
+            Assert.Null(data);
+            Assert.False(_Fixture.On(() => studio.ResolvePointer("||Data|Tasks|Unknown", false, false).IsValid));
+        }
+
+        [Fact]
+        public void ATaskIsSavedToAFile_AndLoadedBack_AndAMissingFileLoadsNothing()
+        {
+            var file = System.IO.Path.Combine(_Fixture.Folder, "Lobby refresh.task");
+            Assert.True(TaskUtils.SaveTaskDataToFileSystem(file, Task()));
+
+            string data;
+            Assert.True(TaskUtils.LoadTaskDataFromFileSystem(file, out data));
+            AssertSame(Task(), ScriptEventProcessor.GetScriptTask(file, data));
+
+            Assert.False(TaskUtils.LoadTaskDataFromFileSystem(System.IO.Path.Combine(_Fixture.Folder, "none.task"), out data));
+            Assert.Null(data);
+            Assert.False(TaskUtils.SaveTaskDataToFileSystem(System.IO.Path.Combine(_Fixture.Folder, "no such folder", "x.task"), Task()));
+        }
+    }
+}
