@@ -83,13 +83,15 @@ namespace Daltemex.Presentation.Common.Controls.VideoManager
             {
                 return;
             }
-            var item = _Connection[path] as BackboneDataItem;
+            var pointer = _Connection.ResolvePointer(path, false, false);
+            var item = pointer.IsValid ? _Connection[pointer] as BackboneDataItem : null;
             var text = item == null ? null : item.Value as string;
             if (string.IsNullOrEmpty(text))
             {
                 return;
             }
-            foreach (Match match in Locator.Matches(text))
+            // Content is XML: a lookup ("<Lookup!...>") stands escaped in it.
+            foreach (Match match in Locator.Matches(System.Net.WebUtility.HtmlDecode(text)))
             {
                 var locator = match.Value.Trim();
                 if (DataPipeFolders.Any(f => locator.IndexOf(f, StringComparison.OrdinalIgnoreCase) >= 0))
