@@ -39,7 +39,12 @@ namespace Daltemex.Controls.Dialogs
             // The file-system tab's name for the list view.
             ListView = List,
             // 058's item dialog's name for the plain list.
-            Simple = List
+            Simple = List,
+            // The script dialogs' (043) names of the small and large icon views.
+            Small = SmallIcon,
+            Normal = LargeIcon,
+            // The player views' (067) name of the file list's detail view.
+            FileView = Details
         }
 
         #region [Fields]

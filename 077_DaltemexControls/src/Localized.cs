@@ -79,7 +79,9 @@ namespace Daltemex.Controls
             AllFilesFilter, Important, KeywordDisplayAll, KeywordDisplayDM, KeywordDisplayLayout, KeywordDisplayMedia,
             NewItemDefaultName, None, ScheduleFilter, SchedulesFilter, SearchButtonToolTip,
             // The name 033's context menu gives.
-            AddUser
+            AddUser,
+            // The names 043 and 067 give.
+            HelpCommonInit, ViewMenu, PlayerStatusNotRunning
         }
 
         /// <summary>
