@@ -8,6 +8,7 @@ using System.Reactive.Subjects;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using PropertyDefinition = DevComponents.WPF.Controls.PropertyDefinition;
 
 namespace Daltemex.Moxie.PropertyEditor
 {
