@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using Daltemex.Controls.Dialogs;
-using Daltemex.Presentation.Properties.Manager;
 using Daltemex.Presentation.Zones;
 
 namespace Daltemex.Presentation.Controls{

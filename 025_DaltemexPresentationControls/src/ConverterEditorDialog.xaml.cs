@@ -105,7 +105,6 @@ namespace Daltemex.Presentation.Controls
                               converterSource,
                               clausesSource,
                               _DialogManager,
-                              isSelected: false,
                               isReadOnly: true);
           _ViewModel.View = view;
           view.DataContext = _ViewModel;

@@ -3,8 +3,6 @@ namespace Daltemex.Presentation.Controls
     using Daltemex.Common;
     using Daltemex.Controls;
     using Daltemex.Data;
-    using Daltemex.Data.Flash;
-    using Daltemex.Presentation.ContentLibrary;
     using Daltemex.Presentation.Data;
     using Presentation;
     using System;

@@ -5,7 +5,6 @@ using Daltemex.Presentation;
 using Daltemex.Presentation.Controls;
 using Daltemex.Presentation.Data;
 using Daltemex.Presentation.Data.Converters;
-using Daltemex.Presentation.Animations;
 using System.Windows.Media.Animation;
 
 namespace Daltemex.Presentation.Controls

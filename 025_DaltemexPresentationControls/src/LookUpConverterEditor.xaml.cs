@@ -1,10 +1,8 @@
 using Daltemex.Controls;
 using Daltemex.Controls.Dialogs;
 using Daltemex.Data;
-using Daltemex.Data.ColorParsing;
 using Daltemex.Presentation.Data;
 using Daltemex.Presentation.Data.Converters;
-using Daltemex.Presentation.Data.DataTypes;
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
@@ -14,6 +12,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+
+using DataGrid = System.Windows.Controls.DataGrid;
 
 namespace Daltemex.Presentation.Controls
 {

@@ -5,6 +5,7 @@ using System.Text;
 using System.Windows.Media.Imaging;
 using Daltemex.Moxie.ImageResources;
 
+
 using Daltemex.Presentation.Shapes;
 
 namespace Daltemex.Presentation.Controls

@@ -60,8 +60,8 @@ namespace Daltemex.Presentation.Controls
 			_FirstPage.HasDone=false;
 			_FirstPage.HasCancel=true;
 			_FirstPage.HasPrevious=false;
-			_FirstPage.Title=Resources.SetTransition;
-			_FirstPage.Header=Resources.SelectTransitionTypeHeader;
+			_FirstPage.Title=Daltemex.Presentation.Controls.Transitions.Resources.SetTransition;
+			_FirstPage.Header=Daltemex.Presentation.Controls.Transitions.Resources.SelectTransitionTypeHeader;
 			
 			_TransitionListBox=BuildTransitionListContent();
 			_FirstPage.Content=_TransitionListBox;
@@ -94,8 +94,8 @@ namespace Daltemex.Presentation.Controls
 			_PropertyPage.CanContinue=true;
 			_PropertyPage.HasCancel=true;
 			_PropertyPage.HasPrevious=true;
-			_PropertyPage.Title=Resources.SetTransitionPropertiesTitle;
-			_PropertyPage.Header=Resources.SetTransitionPropertiesHeader;
+			_PropertyPage.Title=Daltemex.Presentation.Controls.Transitions.Resources.SetTransitionPropertiesTitle;
+			_PropertyPage.Header=Daltemex.Presentation.Controls.Transitions.Resources.SetTransitionPropertiesHeader;
 			_PropertyPage.Previous=(source)=>_FirstPage;
 			_PropertyList=new PropertyList();
 			_PropertyPage.Content=_PropertyList;

@@ -5,12 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Daltemex.Presentation.Zones;
 using Daltemex.Controls.Dialogs;
-using Daltemex.Presentation.Extensions;
-using Daltemex.Presentation.Properties;
 using Daltemex.Module;
-using Daltemex.Common.Utility;
-using Daltemex.Data.WCFServices;
-using Daltemex.Presentation.Scripts;
 
 namespace Daltemex.Presentation.Controls
 {

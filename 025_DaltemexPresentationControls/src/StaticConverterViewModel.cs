@@ -877,7 +877,7 @@ namespace Daltemex.Presentation.Controls
 						// added.
 						if (_LookUpConverter.UseFallbackValue)
 						{
-							MessageBoxResult fallBackResults = _DialogManager.ShowMessageBox(Resources.OtherwiseConflictMessage, Resources.OtherwiseRuleTitle, MessageBoxButton.YesNoCancel,
+							MessageBoxResult fallBackResults = _DialogManager.ShowMessageBox(Dialogs.DataConverter.Resources.OtherwiseConflictMessage, Dialogs.DataConverter.Resources.OtherwiseRuleTitle, MessageBoxButton.YesNoCancel,
 							                                                                 MessageBoxImage.Question, MessageBoxResult.Cancel);
 							if (fallBackResults == MessageBoxResult.Cancel)
 							{

@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using Daltemex.Controls.Commands;
+
 using Daltemex.Presentation.Wayfinding;
 
 namespace Daltemex.Presentation.Controls

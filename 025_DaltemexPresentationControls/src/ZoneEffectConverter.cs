@@ -26,7 +26,7 @@ namespace Daltemex.Presentation.Controls
                 foreach (Effect effect in zoneEffect.Effects)
                 {
                     var effectTypeName = effect.GetType().Name;
-                    var newStr = Effects.ResourceManager.GetString(effectTypeName, CultureManager.UICulture);
+                    var newStr = Resources.Effects.ResourceManager.GetString(effectTypeName, CultureManager.UICulture);
 
                     // Effects with no non-blank localized name are left out of the list.
                     if (!string.IsNullOrWhiteSpace(newStr))

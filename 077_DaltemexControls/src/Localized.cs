@@ -75,6 +75,8 @@ namespace Daltemex.Controls
             MoxieSchedule, MoxieSchedules, Name, New, Next, Note, OK, Open, Paste, PlayerNotRunning, Playlist, PressF1, 
             Preview, Properties, QuickTime, Redo, Remove, Replace, Reset, Restore, Row, Save, SaveAs, Schedule, Select, 
             SelectAll, Sheet, To, True, Undo, Unknown, Value, Version, View, Width, WindowsMedia,
+            // The name 025's effect list gives its Cancel button.
+            CancelButton,
             // The names 058's schedule and item dialogs give.
             AllFilesFilter, Important, KeywordDisplayAll, KeywordDisplayDM, KeywordDisplayLayout, KeywordDisplayMedia,
             NewItemDefaultName, None, ScheduleFilter, SchedulesFilter, SearchButtonToolTip,

@@ -24,6 +24,11 @@ namespace Daltemex.Controls
             }
         }
 
+        public static DataTemplate DefaultHeaderTemplate
+        {
+            get { return Resources["DefaultHeaderTemplate"] as DataTemplate; }
+        }
+
         public static DataTemplate BooleanEditor
         {
             get { return Resources["BooleanEditor"] as DataTemplate; }

@@ -8,7 +8,7 @@ namespace Daltemex.Controls
     /// A wizard: a chain of pages that starts at FirstPage; each page names its successor (Next), its
     /// predecessor (Previous) and what Finish does (Done). ShowWizard shows it in a WizardWindow as a dialog.
     /// </summary>
-    public class Wizard : DependencyObject
+    public partial class Wizard : DependencyObject
     {
         // The fields hold their values as object: a field of a PresentationCore or PresentationFramework type would
         // make the type (and ConnectionWizard, which derives from it) fail to load where those assemblies are

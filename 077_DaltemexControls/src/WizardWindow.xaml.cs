@@ -121,8 +121,12 @@ namespace Daltemex.Controls {
         private static void WizardPropertyChanged(DependencyObject d,
                     DependencyPropertyChangedEventArgs e) {
             WizardWindow wizardwnd = d as WizardWindow;
+            Wizard oldWizard = e.OldValue as Wizard;
+            if (oldWizard != null)
+                oldWizard.AttachWindow(null, wizardwnd);
             Wizard wizard = e.NewValue as Wizard;
             // The new value is not checked for null, so clearing Wizard throws here.
+            wizard.AttachWindow(wizardwnd, null);
             wizardwnd.CurrentPage = wizard.FirstPage;
         }
 

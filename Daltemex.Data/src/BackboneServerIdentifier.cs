@@ -7,7 +7,7 @@ namespace Daltemex.Data
     /// Names a data server: its machine (Name) and its port (QueueName, the server's
     /// communications port). Shown as "name:port".
     /// </summary>
-    public class BackboneServerIdentifier
+    public partial class BackboneServerIdentifier
     {
         public static readonly BackboneServerIdentifier Empty = new BackboneServerIdentifier(string.Empty, string.Empty);
 

@@ -7,6 +7,9 @@ namespace Daltemex.Data
     {
         string FullPath { get; }
 
+        /// <summary>The path of the folder or item pointed at (a cell's pointer without its cell).</summary>
+        string Path { get; }
+
         string Name { get; }
 
         PointerType Type { get; }

@@ -95,11 +95,19 @@ namespace Daltemex.Presentation
     /// <summary>An action the player runs when an event is raised; kept as a freezable so it serializes as XAML.</summary>
     public abstract class Action : Freezable
     {
+        public new Action Clone()
+        {
+            return (Action)base.Clone();
+        }
+
         protected override Freezable CreateInstanceCore()
         {
             return (Freezable)Activator.CreateInstance(GetType());
         }
     }
+
+    /// <summary>A method the designers queue on the dispatcher.</summary>
+    public delegate void InvokeMethodCallback();
 
     public class ActionCollection : ObservableCollection<Action>
     {

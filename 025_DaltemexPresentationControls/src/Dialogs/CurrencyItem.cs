@@ -179,7 +179,7 @@ namespace Daltemex.Presentation.Controls.Dialogs
         /// <returns></returns>
         public static IList<DateTimeFormatItem> GetAcceptedDateTimeFormats(string localeName)
         {
-            System.Globalization.CultureInfo culture = Daltemex.Presentation.Data.FormatDescriptorModelBuilder.GetCultureInfo(localeName);
+            System.Globalization.CultureInfo culture = FormatDescriptorModelBuilder.GetCultureInfo(localeName);
             return DateTimeFormatItem.GetAcceptedDateTimeFormats(culture);
         }
 

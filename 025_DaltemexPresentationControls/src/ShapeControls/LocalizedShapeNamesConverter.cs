@@ -5,6 +5,8 @@ using System.Windows.Data;
 using Daltemex.Presentation.Controls.Dialogs.Shapes;
 using Infralution.Localization.Wpf;
 
+using Daltemex.Presentation.Shapes;
+
 namespace Daltemex.Presentation.Controls.ShapeControls
 {
 	/// <summary>

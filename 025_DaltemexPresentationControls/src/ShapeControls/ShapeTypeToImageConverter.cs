@@ -4,6 +4,8 @@ using System.Windows.Media.Imaging;
 using Daltemex.Moxie.ImageResources;
 using Daltemex.Presentation.Controls.Dialogs.Shapes;
 
+using Daltemex.Presentation.Shapes;
+
 namespace Daltemex.Presentation.Controls.ShapeControls
 {
     public class ShapeTypeToImageConverter : System.Windows.Data.IValueConverter

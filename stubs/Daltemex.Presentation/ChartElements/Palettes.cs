@@ -178,6 +178,19 @@ namespace Daltemex.Presentation.ChartElements
             return helper.GetColor(offset);
         }
 
+        /// <summary>The stops in offset order (as the gauges' own colour stops).</summary>
+        public NativeColorStop[] AsSortedArray()
+        {
+            return this.OrderBy(s => s.Offset).Select(s => new NativeColorStop { Offset = s.Offset, Color = s.Color }).ToArray();
+        }
+
+        /// <summary>The colour a stop at the offset shows: its own colour when a stop there has one, else the palette's.</summary>
+        public Color GetColor(double offset)
+        {
+            var own = this.FirstOrDefault(s => s.Offset == offset && s.Color.HasValue);
+            return own != null ? own.Color.Value : GetOriginalColor(offset);
+        }
+
         /// <summary>Takes the stops of a native collection (as ColorStopCollectionHelper makes them).</summary>
         public void UpdateCollection(object nativeCollection)
         {

@@ -226,9 +226,34 @@ namespace Daltemex.Presentation.Data
 
         public PointerType Type { get; private set; }
 
+        public string Path
+        {
+            get { return FullPath; }
+        }
+
         public override string ToString()
         {
             return FullPath;
+        }
+    }
+}
+
+namespace Daltemex.Presentation.Data
+{
+    /// <summary>A layout (or a part of one) that cannot be read.</summary>
+    [Serializable]
+    public class PresentationLoadException : Exception
+    {
+        public PresentationLoadException() : base("The layout cannot be read.")
+        {
+        }
+
+        public PresentationLoadException(string message) : base(message)
+        {
+        }
+
+        public PresentationLoadException(string message, Exception innerException) : base(message, innerException)
+        {
         }
     }
 }

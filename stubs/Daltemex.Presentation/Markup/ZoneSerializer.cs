@@ -39,3 +39,36 @@ namespace Daltemex.Presentation.Markup
         }
     }
 }
+
+namespace Daltemex.Presentation.Markup
+{
+    /// <summary>Actions copied and pasted between events: written and read as XAML by the zone serializer.</summary>
+    public static class ActionSerializer
+    {
+        public static string Serialize(ActionCollection actions)
+        {
+            return ZoneSerializer.Serialize(actions);
+        }
+
+        /// <summary>Reads the actions (an ActionCollection), binding their references to the data sources given.</summary>
+        public static object Deserialize(string xml, Daltemex.Presentation.Data.IDataSourceProvider dataSources)
+        {
+            return ZoneSerializer.Deserialize(xml, dataSources == null ? null : new SingleServiceProvider(dataSources));
+        }
+
+        sealed class SingleServiceProvider : IServiceProvider
+        {
+            readonly object _Service;
+
+            public SingleServiceProvider(object service)
+            {
+                _Service = service;
+            }
+
+            public object GetService(Type serviceType)
+            {
+                return serviceType.IsInstanceOfType(_Service) ? _Service : null;
+            }
+        }
+    }
+}

@@ -68,35 +68,6 @@ namespace Daltemex.Presentation.Zones
         Text,
     }
 
-    public enum MediaPlayerTypes
-    {
-        None,
-        APPSOLUTE,
-        LWF,
-        LibVLC,
-        MediaElement,
-        MediaPlayer,
-        MediaPlayer4K,
-        Mpv,
-        Native,
-        Stream,
-        VLC,
-        VLCCompatibilityMode,
-        VideoLAN,
-        WebStream,
-        Windows,
-    }
-
-    public enum MediaRenderer
-    {
-        File,
-        Foreground,
-        MF_SHARED_DX_RENDERER,
-        Native,
-        VideoRenderer,
-        WPF_MEDIAPLAYER,
-    }
-
     public enum WebRendererType
     {
         AngularJS,

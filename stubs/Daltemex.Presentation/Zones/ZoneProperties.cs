@@ -10,6 +10,7 @@ using System.Windows.Media;
 using Daltemex.Presentation.ChartElements;
 using Daltemex.Presentation.Data;
 using Daltemex.Presentation.Transitions;
+using Daltemex.Presentation.Zones.Resources;
 
 namespace Daltemex.Presentation.Zones
 {
@@ -60,6 +61,68 @@ namespace Daltemex.Presentation.Zones
     /// <summary>A zone holding other zones (a layout's root, a group).</summary>
     public partial class ContainerZone : BaseZone
     {
+    }
+
+    /// <summary>A zone drawn on a panel (turned by its adorner).</summary>
+    public partial class PanelZone : BaseZone
+    {
+        public static readonly DependencyProperty AdornerAngleProperty = PropertyManager.Register<double>("AdornerAngle", typeof(PanelZone));
+        public double AdornerAngle { get { return (double)GetValue(AdornerAngleProperty); } set { SetValue(AdornerAngleProperty, value); } }
+    }
+
+    /// <summary>A zone showing content one piece after another.</summary>
+    public partial class ContentZone : PanelZone
+    {
+        public static readonly DependencyProperty ContentTransitionProperty = PropertyManager.Register<Transition>("ContentTransition", typeof(ContentZone));
+        public Transition ContentTransition { get { return (Transition)GetValue(ContentTransitionProperty); } set { SetValue(ContentTransitionProperty, value); } }
+        public static readonly DependencyProperty IsLoggingProperty = PropertyManager.Register<bool>("IsLogging", typeof(ContentZone));
+        public bool IsLogging { get { return (bool)GetValue(IsLoggingProperty); } set { SetValue(IsLoggingProperty, value); } }
+        public static readonly DependencyProperty StretchProperty = PropertyManager.Register<Stretch>("Stretch", typeof(ContentZone), Stretch.Uniform);
+        public Stretch Stretch { get { return (Stretch)GetValue(StretchProperty); } set { SetValue(StretchProperty, value); } }
+        public static readonly PresentationEvent ContentStartedEvent = PresentationEvent.Register("ContentStarted", typeof(ContentZone));
+        public static readonly PresentationEvent ContentEndedEvent = PresentationEvent.Register("ContentEnded", typeof(ContentZone));
+    }
+
+    public partial class ImageZone : ContentZone
+    {
+        public static readonly DependencyProperty ContentDurationProperty = PropertyManager.Register<TimeSpan>("ContentDuration", typeof(ImageZone));
+        public TimeSpan ContentDuration { get { return (TimeSpan)GetValue(ContentDurationProperty); } set { SetValue(ContentDurationProperty, value); } }
+        public static readonly DependencyProperty ContentDurationRangeProperty = PropertyManager.Register<IDataReference>("ContentDurationRange", typeof(ImageZone));
+        public IDataReference ContentDurationRange { get { return (IDataReference)GetValue(ContentDurationRangeProperty); } set { SetValue(ContentDurationRangeProperty, value); } }
+        public static readonly DependencyProperty DataConverterProperty = PropertyManager.Register<System.Windows.Data.IValueConverter>("DataConverter", typeof(ImageZone));
+        public System.Windows.Data.IValueConverter DataConverter { get { return (System.Windows.Data.IValueConverter)GetValue(DataConverterProperty); } set { SetValue(DataConverterProperty, value); } }
+        public static readonly DependencyProperty HideBlanksProperty = PropertyManager.Register<bool>("HideBlanks", typeof(ImageZone));
+        public bool HideBlanks { get { return (bool)GetValue(HideBlanksProperty); } set { SetValue(HideBlanksProperty, value); } }
+        public static readonly DependencyProperty IncludeSubfoldersProperty = PropertyManager.Register<bool>("IncludeSubfolders", typeof(ImageZone));
+        public bool IncludeSubfolders { get { return (bool)GetValue(IncludeSubfoldersProperty); } set { SetValue(IncludeSubfoldersProperty, value); } }
+        public static readonly DependencyProperty KenBurnEffectZoomProperty = PropertyManager.Register<double>("KenBurnEffectZoom", typeof(ImageZone), 1.2);
+        public double KenBurnEffectZoom { get { return (double)GetValue(KenBurnEffectZoomProperty); } set { SetValue(KenBurnEffectZoomProperty, value); } }
+        public static readonly DependencyProperty RepeatBehaviorProperty = PropertyManager.Register<System.Windows.Media.Animation.RepeatBehavior>("RepeatBehavior", typeof(ImageZone));
+        public System.Windows.Media.Animation.RepeatBehavior RepeatBehavior { get { return (System.Windows.Media.Animation.RepeatBehavior)GetValue(RepeatBehaviorProperty); } set { SetValue(RepeatBehaviorProperty, value); } }
+        public static readonly DependencyProperty RepeatRangeBehaviorProperty = PropertyManager.Register<IDataReference>("RepeatRangeBehavior", typeof(ImageZone));
+        public IDataReference RepeatRangeBehavior { get { return (IDataReference)GetValue(RepeatRangeBehaviorProperty); } set { SetValue(RepeatRangeBehaviorProperty, value); } }
+        public static readonly DependencyProperty SortingMethodProperty = PropertyManager.Register<string>("SortingMethod", typeof(ImageZone));
+        public string SortingMethod { get { return (string)GetValue(SortingMethodProperty); } set { SetValue(SortingMethodProperty, value); } }
+        public static readonly DependencyProperty SortingMethodRangeProperty = PropertyManager.Register<IDataReference>("SortingMethodRange", typeof(ImageZone));
+        public IDataReference SortingMethodRange { get { return (IDataReference)GetValue(SortingMethodRangeProperty); } set { SetValue(SortingMethodRangeProperty, value); } }
+        public static readonly DependencyProperty SourceProperty = PropertyManager.Register<IMediaSelector>("Source", typeof(ImageZone));
+        public IMediaSelector Source { get { return (IMediaSelector)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
+        public static readonly DependencyProperty UseKenBurnEffectProperty = PropertyManager.Register<bool>("UseKenBurnEffect", typeof(ImageZone));
+        public bool UseKenBurnEffect { get { return (bool)GetValue(UseKenBurnEffectProperty); } set { SetValue(UseKenBurnEffectProperty, value); } }
+    }
+
+    public partial class Content3DZone : ContentZone
+    {
+        public static readonly DependencyProperty PerspectiveProperty = PropertyManager.Register<double>("Perspective", typeof(Content3DZone));
+        public double Perspective { get { return (double)GetValue(PerspectiveProperty); } set { SetValue(PerspectiveProperty, value); } }
+        public static readonly DependencyProperty RotationXAxisProperty = PropertyManager.Register<double>("RotationXAxis", typeof(Content3DZone));
+        public double RotationXAxis { get { return (double)GetValue(RotationXAxisProperty); } set { SetValue(RotationXAxisProperty, value); } }
+        public static readonly DependencyProperty RotationYAxisProperty = PropertyManager.Register<double>("RotationYAxis", typeof(Content3DZone));
+        public double RotationYAxis { get { return (double)GetValue(RotationYAxisProperty); } set { SetValue(RotationYAxisProperty, value); } }
+        public static readonly DependencyProperty RotationZAxisProperty = PropertyManager.Register<double>("RotationZAxis", typeof(Content3DZone));
+        public double RotationZAxis { get { return (double)GetValue(RotationZAxisProperty); } set { SetValue(RotationZAxisProperty, value); } }
+        public static readonly DependencyProperty ZDistanceProperty = PropertyManager.Register<double>("ZDistance", typeof(Content3DZone));
+        public double ZDistance { get { return (double)GetValue(ZDistanceProperty); } set { SetValue(ZDistanceProperty, value); } }
     }
 
     public partial class TextZone : BaseZone
@@ -376,7 +439,7 @@ namespace Daltemex.Presentation.Zones
         public static readonly PresentationEvent SelectedEvent = PresentationEvent.Register("Selected", typeof(MapZone));
     }
 
-    public partial class MediaZone : BaseZone
+    public partial class MediaZone : ContentZone
     {
         public static readonly DependencyProperty BalanceProperty = PropertyManager.Register<double>("Balance", typeof(MediaZone));
         public double Balance { get { return (double)GetValue(BalanceProperty); } set { SetValue(BalanceProperty, value); } }
@@ -402,10 +465,6 @@ namespace Daltemex.Presentation.Zones
         public string VideoSyncID { get { return (string)GetValue(VideoSyncIDProperty); } set { SetValue(VideoSyncIDProperty, value); } }
         public static readonly DependencyProperty VolumeProperty = PropertyManager.Register<double>("Volume", typeof(MediaZone), 0.5);
         public double Volume { get { return (double)GetValue(VolumeProperty); } set { SetValue(VolumeProperty, value); } }
-        public static readonly DependencyProperty StretchProperty = PropertyManager.Register<Stretch>("Stretch", typeof(MediaZone), Stretch.Uniform);
-        public Stretch Stretch { get { return (Stretch)GetValue(StretchProperty); } set { SetValue(StretchProperty, value); } }
-        public static readonly PresentationEvent ContentStartedEvent = PresentationEvent.Register("ContentStarted", typeof(MediaZone));
-        public static readonly PresentationEvent ContentEndedEvent = PresentationEvent.Register("ContentEnded", typeof(MediaZone));
     }
 
     public partial class PdfZone : BaseZone

@@ -96,6 +96,41 @@ namespace Daltemex.Presentation.Data.Converters
             return clause;
         }
 
+        /// <summary>Adds a blank clause right after the given one (at the end when it is not in the table).</summary>
+        public LookUpConverterClause AddAfter(LookUpConverterClause clause)
+        {
+            var added = new LookUpConverterClause();
+            int index = IndexOf(clause);
+            Insert(index < 0 ? Count : index + 1, added);
+            return added;
+        }
+
+        /// <summary>Moves the clause one place up; false when it is first or not in the table.</summary>
+        public bool MoveUp(LookUpConverterClause clause)
+        {
+            int index = IndexOf(clause);
+            if (index <= 0)
+                return false;
+            Move(index, index - 1);
+            return true;
+        }
+
+        public bool MoveDown(LookUpConverterClause clause)
+        {
+            int index = IndexOf(clause);
+            if (index < 0 || index >= Count - 1)
+                return false;
+            Move(index, index + 1);
+            return true;
+        }
+
+        /// <summary>Removes the clauses listed.</summary>
+        public void Remove(System.Collections.IList clauses)
+        {
+            foreach (var clause in clauses.OfType<LookUpConverterClause>().ToArray())
+                Remove(clause);
+        }
+
         protected override void InsertItem(int index, LookUpConverterClause item)
         {
             item.Collection = this;
@@ -125,6 +160,9 @@ namespace Daltemex.Presentation.Data.Converters
         public bool UseFallbackValue { get; set; }
 
         public Type TargetType { get; set; }
+
+        /// <summary>Whether the table's editor offers all its buttons (kept for the editor).</summary>
+        public bool ShowAllButtons { get; set; }
 
         public LookUpConverter Clone()
         {

@@ -8,9 +8,9 @@ namespace Daltemex.Presentation.Zones.Resources.Web.Automation
     {
         public string Name { get; set; }
 
-        public string Action { get; set; }
+        public WebAutomationAction Action { get; set; }
 
-        public string Method { get; set; }
+        public WebAutomationMethod Method { get; set; }
 
         public string Value { get; set; }
 
@@ -19,5 +19,23 @@ namespace Daltemex.Presentation.Zones.Resources.Web.Automation
 
     public class WebAutomationTaskCollection : ObservableCollection<WebAutomationTask>
     {
+        /// <summary>Moves the task one step earlier; false when it is first or not in the list.</summary>
+        public bool MoveUp(WebAutomationTask task)
+        {
+            int index = IndexOf(task);
+            if (index <= 0)
+                return false;
+            Move(index, index - 1);
+            return true;
+        }
+
+        public bool MoveDown(WebAutomationTask task)
+        {
+            int index = IndexOf(task);
+            if (index < 0 || index >= Count - 1)
+                return false;
+            Move(index, index + 1);
+            return true;
+        }
     }
 }

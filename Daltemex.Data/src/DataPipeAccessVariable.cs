@@ -1,4 +1,4 @@
-namespace Daltemex.Data.Flash
+namespace Daltemex.Data
 {
     /// <summary>What a variable of a Flash or JavaScript zone may do with the data-pipe cell it names.</summary>
     public enum AccessMode
