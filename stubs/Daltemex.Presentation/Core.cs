@@ -28,23 +28,6 @@ namespace Daltemex.Presentation
         Animation = Animated
     }
 
-    /// <summary>A list the designers select items through (observable, with a change notice).</summary>
-    public interface IItemList<T> : IList<T>, System.Collections.Specialized.INotifyCollectionChanged
-    {
-    }
-
-    /// <summary>An observable item list.</summary>
-    public class ItemList<T> : ObservableCollection<T>, IItemList<T>
-    {
-        public ItemList()
-        {
-        }
-
-        public ItemList(IEnumerable<T> items) : base(items)
-        {
-        }
-    }
-
     /// <summary>
     /// Registers the dependency properties of the stand-in's elements and lists, per owner type, the properties an
     /// element type owns (its own and its base types').
@@ -86,6 +69,26 @@ namespace Daltemex.Presentation
         public static DependencyProperty GetProperty(Type ownerType, string name)
         {
             return GetPropertiesForOwner(ownerType).FirstOrDefault(p => p.Name == name);
+        }
+    }
+}
+
+namespace Daltemex.Presentation.Controls
+{
+    /// <summary>A list the designers select items through (observable, with a change notice).</summary>
+    public interface IItemList<T> : IList<T>, System.Collections.Specialized.INotifyCollectionChanged
+    {
+    }
+
+    /// <summary>An observable item list.</summary>
+    public class ItemList<T> : ObservableCollection<T>, IItemList<T>
+    {
+        public ItemList()
+        {
+        }
+
+        public ItemList(IEnumerable<T> items) : base(items)
+        {
         }
     }
 }
