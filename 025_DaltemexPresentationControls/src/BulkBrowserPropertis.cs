@@ -50,7 +50,11 @@ namespace Daltemex.Presentation.Controls
         Pdf,
         CustomFace,
         CustomHands,
-        KenBurnEffect
+        KenBurnEffect,
+        // The groups the layout designer's (044) property pages name.
+        Advanced, Analog, Basic, CalendarClock, ChartSettings, CustomAnalog, CustomCenter, Data, DualClock, GaugeBullet,
+        General, ImageData, ImageFolder, ImageGeneral, Inner, Labels, Layout, LayoutZone, Legend, MapZone, MediaSound,
+        Metrics, MultipleClocks, PDF, PdfZone, Position, ShapeBG, Size, Source, Style, Table, TextStyle, Video
     }
 
     /// <summary>

@@ -18,7 +18,7 @@ namespace Daltemex.Presentation.Controls
 	/// folders and data on the data server or the disk, data bindings, converters (saved as XAML items or files),
 	/// transitions and message boxes, shown over the module's main window.
 	/// </summary>
-	public class DialogManager : IDialogManager
+	public partial class DialogManager : IDialogManager
 	{
 		public const string ConverterFileExtension = ".xaml";
 
@@ -51,17 +51,26 @@ namespace Daltemex.Presentation.Controls
 			}
 		}
 
-		/// <summary>Shows the dialog over the main window.</summary>
+		/// <summary>Shows the dialog over the window on top of the window stack (the main window when no dialog is open).</summary>
 		public bool? ShowDialog(Window dialog)
 		{
 			if (dialog == null)
 				throw new ArgumentNullException("dialog");
-			if (dialog.Owner == null && MainWindow != null && !ReferenceEquals(dialog, MainWindow))
+			var owner = WindowStack.Count > 0 ? WindowStack.Peek() : null;
+			if (dialog.Owner == null && owner != null && !ReferenceEquals(dialog, owner))
 			{
-				dialog.Owner = MainWindow;
+				dialog.Owner = owner;
 				dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 			}
-			return dialog.ShowDialog();
+			WindowStack.Push(dialog);
+			try
+			{
+				return dialog.ShowDialog();
+			}
+			finally
+			{
+				WindowStack.Pop();
+			}
 		}
 
 		/// <summary>The filter text of the extensions ("*.png;*.jpg"), or null for all files.</summary>
@@ -194,11 +203,21 @@ namespace Daltemex.Presentation.Controls
 			return true;
 		}
 
+		/// <summary>The converter editor over the converter (named for its file); what the user chose: Save, SaveAs or Cancel.</summary>
 		public virtual DialogModalResult ShowConverterDialog(ref IValueConverter converter, string filename)
 		{
-			var dialog = new ConverterEditorDialog(this);
-			dialog.Title = filename ?? dialog.Title;
-			return ShowDialog(dialog) == true ? DialogModalResult.Done : DialogModalResult.Cancel;
+			var dialog = new ConverterEditorDialog(this) { Converter = converter, Filename = filename };
+			ShowDialog(dialog);
+			return dialog.ConverterDialogModalResult;
+		}
+
+		/// <summary>The converter shown read only (a converter of another kind or in a read-only place); Done or Cancel.</summary>
+		public virtual DialogModalResult ShowReadOnlyConverterDialog(ref IValueConverter converter, string filename)
+		{
+			var dialog = new ReadOnlyConverterEditorDialog(this, false) { Converter = converter, Filename = filename };
+			ShowDialog(dialog);
+			converter = dialog.Converter;
+			return dialog.ConverterDialogModalResult;
 		}
 
 		public virtual MessageBoxResult ShowMessageBox(string messageBoxText, string messageBoxTitle, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult)

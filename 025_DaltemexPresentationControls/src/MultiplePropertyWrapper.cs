@@ -11,7 +11,7 @@ namespace Daltemex.Presentation.Controls
     /// One panel row that stands for several candidate dependency properties. It shows the first
     /// candidate that every selected item owns, or falls back to the default name and description.
     /// </summary>
-    public sealed class MultiplePropertyWrapper : PropertyWrapper
+    public sealed partial class MultiplePropertyWrapper : PropertyWrapper
     {
         public IEnumerable<DependencyProperty> Properties { get; private set; }
         public string DefaultName { get; set; }

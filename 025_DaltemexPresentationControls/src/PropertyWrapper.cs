@@ -12,7 +12,7 @@ namespace Daltemex.Presentation.Controls
 	/// sets the property on every selected item through the manager. Its PropertyType tells whether the property holds
 	/// a value or a binding, and changing it converts the items' property.
 	/// </summary>
-	public class PropertyWrapper : INotifyPropertyChanged
+	public partial class PropertyWrapper : INotifyPropertyChanged
 	{
 		private DependencyProperty _Property;
 		private string _Name;

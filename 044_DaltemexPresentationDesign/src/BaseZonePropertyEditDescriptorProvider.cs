@@ -2,7 +2,6 @@ using Daltemex.Moxie.PropertyEditor;
 using Daltemex.Presentation.Controls;
 using Daltemex.Presentation.Data;
 using Daltemex.Presentation.Design.Resources;
-using Daltemex.Presentation.Design.Zones.Controls.ZoneEffectEditor;
 using Daltemex.Presentation.Transitions;
 using System;
 using System.Collections.Generic;

@@ -52,12 +52,12 @@ namespace Daltemex.Presentation.Design
 			switch ( Property )
 			{
 				case CellSelectorProperty.RemoveBlanks:
-					Name = Resources.RemoveBlanks;
+					Name = Properties.Resources.RemoveBlanks;
 					Editor = EditorTemplateCache.GetTemplate( typeof( bool ) );
 					Value = selector.RemoveBlanks;
 					break;
 				case CellSelectorProperty.RemoveBlanksFromEnd:
-					Name = Resources.RemoveBlanksFromEnd;
+					Name = Properties.Resources.RemoveBlanksFromEnd;
 					Editor = EditorTemplateCache.GetTemplate( typeof( bool ) );
 					Value = selector.RemoveBlanksFromEnd;
 					break;

@@ -21,7 +21,7 @@ namespace Daltemex.Presentation.Design
             extendedMessageBoxDialog.Result = defaultResult;
             extendedMessageBoxDialog.Owner = window;
             extendedMessageBoxDialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            extendedMessageBoxDialog._RememberCheckBox.Content = Resources.RememberMyChoice;
+            extendedMessageBoxDialog._RememberCheckBox.Content = Properties.Resources.RememberMyChoice;
 
             extendedMessageBoxDialog.ShowDialog();
 

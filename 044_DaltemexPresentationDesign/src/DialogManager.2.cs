@@ -27,7 +27,7 @@ using Window = System.Windows.Window;
 
 namespace Daltemex.Presentation.Design
 {
-    internal sealed partial class DialogManager : Controls.DialogManager, ILayoutDialogManager
+    internal sealed partial class DialogManager : Presentation.Controls.DialogManager, ILayoutDialogManager
     {
         private void EnsurePropertyGridItemsQueryConfigCommand()
         {
@@ -276,7 +276,7 @@ namespace Daltemex.Presentation.Design
         private bool SelectBrushColectionForPalette(IList<SolidColorBrush> currentBrushCollection, out IList<SolidColorBrush> newBrushCollection)
         {
             var dlg = new PaletteEditorDialog();
-            dlg.Title = Resources.PaletteEditorDialogCaption;
+            dlg.Title = Properties.Resources.PaletteEditorDialogCaption;
             dlg.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             bool dialogResult = false;
 
@@ -378,7 +378,7 @@ namespace Daltemex.Presentation.Design
         public String EditDataConverter(bool isReadOnly)
         {
             var fileOpenDialog = new FileOpenSaveDialog("ResourcesPath",
-                                      Resources.LoadDataConverter,
+                                      Properties.Resources.LoadDataConverter,
                                       Localized.GetCommonString(Localized.MoxieCommon.Open),
                                       true,
                                       true,
@@ -446,7 +446,7 @@ namespace Daltemex.Presentation.Design
                     // no file selected, start a new converter Dialog
                     converter = new Converter();
                 }
-                var dataBrowserDialog = new Controls.DialogManager(_Manager.LocalBackboneServer, MainWindow, LayoutDesignerModule.RunningModuleReference);
+                var dataBrowserDialog = new Presentation.Controls.DialogManager(_Manager.LocalBackboneServer, MainWindow, LayoutDesignerModule.RunningModuleReference);
 
                 if (converter != null)
                 {
@@ -469,7 +469,7 @@ namespace Daltemex.Presentation.Design
                         ((ExternalFileConverter)converter).ExternalFile = (ValueReference)reference;
                     }
 
-                    var dataBrowserDialog = new Controls.DialogManager(_Manager.LocalBackboneServer, MainWindow, LayoutDesignerModule.RunningModuleReference);
+                    var dataBrowserDialog = new Presentation.Controls.DialogManager(_Manager.LocalBackboneServer, MainWindow, LayoutDesignerModule.RunningModuleReference);
 
                     if (converter != null)
                     {
@@ -492,7 +492,7 @@ namespace Daltemex.Presentation.Design
                     converter = new ExternalFileConverter();
                     ((ExternalFileConverter)converter).ExternalFile = fileReference;
                 }
-                var dataBrowserDialog = new Controls.DialogManager(_Manager.LocalBackboneServer, MainWindow, LayoutDesignerModule.RunningModuleReference);
+                var dataBrowserDialog = new Presentation.Controls.DialogManager(_Manager.LocalBackboneServer, MainWindow, LayoutDesignerModule.RunningModuleReference);
 
                 if (converter != null)
                 {
@@ -548,7 +548,7 @@ namespace Daltemex.Presentation.Design
                                 emptyFilename = string.Empty;
                             }
                             break;
-                        case DialogModalResult.Ignore:
+                        case DialogModalResult.Done:
                             dialogResult = DialogModalResult.Cancel;
                             var DCR = converter as ExternalFileConverter;
                             if (DCR != null)
@@ -566,8 +566,8 @@ namespace Daltemex.Presentation.Design
             catch (System.Exception)
             {
                 ShowMessageBox(
-                    Controls.Properties.Resources.UnableToReadConverterFile,
-                    Controls.Properties.Resources.InvalidConverter,
+                    Presentation.Controls.Properties.Resources.UnableToReadConverterFile,
+                    Presentation.Controls.Properties.Resources.InvalidConverter,
                     MessageBoxButton.OK, MessageBoxImage.Exclamation,
                     MessageBoxResult.OK);
             }
@@ -594,7 +594,7 @@ namespace Daltemex.Presentation.Design
             if (saveAs || string.IsNullOrEmpty(converterLocation) || !isDataServerConnected)
             {
                 var saveAsDialog = new FileOpenSaveDialog("ResourcesPath",
-                                                          Controls.Properties.Resources.SaveConverter,
+                                                          Presentation.Controls.Properties.Resources.SaveConverter,
                                                           Localized.GetCommonString(Localized.MoxieCommon.Save),
                                                           true,
                                                           false,
@@ -700,8 +700,8 @@ namespace Daltemex.Presentation.Design
                     if ((objectFolder == connection.Root) || !CheckFolderAccess(connection, objectFolder))
                     {
                         ShowMessageBox(
-                            Controls.Properties.Resources.UnableToSaveFileToFolder,
-                            Controls.Properties.Resources.AccessDenied,
+                            Presentation.Controls.Properties.Resources.UnableToSaveFileToFolder,
+                            Presentation.Controls.Properties.Resources.AccessDenied,
                             MessageBoxButton.OK, MessageBoxImage.Exclamation,
                             MessageBoxResult.OK);
                         return;
@@ -742,8 +742,8 @@ namespace Daltemex.Presentation.Design
                     if (!success)
                     {
                         ShowMessageBox(
-                            Controls.Properties.Resources.UnableToSaveFileToFolder,
-                            Controls.Properties.Resources.AccessDenied,
+                            Presentation.Controls.Properties.Resources.UnableToSaveFileToFolder,
+                            Presentation.Controls.Properties.Resources.AccessDenied,
                             MessageBoxButton.OK, MessageBoxImage.Exclamation,
                             MessageBoxResult.OK);
                     }

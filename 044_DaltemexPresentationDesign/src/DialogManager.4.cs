@@ -3,14 +3,12 @@ using System.Windows;
 using System.Windows.Media;
 using Daltemex.Controls;
 using Daltemex.Data;
-using Daltemex.Localization;
 using Daltemex.Presentation.Controls;
 using Daltemex.Presentation.Data;
 using Daltemex.Presentation.Design.Dialogs;
 using Daltemex.Presentation.Transitions;
 using Daltemex.Presentation.Zones;
 using Daltemex.Presentation.Zones.Resources;
-using Daltemex.Presentation.Zones.Design;
 using System.Windows.Input;
 using System.Linq;
 using Daltemex.Presentation.Design.Properties;
@@ -24,7 +22,6 @@ using System.Windows.Documents;
 using System.Xml.Linq;
 
 using Debug = System.Diagnostics.Debug;
-using Daltemex.Moxie.ImageResources.ImageWindows;
 using Daltemex.Moxie.PropertyEditor;
 
 namespace Daltemex.Presentation.Design

@@ -19,16 +19,12 @@ using Daltemex.Presentation.Controls;
 using Daltemex.Presentation.Controls.Dialogs;
 using Daltemex.Presentation.Data;
 using Daltemex.Presentation.Design.Dialogs;
-using Daltemex.Presentation.Design.Models;
-using Daltemex.Presentation.Layouts.Resources;
 using Daltemex.Presentation.Markup;
 using Daltemex.Presentation.Streaming;
-using Daltemex.Presentation.Utilities;
 using Daltemex.Presentation.Zones;
 using Daltemex.Presentation.Zones.Resources;
 using Daltemex.Presentation.Zones.Resources.Web;
 using Daltemex.Presentation.Design.Controls;
-using Daltemex.Presentation.Design.Controls.Dialogs;
 
 #endregion NameSpaces
 
@@ -623,7 +619,7 @@ namespace Daltemex.Presentation.Design {
             return false;
         }
 
-        private IMediaSelector CreateMediaSelector(string path, string filters) {
+        private IMediaSelector CreateMediaSelector(string path, string filters = null) {
             // Locator paths resolve through the current connection; without a connection or a
             // resolvable pointer the result is null.
             bool isLocator = LocatorTokenizer.IsLocator(path);

@@ -6,8 +6,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Daltemex.Controls;
 using Daltemex.Controls.Dialogs;
-using Daltemex.Controls.Localized;
-using Daltemex.Data.ContentLogging;
 using Daltemex.Data;
 using Daltemex.Presentation.Actions;
 using Daltemex.Presentation.Controls;
@@ -16,8 +14,6 @@ using Daltemex.Presentation.Design.Controls;
 using Daltemex.Presentation.Design.Properties;
 using Daltemex.Presentation.Effects;
 using Daltemex.Presentation.Zones;
-using Daltemex.Presentation.Configuration;
-using Daltemex.Data.Notification;
 using Daltemex.Moxie.ContentLogging.Configuration;
 using Daltemex.Moxie.BachelorMode;
 using Daltemex.Module;
@@ -40,7 +36,7 @@ namespace Daltemex.Presentation.Design
                 if (_PlaylistFilters == null)
                 {
                     _PlaylistFilters = new string[] {
-						Resources.MoxiePlaylists + " |*.play",
+						Properties.Resources.MoxiePlaylists + " |*.play",
 						Localized.GetCommonString(Localized.MoxieCommon.AllFiles) + " (*.*)|*.*"
 					};
                 }
@@ -54,7 +50,7 @@ namespace Daltemex.Presentation.Design
                 if (_LayoutFilters == null)
                 {
                     _LayoutFilters = new string[] {
-						Resources.MoxieLayouts + " |*.layout",
+						Properties.Resources.MoxieLayouts + " |*.layout",
 						Localized.GetCommonString(Localized.MoxieCommon.AllFiles) + " (*.*)|*.*"
 					};
                 }
@@ -69,7 +65,7 @@ namespace Daltemex.Presentation.Design
                 if (_TransparentFilters == null)
                 {
                     _TransparentFilters = new string[] {
-						Resources.TransparentImageFiles + " (gif, png, tif)|*.gif; *.png; *.tif",
+						Properties.Resources.TransparentImageFiles + " (gif, png, tif)|*.gif; *.png; *.tif",
 						Localized.GetCommonString(Localized.MoxieCommon.AllFiles) + " (*.*)|*.*"
 					};
                 }
@@ -83,7 +79,7 @@ namespace Daltemex.Presentation.Design
                 if (_ImageFilters == null)
                 {
                     _ImageFilters = new string[] {
-						Resources.ImageFiles + " (bmp, jpg, jpeg, gif, png, ico, hdp, tif)|*.bmp; *.jpg; *.jpeg; *.gif; *.png; *.ico; *.jpeg; *.hdp; *.tif",
+						Properties.Resources.ImageFiles + " (bmp, jpg, jpeg, gif, png, ico, hdp, tif)|*.bmp; *.jpg; *.jpeg; *.gif; *.png; *.ico; *.jpeg; *.hdp; *.tif",
 						Localized.GetCommonString(Localized.MoxieCommon.AllFiles) + " (*.*)|*.*"
 					};
                 }
@@ -97,7 +93,7 @@ namespace Daltemex.Presentation.Design
                 if (_PdfFilters == null)
                 {
                     _PdfFilters = new string[] {
-						Resources.PdfFiles + " |*.pdf",
+						Properties.Resources.PdfFiles + " |*.pdf",
 						Localized.GetCommonString(Localized.MoxieCommon.AllFiles) + " (*.*)|*.*"
 					};
                 }
@@ -111,7 +107,7 @@ namespace Daltemex.Presentation.Design
                 if (_WebFilters == null)
                 {
                     _WebFilters = new string[] {
-						Resources.WebFiles + " (htm, html, php, js, jsp, asp, pdf)|*.htm; *.html; *.php; *.js; *.jsp; *.asp; *.pdf",
+						Properties.Resources.WebFiles + " (htm, html, php, js, jsp, asp, pdf)|*.htm; *.html; *.php; *.js; *.jsp; *.asp; *.pdf",
 						Localized.GetCommonString(Localized.MoxieCommon.AllFiles) + " (*.*)|*.*"
 					};
                 }
@@ -129,10 +125,10 @@ namespace Daltemex.Presentation.Design
                     // supported media; the last entry is always "All Files".
                     _MediaFilters = new string[] {
                         Localized.GetCommonString(Localized.MoxieCommon.AnyMediaFiles) + "|*.avi; *.mov; *.mp4; *.mpg; *.mpa; *.mpeg; *.m1v; *.wav; *.mp3; *.aif; *.aiff; *.aifc; *.au; *.ivf; *.mid; *.midi; *.mpe; *.mp3; *.mp2; *.wav; *.wm; *.wmv; *.asf; *.wma; *.bmp; *.jpg; *.jpeg; *.gif; *.png; *.ico; *.hdp; *.tif",
-                        Resources.MovieFiles + " (avi, ivf, m1v, mov, mp4, mpa, mpe, mpeg, mpg)|*.avi; *.mov; *.mp4; *.mpg; *.mpa; *.mpeg; *.m1v; *.mpe; *.ivf",
-                        Resources.WindowsMediaFiles + " (wmv, asf, wm, wma)|*.wmv; *.asf; *.wm; *.wma",
-                        Resources.SoundFiles + " (wav, mp3, aif, aiff, aifc, au, mid, midi, mp2, wma)|*.wav; *.mp3; *.aif; *.aiff; *.aifc; *.au; *.mid; *.midi; *.mp2; *.wma",
-                        Resources.ImageFiles + " (bmp, jpg, jpeg, gif, png, ico, hdp, tif)|*.bmp; *.jpg; *.jpeg; *.gif; *.png; *.ico; *.hdp; *.tif",
+                        Properties.Resources.MovieFiles + " (avi, ivf, m1v, mov, mp4, mpa, mpe, mpeg, mpg)|*.avi; *.mov; *.mp4; *.mpg; *.mpa; *.mpeg; *.m1v; *.mpe; *.ivf",
+                        Properties.Resources.WindowsMediaFiles + " (wmv, asf, wm, wma)|*.wmv; *.asf; *.wm; *.wma",
+                        Properties.Resources.SoundFiles + " (wav, mp3, aif, aiff, aifc, au, mid, midi, mp2, wma)|*.wav; *.mp3; *.aif; *.aiff; *.aifc; *.au; *.mid; *.midi; *.mp2; *.wma",
+                        Properties.Resources.ImageFiles + " (bmp, jpg, jpeg, gif, png, ico, hdp, tif)|*.bmp; *.jpg; *.jpeg; *.gif; *.png; *.ico; *.hdp; *.tif",
                         Localized.GetCommonString(Localized.MoxieCommon.AllFiles) + " (*.*)|*.*"
                     };
                     
@@ -265,7 +261,7 @@ namespace Daltemex.Presentation.Design
             String currentLocation = String.Empty;
             String newLocation;
 
-            String[] filters = { Resources.MapDefinition + " |*.mmap",
+            String[] filters = { Properties.Resources.MapDefinition + " |*.mmap",
                                          Localized.GetCommonString(Localized.MoxieCommon.AllFiles) + " (*.*)|*.*" };
 
             if (currentSelector != null && currentSelector.DataReference != null)

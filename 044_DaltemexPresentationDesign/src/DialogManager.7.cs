@@ -12,7 +12,6 @@ using Daltemex.Presentation.Data;
 using Daltemex.Presentation.Design.Dialogs;
 using Daltemex.Presentation.Design.Properties;
 using Daltemex.Presentation.Effects;
-using Daltemex.Presentation.SourceControl;
 using Daltemex.Presentation.Transitions;
 using Daltemex.Presentation.Zones;
 using Daltemex.Presentation.Zones.Resources.Web.Automation;
@@ -20,7 +19,7 @@ using MessageBox = System.Windows.MessageBox;
 
 namespace Daltemex.Presentation.Design
 {
-	internal sealed partial class DialogManager : Controls.DialogManager, ILayoutDialogManager
+	internal sealed partial class DialogManager : Presentation.Controls.DialogManager, ILayoutDialogManager
 	{
 		/// <summary>
 		/// Puts metadata fields, layout items and everything else into separate groups, so the
@@ -39,10 +38,10 @@ namespace Daltemex.Presentation.Design
 
 				if (item is LayoutPropertyItem)
 				{
-					return Resources.Layout;
+					return Properties.Resources.Layout;
 				}
 
-				return Resources.Misc;
+				return Properties.Resources.Misc;
 			}
 		}
 
@@ -103,7 +102,7 @@ namespace Daltemex.Presentation.Design
 						Editor = EditorTemplateCache.GetTemplate("Canvas.Size");
 						break;
 					case LayoutProperty.BackgroundColor:
-						Name = Resources.Background;
+						Name = Properties.Resources.Background;
 						Value = Target.Background;
 						Editor = EditorTemplateCache.GetTemplate("BrushEditor");
 						break;
@@ -213,31 +212,24 @@ namespace Daltemex.Presentation.Design
 			ShowActionsDialog(zones, eventType);
 		}
 
-		/// <summary>
-		/// The ref parameter of the interface is passed on as out, so result is always overwritten,
-		/// even when the selection is cancelled.
-		/// </summary>
-		bool ILayoutDialogManager.SelectWebAutomationTasks(string workspacePath, WebAutomationTaskCollection tasks, ref WebAutomationTaskCollection result)
+		bool ILayoutDialogManager.SelectWebAutomationTasks(string workspacePath, WebAutomationTaskCollection tasks, out WebAutomationTaskCollection result)
 		{
 			return SelectWebAutomationTasks(workspacePath, tasks, out result);
 		}
 
-		/// <summary>
-		/// Same as above: result is overwritten whatever the caller passed in.
-		/// </summary>
-		bool ILayoutDialogManager.SelectJsDataPipeAccessVariablesTable(string scriptPath, DataPipeAccessVariableTable variablesTable, ref DataPipeAccessVariableTable result)
+		bool ILayoutDialogManager.SelectJsDataPipeAccessVariablesTable(string scriptPath, DataPipeAccessVariableTable variablesTable, out DataPipeAccessVariableTable result)
 		{
 			return SelectJsDataPipeAccessVariablesTable(scriptPath, variablesTable, out result);
 		}
 
-		bool IActionDialogManager.SelectNewAction(PresentationEvent eventType, ref Action action)
+		bool IActionDialogManager.SelectNewAction(PresentationEvent eventType, out Action action)
 		{
-			return SelectNewAction(eventType, ref action);
+			return SelectNewAction(eventType, out action);
 		}
 
-		bool IActionDialogManager.EditAction(PresentationEvent eventType, Action existingAction, ref Action editedAction)
+		bool IActionDialogManager.EditAction(PresentationEvent eventType, Action existingAction, out Action editedAction)
 		{
-			return EditAction(eventType, existingAction, ref editedAction);
+			return EditAction(eventType, existingAction, out editedAction);
 		}
 
 		#endregion

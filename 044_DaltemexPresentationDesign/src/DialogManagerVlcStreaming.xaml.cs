@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
+using Daltemex.Common;
 using Daltemex.Moxie.PropertyEditor;
 using Daltemex.Presentation.Zones.Resources;
 

@@ -18,6 +18,7 @@ namespace Daltemex.Presentation.Design
 	using Daltemex.Presentation.Markup;
 	using Daltemex.Presentation.Streaming;
 	using Daltemex.Presentation.Transitions;
+	using Daltemex.Presentation.Wayfinding.Data;
 	using Daltemex.Presentation.Zones;
 	using Daltemex.StaticWebServer;
 
@@ -179,7 +180,7 @@ namespace Daltemex.Presentation.Design
 			{
 				// If the binding dialog is cancelled, the extension is cleared, so the text zone
 				// falls back to a static source rather than keeping a half-set binding.
-				if (((IDialogManager)Dialogs).SelectDataBinding(null, TextZone.SourceProperty, ref binding, true))
+				if (((IDialogManager)Dialogs).SelectDataBinding(null, TextZone.SourceProperty, out binding, true))
 				{
 					SetBinding(textZone, TextZone.SourceProperty, binding);
 				}
@@ -303,7 +304,7 @@ namespace Daltemex.Presentation.Design
 		{
 			// The user is asked only while the setting is Undefined. Ticking the checkbox stores
 			// the answer as Always or Never, and later zones then skip the prompt.
-			if (_designerSettings.MediaSetDuration == MediaSetDuration.Undefined)
+			if (_designerSettings.MediaSetDuration == MediaSetDuration.Prompt)
 			{
 				bool showCheckbox;
 				var result = Dialogs.ShowMessageBox(Daltemex.Presentation.Design.Properties.Resources.MediaZoneDurationDialogText,

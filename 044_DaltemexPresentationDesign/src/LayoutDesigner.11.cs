@@ -20,20 +20,11 @@ using Daltemex.Common;
 using Daltemex.Common.Logging;
 using Daltemex.Controls;
 using Daltemex.Controls.Commands;
-using Daltemex.Controls.Controls.Dialogs;
 using Daltemex.Moxie;
-using Daltemex.Moxie.Aspects;
 using Daltemex.Presentation;
 using Daltemex.Presentation.Controls;
-using Daltemex.Presentation.Controls.Video;
-using Daltemex.Presentation.Core;
 using Daltemex.Presentation.Data;
-using Daltemex.Presentation.Data.Gauges;
-using Daltemex.Presentation.Data.Tables;
 using Daltemex.Presentation.Markup;
-using Daltemex.Presentation.Resources;
-using Daltemex.Presentation.Scripting;
-using Daltemex.Presentation.Serialization;
 using Daltemex.Presentation.Transitions;
 using Daltemex.Presentation.Zones;
 using Daltemex.Presentation.Zones.Resources;
@@ -465,7 +456,7 @@ namespace Daltemex.Presentation.Design
             {
                 // Select-all is disabled when the design is not ready or when the selected count
                 // already equals the root's child count.
-                if (_LayoutDesigner == null || _LayoutDesigner.DesignState != DesignState.Ready || _LayoutDesigner.CurrentDesign == null || _LayoutDesigner.CurrentDesign.RootContainer == null || _LayoutDesigner.CurrentDesign.RootContainer.Children == null || _LayoutDesigner.CurrentDesign.RootContainer.Children.Count == _LayoutDesigner.SelectedZones.Count)
+                if (_LayoutDesigner == null || _LayoutDesigner.DesignState != DesignSurfaceState.Selection || _LayoutDesigner.CurrentDesign == null || _LayoutDesigner.CurrentDesign.RootContainer == null || _LayoutDesigner.CurrentDesign.RootContainer.Children == null || _LayoutDesigner.CurrentDesign.RootContainer.Children.Count == _LayoutDesigner.SelectedZones.Count)
                 {
                     return false;
                 }
@@ -497,7 +488,7 @@ namespace Daltemex.Presentation.Design
                 var path = GetFileLocationPathFromMediaSelector(selector);
                 // Nothing opens when the zone type has no mapped file type or no path can be
                 // found.
-                if (fileType == DataItemToModuleMap.OpenSourceFileTypes.None || string.IsNullOrEmpty(path))
+                if (fileType == DataItemToModuleMap.OpenSourceFileTypes.Unknown || string.IsNullOrEmpty(path))
                 {
                     return;
                 }
@@ -673,25 +664,5 @@ namespace Daltemex.Presentation.Design
         #endregion
 
         private static Dictionary<string, BitmapSource> _thumbnailSnapShots = new Dictionary<string, BitmapSource>();
-
-        /// <summary>
-        /// Yields the zone itself first, then every descendant depth-first through nested
-        /// containers.
-        /// </summary>
-        private static IEnumerable<BaseZone> EnumerateAllZones(BaseZone zone)
-        {
-            yield return zone;
-            var containerZone = zone as ContainerZone;
-            if (containerZone != null)
-            {
-                foreach (var child in containerZone.Children)
-                {
-                    foreach (var zone1 in EnumerateAllZones(child))
-                    {
-                        yield return zone1;
-                    }
-                }
-            }
-        }
     }
 }

@@ -11,17 +11,10 @@ namespace Daltemex.Presentation.Design
     using Daltemex.Presentation;
     using Daltemex.Presentation.Controls;
     using Daltemex.Presentation.Design.Controls;
-    using Daltemex.Presentation.Design.ControlTemplates;
-    using Daltemex.Presentation.Design.RibbonPages;
     using Daltemex.Presentation.Design.Properties;
-    using Daltemex.Presentation.Design.Controls.Ribbon;
     using Daltemex.Presentation.Zones;
-    using Daltemex.UI.Dialogs;
     using Daltemex.Undo;
-    using Daltemex.Security;
     using Daltemex.Data;
-    using Daltemex.Data.Implementation;
-    using Daltemex.Data.Filters;
     using Daltemex.Xml;
     using System.Windows.Interop;
 
@@ -76,7 +69,7 @@ namespace Daltemex.Presentation.Design
             // row appears whatever zones are selected. Each zone type contributes its own
             // property, for example playlist, data range, gauge value or map source.
             _sourceWrapper = CreateMultiPropertyWrapper(
-                ZoneResourcesHelper.GetPropertyString(ZonePropertyEnum.Source_PropertyName),
+                ZoneResourcesHelper.GetPropertyString(ZonePropertyEnum.Source),
                 ZoneResourcesHelper.GetPropertyString("SourceDescription"),
                 new DependencyProperty[]
                 {
@@ -606,7 +599,6 @@ namespace Daltemex.Presentation.Design
             }
         }
 
-        private List<IUndoAction> _UpdateList;
         /// <summary>
         /// Batches do not nest. Calling this while a batch is open first commits the open batch as
         /// its own step, then starts a new one.

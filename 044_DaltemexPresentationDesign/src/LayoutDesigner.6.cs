@@ -10,9 +10,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Daltemex.ImageUtility;
-using Daltemex.Presentation.Abstracts;
-using Daltemex.Support;
 using Daltemex.Data;
 using Daltemex.Presentation;
 using Daltemex.Presentation.Data;
@@ -20,16 +17,11 @@ using Daltemex.Presentation.Controls;
 using Daltemex.Presentation.Controls.Actions;
 using Daltemex.Presentation.Design.Properties;
 using Daltemex.Presentation.Zones;
-using Daltemex.Presentation.Zones.Content;
 using WPF = System.Windows.Media;
-using Daltemex.Presentation.Design.Bitmap;
 using System.Windows.Media.Animation;
 using Daltemex.Controls;
 using System.Windows.Shapes;
 using Daltemex.Controls.Dialogs;
-using Daltemex.Presentation.Design.Commands;
-using Daltemex.Shared.Officers;
-using Daltemex.Shared.Support;
 
 namespace Daltemex.Presentation.Design
 {
@@ -582,8 +574,8 @@ namespace Daltemex.Presentation.Design
 			String layoutName = _currentDesign.DisplayName;
 			TelvidorFolderBrowser folderBrowser = new TelvidorFolderBrowser(System.Windows.Application.Current.MainWindow)
 			{
-				Title = Resources.SaveThumbnail,
-				Description = String.Format(Resources.ThumbnailLayoutDescription, String.Format("{0}.png", layoutName)),
+				Title = Properties.Resources.SaveThumbnail,
+				Description = String.Format(Properties.Resources.ThumbnailLayoutDescription, String.Format("{0}.png", layoutName)),
 				InitialFolder = thumbnailFolder
 			};
 			var dialogResult = folderBrowser.ShowDialog();
@@ -595,8 +587,8 @@ namespace Daltemex.Presentation.Design
 				String filename = String.Format("{0}.png", System.IO.Path.Combine(thumbnailFolder, layoutName));
 				if (File.Exists(filename))
 				{
-                    String existsMessage = String.Format(Resources.ThumbnailExists, System.IO.Path.GetFileName(filename) , Environment.NewLine);
-					var transitionResult = System.Windows.Forms.MessageBox.Show(existsMessage, Resources.ThumbnailExistsTitle, System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question);
+                    String existsMessage = String.Format(Properties.Resources.ThumbnailExists, System.IO.Path.GetFileName(filename) , Environment.NewLine);
+					var transitionResult = System.Windows.Forms.MessageBox.Show(existsMessage, Properties.Resources.ThumbnailExistsTitle, System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question);
 					Boolean saveTransition = transitionResult == System.Windows.Forms.DialogResult.Yes;
 					// If the user declines to overwrite, the method returns before saving, so the
 					// chosen folder is not remembered either.
@@ -615,7 +607,7 @@ namespace Daltemex.Presentation.Design
 					{ 
 					}
 				}
-				this.SaveImage(String.Empty, bitmapSource, filename, imageThumbnailSize);
+				SaveImage(String.Empty, bitmapSource, filename, imageThumbnailSize);
 				// The folder is stored only after a save has been attempted, so the next dialog
 				// opens where the last thumbnail went.
 				this.SaveThumbnailFolderToStorage(thumbnailFolder);
@@ -657,9 +649,9 @@ namespace Daltemex.Presentation.Design
                 zoneTag = String.Format("{0}_{1}.png", CurrentDesign.DisplayName, zoneTag);
 				TelvidorFolderBrowser folderBrowser = new TelvidorFolderBrowser(System.Windows.Application.Current.MainWindow)
 				{
-					Title = Resources.SaveThumbnails,
-					Description = Resources.ThumbnailDescription,
-                    DescriptionExample = String.Format(Resources.ThumbnailDescriptionExample, zoneTag),
+					Title = Properties.Resources.SaveThumbnails,
+					Description = Properties.Resources.ThumbnailDescription,
+                    DescriptionExample = String.Format(Properties.Resources.ThumbnailDescriptionExample, zoneTag),
 					InitialFolder = thumbnailFolder
 				};
 				var dialogResult = folderBrowser.ShowDialog();

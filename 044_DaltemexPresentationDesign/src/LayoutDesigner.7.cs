@@ -22,7 +22,6 @@ using Daltemex.Presentation.Zones;
 using Daltemex.Presentation.Zones.Resources;
 using Daltemex.Threading;
 
-using Absolute = Daltemex.Presentation.Zones.Resources.Microsoft.Absolute;
 using Thickness = System.Windows.Thickness;
 using DialogResult = System.Windows.Forms.DialogResult;
 using MessageBox = System.Windows.Forms.MessageBox;
@@ -271,7 +270,7 @@ namespace Daltemex.Presentation.Design
                 ClockController.PositionClock(newDesign.CurrentTime);
             }
 
-            EventHandler eh = CurrentDesignChanged;
+            EventHandler eh = _currentDesignChanged;
             if (eh != null)
             {
                 eh(this, EventArgs.Empty);
@@ -319,7 +318,7 @@ namespace Daltemex.Presentation.Design
 
         private void OnDesignStateChanged()
         {
-            EventHandler eh = DesignStateChanged;
+            EventHandler eh = _designStateChanged;
             if (eh != null)
             {
                 eh(this, EventArgs.Empty);
@@ -340,7 +339,7 @@ namespace Daltemex.Presentation.Design
                 ClockController.RecreateClock();                
             }
 
-            EventHandler eh = VisualTreeModified;
+            EventHandler eh = _visualTreeModified;
             if (eh != null)
             {
                 eh(this, EventArgs.Empty);

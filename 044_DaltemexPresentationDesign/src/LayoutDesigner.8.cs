@@ -12,12 +12,7 @@ using Microsoft.Win32;
 
 using Daltemex.Presentation.Actions;
 using Daltemex.Presentation.Controls;
-using Daltemex.Presentation.Design.Commands;
 using Daltemex.Presentation.Design.Controls;
-using Daltemex.Presentation.Design.Controls.ActionEditors;
-using Daltemex.Presentation.Design.Controls.PropertyEditors;
-using Daltemex.Presentation.Graphics;
-using Daltemex.Presentation.Graphics.Resources;
 using Daltemex.Presentation.Zones;
 using Daltemex.Presentation.Zones.Resources;
 

@@ -7,9 +7,6 @@ using Daltemex.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Daltemex.Controls;
-using Daltemex.Data.Commands;
-using Daltemex.Data.Notifications.StatusData;
-using Daltemex.Data.Resources;
 using Daltemex.Presentation.Controls;
 using Daltemex.Presentation.Data;
 using Daltemex.Presentation.Design.Controls;
@@ -17,20 +14,14 @@ using Daltemex.Presentation.Design.Resources;
 using Daltemex.Presentation.Transitions;
 using Daltemex.Presentation.Zones;
 using Daltemex.Presentation.Zones.Resources;
-using Daltemex.Presentation.Access;
 using Daltemex.Presentation.Media3D;
-using Daltemex.Presentation.Zones.Resources.Effects;
 using System.Windows.Threading;
 using System.Xml.Linq;
 using DevComponents.Wpf.Ribbon;
 using Daltemex.Controls.Dialogs;
-using Daltemex.Presentation.Zones.Resources.Data;
-using DialogManager = Daltemex.Presentation.Controls.Dialogs.DialogManager;
 using Daltemex.Moxie.ContentLogging.Configuration;
 using System.Reactive.Linq;
 using System.Text.RegularExpressions;
-using Daltemex.BackboneShared.Design;
-using Daltemex.Contracts.Common;
 using Daltemex.Module.Configuration;
 
 namespace Daltemex.Presentation.Design
@@ -134,7 +125,7 @@ namespace Daltemex.Presentation.Design
 
 		void OnCurrentEditorChanged()
 		{
-			EventHandler handler = CurrentEditorChanged;
+			EventHandler handler = _CurrentEditorChanged;
 			if (handler != null)
 				handler(this, EventArgs.Empty);
 		}
@@ -144,11 +135,6 @@ namespace Daltemex.Presentation.Design
 		#region Operations
 
 		#region Zone operations
-
-		/// <summary>
-		/// Event raised for zone additions.
-		/// </summary>
-		public event EventHandler<ZoneEventArgs> ZoneAdded;
 
 		/// <summary>
 		/// Adds a new zone with the designer's current zone factory specification.
@@ -909,7 +895,7 @@ namespace Daltemex.Presentation.Design
             if (binding != null)
             {
                 // Show the source dialog.
-                if (Dialogs.SelectDataBinding(null, QRCodeZone.SourceProperty, ref binding, true))
+                if (Dialogs.SelectDataBinding(null, QRCodeZone.SourceProperty, out binding, true))
                 {
                     SetBinding(qrCodeZone, QRCodeZone.SourceProperty, binding);
                 }

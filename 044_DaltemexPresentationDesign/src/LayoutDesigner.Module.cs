@@ -13,9 +13,10 @@ namespace Daltemex.Presentation.Design
     using Daltemex.Controls.Dialogs;
     using Configuration;
     using Data;
+    using Daltemex.Data;
     using Module;
     using Daltemex.Presentation.Controls.Dialogs;
-    using Virtual;
+    using Daltemex.Presentation.Controls;
     using System.Xml.Linq;
     using DevComponents.WpfDock;
 
@@ -394,7 +395,7 @@ namespace Daltemex.Presentation.Design
             // disconnected and the setting is false, the cached value is used as it is.
             if (!dataItem.IsValueLatest)
             {
-                if ((_localBackboneServer.IsDataServerConnected) || ConfigurationManager.ApplicationConfig.GetValue<bool>("IgnoreServerConnectionStatus", false))
+                if ((_localBackboneServer.IsDataServerConnected) || ConfigurationManager.ApplicationConfig.GetValue("IgnoreServerConnectionStatus", false))
                 {
                     // Subscribe to the change event before SubscribeToFile, so a notification
                     // raised while subscribing is not missed.

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
-using Daltemex.Application;
 using Daltemex.Common;
 using Daltemex.Controls;
 using Daltemex.Controls.Dialogs;
@@ -13,22 +12,14 @@ using Daltemex.Data;
 using Daltemex.Module;
 using Daltemex.Presentation;
 using Daltemex.Presentation.Controls;
-using Daltemex.Presentation.Design.Actions;
 using Daltemex.Presentation.Design.AutoSave;
-using Daltemex.Presentation.Design.Wizards;
 using Daltemex.Presentation.Effects;
 using Daltemex.Presentation.Zones;
 using Infralution.Localization.Wpf;
-using Daltemex.Presentation.Media;
-using Daltemex.Utility;
 using DevComponents.WpfDock;
 using DevComponents.WpfRibbon;
-using Daltemex.Presentation.Design.Wizards.Events;
 using Daltemex.Presentation.Design.Controls;
 using Daltemex.Presentation.Design.Properties;
-using Daltemex.Presentation.Design.Zones;
-using Daltemex.Presentation.Slots;
-using InteractiveEvent = Daltemex.Presentation.Design.Wizards.Events.InteractiveEvent;
 
 namespace Daltemex.Presentation.Design
 {
@@ -176,7 +167,7 @@ namespace Daltemex.Presentation.Design
                 {
                     e.CanExecute = _layoutDesigner.SelectedZones.Count > 1;
                 }
-                else if (_layoutDesigner.AlignState == AlignState.CanvasOnly)
+                else if (_layoutDesigner.AlignState == AlignState.AlignToCanvas)
                 {
                     e.CanExecute = true;
                 }
@@ -196,7 +187,7 @@ namespace Daltemex.Presentation.Design
                 {
                     e.CanExecute = _layoutDesigner.SelectedZones.Count > 1;
                 }
-                else if (_layoutDesigner.AlignState == AlignState.CanvasOnly)
+                else if (_layoutDesigner.AlignState == AlignState.AlignToCanvas)
                 {
                     e.CanExecute = true;
                 }
@@ -210,7 +201,7 @@ namespace Daltemex.Presentation.Design
             // selection. For example, zones spanning 10–50 and 30–120 both end at 120.
             double bottom = double.NegativeInfinity;
 
-            if (_layoutDesigner.AlignState != AlignState.CanvasOnly)
+            if (_layoutDesigner.AlignState != AlignState.AlignToCanvas)
             {
                 foreach (var zone in _layoutDesigner.SelectedZones)
                 {
@@ -239,7 +230,7 @@ namespace Daltemex.Presentation.Design
         {
             double center;
 
-            if (_layoutDesigner.AlignState != AlignState.CanvasOnly)
+            if (_layoutDesigner.AlignState != AlignState.AlignToCanvas)
             {
                 double right = double.NegativeInfinity;
                 double left = double.PositiveInfinity;
@@ -273,7 +264,7 @@ namespace Daltemex.Presentation.Design
         {
             double left = double.PositiveInfinity;
 
-            if (_layoutDesigner.AlignState != AlignState.CanvasOnly)
+            if (_layoutDesigner.AlignState != AlignState.AlignToCanvas)
             {
                 foreach (var zone in _layoutDesigner.SelectedZones)
                 {
@@ -299,7 +290,7 @@ namespace Daltemex.Presentation.Design
         {
             double middle;
 
-            if (_layoutDesigner.AlignState != AlignState.CanvasOnly)
+            if (_layoutDesigner.AlignState != AlignState.AlignToCanvas)
             {
                 double bottom = double.NegativeInfinity;
                 double top = double.PositiveInfinity;
@@ -333,7 +324,7 @@ namespace Daltemex.Presentation.Design
         {
             double right = double.NegativeInfinity;
 
-            if (_layoutDesigner.AlignState != AlignState.CanvasOnly)
+            if (_layoutDesigner.AlignState != AlignState.AlignToCanvas)
             {
                 foreach (var zone in _layoutDesigner.SelectedZones)
                 {
@@ -359,7 +350,7 @@ namespace Daltemex.Presentation.Design
         {
             double top = double.PositiveInfinity;
 
-            if (_layoutDesigner.AlignState != AlignState.CanvasOnly)
+            if (_layoutDesigner.AlignState != AlignState.AlignToCanvas)
             {
                 foreach (var zone in _layoutDesigner.SelectedZones)
                 {
@@ -461,8 +452,8 @@ namespace Daltemex.Presentation.Design
         {
             if (Properties != null)
             {
-                Properties.ModuleNameLocalized = Resources.LayoutDesigner;
-                Properties.Description = Resources.LayoutDesignerDescription;
+                Properties.ModuleNameLocalized = Daltemex.Presentation.Design.Properties.Resources.LayoutDesigner;
+                Properties.Description = Daltemex.Presentation.Design.Properties.Resources.LayoutDesignerDescription;
                 HostExtras.LanguageChanged(Properties.Name);
             }
         }
@@ -540,7 +531,7 @@ namespace Daltemex.Presentation.Design
         /// their own pair. heightAdjust selects the vertical value and otherwise the horizontal
         /// one.
         /// </summary>
-        private double CheckForRulerSize(bool heightAdjust)
+        private double CheckForRulerSize(bool heightAdjust = true)
         {
             if (_layoutDesigner.RootContainer.Width < _layoutDesigner.RootContainer.Height)
             {
@@ -906,13 +897,13 @@ namespace Daltemex.Presentation.Design
                     }
                     else
                     {
-                        ShowAccessDeniedMessage(Resources.UnableToCreateContentFolder);
+                        ShowAccessDeniedMessage(Daltemex.Presentation.Design.Properties.Resources.UnableToCreateContentFolder);
                         return false;
                     }
                 }
                 else if (!CheckFolderAccess(backboneConnection, contentFolder, true))
                 {
-                    ShowAccessDeniedMessage(Resources.UnableToAddContentToFilesFolder);
+                    ShowAccessDeniedMessage(Daltemex.Presentation.Design.Properties.Resources.UnableToAddContentToFilesFolder);
                     return false;
                 }
             }

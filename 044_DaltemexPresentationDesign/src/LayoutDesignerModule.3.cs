@@ -8,10 +8,9 @@ namespace Daltemex.Presentation.Design
     using Daltemex.Presentation.Design.Controls;
     using Daltemex.Presentation.Design.Dialogs;
     using Daltemex.Presentation.Design.Properties;
-    using Daltemex.Presentation.Design.Providers.Data;
     using Daltemex.Presentation.Design.Resources;
-    using Daltemex.Presentation.Merging;
     using Daltemex.Presentation.Transitions;
+    using Daltemex.Presentation.Wayfinding.Data;
     using Daltemex.Presentation.Zones;
     using System;
     using System.Collections.Generic;
@@ -95,7 +94,7 @@ namespace Daltemex.Presentation.Design
         {
             var pair = (ActionEventPair)e.Parameter;
 
-            Action newAction;
+            Presentation.Action newAction;
             // The selected zones change only when the dialog returns true. All replacements fall
             // between BeginUpdate and EndUpdate.
             if (_layoutDesigner.Dialogs.EditAction(pair.Event, pair.Action, out newAction))
@@ -640,22 +639,6 @@ namespace Daltemex.Presentation.Design
         }
 
         /// <summary>
-        /// Yields exactly one XamlMap reference, keyed by the zone id, with no file path or
-        /// provider.
-        /// </summary>
-        private IEnumerable<IDataReference> GetLocalFileReferences(BaseZone currentZone)
-        {
-            LocalFileReference file = new LocalFileReference();
-
-            var dr = new DataReference();
-            dr.AssetId = currentZone.Id;
-            dr.FilePath = null;
-            dr.Provider = null;
-            dr.Type = "XamlMap";
-            yield return dr;
-        }
-
-        /// <summary>
         /// Designers with no data item or pointer are left out. An ArgumentNullException makes this
         /// return null rather than an empty array.
         /// </summary>
@@ -685,7 +668,7 @@ namespace Daltemex.Presentation.Design
         {
             var block = new TextBlock
             {
-                Text = Properties.Resources.PreviewLayoutDesignerText
+                Text = Daltemex.Presentation.Design.Properties.Resources.PreviewLayoutDesignerText
             };
             block.Foreground = new SolidColorBrush(Colors.White);
             block.Background = new SolidColorBrush(Colors.Black);

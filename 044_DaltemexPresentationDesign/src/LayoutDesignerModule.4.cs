@@ -14,17 +14,14 @@ using DevComponents.WpfDock;
 using Daltemex.AutoSave;
 using Daltemex.BackboneShared;
 using Daltemex.Common;
-using Daltemex.Contracts.RssFeed;
 using Daltemex.Controls;
 using Daltemex.Controls.Dialogs;
 using Daltemex.Data;
 using Daltemex.Module;
-using Daltemex.Moxie.PropertyEditor.ChoiceList;
 using Daltemex.Presentation.Data;
 using Daltemex.Presentation.Design.AutoSave;
 using Daltemex.Presentation.Design.Properties;
 using Daltemex.Presentation.Zones;
-using Daltemex.Presentation.Zones.Web.DataObjects;
 using System.Windows.Forms;
 
 namespace Daltemex.Presentation.Design
@@ -506,7 +503,7 @@ namespace Daltemex.Presentation.Design
 
             var dialog = new FileOpenSaveDialog(
                 "LayoutPath",
-                Resources.SaveLayout,
+                Daltemex.Presentation.Design.Properties.Resources.SaveLayout,
                 Localized.GetCommonString(Localized.MoxieCommon.Save),
                 true,
                 false,
@@ -524,7 +521,7 @@ namespace Daltemex.Presentation.Design
             }
 
             dialog.DefaultExtension = LayoutExtension;
-            dialog.AddFileFilter(Resources.MoxieLayouts + "|*.layout");
+            dialog.AddFileFilter(Daltemex.Presentation.Design.Properties.Resources.MoxieLayouts + "|*.layout");
             dialog.AddFileFilter(Localized.GetCommonString(Localized.MoxieCommon.AllFiles) + " (*.*)|*.*");
             dialog.InitialDirectorySelectedItemName = string.IsNullOrEmpty(designer.DisplayName) ? string.Empty : designer.DisplayName;
 

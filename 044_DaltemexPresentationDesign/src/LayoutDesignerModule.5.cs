@@ -12,25 +12,17 @@ using Daltemex.AutoSave;
 using Daltemex.Controls.Commands;
 using Daltemex.Controls.Dialogs;
 using Daltemex.Data;
-using Daltemex.Design;
+using Daltemex.Module;
 using Daltemex.Moxie.BachelorMode;
 using Daltemex.Moxie.ContentLogging.Configuration;
 using Daltemex.Moxie.PropertyEditor;
 using Daltemex.Presentation;
 using Daltemex.Presentation.Data;
-using Daltemex.Presentation.Design.Commands;
 using Daltemex.Presentation.Design.Controls;
 using Daltemex.Presentation.Design.Properties;
-using Daltemex.Presentation.Design.Tools;
-using Daltemex.Presentation.Design.ZoneExtensions;
-using Daltemex.Presentation.Designer;
 using Daltemex.Presentation.Effects;
-using Daltemex.Presentation.Functions;
-using Daltemex.Presentation.Sequencer;
-using Daltemex.Presentation.Texts;
 using Daltemex.Presentation.Transitions;
 using Daltemex.Presentation.Zones;
-using Daltemex.Presentation.ZoneExtensions;
 
 namespace Daltemex.Presentation.Design
 {

@@ -27,18 +27,14 @@ using Daltemex.Presentation.Design.AutoSave;
 using Daltemex.Presentation.Design.Controls;
 using Daltemex.Presentation.Design.Resources;
 using Daltemex.Presentation.Design.Views.Ribbon;
-using Daltemex.Presentation.Resources;
-using Daltemex.Presentation.Shared;
 using Daltemex.Presentation.Streaming;
 using Daltemex.Presentation.Zones;
 using Daltemex.Presentation.Zones.Resources;
-using Daltemex.Presentation.Zones.Renderers;
-using Daltemex.Presentation.Shared.Controls;
 using Daltemex.Presentation.Transitions;
+using Daltemex.Presentation.Effects;
 using Daltemex.StaticWebServer;
 using Daltemex.Controls;
 using Daltemex.Controls.Dialogs;
-using Daltemex.BackboneShared.PropertyActions;
 using Daltemex.BackboneShared;
 
 namespace Daltemex.Presentation.Design
@@ -414,7 +410,7 @@ namespace Daltemex.Presentation.Design
                 // been laid out and its size is known.
                 Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, _zoomToFitHandler);
                 
-                Action action = () =>
+                System.Action action = () =>
                                     {
                                         PrepareStudioWebServer();
                                     };
@@ -628,7 +624,7 @@ namespace Daltemex.Presentation.Design
                     // layout works with one.
                     e.CanExecute = _layoutDesigner.SelectedZones.Count > 1;
                 }
-                else if (_layoutDesigner.AlignState == AlignState.AlignLayout)
+                else if (_layoutDesigner.AlignState == AlignState.AlignToCanvas)
                 {
                     e.CanExecute = true;
                 }
@@ -646,7 +642,7 @@ namespace Daltemex.Presentation.Design
                 {
                     e.CanExecute = _layoutDesigner.SelectedZones.Count > 1;
                 }
-                else if (_layoutDesigner.AlignState == AlignState.AlignLayout)
+                else if (_layoutDesigner.AlignState == AlignState.AlignToCanvas)
                 {
                     e.CanExecute = true;
                 }

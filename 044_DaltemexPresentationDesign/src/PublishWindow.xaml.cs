@@ -9,12 +9,12 @@ namespace Daltemex.Presentation.Design
     /// </summary>
     public partial class PublishWindow : Window
     {
-        private Data.PublishProgress _PublishProgress;
+        private Daltemex.Data.PublishProgress _PublishProgress;
         /// <summary>
         /// The setter hands the window its progress object, makes it the binding source and closes
         /// the window when that object reports Complete.
         /// </summary>
-        public Data.PublishProgress PublishProgress
+        public Daltemex.Data.PublishProgress PublishProgress
         {
             get
             {
@@ -24,7 +24,7 @@ namespace Daltemex.Presentation.Design
             {
                 _PublishProgress = value;
                 DataContext = _PublishProgress;
-                ((Data.ProgressItem)_PublishProgress).Complete += new EventHandler(_PublishProgress_Complete);
+                ((Daltemex.Data.ProgressItem)_PublishProgress).Complete += new EventHandler(_PublishProgress_Complete);
             }
         } 
 
@@ -34,7 +34,7 @@ namespace Daltemex.Presentation.Design
         /// </summary>
         void _PublishProgress_Complete(object sender, EventArgs e)
         {
-            ((Data.ProgressItem)_PublishProgress).Complete -= new EventHandler(_PublishProgress_Complete);
+            ((Daltemex.Data.ProgressItem)_PublishProgress).Complete -= new EventHandler(_PublishProgress_Complete);
             Close();
         }
 

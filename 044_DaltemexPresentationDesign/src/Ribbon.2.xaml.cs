@@ -1,16 +1,9 @@
 using Daltemex.Moxie.ImageResources;
-using Daltemex.Presentation.Behaviors;
 using Daltemex.Presentation.Controls;
-using Daltemex.Presentation.Design.Interfaces;
 using Daltemex.Presentation.Design.Properties;
-using Daltemex.Presentation.Design.Undo;
-using Daltemex.Presentation.Design.View;
-using Daltemex.Presentation.Design.View.Zones;
 using Daltemex.Presentation.Design.Views;
 using Daltemex.Presentation.Design.Views.Ribbon;
-using Daltemex.Presentation.Shared;
 using Daltemex.Presentation.Zones;
-using Daltemex.Presentation.Zones.Media;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,16 +11,11 @@ using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Daltemex.Moxie.BachelorMode.Events;
-using Daltemex.Presentation.Zones.BachelorMode;
 using DevComponents.WpfRibbon;
 using DevComponents.WpfRibbon.Editors;
 using Image = System.Windows.Controls.Image;
 using Path = System.IO.Path;
-using Daltemex.Common.Extensions;
 using ComponentArt.Win.DataVisualization.Gauges;
-using Daltemex.Common.Exceptions;
-using Daltemex.Common.Analog.Weather.Gauges;
 
 namespace Daltemex.Presentation.Design
 {

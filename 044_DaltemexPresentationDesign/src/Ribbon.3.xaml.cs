@@ -11,23 +11,14 @@ using DevComponents.WpfRibbon;
 using Infralution.Localization.Wpf;
 using Daltemex.Controls;
 using Daltemex.Presentation.ChartElements;
-using Daltemex.Presentation.ComponentArtGauges;
-using Daltemex.Presentation.ComponentArtGauges.Enums;
 using Daltemex.Presentation.Controls;
-using Daltemex.Presentation.Design.Factories;
 using Daltemex.Presentation.Design.Resources;
 using Daltemex.Presentation.Design.Views;
 using Daltemex.Presentation.Design.Views.Ribbon;
-using Daltemex.Presentation.Design.Views.Ribbon.ChartTypeSelector;
 using Daltemex.Presentation.Design.Views.Ribbon.InsertChartTypeSelector;
-using Daltemex.Presentation.Design.Views.Ribbon.MediaZoneTypeSelector;
 using Daltemex.Presentation.Design.Views.Ribbon.WebZoneTypeSelector;
-using Daltemex.Presentation.Gauges.GaugeProperties;
-using Daltemex.Presentation.Gauges.GaugeProperties.Skins;
-using Daltemex.Presentation.WayFindingControls;
 using Daltemex.Presentation.Zones;
 using Daltemex.Presentation.Zones.Resources;
-using XmlUtils = Daltemex.BackboneShared.Utils.XmlUtils;
 
 namespace Daltemex.Presentation.Design
 {

@@ -4,23 +4,13 @@ namespace Daltemex.Presentation.Design
     using Daltemex.Controls;
     using Daltemex.Controls.Dialogs;
     using Daltemex.Controls.EyeDropperTool;
-    using Daltemex.Controls.WindowSource;
-    using Daltemex.Data.PrinterSettings;
-    using Daltemex.Moxie.ManageFonts;
     using Daltemex.Presentation.Controls;
     using Daltemex.Presentation.Design.Controls;
-    using Daltemex.Presentation.Design.Controls.AlignmentButtons;
-    using Daltemex.Presentation.Design.Controls.Icon;
-    using Daltemex.Presentation.Design.DesignComponents;
-    using Daltemex.Presentation.Design.DragAdorners;
     using Daltemex.Presentation.Design.Properties;
     using Daltemex.Presentation.Design.Resources;
-    using Daltemex.Presentation.Design.Styles;
     using Daltemex.Presentation.Design.Views.Ribbon;
-    using Daltemex.Presentation.Labeler;
 
     using Daltemex.Presentation.Zones;
-    using Daltemex.Presentation.Zones.Playlists;
     using System;
     using System.IO;
     using System.Linq;

@@ -14,7 +14,6 @@ namespace Daltemex.Presentation.Design
     using Daltemex.Moxie.ImageResources;
     using Daltemex.Presentation.Data;
     using Daltemex.Presentation.Design.Dialogs;
-    using Daltemex.Presentation.Design.Enums;
     using Daltemex.Presentation.Design.Properties;
     using Daltemex.Presentation.Design.Views.Ribbon;
     using Daltemex.Presentation.Zones;

@@ -5,26 +5,15 @@ using DevComponents.WpfRibbon;
 using Daltemex.Moxie.PropertyEditor;
 using Daltemex.Presentation.Design.Views.Ribbon;
 using Daltemex.Presentation.Design.Views.Ribbon.InsertGaugeTypeSelector;
-using EventSetter = Daltemex.Presentation.Design.Models.EventSetter;
-using MotionSetter = Daltemex.Presentation.Design.Models.MotionSetter;
-using Daltemex.Presentation.Design.Models.DesignModel;
-using Daltemex.Presentation.Design.Models.EventActions;
-using Utils = Daltemex.Moxie.BachelorMode.Daltemex.Content.Utils;
-using WayfindingMode = Daltemex.Presentation.Design.Models.DesignModel.WayfindingMode;
 using System.Windows.Media.Effects;
 using DevComponents.WpfDock;
 using Daltemex.Presentation.Controls;
-using Daltemex.Presentation.Design.Services;
-using Daltemex.Presentation.Design.Commands;
-using Daltemex.Presentation.Design.Controls.Charting;
 using DevComponents.WpfShared;
 using Daltemex.Presentation.Design.Views.Ribbon.InsertChartTypeSelector;
 using Daltemex.Presentation.Transitions;
 using Daltemex.BackboneShared;
 using Daltemex.Moxie.ContentLogging.Configuration;
 using System.Windows.Threading;
-using Daltemex.Moxie.BachelorMode.Daltemex.Data;
-using Daltemex.Presentation.Design.Views.Ribbon.InsertSpecialImageTypeSelector;
 
 namespace Daltemex.Presentation.Design
 {

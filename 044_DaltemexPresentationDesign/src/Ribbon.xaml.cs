@@ -12,8 +12,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 using Daltemex.Moxie.ImageResources;
-using Daltemex.Presentation.Clocks;
-using Daltemex.Presentation.Content;
 using Daltemex.Presentation.Data;
 using Daltemex.Presentation.Design.Views.Ribbon;
 using Daltemex.Presentation.Transitions;

@@ -5,27 +5,19 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using DevComponents.WpfRibbon;
-using Layout.Designer.Module.Properties;
-using Moxie.ContentLogging.Configuration;
 using Daltemex.Common;
 using Daltemex.Controls;
-using Daltemex.Controls.Markup;
 using Daltemex.Data;
 using Daltemex.Moxie;
 using Daltemex.Moxie.BachelorMode;
 using Daltemex.Presentation.Controls;
 using Daltemex.Presentation.Data;
-using Daltemex.Presentation.Design.Commands.Objects;
 using Daltemex.Presentation.Design.Controls;
-using Daltemex.Presentation.Design.Events.Args;
 using Daltemex.Presentation.Design.Views.Ribbon;
-using Daltemex.Presentation.Events;
 using Daltemex.Presentation.Markup;
 using Daltemex.Presentation.Transitions;
 using Daltemex.Presentation.Zones;
-using Daltemex.Presentation.Controls.PropertyEditor.Attributes;
 using Type = System.Type;
-using Daltemex.Presentation.Design.Zones;
 using MediaSelector=Daltemex.Presentation.Data.MediaSelector;
 
 namespace Daltemex.Presentation.Design
@@ -345,7 +337,7 @@ namespace Daltemex.Presentation.Design
                     PropertyBinding oldBinding = qrZone.GetBinding(QRCodeZone.SourceProperty);
                     PropertyBinding newBinding=null;
 
-                    if (Manager.Dialogs.SelectDataBinding(oldBinding, QRCodeZone.SourceProperty, ref newBinding, true))
+                    if (Manager.Dialogs.SelectDataBinding(oldBinding, QRCodeZone.SourceProperty, out newBinding, true))
                     {
                         Manager.SetBinding(qrZone, QRCodeZone.SourceProperty, newBinding);
                     }

@@ -1,5 +1,4 @@
 using Daltemex.Presentation.Actions;
-using Daltemex.Presentation.Conditions;
 using Daltemex.Presentation.Zones;
 using System;
 using System.Collections.Generic;
@@ -177,7 +176,7 @@ namespace Daltemex.Presentation.Design
 			CellBorder currentDefaultBorder = new CellBorder(CellLineBrush, CellBorderThickness, CellBorderStyle);
 			// The starting flags are chosen from the current thickness, so a zero thickness means
 			// "None" and each mismatching edge below can only clear flags, never add them.
-			CellBorders borders = currentDefaultBorder.Thickness == 0 ? CellBorders.None : CellBorders.All;
+			CellBorders borders = currentDefaultBorder.Thickness == 0 ? Design.CellBorders.None : Design.CellBorders.All;
 			Boolean uniformCellBorders = true;
 
 			Boolean hasHorizontalDivisions = false;
@@ -192,7 +191,7 @@ namespace Daltemex.Presentation.Design
 						// A border counts as present only when it matches brush, thickness and
 						// style exactly; a differing colour alone clears the flag.
 						if (cell.TopBorder != currentDefaultBorder)
-							borders &= ~(CellBorders.Top);
+							borders &= ~(Design.CellBorders.Top);
 						if (cell.TopBorder.Thickness != 0)
 							uniformCellBorders = false;
 					}
@@ -200,7 +199,7 @@ namespace Daltemex.Presentation.Design
 					if ((cell.Row + cell.RowSpan) == (group.Row + group.RowCount))
 					{
 						if (currentDefaultBorder != cell.BottomBorder)
-							borders &= ~(CellBorders.Bottom);
+							borders &= ~(Design.CellBorders.Bottom);
 						if (cell.BottomBorder.Thickness != 0)
 							uniformCellBorders = false;
 					}
@@ -208,7 +207,7 @@ namespace Daltemex.Presentation.Design
 					if (cell.Column == group.Column)
 					{
 						if (cell.LeftBorder != currentDefaultBorder)
-							borders &= ~(CellBorders.Left);
+							borders &= ~(Design.CellBorders.Left);
 						if (cell.LeftBorder.Thickness != 0)
 							uniformCellBorders = false;
 					}
@@ -216,7 +215,7 @@ namespace Daltemex.Presentation.Design
 					if ((cell.Column + cell.ColumnSpan) == (group.Column + group.ColumnCount))
 					{
 						if (cell.RightBorder != currentDefaultBorder)
-							borders &= ~(CellBorders.Right);
+							borders &= ~(Design.CellBorders.Right);
 						if (cell.RightBorder.Thickness != 0)
 							uniformCellBorders = false;
 					}
@@ -230,7 +229,7 @@ namespace Daltemex.Presentation.Design
 						{
 							hasVerticalDivisions = true;
 							if (cell.LeftBorder != currentDefaultBorder)
-								borders &= ~(CellBorders.VerticalCenter);
+								borders &= ~(Design.CellBorders.VerticalCenter);
 							if (cell.LeftBorder.Thickness != 0)
 								uniformCellBorders = false;
 						}
@@ -238,7 +237,7 @@ namespace Daltemex.Presentation.Design
 						{
 							hasVerticalDivisions = true;
 							if (cell.RightBorder != currentDefaultBorder)
-								borders &= ~(CellBorders.VerticalCenter);
+								borders &= ~(Design.CellBorders.VerticalCenter);
 							if (cell.RightBorder.Thickness != 0)
 								uniformCellBorders = false;
 						}
@@ -251,7 +250,7 @@ namespace Daltemex.Presentation.Design
 							hasHorizontalDivisions = true;
 
 							if (cell.TopBorder != currentDefaultBorder)
-								borders &= ~(CellBorders.HorizontalCenter);
+								borders &= ~(Design.CellBorders.HorizontalCenter);
 							if (cell.TopBorder.Thickness != 0)
 								uniformCellBorders = false;
 						}
@@ -261,7 +260,7 @@ namespace Daltemex.Presentation.Design
 							hasHorizontalDivisions = true;
 
 							if (cell.BottomBorder != currentDefaultBorder)
-								borders &= ~(CellBorders.HorizontalCenter);
+								borders &= ~(Design.CellBorders.HorizontalCenter);
 							if (cell.BottomBorder.Thickness != 0)
 								uniformCellBorders = false;
 						}
@@ -272,16 +271,16 @@ namespace Daltemex.Presentation.Design
 			// Without any interior edges, the center flags would otherwise survive from the
 			// initial "All" and report dividers that do not exist.
 			if (!hasVerticalDivisions)
-				borders &= ~(CellBorders.VerticalCenter);
+				borders &= ~(Design.CellBorders.VerticalCenter);
 
 			if (!hasHorizontalDivisions)
-				borders &= ~(CellBorders.HorizontalCenter);
+				borders &= ~(Design.CellBorders.HorizontalCenter);
 
 			// An empty group set, or one where every border is at its default, returns the
 			// starting flags unchanged. Null is returned only when some border has a non-zero
 			// thickness and yet no flag survived, which signals a mixed state rather than a
 			// uniform "no borders".
-			return !uniformCellBorders && borders == CellBorders.None ? default(CellBorders?) : borders;
+			return !uniformCellBorders && borders == Design.CellBorders.None ? default(CellBorders?) : borders;
 		}
 
 		/// <summary>
@@ -314,46 +313,46 @@ namespace Daltemex.Presentation.Design
 						// The outer edge takes precedence. A cell on the group's first row is
 						// never treated as an interior top edge, even when HorizontalCenter also
 						// changed.
-						if ((changed & CellBorders.Top) != 0 && cell.Row == group.Row)
+						if ((changed & Design.CellBorders.Top) != 0 && cell.Row == group.Row)
 						{
-							Double borderThickness = (enabled & CellBorders.Top) != 0 ? thickness : 0;
+							Double borderThickness = (enabled & Design.CellBorders.Top) != 0 ? thickness : 0;
 							cell.TopBorder = new CellBorder(brush, borderThickness, style);
 						}
 
-						else if ((changed & CellBorders.HorizontalCenter) == CellBorders.HorizontalCenter && cell.RowSpan < group.RowCount && cell.Row > group.Row)
+						else if ((changed & Design.CellBorders.HorizontalCenter) == Design.CellBorders.HorizontalCenter && cell.RowSpan < group.RowCount && cell.Row > group.Row)
 						{
-							Double borderThickness = (enabled & CellBorders.HorizontalCenter) != 0 ? thickness : 0;
+							Double borderThickness = (enabled & Design.CellBorders.HorizontalCenter) != 0 ? thickness : 0;
 							cell.TopBorder = new CellBorder(brush, borderThickness, style);
 						}
 
-						if ((changed & CellBorders.Bottom) != 0 && (cell.Row + cell.RowSpan) == (group.Row + group.RowCount))
+						if ((changed & Design.CellBorders.Bottom) != 0 && (cell.Row + cell.RowSpan) == (group.Row + group.RowCount))
 						{
-							cell.BottomBorder = new CellBorder(brush, (enabled & CellBorders.Bottom) != 0 ? thickness : 0, style);
+							cell.BottomBorder = new CellBorder(brush, (enabled & Design.CellBorders.Bottom) != 0 ? thickness : 0, style);
 						}
 
-						else if ((changed & CellBorders.HorizontalCenter) == CellBorders.HorizontalCenter && cell.RowSpan < group.RowCount && (cell.Row + cell.RowSpan) < (group.Row + group.RowCount))
+						else if ((changed & Design.CellBorders.HorizontalCenter) == Design.CellBorders.HorizontalCenter && cell.RowSpan < group.RowCount && (cell.Row + cell.RowSpan) < (group.Row + group.RowCount))
 						{
-							cell.BottomBorder = new CellBorder(brush, (enabled & CellBorders.HorizontalCenter) != 0 ? thickness : 0, style);
+							cell.BottomBorder = new CellBorder(brush, (enabled & Design.CellBorders.HorizontalCenter) != 0 ? thickness : 0, style);
 						}
 
-						if ((changed & CellBorders.Left) != 0 && cell.Column == group.Column)
+						if ((changed & Design.CellBorders.Left) != 0 && cell.Column == group.Column)
 						{
-							cell.LeftBorder = new CellBorder(brush, (enabled & CellBorders.Left) != 0 ? thickness : 0, style);
+							cell.LeftBorder = new CellBorder(brush, (enabled & Design.CellBorders.Left) != 0 ? thickness : 0, style);
 						}
 
-						else if ((changed & CellBorders.VerticalCenter) == CellBorders.VerticalCenter && cell.ColumnSpan < group.ColumnCount && cell.Column > group.Column)
+						else if ((changed & Design.CellBorders.VerticalCenter) == Design.CellBorders.VerticalCenter && cell.ColumnSpan < group.ColumnCount && cell.Column > group.Column)
 						{
-							cell.LeftBorder = new CellBorder(brush, (enabled & CellBorders.VerticalCenter) != 0 ? thickness : 0, style);
+							cell.LeftBorder = new CellBorder(brush, (enabled & Design.CellBorders.VerticalCenter) != 0 ? thickness : 0, style);
 						}
 
-						if ((changed & CellBorders.Right) != 0 && ((cell.Column + cell.ColumnSpan) == (group.Column + group.ColumnCount)))
+						if ((changed & Design.CellBorders.Right) != 0 && ((cell.Column + cell.ColumnSpan) == (group.Column + group.ColumnCount)))
 						{
-							cell.RightBorder = new CellBorder(brush, (enabled & CellBorders.Right) != 0 ? thickness : 0, style);
+							cell.RightBorder = new CellBorder(brush, (enabled & Design.CellBorders.Right) != 0 ? thickness : 0, style);
 						}
 
-						else if ((changed & CellBorders.VerticalCenter) == CellBorders.VerticalCenter && cell.ColumnSpan < group.ColumnCount && ((cell.Column + cell.ColumnSpan) < (group.Column + group.ColumnCount)))
+						else if ((changed & Design.CellBorders.VerticalCenter) == Design.CellBorders.VerticalCenter && cell.ColumnSpan < group.ColumnCount && ((cell.Column + cell.ColumnSpan) < (group.Column + group.ColumnCount)))
 						{
-							cell.RightBorder = new CellBorder(brush, (enabled & CellBorders.VerticalCenter) != 0 ? thickness : 0, style);
+							cell.RightBorder = new CellBorder(brush, (enabled & Design.CellBorders.VerticalCenter) != 0 ? thickness : 0, style);
 						}
 					}
 				}

@@ -27,18 +27,18 @@ namespace Daltemex.Presentation.Design
             contextMenu.Items.Add(new Separator());
             contextMenu.Items.Add(CreateMenuItem(MoxieCommon.Delete, commandList.DeleteCommand, @"Common/Edit/Delete_Small"));
             contextMenu.Items.Add(new Separator());
-            contextMenu.Items.Add(CreateMenuItem(Resources.SendBackward, commandList.SendBackwardsCommand, @"Modules/LayoutDesigner/Arrange/SendBackward_small"));
-            contextMenu.Items.Add(CreateMenuItem(Resources.BringForward, commandList.BringForwardCommand, @"Modules/LayoutDesigner/Arrange/BringForward_small"));
-            contextMenu.Items.Add(CreateMenuItem(Resources.Group, commandList.GroupCommand, @"Modules/LayoutDesigner/Arrange/Group_Small"));
-            contextMenu.Items.Add(CreateMenuItem(Resources.Ungroup, commandList.UngroupCommand, @"Modules/LayoutDesigner/Arrange/Ungroup_Small"));
+            contextMenu.Items.Add(CreateMenuItem(Properties.Resources.SendBackward, commandList.SendBackwardsCommand, @"Modules/LayoutDesigner/Arrange/SendBackward_small"));
+            contextMenu.Items.Add(CreateMenuItem(Properties.Resources.BringForward, commandList.BringForwardCommand, @"Modules/LayoutDesigner/Arrange/BringForward_small"));
+            contextMenu.Items.Add(CreateMenuItem(Properties.Resources.Group, commandList.GroupCommand, @"Modules/LayoutDesigner/Arrange/Group_Small"));
+            contextMenu.Items.Add(CreateMenuItem(Properties.Resources.Ungroup, commandList.UngroupCommand, @"Modules/LayoutDesigner/Arrange/Ungroup_Small"));
 
             // The thumbnail items sit in a submenu with no command of its own, so it only opens
             // and never executes.
             MenuItem groupThumb = new MenuItem();
-            groupThumb.Header = Resources.GroupThumnails;
+            groupThumb.Header = Properties.Resources.GroupThumnails;
             contextMenu.Items.Add(groupThumb);
-            groupThumb.Items.Add(CreateMenuItem(Resources.LayoutThumbnail, DesignCommands.LayoutThumbnail, @"Modules/LayoutDesigner/Thumbnails/ThumbnailLayout_small"));
-            groupThumb.Items.Add(CreateMenuItem(Resources.ZoneThumbnail, DesignCommands.ZoneThumbnail, @"Modules/LayoutDesigner/Thumbnails/ThumbnailZone_small"));
+            groupThumb.Items.Add(CreateMenuItem(Properties.Resources.LayoutThumbnail, DesignCommands.LayoutThumbnail, @"Modules/LayoutDesigner/Thumbnails/ThumbnailLayout_small"));
+            groupThumb.Items.Add(CreateMenuItem(Properties.Resources.ZoneThumbnail, DesignCommands.ZoneThumbnail, @"Modules/LayoutDesigner/Thumbnails/ThumbnailZone_small"));
 
             contextMenu.Items.Add(new Separator());
 
@@ -48,12 +48,12 @@ namespace Daltemex.Presentation.Design
             properties.InputGestureText = "Alt+Enter";
             contextMenu.Items.Add(properties);
 
-            MenuItem openSource = CreateMenuItem(Resources.OpenSource, commandList.OpenSource, @"Common/HeaderToolbar/Open_Small");
+            MenuItem openSource = CreateMenuItem(Properties.Resources.OpenSource, commandList.OpenSource, @"Common/HeaderToolbar/Open_Small");
             contextMenu.Items.Add(openSource);
 
             contextMenu.Items.Add(new Separator());
             // Passing null for the image path leaves this item without an icon.
-            var selectAll = CreateMenuItem(Resources.SelectAll, commandList.SelectAllCommand, null);
+            var selectAll = CreateMenuItem(Properties.Resources.SelectAll, commandList.SelectAllCommand, null);
             selectAll.InputGestureText = "Ctrl+A";
             contextMenu.Items.Add(selectAll);
             return contextMenu;

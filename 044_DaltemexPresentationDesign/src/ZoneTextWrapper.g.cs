@@ -210,7 +210,7 @@ namespace Daltemex.Presentation.Design {
     
     public interface ILayoutDialogManager : Daltemex.Presentation.Controls.IDialogManager, Daltemex.Presentation.Controls.IActionDialogManager, Daltemex.Presentation.Controls.IEffectDialogManager {
         
-        void ShowPropertyDialog(System.Collections.Generic.IEnumerable<Daltemex.Presentation.Zones.BaseZone> zones, Daltemex.Presentation.Controls.PropertyGroup propertyGroup);
+        void ShowPropertyDialog(System.Collections.Generic.IEnumerable<Daltemex.Presentation.Zones.BaseZone> zones, Daltemex.Presentation.Controls.PropertyGroup propertyGroup = default(Daltemex.Presentation.Controls.PropertyGroup));
         
         void ShowActionsDialog(System.Collections.Generic.IEnumerable<Daltemex.Presentation.Zones.BaseZone> zones, PresentationEvent currentEvent);
         

@@ -68,5 +68,11 @@ namespace Daltemex.Presentation.Design
 
             return ret;
         }
+
+        /// <summary>The zone as the kind the action works on (null when it is of another kind).</summary>
+        protected T GetZone<T>() where T : BaseZone
+        {
+            return GetZone() as T;
+        }
     }
 }

@@ -44,7 +44,12 @@ namespace Daltemex.Controls.Dialogs
             Small = SmallIcon,
             Normal = LargeIcon,
             // The player views' (067) name of the file list's detail view.
-            FileView = Details
+            FileView = Details,
+            // The layout designer's (044) names: layout previews as thumbnails, the content and the data server and
+            // disk lists as details.
+            Previews = Thumbnails,
+            Content = Details,
+            BackboneAndFileSystem = Details
         }
 
         #region [Fields]

@@ -83,7 +83,9 @@ namespace Daltemex.Controls
             // The name 033's context menu gives.
             AddUser,
             // The names 043 and 067 give.
-            HelpCommonInit, ViewMenu, PlayerStatusNotRunning
+            HelpCommonInit, ViewMenu, PlayerStatusNotRunning,
+            // The names 044's file filters and timeline tab give.
+            AnyMediaFiles, History
         }
 
         /// <summary>

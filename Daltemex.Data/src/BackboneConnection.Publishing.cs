@@ -4,15 +4,17 @@ namespace Daltemex.Data
     {
         /// <summary>
         /// Writes the folder's metadata and that of its items to the server again (after their
-        /// access attributes were set, for one).
+        /// access attributes were set, for one). The data server takes them at once, so the returned progress has no
+        /// uploads left and is complete.
         /// </summary>
-        public void PublishFolder(BackboneDataFolder folder)
+        public PublishProgress PublishFolder(BackboneDataFolder folder)
         {
             WriteMetadata(folder);
             foreach (var item in folder.Items)
             {
                 WriteMetadata(item);
             }
+            return new PublishProgress(folder.Name, null);
         }
     }
 }

@@ -25,7 +25,23 @@ namespace Daltemex.Presentation
         Binding = DataBound,
         Bindable = DataBound,
         PropertyBinding = DataBound,
-        Animation = Animated
+        Animation = Animated,
+        // The names the Layout Designer gives the same kinds: a value set directly (a number, a pixel location, a local
+        // text or file, content, a value picked in a dialog), one bound to data, an animated one.
+        Direct = Static,
+        Custom = Static,
+        Number = Static,
+        PixelTrueLocation = Static,
+        Local = Static,
+        File = Static,
+        Content = Static,
+        DataDialog = Static,
+        DataBinding = DataBound,
+        DataReference = DataBound,
+        Database = DataBound,
+        Animator = Animated,
+        /// <summary>No kind (a change of kind asked for without one).</summary>
+        Undefined = -1
     }
 
     /// <summary>

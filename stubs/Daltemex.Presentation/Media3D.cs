@@ -7,7 +7,7 @@ using Daltemex.Presentation.Zones;
 
 namespace Daltemex.Presentation.Media3D
 {
-    public abstract class SceneElement : Freezable
+    public abstract partial class SceneElement : Freezable
     {
         public static readonly DependencyProperty NameProperty = PropertyManager.Register<string>("Name", typeof(SceneElement));
 

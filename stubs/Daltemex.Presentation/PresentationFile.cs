@@ -24,6 +24,9 @@ namespace Daltemex.Presentation
     public class PresentationFile
     {
         public const string RootElementName = "Presentation";
+
+        /// <summary>The version of the layout file this engine writes.</summary>
+        public const int Version = 1;
         const string ContentElementName = "Content";
 
         public PresentationFile(ContainerZone content)
@@ -218,7 +221,7 @@ namespace Daltemex.Presentation
         XElement ToXml()
         {
             var element = new XElement(RootElementName,
-                new XAttribute("Version", 1),
+                new XAttribute("Version", Version),
                 new XAttribute("Modified", Modified.ToString("o", CultureInfo.InvariantCulture)),
                 new XAttribute("GridTicks", GridTicks),
                 new XAttribute("GridShowMinors", GridShowMinors),

@@ -38,6 +38,30 @@ namespace Daltemex.Presentation
 
         public IDataPointer Pointer { get { return DataReference == null ? null : DataReference.Pointer; } }
 
+        IDataSource IDataReference.DataSource
+        {
+            get { return DataSource; }
+            set { DataReference.DataSource = value; }
+        }
+
+        IDataPointer IDataReference.Pointer
+        {
+            get { return Pointer; }
+            set { DataReference.Pointer = value; }
+        }
+
+        void IDataReference.BeginUpdate()
+        {
+            if (DataReference != null)
+                DataReference.BeginUpdate();
+        }
+
+        void IDataReference.EndUpdate()
+        {
+            if (DataReference != null)
+                DataReference.EndUpdate();
+        }
+
         public Selector Selection { get { return DataReference == null ? null : DataReference.Selection; } }
 
         public IDataItem GetDataItem()

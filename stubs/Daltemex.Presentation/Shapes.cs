@@ -1,5 +1,5 @@
-// Stand-in for the layout engine's shape kinds (Daltemex.Presentation.Shapes): the names the designers use.
-namespace Daltemex.Presentation.Shapes
+// Stand-in for the layout engine's shape kinds (Daltemex.Presentation.ShapeType, Daltemex.Presentation.Shapes): the names the designers use.
+namespace Daltemex.Presentation
 {
     public enum ShapeType
     {
@@ -15,7 +15,10 @@ namespace Daltemex.Presentation.Shapes
         Square,
         Triangle,
     }
+}
 
+namespace Daltemex.Presentation.Shapes
+{
     public enum ShapeGroupType
     {
         Ellipse,

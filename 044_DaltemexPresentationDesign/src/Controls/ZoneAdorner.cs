@@ -15,7 +15,6 @@ namespace Daltemex.Presentation.Design.Controls
     using System.Windows.Resources;
     using System.Windows.Shapes;
 
-    using Daltemex.Moxie.PropertyEditor.PropertyData;
     using Daltemex.Presentation;
     using Daltemex.Presentation.Controls;
     using Daltemex.Presentation.Zones;

@@ -5,9 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using Daltemex.Moxie.PropertyEditor;
 using Daltemex.Presentation.ChartElements;
-using Daltemex.Presentation.Design.Dialogs.PropertyEditor;
 using Daltemex.Presentation.Design.Resources;
-using Daltemex.Presentation.Design.Windows.ValueChart;
 using Daltemex.Presentation.Zones;
 
 namespace Daltemex.Presentation.Design.Dialogs

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using Daltemex.Moxie.PropertyEditor;
 using Daltemex.Presentation;
-using Daltemex.Presentation.Colors;
 using Daltemex.Presentation.ChartElements;
 using Daltemex.Presentation.Zones;
 

@@ -42,18 +42,18 @@ namespace Daltemex.Presentation.Design.Dialogs
 			// Boxed ints and other numeric types are rejected, not converted.
 			if (!(value is double))
 			{
-				return Resources.DoubleRangeValidatorValueNotDouble;
+				return Properties.Resources.DoubleRangeValidatorValueNotDouble;
 			}
 
 			var d = (double)value;
 			if (d < MinValue)
 			{
-				return Resources.DoubleRangeValidatorValueLessThanMinimum;
+				return Properties.Resources.DoubleRangeValidatorValueLessThanMinimum;
 			}
 
 			if (d > MaxValue)
 			{
-				return Resources.DoubleRangeValidatorValueMoreThanMaximum;
+				return Properties.Resources.DoubleRangeValidatorValueMoreThanMaximum;
 			}
 
 			return null;

@@ -43,7 +43,10 @@ namespace Daltemex.Common
         DeleteAccess = Delete,
         GetPermissions = ViewPermission,
         BackboneCoreSystemReadPermission = ViewPermission,
-        BackboneCoreSystemUpdatePermission = ChangePermission
+        BackboneCoreSystemUpdatePermission = ChangePermission,
+        // The names 044's save checks give the rights to read and write, and to send (publish) into a folder.
+        ReadWrite = Write,
+        Send = ChangeValue
     };
 
     public static class AccessPermissionsCommon

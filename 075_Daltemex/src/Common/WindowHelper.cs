@@ -341,7 +341,7 @@ namespace Daltemex.Common
             return IntPtr.Size == 8 ? GetWindowLong64(hWnd, nIndex) : GetWindowLong32(hWnd, nIndex);
         }
 
-        public static void RemoveMinMax(Window window)
+        public static void RemoveMinMax(this Window window)
         {
             IntPtr hwnd = new WindowInteropHelper(window).Handle;
 

@@ -1,7 +1,10 @@
 namespace Daltemex.Undo
 {
-    /// <summary>The undo and redo stacks of a document's actions (a module hands its manager to the Studio).</summary>
-    public interface IUndoManager
+    /// <summary>
+    /// The undo and redo stacks of a document's actions (a module hands its manager to the Studio); enumerating it gives
+    /// the actions that can be undone, the last first.
+    /// </summary>
+    public interface IUndoManager : System.Collections.Generic.IEnumerable<IUndoAction>
     {
         bool CanUndo { get; }
 

@@ -8,7 +8,7 @@ namespace Daltemex.Undo
     /// to the redo stack and redoing moves it back. Actions added while undoing or redoing (the changes the undo itself
     /// makes) are not recorded.
     /// </summary>
-    public class UndoManager : IUndoManager
+    public partial class UndoManager : IUndoManager
     {
         private readonly Stack<IUndoAction> _Undo = new Stack<IUndoAction>();
         private readonly Stack<IUndoAction> _Redo = new Stack<IUndoAction>();
@@ -29,6 +29,7 @@ namespace Daltemex.Undo
                 return;
             _Undo.Push(action);
             _Redo.Clear();
+            OnHistoryChanged();
         }
 
         public void Undo()
@@ -51,6 +52,7 @@ namespace Daltemex.Undo
                 IsUndoing = false;
             }
             _Redo.Push(action);
+            OnHistoryChanged();
         }
 
         public void Redo()
@@ -73,6 +75,7 @@ namespace Daltemex.Undo
                 IsRedoing = false;
             }
             _Undo.Push(action);
+            OnHistoryChanged();
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Windows;
 
 namespace Daltemex.Presentation.ChartElements
 {
-    public abstract class ChartElement : Freezable
+    public abstract partial class ChartElement : Freezable
     {
         public abstract ChartElementType ElementType { get; }
 
@@ -15,7 +15,7 @@ namespace Daltemex.Presentation.ChartElements
         }
     }
 
-    public class ChartAxisElement : ChartElement
+    public partial class ChartAxisElement : ChartElement
     {
         public static readonly DependencyProperty AxisTypeProperty = PropertyManager.Register<AxisType>("AxisType", typeof(ChartAxisElement));
 

@@ -90,6 +90,33 @@ namespace Daltemex.Presentation.ChartElements
         PieGroupChart,
     }
 
+    public enum GaugeCategory
+    {
+        LinearGaugeType,
+        RadialGaugeType,
+    }
+
+    public enum GaugeGroupType
+    {
+        BulletGroup,
+        CylinderGroup,
+        LinearGroup,
+        RadialGroup,
+        RadialQuarterCircleGroup,
+        RadialSemiCircleGroup,
+    }
+
+    public enum AxisType
+    {
+        X,
+        XDimension,
+        Y,
+        YDimension,
+    }
+}
+
+namespace Daltemex.Presentation
+{
     public enum GaugeType
     {
         AngularGauge,
@@ -123,29 +150,5 @@ namespace Daltemex.Presentation.ChartElements
         RadialDigital,
         RadialNumeric,
         RadialProgress,
-    }
-
-    public enum GaugeCategory
-    {
-        LinearGaugeType,
-        RadialGaugeType,
-    }
-
-    public enum GaugeGroupType
-    {
-        BulletGroup,
-        CylinderGroup,
-        LinearGroup,
-        RadialGroup,
-        RadialQuarterCircleGroup,
-        RadialSemiCircleGroup,
-    }
-
-    public enum AxisType
-    {
-        X,
-        XDimension,
-        Y,
-        YDimension,
     }
 }

@@ -166,7 +166,7 @@ namespace Daltemex.Presentation.ChartElements
     }
 
     /// <summary>The colour stops of a gauge scale, with the palette their colourless stops take colours from.</summary>
-    public class GColorStopCollection : ObservableCollection<GColorStop>
+    public partial class GColorStopCollection : ObservableCollection<GColorStop>
     {
         public string PaletteName { get; set; }
 

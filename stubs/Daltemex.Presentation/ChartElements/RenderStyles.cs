@@ -32,5 +32,7 @@ namespace Daltemex.Presentation.ChartElements
     {
         Axis,
         Chart,
+        Area,
+        ConstantLine,
     }
 }

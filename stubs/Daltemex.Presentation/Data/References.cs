@@ -14,9 +14,14 @@ namespace Daltemex.Presentation.Data
     /// <summary>A pointer together with the data source it is resolved in.</summary>
     public interface IDataReference
     {
-        IDataSource DataSource { get; }
+        IDataSource DataSource { get; set; }
 
-        IDataPointer Pointer { get; }
+        IDataPointer Pointer { get; set; }
+
+        /// <summary>Starts a change of several of the reference's parts, told as one when EndUpdate ends it.</summary>
+        void BeginUpdate();
+
+        void EndUpdate();
 
         /// <summary>What of the data the zone shows (null: all of it).</summary>
         Selector Selection { get; }
@@ -91,11 +96,63 @@ namespace Daltemex.Presentation.Data
             _Path = path;
         }
 
-        public IDataSource DataSource { get; set; }
+        IDataSource _DataSource;
+        IDataPointer _Pointer;
+        int _UpdateDepth;
+        bool _ChangedWhileUpdating;
 
-        public IDataPointer Pointer { get; set; }
+        /// <summary>Raised when the source or pointer changes (once for a change made between BeginUpdate and EndUpdate).</summary>
+        public event EventHandler Changed;
+
+        public IDataSource DataSource
+        {
+            get { return _DataSource; }
+            set
+            {
+                _DataSource = value;
+                OnChanged();
+            }
+        }
+
+        public IDataPointer Pointer
+        {
+            get { return _Pointer; }
+            set
+            {
+                _Pointer = value;
+                OnChanged();
+            }
+        }
 
         public Selector Selection { get; set; }
+
+        public void BeginUpdate()
+        {
+            _UpdateDepth++;
+        }
+
+        public void EndUpdate()
+        {
+            if (_UpdateDepth == 0)
+                throw new InvalidOperationException("EndUpdate without BeginUpdate.");
+            if (--_UpdateDepth == 0 && _ChangedWhileUpdating)
+            {
+                _ChangedWhileUpdating = false;
+                OnChanged();
+            }
+        }
+
+        void OnChanged()
+        {
+            if (_UpdateDepth > 0)
+            {
+                _ChangedWhileUpdating = true;
+                return;
+            }
+            var handler = Changed;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
+        }
 
         public string DataSourceName
         {

@@ -11,13 +11,14 @@ namespace Daltemex.Presentation.Data
     /// <summary>The order a sequence of selected items runs in.</summary>
     public enum SequenceItem
     {
+        First,
         Forward,
         Reverse,
         Random
     }
 
     /// <summary>What of a reference's data is shown: its value, with the blank and sequence rules.</summary>
-    public class Selector : Freezable
+    public partial class Selector : Freezable
     {
         public static readonly DependencyProperty DataReferenceProperty = PropertyManager.Register<IDataReference>("DataReference", typeof(Selector));
         public static readonly DependencyProperty ValueProperty = PropertyManager.Register<object>("Value", typeof(Selector));
@@ -71,7 +72,7 @@ namespace Daltemex.Presentation.Data
     }
 
     /// <summary>A cell naming an image.</summary>
-    public class ImageCellSelector : Selector
+    public partial class ImageCellSelector : Selector
     {
         public ImageCellSelector() { }
         public ImageCellSelector(IDataReference dataReference) : base(dataReference) { }
@@ -96,6 +97,26 @@ namespace Daltemex.Presentation.Data
 
         public IDataPointer Pointer { get { return null; } }
 
+        IDataSource IDataReference.DataSource
+        {
+            get { return null; }
+            set { throw new NotSupportedException("Static data has no data source."); }
+        }
+
+        IDataPointer IDataReference.Pointer
+        {
+            get { return null; }
+            set { throw new NotSupportedException("Static data has no pointer."); }
+        }
+
+        void IDataReference.BeginUpdate()
+        {
+        }
+
+        void IDataReference.EndUpdate()
+        {
+        }
+
         public Selector Selection { get; set; }
 
         public IDataItem GetDataItem()
@@ -105,7 +126,7 @@ namespace Daltemex.Presentation.Data
     }
 
     /// <summary>The media a zone plays.</summary>
-    public interface IMediaSelector
+    public interface IMediaSelector : IReferenceExpression
     {
         IDataReference DataReference { get; }
 
@@ -115,10 +136,7 @@ namespace Daltemex.Presentation.Data
     /// <summary>Media of a reference, with the play rules of a media zone.</summary>
     public abstract class MediaSelector : Selector, IMediaSelector
     {
-        public static readonly DependencyProperty SortingMethodProperty = PropertyManager.Register<string>("SortingMethod", typeof(MediaSelector));
-        public static readonly DependencyProperty RepeatBehaviorProperty = PropertyManager.Register<RepeatBehavior>("RepeatBehavior", typeof(MediaSelector), new RepeatBehavior(1d));
         public static readonly DependencyProperty IncludeSubItemsProperty = PropertyManager.Register<bool>("IncludeSubItems", typeof(MediaSelector));
-        public static readonly DependencyProperty ContentDurationProperty = PropertyManager.Register<TimeSpan>("ContentDuration", typeof(MediaSelector));
         public static readonly DependencyProperty FilterProperty = PropertyManager.Register<string>("Filter", typeof(MediaSelector));
 
         protected MediaSelector() { }
@@ -126,13 +144,7 @@ namespace Daltemex.Presentation.Data
 
         public Selector Selection { get { return this; } }
 
-        public string SortingMethod { get { return (string)GetValue(SortingMethodProperty); } set { SetValue(SortingMethodProperty, value); } }
-
-        public RepeatBehavior RepeatBehavior { get { return (RepeatBehavior)GetValue(RepeatBehaviorProperty); } set { SetValue(RepeatBehaviorProperty, value); } }
-
         public bool IncludeSubItems { get { return (bool)GetValue(IncludeSubItemsProperty); } set { SetValue(IncludeSubItemsProperty, value); } }
-
-        public TimeSpan ContentDuration { get { return (TimeSpan)GetValue(ContentDurationProperty); } set { SetValue(ContentDurationProperty, value); } }
 
         public string Filter { get { return (string)GetValue(FilterProperty); } set { SetValue(FilterProperty, value); } }
     }

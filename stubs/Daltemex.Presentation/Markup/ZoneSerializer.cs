@@ -8,7 +8,7 @@ using Daltemex.Presentation.Data;
 
 namespace Daltemex.Presentation.Markup
 {
-    public static class ZoneSerializer
+    public static partial class ZoneSerializer
     {
         /// <summary>The object as XAML (null for null).</summary>
         public static string Serialize(object value)

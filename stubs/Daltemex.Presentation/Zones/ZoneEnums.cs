@@ -1,6 +1,7 @@
 // Stand-in for the layout engine's zone enumerations (Daltemex.Presentation.Zones): the names the designers use.
 namespace Daltemex.Presentation.Zones
 {
+    /// <summary>The kinds of zones (some under two names the designers use).</summary>
     public enum ZoneType
     {
         None,
@@ -8,20 +9,20 @@ namespace Daltemex.Presentation.Zones
         Chart,
         Clock,
         Directory,
-        DirectoryZone,
+        DirectoryZone = Directory,
         ExtDataSlate,
         GanttChartZone,
         Gauge,
         Group,
         Image,
         Layout,
-        LayoutZone,
+        LayoutZone = Layout,
         Map,
-        MapZone,
+        MapZone = Map,
         Media,
         Pdf,
         Playlist,
-        PlaylistZone,
+        PlaylistZone = Playlist,
         QRCode,
         Shape,
         SlideShow,
@@ -30,24 +31,13 @@ namespace Daltemex.Presentation.Zones
         TortadorTrax,
         VideoCapture,
         Web,
-        WebBrowser,
-        WebBrowserModern,
+        WebBrowser = Web,
         WebModern,
+        WebBrowserModern = WebModern,
         WebW3CValidation,
-        WebZone,
-        WebZoneModern,
+        WebZone = Web,
+        WebZoneModern = WebModern,
         WizardZone,
-    }
-
-    public enum ZoneSortOrder
-    {
-        Alphabetical,
-        Layer,
-        Start_End_Duration,
-        ZIndex,
-        ZOrder,
-        ZoneName,
-        ZoneType,
     }
 
     public enum ClockType
@@ -58,13 +48,6 @@ namespace Daltemex.Presentation.Zones
         Digital,
         DualClockZones,
         MultiTimeZones,
-        Text,
-    }
-
-    public enum QRCodeType
-    {
-        CodeWifi,
-        Static,
         Text,
     }
 
@@ -95,5 +78,20 @@ namespace Daltemex.Presentation.Zones
         WpfDevIE,
         WpfNewEdge,
         WpfOldIE,
+    }
+}
+
+namespace Daltemex.Presentation
+{
+    /// <summary>The orders the designer lists a layout's zones in.</summary>
+    public enum ZoneSortOrder
+    {
+        Alphabetical,
+        Layer,
+        Start_End_Duration,
+        ZIndex,
+        ZOrder,
+        ZoneName,
+        ZoneType,
     }
 }

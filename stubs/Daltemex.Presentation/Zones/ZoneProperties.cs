@@ -167,8 +167,8 @@ namespace Daltemex.Presentation.Zones
         public object Appearance { get { return (object)GetValue(AppearanceProperty); } set { SetValue(AppearanceProperty, value); } }
         public static readonly DependencyProperty AxesProperty = PropertyManager.Register<object>("Axes", typeof(ChartZone));
         public object Axes { get { return (object)GetValue(AxesProperty); } set { SetValue(AxesProperty, value); } }
-        public static readonly DependencyProperty ChartTypeProperty = PropertyManager.Register<ChartType>("ChartType", typeof(ChartZone));
-        public ChartType ChartType { get { return (ChartType)GetValue(ChartTypeProperty); } set { SetValue(ChartTypeProperty, value); } }
+        public static readonly DependencyProperty ChartTypeProperty = PropertyManager.Register<ChartType?>("ChartType", typeof(ChartZone));
+        public ChartType? ChartType { get { return (ChartType?)GetValue(ChartTypeProperty); } set { SetValue(ChartTypeProperty, value); } }
     }
 
     public partial class ChartLegendZone : BaseZone
@@ -207,8 +207,8 @@ namespace Daltemex.Presentation.Zones
         public GColorStopCollection ScaleColorStops { get { return (GColorStopCollection)GetValue(ScaleColorStopsProperty); } set { SetValue(ScaleColorStopsProperty, value); } }
         public static readonly DependencyProperty ScaleNumericFormatProperty = PropertyManager.Register<string>("ScaleNumericFormat", typeof(GaugeZone));
         public string ScaleNumericFormat { get { return (string)GetValue(ScaleNumericFormatProperty); } set { SetValue(ScaleNumericFormatProperty, value); } }
-        public static readonly DependencyProperty ScaleStepPlacementProperty = PropertyManager.Register<object>("ScaleStepPlacement", typeof(GaugeZone));
-        public object ScaleStepPlacement { get { return (object)GetValue(ScaleStepPlacementProperty); } set { SetValue(ScaleStepPlacementProperty, value); } }
+        public static readonly DependencyProperty ScaleStepPlacementProperty = PropertyManager.Register<GaugeTickPlacement>("ScaleStepPlacement", typeof(GaugeZone));
+        public GaugeTickPlacement ScaleStepPlacement { get { return (GaugeTickPlacement)GetValue(ScaleStepPlacementProperty); } set { SetValue(ScaleStepPlacementProperty, value); } }
         public static readonly DependencyProperty ScaleStepProperty = PropertyManager.Register<double>("ScaleStep", typeof(GaugeZone));
         public double ScaleStep { get { return (double)GetValue(ScaleStepProperty); } set { SetValue(ScaleStepProperty, value); } }
         public static readonly DependencyProperty ShowFrameProperty = PropertyManager.Register<bool>("ShowFrame", typeof(GaugeZone), true);
@@ -237,8 +237,8 @@ namespace Daltemex.Presentation.Zones
         public Brush ClockColorTicks { get { return (Brush)GetValue(ClockColorTicksProperty); } set { SetValue(ClockColorTicksProperty, value); } }
         public static readonly DependencyProperty ClockFontFamilyProperty = PropertyManager.Register<FontFamily>("ClockFontFamily", typeof(ClockZone));
         public FontFamily ClockFontFamily { get { return (FontFamily)GetValue(ClockFontFamilyProperty); } set { SetValue(ClockFontFamilyProperty, value); } }
-        public static readonly DependencyProperty ClockModeProperty = PropertyManager.Register<object>("ClockMode", typeof(ClockZone));
-        public object ClockMode { get { return (object)GetValue(ClockModeProperty); } set { SetValue(ClockModeProperty, value); } }
+        public static readonly DependencyProperty ClockModeProperty = PropertyManager.Register<ClockMode>("ClockMode", typeof(ClockZone));
+        public ClockMode ClockMode { get { return (ClockMode)GetValue(ClockModeProperty); } set { SetValue(ClockModeProperty, value); } }
         public static readonly DependencyProperty ClockTypeProperty = PropertyManager.Register<ClockType>("ClockType", typeof(ClockZone));
         public ClockType ClockType { get { return (ClockType)GetValue(ClockTypeProperty); } set { SetValue(ClockTypeProperty, value); } }
         public static readonly DependencyProperty CountDownDateTimeProperty = PropertyManager.Register<DateTime>("CountDownDateTime", typeof(ClockZone));
@@ -259,8 +259,8 @@ namespace Daltemex.Presentation.Zones
         public IMediaSelector CustomClockFaceImage { get { return (IMediaSelector)GetValue(CustomClockFaceImageProperty); } set { SetValue(CustomClockFaceImageProperty, value); } }
         public static readonly DependencyProperty CustomClockFontFamilyProperty = PropertyManager.Register<FontFamily>("CustomClockFontFamily", typeof(ClockZone));
         public FontFamily CustomClockFontFamily { get { return (FontFamily)GetValue(CustomClockFontFamilyProperty); } set { SetValue(CustomClockFontFamilyProperty, value); } }
-        public static readonly DependencyProperty CustomHandStyleProperty = PropertyManager.Register<object>("CustomHandStyle", typeof(ClockZone));
-        public object CustomHandStyle { get { return (object)GetValue(CustomHandStyleProperty); } set { SetValue(CustomHandStyleProperty, value); } }
+        public static readonly DependencyProperty CustomHandStyleProperty = PropertyManager.Register<ClockHandStyle>("CustomHandStyle", typeof(ClockZone));
+        public ClockHandStyle CustomHandStyle { get { return (ClockHandStyle)GetValue(CustomHandStyleProperty); } set { SetValue(CustomHandStyleProperty, value); } }
         public static readonly DependencyProperty CustomNumeralTypeProperty = PropertyManager.Register<object>("CustomNumeralType", typeof(ClockZone));
         public object CustomNumeralType { get { return (object)GetValue(CustomNumeralTypeProperty); } set { SetValue(CustomNumeralTypeProperty, value); } }
         public static readonly DependencyProperty CustomSecondHandShowProperty = PropertyManager.Register<bool>("CustomSecondHandShow", typeof(ClockZone));
@@ -319,8 +319,8 @@ namespace Daltemex.Presentation.Zones
         public string TimeZone { get { return (string)GetValue(TimeZoneProperty); } set { SetValue(TimeZoneProperty, value); } }
         public static readonly DependencyProperty TimerControlProperty = PropertyManager.Register<object>("TimerControl", typeof(ClockZone));
         public object TimerControl { get { return (object)GetValue(TimerControlProperty); } set { SetValue(TimerControlProperty, value); } }
-        public static readonly DependencyProperty TimerModeProperty = PropertyManager.Register<object>("TimerMode", typeof(ClockZone));
-        public object TimerMode { get { return (object)GetValue(TimerModeProperty); } set { SetValue(TimerModeProperty, value); } }
+        public static readonly DependencyProperty TimerModeProperty = PropertyManager.Register<TimerMode>("TimerMode", typeof(ClockZone));
+        public TimerMode TimerMode { get { return (TimerMode)GetValue(TimerModeProperty); } set { SetValue(TimerModeProperty, value); } }
         public static readonly DependencyProperty TimerStartProperty = PropertyManager.Register<DateTime>("TimerStart", typeof(ClockZone));
         public DateTime TimerStart { get { return (DateTime)GetValue(TimerStartProperty); } set { SetValue(TimerStartProperty, value); } }
         public static readonly DependencyProperty TimerStopProperty = PropertyManager.Register<DateTime>("TimerStop", typeof(ClockZone));
@@ -373,8 +373,8 @@ namespace Daltemex.Presentation.Zones
         public Brush SelectedItemBrush { get { return (Brush)GetValue(SelectedItemBrushProperty); } set { SetValue(SelectedItemBrushProperty, value); } }
         public static readonly DependencyProperty SortByProperty = PropertyManager.Register<object>("SortBy", typeof(DirectoryZone));
         public object SortBy { get { return (object)GetValue(SortByProperty); } set { SetValue(SortByProperty, value); } }
-        public static readonly DependencyProperty SourceProperty = PropertyManager.Register<IDataReference>("Source", typeof(DirectoryZone));
-        public IDataReference Source { get { return (IDataReference)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
+        public static readonly DependencyProperty SourceProperty = PropertyManager.Register<IMediaSelector>("Source", typeof(DirectoryZone));
+        public IMediaSelector Source { get { return (IMediaSelector)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
         public static readonly PresentationEvent HeaderSelectedEvent = PresentationEvent.Register("HeaderSelected", typeof(DirectoryZone));
         public static readonly PresentationEvent ItemSelectedEvent = PresentationEvent.Register("ItemSelected", typeof(DirectoryZone));
     }
@@ -387,8 +387,8 @@ namespace Daltemex.Presentation.Zones
         public int ColumnCount { get { return (int)GetValue(ColumnCountProperty); } set { SetValue(ColumnCountProperty, value); } }
         public static readonly DependencyProperty ContentTransitionProperty = PropertyManager.Register<Transition>("ContentTransition", typeof(LayoutZone));
         public Transition ContentTransition { get { return (Transition)GetValue(ContentTransitionProperty); } set { SetValue(ContentTransitionProperty, value); } }
-        public static readonly DependencyProperty DataSourceProperty = PropertyManager.Register<IDataReference>("DataSource", typeof(LayoutZone));
-        public IDataReference DataSource { get { return (IDataReference)GetValue(DataSourceProperty); } set { SetValue(DataSourceProperty, value); } }
+        public static readonly DependencyProperty DataSourceProperty = PropertyManager.Register<IMediaSelector>("DataSource", typeof(LayoutZone));
+        public IMediaSelector DataSource { get { return (IMediaSelector)GetValue(DataSourceProperty); } set { SetValue(DataSourceProperty, value); } }
         public static readonly DependencyProperty HideBlankRowsProperty = PropertyManager.Register<bool>("HideBlankRows", typeof(LayoutZone));
         public bool HideBlankRows { get { return (bool)GetValue(HideBlankRowsProperty); } set { SetValue(HideBlankRowsProperty, value); } }
         public static readonly DependencyProperty RowCountProperty = PropertyManager.Register<int>("RowCount", typeof(LayoutZone), 1);
@@ -411,8 +411,8 @@ namespace Daltemex.Presentation.Zones
         public IMediaSelector MapFilterResultImageSource { get { return (IMediaSelector)GetValue(MapFilterResultImageSourceProperty); } set { SetValue(MapFilterResultImageSourceProperty, value); } }
         public static readonly DependencyProperty MapFilterSourceProperty = PropertyManager.Register<IDataReference>("MapFilterSource", typeof(MapZone));
         public IDataReference MapFilterSource { get { return (IDataReference)GetValue(MapFilterSourceProperty); } set { SetValue(MapFilterSourceProperty, value); } }
-        public static readonly DependencyProperty MapSourceProperty = PropertyManager.Register<IDataReference>("MapSource", typeof(MapZone));
-        public IDataReference MapSource { get { return (IDataReference)GetValue(MapSourceProperty); } set { SetValue(MapSourceProperty, value); } }
+        public static readonly DependencyProperty MapSourceProperty = PropertyManager.Register<IMediaSelector>("MapSource", typeof(MapZone));
+        public IMediaSelector MapSource { get { return (IMediaSelector)GetValue(MapSourceProperty); } set { SetValue(MapSourceProperty, value); } }
         public static readonly DependencyProperty RouteAlwaysShowStartImageProperty = PropertyManager.Register<bool>("RouteAlwaysShowStartImage", typeof(MapZone));
         public bool RouteAlwaysShowStartImage { get { return (bool)GetValue(RouteAlwaysShowStartImageProperty); } set { SetValue(RouteAlwaysShowStartImageProperty, value); } }
         public static readonly DependencyProperty RouteDrawColorProperty = PropertyManager.Register<Brush>("RouteDrawColor", typeof(MapZone));
@@ -421,8 +421,8 @@ namespace Daltemex.Presentation.Zones
         public TimeSpan RouteDrawDuration { get { return (TimeSpan)GetValue(RouteDrawDurationProperty); } set { SetValue(RouteDrawDurationProperty, value); } }
         public static readonly DependencyProperty RouteDrawSpeedProperty = PropertyManager.Register<double>("RouteDrawSpeed", typeof(MapZone));
         public double RouteDrawSpeed { get { return (double)GetValue(RouteDrawSpeedProperty); } set { SetValue(RouteDrawSpeedProperty, value); } }
-        public static readonly DependencyProperty RouteDrawStyleProperty = PropertyManager.Register<object>("RouteDrawStyle", typeof(MapZone));
-        public object RouteDrawStyle { get { return (object)GetValue(RouteDrawStyleProperty); } set { SetValue(RouteDrawStyleProperty, value); } }
+        public static readonly DependencyProperty RouteDrawStyleProperty = PropertyManager.Register<AnimationTypeEnum>("RouteDrawStyle", typeof(MapZone));
+        public AnimationTypeEnum RouteDrawStyle { get { return (AnimationTypeEnum)GetValue(RouteDrawStyleProperty); } set { SetValue(RouteDrawStyleProperty, value); } }
         public static readonly DependencyProperty RouteDrawWidthProperty = PropertyManager.Register<double>("RouteDrawWidth", typeof(MapZone));
         public double RouteDrawWidth { get { return (double)GetValue(RouteDrawWidthProperty); } set { SetValue(RouteDrawWidthProperty, value); } }
         public static readonly DependencyProperty RouteStartImageSourceProperty = PropertyManager.Register<IMediaSelector>("RouteStartImageSource", typeof(MapZone));
@@ -455,8 +455,8 @@ namespace Daltemex.Presentation.Zones
         public bool Play { get { return (bool)GetValue(PlayProperty); } set { SetValue(PlayProperty, value); } }
         public static readonly DependencyProperty RepeatProperty = PropertyManager.Register<bool>("Repeat", typeof(MediaZone));
         public bool Repeat { get { return (bool)GetValue(RepeatProperty); } set { SetValue(RepeatProperty, value); } }
-        public static readonly DependencyProperty SelectedMediaTypeProperty = PropertyManager.Register<object>("SelectedMediaType", typeof(MediaZone));
-        public object SelectedMediaType { get { return (object)GetValue(SelectedMediaTypeProperty); } set { SetValue(SelectedMediaTypeProperty, value); } }
+        public static readonly DependencyProperty SelectedMediaTypeProperty = PropertyManager.Register<MediaType>("SelectedMediaType", typeof(MediaZone));
+        public MediaType SelectedMediaType { get { return (MediaType)GetValue(SelectedMediaTypeProperty); } set { SetValue(SelectedMediaTypeProperty, value); } }
         public static readonly DependencyProperty SourceProperty = PropertyManager.Register<IMediaSelector>("Source", typeof(MediaZone));
         public IMediaSelector Source { get { return (IMediaSelector)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
         public static readonly DependencyProperty UseVideoSyncProperty = PropertyManager.Register<bool>("UseVideoSync", typeof(MediaZone));
@@ -479,8 +479,8 @@ namespace Daltemex.Presentation.Zones
 
     public partial class PlaylistZone : BaseZone
     {
-        public static readonly DependencyProperty PlaylistProperty = PropertyManager.Register<object>("Playlist", typeof(PlaylistZone));
-        public object Playlist { get { return (object)GetValue(PlaylistProperty); } set { SetValue(PlaylistProperty, value); } }
+        public static readonly DependencyProperty PlaylistProperty = PropertyManager.Register<IMediaSelector>("Playlist", typeof(PlaylistZone));
+        public IMediaSelector Playlist { get { return (IMediaSelector)GetValue(PlaylistProperty); } set { SetValue(PlaylistProperty, value); } }
     }
 
     public partial class QRCodeZone : BaseZone
@@ -515,8 +515,8 @@ namespace Daltemex.Presentation.Zones
         public double OutlineThickness { get { return (double)GetValue(OutlineThicknessProperty); } set { SetValue(OutlineThicknessProperty, value); } }
         public static readonly DependencyProperty RoundedCornersProperty = PropertyManager.Register<double>("RoundedCorners", typeof(ShapeZone));
         public double RoundedCorners { get { return (double)GetValue(RoundedCornersProperty); } set { SetValue(RoundedCornersProperty, value); } }
-        public static readonly DependencyProperty ShapeTypeProperty = PropertyManager.Register<object>("ShapeType", typeof(ShapeZone));
-        public object ShapeType { get { return (object)GetValue(ShapeTypeProperty); } set { SetValue(ShapeTypeProperty, value); } }
+        public static readonly DependencyProperty ShapeTypeProperty = PropertyManager.Register<ShapeType>("ShapeType", typeof(ShapeZone));
+        public ShapeType ShapeType { get { return (ShapeType)GetValue(ShapeTypeProperty); } set { SetValue(ShapeTypeProperty, value); } }
     }
 
     public partial class SceneZone : BaseZone
@@ -555,14 +555,14 @@ namespace Daltemex.Presentation.Zones
         public double BrowserTop { get { return (double)GetValue(BrowserTopProperty); } set { SetValue(BrowserTopProperty, value); } }
         public static readonly DependencyProperty BrowserWidthProperty = PropertyManager.Register<double>("BrowserWidth", typeof(WebZone));
         public double BrowserWidth { get { return (double)GetValue(BrowserWidthProperty); } set { SetValue(BrowserWidthProperty, value); } }
-        public static readonly DependencyProperty JsVariablesProperty = PropertyManager.Register<object>("JsVariables", typeof(WebZone));
-        public object JsVariables { get { return (object)GetValue(JsVariablesProperty); } set { SetValue(JsVariablesProperty, value); } }
+        public static readonly DependencyProperty JsVariablesProperty = PropertyManager.Register<DataPipeAccessVariableTable>("JsVariables", typeof(WebZone));
+        public DataPipeAccessVariableTable JsVariables { get { return (DataPipeAccessVariableTable)GetValue(JsVariablesProperty); } set { SetValue(JsVariablesProperty, value); } }
         public static readonly DependencyProperty RefreshTimeProperty = PropertyManager.Register<TimeSpan>("RefreshTime", typeof(WebZone));
         public TimeSpan RefreshTime { get { return (TimeSpan)GetValue(RefreshTimeProperty); } set { SetValue(RefreshTimeProperty, value); } }
         public static readonly DependencyProperty ShowScrollbarsProperty = PropertyManager.Register<bool>("ShowScrollbars", typeof(WebZone));
         public bool ShowScrollbars { get { return (bool)GetValue(ShowScrollbarsProperty); } set { SetValue(ShowScrollbarsProperty, value); } }
-        public static readonly DependencyProperty SourceProperty = PropertyManager.Register<IDataReference>("Source", typeof(WebZone));
-        public IDataReference Source { get { return (IDataReference)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
+        public static readonly DependencyProperty SourceProperty = PropertyManager.Register<IMediaSelector>("Source", typeof(WebZone));
+        public IMediaSelector Source { get { return (IMediaSelector)GetValue(SourceProperty); } set { SetValue(SourceProperty, value); } }
         public static readonly DependencyProperty ViewportHeightProperty = PropertyManager.Register<double>("ViewportHeight", typeof(WebZone));
         public double ViewportHeight { get { return (double)GetValue(ViewportHeightProperty); } set { SetValue(ViewportHeightProperty, value); } }
         public static readonly DependencyProperty ViewportLeftProperty = PropertyManager.Register<double>("ViewportLeft", typeof(WebZone));

@@ -8,6 +8,7 @@ namespace Daltemex.Presentation
     using System.Windows.Media;
     using System.Xml.Linq;
 
+    using Daltemex.Presentation.Design;
     using Daltemex.Presentation.Zones.Resources;
 
     public class ZoneSnapManager

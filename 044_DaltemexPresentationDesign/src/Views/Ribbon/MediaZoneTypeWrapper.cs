@@ -88,9 +88,9 @@ namespace Daltemex.Presentation.Design.Views.Ribbon
                     {
                         // the MediaElement and MF rendering will always be there
                         wrapper = new MediaZoneTypeWrapper(supportedDimension, group, true);
-                        // MediaPlayer4K gets no RENDERER_MEDIA entry, so for it only the other
+                        // MediaPlayer4K gets no Default entry, so for it only the other
                         // categories are offered.
-                        if ((wrapper.MediaPlayer != MediaPlayerTypes.MediaPlayer4K) || (wrapper.FeatureCategory != MediaZoneFeaturesAndRenderingCategory.RENDERER_MEDIA))
+                        if ((wrapper.MediaPlayer != MediaPlayerTypes.MediaPlayer4K) || (wrapper.FeatureCategory != MediaZoneFeaturesAndRenderingCategory.Default))
                             _supportedMediaZoneTypeWrappers.Add(wrapper);
                     }
                     else
@@ -106,22 +106,22 @@ namespace Daltemex.Presentation.Design.Views.Ribbon
 
         public MediaRenderer GetMediaRendererType()
         {
-            // Every known player maps the same way: RENDERER_MEDIA gives WPF_MEDIAPLAYER and any
+            // Every known player maps the same way: Default gives WPF_MEDIAPLAYER and any
             // other category gives MF_SHARED_DX_RENDERER.
             switch (MediaPlayer)
             {
                 case MediaPlayerTypes.MediaPlayer:
                     //Chooses the renderer according to the given feature category.
-                    return FeatureCategory == MediaZoneFeaturesAndRenderingCategory.RENDERER_MEDIA ? MediaRenderer.WPF_MEDIAPLAYER : MediaRenderer.MF_SHARED_DX_RENDERER;
+                    return FeatureCategory == MediaZoneFeaturesAndRenderingCategory.Default ? MediaRenderer.WPF_MEDIAPLAYER : MediaRenderer.MF_SHARED_DX_RENDERER;
                 case MediaPlayerTypes.VLC:
                     //Chooses the renderer according to the given feature category.
-                    return FeatureCategory == MediaZoneFeaturesAndRenderingCategory.RENDERER_MEDIA ? MediaRenderer.WPF_MEDIAPLAYER : MediaRenderer.MF_SHARED_DX_RENDERER;
+                    return FeatureCategory == MediaZoneFeaturesAndRenderingCategory.Default ? MediaRenderer.WPF_MEDIAPLAYER : MediaRenderer.MF_SHARED_DX_RENDERER;
                 case MediaPlayerTypes.APPSOLUTE:
                     //Chooses the renderer according to the given feature category.
-                    return FeatureCategory == MediaZoneFeaturesAndRenderingCategory.RENDERER_MEDIA ? MediaRenderer.WPF_MEDIAPLAYER : MediaRenderer.MF_SHARED_DX_RENDERER;
+                    return FeatureCategory == MediaZoneFeaturesAndRenderingCategory.Default ? MediaRenderer.WPF_MEDIAPLAYER : MediaRenderer.MF_SHARED_DX_RENDERER;
                 case MediaPlayerTypes.MediaPlayer4K:
                     //Chooses the renderer according to the given feature category.
-                    return FeatureCategory == MediaZoneFeaturesAndRenderingCategory.RENDERER_MEDIA ? MediaRenderer.WPF_MEDIAPLAYER : MediaRenderer.MF_SHARED_DX_RENDERER;
+                    return FeatureCategory == MediaZoneFeaturesAndRenderingCategory.Default ? MediaRenderer.WPF_MEDIAPLAYER : MediaRenderer.MF_SHARED_DX_RENDERER;
                 default:
                     //Unknown MediaPlayerTypes
                     return MediaRenderer.WPF_MEDIAPLAYER;

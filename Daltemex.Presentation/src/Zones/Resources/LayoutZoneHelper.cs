@@ -10,7 +10,7 @@ namespace Daltemex.Presentation.Zones.Resources
     }
 
     /// <summary>The notation of data-pipe cell references in layouts' zones.</summary>
-    public static class LayoutZoneHelper
+    public static partial class LayoutZoneHelper
     {
         /// <summary>
         /// The offsets a cell reference takes from its "^" markers: one after the column letters moves the column, one

@@ -1,5 +1,4 @@
 using Daltemex.Common;
-using Daltemex.Controls.Extensions;
 using System.Windows;
 using System.Windows.Input;
 

@@ -20,11 +20,11 @@ namespace Daltemex.Presentation.Design.Views.Ribbon.WebZoneTypeSelector
             if (value is WebZoneTypeWrapper)
             {
                 var wmpsel = value as WebZoneTypeWrapper;
-                // Only the NativeDaltemexSnapshot and NativeWinFormHosted categories have images.
+                // Only the WpfDaltemexSnapshotMethod and NativeWinFormHosted categories have images.
                 // Any other category, or any other browser, leaves the image null.
                 if (wmpsel.Browser == WebBrowserType.IE)
                 {
-                    if (wmpsel.FeatureCategory == WebZoneFeaturesAndRenderingCategory.NativeDaltemexSnapshot)
+                    if (wmpsel.FeatureCategory == WebZoneFeaturesAndRenderingCategory.WpfDaltemexSnapshotMethod)
                     {
                         image = WebZoneImages.IEWpfDaltemexSnapshotMethod;
                     }
@@ -35,7 +35,7 @@ namespace Daltemex.Presentation.Design.Views.Ribbon.WebZoneTypeSelector
                 }
                 else if (wmpsel.Browser == WebBrowserType.Gecko)
                 {
-                    if (wmpsel.FeatureCategory == WebZoneFeaturesAndRenderingCategory.NativeDaltemexSnapshot)
+                    if (wmpsel.FeatureCategory == WebZoneFeaturesAndRenderingCategory.WpfDaltemexSnapshotMethod)
                     {
                         image = WebZoneImages.GeckoWpfDaltemexSnapshotMethod;
                     }
@@ -46,7 +46,7 @@ namespace Daltemex.Presentation.Design.Views.Ribbon.WebZoneTypeSelector
                 }
                 else if (wmpsel.Browser == WebBrowserType.Chromium)
                 {
-                    if (wmpsel.FeatureCategory == WebZoneFeaturesAndRenderingCategory.NativeDaltemexSnapshot)
+                    if (wmpsel.FeatureCategory == WebZoneFeaturesAndRenderingCategory.WpfDaltemexSnapshotMethod)
                     {
                         image = WebZoneImages.ChromiumWpfDaltemexSnapshotMethod;
                     }

@@ -66,7 +66,7 @@ namespace Daltemex.Presentation.Design.Views.Ribbon.WebZoneTypeSelector
 
             // The order of this array fixes the order of the list and of the options on the
             // ribbon.
-            foreach (WebBrowserType group in new WebBrowserType[] { WebBrowserType.InternetExplorer,WebBrowserType.Gecko, WebBrowserType.Chromium })
+            foreach (WebBrowserType group in new WebBrowserType[] { WebBrowserType.IE,WebBrowserType.Gecko, WebBrowserType.Chromium })
             {
                 foreach (WebZoneFeaturesAndRenderingCategory supportedDimension in Enum.GetValues(typeof(WebZoneFeaturesAndRenderingCategory)))
                 {
@@ -81,19 +81,19 @@ namespace Daltemex.Presentation.Design.Views.Ribbon.WebZoneTypeSelector
 
         public WebRendererType GetWebRendererType()
         {
-            // RENDERER_IE selects the light renderer of each browser and any other category
-            // selects the interop renderer; for example Gecko with RENDERER_IE gives GECKO_LIGHT.
+            // WpfDaltemexSnapshotMethod selects the light renderer of each browser and any other category
+            // selects the interop renderer; for example Gecko with WpfDaltemexSnapshotMethod gives GECKO_LIGHT.
             switch (Browser)
             {
-                case WebBrowserType.InternetExplorer:
+                case WebBrowserType.IE:
                     //Chooses the renderer according to the given feature category.
-                    return FeatureCategory == WebZoneFeaturesAndRenderingCategory.RENDERER_IE ? WebRendererType.IE_LIGHT : WebRendererType.IE_INTEROP;
+                    return FeatureCategory == WebZoneFeaturesAndRenderingCategory.WpfDaltemexSnapshotMethod ? WebRendererType.IE_LIGHT : WebRendererType.IE_INTEROP;
                 case WebBrowserType.Gecko:
                     //Chooses the renderer according to the given feature category.
-                    return FeatureCategory == WebZoneFeaturesAndRenderingCategory.RENDERER_IE ? WebRendererType.GECKO_LIGHT : WebRendererType.GECKO_INTEROP;
+                    return FeatureCategory == WebZoneFeaturesAndRenderingCategory.WpfDaltemexSnapshotMethod ? WebRendererType.GECKO_LIGHT : WebRendererType.GECKO_INTEROP;
                 case WebBrowserType.Chromium:
                     //Chooses the renderer according to the given feature category.
-                    return FeatureCategory == WebZoneFeaturesAndRenderingCategory.RENDERER_IE ? WebRendererType.CHROMIUM_LIGHT : WebRendererType.CHROMIUM_INTEROP;
+                    return FeatureCategory == WebZoneFeaturesAndRenderingCategory.WpfDaltemexSnapshotMethod ? WebRendererType.CHROMIUM_LIGHT : WebRendererType.CHROMIUM_INTEROP;
                 default:
                     //Unknown Web Browser Type
                     return WebRendererType.IE_LIGHT;

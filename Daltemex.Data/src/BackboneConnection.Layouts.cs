@@ -1,0 +1,234 @@
+using System;
+using Daltemex.Common;
+
+namespace Daltemex.Data
+{
+    /// <summary>The names of the data server's top folders.</summary>
+    public static class BackboneStrings
+    {
+        public const string System = "System";
+    }
+
+    /// <summary>Resolves the locators a connection's tree does not hold (the designer's own lookup ranges) to data.</summary>
+    public delegate BackboneData PropertyResolver(LocatorTokenCollection tokens);
+
+    /// <summary>
+    /// What the designers save layouts through: folders and items appended where the user may write, the thumbnails shown
+    /// for items, folders found by path, and locators resolved with the designer's own lookups.
+    /// </summary>
+    public partial class BackboneConnection
+    {
+        /// <summary>The folder thumbnails are kept in ("||System|Thumbnails").</summary>
+        public const string ThumbnailsPath = "||System|Thumbnails";
+
+        /// <summary>The connection as the source its data is found in by path.</summary>
+        public IDataSource Data
+        {
+            get { return this; }
+        }
+
+        /// <summary>Resolves the locators the tree does not hold (called by ResolveTokens).</summary>
+        public PropertyResolver PropertyResolver { get; set; }
+
+        /// <summary>A pointer for the whole locator: one of the tree, else the data the PropertyResolver gives; null when neither knows it.</summary>
+        public BackboneDataPointer ResolveTokens(LocatorTokenCollection tokens)
+        {
+            if (tokens == null || tokens.Count == 0)
+            {
+                return null;
+            }
+            var pointer = ResolveTokens(tokens, tokens.Count);
+            if (pointer != null)
+            {
+                return pointer;
+            }
+            var resolver = PropertyResolver;
+            var data = resolver == null ? null : resolver(tokens);
+            return data == null ? null : data.Pointer;
+        }
+
+        /// <summary>The folder at the path, once (null when there is none), then completed.</summary>
+        public IObservable<BackboneDataFolder> GetFolderFromPath(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+            {
+                throw new ArgumentException("A path is needed.", "path");
+            }
+            return new SingleValueObservable<BackboneDataFolder>(() => GetFolder(new BackboneDataPointer(path)));
+        }
+
+        /// <summary>
+        /// Appends a folder of the name to the parent (or takes the one there) when the user may add folders to it;
+        /// false, and folder left as it was, when not.
+        /// </summary>
+        public bool TryAppendPublishFolder(BackboneDataFolder parent, string name, ref BackboneDataFolder folder)
+        {
+            if (parent == null || !CanAppendPublish(parent) || !HasAccess(parent, AccessAttributes.CanAddFolders))
+            {
+                return false;
+            }
+            folder = AppendPublishFolder(parent, name);
+            return true;
+        }
+
+        /// <summary>Appends the item to the folder when the user may add items to it; false when not.</summary>
+        public bool TryAppendPublishItem(BackboneDataFolder folder, BackboneDataItem item)
+        {
+            if (folder == null || item == null || !CanAppendPublish(folder) || !HasAccess(folder, AccessAttributes.CanAddItems))
+            {
+                return false;
+            }
+            AppendPublishItem(folder, item);
+            return true;
+        }
+
+        /// <summary>
+        /// Keeps the PNG picture as the item's thumbnail: an image item under ThumbnailsPath named for the item's guid,
+        /// whose locator the item's "Thumbnail" system metadata names. No picture removes the thumbnail.
+        /// </summary>
+        public void UpdateThumbnail(BackboneDataItem item, byte[] png)
+        {
+            if (item == null)
+            {
+                throw new ArgumentNullException("item");
+            }
+            if (png == null)
+            {
+                if (item.SystemMetadata.ContainsKey("Thumbnail"))
+                {
+                    item.SystemMetadata.Remove("Thumbnail");
+                }
+                return;
+            }
+            var image = Convert.ToBase64String(png);
+            if (item.Guid == Guid.Empty)
+            {
+                item.Guid = Guid.NewGuid();
+            }
+            var folder = EnsureFullPath(ThumbnailsPath);
+            var name = item.Guid.ToString("N") + ".png";
+            var thumbnailItem = folder.FindItem(name);
+            if (thumbnailItem == null)
+            {
+                thumbnailItem = new BackboneDataItem(name, image, BackboneDataType.BitmapImageDataType);
+                AppendPublishItem(folder, thumbnailItem);
+            }
+            else
+            {
+                thumbnailItem.Value = image;
+            }
+            MetaDataField field;
+            if (item.SystemMetadata.TryGetValue("Thumbnail", out field))
+            {
+                field.Value = thumbnailItem.FullPath;
+            }
+            else
+            {
+                item.SystemMetadata.Add("Thumbnail", new MetaDataField("Thumbnail", thumbnailItem.FullPath));
+            }
+        }
+    }
+
+    public partial class BackboneDataFolder
+    {
+        /// <summary>Brings the folder and its children up to date with its data server.</summary>
+        public void Refresh()
+        {
+            var connection = Store as BackboneConnection;
+            if (connection != null)
+            {
+                connection.SnapShotServerFolderAndChildren(this);
+            }
+        }
+
+        /// <summary>The folder holding this one (found in the source when it is not in memory); null at the root.</summary>
+        public BackboneDataFolder GetParentFolder(IDataSource source)
+        {
+            if (Parent != null)
+            {
+                return Parent;
+            }
+            var path = FullPath;
+            int separator = path == null ? -1 : path.LastIndexOf(BackboneDataPointer.Separator);
+            if (source == null || separator < BackboneDataPointer.RootPath.Length)
+            {
+                return null;
+            }
+            var parentPath = path.Substring(0, separator);
+            return source[source.ResolvePointer(parentPath)] as BackboneDataFolder;
+        }
+    }
+
+    public partial class BackboneDataItem
+    {
+        private EventHandler _IsValueLatestChanged;
+        private BackboneConnection _WatchedConnection;
+
+        /// <summary>
+        /// Whether the value is the data server's latest: its connection keeps the tree in step while connected, so an
+        /// item of a connection that is not connected may be behind; an item of no connection is its own latest.
+        /// </summary>
+        public bool IsValueLatest
+        {
+            get
+            {
+                var connection = Store as BackboneConnection;
+                return connection == null || connection.IsConnected;
+            }
+        }
+
+        /// <summary>Raised when the value becomes the latest again (its connection connects).</summary>
+        public event EventHandler IsValueLatestChanged
+        {
+            add
+            {
+                _IsValueLatestChanged += value;
+                var connection = Store as BackboneConnection;
+                if (connection != null && _WatchedConnection == null)
+                {
+                    _WatchedConnection = connection;
+                    connection.StateChanged += Connection_StateChanged;
+                }
+            }
+            remove
+            {
+                _IsValueLatestChanged -= value;
+                if (_IsValueLatestChanged == null && _WatchedConnection != null)
+                {
+                    _WatchedConnection.StateChanged -= Connection_StateChanged;
+                    _WatchedConnection = null;
+                }
+            }
+        }
+
+        private void Connection_StateChanged(object sender, StateEventArgs e)
+        {
+            if (IsValueLatest)
+            {
+                _IsValueLatestChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+    }
+
+    public partial class LocalBackboneServer
+    {
+        /// <summary>The folder or item the pointer points at (in the data server the pointer was resolved in); null when none.</summary>
+        public BackboneData this[BackboneDataPointer pointer]
+        {
+            get { return pointer == null ? null : pointer.Data; }
+        }
+    }
+
+    public partial class ClientLoggingConfigurationMonitor
+    {
+        /// <summary>Whether new content zones log their content by default (false while there is no configuration).</summary>
+        public bool DefaultContentLoggingProperty
+        {
+            get
+            {
+                var configuration = CurrentClientLoggingAgentConfiguration;
+                return configuration != null && configuration.DefaultContentLoggingSetting;
+            }
+        }
+    }
+}
