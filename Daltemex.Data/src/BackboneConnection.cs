@@ -523,9 +523,6 @@ namespace Daltemex.Data
                         data.Parent.Remove(data);
                     }
                     break;
-                case "CMD":
-                    OnCommand(fields);
-                    break;
             }
         }
 

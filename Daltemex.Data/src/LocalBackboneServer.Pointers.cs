@@ -27,8 +27,11 @@ namespace Daltemex.Data
         }
     }
 
-    /// <summary>The index of a data-pipe sheet (the sheet item's SheetIndex) from the sheet's locator.</summary>
-    public class DataPipeSheetNameIndexMapper
+    /// <summary>
+    /// The index of a data-pipe sheet (the sheet item's SheetIndex) from the sheet's locator, and the sheet names by
+    /// index (DataPipeSheetNameIndexMapper in ScriptApi).
+    /// </summary>
+    public partial class DataPipeSheetNameIndexMapper : IDataPipeSheetNameToIndexMapper
     {
         private readonly LocalBackboneServer _Server;
 

@@ -9,7 +9,7 @@ namespace Daltemex.Data
     /// element with "name", "type" and "format" in a "group"): Text, Integer, Double, Boolean, Date, Time,
     /// Timespan, Choice and SingleChoice; the format of a choice field is its choices, separated by commas.
     /// </summary>
-    public class MetadataFieldTypeFormat
+    public partial class MetadataFieldTypeFormat
     {
         public MetadataFieldTypeFormat(BackboneDataType fieldType, string fieldFormat)
         {
@@ -53,15 +53,20 @@ namespace Daltemex.Data
         /// </summary>
         public static MetadataFieldTypeFormat GetFieldTypeFormat(string fieldName, MetaDataStorage storage)
         {
-            var field = storage == null ? null : new[] { storage.DefaultFieldsMetaData, storage.AdditionalFieldsMetaData }
-                .Where(definitions => definitions != null)
-                .SelectMany(definitions => definitions.Descendants("field"))
-                .FirstOrDefault(f => string.Equals((string)f.Attribute("name"), fieldName, StringComparison.OrdinalIgnoreCase));
+            var field = FindField(fieldName, storage);
             if (field == null)
             {
                 return new MetadataFieldTypeFormat(BackboneDataType.StringDataType, string.Empty);
             }
             return new MetadataFieldTypeFormat(DataTypeOf((string)field.Attribute("type")), (string)field.Attribute("format"));
+        }
+
+        private static XElement FindField(string fieldName, MetaDataStorage storage)
+        {
+            return storage == null ? null : new[] { storage.DefaultFieldsMetaData, storage.AdditionalFieldsMetaData }
+                .Where(definitions => definitions != null)
+                .SelectMany(definitions => definitions.Descendants("field"))
+                .FirstOrDefault(f => string.Equals((string)f.Attribute("name"), fieldName, StringComparison.OrdinalIgnoreCase));
         }
     }
 }

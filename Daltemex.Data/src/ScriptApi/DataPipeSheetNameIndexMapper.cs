@@ -4,21 +4,6 @@ namespace Daltemex.Data
 {
     public partial class LocalBackboneServer
     {
-        private DataPipeSheetNameIndexMapper _DataPipeSheetNameIndexMapper;
-
-        /// <summary>The names of the data pipe's sheets by index, read from the first initialized connection.</summary>
-        public IDataPipeSheetNameToIndexMapper DataPipeSheetNameIndexMapper
-        {
-            get
-            {
-                if (_DataPipeSheetNameIndexMapper == null)
-                {
-                    _DataPipeSheetNameIndexMapper = new DataPipeSheetNameIndexMapper(this);
-                }
-                return _DataPipeSheetNameIndexMapper;
-            }
-        }
-
         internal BackboneConnection FirstInitializedConnection
         {
             get
@@ -35,17 +20,10 @@ namespace Daltemex.Data
     /// The sheets of the global data pipe (the data sheet items of "||Data|Sources|DataPipe") and
     /// of the local one ("||Data|Sources|Local") by index: index n is the n-th sheet item there.
     /// </summary>
-    internal sealed class DataPipeSheetNameIndexMapper : IDataPipeSheetNameToIndexMapper
+    public partial class DataPipeSheetNameIndexMapper
     {
         public const string GlobalDataPipePath = "||Data|Sources|DataPipe";
         public const string LocalDataPipePath = "||Data|Sources|Local";
-
-        private readonly LocalBackboneServer _Server;
-
-        public DataPipeSheetNameIndexMapper(LocalBackboneServer server)
-        {
-            _Server = server;
-        }
 
         public string GetGlobalSheetNameForIndex(int index)
         {

@@ -92,59 +92,6 @@ namespace Daltemex.Data
         }
     }
 
-    public partial class BackboneDataSheet
-    {
-        private readonly HashSet<CellLocation> _KnownCells = new HashSet<CellLocation>();
-        private NotifyCollectionChangedEventHandler _CollectionChanged;
-
-        /// <summary>Raised after a cell's value changed (or the cell was created with a value).</summary>
-        public event EventHandler<CellChangedEventArgs> CellValueChanged
-        {
-            add { CellChanged += value; }
-            remove { CellChanged -= value; }
-        }
-
-        /// <summary>Raised (Add) when a cell the listeners had not seen joins the sheet.</summary>
-        public event NotifyCollectionChangedEventHandler CollectionChanged
-        {
-            add
-            {
-                if (_CollectionChanged == null)
-                {
-                    lock (_KnownCells)
-                    {
-                        _KnownCells.Clear();
-                        _KnownCells.UnionWith(Cells.Select(c => c.Location));
-                    }
-                    CellChanged += Sheet_CellChanged;
-                }
-                _CollectionChanged += value;
-            }
-            remove
-            {
-                _CollectionChanged -= value;
-                if (_CollectionChanged == null)
-                {
-                    CellChanged -= Sheet_CellChanged;
-                }
-            }
-        }
-
-        private void Sheet_CellChanged(object sender, CellChangedEventArgs e)
-        {
-            bool added;
-            lock (_KnownCells)
-            {
-                added = _KnownCells.Add(e.Cell.Location);
-            }
-            var handler = _CollectionChanged;
-            if (added && handler != null)
-            {
-                handler(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, e.Cell));
-            }
-        }
-    }
-
     /// <summary>Subscriptions to many pointers sent to the data server in batches (Begin starts a batch).</summary>
     public interface IDeferredConnection : IDisposable
     {
@@ -186,13 +133,6 @@ namespace Daltemex.Data
                 throw new ArgumentNullException("folder");
             }
             return new SingleValueObservable<int>(() => folder.Children.Count + folder.Items.Count);
-        }
-
-        /// <summary>Deletes the folder or item the pointer points at.</summary>
-        /// <exception cref="ArgumentException">The pointer points at nothing of this server.</exception>
-        public void Delete(BackboneDataPointer pointer)
-        {
-            Delete(this[pointer]);
         }
 
         private sealed class DeferredConnection : IDeferredConnection
@@ -276,51 +216,12 @@ namespace Daltemex.Data
         }
     }
 
-    /// <summary>
-    /// The type and format of a metadata field as the data server's field definitions give them
-    /// (MetaDataStorage: &lt;Group&gt; elements holding elements with name, type and format attributes).
-    /// </summary>
-    public class MetadataFieldTypeFormat
+    public partial class MetadataFieldTypeFormat
     {
-        public string FieldName { get; private set; }
-
-        public BackboneDataType FieldType { get; private set; }
-
-        public string FieldFormat { get; private set; }
-
-        /// <summary>The definition of the field in the default, additional or favourite fields; null when none defines it.</summary>
-        public static MetadataFieldTypeFormat GetFieldTypeFormat(string fieldName, MetaDataStorage storage)
-        {
-            if (storage == null || string.IsNullOrEmpty(fieldName))
-            {
-                return null;
-            }
-            foreach (var root in new[] { storage.DefaultFieldsMetaData, storage.AdditionalFieldsMetaData, storage.FavoriteFieldsMetaData })
-            {
-                var field = root == null ? null : root.Elements().Where(g => string.Equals(g.Name.LocalName, "Group", StringComparison.OrdinalIgnoreCase))
-                    .SelectMany(g => g.Elements())
-                    .FirstOrDefault(e => string.Equals((string)e.Attribute("name"), fieldName, StringComparison.OrdinalIgnoreCase));
-                if (field != null)
-                {
-                    int id;
-                    var type = (string)field.Attribute("type");
-                    return new MetadataFieldTypeFormat
-                    {
-                        FieldName = fieldName,
-                        FieldType = string.IsNullOrEmpty(type) ? BackboneDataType.StringDataType
-                            : int.TryParse(type, out id) ? BackboneDataType.GetDataType(id) : BackboneDataType.GetDataType(type),
-                        FieldFormat = (string)field.Attribute("format") ?? string.Empty
-                    };
-                }
-            }
-            return null;
-        }
-
         /// <summary>The type of the field; null when no definition names it.</summary>
         public static BackboneDataType GetFieldType(string fieldName, MetaDataStorage storage)
         {
-            var format = GetFieldTypeFormat(fieldName, storage);
-            return format == null ? null : format.FieldType;
+            return FindField(fieldName, storage) == null ? null : GetFieldTypeFormat(fieldName, storage).FieldType;
         }
     }
 
