@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Windows.Data;
+using Daltemex.Controls;
 
 
 namespace Daltemex.DataManager

@@ -32,7 +32,6 @@ using Daltemex.Controls;
 using Daltemex.DataManager.Properties;
 using Daltemex.Moxie.ImageResources;
 using Daltemex.Presentation;
-using Daltemex.Presentation.Events;
 using Syncfusion.Windows.Controls.Grid;
 using Daltemex.Data;
 using Daltemex.Module;
@@ -41,6 +40,7 @@ using Daltemex.Controls.StandardGrid;
 using Daltemex.Controls.BreadcrumbBar;
 using System.Windows.Threading;
 using System.Runtime.CompilerServices;
+using DataGrid = System.Windows.Controls.DataGrid;
 
 
 namespace Daltemex.DataManager

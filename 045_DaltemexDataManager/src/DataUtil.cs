@@ -6,6 +6,8 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
+using Daltemex.Controls;
+using StandardFolderTypes = Daltemex.Controls.FolderTypes;
 
 namespace Daltemex.DataManager
 {

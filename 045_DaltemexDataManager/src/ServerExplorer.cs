@@ -31,7 +31,6 @@ namespace Daltemex.DataManager
 	using Daltemex.DataManager.Properties;
 	using Daltemex.DataManager.Views;
 	using Daltemex.Module;
-	using Daltemex.Moxie.ImageResources.Extensions;
 	using Daltemex.Presentation;
 
 	using Syncfusion.Windows.Controls.Grid;
@@ -2101,7 +2100,7 @@ namespace Daltemex.DataManager
 			_PendingFileImports.Add(import);
 			
 			import.ImportCompleted += OnFileImportCompleted;
-			import.TransferList.CollectionChanged += OnFileItemTransferCollectionChanged;
+			((INotifyCollectionChanged)import.TransferList).CollectionChanged += OnFileItemTransferCollectionChanged;
 			this.UpdateStatusBarFileImportUpdateBinding(import);
 			// Processing is queued on the dispatcher rather than called inline. This lets the
 			// handlers and the status-bar binding above be attached before any transfer events
@@ -3051,7 +3050,7 @@ namespace Daltemex.DataManager
 			// The text after the '!' is parsed as the cell address. For a path like "A|B!C3" (C3
 			// is only illustrative), the substring starts one past the '!' and runs to the end of
 			// the string. TryParse leaves the default location in place if parsing fails.
-			CellLocation.TryParse(fullPath.Substring((fullPath.IndexOf('!') + 1), fullPath.Length - (fullPath.IndexOf('!') + 1)), ref cell);
+			CellLocation.TryParse(fullPath.Substring((fullPath.IndexOf('!') + 1), fullPath.Length - (fullPath.IndexOf('!') + 1)), out cell);
 			GridRangeInfo gridRange = GridRangeInfo.Cell(cell.Row, cell.Column);
 			this._DataManagerPanel.DataSheetGrid.Model.SelectedCells = gridRange;
 		}
@@ -3161,8 +3160,8 @@ namespace Daltemex.DataManager
 		{
 			string p = dataServerName;
 			// If no setting is stored, the server name is returned as the last path.
-			this.LocalServer.Configuration.TryGetSetting(dataServerName, LastPathUsedSettingName, SettingsVersion, ref p);
-			return p;
+			this.LocalServer.Configuration.TryGetSetting(dataServerName, LastPathUsedSettingName, SettingsVersion, out p);
+			return p ?? dataServerName;
 		}
 
 		private void IntializeUIReferences()
@@ -3346,7 +3345,7 @@ namespace Daltemex.DataManager
 			FileImport fi = (sender as FileImport);
 			fi.ImportCompleted -= OnFileImportCompleted;
 			this.UpdateStatusBarFileImportUpdateBinding(null);
-			fi.TransferList.CollectionChanged -= OnFileItemTransferCollectionChanged;
+			((INotifyCollectionChanged)fi.TransferList).CollectionChanged -= OnFileItemTransferCollectionChanged;
 			// The target folder is published once the whole import finishes, and only when the
 			// import says it is required.
 			if (fi.IsTargetFolderPublishRequired)

@@ -287,7 +287,7 @@ namespace Daltemex.DataManager
       {
         if (DataItem.SystemMetadata.ContainsKey("Extension"))
         {
-          var ext = (DataItem.SystemMetadata["Extension"] as BackboneData).Value as string;
+          var ext = DataItem.SystemMetadata["Extension"].Value as string;
           Thumbnail = TreeImages.GetImage(ext.ToUpper());
         }
         else if (DataItem.DataType == BackboneDataType.DataSheetDataType)

@@ -270,7 +270,7 @@ namespace Daltemex.Controls.Dialogs
 
         #region [Constructors]
         public FileOpenSaveDialog(string dialogId, string dialogTitle, string selectButtonCaption, bool showLocalFileSystem,
-            bool isOpenDialog, LocalBackboneServer localBackboneConnection, FileViews defaultView)
+            bool isOpenDialog, LocalBackboneServer localBackboneConnection, FileViews defaultView = FileViews.Details)
         {
             // The wait cursor is always reset in the finally block, even if building the window
             // throws.

@@ -64,7 +64,8 @@ namespace Daltemex.Controls
     public enum FolderTypes
     {
         None = 0,
-        Draft = 1,
-        Release = 2
+        // The markers 045's new workspaces give their Draft and Release folders.
+        Draft = 37,
+        Release = 38
     }
 }

@@ -74,7 +74,9 @@ namespace Daltemex.Controls
             MediaFile, MediaFiles, MediaFileTypes, MegaBytes, Metadata, Modify, MovieFiles, MoxieLayout, MoxiePlaylist,
             MoxieSchedule, MoxieSchedules, Name, New, Next, Note, OK, Open, Paste, PlayerNotRunning, Playlist, PressF1, 
             Preview, Properties, QuickTime, Redo, Remove, Replace, Reset, Restore, Row, Save, SaveAs, Schedule, Select, 
-            SelectAll, Sheet, To, True, Undo, Unknown, Value, Version, View, Width, WindowsMedia
+            SelectAll, Sheet, To, True, Undo, Unknown, Value, Version, View, Width, WindowsMedia,
+            // The names 045's data manager gives its menu and button texts.
+            MoCmn_Format_HeaderCopy, MoCmn_Format_HeaderSelectAll, MC_CANCEL, MC_OK, CommandCut, CommandCopy, CommandPaste
         }
 
         /// <summary>

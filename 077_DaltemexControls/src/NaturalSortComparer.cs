@@ -22,6 +22,12 @@ namespace Daltemex.Controls
 		{
 		}
 
+		/// <summary>A column's sort direction, which is null while the column is unsorted: ascending then.</summary>
+		public NaturalSortComparer(System.ComponentModel.ListSortDirection? direction)
+			: this(direction ?? System.ComponentModel.ListSortDirection.Ascending)
+		{
+		}
+
 		int IComparer.Compare(object x, object y)
 		{
 			//if x and y are both null, they are equal

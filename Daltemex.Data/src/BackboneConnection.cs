@@ -289,7 +289,15 @@ namespace Daltemex.Data
                 {
                     error = ex;
                 }
-                Post(() => IsLatestQueryCompleted?.Invoke(this, new OperationResultEventArgs<bool>(result, error, userState)));
+                Post(() =>
+                {
+                    var item = data as BackboneDataItem;
+                    if (item != null && error == null)
+                    {
+                        item.IsValueLatest = result;
+                    }
+                    IsLatestQueryCompleted?.Invoke(this, new OperationResultEventArgs<bool>(result, error, userState));
+                });
             });
         }
 
@@ -523,6 +531,20 @@ namespace Daltemex.Data
                         data.Parent.Remove(data);
                     }
                     break;
+                case "REN":
+                    if (data != null)
+                    {
+                        data.IsLoading = true;
+                        try
+                        {
+                            data.Name = fields[2];
+                        }
+                        finally
+                        {
+                            data.IsLoading = false;
+                        }
+                    }
+                    break;
             }
         }
 
@@ -565,6 +587,7 @@ namespace Daltemex.Data
             {
                 WriteMetadata(item);
             }
+            SendFile(item);
         }
 
         void IDataStore.CreateFolder(BackboneDataFolder folder)
@@ -580,6 +603,7 @@ namespace Daltemex.Data
         void IDataStore.WriteValue(BackboneDataItem item)
         {
             _Channel.Request("SET", item.FullPath, item.ValueText);
+            SendFile(item);
         }
 
         void IDataStore.WriteMetadata(BackboneData data)
@@ -601,6 +625,11 @@ namespace Daltemex.Data
         void IDataStore.OnAdded(BackboneData data)
         {
             OnAdded(data);
+        }
+
+        void IDataStore.Rename(BackboneData data, string oldPath)
+        {
+            _Channel.Request("REN", oldPath, data.Name);
         }
 
         private void OnAdded(BackboneData data)

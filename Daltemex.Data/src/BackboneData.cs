@@ -14,6 +14,7 @@ namespace Daltemex.Data
 
         private readonly MetaDataDictionary _SystemMetadata = new MetaDataDictionary();
         private readonly MetaDataDictionary _UserMetadata = new MetaDataDictionary();
+        private string _Name;
 
         protected BackboneData(string name)
         {
@@ -27,7 +28,41 @@ namespace Daltemex.Data
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public string Name { get; internal set; }
+        /// <summary>The name; setting it renames the folder or item in the store it is kept in.</summary>
+        public string Name
+        {
+            get { return _Name; }
+            set
+            {
+                if (value == _Name)
+                {
+                    return;
+                }
+                var oldPath = _Name != null && Store != null && !IsLoading ? FullPath : null;
+                _Name = value;
+                if (oldPath != null)
+                {
+                    Store.Rename(this, oldPath);
+                }
+                OnPropertyChanged("Name");
+            }
+        }
+
+        /// <summary>The type of an item's value; null for a folder.</summary>
+        public BackboneDataType DataType
+        {
+            get
+            {
+                var item = this as BackboneDataItem;
+                return item == null ? null : item.DataType;
+            }
+        }
+
+        /// <summary>True while the folder or item is in no store yet (not published).</summary>
+        public bool IsUnpublished
+        {
+            get { return Store == null; }
+        }
 
         public Guid Guid { get; internal set; }
 

@@ -56,6 +56,11 @@ namespace Daltemex.Data
         public void SubscribeToFile()
         {
             IsSubscribedToFile = true;
+            var connection = Store as BackboneConnection;
+            if (connection != null)
+            {
+                connection.FetchFile(this);
+            }
         }
 
         public void UnsubscribeToFile()
@@ -92,6 +97,7 @@ namespace Daltemex.Data
             {
                 _Value = DataType.ConvertFromString(text);
             }
+            IsValueLatest = true;
             OnValueChanged();
         }
 

@@ -21,12 +21,12 @@ namespace Daltemex.Data
         public static readonly BackboneDataType DateTimeDataType = new BackboneDataType(5, "DateTime", typeof(DateTime));
         public static readonly BackboneDataType TimeSpanDataType = new BackboneDataType(6, "TimeSpan", typeof(TimeSpan));
         public static readonly BackboneDataType DataSheetDataType = new BackboneDataType(7, "DataSheet", typeof(BackboneDataSheet));
-        public static readonly BackboneDataType UnknownFileDataType = new BackboneDataType(8, "UnknownFile", typeof(string));
+        public static readonly BackboneDataType UnknownFileDataType = new BackboneDataType(8, "UnknownFile", typeof(Uri));
         public static readonly BackboneDataType AccessAttributesDataType = new BackboneDataType(9, "AccessAttributes", typeof(string));
         public static readonly BackboneDataType StringChoiceDataType = new BackboneDataType(10, "StringChoice", typeof(string));
         public static readonly BackboneDataType StringSingleChoiceDataType = new BackboneDataType(11, "StringSingleChoice", typeof(string));
         public static readonly BackboneDataType DataItemDataType = new BackboneDataType(12, "DataItem", typeof(string));
-        public static readonly BackboneDataType BitmapImageDataType = new BackboneDataType(13, "BitmapImage", typeof(string));
+        public static readonly BackboneDataType BitmapImageDataType = new BackboneDataType(13, "BitmapImage", typeof(Uri));
         public static readonly BackboneDataType EventDataType = new BackboneDataType(14, "Event", typeof(string));
         public static readonly BackboneDataType EventItemDataType = new BackboneDataType(15, "EventItem", typeof(string));
         public static readonly BackboneDataType LayoutDataType = new BackboneDataType(20, "Layout", typeof(string));
@@ -143,6 +143,10 @@ namespace Daltemex.Data
             if (ValueType == typeof(TimeSpan))
             {
                 return TimeSpan.Parse(text, CultureInfo.InvariantCulture);
+            }
+            if (ValueType == typeof(Uri))
+            {
+                return new Uri(text, UriKind.RelativeOrAbsolute);
             }
             return BackboneDataSheet.FromXml(text);
         }

@@ -75,6 +75,10 @@ namespace Daltemex.Data
                     var item = new BackboneDataItem((string)child.Attribute("name"), type.ConvertFromString((string)child.Element("value")), type);
                     folder.AddItem(item);
                     LoadMetadata(item, child);
+                    if (type.StorageType == StorageType.File)
+                    {
+                        item.FileIsOnDataServer = "1";
+                    }
                 }
             }
         }

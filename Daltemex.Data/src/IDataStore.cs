@@ -16,6 +16,9 @@ namespace Daltemex.Data
 
         void Delete(BackboneData data);
 
+        /// <summary>The folder or item that was at oldPath has its new name.</summary>
+        void Rename(BackboneData data, string oldPath);
+
         /// <summary>Called after a folder or item joined the tree, so waiting pointers resolve.</summary>
         void OnAdded(BackboneData data);
     }

@@ -276,6 +276,7 @@ namespace Daltemex.Data
             {
                 MetaDataStorage = new MetaDataStorage(connection);
             }
+            OnDataServerIdentified(connection.ServerName);
             bool licensed;
             try
             {
@@ -430,6 +431,11 @@ namespace Daltemex.Data
 
         void IDataStore.OnAdded(BackboneData data)
         {
+        }
+
+        void IDataStore.Rename(BackboneData data, string oldPath)
+        {
+            SavePrivate();
         }
 
         #endregion

@@ -119,6 +119,11 @@ namespace Daltemex.Data
 
         private void OnChanged()
         {
+            if (_UpdateCount > 0)
+            {
+                _ChangedWhileUpdating = true;
+                return;
+            }
             Changed?.Invoke(this, EventArgs.Empty);
         }
 

@@ -23,11 +23,7 @@ namespace Daltemex.Data
         BackboneDataCell,
         BackboneDataSheet,
         BackboneDataSheetRange,
-        DataFolder,
-        DataItem,
-        DataCell,
         DataSheet,
-        DataSheetRange,
         DataValue,
         DataFile,
         DataFolderRevision,
@@ -55,6 +51,11 @@ namespace Daltemex.Data
         Schedule,
         Stream,
         TemplateLayout,
-        ThisZoneProperty
+        ThisZoneProperty,
+        // Other names the parts give the kinds this library resolves to.
+        DataFolder = Folder,
+        DataItem = Item,
+        DataCell = Cell,
+        DataSheetRange = Range
     }
 }

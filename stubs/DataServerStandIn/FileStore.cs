@@ -9,7 +9,7 @@ using System.Xml.Linq;
 
 namespace DataServerStandIn
 {
-    public sealed class FileStore
+    public sealed partial class FileStore
     {
         private const string ItemSuffix = ".item.xml";
         private const string FolderMetaFile = ".folder-meta.xml";
@@ -110,6 +110,7 @@ namespace DataServerStandIn
             else if (File.Exists(ItemFile(names)))
             {
                 File.Delete(ItemFile(names));
+                File.Delete(ContentFile(names));
             }
             else
             {

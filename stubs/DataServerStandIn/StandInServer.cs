@@ -142,6 +142,19 @@ namespace DataServerStandIn
                     case "DEL":
                         _Store.Delete(Path(request));
                         break;
+                    case "REN":
+                        _Store.Rename(Path(request), request[2]);
+                        break;
+                    case "FILE":
+                        // The file of an item (base64): kept for the clients that fetch it, not sent to them.
+                        _Store.PutContent(Path(request), Convert.FromBase64String(request[2]));
+                        return "OK";
+                    case "FILEGET":
+                        return Wire.Join("OK", Convert.ToBase64String(_Store.GetContent(Path(request))));
+                    case "FILECOPY":
+                        // FILECOPY target source: the target item takes the source item's file.
+                        _Store.PutContent(Path(request), _Store.GetContent(Path(new[] { request[0], request[2] })));
+                        return "OK";
                     case "CMD":
                         // A command for another application (CMD target source type data): passed on.
                         Path(request);

@@ -7,6 +7,7 @@ namespace Daltemex.DataManager.ImgHelpers
         /// </summary>
         ImageSource,
         Image,
+        BitmapImage,
         ImageSource16,
         Image16
     }

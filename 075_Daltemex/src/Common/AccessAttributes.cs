@@ -33,7 +33,14 @@ namespace Daltemex.Common
         CanAddFolders = ChangeName,
         CanRead = Read,
         CanCreateAndModify = Write,
-        Full = All
+        Full = All,
+        // The names 045's data manager gives these rights, and the roles it grants on workspaces.
+        WriteData = ChangeValue,
+        AllPermissions = All,
+        View = Read,
+        Editor = Write | ChangeMetadata,
+        Design = Cut,
+        Administrator = ChangePermission
     };
 
     public static class AccessPermissionsCommon

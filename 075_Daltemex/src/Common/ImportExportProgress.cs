@@ -73,6 +73,16 @@ namespace Daltemex.Common
             // Mostly used on the Player. But this could easier be in a button some day.
             CopyMxdFileInLocalCache = 23,
             DataServerRebuildingImportMxdFile = 24,
+
+            // The steps 045's workspace import and export windows show.
+            CollectingWSInformation = 25,
+            MovingFilesFromCache = 26,
+            ExportOperationCompleted = 27,
+            DownloadVisualElements = 28,
+            CopyingRemoteFileToLocalCache = 29,
+            DeleteTemporaryExtractionFolder = 30,
+            UploadingInternalGeodatabaseToServer = 31,
+            RebuildingDataServerDatabase = 32,
         }
 
         /// <summary>
@@ -110,6 +120,11 @@ namespace Daltemex.Common
             CreateMxd = 6,
             ImportDone = 7, // AlwaysLast
             ExportDone = 8, // AlwaysLast
+            // The stages 045's workspace import and export windows show.
+            DownloadPresentations = 9,
+            WorkspaceImport = 10,
+            WorkspaceCompleted = 11,
+            ExportOperationCompleted = 12,
         }
 
         /// <summary>

@@ -6,7 +6,8 @@ namespace Daltemex.Data.Protocol
     /// The line form of the data-server protocol: one request, answer or event per line, its
     /// fields separated by tabs; backslash, tab and line breaks inside a field are escaped.
     /// Requests: HELLO app (answered with the server's name and its state as name=0|1 fields), TREE, MKDIR path, PUT path type value, SET path value,
-    /// META path system|user xml, DEL path, CMD target source type data, LICENSE/REGISTER .... Answers: OK [fields],
+    /// META path system|user xml, DEL path, REN path name, FILE path base64 (an item's file), FILEGET path, FILECOPY path sourcepath,
+    /// CMD target source type data, LICENSE/REGISTER .... Answers: OK [fields],
     /// ERR message, REFUSED message. Events sent to the other clients: EVT op fields.
     /// </summary>
     internal static class Wire

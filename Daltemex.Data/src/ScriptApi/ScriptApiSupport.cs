@@ -14,7 +14,8 @@ namespace Daltemex.Data
     {
         XmlString = 0,
         XObject,
-        ListSheet
+        ListSheet,
+        File
     }
 
     public sealed partial class BackboneDataType
@@ -22,7 +23,7 @@ namespace Daltemex.Data
         /// <summary>Data sheets are list sheets (their cells change one by one); every other type is kept as text.</summary>
         public StorageType StorageType
         {
-            get { return ValueType == typeof(BackboneDataSheet) ? StorageType.ListSheet : StorageType.XmlString; }
+            get { return ValueType == typeof(BackboneDataSheet) ? StorageType.ListSheet : ValueType == typeof(Uri) ? StorageType.File : StorageType.XmlString; }
         }
 
         /// <summary>The type of the given name (case ignored) kept in the given way; null when there is none.</summary>
