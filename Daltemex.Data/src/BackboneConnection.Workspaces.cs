@@ -98,7 +98,8 @@ namespace Daltemex.Data
                                 entry.Extract(stream);
                                 if (entry.FileName.EndsWith(PackageTreeSuffix, StringComparison.OrdinalIgnoreCase))
                                 {
-                                    tree = XElement.Parse(Encoding.UTF8.GetString(stream.ToArray()));
+                                    stream.Position = 0;
+                                    tree = XElement.Load(stream);
                                 }
                                 else
                                 {

@@ -110,8 +110,9 @@ namespace Daltemex.Data
 
         /// <summary>
         /// A pointer for the path: valid at once when its target exists; otherwise it raises
-        /// PointerResolved when the target appears. A found target also raises PointerResolved
-        /// on the dispatcher, for handlers attached after this call.
+        /// PointerResolved once without a target (the server's answer), and again when the target
+        /// appears. A found target also raises PointerResolved on the dispatcher, for handlers
+        /// attached after this call.
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path)
         {
@@ -121,7 +122,7 @@ namespace Daltemex.Data
         /// <summary>
         /// A pointer for the path. createPath first creates the folders of the path that are
         /// missing (all its names are taken as folders); waitForTarget keeps a pointer whose
-        /// target is missing waiting for it (PointerResolved), otherwise it stays invalid.
+        /// target is missing waiting for it (PointerResolved again), otherwise it stays invalid.
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path, bool createPath, bool waitForTarget)
         {
@@ -140,12 +141,23 @@ namespace Daltemex.Data
                 Post(() => pointer.Resolve(data));
                 pointer.SetTarget(data);
             }
-            else if (waitForTarget)
+            else
             {
-                lock (_WaitingPointers)
+                if (waitForTarget)
                 {
-                    _WaitingPointers.Add(pointer);
+                    lock (_WaitingPointers)
+                    {
+                        _WaitingPointers.Add(pointer);
+                    }
                 }
+                // The server's answer that there is no target yet (e.Successful false).
+                Post(() =>
+                {
+                    if (!pointer.IsValid)
+                    {
+                        pointer.OnNotFound();
+                    }
+                });
             }
             return pointer;
         }
@@ -529,6 +541,13 @@ namespace Daltemex.Data
                     if (data != null && data.Parent != null)
                     {
                         data.Parent.Remove(data);
+                    }
+                    break;
+                case "FILE":
+                    var fileItem = data as BackboneDataItem;
+                    if (fileItem != null)
+                    {
+                        fileItem.FileIsOnDataServer = "1";
                     }
                     break;
                 case "REN":

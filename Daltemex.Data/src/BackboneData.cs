@@ -39,10 +39,20 @@ namespace Daltemex.Data
                     return;
                 }
                 var oldPath = _Name != null && Store != null && !IsLoading ? FullPath : null;
+                var oldName = _Name;
                 _Name = value;
                 if (oldPath != null)
                 {
-                    Store.Rename(this, oldPath);
+                    try
+                    {
+                        Store.Rename(this, oldPath);
+                    }
+                    catch (DataServerException)
+                    {
+                        // The store refused the name (one taken there, for one): the old name stays.
+                        _Name = oldName;
+                        throw;
+                    }
                 }
                 OnPropertyChanged("Name");
             }

@@ -146,8 +146,9 @@ namespace DataServerStandIn
                         _Store.Rename(Path(request), request[2]);
                         break;
                     case "FILE":
-                        // The file of an item (base64): kept for the clients that fetch it, not sent to them.
+                        // The file of an item (base64): kept for the clients that fetch it; they are told it is there.
                         _Store.PutContent(Path(request), Convert.FromBase64String(request[2]));
+                        Broadcast(new[] { request[0], request[1] }, from);
                         return "OK";
                     case "FILEGET":
                         return Wire.Join("OK", Convert.ToBase64String(_Store.GetContent(Path(request))));
