@@ -113,7 +113,7 @@ namespace Daltemex.Data
                         throw new InvalidDataException("'" + packagePath + "' holds no workspace.");
                     }
                 }
-                catch (Exception ex) when (ex is IOException || ex is ZipException || ex is System.Xml.XmlException || ex is UnauthorizedAccessException)
+                catch (Exception ex) when (ex is IOException || ex is InvalidDataException || ex is ZipException || ex is System.Xml.XmlException || ex is UnauthorizedAccessException)
                 {
                     error = ex;
                 }
