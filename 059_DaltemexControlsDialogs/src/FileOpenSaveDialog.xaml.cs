@@ -37,7 +37,14 @@ namespace Daltemex.Controls.Dialogs
             List,
             Thumbnails,
             // The file-system tab's name for the list view.
-            ListView = List
+            ListView = List,
+            // 058's item dialog's name for the plain list.
+            Simple = List,
+            // The script dialogs' (043) names of the small and large icon views.
+            Small = SmallIcon,
+            Normal = LargeIcon,
+            // The player views' (067) name of the file list's detail view.
+            FileView = Details
         }
 
         #region [Fields]

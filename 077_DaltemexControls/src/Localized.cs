@@ -76,7 +76,14 @@ namespace Daltemex.Controls
             Preview, Properties, QuickTime, Redo, Remove, Replace, Reset, Restore, Row, Save, SaveAs, Schedule, Select, 
             SelectAll, Sheet, To, True, Undo, Unknown, Value, Version, View, Width, WindowsMedia,
             // The names 045's data manager gives its menu and button texts.
-            MoCmn_Format_HeaderCopy, MoCmn_Format_HeaderSelectAll, MC_CANCEL, MC_OK, CommandCut, CommandCopy, CommandPaste
+            MoCmn_Format_HeaderCopy, MoCmn_Format_HeaderSelectAll, MC_CANCEL, MC_OK, CommandCut, CommandCopy, CommandPaste,
+            // The names 058's schedule and item dialogs give.
+            AllFilesFilter, Important, KeywordDisplayAll, KeywordDisplayDM, KeywordDisplayLayout, KeywordDisplayMedia,
+            NewItemDefaultName, None, ScheduleFilter, SchedulesFilter, SearchButtonToolTip,
+            // The name 033's context menu gives.
+            AddUser,
+            // The names 043 and 067 give.
+            HelpCommonInit, ViewMenu, PlayerStatusNotRunning
         }
 
         /// <summary>

@@ -1,27 +1,27 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
+using Daltemex.Controls.Properties;
 
 namespace Daltemex.Controls
 {
     /// <summary>
-    /// The header of each group of a property window that shows metadata fields: the group's name (the shared default
-    /// header). GroupName.Metadata names the group of the user's metadata fields.
+    /// Picks the header template of the property window's groups: the metadata group (GroupName.Metadata), which the
+    /// players' and items' property dialogs add after their own groups, and the others get the default group header.
     /// </summary>
     public class MetadataHeaderTemplateSelector : DataTemplateSelector
     {
+        /// <summary>The names of the groups the dialogs share.</summary>
         public static class GroupName
         {
-            public const string Metadata = "Metadata";
+            public static string Metadata
+            {
+                get { return Resources.MoxieCommon_Metadata; }
+            }
         }
 
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            if (item is CollectionViewGroup)
-            {
-                return ResourceManager.Resources["DefaultHeaderTemplate"] as DataTemplate;
-            }
-            return base.SelectTemplate(item, container);
+            return ResourceManager.Resources["DefaultHeaderTemplate"] as DataTemplate;
         }
     }
 }

@@ -114,6 +114,11 @@ namespace Daltemex.Moxie.DSConfiguration
             _databaseSetupPageUI = new DatabaseSetupPage();
             _databaseSetupPageUI.DataContext = _databaseConfigurationBL.ViewModel;
 
+            // The page tells its view model where to focus and what password was typed (a password box does not bind).
+            var databaseOptions = (ViewModels.DatabaseConfigOptionsViewModel)_databaseConfigurationBL.ViewModel;
+            databaseOptions.View = _databaseSetupPageUI;
+            _databaseSetupPageUI.SetSQLAuthPasswordChangedAction(password => databaseOptions.SQLAuthPassword = password);
+
             _dbCredentials = new DatabaseCredentialOptionsPage();
             _dbCredentials.DataContext = _databaseCredentialsBL.ViewModel;
 
@@ -153,7 +158,7 @@ namespace Daltemex.Moxie.DSConfiguration
 
         private void ShowCommercialDataBaseSetupPage()
         {
-            _mainWindow.Title = Resources.Lbl_WindowTitleDataServerConfig;
+            _mainWindow.Title = Properties.Resources.Lbl_WindowTitleDataServerConfig;
 
             _mainWindow.ConfigPageHolder.Children.Clear();
             _mainWindow.ConfigPageHolder.Children.Add(_databaseSetupPageUI);
@@ -346,8 +351,8 @@ namespace Daltemex.Moxie.DSConfiguration
                 else
                 {
                     // Without SQL Server the credentials page is skipped. The analyzer still runs,
-                    // with database analysis turned off, before the ports page.
-                    _databaseCredentialsBL.RunAnalyzer(_mainWindow, _restartOptions, skipDatabaseAnalysis: true);
+                    // on the embedded database, before the ports page.
+                    _databaseCredentialsBL.RunAnalyzer(_mainWindow, _restartOptions, isSqlCe: true);
                     ShowCommercialPortsPage();
                 }
             }
@@ -375,7 +380,7 @@ namespace Daltemex.Moxie.DSConfiguration
                 // Credentials are saved before the analyzer, which here includes the database
                 // analysis.
                 _databaseCredentialsBL.SaveStateToRepository();
-                _databaseCredentialsBL.RunAnalyzer(_mainWindow, _restartOptions, skipDatabaseAnalysis: false);
+                _databaseCredentialsBL.RunAnalyzer(_mainWindow, _restartOptions, isSqlCe: false);
                 ShowCommercialPortsPage();
             }
             catch (Exception exc)
@@ -400,7 +405,7 @@ namespace Daltemex.Moxie.DSConfiguration
                 // The owner window for the restart is read from Application.Current, not from
                 // _mainWindow.
                 var appWindow = Application.Current.MainWindow;
-                string serviceRestartText = Resources.Lbl_WindowTitleRestartingDataServer;
+                string serviceRestartText = Properties.Resources.Lbl_WindowTitleRestartingDataServer;
                 RestartServices.RestartDataServer(serviceRestartText, appWindow, _restartOptions);
 
                 // The help file is closed before shutdown so it is not left open after the wizard

@@ -120,6 +120,10 @@ namespace Daltemex.Moxie.DSConfiguration
         private void BuildEnterpriseUI()
         {
             _databaseSetupPageUI = new DatabaseSetupPage { DataContext = _databaseConfigurationBL.ViewModel };
+            // The page tells its view model where to focus and what password was typed (a password box does not bind).
+            var databaseOptions = (ViewModels.DatabaseConfigOptionsViewModel)_databaseConfigurationBL.ViewModel;
+            databaseOptions.View = _databaseSetupPageUI;
+            _databaseSetupPageUI.SetSQLAuthPasswordChangedAction(password => databaseOptions.SQLAuthPassword = password);
             _dbCredentials = new DatabaseCredentialOptionsPage { DataContext = _databaseCredentialsBL.ViewModel };
             _portsUI = new PortsOptionsPage { DataContext = _portConfigurationBL.ViewModel };
             _cacheUI = new CacheOptionsPage { DataContext = _cacheConfigurationBL.ViewModel };
@@ -171,7 +175,7 @@ namespace Daltemex.Moxie.DSConfiguration
 
         private void ShowEnterpriseDataBaseSetupPage()
         {
-            _mainWindow.Title = Resources.Lbl_WindowTitleDataServerConfig;
+            _mainWindow.Title = Properties.Resources.Lbl_WindowTitleDataServerConfig;
             _mainWindow.ConfigPageHolder.Children.Clear();
             _mainWindow.ConfigPageHolder.Children.Add(_databaseSetupPageUI);
         }
@@ -512,7 +516,7 @@ namespace Daltemex.Moxie.DSConfiguration
 
                 var parent = System.Windows.Application.Current.MainWindow;
 
-                string key = Resources.Lbl_WindowTitleRestartingDataServer;
+                string key = Properties.Resources.Lbl_WindowTitleRestartingDataServer;
 
                 RestartServices.RestartDataServer(key, parent, _restartOptions);
 

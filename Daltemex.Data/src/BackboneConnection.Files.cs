@@ -30,6 +30,9 @@ namespace Daltemex.Data
         /// <summary>Raised when GenerateThumbnail made a thumbnail.</summary>
         public event EventHandler<ThumnailGenerationEventArgs> ThumbnailGenerationEvent;
 
+        /// <summary>The data server's version ("8.1.0.0"); null when the server does not tell it (the stand-in does not).</summary>
+        public string DataServerVersion { get; private set; }
+
         /// <summary>The folder the files fetched from this data server are kept in.</summary>
         public string FileCacheFolder
         {

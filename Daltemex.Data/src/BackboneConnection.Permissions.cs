@@ -1,176 +1,217 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
+using Daltemex.BackboneShared;
 using Daltemex.Common;
 
 namespace Daltemex.Data
 {
-    /// <summary>How the data server applies permissions to this user: not at all, by the rights of each folder and item, or refusing all writes.</summary>
+    /// <summary>
+    /// Whether the data server keeps permissions (its rule on permissions); NoWriteAccess: it keeps them and they leave
+    /// this user no right to write in the Data folder.
+    /// </summary>
     public enum PermissionsState
     {
+        Unknown,
         Disabled,
         Enabled,
         NoWriteAccess
     }
 
+    /// <summary>The answer to a permission request: the entries of the object, or the error.</summary>
+    public class PermissionEventArgs : EventArgs
+    {
+        public PermissionEventArgs(BackboneDataPointer pointer, PermissionEntry[] permissions, Exception operationError, object userState)
+        {
+            Pointer = pointer;
+            Permissions = permissions;
+            OperationError = operationError;
+            UserState = userState;
+        }
+
+        public BackboneDataPointer Pointer { get; private set; }
+
+        /// <summary>The identities holding rights on the object, with their rights; null after an error.</summary>
+        public PermissionEntry[] Permissions { get; private set; }
+
+        public Exception OperationError { get; private set; }
+
+        public object UserState { get; private set; }
+    }
+
+    /// <summary>The answer to an identity request: the users and groups found, or the error.</summary>
+    public class RequestIdentitiesEventArgs : EventArgs
+    {
+        public RequestIdentitiesEventArgs(IIdentity[] identities, Exception operationError, object userState)
+        {
+            Identities = identities;
+            OperationError = operationError;
+            UserState = userState;
+        }
+
+        /// <summary>The identities found (Identity objects); empty after an error.</summary>
+        public IIdentity[] Identities { get; private set; }
+
+        public Exception OperationError { get; private set; }
+
+        public object UserState { get; private set; }
+    }
+
     /// <summary>
-    /// The user's rights on the data server's folders and items (their access attributes), and the folders and items
-    /// added only where those rights allow (the Try... calls answer false where they do not).
+    /// The data server's permissions: which identities (users and groups of its directory) hold which rights on a
+    /// folder or item (PERMS path, answered five fields an entry: name, domain, forest, identity type, rights), setting
+    /// an identity's rights, on the object alone or on everything below it too (SETPERM path rights name domain forest
+    /// type true|false, answered with the object's entries), the identities of the directory whose names match a
+    /// pattern ("*" for any text; IDENTITIES pattern) and the groups an identity belongs to (GROUPS name domain forest),
+    /// both answered four fields an identity. The requests run on a worker thread; their answers are raised on the
+    /// connection's dispatcher.
     /// </summary>
     public partial class BackboneConnection
     {
-        private const string DataFolderPath = "||Data";
-        private const string UsersFolderPath = "||Users";
-        private const string DraftMarker = "Draft";
-        private const string ReleaseMarker = "Release";
+        private PermissionsState _PermissionsState;
 
-        /// <summary>
-        /// Disabled while the data server applies no permissions (its login rule), NoWriteAccess when the user may not
-        /// write in the Data folder, Enabled otherwise.
-        /// </summary>
+        public event EventHandler<PermissionEventArgs> RequestPermissionsCompleted;
+
+        public event EventHandler<PermissionEventArgs> SetPermissionsCompleted;
+
+        public event EventHandler<RequestIdentitiesEventArgs> IdentityRequestCompleted;
+
+        /// <summary>Whether the data server keeps permissions: the rule it registered itself with.</summary>
         public PermissionsState PermissionsState
         {
             get
             {
-                var data = DataTree.Find(_Root, new BackboneDataPointer(DataFolderPath));
-                if (data != null && (data.AccessAttributes & AccessAttributes.WriteOrCreate) != AccessAttributes.WriteOrCreate)
+                if (_PermissionsState == PermissionsState.Unknown && IsConnected)
                 {
-                    return PermissionsState.NoWriteAccess;
+                    var server = RequestRegisteredApplications().FirstOrDefault(a => string.Equals(a.IsDataServer, "true", StringComparison.OrdinalIgnoreCase));
+                    if (server != null)
+                    {
+                        _PermissionsState = server.UsePermissions ? PermissionsState.Enabled : PermissionsState.Disabled;
+                    }
                 }
-                return Daltemex.BackboneHelper.TelvidorLoginSettings.UsePermissions ? PermissionsState.Enabled : PermissionsState.Disabled;
+                var data = DataTree.Find(_Root, new BackboneDataPointer(DataFolderPath));
+                return _PermissionsState == PermissionsState.Enabled && data != null && !HasAccess(data, AccessAttributes.WriteOrCreate)
+                    ? PermissionsState.NoWriteAccess : _PermissionsState;
             }
         }
 
-        /// <summary>The folder of this user ("||Users|name"); null when the server has none.</summary>
-        public BackboneDataFolder UserFolder
-        {
-            get { return GetFolder(new BackboneDataPointer(UsersFolderPath + BackboneDataPointer.Separator + LocalServer.UserName)); }
-        }
-
-        /// <summary>Whether the folder or item the pointer points at grants all the rights asked for.</summary>
+        /// <summary>Whether the user of this connection holds all the rights on the data the pointer points at.</summary>
         public bool HasAccess(BackboneDataPointer pointer, AccessAttributes access)
         {
-            var data = pointer == null ? null : DataTree.Find(_Root, pointer);
+            return HasAccess(pointer == null ? null : DataTree.Find(_Root, pointer), access);
+        }
+
+        /// <summary>Whether the user of this connection holds all the rights on the data; false for no data.</summary>
+        public bool HasAccess(BackboneData data, AccessAttributes access)
+        {
             return data != null && (data.AccessAttributes & access) == access;
         }
 
-        /// <summary>Whether folders and items may be added to the folder.</summary>
-        public bool CanAppendPublish(BackboneDataFolder folder)
+        /// <summary>Whether the user of this connection may change the permissions of the data the pointer points at.</summary>
+        public bool CanSetPermissions(BackboneDataPointer pointer)
         {
-            return folder != null && HasAccess(folder.Pointer, AccessAttributes.WriteOrCreate);
+            return HasAccess(pointer, AccessAttributes.ChangePermission);
         }
 
-        /// <summary>Whether a workspace may be imported (the user may write in the Data folder).</summary>
-        public bool CanImport()
+        /// <summary>Asks for the permissions of the object; the answer comes as RequestPermissionsCompleted.</summary>
+        public void RequestAllPermissions(BackboneDataPointer pointer, object userState)
         {
-            return PermissionsState != PermissionsState.NoWriteAccess;
-        }
-
-        /// <summary>Whether the workspace's Draft may be promoted: it has a Release folder the user may write in.</summary>
-        public bool CanPromote(BackboneDataFolder workspace)
-        {
-            return CanAppendPublish(FindMarkedChild(workspace, ReleaseMarker));
-        }
-
-        /// <summary>Creates the folder under the parent (or gives the one there); false, and no folder, where the user may not.</summary>
-        public bool TryAppendPublishFolder(BackboneDataFolder parent, string name, out BackboneDataFolder folder)
-        {
-            folder = CanAppendPublish(parent) ? AppendPublishFolder(parent, name) : null;
-            return folder != null;
-        }
-
-        /// <summary>Adds the item to the folder on the server; false where the user may not.</summary>
-        public bool TryAppendPublishItem(BackboneDataFolder folder, BackboneDataItem item)
-        {
-            if (!CanAppendPublish(folder))
-            {
-                return false;
-            }
-            AppendPublishItem(folder, item);
-            return true;
+            RequestPermissions(pointer, userState, RequestPermissionsCompleted, path => _Channel.Request("PERMS", path));
         }
 
         /// <summary>
-        /// Pointers for the paths, resolved in one go as the server answers a batch: PointerResolved follows once for
-        /// every one, found or not (IsValid tells), so waitForTarget changes nothing here.
+        /// Gives the identity the rights on the object (None takes all its rights away), with applyToChildren on every
+        /// folder and item below it too; the object's entries then come as SetPermissionsCompleted.
         /// </summary>
-        public List<BackboneDataPointer> ResolvePointersViaBatch(List<string> paths, bool waitForTarget)
+        public void SetPermissions(BackboneDataPointer pointer, AccessAttributes access, IIdentity identity, bool applyToChildren, object userState)
         {
-            var pointers = new List<BackboneDataPointer>();
-            foreach (var path in paths)
+            RequestPermissions(pointer, userState, SetPermissionsCompleted, path =>
             {
-                var pointer = BackboneDataPointer.Create(path);
-                var data = DataTree.Find(_Root, pointer);
-                if (data != null)
+                if (identity == null)
                 {
-                    pointer.SetTarget(data);
-                    Post(() => pointer.Resolve(data));
+                    throw new ArgumentNullException("identity");
                 }
-                else
-                {
-                    Post(() => pointer.OnNotFound());
-                }
-                pointers.Add(pointer);
-            }
-            return pointers;
+                return _Channel.Request("SETPERM", path, ((int)access).ToString(CultureInfo.InvariantCulture), identity.Name, identity.Domain,
+                    identity.Forest, identity.TypeOfIdentity.ToString(), applyToChildren ? "true" : "false");
+            });
         }
 
-        /// <summary>The path of the same item in its workspace's Draft folder (the path itself when it is in none).</summary>
-        public string GetDraftLocator(string path)
+        /// <summary>Asks for the identities whose names match the pattern; the answer comes as IdentityRequestCompleted.</summary>
+        public void GetAllIdentities(string pattern, object userState)
         {
-            return SwitchArea(path, ReleaseMarker, DraftMarker);
+            RequestIdentities(userState, () => _Channel.Request("IDENTITIES", pattern ?? string.Empty));
         }
 
-        /// <summary>The path of the same item in its workspace's Release folder (the path itself when it is in none).</summary>
-        public string GetReleaseLocator(string path)
+        /// <summary>Asks for the groups the identity belongs to; the answer comes as IdentityRequestCompleted.</summary>
+        public void GetGroupsForMember(IIdentity member, object userState)
         {
-            return SwitchArea(path, DraftMarker, ReleaseMarker);
+            RequestIdentities(userState, () => _Channel.Request("GROUPS", member.Name, member.Domain, member.Forest));
         }
 
-        /// <summary>
-        /// The path with the workspace area it passes through (the first folder on it marked Draft or Release, or so
-        /// named) replaced by the sibling area of the other kind.
-        /// </summary>
-        private string SwitchArea(string path, string fromMarker, string toMarker)
+        private void RequestPermissions(BackboneDataPointer pointer, object userState, EventHandler<PermissionEventArgs> completed, Func<string, string[]> request)
         {
-            var pointer = new BackboneDataPointer(path);
-            var folder = _Root;
-            for (int i = 0; folder != null && i < pointer.Names.Length - 1; i++)
+            var data = pointer == null ? null : DataTree.Find(_Root, pointer);
+            ThreadPool.QueueUserWorkItem(_ =>
             {
-                folder = folder.FindChild(pointer.Names[i]);
-                if (folder != null && IsMarked(folder, fromMarker))
+                PermissionEntry[] entries = null;
+                Exception error = null;
+                try
                 {
-                    var other = FindMarkedChild(folder.Parent, toMarker);
-                    if (other == null)
+                    if (data == null)
                     {
-                        return path;
+                        throw new ArgumentException("'" + pointer + "' does not point at a folder or item of this data server.", "pointer");
                     }
-                    var names = pointer.Names.ToArray();
-                    names[i] = other.Name;
-                    return BackboneDataPointer.RootPath + string.Join(BackboneDataPointer.Separator.ToString(), names)
-                        + (pointer.CellPart == null ? string.Empty : BackboneDataPointer.CellSeparator + pointer.CellPart);
+                    var answer = request(data.FullPath);
+                    var entryList = new List<PermissionEntry>();
+                    for (int i = 0; i + 4 < answer.Length; i += 5)
+                    {
+                        entryList.Add(new PermissionEntry
+                        {
+                            Identity = ReadIdentity(answer, i),
+                            Access = (AccessAttributes)int.Parse(answer[i + 4], CultureInfo.InvariantCulture),
+                            Guid = data.Guid.ToString(),
+                            Type = data is BackboneDataFolder ? ObjectType.Folder : ObjectType.Item
+                        });
+                    }
+                    entries = entryList.ToArray();
                 }
-            }
-            return path;
+                catch (Exception ex) when (ex is DataServerException || ex is TimeoutException || ex is ArgumentException || ex is FormatException)
+                {
+                    error = ex;
+                }
+                Post(() => completed?.Invoke(this, new PermissionEventArgs(pointer, entries, error, userState)));
+            });
         }
 
-        private static bool IsMarked(BackboneDataFolder folder, string marker)
+        private void RequestIdentities(object userState, Func<string[]> request)
         {
-            return folder.SystemMetadata.ContainsKey(marker) || string.Equals(folder.Name, marker, StringComparison.OrdinalIgnoreCase);
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                var identities = new List<IIdentity>();
+                Exception error = null;
+                try
+                {
+                    var answer = request();
+                    for (int i = 0; i + 3 < answer.Length; i += 4)
+                    {
+                        identities.Add(ReadIdentity(answer, i));
+                    }
+                }
+                catch (Exception ex) when (ex is DataServerException || ex is TimeoutException || ex is ArgumentException)
+                {
+                    error = ex;
+                }
+                Post(() => IdentityRequestCompleted?.Invoke(this, new RequestIdentitiesEventArgs(identities.ToArray(), error, userState)));
+            });
         }
 
-        private static BackboneDataFolder FindMarkedChild(BackboneDataFolder parent, string marker)
+        private static Identity ReadIdentity(string[] answer, int index)
         {
-            return parent == null ? null : parent.Children.FirstOrDefault(f => IsMarked(f, marker));
-        }
-    }
-
-    public partial class BackboneDataPointer
-    {
-        /// <summary>Tells the listeners that the server has no target for the pointer.</summary>
-        internal void OnNotFound()
-        {
-            PointerResolved?.Invoke(this, new PointerResolvedEventArgs(this, null));
+            GroupTypeEnum type;
+            Enum.TryParse(answer[index + 3], out type);
+            return new Identity { Name = answer[index], Domain = answer[index + 1], Forest = answer[index + 2], TypeOfIdentity = type };
         }
     }
 }

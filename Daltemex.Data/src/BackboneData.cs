@@ -58,16 +58,6 @@ namespace Daltemex.Data
             }
         }
 
-        /// <summary>The type of an item's value; null for a folder.</summary>
-        public BackboneDataType DataType
-        {
-            get
-            {
-                var item = this as BackboneDataItem;
-                return item == null ? null : item.DataType;
-            }
-        }
-
         /// <summary>True while the folder or item is in no store yet (not published).</summary>
         public bool IsUnpublished
         {

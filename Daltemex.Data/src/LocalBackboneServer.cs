@@ -276,7 +276,6 @@ namespace Daltemex.Data
             {
                 MetaDataStorage = new MetaDataStorage(connection);
             }
-            OnDataServerIdentified(connection.ServerName);
             bool licensed;
             try
             {
@@ -295,6 +294,7 @@ namespace Daltemex.Data
                 IsLicensed = licensed;
                 IsLicensedChanged?.Invoke(this, EventArgs.Empty);
             }
+            CheckDataServerIdentity(connection);
         }
 
         /// <summary>

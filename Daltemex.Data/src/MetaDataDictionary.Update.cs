@@ -5,29 +5,24 @@ namespace Daltemex.Data
         private int _UpdateCount;
         private bool _ChangedWhileUpdating;
 
-        /// <summary>Holds Changed back until the matching EndUpdate (nested calls count), so many field changes are written once.</summary>
+        /// <summary>Starts a batch of changes: Changed is raised once, by the EndUpdate that closes the batch (calls nest).</summary>
         public void BeginUpdate()
         {
             _UpdateCount++;
         }
 
-        /// <summary>Ends an update; the last one raises Changed once when a field changed meanwhile.</summary>
         public void EndUpdate()
         {
-            if (_UpdateCount > 0 && --_UpdateCount == 0 && _ChangedWhileUpdating)
+            if (_UpdateCount == 0)
+            {
+                return;
+            }
+            _UpdateCount--;
+            if (_UpdateCount == 0 && _ChangedWhileUpdating)
             {
                 _ChangedWhileUpdating = false;
                 OnChanged();
             }
-        }
-    }
-
-    public partial class MetaDataField
-    {
-        /// <summary>A text field without a value yet.</summary>
-        public MetaDataField(string name)
-            : this(name, null)
-        {
         }
     }
 }

@@ -157,7 +157,7 @@ namespace Daltemex.DataManager.Tests
         }
 
         [Fact]
-        public void BatchResolve_AnswersOnceForEveryPath_FoundOrNot()
+        public void BatchResolve_AnswersForEveryPath_FoundOrNot_AndAgainWhenAMissingOneAppears()
         {
             var answers = new List<Tuple<string, bool>>();
             _Fixture.On(() =>
@@ -170,9 +170,10 @@ namespace Daltemex.DataManager.Tests
                 }
             });
             DataServerFixture.WaitFor(() => _Fixture.On(() => answers.Count == 2));
-            _Fixture.On(() => Item("||Data|Workspaces", "Free", "y"));
-            _Fixture.On(() => { });
             Assert.Equal(new[] { Tuple.Create("||Data|Workspaces|Taken", true), Tuple.Create("||Data|Workspaces|Free", false) }, answers);
+            _Fixture.On(() => Item("||Data|Workspaces", "Free", "y"));
+            DataServerFixture.WaitFor(() => _Fixture.On(() => answers.Count == 3));
+            Assert.Equal(Tuple.Create("||Data|Workspaces|Free", true), answers[2]);
         }
     }
 }

@@ -30,6 +30,7 @@ namespace Daltemex.Common
         WriteOrCreate = ChangeValue,
         Execute = 0x20,
         CanAddItems = ChangeValue,
+        Create = ChangeValue,
         CanAddFolders = ChangeName,
         CanRead = Read,
         CanCreateAndModify = Write,
@@ -40,7 +41,16 @@ namespace Daltemex.Common
         View = Read,
         Editor = Write | ChangeMetadata,
         Design = Cut,
-        Administrator = ChangePermission
+        Administrator = ChangePermission,
+        // The name 058's save check gives the right to write into a folder.
+        NonInheritedWriteAccess = Write,
+        // The names 033's permission editor gives these rights.
+        ReadAccess = Read,
+        UpdateAccess = ChangeMetadata,
+        DeleteAccess = Delete,
+        GetPermissions = ViewPermission,
+        BackboneCoreSystemReadPermission = ViewPermission,
+        BackboneCoreSystemUpdatePermission = ChangePermission
     };
 
     public static class AccessPermissionsCommon

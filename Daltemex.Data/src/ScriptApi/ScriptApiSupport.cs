@@ -20,7 +20,7 @@ namespace Daltemex.Data
 
     public sealed partial class BackboneDataType
     {
-        /// <summary>Data sheets are list sheets (their cells change one by one); every other type is kept as text.</summary>
+        /// <summary>Data sheets are list sheets (their cells change one by one), file items are files; every other type is kept as text.</summary>
         public StorageType StorageType
         {
             get { return ValueType == typeof(BackboneDataSheet) ? StorageType.ListSheet : ValueType == typeof(Uri) ? StorageType.File : StorageType.XmlString; }
