@@ -98,6 +98,31 @@ namespace Daltemex.Script.Editor.Module {
         #region Internal Methods
 
         /// <summary>
+        /// Subscribes the module's handlers: the base's server, connection and decorator changes, the
+        /// host's focus and options events, the editor's last script path and the saved settings.
+        /// </summary>
+        public override void Init() {
+            base.Init();
+            ServerChanged += ScriptEditorModule_ServerChanged;
+            ConnectionChanged += ScriptEditorModule_ConnectionChanged;
+            ApplicationFolderDecoratorChanged += ScriptEditorModule_ApplicationFolderDecoratorChanged;
+            Properties.GotFocus += GotFocus;
+            Properties.ShowOptions += Properties_ShowOptions;
+            Properties.ApplyOptions += Properties_ApplyOptions;
+            Properties.CancelOptions += Properties_CancelOptions;
+            MainContentControl.LastScriptPathChanged += MainContentControl_LastScriptPathChanged;
+            ScriptEditorSettingsProcessor.SettingsSaved += ScriptEditorSettingsProcessor_SettingsSaved;
+        }
+
+        /// <summary>The decorator finds or creates its items later and tells of each through its events.</summary>
+        private void ScriptEditorModule_ApplicationFolderDecoratorChanged(object sender, EventArgs e) {
+            if (HasApplicationFolderDecorator) {
+                ApplicationFolderDecorator.LastScriptPathDataItemChanged += ApplicationFolderDecorator_LastScriptPathDataItemChanged;
+                ApplicationFolderDecorator.ScriptEditorSettingsDataItemChanged += ApplicationFolderDecorator_ScriptEditorSettingsDataItemChanged;
+            }
+        }
+
+        /// <summary>
         /// Stops the local server before base unload runs, and only when a connection with a local
         /// server exists.
         /// </summary>

@@ -44,7 +44,9 @@ namespace Daltemex.Controls.Dialogs
             Small = SmallIcon,
             Normal = LargeIcon,
             // The player views' (067) name of the file list's detail view.
-            FileView = Details
+            FileView = Details,
+            // The script editor's (046) name of the item list's detail view.
+            Item = Details
         }
 
         #region [Fields]

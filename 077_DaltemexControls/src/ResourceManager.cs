@@ -7,7 +7,7 @@ namespace Daltemex.Controls
     /// The shared templates of the property windows and grids (PropertyResources.xaml): the value editors by
     /// type, the property rows, the field chooser's rows and headers and the data grid's item style.
     /// </summary>
-    public static class ResourceManager
+    public static partial class ResourceManager
     {
         private static ResourceDictionary _resources;
 

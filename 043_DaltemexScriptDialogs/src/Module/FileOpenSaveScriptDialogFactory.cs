@@ -23,5 +23,32 @@ namespace Daltemex.Script.Module.Core
             dialog.AddFileFilter(Resources.AllFiles + " (*.*)|*.*");
             return dialog;
         }
+
+        /// <summary>The script editor's open dialog: scripts on the data server (includeBackbone) and on the local disk (includeFileSystem).</summary>
+        public static FileOpenSaveDialog GetFileOpenScriptDialog(bool includeBackbone, bool includeFileSystem, LocalBackboneServer server,
+            BackboneConnection connection, FileOpenSaveDialog.FileViews allowedView)
+        {
+            return GetScriptDialog(Resources.LoadScript, Localized.GetCommonString(Localized.MoxieCommon.Open), true,
+                includeBackbone, includeFileSystem, server, allowedView);
+        }
+
+        /// <summary>The script editor's save dialog; without a server (not connected) only the local disk is offered.</summary>
+        public static FileOpenSaveDialog GetFileSaveScriptDialog(bool includeBackbone, bool includeFileSystem, LocalBackboneServer server,
+            BackboneConnection connection, FileOpenSaveDialog.FileViews allowedView)
+        {
+            return GetScriptDialog(Resources.Save, Localized.GetCommonString(Localized.MoxieCommon.Save), false,
+                includeBackbone, includeFileSystem, server, allowedView);
+        }
+
+        private static FileOpenSaveDialog GetScriptDialog(string title, string selectCaption, bool isOpenDialog, bool includeBackbone,
+            bool includeFileSystem, LocalBackboneServer server, FileOpenSaveDialog.FileViews defaultView)
+        {
+            var dialog = new FileOpenSaveDialog(TaskUtils.ScriptExtension, title, selectCaption, includeFileSystem, isOpenDialog,
+                includeBackbone ? server : null, defaultView);
+            dialog.DefaultExtension = TaskUtils.ScriptExtension;
+            dialog.AddFileFilter(Resources.MoxieScripts + "|*." + TaskUtils.ScriptExtension);
+            dialog.AddFileFilter(Resources.AllFiles + " (*.*)|*.*");
+            return dialog;
+        }
     }
 }

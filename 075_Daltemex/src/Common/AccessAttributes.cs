@@ -43,7 +43,9 @@ namespace Daltemex.Common
         DeleteAccess = Delete,
         GetPermissions = ViewPermission,
         BackboneCoreSystemReadPermission = ViewPermission,
-        BackboneCoreSystemUpdatePermission = ChangePermission
+        BackboneCoreSystemUpdatePermission = ChangePermission,
+        // The script editor's (046) name of every right on a script it saves.
+        ReadWriteExecAll = All
     };
 
     public static class AccessPermissionsCommon
