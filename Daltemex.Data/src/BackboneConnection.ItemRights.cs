@@ -41,17 +41,6 @@ namespace Daltemex.Data
             return folder != null;
         }
 
-        /// <summary>Adds the item to the folder on the server; false where the user may not.</summary>
-        public bool TryAppendPublishItem(BackboneDataFolder folder, BackboneDataItem item)
-        {
-            if (!CanAppendPublish(folder))
-            {
-                return false;
-            }
-            AppendPublishItem(folder, item);
-            return true;
-        }
-
         /// <summary>The path of the same item in its workspace's Draft folder (the path itself when it is in none).</summary>
         public string GetDraftLocator(string path)
         {
