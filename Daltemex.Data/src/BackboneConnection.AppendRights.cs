@@ -3,8 +3,8 @@ namespace Daltemex.Data
     public partial class BackboneConnection
     {
         /// <summary>
-        /// Whether new items can be appended to the folder and published through this connection: it is connected and
-        /// the folder is one of its tree.
+        /// Whether new items can be appended to the folder and published through this connection: it is connected, the
+        /// folder is one of its tree and the user may add to it.
         /// </summary>
         public bool CanAppendPublish(BackboneDataFolder folder)
         {
@@ -17,7 +17,7 @@ namespace Daltemex.Data
             {
                 top = top.Parent;
             }
-            return top == Root;
+            return top == Root && HasAccess(folder, Daltemex.Common.AccessAttributes.WriteOrCreate);
         }
     }
 }

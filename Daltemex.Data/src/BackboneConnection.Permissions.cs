@@ -8,12 +8,16 @@ using Daltemex.Common;
 
 namespace Daltemex.Data
 {
-    /// <summary>Whether the data server keeps permissions (its rule on permissions).</summary>
+    /// <summary>
+    /// Whether the data server keeps permissions (its rule on permissions); NoWriteAccess: it keeps them and they leave
+    /// this user no right to write in the Data folder.
+    /// </summary>
     public enum PermissionsState
     {
         Unknown,
         Disabled,
-        Enabled
+        Enabled,
+        NoWriteAccess
     }
 
     /// <summary>The answer to a permission request: the entries of the object, or the error.</summary>
@@ -87,7 +91,9 @@ namespace Daltemex.Data
                         _PermissionsState = server.UsePermissions ? PermissionsState.Enabled : PermissionsState.Disabled;
                     }
                 }
-                return _PermissionsState;
+                var data = DataTree.Find(_Root, new BackboneDataPointer(DataFolderPath));
+                return _PermissionsState == PermissionsState.Enabled && data != null && !HasAccess(data, AccessAttributes.WriteOrCreate)
+                    ? PermissionsState.NoWriteAccess : _PermissionsState;
             }
         }
 

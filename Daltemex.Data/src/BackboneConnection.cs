@@ -110,8 +110,9 @@ namespace Daltemex.Data
 
         /// <summary>
         /// A pointer for the path: valid at once when its target exists; otherwise it raises
-        /// PointerResolved when the target appears. A found target also raises PointerResolved
-        /// on the dispatcher, for handlers attached after this call.
+        /// PointerResolved once without a target (the server's answer), and again when the target
+        /// appears. A found target also raises PointerResolved on the dispatcher, for handlers
+        /// attached after this call.
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path)
         {
@@ -121,7 +122,7 @@ namespace Daltemex.Data
         /// <summary>
         /// A pointer for the path. createPath first creates the folders of the path that are
         /// missing (all its names are taken as folders); waitForTarget keeps a pointer whose
-        /// target is missing waiting for it (PointerResolved), otherwise it stays invalid.
+        /// target is missing waiting for it (PointerResolved again), otherwise it stays invalid.
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path, bool createPath, bool waitForTarget)
         {
@@ -140,12 +141,23 @@ namespace Daltemex.Data
                 Post(() => pointer.Resolve(data));
                 pointer.SetTarget(data);
             }
-            else if (waitForTarget)
+            else
             {
-                lock (_WaitingPointers)
+                if (waitForTarget)
                 {
-                    _WaitingPointers.Add(pointer);
+                    lock (_WaitingPointers)
+                    {
+                        _WaitingPointers.Add(pointer);
+                    }
                 }
+                // The server's answer that there is no target yet (e.Successful false).
+                Post(() =>
+                {
+                    if (!pointer.IsValid)
+                    {
+                        pointer.OnNotFound();
+                    }
+                });
             }
             return pointer;
         }
@@ -289,7 +301,15 @@ namespace Daltemex.Data
                 {
                     error = ex;
                 }
-                Post(() => IsLatestQueryCompleted?.Invoke(this, new OperationResultEventArgs<bool>(result, error, userState)));
+                Post(() =>
+                {
+                    var item = data as BackboneDataItem;
+                    if (item != null && error == null)
+                    {
+                        item.IsValueLatest = result;
+                    }
+                    IsLatestQueryCompleted?.Invoke(this, new OperationResultEventArgs<bool>(result, error, userState));
+                });
             });
         }
 
@@ -523,6 +543,27 @@ namespace Daltemex.Data
                         data.Parent.Remove(data);
                     }
                     break;
+                case "FILE":
+                    var fileItem = data as BackboneDataItem;
+                    if (fileItem != null)
+                    {
+                        fileItem.FileIsOnDataServer = "1";
+                    }
+                    break;
+                case "REN":
+                    if (data != null)
+                    {
+                        data.IsLoading = true;
+                        try
+                        {
+                            data.Name = fields[2];
+                        }
+                        finally
+                        {
+                            data.IsLoading = false;
+                        }
+                    }
+                    break;
             }
         }
 
@@ -565,6 +606,7 @@ namespace Daltemex.Data
             {
                 WriteMetadata(item);
             }
+            SendFile(item);
         }
 
         void IDataStore.CreateFolder(BackboneDataFolder folder)
@@ -580,6 +622,7 @@ namespace Daltemex.Data
         void IDataStore.WriteValue(BackboneDataItem item)
         {
             _Channel.Request("SET", item.FullPath, item.ValueText);
+            SendFile(item);
         }
 
         void IDataStore.WriteMetadata(BackboneData data)
@@ -601,6 +644,11 @@ namespace Daltemex.Data
         void IDataStore.OnAdded(BackboneData data)
         {
             OnAdded(data);
+        }
+
+        void IDataStore.Rename(BackboneData data, string oldPath)
+        {
+            _Channel.Request("REN", oldPath, data.Name);
         }
 
         private void OnAdded(BackboneData data)

@@ -433,6 +433,11 @@ namespace Daltemex.Data
         {
         }
 
+        void IDataStore.Rename(BackboneData data, string oldPath)
+        {
+            SavePrivate();
+        }
+
         #endregion
     }
 }

@@ -57,29 +57,4 @@ namespace Daltemex.Data
 
         public int DedicatedDataPipePort { get; private set; }
     }
-
-    /// <summary>The progress, from 0 to 1, of the download of a file item (BackboneConnection.DownloadProgress).</summary>
-    public class ProgressChangedEventArgs : EventArgs
-    {
-        public ProgressChangedEventArgs(BackboneDataItem item, double progress)
-        {
-            Item = item;
-            Progress = progress;
-        }
-
-        public BackboneDataItem Item { get; private set; }
-
-        public double Progress { get; private set; }
-    }
-
-    /// <summary>A file item's download ended (BackboneConnection.DownloadComplete).</summary>
-    public class TransmissionCompletedEventArgs : EventArgs
-    {
-        public TransmissionCompletedEventArgs(BackboneDataItem item)
-        {
-            Item = item;
-        }
-
-        public BackboneDataItem Item { get; private set; }
-    }
 }

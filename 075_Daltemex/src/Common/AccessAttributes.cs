@@ -35,6 +35,13 @@ namespace Daltemex.Common
         CanRead = Read,
         CanCreateAndModify = Write,
         Full = All,
+        // The names 045's data manager gives these rights, and the roles it grants on workspaces.
+        WriteData = ChangeValue,
+        AllPermissions = All,
+        View = Read,
+        Editor = Write | ChangeMetadata,
+        Design = Cut,
+        Administrator = ChangePermission,
         // The name 058's save check gives the right to write into a folder.
         NonInheritedWriteAccess = Write,
         // The names 033's permission editor gives these rights.
