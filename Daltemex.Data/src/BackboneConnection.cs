@@ -110,8 +110,8 @@ namespace Daltemex.Data
 
         /// <summary>
         /// A pointer for the path: valid at once when its target exists; otherwise it raises
-        /// PointerResolved once without a target (the server's answer), and again when the target
-        /// appears. A found target also raises PointerResolved on the dispatcher, for handlers
+        /// PointerResolved once without a target when its folder is there (the server's answer), and
+        /// again when the target appears. A found target also raises PointerResolved on the dispatcher, for handlers
         /// attached after this call.
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path)
@@ -150,14 +150,18 @@ namespace Daltemex.Data
                         _WaitingPointers.Add(pointer);
                     }
                 }
-                // The server's answer that there is no target yet (e.Successful false).
-                Post(() =>
+                // The server's answer that the folder (or sheet) holds no such target yet (e.Successful false);
+                // a path whose folder is not there either is only waited for.
+                if (DataTree.Find(_Root, BackboneDataPointer.Create(pointer.Path)) != null)
                 {
-                    if (!pointer.IsValid)
+                    Post(() =>
                     {
-                        pointer.OnNotFound();
-                    }
-                });
+                        if (!pointer.IsValid)
+                        {
+                            pointer.OnNotFound();
+                        }
+                    });
+                }
             }
             return pointer;
         }

@@ -156,7 +156,7 @@ namespace Daltemex.Data.Tests
             var waiting = _Fixture.Connect();
             var pointer = _Fixture.On(() => waiting.ResolvePointer("||Data|Later"));
             var resolved = new ManualResetEvent(false);
-            pointer.PointerResolved += (s, e) => resolved.Set();
+            pointer.PointerResolved += (s, e) => { if (e.Successful) resolved.Set(); };   // the server first answers that "||Data" holds no "Later" yet
             Assert.False(pointer.IsValid);
 
             var writer = _Fixture.Connect();
