@@ -15,6 +15,7 @@ using Daltemex.Data;
 using Daltemex.DataManager.Properties;
 using Daltemex.Moxie.ImageResources;
 using Daltemex.Presentation;
+using EventManager = System.Windows.EventManager;
 using Syncfusion.Windows.Controls.Cells;
 using Syncfusion.Windows.Controls.Grid;
 using Syncfusion.Windows.Controls.Scroll;

@@ -32,6 +32,7 @@ namespace Daltemex.DataManager
 	using Daltemex.DataManager.Views;
 	using Daltemex.Module;
 	using Daltemex.Presentation;
+	using Action = System.Action;
 
 	using Syncfusion.Windows.Controls.Grid;
 

@@ -77,6 +77,8 @@ namespace Daltemex.Controls
             SelectAll, Sheet, To, True, Undo, Unknown, Value, Version, View, Width, WindowsMedia,
             // The names 045's data manager gives its menu and button texts.
             MoCmn_Format_HeaderCopy, MoCmn_Format_HeaderSelectAll, MC_CANCEL, MC_OK, CommandCut, CommandCopy, CommandPaste,
+            // The name 025's effect list gives its Cancel button.
+            CancelButton,
             // The names 058's schedule and item dialogs give.
             AllFilesFilter, Important, KeywordDisplayAll, KeywordDisplayDM, KeywordDisplayLayout, KeywordDisplayMedia,
             NewItemDefaultName, None, ScheduleFilter, SchedulesFilter, SearchButtonToolTip,
