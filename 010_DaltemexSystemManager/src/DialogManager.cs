@@ -555,7 +555,7 @@ namespace Daltemex.SystemManager
             var appPropertyItem = e.Parameter as ApplicationPropertyItem;
             if (appPropertyItem != null) {
                 var appRec = _applications.FirstOrDefault();
-                if (appRec != null && appRec.ApplicationId == Common.KnownMoxieFullTrustApps.KnownMoxieApp.KnownMoxieApp_PlayerStation) {
+                if (appRec != null && appRec.ApplicationId == Daltemex.Common.KnownMoxieFullTrustApps.KnownMoxieApp.KnownMoxieApp_PlayerStation) {
                     var selection = string.Empty;
                     var result = SelectTransmissionSchedule(Properties.Resources.TransmissionScheduleSelectLabel, out selection, false);
                     if (result) {
@@ -862,7 +862,7 @@ namespace Daltemex.SystemManager
                 displayList.Add(new MetadataFieldItem(metadataDictionaries, metadataFieldName, metaDataStorage));
             }
             // One application of another kind is enough to switch to the name-only layout.
-            var clientIsPlayerStation = applications.All(a => a.ApplicationId == Common.KnownMoxieFullTrustApps.KnownMoxieApp.KnownMoxieApp_PlayerStation);
+            var clientIsPlayerStation = applications.All(a => a.ApplicationId == Daltemex.Common.KnownMoxieFullTrustApps.KnownMoxieApp.KnownMoxieApp_PlayerStation);
             if (clientIsPlayerStation) {
 
 
@@ -958,7 +958,7 @@ namespace Daltemex.SystemManager
                     foreach (var app in applications) {
                         // Only player stations are told their client configuration changed, after
                         // all rows have committed.
-                        if (app.ApplicationId == Common.KnownMoxieFullTrustApps.KnownMoxieApp.KnownMoxieApp_PlayerStation) {
+                        if (app.ApplicationId == Daltemex.Common.KnownMoxieFullTrustApps.KnownMoxieApp.KnownMoxieApp_PlayerStation) {
                             app.SignalClientConfigWasModified();
                         }
                     }
@@ -994,7 +994,7 @@ namespace Daltemex.SystemManager
             var propertyItem = e.Parameter as ApplicationPropertyItem;
             if (propertyItem != null) {
                 var appRec = _applications.FirstOrDefault();
-                if (appRec != null && appRec.ApplicationId == Common.KnownMoxieFullTrustApps.KnownMoxieApp.KnownMoxieApp_PlayerStation) {
+                if (appRec != null && appRec.ApplicationId == Daltemex.Common.KnownMoxieFullTrustApps.KnownMoxieApp.KnownMoxieApp_PlayerStation) {
                     e.CanExecute = !string.IsNullOrEmpty((string)propertyItem.Value);
                 }
             }
@@ -1005,7 +1005,7 @@ namespace Daltemex.SystemManager
             var propertyItem = e.Parameter as ApplicationPropertyItem;
             if (propertyItem != null) {
                 var appRec = _applications.FirstOrDefault();
-                if (appRec != null && appRec.ApplicationId == Common.KnownMoxieFullTrustApps.KnownMoxieApp.KnownMoxieApp_PlayerStation) {
+                if (appRec != null && appRec.ApplicationId == Daltemex.Common.KnownMoxieFullTrustApps.KnownMoxieApp.KnownMoxieApp_PlayerStation) {
                     propertyItem.IsModified = true;
                     propertyItem.Value = string.Empty;
                 }
@@ -2073,7 +2073,7 @@ namespace Daltemex.SystemManager
                         if (_players != null) {
                             foreach (var dc in _players) {
                                 // Player station names are never changed from this dialog.
-                                if (dc.ApplicationId != Common.KnownMoxieFullTrustApps.KnownMoxieApp.KnownMoxieApp_PlayerStation)
+                                if (dc.ApplicationId != Daltemex.Common.KnownMoxieFullTrustApps.KnownMoxieApp.KnownMoxieApp_PlayerStation)
                                     dc.Name = (value as string);
                             }
                         }

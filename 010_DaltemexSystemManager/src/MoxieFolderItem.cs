@@ -871,7 +871,7 @@ namespace Daltemex.SystemManager
         {
             MetaDataField metaData;
             // An unknown metadata name gives a sequence that never produces a value.
-            return Folder.SystemMetadata.TryGetValue(name, out metaData) ? Observable.Return(metaData) : Observable.Never<BackboneData>();
+            return Folder.SystemMetadata.TryGetValue(name, out metaData) ? Observable.Return((BackboneData)metaData) : Observable.Never<BackboneData>();
         }
 
         void GetProperty(string locator, string propertyName, Action<BackboneData> updateProperty)

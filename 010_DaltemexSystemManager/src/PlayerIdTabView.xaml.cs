@@ -18,6 +18,7 @@ using Daltemex.Controls.StandardGrid;
 using Daltemex.Data;
 using Daltemex.LogViewer.FilterParser;
 using Forms = System.Windows.Forms;
+using DataGrid = System.Windows.Controls.DataGrid;
 using XmlLinq = System.Xml.Linq;
 using System.Reflection;
 using Daltemex.PlayerView.Common;

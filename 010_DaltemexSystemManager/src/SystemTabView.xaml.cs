@@ -20,6 +20,7 @@ using Daltemex.LogViewer.FilterParser;
 using Daltemex.Moxie.ImageResources;
 using Daltemex.PlayerView.Common;
 using DevComponents.WpfDock;
+using DataGrid = System.Windows.Controls.DataGrid;
 
 namespace Daltemex.SystemManager
 {

@@ -9,6 +9,7 @@ using Daltemex.Common;
 using Daltemex.Data;
 using Daltemex.IdTypeConstants;
 using Daltemex.ModuleFramework.LandeLiaService;
+using Daltemex.PlayerView.Common;
 using Daltemex.SystemManager.Properties;
 
 

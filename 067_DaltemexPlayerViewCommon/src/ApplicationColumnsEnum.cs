@@ -69,6 +69,8 @@ namespace Daltemex.PlayerView.Common
     {
         PlayerManager,
         ScriptManager,
-        PlayerIdTable
+        PlayerIdTable,
+        // 010's name of the player-id table (the System Manager assigns tasks to player ids).
+        System = PlayerIdTable
     }
 }

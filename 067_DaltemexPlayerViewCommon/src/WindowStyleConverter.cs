@@ -23,5 +23,11 @@ namespace Daltemex.PlayerView.Common
                 ? PlayerViewResources.PlayerWindowStyleEnum_None
                 : PlayerViewResources.PlayerWindowStyleEnum_Border;
         }
+
+        /// <summary>The text of a window style kept as its number (a WindowStyle value: 0 is None).</summary>
+        public static string FromInt(int style)
+        {
+            return ToString(style == 0 ? "None" : string.Empty);
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace Daltemex.Controls
     {
         public FilterField Field { get; set; }
     }
-    public class FilterField
+    public partial class FilterField
     {
 
         /// <summary>

@@ -81,14 +81,16 @@ namespace Daltemex.Controls
             // The name 033's context menu gives.
             AddUser,
             // The names 043 and 067 give.
-            HelpCommonInit, ViewMenu, PlayerStatusNotRunning
+            HelpCommonInit, ViewMenu, PlayerStatusNotRunning,
+            // The name 010's connection check gives the status of a player whose screen is off.
+            MonitorOff
         }
 
         /// <summary>
         /// Parses text through the type's converter, so localized display text maps back to the
         /// enum; empty text or a failed parse gives defaultValue.
         /// </summary>
-        public static T GetEnumFromString<T>(string value, T defaultValue)
+        public static T GetEnumFromString<T>(this string value, T defaultValue)
             where T : struct
         {
             var converter = TypeDescriptor.GetConverter(typeof(T));

@@ -18,7 +18,9 @@ namespace Daltemex.Data
         // The Studio's names of the same steps: the data server took the client (paired), and the tree it
         // loads while initializing carries the permissions.
         Authenticated = Paired,
-        SecurityLoaded = Initializing
+        SecurityLoaded = Initializing,
+        // 010's name of a connection ready for work (every step made).
+        Initialized = Connecting | Connected | Pairing | Paired | Initializing
     }
 
     public class StateEventArgs : EventArgs

@@ -31,6 +31,10 @@ namespace Daltemex.Data
                 _Fields[key] = value;
                 Adopt(value);
                 OnChanged();
+                if (old == null)
+                {
+                    OnFieldAdded(key, value);
+                }
             }
         }
 
@@ -47,6 +51,7 @@ namespace Daltemex.Data
             _Fields.Add(key, value);
             Adopt(value);
             OnChanged();
+            OnFieldAdded(key, value);
         }
 
         public void Add(KeyValuePair<string, MetaDataField> item)
@@ -64,6 +69,7 @@ namespace Daltemex.Data
             old.PropertyChanged -= Field_PropertyChanged;
             _Fields.Remove(key);
             OnChanged();
+            OnFieldRemoved(key, old);
             return true;
         }
 
@@ -80,6 +86,7 @@ namespace Daltemex.Data
             }
             _Fields.Clear();
             OnChanged();
+            OnFieldsReset();
         }
 
         public bool ContainsKey(string key)
@@ -140,6 +147,19 @@ namespace Daltemex.Data
 
         /// <summary>Replaces the fields by those of the stored XML, without raising Changed.</summary>
         internal void LoadXml(string xml)
+        {
+            var previous = new Dictionary<string, MetaDataField>(_Fields, StringComparer.OrdinalIgnoreCase);
+            try
+            {
+                LoadFields(xml);
+            }
+            finally
+            {
+                OnFieldsLoaded(previous);
+            }
+        }
+
+        private void LoadFields(string xml)
         {
             foreach (var field in _Fields.Values)
             {

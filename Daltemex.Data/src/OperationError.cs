@@ -3,7 +3,7 @@ using System;
 namespace Daltemex.Data
 {
     /// <summary>What went wrong in a request answered later: its message and the exception, if one was thrown.</summary>
-    public class OperationError
+    public partial class OperationError
     {
         public OperationError(string message, Exception exception)
         {

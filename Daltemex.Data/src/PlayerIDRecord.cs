@@ -6,18 +6,26 @@ namespace Daltemex.Data
     /// </summary>
     public partial class PlayerIDRecord
     {
-        public string ClientIdentifier { get; set; }
+        private string _ClientIdentifier;
+        private bool _UseDataPipeLocalData;
+        private string _PrimaryDataPipeServerIp;
+        private int _PrimaryDataPipePort;
+        private bool _UseSecondaryDataPipeServer;
+        private string _SecondaryDataPipeServerIp;
+        private int _SecondaryDataPipePort;
 
-        public bool UseDataPipeLocalData { get; set; }
+        public string ClientIdentifier { get { return _ClientIdentifier; } set { Set(ref _ClientIdentifier, value, "ClientIdentifier"); } }
 
-        public string PrimaryDataPipeServerIp { get; set; }
+        public bool UseDataPipeLocalData { get { return _UseDataPipeLocalData; } set { Set(ref _UseDataPipeLocalData, value, "UseDataPipeLocalData"); } }
 
-        public int PrimaryDataPipePort { get; set; }
+        public string PrimaryDataPipeServerIp { get { return _PrimaryDataPipeServerIp; } set { Set(ref _PrimaryDataPipeServerIp, value, "PrimaryDataPipeServerIp"); } }
 
-        public bool UseSecondaryDataPipeServer { get; set; }
+        public int PrimaryDataPipePort { get { return _PrimaryDataPipePort; } set { Set(ref _PrimaryDataPipePort, value, "PrimaryDataPipePort"); } }
 
-        public string SecondaryDataPipeServerIp { get; set; }
+        public bool UseSecondaryDataPipeServer { get { return _UseSecondaryDataPipeServer; } set { Set(ref _UseSecondaryDataPipeServer, value, "UseSecondaryDataPipeServer"); } }
 
-        public int SecondaryDataPipePort { get; set; }
+        public string SecondaryDataPipeServerIp { get { return _SecondaryDataPipeServerIp; } set { Set(ref _SecondaryDataPipeServerIp, value, "SecondaryDataPipeServerIp"); } }
+
+        public int SecondaryDataPipePort { get { return _SecondaryDataPipePort; } set { Set(ref _SecondaryDataPipePort, value, "SecondaryDataPipePort"); } }
     }
 }

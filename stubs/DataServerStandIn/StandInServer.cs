@@ -150,12 +150,12 @@ namespace DataServerStandIn
                     case "REGISTER":
                         return Wire.Join("REFUSED", "This data server stand-in grants no licence and takes no registration.");
                     default:
-                        return HandleBackbone(request) ?? HandlePermissions(request) ?? Wire.Join("ERR", "Unknown request '" + request[0] + "'.");
+                        return HandleBackbone(request) ?? HandlePermissions(request) ?? HandleRegistrations(request, from) ?? Wire.Join("ERR", "Unknown request '" + request[0] + "'.");
                 }
                 Broadcast(request, from);
                 return "OK";
             }
-            catch (Exception ex) when (ex is InvalidOperationException || ex is IndexOutOfRangeException || ex is FormatException || ex is IOException)
+            catch (Exception ex) when (ex is InvalidOperationException || ex is IndexOutOfRangeException || ex is FormatException || ex is IOException || ex is System.Xml.XmlException)
             {
                 return Wire.Join("ERR", request.Length > 1 ? request[1] + ": " + ex.Message : ex.Message);
             }

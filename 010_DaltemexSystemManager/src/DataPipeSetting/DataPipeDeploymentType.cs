@@ -9,5 +9,7 @@ namespace Daltemex.SystemManager.DataPipeSetting
 	{
 		GlobalSettings,
 		LocalSettings,
+		// The data-pipe server's own settings, which DataPipeSettings reads at once.
+		Server,
 	}
 }

@@ -43,7 +43,14 @@ namespace Daltemex.Common
         DeleteAccess = Delete,
         GetPermissions = ViewPermission,
         BackboneCoreSystemReadPermission = ViewPermission,
-        BackboneCoreSystemUpdatePermission = ChangePermission
+        BackboneCoreSystemUpdatePermission = ChangePermission,
+        // The names 010's folder rights check gives these rights.
+        Readable = Read,
+        Writeable = Write,
+        Deleteable = Delete,
+        Renameable = ChangeName,
+        Executable = Execute,
+        Moveable = Cut
     };
 
     public static class AccessPermissionsCommon

@@ -62,7 +62,24 @@ namespace Daltemex.Common
             Unknown,
             // Two kinds 077's icon helper names that have no other name here.
             DataManagerQuickEdit,
-            PlayerDisplayMode
+            PlayerDisplayMode,
+            // 010's names: the player, the Studio, the data server and the log server under the names of another
+            // version (the same kinds), and kinds no application of this suite registers as.
+            SignClient = PlayerApplication,
+            Player = PlayerApplication,
+            Moxie50PlayerModule = PlayerApplication,
+            MoxieStudio = StudioApplication,
+            MoxieDataservers = DataServerService,
+            LogServer = LogServerService,
+            MoxieRemote = PlayerDisplayMode + 1,
+            MoxieFileCache,
+            MoxiePlayerID,
+            Moxie50Server,
+            DataPipe,
+            HyperTextMarkupLanguage,
+            RestreamingClient,
+            Station,
+            KnownMoxieApp_PlayerStation = Station
 		}
 
 		#region move KnownMoxieApp

@@ -15,7 +15,9 @@ namespace Daltemex.Data
         XmlString = 0,
         XObject,
         ListSheet,
-        File
+        File,
+        // 010's name of the file items (media files are kept as files).
+        MediaFileSetDataStorage = File
     }
 
     public sealed partial class BackboneDataType
