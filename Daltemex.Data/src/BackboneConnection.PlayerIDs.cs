@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -29,7 +28,7 @@ namespace Daltemex.Data
             get { return _PlayerIDCollection ?? (_PlayerIDCollection = new ObservableCollection<PlayerIDRecord>()); }
         }
 
-        /// <summary>Reads the player ids (on a worker thread) into PlayerIDCollection and follows their changes.</summary>
+        /// <summary>Reads the player ids into PlayerIDCollection and follows their changes.</summary>
         public void SubscribeToPlayerIDs()
         {
             if (!_PlayerIDsFollowed)
@@ -37,25 +36,19 @@ namespace Daltemex.Data
                 _PlayerIDsFollowed = true;
                 _Channel.EventReceived += fields => Post(() => ApplyPlayerIDEvent(fields));
             }
-            ThreadPool.QueueUserWorkItem(_ =>
+            try
             {
-                try
+                var records = ReadRecords(_Channel.Request("PIDS"));
+                foreach (var gone in PlayerIDCollection.Where(p => !records.Any(r => r.AlternateSysID == p.AlternateSysID)).ToList())
                 {
-                    var records = ReadRecords(_Channel.Request("PIDS"));
-                    Post(() =>
-                    {
-                        foreach (var gone in PlayerIDCollection.Where(p => !records.Any(r => r.AlternateSysID == p.AlternateSysID)).ToList())
-                        {
-                            PlayerIDCollection.Remove(gone);
-                        }
-                        TakeRecords(records);
-                    });
+                    PlayerIDCollection.Remove(gone);
                 }
-                catch (Exception ex) when (IsRequestFailure(ex))
-                {
-                    OnPlayerIDsFailed(ex);
-                }
-            });
+                TakeRecords(records);
+            }
+            catch (Exception ex) when (IsRequestFailure(ex))
+            {
+                OnPlayerIDsFailed(ex);
+            }
         }
 
         /// <summary>
