@@ -57,7 +57,13 @@ namespace Daltemex.SystemManager.Tests
             {
                 var global = new DataPipeSettings(studio, DataPipeDeploymentType.GlobalSettings);
                 global.Refresh();
-                global.SaveSettings(true, "Studio 1", "127.0.0.1", "9091", false, string.Empty, string.Empty, "Secure", CertificateRecordSerializer.GetXmlString(record));
+                // The options page applies its fields through their bindings, the certificate as its record.
+                global.UseDataPipe = true;
+                global.UseSecuredDataPipe = true;
+                global.ClientIdentifier = "Studio 1";
+                global.PrimaryAddress = "127.0.0.1";
+                global.PrimaryPort = "9091";
+                global.DataItemClientCertificate.Value = CertificateRecordSerializer.GetXmlString(record);
                 var local = new DataPipeSettings(studio, DataPipeDeploymentType.LocalSettings);
                 local.Refresh();
                 local.SaveSettings(false, "Local", "127.0.0.1", "9092", false, string.Empty, string.Empty, "Open", string.Empty);
@@ -72,7 +78,9 @@ namespace Daltemex.SystemManager.Tests
             });
             Assert.Equal("9091", settings.DataItemPrimaryPort.Value);
             Assert.Equal(bool.TrueString, settings.DataItemUseDP3.Value);
-            Assert.Equal("Secure", settings.DataItemConnectionType.Value);
+            Assert.True(settings.UseSecuredDataPipe);
+            Assert.Equal("Studio 1", settings.ClientIdentifier);
+            Assert.False(settings.UseSecondary);
             Assert.Equal("CN=Lobby", settings.ClientCertificateVM.SubjectName);
             Assert.Equal("LocalMachine", settings.ClientCertificateVM.StoreType);
             Assert.Equal("||System|Global Defaults|DataPipe|Primary Port", settings.DataItemPrimaryPort.Pointer.FullPath);

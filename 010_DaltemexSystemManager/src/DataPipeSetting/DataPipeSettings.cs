@@ -9,7 +9,7 @@ namespace Daltemex.SystemManager.DataPipeSetting
     /// Holds one data item per stored data-pipe setting, keeps its ValueChanged subscription in
     /// step with the current item, and raises PropertyChanged for the bound view.
     /// </summary>
-    public class DataPipeSettings : INotifyPropertyChanged
+    public partial class DataPipeSettings : INotifyPropertyChanged
     {
         #region private fields
         private DataPipeSettingsProvider _SettingsProvider;
