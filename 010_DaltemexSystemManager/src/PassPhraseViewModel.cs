@@ -16,6 +16,7 @@ namespace Daltemex.SystemManager
     {
         private readonly DelegateCommand<object> _SaveCommand;
         private readonly DelegateCommand<object> _CancelCommand;
+        private readonly DelegateCommand<object> _DeletePassPhrasesCommand;
         private PassPhraseData _SelectedItem;
         private List<PassPhraseData> _SelectedItems = new List<PassPhraseData>();
 
@@ -29,6 +30,7 @@ namespace Daltemex.SystemManager
             PassPhrases = new ObservableCollection<PassPhraseData>();
             _SaveCommand = new DelegateCommand<object>(p => Save());
             _CancelCommand = new DelegateCommand<object>(p => Load());
+            _DeletePassPhrasesCommand = new DelegateCommand<object>(p => DeleteSelectedPassPhrases(), p => SelectedItems.Count > 0);
             Load();
         }
 
@@ -57,6 +59,12 @@ namespace Daltemex.SystemManager
             get { return _CancelCommand; }
         }
 
+        /// <summary>Takes the selected pass phrases out of the list (the control's Delete button).</summary>
+        public ICommand DeletePassPhrasesCommand
+        {
+            get { return _DeletePassPhrasesCommand; }
+        }
+
         public PassPhraseData SelectedItem
         {
             get { return _SelectedItem; }
@@ -77,6 +85,7 @@ namespace Daltemex.SystemManager
             {
                 _SelectedItems = value ?? new List<PassPhraseData>();
                 OnPropertyChanged("SelectedItems");
+                _DeletePassPhrasesCommand.RaiseCanExecuteChanged();
             }
         }
 
@@ -95,6 +104,16 @@ namespace Daltemex.SystemManager
             PassPhrases.Insert(index, passPhrase);
             SelectedItem = passPhrase;
             SelectedIndexChanged?.Invoke(this, new SelectedIndexEventArgs(index));
+        }
+
+        private void DeleteSelectedPassPhrases()
+        {
+            foreach (var passPhrase in SelectedItems.ToList())
+            {
+                PassPhrases.Remove(passPhrase);
+            }
+            SelectedItem = null;
+            SelectedItems = new List<PassPhraseData>();
         }
 
         private void Save()

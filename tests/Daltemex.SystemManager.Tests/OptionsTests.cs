@@ -46,6 +46,15 @@ namespace Daltemex.SystemManager.Tests
             var read = _Fixture.On(() => new PassPhraseProviderData(other).GetDefaultPassPhrases().ToList());
             Assert.Equal(new[] { "alpha", "tango" }, read.Select(p => p.PassPhrase));
             Assert.Equal("Lobby players", read[1].Comments);
+
+            _Fixture.On(() =>
+            {
+                Assert.False(model.DeletePassPhrasesCommand.CanExecute(null));
+                model.SelectedItems = model.PassPhrases.Where(p => p.PassPhrase == "alpha").ToList();
+                model.DeletePassPhrasesCommand.Execute(null);
+                model.SaveCommand.Execute(null);
+            });
+            Assert.Equal(new[] { "tango" }, _Fixture.On(() => new PassPhraseProviderData(other).GetDefaultPassPhrases().Select(p => p.PassPhrase).ToList()));
         }
 
         [Fact]
