@@ -20,6 +20,9 @@ namespace Daltemex.Data
     {
         private static readonly TimeSpan ConnectTimeout = TimeSpan.FromSeconds(10);
 
+        /// <summary>The system metadata of an application's folder holding the application's Guid.</summary>
+        public const string ApplicationTypeMetadataName = "ApplicationType";
+
         private readonly List<BackboneDataPointer> _WaitingPointers = new List<BackboneDataPointer>();
         private readonly Dictionary<IdTypeConstant, BackboneDynamicList> _DynamicLists = new Dictionary<IdTypeConstant, BackboneDynamicList>();
         private readonly DataServerChannel _Channel = new DataServerChannel();
@@ -423,6 +426,11 @@ namespace Daltemex.Data
                 if (BackboneDynamicList.KindOf(folder) == IdTypeConstant.None)
                 {
                     folder.SystemMetadata[IdTypeConstants.MetadataName] = new MetaDataField(IdTypeConstants.MetadataName, (int)IdTypeConstant.ApplicationId, BackboneDataType.IntegerDataType);
+                }
+                // The application's kind, which the modules listing applications read (010, 048, 057).
+                if (LocalServer.ApplicationGuid != Guid.Empty && !folder.SystemMetadata.ContainsKey(ApplicationTypeMetadataName))
+                {
+                    folder.SystemMetadata[ApplicationTypeMetadataName] = new MetaDataField(ApplicationTypeMetadataName, LocalServer.ApplicationGuid, BackboneDataType.GuidDataType);
                 }
             }
             foreach (var list in _DynamicLists.Values)

@@ -8,6 +8,7 @@ using System.Xml.Linq;
 using Daltemex.Common;
 using Daltemex.Data;
 using Daltemex.Data.Tests;
+using Daltemex.IdType.IdTypeConstants;
 using Xunit;
 
 namespace Daltemex.SystemManager.Tests
@@ -63,6 +64,23 @@ namespace Daltemex.SystemManager.Tests
             });
             Assert.True(found.WaitOne(TimeSpan.FromSeconds(20)));
             return item;
+        }
+
+        [Fact]
+        public void AConnectedPlayer_IsListedAsAPlayerApplication()
+        {
+            StartPlayer();
+            var studio = _Fixture.Connect();
+            var applications = _Fixture.On(() => studio.GetDynamicList(IdTypeConstant.Applications));
+
+            DataServerFixture.WaitFor(() => _Fixture.On(() => applications.DataFolders.Cast<BackboneDataFolder>().Any(f => f.Name == PlayerName)));
+
+            // SystemModule (WPF) reads the kind so (GetFolderKnownApplicationType, IsFolderValidType).
+            var folder = _Fixture.On(() => applications.DataFolders.Cast<BackboneDataFolder>().Single(f => f.Name == PlayerName));
+            var kind = folder.SystemMetadata[BackboneConnection.ApplicationTypeMetadataName].Value;
+            Assert.Equal(new Guid(KnownMoxieFullTrustApps.PlayerApplicationGuid), kind);
+            Assert.Equal(KnownMoxieFullTrustApps.KnownMoxieApp.SignClient, KnownMoxieFullTrustApps.GetApplicationTypeFromGuid(kind.ToString()));
+            Assert.Equal("Player", KnownMoxieFullTrustApps.GetMoxieKnowAppString(KnownMoxieFullTrustApps.KnownMoxieApp.SignClient));
         }
 
         [Fact]
