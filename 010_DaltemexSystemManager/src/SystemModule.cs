@@ -259,6 +259,7 @@ namespace Daltemex.SystemManager
 			base.Properties.LostFocus += LostFocus;
 			base.Properties.ApplyOptions += ApplyOptions;
 			base.Properties.CancelOptions += CancelOptions;
+			base.Properties.ShowOptions += ShowOptions;
 			base.Properties.Unloading += Unloading;
 			base.Properties.Unloaded += Unloaded;
 			base.Properties.Timer += SyncTimerEvent;
@@ -335,6 +336,16 @@ namespace Daltemex.SystemManager
 			if (_moduleOptions != null)
 			{
 				_moduleOptions.RefreshUI();
+			}
+		}
+
+		/// <summary>The options page is shown: its data-pipe settings are read from the data server and shown.</summary>
+		public void ShowOptions(object sender, ModuleEventArgs e)
+		{
+			if (_moduleOptions != null)
+			{
+				_moduleOptions.Refresh();
+				_moduleOptions.DoShowSettings();
 			}
 		}
 

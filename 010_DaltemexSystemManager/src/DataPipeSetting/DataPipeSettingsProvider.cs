@@ -97,7 +97,7 @@ namespace Daltemex.SystemManager.DataPipeSetting
                 {
                     _Connection.AppendPublishItem(_Folder, new BackboneDataItem(item.Key, item.Value, BackboneDataType.StringDataType));
                 }
-                _SourceItemSettings = DefaultItems.Select(d => _Folder.FindItem(d.Key) as BackboneDataItem).Where(i => i != null).ToList();
+                _SourceItemSettings = DefaultItems.Select(d => _Folder.FindItem(d.Key)).Where(i => i != null).ToList();
             }
             catch (Exception ex) when (ex is DataServerException || ex is ArgumentException || ex is TimeoutException)
             {
