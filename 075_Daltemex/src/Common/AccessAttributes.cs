@@ -52,7 +52,14 @@ namespace Daltemex.Common
         BackboneCoreSystemReadPermission = ViewPermission,
         BackboneCoreSystemUpdatePermission = ChangePermission,
         // The script editor's (046) name of every right on a script it saves.
-        ReadWriteExecAll = All
+        ReadWriteExecAll = All,
+        // The names 010's folder rights check gives these rights.
+        Readable = Read,
+        Writeable = Write,
+        Deleteable = Delete,
+        Renameable = ChangeName,
+        Executable = Execute,
+        Moveable = Cut
     };
 
     public static class AccessPermissionsCommon
