@@ -1411,7 +1411,7 @@ namespace Daltemex.Player.Manager
             justPlayerTasks.Add(t);
           }
         }
-        if (_dialogs.SelectRunTask(justPlayerTasks, LocalServer, ref list))
+        if (_dialogs.SelectRunTask(justPlayerTasks, LocalServer, out list))
         {
           IList<PlayerFolder> players = ModuleMainForm.ActiveGridView.SelectedPlayers;
           foreach (PlayerFolder player in players)

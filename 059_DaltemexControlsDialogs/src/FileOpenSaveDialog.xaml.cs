@@ -44,7 +44,9 @@ namespace Daltemex.Controls.Dialogs
             Small = SmallIcon,
             Normal = LargeIcon,
             // The player views' (067) name of the file list's detail view.
-            FileView = Details
+            FileView = Details,
+            // The player manager's (040) name of the same view.
+            Files = Details
         }
 
         #region [Fields]

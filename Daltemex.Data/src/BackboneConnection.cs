@@ -424,6 +424,7 @@ namespace Daltemex.Data
                 {
                     folder.SystemMetadata[IdTypeConstants.MetadataName] = new MetaDataField(IdTypeConstants.MetadataName, (int)IdTypeConstant.ApplicationId, BackboneDataType.IntegerDataType);
                 }
+                MarkApplicationType(folder);
             }
             foreach (var list in _DynamicLists.Values)
             {

@@ -18,7 +18,11 @@ namespace Daltemex.Data
         // The Studio's names of the same steps: the data server took the client (paired), and the tree it
         // loads while initializing carries the permissions.
         Authenticated = Paired,
-        SecurityLoaded = Initializing
+        SecurityLoaded = Initializing,
+        // The player and script managers' (040, 055) names of a connection whose tree is loaded: logged in and
+        // initialized.
+        LoggedIn = Initializing,
+        Initialized = Initializing
     }
 
     public class StateEventArgs : EventArgs

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Linq;
@@ -24,13 +25,18 @@ namespace Daltemex.Data
             set
             {
                 MetaDataField old;
-                if (_Fields.TryGetValue(key, out old))
+                bool added = !_Fields.TryGetValue(key, out old);
+                if (!added)
                 {
                     old.PropertyChanged -= Field_PropertyChanged;
                 }
                 _Fields[key] = value;
                 Adopt(value);
                 OnChanged();
+                if (added)
+                {
+                    OnFieldsChanged(NotifyCollectionChangedAction.Add, key, value);
+                }
             }
         }
 
@@ -47,6 +53,7 @@ namespace Daltemex.Data
             _Fields.Add(key, value);
             Adopt(value);
             OnChanged();
+            OnFieldsChanged(NotifyCollectionChangedAction.Add, key, value);
         }
 
         public void Add(KeyValuePair<string, MetaDataField> item)
@@ -64,6 +71,7 @@ namespace Daltemex.Data
             old.PropertyChanged -= Field_PropertyChanged;
             _Fields.Remove(key);
             OnChanged();
+            OnFieldsChanged(NotifyCollectionChangedAction.Remove, key, old);
             return true;
         }
 
@@ -80,6 +88,7 @@ namespace Daltemex.Data
             }
             _Fields.Clear();
             OnChanged();
+            OnFieldsReset();
         }
 
         public bool ContainsKey(string key)
@@ -138,8 +147,15 @@ namespace Daltemex.Data
             return root.ToString(SaveOptions.DisableFormatting);
         }
 
-        /// <summary>Replaces the fields by those of the stored XML, without raising Changed.</summary>
+        /// <summary>Replaces the fields by those of the stored XML, without raising Changed (the fields that came or went raise CollectionChanged).</summary>
         internal void LoadXml(string xml)
+        {
+            var before = new Dictionary<string, MetaDataField>(_Fields, StringComparer.OrdinalIgnoreCase);
+            LoadFields(xml);
+            OnFieldsLoaded(before);
+        }
+
+        private void LoadFields(string xml)
         {
             foreach (var field in _Fields.Values)
             {

@@ -10,7 +10,8 @@ namespace Daltemex.Script.RunRequests
     /// default mode) must run that way, so ScheduledPlatformTime is Manual too.
     /// The task dialogs and lists (043, 039) name Timed also Time, ValueChanged also Change, ValueChange
     /// and Value, a task that does not run by itself Off (Manual), and add the modes of player-manager
-    /// tasks run by command (PlayerManager, also Player and CommandEvent), of tasks run at start-up, of
+    /// tasks run by command (PlayerManager, also Player and CommandEvent; the Player Manager, 040, offers
+    /// them as the Client tasks), of tasks run at start-up, of
     /// tasks run both on a value change and timed, of reporting and of file-import tasks.
     /// </summary>
     public enum ScriptRunMode
@@ -35,6 +36,7 @@ namespace Daltemex.Script.RunRequests
         PlayerManager = 7,
         Player = PlayerManager,
         CommandEvent = PlayerManager,
+        Client = PlayerManager,
         OnStartup = 8,
         ValueChangeAndTimed = 9,
         Reporting = 10,

@@ -43,7 +43,12 @@ namespace Daltemex.Common
         DeleteAccess = Delete,
         GetPermissions = ViewPermission,
         BackboneCoreSystemReadPermission = ViewPermission,
-        BackboneCoreSystemUpdatePermission = ChangePermission
+        BackboneCoreSystemUpdatePermission = ChangePermission,
+        // The names 040's and 055's save checks give the rights to write items into a folder, and every right.
+        Publish = Write,
+        edit_write = Write,
+        edit_addchilditems = CanAddItems,
+        user_mask = All
     };
 
     public static class AccessPermissionsCommon
