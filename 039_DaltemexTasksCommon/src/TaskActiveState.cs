@@ -9,6 +9,9 @@ namespace Daltemex.Tasks.Common
 		False = 0,
 		True = 1,
 		TrueFalse = 2,
-		Missing = 3
+		Missing = 3,
+		// The script manager's (055) state of a task whose last run failed: neither activated nor deactivated alone.
+		// The task lists here do not report it.
+		LastRunFailed = 4
 	}
 }

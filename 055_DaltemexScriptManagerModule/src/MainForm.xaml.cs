@@ -545,7 +545,7 @@ namespace Daltemex.Script.Manager.Module {
 			// nothing.
 			if (args.Locators.Count > 0 && !string.IsNullOrEmpty(args.Locators[0])) {
 				var currTaskData = string.Empty;
-				if (TaskUtils.LoadTask(_moduleRef.DataServer, args.Locators[0], ref currTaskData))
+				if (TaskUtils.LoadTask(_moduleRef.DataServer, args.Locators[0], out currTaskData))
 					EditTask(currTaskData, args.Locators[0]);
 			}
 		}

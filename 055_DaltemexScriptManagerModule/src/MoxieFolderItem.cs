@@ -447,7 +447,7 @@ namespace Daltemex.Script.Manager.Module
 		{
 			MetaDataField metaDataField;
 
-			if (this.Folder.SystemMetadata.TryGetValue(name, out metaDataField)) return Observable.Return<MetaDataField>(metaDataField);
+			if (this.Folder.SystemMetadata.TryGetValue(name, out metaDataField)) return Observable.Return((BackboneData)metaDataField);
 
 			return Observable.Never<BackboneData>();
 		}

@@ -18,6 +18,7 @@ using System.Reactive.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
+using DataGrid = System.Windows.Controls.DataGrid;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml.Linq;
@@ -456,7 +457,7 @@ namespace Daltemex.Script.Manager.Module
                 {
                     string extractedPath = string.Empty;
                     // An empty string means the selected line has no path that can be extracted.
-                    if (PlayerCommon.ExtractLogPath(currentPath, ref extractedPath))
+                    if (PlayerCommon.ExtractLogPath(currentPath, out extractedPath))
                         return extractedPath;
                 }
             }
@@ -514,7 +515,7 @@ namespace Daltemex.Script.Manager.Module
                 if (!string.IsNullOrEmpty(currentPath))
                 {
                     string extractedPath = string.Empty;
-                    return PlayerCommon.ExtractLogPath(currentPath, ref extractedPath);
+                    return PlayerCommon.ExtractLogPath(currentPath, out extractedPath);
                 }
             }
             return false;

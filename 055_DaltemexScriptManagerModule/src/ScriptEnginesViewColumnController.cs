@@ -23,7 +23,7 @@ namespace Daltemex.Script.Manager.Module
         /// <summary>
         /// Converter used for the Bound Columns
         /// </summary>
-        private readonly Common.ColumnValueConverter _columnValueConverter;
+        private readonly Daltemex.Common.ColumnValueConverter _columnValueConverter;
 
         /// <summary>
         /// Sort Directions for the Grid Columns
@@ -74,7 +74,7 @@ namespace Daltemex.Script.Manager.Module
             Grid = gridControl;
             DefinedPropertyColumns = new List<string>();
             _connectedConverter = new Controls.Converters.BooleanToImageSourceConverter();
-            _columnValueConverter = new Common.ColumnValueConverter();
+            _columnValueConverter = new Daltemex.Common.ColumnValueConverter();
             _sortDescriptions = new Dictionary<string, ListSortDirection?>();
             _trueFalseColumnValueConverter = new Controls.Converters.BooleanToStringConverter();
             gridControl.GridSorting += ScriptEngineView_GridSortClick;

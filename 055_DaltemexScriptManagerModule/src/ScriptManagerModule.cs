@@ -811,7 +811,7 @@ namespace Daltemex.Script.Manager.Module
                     if (engineTasks != null && engineTasks.Count == 1)
                     {
                         var taskData = string.Empty;
-                        if (TaskUtils.LoadTask(DataServer, engineTasks[0].TaskPath, ref taskData))
+                        if (TaskUtils.LoadTask(DataServer, engineTasks[0].TaskPath, out taskData))
                             EditTask(taskData, engineTasks[0].TaskPath);
                         // Once a single engine task was found, the player branch is not also
                         // tried, even when loading failed.
@@ -824,7 +824,7 @@ namespace Daltemex.Script.Manager.Module
                     if (playerTasks != null && playerTasks.Count == 1)
                     {
                         var taskData = string.Empty;
-                        if (TaskUtils.LoadTask(DataServer, playerTasks[0].TaskPath, ref taskData))
+                        if (TaskUtils.LoadTask(DataServer, playerTasks[0].TaskPath, out taskData))
                             EditTask(taskData, playerTasks[0].TaskPath);
                         return;
                     }
@@ -882,7 +882,7 @@ namespace Daltemex.Script.Manager.Module
                 {
                     var taskData = string.Empty;
 
-                    if (TaskUtils.LoadTask(DataServer, selectedTask.TaskPath, ref taskData))
+                    if (TaskUtils.LoadTask(DataServer, selectedTask.TaskPath, out taskData))
                         EditTask(taskData, selectedTask.TaskPath);
                 }
             }
@@ -1370,7 +1370,7 @@ namespace Daltemex.Script.Manager.Module
                 // With exactly one task selected, Activate is disabled when that task is already
                 // Active or in LastRunFailed, even if other checks pass.
                 if ( e.CanExecute && ModuleMainForm.ActivePlayerView.SelectedTasks.Count == 1)
-                    if ( ModuleMainForm.ActivePlayerView.SelectedTasks[0].ActiveState == TaskActiveState.Active ||
+                    if ( ModuleMainForm.ActivePlayerView.SelectedTasks[0].ActiveState == TaskActiveState.True ||
                          ModuleMainForm.ActivePlayerView.SelectedTasks[0].ActiveState == TaskActiveState.LastRunFailed )
                         e.CanExecute = false;
             }
@@ -1384,7 +1384,7 @@ namespace Daltemex.Script.Manager.Module
                                  ModuleMainForm.ActiveScriptEnginesView.SelectedTasks != null && 
                                  SomeTasksAreDisabled(ModuleMainForm.ActiveScriptEnginesView.SelectedTasks));
                 if ( e.CanExecute && ModuleMainForm.ActiveScriptEnginesView.SelectedTasks.Count == 1)
-                    if ( ModuleMainForm.ActiveScriptEnginesView.SelectedTasks[0].ActiveState == TaskActiveState.Active ||
+                    if ( ModuleMainForm.ActiveScriptEnginesView.SelectedTasks[0].ActiveState == TaskActiveState.True ||
                          ModuleMainForm.ActiveScriptEnginesView.SelectedTasks[0].ActiveState == TaskActiveState.LastRunFailed)
                         e.CanExecute = false;
             }
@@ -1402,7 +1402,7 @@ namespace Daltemex.Script.Manager.Module
                 {
                     // With a single selected task, Deactivate is disabled for Inactive and
                     // LastRunFailed tasks.
-                    if (ModuleMainForm.ActivePlayerView.SelectedTasks[0].ActiveState == TaskActiveState.Inactive ||
+                    if (ModuleMainForm.ActivePlayerView.SelectedTasks[0].ActiveState == TaskActiveState.False ||
                         ModuleMainForm.ActivePlayerView.SelectedTasks[0].ActiveState == TaskActiveState.LastRunFailed)
                         e.CanExecute = false;
                 }
@@ -1416,7 +1416,7 @@ namespace Daltemex.Script.Manager.Module
                                  ModuleMainForm.ActiveScriptEnginesView.SelectedTasks != null && 
                                  SomeTasksAreActivated(ModuleMainForm.ActiveScriptEnginesView.SelectedTasks)); // at least one task is Activated
                 if ( e.CanExecute && ModuleMainForm.ActiveScriptEnginesView.SelectedTasks.Count == 1)
-                    if ( ModuleMainForm.ActiveScriptEnginesView.SelectedTasks[0].ActiveState == TaskActiveState.Inactive ||
+                    if ( ModuleMainForm.ActiveScriptEnginesView.SelectedTasks[0].ActiveState == TaskActiveState.False ||
                         ModuleMainForm.ActiveScriptEnginesView.SelectedTasks[0].ActiveState == TaskActiveState.LastRunFailed)
                         e.CanExecute = false;
             }
@@ -2190,7 +2190,7 @@ namespace Daltemex.Script.Manager.Module
 
             // Returns null when the dialog is cancelled. A confirmed but empty selection returns
             // an empty list, which adds nothing.
-            if (_dialogs.SelectTasks( items, localServer, ref selectedTasks, SourceModule.Module))
+            if (_dialogs.SelectTasks( items, localServer, out selectedTasks, SourceModule.ScriptManager))
             {
                 return selectedTasks;
                 
@@ -2275,12 +2275,12 @@ namespace Daltemex.Script.Manager.Module
         {
             // Mixed counts as both activated and disabled, so a Mixed selection enables both
             // Activate and Deactivate.
-            return (selectedTasks.Any( s => s.ActiveState == TaskActiveState.Active || s.ActiveState == TaskActiveState.Mixed) );
+            return (selectedTasks.Any( s => s.ActiveState == TaskActiveState.True || s.ActiveState == TaskActiveState.TrueFalse) );
         }
 
         static bool SomeTasksAreDisabled( List<ScriptTask> selectedTasks)
         {
-            return ( selectedTasks.Any( s => s.ActiveState == TaskActiveState.Inactive || s.ActiveState == TaskActiveState.Mixed ) );
+            return ( selectedTasks.Any( s => s.ActiveState == TaskActiveState.False || s.ActiveState == TaskActiveState.TrueFalse ) );
         }
 
         void SwitchViewIfNeeded(string lastViewThatHasFocus, bool isValid)

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DevComponents.WpfRibbon;
+using MenuItem = System.Windows.Controls.MenuItem;
 using DevComponents.WpfDock;
 using Daltemex.PlayerView.Common;
 using System.Windows.Threading;
@@ -78,7 +79,7 @@ namespace Daltemex.Script.Manager.Module
          if(item is Daltemex.Tasks.Common.ScriptTask)
             return (Daltemex.Tasks.Common.ScriptTask)item;
 
-         return new Daltemex.Tasks.Common.ScriptTask(Daltemex.Tasks.Common.TaskActiveState.Disabled, string.Empty);
+         return new Daltemex.Tasks.Common.ScriptTask(Daltemex.Tasks.Common.TaskActiveState.False, string.Empty);
       }
 
       private ContextMenu CreateTaskContentMenu()

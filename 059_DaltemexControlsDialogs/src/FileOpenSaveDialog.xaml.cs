@@ -45,8 +45,9 @@ namespace Daltemex.Controls.Dialogs
             Normal = LargeIcon,
             // The player views' (067) name of the file list's detail view.
             FileView = Details,
-            // The player manager's (040) name of the same view.
-            Files = Details
+            // The player and script managers' (040, 055) names of the same view in their default views' dialog.
+            Files = Details,
+            TreeOnly = Details
         }
 
         #region [Fields]

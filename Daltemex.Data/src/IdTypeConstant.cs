@@ -3,8 +3,9 @@ namespace Daltemex.IdType.IdTypeConstants
     /// <summary>
     /// The kinds of data-server folders a dynamic list gathers (BackboneConnection.GetDynamicList).
     /// A folder's kind is the number kept in its system metadata field "IdType"; the connection
-    /// marks the folder of its own application with ApplicationId. The list kinds Applications
-    /// and AllApplications take every application kind, AllPlayers every player.
+    /// marks the folder of its own application with ApplicationId. The list kinds Applications,
+    /// AllApplications and ApplicationStore (the script manager's, 055, list of the installed
+    /// applications) take every application kind, AllPlayers every player.
     /// </summary>
     public enum IdTypeConstant
     {
@@ -37,6 +38,7 @@ namespace Daltemex.IdType.IdTypeConstants
             {
                 case IdTypeConstant.Applications:
                 case IdTypeConstant.AllApplications:
+                case IdTypeConstant.ApplicationStore:
                     return folderKind == IdTypeConstant.ApplicationId || folderKind == IdTypeConstant.Player
                         || folderKind == IdTypeConstant.AnImApplication || folderKind == IdTypeConstant.ApplicationStore;
                 case IdTypeConstant.AllPlayers:

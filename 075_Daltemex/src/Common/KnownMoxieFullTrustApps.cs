@@ -62,7 +62,11 @@ namespace Daltemex.Common
             Unknown,
             // Two kinds 077's icon helper names that have no other name here.
             DataManagerQuickEdit,
-            PlayerDisplayMode
+            PlayerDisplayMode,
+            // The kinds of the script manager's (055) rows: a script engine and a player's script task manager (their own
+            // values, so the names the other kinds show stay theirs).
+            ScriptEngine,
+            ScriptTaskManager
 		}
 
 		#region move KnownMoxieApp

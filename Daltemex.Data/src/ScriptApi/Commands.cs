@@ -37,8 +37,8 @@ namespace Daltemex.Data
                 commandDataType.ToString(CultureInfo.InvariantCulture), data ?? string.Empty);
         }
 
-        /// <summary>Sends a command to the application through the data server.</summary>
-        public void SendCommand(IApplicationIdentifier application, int commandDataType, string data)
+        /// <summary>Sends a command to the application through the data server (the script manager's, 055, carry no data).</summary>
+        public void SendCommand(IApplicationIdentifier application, int commandDataType, string data = "")
         {
             if (application == null)
             {
