@@ -2038,10 +2038,10 @@ namespace Daltemex.Script.Manager.Module
                         if (result != System.Windows.Forms.DialogResult.Yes)
                             return;
                         var changedItem = string.Empty;
-                        // Run modes containing "valuechanged" (ignoring case) ask for the changed
-                        // item first. Cancelling that dialog aborts the run without sending
-                        // anything.
-                        if (task.RunModeString.ToLower().Contains("valuechanged"))
+                        // Value-changed tasks ask for the changed item first (the mode itself is
+                        // compared: its text may be any of that value's names). Cancelling that
+                        // dialog aborts the run without sending anything.
+                        if (task.RunMode == ScriptRunMode.ValueChanged)
                         {
                             var valueChangedDialog = new ValueChangedManualRunRequestWindow(LocalServer, DataServer)
                               {
@@ -2090,7 +2090,7 @@ namespace Daltemex.Script.Manager.Module
                         if (result != System.Windows.Forms.DialogResult.Yes)
                             return;
                         var changedItem = string.Empty;
-                        if (task.RunModeString.ToLower().Contains("valuechanged"))
+                        if (task.RunMode == ScriptRunMode.ValueChanged)
                         {
                             var valueChangedDialog = new ValueChangedManualRunRequestWindow(LocalServer, DataServer)
                             {

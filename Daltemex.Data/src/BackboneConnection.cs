@@ -88,19 +88,13 @@ namespace Daltemex.Data
             }
         }
 
-        /// <summary>The folder, item, cell or range a resolved pointer points at.</summary>
-        /// <exception cref="ArgumentException">The pointer does not point at anything of this server.</exception>
+        /// <summary>
+        /// The folder, item, cell or range a resolved pointer points at; null when it points at nothing of this server
+        /// (its callers take the data "as" a folder or an item and check for null, as after a failed resolution).
+        /// </summary>
         public BackboneData this[BackboneDataPointer pointer]
         {
-            get
-            {
-                var data = pointer == null ? null : DataTree.Find(_Root, pointer);
-                if (data == null)
-                {
-                    throw new ArgumentException("'" + pointer + "' does not point at data of this data server.", "pointer");
-                }
-                return data;
-            }
+            get { return pointer == null ? null : DataTree.Find(_Root, pointer); }
         }
 
         public BackboneData this[string path]

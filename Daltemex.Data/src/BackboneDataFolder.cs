@@ -116,6 +116,7 @@ namespace Daltemex.Data
                 if (removed)
                 {
                     ChildrenChanged?.Invoke(this, EventArgs.Empty);
+                    folder.OnDeleted();
                 }
                 return removed;
             }
@@ -130,6 +131,7 @@ namespace Daltemex.Data
                 if (removed)
                 {
                     ItemsChanged?.Invoke(this, EventArgs.Empty);
+                    item.OnDeleted();
                 }
                 return removed;
             }

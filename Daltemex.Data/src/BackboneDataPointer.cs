@@ -107,6 +107,12 @@ namespace Daltemex.Data
             PointerResolved?.Invoke(this, new PointerResolvedEventArgs(this, data));
         }
 
+        /// <summary>Tells the handlers that the target was not found (PointerResolvedEventArgs.Successful false).</summary>
+        internal void ReportNotFound()
+        {
+            PointerResolved?.Invoke(this, new PointerResolvedEventArgs(this, null));
+        }
+
         /// <summary>
         /// Splits a pointer text into its names and its cell part; false when the text is not a
         /// pointer (no leading "||", an empty name, or a bad cell or range).

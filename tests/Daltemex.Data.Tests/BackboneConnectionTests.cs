@@ -145,8 +145,9 @@ namespace Daltemex.Data.Tests
             var connection = _Fixture.Connect();
             var malformed = _Fixture.On(() => connection.ResolvePointer("Data|Nothing"));
             Assert.False(malformed.IsValid);
-            Assert.Throws<ArgumentException>(() => connection["||Data|Nothing"]);
-            Assert.Throws<ArgumentException>(() => connection["||Data||Empty name"]);
+            // The callers take the data "as" a folder or an item and check for null.
+            Assert.Null(_Fixture.On(() => connection["||Data|Nothing"]));
+            Assert.Null(_Fixture.On(() => connection["||Data||Empty name"]));
             Assert.Throws<ArgumentException>(() => connection.GetDataFromPath(""));
         }
 
