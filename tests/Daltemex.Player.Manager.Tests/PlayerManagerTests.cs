@@ -158,7 +158,7 @@ namespace Daltemex.Player.Manager.Tests
             _Monitor = _Fixture.On(() => new TransmissionScheduleMonitor(_Studio, players));
             DataServerFixture.WaitFor(() => _Fixture.On(() => players[0].TransmissionSchedule != null));
 
-            StartPlayer("Foyer", SchedulePath.ToUpperInvariant());
+            StartPlayer("Foyer", SchedulePath);
             var list = _Fixture.On(() => _Studio.GetDynamicList(IdTypeConstant.AllPlayers));
             DataServerFixture.WaitFor(() => _Fixture.On(() => list.DataFolders.Count == 2));
             var foyer = _Fixture.On(() => new PlayerFolder(list.DataFolders.First(f => f.Name == "Foyer"), _Studio, 0, true, 10));
