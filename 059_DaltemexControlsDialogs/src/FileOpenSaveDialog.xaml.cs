@@ -46,7 +46,10 @@ namespace Daltemex.Controls.Dialogs
             // The player views' (067) name of the file list's detail view.
             FileView = Details,
             // The script editor's (046) name of the item list's detail view.
-            Item = Details
+            Item = Details,
+            // The player and script managers' (040, 055) names of the same view in their default views' dialog.
+            Files = Details,
+            TreeOnly = Details
         }
 
         #region [Fields]

@@ -91,19 +91,13 @@ namespace Daltemex.Data
             }
         }
 
-        /// <summary>The folder, item, cell or range a resolved pointer points at.</summary>
-        /// <exception cref="ArgumentException">The pointer does not point at anything of this server.</exception>
+        /// <summary>
+        /// The folder, item, cell or range a resolved pointer points at; null when it points at nothing of this server
+        /// (its callers take the data "as" a folder or an item and check for null, as after a failed resolution).
+        /// </summary>
         public BackboneData this[BackboneDataPointer pointer]
         {
-            get
-            {
-                var data = pointer == null ? null : DataTree.Find(_Root, pointer);
-                if (data == null)
-                {
-                    throw new ArgumentException("'" + pointer + "' does not point at data of this data server.", "pointer");
-                }
-                return data;
-            }
+            get { return pointer == null ? null : DataTree.Find(_Root, pointer); }
         }
 
         public BackboneData this[string path]
@@ -119,15 +113,20 @@ namespace Daltemex.Data
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path)
         {
-            return ResolvePointer(path, false, true);
+            return ResolvePointer(path, false, true, true);
         }
 
         /// <summary>
         /// A pointer for the path. createPath first creates the folders of the path that are
         /// missing (all its names are taken as folders); waitForTarget keeps a pointer whose
-        /// target is missing waiting for it (PointerResolved again), otherwise it stays invalid.
+        /// target is missing waiting for it (PointerResolved when it appears), otherwise it stays invalid.
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path, bool createPath, bool waitForTarget)
+        {
+            return ResolvePointer(path, createPath, waitForTarget, false);
+        }
+
+        private BackboneDataPointer ResolvePointer(string path, bool createPath, bool waitForTarget, bool answerNotFound)
         {
             var pointer = BackboneDataPointer.Create(path);
             if (createPath && pointer.IsWellFormed && pointer.CellPart == null && _Root != null)
@@ -155,7 +154,7 @@ namespace Daltemex.Data
                 }
                 // The server's answer that the folder (or sheet) holds no such target yet (e.Successful false);
                 // a path whose folder is not there either is only waited for.
-                if (DataTree.Find(_Root, BackboneDataPointer.Create(pointer.Path)) != null)
+                if (answerNotFound && DataTree.Find(_Root, BackboneDataPointer.Create(pointer.Path)) != null)
                 {
                     Post(() =>
                     {

@@ -19,8 +19,10 @@ namespace Daltemex.Data
         // loads while initializing carries the permissions.
         Authenticated = Paired,
         SecurityLoaded = Initializing,
-        // 010's name of a connection ready for work (every step made).
-        Initialized = Connecting | Connected | Pairing | Paired | Initializing
+        // The system, player and script managers' (010, 040, 055) names of a connection whose tree is loaded: logged in and
+        // initialized.
+        LoggedIn = Initializing,
+        Initialized = Initializing
     }
 
     public class StateEventArgs : EventArgs

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Xml.Linq;
@@ -24,7 +25,8 @@ namespace Daltemex.Data
             set
             {
                 MetaDataField old;
-                if (_Fields.TryGetValue(key, out old))
+                bool added = !_Fields.TryGetValue(key, out old);
+                if (!added)
                 {
                     old.PropertyChanged -= Field_PropertyChanged;
                 }
@@ -145,7 +147,7 @@ namespace Daltemex.Data
             return root.ToString(SaveOptions.DisableFormatting);
         }
 
-        /// <summary>Replaces the fields by those of the stored XML, without raising Changed.</summary>
+        /// <summary>Replaces the fields by those of the stored XML, without raising Changed (the fields that came or went raise CollectionChanged).</summary>
         internal void LoadXml(string xml)
         {
             var previous = new Dictionary<string, MetaDataField>(_Fields, StringComparer.OrdinalIgnoreCase);

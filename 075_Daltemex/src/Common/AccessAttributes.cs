@@ -59,7 +59,12 @@ namespace Daltemex.Common
         Deleteable = Delete,
         Renameable = ChangeName,
         Executable = Execute,
-        Moveable = Cut
+        Moveable = Cut,
+        // The names 040's and 055's save checks give the rights to write items into a folder, and every right.
+        Publish = Write,
+        edit_write = Write,
+        edit_addchilditems = CanAddItems,
+        user_mask = All
     };
 
     public static class AccessPermissionsCommon

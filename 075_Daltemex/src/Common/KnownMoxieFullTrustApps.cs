@@ -79,7 +79,11 @@ namespace Daltemex.Common
             HyperTextMarkupLanguage,
             RestreamingClient,
             Station,
-            KnownMoxieApp_PlayerStation = Station
+            KnownMoxieApp_PlayerStation = Station,
+            // The kinds of the script manager's (055) rows: a script engine and a player's script task manager (their own
+            // values, so the names the other kinds show stay theirs).
+            ScriptEngine,
+            ScriptTaskManager
 		}
 
 		#region move KnownMoxieApp
