@@ -18,21 +18,19 @@ using DevComponents.WpfRibbon;
 using Daltemex.Controls;
 using Daltemex.Controls.Commands;
 using Daltemex.Controls.Dialogs;
-using Daltemex.Controls.Dialogs.Themes;
-using Daltemex.Controls.Media;
 using Daltemex.Data;
 using Daltemex.MapBuilder.Controls;
 using Daltemex.MapBuilder.Properties;
 using Daltemex.Presentation;
 using Daltemex.Presentation.Controls;
+using Daltemex.Presentation.Design;
 using Daltemex.Presentation.Data;
 using Daltemex.Presentation.Wayfinding.Data;
 using DevComponents.WpfDock;
-using ControlsHelper=Daltemex.Controls.Dialogs.ControlsHelper;
-using BackboneImages=Daltemex.Moxie.ImageResources.BackboneImages;
 using ConnectionState=Daltemex.Data.ConnectionState;
 using Environment=System.Environment;
 using Path=System.IO.Path;
+using Action=System.Action;
 
 namespace Daltemex.MapBuilder
 {

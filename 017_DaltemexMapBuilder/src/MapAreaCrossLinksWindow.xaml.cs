@@ -1,8 +1,8 @@
 using Infralution.Localization.Wpf;
 using Daltemex.Common;
+using Daltemex.Controls;
 using Daltemex.Controls.Dialogs;
 using Daltemex.Controls.StandardGrid;
-using Daltemex.Presentation.Map;
 using Daltemex.Presentation.Wayfinding.Data;
 using Daltemex.MapBuilder.Properties;
 using System;

@@ -2,7 +2,6 @@ using Daltemex.MapBuilder.Controls;
 using Daltemex.Presentation.Wayfinding.Data;
 using System;
 using System.Collections.Generic;
-using Daltemex.UI;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;

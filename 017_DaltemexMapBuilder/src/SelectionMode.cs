@@ -6,6 +6,7 @@ namespace Daltemex.MapBuilder
     public enum SelectionMode
     {
         SelectPoints,
-        SelectConnections
+        SelectConnections,
+        Both
     }
 }

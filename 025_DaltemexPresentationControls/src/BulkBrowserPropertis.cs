@@ -50,7 +50,9 @@ namespace Daltemex.Presentation.Controls
         Pdf,
         CustomFace,
         CustomHands,
-        KenBurnEffect
+        KenBurnEffect,
+        // The Map Builder's (017) one group of point and link properties.
+        StdDesigner
     }
 
     /// <summary>

@@ -18,7 +18,7 @@ namespace Daltemex.Presentation.Controls
 	/// folders and data on the data server or the disk, data bindings, converters (saved as XAML items or files),
 	/// transitions and message boxes, shown over the module's main window.
 	/// </summary>
-	public class DialogManager : IDialogManager
+	public partial class DialogManager : IDialogManager
 	{
 		public const string ConverterFileExtension = ".xaml";
 
@@ -78,11 +78,7 @@ namespace Daltemex.Presentation.Controls
 			dialog.ModuleReference = ModuleReference;
 			if (!string.IsNullOrEmpty(currentLocation))
 				dialog.InitialDirectory = currentLocation;
-			var filter = BuildFilter(validExtensions);
-			if (filter != null)
-				dialog.AddFileFilter(filter);
-			else
-				dialog.AddAllFilesFilter();
+			AddFilters(dialog, validExtensions);
 			selectedLocation = null;
 			if (ShowDialog(dialog) != true)
 				return false;
@@ -126,7 +122,7 @@ namespace Daltemex.Presentation.Controls
 
 		public bool SelectDataBinding(PropertyBinding currentBinding, DependencyProperty property, out PropertyBinding binding, bool allowLookupRange = true)
 		{
-			return SelectDataBinding(currentBinding, property, null, out binding, allowLookupRange);
+			return SelectDataBinding(currentBinding, property, SelectedItems, out binding, allowLookupRange);
 		}
 
 		/// <summary>Picks the data a property is bound to; the binding keeps the current one's converter and format.</summary>

@@ -44,7 +44,9 @@ namespace Daltemex.Controls.Dialogs
             Small = SmallIcon,
             Normal = LargeIcon,
             // The player views' (067) name of the file list's detail view.
-            FileView = Details
+            FileView = Details,
+            // The Map Builder's (017) name of the view its map and image dialogs open in.
+            SpecifyLocation = Details
         }
 
         #region [Fields]

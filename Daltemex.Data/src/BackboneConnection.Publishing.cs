@@ -4,15 +4,20 @@ namespace Daltemex.Data
     {
         /// <summary>
         /// Writes the folder's metadata and that of its items to the server again (after their
-        /// access attributes were set, for one).
+        /// access attributes were set, for one). The progress completes once the dispatcher runs again (no files are
+        /// uploaded here).
         /// </summary>
-        public void PublishFolder(BackboneDataFolder folder)
+        public PublishProgress PublishFolder(BackboneDataFolder folder)
         {
             WriteMetadata(folder);
             foreach (var item in folder.Items)
             {
                 WriteMetadata(item);
+                item.IsUnpublished = false;
             }
+            var progress = new PublishProgress(folder.Name);
+            Post(progress.OnComplete);
+            return progress;
         }
     }
 }

@@ -311,6 +311,7 @@ namespace Daltemex.Data
         /// <summary>Adds the item to the folder and creates it on the server.</summary>
         public void AppendPublishItem(BackboneDataFolder folder, BackboneDataItem item)
         {
+            item.IsUnpublished = true;
             folder.AddItem(item);
             CreateItem(item);
             OnAdded(item);

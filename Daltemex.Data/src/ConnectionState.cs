@@ -18,7 +18,15 @@ namespace Daltemex.Data
         // The Studio's names of the same steps: the data server took the client (paired), and the tree it
         // loads while initializing carries the permissions.
         Authenticated = Paired,
-        SecurityLoaded = Initializing
+        SecurityLoaded = Initializing,
+        // The steps of queued saves and loads a connection tells (017 follows them); this library saves and loads at
+        // once and tells none of them.
+        Queuing = 32,
+        Saving = 64,
+        QueueRead = 128,
+        SavingComplete = 256,
+        Loading = 512,
+        LoadingComplete = 1024
     }
 
     public class StateEventArgs : EventArgs

@@ -18,6 +18,8 @@ namespace Daltemex.Presentation
         DataBound,
         Expression,
         Animated,
+        // No kind (017's property dialog asks for it on a command that is neither value nor binding).
+        Unset = -1,
         // The names other versions of the designers give the same kinds.
         Standard = Static,
         Data = DataBound,

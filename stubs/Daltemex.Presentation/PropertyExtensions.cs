@@ -34,9 +34,9 @@ namespace Daltemex.Presentation
 
         public FormatDescriptor FormatDescriptor { get { return (FormatDescriptor)GetValue(FormatDescriptorProperty); } set { SetValue(FormatDescriptorProperty, value); } }
 
-        public IDataSource DataSource { get { return DataReference == null ? null : DataReference.DataSource; } }
+        public IDataSource DataSource { get { return DataReference == null ? null : DataReference.DataSource; } set { DataReference.DataSource = value; } }
 
-        public IDataPointer Pointer { get { return DataReference == null ? null : DataReference.Pointer; } }
+        public IDataPointer Pointer { get { return DataReference == null ? null : DataReference.Pointer; } set { DataReference.Pointer = value; } }
 
         public Selector Selection { get { return DataReference == null ? null : DataReference.Selection; } }
 

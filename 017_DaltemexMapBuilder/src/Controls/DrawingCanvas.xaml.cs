@@ -1,4 +1,3 @@
-using Daltemex.MapBuilder.ViewModel;
 using Daltemex.Presentation.Wayfinding;
 using Daltemex.Presentation.Wayfinding.Data;
 using System;

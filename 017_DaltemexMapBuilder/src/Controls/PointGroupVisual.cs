@@ -6,8 +6,6 @@ using System;
 using System.Collections.Generic;
 using Daltemex.Presentation.Wayfinding.Data;
 using System.Linq;
-using Daltemex.MapBuilder.ResourceCommands;
-using Daltemex.UI;
 
 namespace Daltemex.MapBuilder.Controls
 {

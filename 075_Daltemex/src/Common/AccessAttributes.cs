@@ -43,7 +43,11 @@ namespace Daltemex.Common
         DeleteAccess = Delete,
         GetPermissions = ViewPermission,
         BackboneCoreSystemReadPermission = ViewPermission,
-        BackboneCoreSystemUpdatePermission = ChangePermission
+        BackboneCoreSystemUpdatePermission = ChangePermission,
+        // The names 017's save check gives the rights over a folder (full, writing into it, going through it).
+        FullControl = All,
+        DirectoryWrite = Write,
+        DirectoryExecute = Execute
     };
 
     public static class AccessPermissionsCommon

@@ -291,7 +291,7 @@ namespace Daltemex.Common
         /// Call this function in order to set dialog window style without any icon in title bar and no background
         /// </summary>
         /// <param name="window"></param>
-        public static void SetModalDialogWithNoIconSyle(Window window)
+        public static void SetModalDialogWithNoIconSyle(this Window window)
         {
             IntPtr hwnd = new WindowInteropHelper(window).Handle;
 

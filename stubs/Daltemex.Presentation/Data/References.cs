@@ -14,9 +14,9 @@ namespace Daltemex.Presentation.Data
     /// <summary>A pointer together with the data source it is resolved in.</summary>
     public interface IDataReference
     {
-        IDataSource DataSource { get; }
+        IDataSource DataSource { get; set; }
 
-        IDataPointer Pointer { get; }
+        IDataPointer Pointer { get; set; }
 
         /// <summary>What of the data the zone shows (null: all of it).</summary>
         Selector Selection { get; }
@@ -34,7 +34,7 @@ namespace Daltemex.Presentation.Data
     }
 
     /// <summary>Data sources of a designer: the data server's connection and the fixed local and internet sources.</summary>
-    public class DataSourceProvider : IDataSourceProvider
+    public partial class DataSourceProvider : IDataSourceProvider
     {
         readonly Dictionary<string, IDataSource> _Sources = new Dictionary<string, IDataSource>(StringComparer.OrdinalIgnoreCase);
 
@@ -177,7 +177,7 @@ namespace Daltemex.Presentation.Data
     }
 
     /// <summary>Files on this machine: a pointer's path is the file's path.</summary>
-    public class FileSystemDataSource : IDataSource
+    public partial class FileSystemDataSource : IDataSource
     {
         public static readonly FileSystemDataSource Local = new FileSystemDataSource();
 
@@ -188,7 +188,7 @@ namespace Daltemex.Presentation.Data
 
         public object this[IDataPointer pointer]
         {
-            get { return pointer != null && System.IO.File.Exists(pointer.FullPath) ? pointer.FullPath : null; }
+            get { return pointer != null && System.IO.File.Exists(pointer.FullPath) ? GetFile(pointer.FullPath) : null; }
         }
     }
 

@@ -92,9 +92,9 @@ namespace Daltemex.Presentation.Data
 
         public object Value { get { return Selection.Value; } set { Selection.Value = value; } }
 
-        public IDataSource DataSource { get { return null; } }
+        public IDataSource DataSource { get; set; }
 
-        public IDataPointer Pointer { get { return null; } }
+        public IDataPointer Pointer { get; set; }
 
         public Selector Selection { get; set; }
 

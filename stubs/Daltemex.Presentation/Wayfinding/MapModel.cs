@@ -2,7 +2,8 @@
 // calls it: a map container holds map areas (floors, each over a background image), the points placed on them and the
 // links between points (within an area, or across areas for lifts and stairs); the container tells each addition and
 // removal; a map file saves the container as XML and loads it back; the path calculator finds the shortest route along
-// the open links in their directions (Dijkstra over the links' costs).
+// the open links in their directions (Dijkstra over the links' costs). Points and links are dependency objects whose
+// properties are registered with plain (WindowsBase) metadata.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -10,28 +11,34 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
+using System.Xml;
 using System.Xml.Linq;
+using Daltemex.Data;
+using Daltemex.Presentation.Data;
 
 namespace Daltemex.Presentation.Wayfinding.Data
 {
     /// <summary>A point of a map: where it is, its kind, its name and tags, and whether routes may pass it.</summary>
     public class MapPoint : DependencyObject
     {
-        public static readonly DependencyProperty CoordinatesProperty = PropertyManager.Register<Point>("Coordinates", typeof(MapPoint));
-        public static readonly DependencyProperty PIDProperty = PropertyManager.Register<string>("PID", typeof(MapPoint));
-        public static readonly DependencyProperty TypeProperty = PropertyManager.Register<MapPointType>("Type", typeof(MapPoint));
-        public static readonly DependencyProperty NameProperty = PropertyManager.Register<string>("Name", typeof(MapPoint));
-        public static readonly DependencyProperty StatusProperty = PropertyManager.Register<RouteStatus>("Status", typeof(MapPoint), RouteStatus.Enabled);
-        public static readonly DependencyProperty TagsProperty = PropertyManager.Register<string>("Tags", typeof(MapPoint));
-        public static readonly DependencyProperty ShowInDirectoryProperty = PropertyManager.Register<bool>("ShowInDirectory", typeof(MapPoint));
-        public static readonly DependencyProperty IsLockedProperty = PropertyManager.Register<bool>("IsLocked", typeof(MapPoint));
+        public static readonly DependencyProperty CoordinatesProperty = Register<Point>("Coordinates", default(Point));
+        public static readonly DependencyProperty PIDProperty = Register<string>("PID", null);
+        public static readonly DependencyProperty TypeProperty = Register<MapPointType>("Type", MapPointType.Destination);
+        public static readonly DependencyProperty NameProperty = Register<string>("Name", null);
+        public static readonly DependencyProperty StatusProperty = Register<RouteStatus>("Status", RouteStatus.Enabled);
+        public static readonly DependencyProperty TagsProperty = Register<string>("Tags", null);
+        public static readonly DependencyProperty ShowInDirectoryProperty = Register<bool>("ShowInDirectory", false);
+        public static readonly DependencyProperty IsLockedProperty = Register<bool>("IsLocked", false);
 
-        static int _NextId;
+        static DependencyProperty Register<T>(string name, T defaultValue)
+        {
+            return DependencyProperty.Register(name, typeof(T), typeof(MapPoint), new PropertyMetadata(defaultValue));
+        }
 
         public MapPoint()
         {
-            Id = System.Threading.Interlocked.Increment(ref _NextId);
-            Arches = new List<MapPoint>();
+            Id = Guid.NewGuid();
+            Links = new List<MapLink>();
         }
 
         public MapPoint(Point position, MapPointType type) : this()
@@ -40,16 +47,12 @@ namespace Daltemex.Presentation.Wayfinding.Data
             Type = type;
         }
 
-        /// <summary>The point's number in this session (the thumbs and links name points by it).</summary>
-        public int Id { get; internal set; }
+        /// <summary>The point's identity in the map (kept in the map file; links name their points by it).</summary>
+        public Guid Id { get; internal set; }
 
         public int MapAreaIndex { get; set; }
 
         public Point Coordinates { get { return (Point)GetValue(CoordinatesProperty); } set { SetValue(CoordinatesProperty, value); } }
-
-        public double X { get { return Coordinates.X; } }
-
-        public double Y { get { return Coordinates.Y; } }
 
         public string PID { get { return (string)GetValue(PIDProperty); } set { SetValue(PIDProperty, value); } }
 
@@ -65,19 +68,17 @@ namespace Daltemex.Presentation.Wayfinding.Data
 
         public bool IsLocked { get { return (bool)GetValue(IsLockedProperty); } set { SetValue(IsLockedProperty, value); } }
 
-        /// <summary>The points this one is linked to.</summary>
-        public List<MapPoint> Arches { get; private set; }
+        /// <summary>The links that start or end at this point (kept by the container).</summary>
+        internal List<MapLink> Links { get; private set; }
 
-        public bool IsLinked { get { return Arches.Count > 0; } }
+        public bool IsLinked { get { return Links.Count > 0; } }
 
         /// <summary>Linked to a point of another area.</summary>
-        public bool IsCrossLinked { get { return Arches.Any(a => a.MapAreaIndex != MapAreaIndex); } }
-
-        public bool IsModified { get; set; }
+        public bool IsCrossLinked { get { return Links.Any(l => l.StartPoint.MapAreaIndex != l.EndPoint.MapAreaIndex); } }
 
         public override string ToString()
         {
-            return Name ?? PID ?? Id.ToString(CultureInfo.InvariantCulture);
+            return PID ?? Name ?? Id.ToString();
         }
     }
 
@@ -92,8 +93,11 @@ namespace Daltemex.Presentation.Wayfinding.Data
     /// <summary>A link between two points: the ways it may be walked, whether it is open, and its costs each way.</summary>
     public class MapLink : DependencyObject, IGraphEdge<MapPoint>
     {
-        public static readonly DependencyProperty DirectionProperty = PropertyManager.Register<RouteDirection>("Direction", typeof(MapLink));
-        public static readonly DependencyProperty StatusProperty = PropertyManager.Register<RouteStatus>("Status", typeof(MapLink), RouteStatus.Enabled);
+        public static readonly DependencyProperty DirectionProperty = DependencyProperty.Register("Direction", typeof(RouteDirection), typeof(MapLink), new PropertyMetadata(RouteDirection.Both));
+        public static readonly DependencyProperty StatusProperty = DependencyProperty.Register("Status", typeof(RouteStatus), typeof(MapLink), new PropertyMetadata(RouteStatus.Enabled));
+
+        Guid _StartId;
+        Guid _EndId;
 
         public MapLink()
         {
@@ -105,9 +109,10 @@ namespace Daltemex.Presentation.Wayfinding.Data
 
         public MapPoint EndPoint { get; set; }
 
-        public int StartId { get { return StartPoint == null ? 0 : StartPoint.Id; } }
+        /// <summary>The start point's id (a link read from XML knows its points by id until they are set).</summary>
+        public Guid StartId { get { return StartPoint == null ? _StartId : StartPoint.Id; } }
 
-        public int EndId { get { return EndPoint == null ? 0 : EndPoint.Id; } }
+        public Guid EndId { get { return EndPoint == null ? _EndId : EndPoint.Id; } }
 
         public RouteDirection Direction { get { return (RouteDirection)GetValue(DirectionProperty); } set { SetValue(DirectionProperty, value); } }
 
@@ -123,7 +128,7 @@ namespace Daltemex.Presentation.Wayfinding.Data
             double cost = forward ? DirectCost : ReverseCost;
             if (!double.IsNaN(cost))
                 return cost;
-            if (StartPoint == null || EndPoint == null || StartPoint.MapAreaIndex != EndPoint.MapAreaIndex)
+            if (StartPoint.MapAreaIndex != EndPoint.MapAreaIndex)
                 return 1d;
             return (StartPoint.Coordinates - EndPoint.Coordinates).Length;
         }
@@ -140,52 +145,51 @@ namespace Daltemex.Presentation.Wayfinding.Data
             }
         }
 
-        /// <summary>The XML a link is copied as (points by id).</summary>
-        public string ToXML()
+        /// <summary>The link as XML (its points by id).</summary>
+        public XElement ToXML()
         {
-            return new XElement("MapLink", new XAttribute("Start", StartId), new XAttribute("End", EndId),
-                new XAttribute("Direction", Direction), new XAttribute("Status", Status)).ToString();
+            var element = new XElement("MapLink", new XAttribute("Start", StartId), new XAttribute("End", EndId),
+                new XAttribute("Direction", Direction), new XAttribute("Status", Status));
+            if (!double.IsNaN(DirectCost)) element.SetAttributeValue("DirectCost", DirectCost);
+            if (!double.IsNaN(ReverseCost)) element.SetAttributeValue("ReverseCost", ReverseCost);
+            return element;
         }
 
-        /// <summary>A link read from ToXML's text (its points are known by id only, in StartPoint/EndPoint with those ids); null when unreadable.</summary>
-        public static MapLink LoadFromXML(string xml)
+        /// <summary>A link read from ToXML's element; its points are known by id (StartId, EndId) until they are set.</summary>
+        public static MapLink LoadFromXML(XElement element)
         {
-            try
+            if (element == null)
+                throw new ArgumentNullException("element");
+            return new MapLink
             {
-                var element = XElement.Parse(xml);
-                return new MapLink
-                {
-                    StartPoint = new MapPoint { Id = (int)element.Attribute("Start") },
-                    EndPoint = new MapPoint { Id = (int)element.Attribute("End") },
-                    Direction = (RouteDirection)Enum.Parse(typeof(RouteDirection), (string)element.Attribute("Direction")),
-                    Status = (RouteStatus)Enum.Parse(typeof(RouteStatus), (string)element.Attribute("Status")),
-                };
-            }
-            catch (Exception e) when (e is System.Xml.XmlException || e is ArgumentException || e is FormatException || e is NullReferenceException)
-            {
-                return null;
-            }
+                _StartId = (Guid)element.Attribute("Start"),
+                _EndId = (Guid)element.Attribute("End"),
+                Direction = (RouteDirection)Enum.Parse(typeof(RouteDirection), (string)element.Attribute("Direction")),
+                Status = (RouteStatus)Enum.Parse(typeof(RouteStatus), (string)element.Attribute("Status")),
+                DirectCost = (double?)element.Attribute("DirectCost") ?? double.NaN,
+                ReverseCost = (double?)element.Attribute("ReverseCost") ?? double.NaN,
+            };
         }
     }
 
-    /// <summary>Points grouped together (moved and selected as one).</summary>
+    /// <summary>Points grouped together (moved and selected as one), by their ids.</summary>
     public class MapPointGroup
     {
         public MapPointGroup()
         {
-            Children = new ObservableCollection<MapPoint>();
+            ChildrenId = new List<Guid>();
         }
 
-        public ObservableCollection<MapPoint> Children { get; private set; }
+        public List<Guid> ChildrenId { get; private set; }
     }
 
     /// <summary>An area of the map (a floor): its name, size and background image, and its number in the container.</summary>
     public class MapArea : INotifyPropertyChanged
     {
-        public const string MapAreaDefaultPrefix = "Map Area ";
+        public const string MapAreaDefaultPrefix = "Map Area";
 
         string _Name;
-        string _ImageSource;
+        IDataReference _ImageSource;
         double _Width = 1024;
         double _Height = 768;
         internal MapContainer Container;
@@ -196,8 +200,11 @@ namespace Daltemex.Presentation.Wayfinding.Data
 
         public string Name { get { return _Name; } set { _Name = value; OnPropertyChanged("Name"); } }
 
-        /// <summary>The background image (a data-server locator or a file path).</summary>
-        public string ImageSource { get { return _ImageSource; } set { _ImageSource = value; OnPropertyChanged("ImageSource"); } }
+        /// <summary>The background image (a data-server item or a file).</summary>
+        public IDataReference ImageSource { get { return _ImageSource; } set { _ImageSource = value; OnPropertyChanged("ImageSource"); } }
+
+        /// <summary>The item the image reference points at (its value is the image file's address), or null.</summary>
+        public IDataItem ImageDataItem { get { return _ImageSource == null ? null : _ImageSource.GetDataItem(); } }
 
         public double Width { get { return _Width; } set { _Width = value; OnPropertyChanged("Width"); } }
 
@@ -208,10 +215,12 @@ namespace Daltemex.Presentation.Wayfinding.Data
             get { return Container == null ? Enumerable.Empty<MapPoint>() : Container.GetAreaPoints(this); }
         }
 
-        /// <summary>The links between points of this area.</summary>
-        public IEnumerable<MapLink> GetMapLinks()
+        /// <summary>The links of the point to other points of this area.</summary>
+        public IEnumerable<MapLink> GetMapLinks(MapPoint point)
         {
-            return Container == null ? Enumerable.Empty<MapLink>() : Container.Links.Where(l => l.StartPoint.MapAreaIndex == MapAreaIndex && l.EndPoint.MapAreaIndex == MapAreaIndex).ToArray();
+            if (point == null)
+                return Enumerable.Empty<MapLink>();
+            return point.Links.Where(l => l.StartPoint.MapAreaIndex == MapAreaIndex && l.EndPoint.MapAreaIndex == MapAreaIndex).ToArray();
         }
 
         public void Close()
@@ -253,11 +262,17 @@ namespace Daltemex.Presentation.Wayfinding.Data
         public object UserState { get; private set; }
     }
 
-    /// <summary>The map: its areas, their points and the links; each addition and removal is told (with the caller's state).</summary>
+    /// <summary>
+    /// The map: its areas, their points and the links; each addition and removal is told (with the caller's state). A
+    /// point added without a PID gets the first free one ("P1", "P2", ...), found through the container's PID cache.
+    /// </summary>
     public class MapContainer
     {
+        public const string DefaultPIDPrefix = "P";
+
         readonly List<MapPoint> _Points = new List<MapPoint>();
         readonly List<MapLink> _Links = new List<MapLink>();
+        readonly Dictionary<string, MapPoint> _PIDCache = new Dictionary<string, MapPoint>(StringComparer.OrdinalIgnoreCase);
 
         public MapContainer()
         {
@@ -269,8 +284,6 @@ namespace Daltemex.Presentation.Wayfinding.Data
         public event EventHandler<MapLinkEventArgs> MapLinkActionCompleted;
 
         public ObservableCollection<MapArea> AreaList { get; private set; }
-
-        internal IEnumerable<MapLink> Links { get { return _Links; } }
 
         public int GetNextMapAreaIndex()
         {
@@ -286,18 +299,18 @@ namespace Daltemex.Presentation.Wayfinding.Data
         }
 
         /// <summary>Adds a new area over the image (named with the default prefix and its number).</summary>
-        public bool AddMapArea(string imageSource, out MapArea area)
+        public bool AddMapArea(IDataReference imageSource, out MapArea area)
         {
             int index = GetNextMapAreaIndex();
-            area = new MapArea { MapAreaIndex = index, ImageSource = imageSource, Name = MapArea.MapAreaDefaultPrefix + (index + 1).ToString(CultureInfo.InvariantCulture) };
+            area = new MapArea { MapAreaIndex = index, ImageSource = imageSource, Name = string.Format(CultureInfo.InvariantCulture, "{0} {1}", MapArea.MapAreaDefaultPrefix, index) };
             AddMapArea(area);
             return true;
         }
 
-        /// <summary>Removes the area with its points and their links.</summary>
+        /// <summary>Removes the area with its points and their links (across areas too).</summary>
         public void RemoveMapArea(MapArea area)
         {
-            foreach (var point in GetAreaPoints(area).ToArray())
+            foreach (var point in GetAreaPoints(area))
                 RemovePoint(point, area, null);
             AreaList.Remove(area);
             area.Container = null;
@@ -319,17 +332,40 @@ namespace Daltemex.Presentation.Wayfinding.Data
                 throw new ArgumentNullException("point");
             if (area != null)
                 point.MapAreaIndex = area.MapAreaIndex;
+            if (string.IsNullOrEmpty(point.PID))
+            {
+                int number = 1;
+                while (_PIDCache.ContainsKey(DefaultPIDPrefix + number.ToString(CultureInfo.InvariantCulture)))
+                    number++;
+                point.PID = DefaultPIDPrefix + number.ToString(CultureInfo.InvariantCulture);
+            }
             _Points.Add(point);
+            _PIDCache[point.PID] = point;
             PointActionCompleted?.Invoke(this, new MapPointEventArgs(point, MapContainerAction.Added, userState));
         }
 
         /// <summary>Removes the point and the links that end at it.</summary>
         public void RemovePoint(MapPoint point, MapArea area, object userState)
         {
-            foreach (var link in _Links.Where(l => l.StartPoint == point || l.EndPoint == point).ToArray())
+            if (point == null)
+                return;
+            foreach (var link in point.Links.ToArray())
                 RemoveMapLink(link, userState);
             if (_Points.Remove(point))
+            {
+                RefreshPIDCache(point.PID);
                 PointActionCompleted?.Invoke(this, new MapPointEventArgs(point, MapContainerAction.Removed, userState));
+            }
+        }
+
+        /// <summary>Takes a PID's point again (after a point's PID was changed or the point removed).</summary>
+        public void RefreshPIDCache(string pid)
+        {
+            foreach (var stale in _PIDCache.Where(e => !_Points.Contains(e.Value) || !string.Equals(e.Value.PID, e.Key, StringComparison.OrdinalIgnoreCase)).ToArray())
+                _PIDCache.Remove(stale.Key);
+            var point = pid == null ? null : _Points.FirstOrDefault(p => string.Equals(p.PID, pid, StringComparison.OrdinalIgnoreCase));
+            if (point != null)
+                _PIDCache[pid] = point;
         }
 
         public void AddMapLink(MapLink link)
@@ -341,24 +377,18 @@ namespace Daltemex.Presentation.Wayfinding.Data
         {
             if (link == null || link.StartPoint == null || link.EndPoint == null)
                 throw new ArgumentException("A link needs its two points.", "link");
-            // A link read by id is bound to the container's points.
-            link.StartPoint = _Points.FirstOrDefault(p => p.Id == link.StartPoint.Id) ?? link.StartPoint;
-            link.EndPoint = _Points.FirstOrDefault(p => p.Id == link.EndPoint.Id) ?? link.EndPoint;
             _Links.Add(link);
-            link.StartPoint.Arches.Add(link.EndPoint);
-            link.EndPoint.Arches.Add(link.StartPoint);
+            link.StartPoint.Links.Add(link);
+            link.EndPoint.Links.Add(link);
             MapLinkActionCompleted?.Invoke(this, new MapLinkEventArgs(link, MapContainerAction.Added, userState));
         }
 
         /// <summary>Links the two points (once: an existing link between them is kept).</summary>
-        public MapLink AddMapLink(MapPoint start, MapPoint end, RouteDirection direction, object userState)
+        public void AddMapLink(MapPoint start, MapPoint end, RouteDirection direction, object userState)
         {
-            var existing = GetMapLinks(start, end).FirstOrDefault();
-            if (existing != null)
-                return existing;
-            var link = new MapLink { StartPoint = start, EndPoint = end, Direction = direction };
-            AddMapLink(link, userState);
-            return link;
+            if (GetMapLinks(start, end).Any())
+                return;
+            AddMapLink(new MapLink { StartPoint = start, EndPoint = end, Direction = direction }, userState);
         }
 
         public void RemoveMapLink(MapLink link)
@@ -370,14 +400,14 @@ namespace Daltemex.Presentation.Wayfinding.Data
         {
             if (link == null || !_Links.Remove(link))
                 return;
-            link.StartPoint.Arches.Remove(link.EndPoint);
-            link.EndPoint.Arches.Remove(link.StartPoint);
+            link.StartPoint.Links.Remove(link);
+            link.EndPoint.Links.Remove(link);
             MapLinkActionCompleted?.Invoke(this, new MapLinkEventArgs(link, MapContainerAction.Removed, userState));
         }
 
         public void RemoveMapLink(MapPoint start, MapPoint end, object userState)
         {
-            foreach (var link in GetMapLinks(start, end).ToArray())
+            foreach (var link in GetMapLinks(start, end))
                 RemoveMapLink(link, userState);
         }
 
@@ -407,9 +437,13 @@ namespace Daltemex.Presentation.Wayfinding.Data
         }
     }
 
-    /// <summary>A map definition (.mmap): its container saved as XML and loaded back.</summary>
+    /// <summary>
+    /// A map definition (.mmap): its container saved as XML and loaded back. Area images are written as "source:path"
+    /// and read back through the data sources of the loading designer's services (IDataSourceProvider).
+    /// </summary>
     public class WayfindingMapFile
     {
+        static readonly ValueReferenceConverter _ReferenceConverter = new ValueReferenceConverter();
         XElement _Loaded;
 
         WayfindingMapFile()
@@ -438,32 +472,39 @@ namespace Daltemex.Presentation.Wayfinding.Data
         public static WayfindingMapFile Load(XElement root, IServiceProvider services)
         {
             if (root == null || root.Name.LocalName != "WayfindingMap")
-                throw new Daltemex.Presentation.Data.PresentationLoadException("This is not a map definition.");
+                throw new PresentationLoadException("This is not a map definition.");
             return new WayfindingMapFile { _Loaded = root, Services = services, ModifiedBy = (string)root.Attribute("ModifiedBy") };
         }
 
-        /// <summary>Reads the loaded definition into RouteMapContainer (its areas, points with their ids, and links).</summary>
+        /// <summary>Reads the loaded definition into RouteMapContainer: its areas, their points (with their ids) and the links.</summary>
         public void Build()
         {
             if (_Loaded == null || RouteMapContainer == null)
                 return;
             var container = RouteMapContainer;
-            var byId = new Dictionary<int, MapPoint>();
+            var sources = Services == null ? null : Services.GetService(typeof(IDataSourceProvider)) as IDataSourceProvider;
+            var byId = new Dictionary<Guid, MapPoint>();
             foreach (var areaElement in _Loaded.Elements("MapArea"))
             {
                 var area = new MapArea
                 {
                     MapAreaIndex = (int)areaElement.Attribute("Index"),
                     Name = (string)areaElement.Attribute("Name"),
-                    ImageSource = (string)areaElement.Attribute("ImageSource"),
                     Width = (double)areaElement.Attribute("Width"),
                     Height = (double)areaElement.Attribute("Height"),
                 };
+                var image = (string)areaElement.Attribute("ImageSource");
+                if (image != null)
+                {
+                    var reference = (IDataReference)_ReferenceConverter.ConvertFrom(null, CultureInfo.InvariantCulture, image);
+                    area.ImageSource = sources == null ? reference : sources.ResolveReference(reference);
+                }
                 container.AddMapArea(area);
                 foreach (var p in areaElement.Elements("MapPoint"))
                 {
                     var point = new MapPoint(Point.Parse((string)p.Attribute("Coordinates")), (MapPointType)Enum.Parse(typeof(MapPointType), (string)p.Attribute("Type")))
                     {
+                        Id = (Guid)p.Attribute("Id"),
                         PID = (string)p.Attribute("PID"),
                         Name = (string)p.Attribute("Name"),
                         Tags = (string)p.Attribute("Tags"),
@@ -471,29 +512,24 @@ namespace Daltemex.Presentation.Wayfinding.Data
                         ShowInDirectory = (bool)p.Attribute("ShowInDirectory"),
                         IsLocked = (bool)p.Attribute("IsLocked"),
                     };
-                    byId[(int)p.Attribute("Id")] = point;
+                    byId[point.Id] = point;
                     container.AddPoint(point, area, null);
                 }
             }
             foreach (var l in _Loaded.Elements("MapLink"))
             {
+                var link = MapLink.LoadFromXML(l);
                 MapPoint start, end;
-                if (!byId.TryGetValue((int)l.Attribute("Start"), out start) || !byId.TryGetValue((int)l.Attribute("End"), out end))
+                if (!byId.TryGetValue(link.StartId, out start) || !byId.TryGetValue(link.EndId, out end))
                     continue;
-                container.AddMapLink(new MapLink
-                {
-                    StartPoint = start,
-                    EndPoint = end,
-                    Direction = (RouteDirection)Enum.Parse(typeof(RouteDirection), (string)l.Attribute("Direction")),
-                    Status = (RouteStatus)Enum.Parse(typeof(RouteStatus), (string)l.Attribute("Status")),
-                    DirectCost = (double?)l.Attribute("DirectCost") ?? double.NaN,
-                    ReverseCost = (double?)l.Attribute("ReverseCost") ?? double.NaN,
-                }, null);
+                link.StartPoint = start;
+                link.EndPoint = end;
+                container.AddMapLink(link, null);
             }
             _Loaded = null;
         }
 
-        public string Save()
+        XElement ToXml()
         {
             var container = RouteMapContainer ?? new MapContainer();
             var root = new XElement("WayfindingMap", new XAttribute("Version", 1));
@@ -504,7 +540,7 @@ namespace Daltemex.Presentation.Wayfinding.Data
                 var areaElement = new XElement("MapArea", new XAttribute("Index", area.MapAreaIndex), new XAttribute("Name", area.Name ?? string.Empty),
                     new XAttribute("Width", area.Width), new XAttribute("Height", area.Height));
                 if (area.ImageSource != null)
-                    areaElement.SetAttributeValue("ImageSource", area.ImageSource);
+                    areaElement.SetAttributeValue("ImageSource", _ReferenceConverter.ConvertTo(null, CultureInfo.InvariantCulture, area.ImageSource, typeof(string)));
                 foreach (var point in container.GetAreaPoints(area))
                 {
                     var p = new XElement("MapPoint", new XAttribute("Id", point.Id), new XAttribute("Coordinates", point.Coordinates.ToString(CultureInfo.InvariantCulture)),
@@ -518,14 +554,22 @@ namespace Daltemex.Presentation.Wayfinding.Data
                 root.Add(areaElement);
             }
             foreach (var link in container.GetMapLinks())
-            {
-                var l = new XElement("MapLink", new XAttribute("Start", link.StartId), new XAttribute("End", link.EndId),
-                    new XAttribute("Direction", link.Direction), new XAttribute("Status", link.Status));
-                if (!double.IsNaN(link.DirectCost)) l.SetAttributeValue("DirectCost", link.DirectCost);
-                if (!double.IsNaN(link.ReverseCost)) l.SetAttributeValue("ReverseCost", link.ReverseCost);
-                root.Add(l);
-            }
-            return root.ToString();
+                root.Add(link.ToXML());
+            return root;
+        }
+
+        public string Save()
+        {
+            return ToXml().ToString();
+        }
+
+        /// <summary>Writes the definition to the writer and flushes it.</summary>
+        public void Save(XmlWriter writer)
+        {
+            if (writer == null)
+                throw new ArgumentNullException("writer");
+            ToXml().Save(writer);
+            writer.Flush();
         }
     }
 

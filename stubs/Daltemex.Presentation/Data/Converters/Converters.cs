@@ -203,7 +203,7 @@ namespace Daltemex.Presentation.Data.Converters
                 {
                     string xaml = null;
                     var item = ExternalFile.GetDataItem();
-                    if (item != null)
+                    if (item != null && !(item.Value is Uri))
                         xaml = item.Value as string;
                     else if (ExternalFile.Pointer != null && File.Exists(ExternalFile.Pointer.FullPath))
                         xaml = File.ReadAllText(ExternalFile.Pointer.FullPath);
