@@ -505,13 +505,17 @@ namespace Daltemex.Presentation.Wayfinding.Data
                     var point = new MapPoint(Point.Parse((string)p.Attribute("Coordinates")), (MapPointType)Enum.Parse(typeof(MapPointType), (string)p.Attribute("Type")))
                     {
                         Id = (Guid)p.Attribute("Id"),
-                        PID = (string)p.Attribute("PID"),
-                        Name = (string)p.Attribute("Name"),
-                        Tags = (string)p.Attribute("Tags"),
                         Status = (RouteStatus)Enum.Parse(typeof(RouteStatus), (string)p.Attribute("Status")),
                         ShowInDirectory = (bool)p.Attribute("ShowInDirectory"),
                         IsLocked = (bool)p.Attribute("IsLocked"),
                     };
+                    // The texts a point has (an absent one keeps its default).
+                    foreach (var text in new[] { MapPoint.PIDProperty, MapPoint.NameProperty, MapPoint.TagsProperty })
+                    {
+                        var attribute = p.Attribute(text.Name);
+                        if (attribute != null)
+                            point.SetValue(text, attribute.Value);
+                    }
                     byId[point.Id] = point;
                     container.AddPoint(point, area, null);
                 }
