@@ -228,7 +228,7 @@ namespace Daltemex.Presentation.Wayfinding.Data
             PropertyChanged = null;
         }
 
-        void OnPropertyChanged(string name)
+        internal void OnPropertyChanged(string name)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
@@ -341,6 +341,7 @@ namespace Daltemex.Presentation.Wayfinding.Data
             }
             _Points.Add(point);
             _PIDCache[point.PID] = point;
+            OnAreaPointsChanged(point);
             PointActionCompleted?.Invoke(this, new MapPointEventArgs(point, MapContainerAction.Added, userState));
         }
 
@@ -354,8 +355,17 @@ namespace Daltemex.Presentation.Wayfinding.Data
             if (_Points.Remove(point))
             {
                 RefreshPIDCache(point.PID);
+                OnAreaPointsChanged(point);
                 PointActionCompleted?.Invoke(this, new MapPointEventArgs(point, MapContainerAction.Removed, userState));
             }
+        }
+
+        /// <summary>Tells the point's area that its points changed.</summary>
+        void OnAreaPointsChanged(MapPoint point)
+        {
+            var area = AreaList.FirstOrDefault(a => a.MapAreaIndex == point.MapAreaIndex);
+            if (area != null)
+                area.OnPropertyChanged("Points");
         }
 
         /// <summary>Takes a PID's point again (after a point's PID was changed or the point removed).</summary>
