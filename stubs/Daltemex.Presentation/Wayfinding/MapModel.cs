@@ -307,11 +307,14 @@ namespace Daltemex.Presentation.Wayfinding.Data
             return true;
         }
 
-        /// <summary>Removes the area with its points and their links (across areas too).</summary>
+        /// <summary>Removes the area with its points, the points of other areas linked to them, and their links.</summary>
         public void RemoveMapArea(MapArea area)
         {
-            foreach (var point in GetAreaPoints(area))
-                RemovePoint(point, area, null);
+            var points = GetAreaPoints(area).ToArray();
+            var associated = points.SelectMany(p => p.Links).Select(l => l.StartPoint.MapAreaIndex == area.MapAreaIndex ? l.EndPoint : l.StartPoint)
+                .Where(p => p.MapAreaIndex != area.MapAreaIndex).Distinct().ToArray();
+            foreach (var point in points.Concat(associated))
+                RemovePoint(point, null, null);
             AreaList.Remove(area);
             area.Container = null;
         }
