@@ -49,7 +49,9 @@ namespace Daltemex.Controls.Dialogs
             Item = Details,
             // The player and script managers' (040, 055) names of the same view in their default views' dialog.
             Files = Details,
-            TreeOnly = Details
+            TreeOnly = Details,
+            // The Map Builder's (017) name of the view its map and image dialogs open in.
+            SpecifyLocation = Details
         }
 
         #region [Fields]

@@ -160,19 +160,4 @@ namespace Daltemex.Data
 
         public BackboneDataItem ThumbnailDataItem { get; private set; }
     }
-
-    /// <summary>The progress of publishing a folder's items to the data server: one child per item.</summary>
-    public class PublishProgress : IGroupProgress
-    {
-        public event EventHandler Complete;
-
-        public string Name { get; set; }
-
-        public double Progress { get; protected set; }
-
-        public IEnumerable<IProgress> Children
-        {
-            get { return new IProgress[0]; }
-        }
-    }
 }

@@ -64,7 +64,11 @@ namespace Daltemex.Common
         Publish = Write,
         edit_write = Write,
         edit_addchilditems = CanAddItems,
-        user_mask = All
+        user_mask = All,
+        // The names 017's save check gives the rights over a folder (full, writing into it, going through it).
+        FullControl = All,
+        DirectoryWrite = Write,
+        DirectoryExecute = Execute
     };
 
     public static class AccessPermissionsCommon
