@@ -49,7 +49,14 @@ namespace Daltemex.Controls.Dialogs
             // disk lists as details.
             Previews = Thumbnails,
             Content = Details,
-            BackboneAndFileSystem = Details
+            BackboneAndFileSystem = Details,
+            // The script editor's (046) name of the item list's detail view.
+            Item = Details,
+            // The player and script managers' (040, 055) names of the same view in their default views' dialog.
+            Files = Details,
+            TreeOnly = Details,
+            // The Map Builder's (017) name of the view its map and image dialogs open in.
+            SpecifyLocation = Details
         }
 
         #region [Fields]
@@ -282,7 +289,7 @@ namespace Daltemex.Controls.Dialogs
 
         #region [Constructors]
         public FileOpenSaveDialog(string dialogId, string dialogTitle, string selectButtonCaption, bool showLocalFileSystem,
-            bool isOpenDialog, LocalBackboneServer localBackboneConnection, FileViews defaultView)
+            bool isOpenDialog, LocalBackboneServer localBackboneConnection, FileViews defaultView = FileViews.Details)
         {
             // The wait cursor is always reset in the finally block, even if building the window
             // throws.

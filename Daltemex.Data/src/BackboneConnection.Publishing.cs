@@ -4,8 +4,8 @@ namespace Daltemex.Data
     {
         /// <summary>
         /// Writes the folder's metadata and that of its items to the server again (after their
-        /// access attributes were set, for one). The data server takes them at once, so the returned progress has no
-        /// uploads left and is complete.
+        /// access attributes were set, for one). The progress completes once the dispatcher runs again (no files are
+        /// uploaded here).
         /// </summary>
         public PublishProgress PublishFolder(BackboneDataFolder folder)
         {
@@ -13,8 +13,11 @@ namespace Daltemex.Data
             foreach (var item in folder.Items)
             {
                 WriteMetadata(item);
+                item.IsUnpublished = false;
             }
-            return new PublishProgress(folder.Name, null);
+            var progress = new PublishProgress(folder.Name);
+            Post(progress.OnComplete);
+            return progress;
         }
     }
 }

@@ -20,6 +20,9 @@ namespace Daltemex.Data
     {
         private static readonly TimeSpan ConnectTimeout = TimeSpan.FromSeconds(10);
 
+        /// <summary>The system metadata of an application's folder holding the application's Guid.</summary>
+        public const string ApplicationTypeMetadataName = "ApplicationType";
+
         private readonly List<BackboneDataPointer> _WaitingPointers = new List<BackboneDataPointer>();
         private readonly Dictionary<IdTypeConstant, BackboneDynamicList> _DynamicLists = new Dictionary<IdTypeConstant, BackboneDynamicList>();
         private readonly DataServerChannel _Channel = new DataServerChannel();
@@ -88,19 +91,13 @@ namespace Daltemex.Data
             }
         }
 
-        /// <summary>The folder, item, cell or range a resolved pointer points at.</summary>
-        /// <exception cref="ArgumentException">The pointer does not point at anything of this server.</exception>
+        /// <summary>
+        /// The folder, item, cell or range a resolved pointer points at; null when it points at nothing of this server
+        /// (its callers take the data "as" a folder or an item and check for null, as after a failed resolution).
+        /// </summary>
         public BackboneData this[BackboneDataPointer pointer]
         {
-            get
-            {
-                var data = pointer == null ? null : DataTree.Find(_Root, pointer);
-                if (data == null)
-                {
-                    throw new ArgumentException("'" + pointer + "' does not point at data of this data server.", "pointer");
-                }
-                return data;
-            }
+            get { return pointer == null ? null : DataTree.Find(_Root, pointer); }
         }
 
         public BackboneData this[string path]
@@ -110,20 +107,26 @@ namespace Daltemex.Data
 
         /// <summary>
         /// A pointer for the path: valid at once when its target exists; otherwise it raises
-        /// PointerResolved when the target appears. A found target also raises PointerResolved
-        /// on the dispatcher, for handlers attached after this call.
+        /// PointerResolved once without a target when its folder is there (the server's answer), and
+        /// again when the target appears. A found target also raises PointerResolved on the dispatcher, for handlers
+        /// attached after this call.
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path)
         {
-            return ResolvePointer(path, false, true);
+            return ResolvePointer(path, false, true, true);
         }
 
         /// <summary>
         /// A pointer for the path. createPath first creates the folders of the path that are
         /// missing (all its names are taken as folders); waitForTarget keeps a pointer whose
-        /// target is missing waiting for it (PointerResolved), otherwise it stays invalid.
+        /// target is missing waiting for it (PointerResolved when it appears), otherwise it stays invalid.
         /// </summary>
         public BackboneDataPointer ResolvePointer(string path, bool createPath, bool waitForTarget)
+        {
+            return ResolvePointer(path, createPath, waitForTarget, false);
+        }
+
+        private BackboneDataPointer ResolvePointer(string path, bool createPath, bool waitForTarget, bool answerNotFound)
         {
             var pointer = BackboneDataPointer.Create(path);
             if (createPath && pointer.IsWellFormed && pointer.CellPart == null && _Root != null)
@@ -140,11 +143,26 @@ namespace Daltemex.Data
                 Post(() => pointer.Resolve(data));
                 pointer.SetTarget(data);
             }
-            else if (waitForTarget)
+            else
             {
-                lock (_WaitingPointers)
+                if (waitForTarget)
                 {
-                    _WaitingPointers.Add(pointer);
+                    lock (_WaitingPointers)
+                    {
+                        _WaitingPointers.Add(pointer);
+                    }
+                }
+                // The server's answer that the folder (or sheet) holds no such target yet (e.Successful false);
+                // a path whose folder is not there either is only waited for.
+                if (answerNotFound && DataTree.Find(_Root, BackboneDataPointer.Create(pointer.Path)) != null)
+                {
+                    Post(() =>
+                    {
+                        if (!pointer.IsValid)
+                        {
+                            pointer.OnNotFound();
+                        }
+                    });
                 }
             }
             return pointer;
@@ -289,7 +307,15 @@ namespace Daltemex.Data
                 {
                     error = ex;
                 }
-                Post(() => IsLatestQueryCompleted?.Invoke(this, new OperationResultEventArgs<bool>(result, error, userState)));
+                Post(() =>
+                {
+                    var item = data as BackboneDataItem;
+                    if (item != null && error == null)
+                    {
+                        item.IsValueLatest = result;
+                    }
+                    IsLatestQueryCompleted?.Invoke(this, new OperationResultEventArgs<bool>(result, error, userState));
+                });
             });
         }
 
@@ -311,6 +337,7 @@ namespace Daltemex.Data
         /// <summary>Adds the item to the folder and creates it on the server.</summary>
         public void AppendPublishItem(BackboneDataFolder folder, BackboneDataItem item)
         {
+            item.IsUnpublished = true;
             folder.AddItem(item);
             CreateItem(item);
             OnAdded(item);
@@ -424,6 +451,11 @@ namespace Daltemex.Data
                 {
                     folder.SystemMetadata[IdTypeConstants.MetadataName] = new MetaDataField(IdTypeConstants.MetadataName, (int)IdTypeConstant.ApplicationId, BackboneDataType.IntegerDataType);
                 }
+                // The application's kind, which the modules listing applications read (010, 048, 057).
+                if (LocalServer.ApplicationGuid != Guid.Empty && !folder.SystemMetadata.ContainsKey(ApplicationTypeMetadataName))
+                {
+                    folder.SystemMetadata[ApplicationTypeMetadataName] = new MetaDataField(ApplicationTypeMetadataName, LocalServer.ApplicationGuid, BackboneDataType.GuidDataType);
+                }
             }
             foreach (var list in _DynamicLists.Values)
             {
@@ -523,6 +555,27 @@ namespace Daltemex.Data
                         data.Parent.Remove(data);
                     }
                     break;
+                case "FILE":
+                    var fileItem = data as BackboneDataItem;
+                    if (fileItem != null)
+                    {
+                        fileItem.FileIsOnDataServer = "1";
+                    }
+                    break;
+                case "REN":
+                    if (data != null)
+                    {
+                        data.IsLoading = true;
+                        try
+                        {
+                            data.Name = fields[2];
+                        }
+                        finally
+                        {
+                            data.IsLoading = false;
+                        }
+                    }
+                    break;
             }
         }
 
@@ -565,6 +618,7 @@ namespace Daltemex.Data
             {
                 WriteMetadata(item);
             }
+            SendFile(item);
         }
 
         void IDataStore.CreateFolder(BackboneDataFolder folder)
@@ -580,6 +634,7 @@ namespace Daltemex.Data
         void IDataStore.WriteValue(BackboneDataItem item)
         {
             _Channel.Request("SET", item.FullPath, item.ValueText);
+            SendFile(item);
         }
 
         void IDataStore.WriteMetadata(BackboneData data)
@@ -601,6 +656,11 @@ namespace Daltemex.Data
         void IDataStore.OnAdded(BackboneData data)
         {
             OnAdded(data);
+        }
+
+        void IDataStore.Rename(BackboneData data, string oldPath)
+        {
+            _Channel.Request("REN", oldPath, data.Name);
         }
 
         private void OnAdded(BackboneData data)

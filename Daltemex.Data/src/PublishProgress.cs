@@ -1,15 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Linq;
 using Daltemex.Common;
 
 namespace Daltemex.Data
 {
     /// <summary>
-    /// A piece of work the data server does for the client (an upload, a publish), with its name, its progress
-    /// (0 to 100) and the notice that it has ended.
+    /// A piece of work the data server does for the client (an upload, a publish), with its name, its progress and the
+    /// notice that it has ended.
     /// </summary>
     public class ProgressItem : IProgress, INotifyPropertyChanged
     {
@@ -42,67 +40,43 @@ namespace Daltemex.Data
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        /// <summary>Marks the work done (progress 100) and tells the listeners, once.</summary>
-        public void SetComplete()
+        /// <summary>Marks the work done and tells the listeners, once.</summary>
+        protected void SetComplete()
         {
             if (IsComplete)
                 return;
             IsComplete = true;
-            Progress = 100;
-            var handler = Complete;
-            if (handler != null)
-                handler(this, EventArgs.Empty);
+            Progress = 1;
+            Complete?.Invoke(this, EventArgs.Empty);
         }
 
         protected void OnPropertyChanged(string propertyName)
         {
-            var handler = PropertyChanged;
-            if (handler != null)
-                handler(this, new PropertyChangedEventArgs(propertyName));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 
     /// <summary>
-    /// The publishing of a folder: one child per item still being sent to the data server. It completes when its last
-    /// child does (at once when there is none).
+    /// The progress of a folder's publication (PublishFolder): the uploads of its file items as children, and Complete
+    /// once all are done. This library transfers no files, so a publication has no uploads and completes as soon as
+    /// the connection's dispatcher runs again (after the caller has subscribed).
     /// </summary>
     public class PublishProgress : ProgressItem, IGroupProgress
     {
-        readonly ObservableCollection<ProgressItem> _Children = new ObservableCollection<ProgressItem>();
-
-        public PublishProgress(string name, IEnumerable<ProgressItem> children)
+        public PublishProgress(string name)
         {
             Name = name;
-            foreach (var child in children ?? Enumerable.Empty<ProgressItem>())
-            {
-                _Children.Add(child);
-                child.Complete += Child_Complete;
-            }
-            Update();
         }
 
-        public ObservableCollection<ProgressItem> Children
+        /// <summary>The uploads this publication waits for.</summary>
+        public IEnumerable<IProgress> Children
         {
-            get { return _Children; }
+            get { return new IProgress[0]; }
         }
 
-        IEnumerable<IProgress> IGroupProgress.Children
+        internal void OnComplete()
         {
-            get { return _Children; }
-        }
-
-        void Child_Complete(object sender, EventArgs e)
-        {
-            ((ProgressItem)sender).Complete -= Child_Complete;
-            Update();
-        }
-
-        void Update()
-        {
-            if (_Children.All(c => c.IsComplete))
-                SetComplete();
-            else
-                Progress = _Children.Average(c => c.Progress);
+            SetComplete();
         }
     }
 }

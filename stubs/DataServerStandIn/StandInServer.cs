@@ -142,6 +142,20 @@ namespace DataServerStandIn
                     case "DEL":
                         _Store.Delete(Path(request));
                         break;
+                    case "REN":
+                        _Store.Rename(Path(request), request[2]);
+                        break;
+                    case "FILE":
+                        // The file of an item (base64): kept for the clients that fetch it; they are told it is there.
+                        _Store.PutContent(Path(request), Convert.FromBase64String(request[2]));
+                        Broadcast(new[] { request[0], request[1] }, from);
+                        return "OK";
+                    case "FILEGET":
+                        return Wire.Join("OK", Convert.ToBase64String(_Store.GetContent(Path(request))));
+                    case "FILECOPY":
+                        // FILECOPY target source: the target item takes the source item's file.
+                        _Store.PutContent(Path(request), _Store.GetContent(Path(new[] { request[0], request[2] })));
+                        return "OK";
                     case "CMD":
                         // A command for another application (CMD target source type data): passed on.
                         Path(request);
@@ -150,12 +164,12 @@ namespace DataServerStandIn
                     case "REGISTER":
                         return Wire.Join("REFUSED", "This data server stand-in grants no licence and takes no registration.");
                     default:
-                        return HandleBackbone(request) ?? HandlePermissions(request) ?? Wire.Join("ERR", "Unknown request '" + request[0] + "'.");
+                        return HandleBackbone(request) ?? HandlePermissions(request) ?? HandleRegistrations(request, from) ?? Wire.Join("ERR", "Unknown request '" + request[0] + "'.");
                 }
                 Broadcast(request, from);
                 return "OK";
             }
-            catch (Exception ex) when (ex is InvalidOperationException || ex is IndexOutOfRangeException || ex is FormatException || ex is IOException)
+            catch (Exception ex) when (ex is InvalidOperationException || ex is IndexOutOfRangeException || ex is FormatException || ex is IOException || ex is System.Xml.XmlException)
             {
                 return Wire.Join("ERR", request.Length > 1 ? request[1] + ": " + ex.Message : ex.Message);
             }

@@ -35,6 +35,13 @@ namespace Daltemex.Common
         CanRead = Read,
         CanCreateAndModify = Write,
         Full = All,
+        // The names 045's data manager gives these rights, and the roles it grants on workspaces.
+        WriteData = ChangeValue,
+        AllPermissions = All,
+        View = Read,
+        Editor = Write | ChangeMetadata,
+        Design = Cut,
+        Administrator = ChangePermission,
         // The name 058's save check gives the right to write into a folder.
         NonInheritedWriteAccess = Write,
         // The names 033's permission editor gives these rights.
@@ -46,7 +53,25 @@ namespace Daltemex.Common
         BackboneCoreSystemUpdatePermission = ChangePermission,
         // The names 044's save checks give the rights to read and write, and to send (publish) into a folder.
         ReadWrite = Write,
-        Send = ChangeValue
+        Send = ChangeValue,
+        // The script editor's (046) name of every right on a script it saves.
+        ReadWriteExecAll = All,
+        // The names 010's folder rights check gives these rights.
+        Readable = Read,
+        Writeable = Write,
+        Deleteable = Delete,
+        Renameable = ChangeName,
+        Executable = Execute,
+        Moveable = Cut,
+        // The names 040's and 055's save checks give the rights to write items into a folder, and every right.
+        Publish = Write,
+        edit_write = Write,
+        edit_addchilditems = CanAddItems,
+        user_mask = All,
+        // The names 017's save check gives the rights over a folder (full, writing into it, going through it).
+        FullControl = All,
+        DirectoryWrite = Write,
+        DirectoryExecute = Execute
     };
 
     public static class AccessPermissionsCommon

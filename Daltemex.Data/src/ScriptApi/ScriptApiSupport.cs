@@ -15,7 +15,9 @@ namespace Daltemex.Data
         XmlString = 0,
         XObject,
         ListSheet,
-        File
+        File,
+        // 010's name of the file items (media files are kept as files).
+        MediaFileSetDataStorage = File
     }
 
     public sealed partial class BackboneDataType
@@ -23,7 +25,7 @@ namespace Daltemex.Data
         /// <summary>Data sheets are list sheets (their cells change one by one), file items are files; every other type is kept as text.</summary>
         public StorageType StorageType
         {
-            get { return ValueType == typeof(BackboneDataSheet) ? StorageType.ListSheet : this == UnknownFileDataType ? StorageType.File : StorageType.XmlString; }
+            get { return ValueType == typeof(BackboneDataSheet) ? StorageType.ListSheet : ValueType == typeof(Uri) ? StorageType.File : StorageType.XmlString; }
         }
 
         /// <summary>The type of the given name (case ignored) kept in the given way; null when there is none.</summary>

@@ -39,7 +39,7 @@ namespace Daltemex.Presentation.Data
     }
 
     /// <summary>Data sources of a designer: the data server's connection and the fixed local and internet sources.</summary>
-    public class DataSourceProvider : IDataSourceProvider
+    public partial class DataSourceProvider : IDataSourceProvider
     {
         readonly Dictionary<string, IDataSource> _Sources = new Dictionary<string, IDataSource>(StringComparer.OrdinalIgnoreCase);
 
@@ -234,7 +234,7 @@ namespace Daltemex.Presentation.Data
     }
 
     /// <summary>Files on this machine: a pointer's path is the file's path.</summary>
-    public class FileSystemDataSource : IDataSource
+    public partial class FileSystemDataSource : IDataSource
     {
         public static readonly FileSystemDataSource Local = new FileSystemDataSource();
 
@@ -245,7 +245,7 @@ namespace Daltemex.Presentation.Data
 
         public object this[IDataPointer pointer]
         {
-            get { return pointer != null && System.IO.File.Exists(pointer.FullPath) ? pointer.FullPath : null; }
+            get { return pointer != null && System.IO.File.Exists(pointer.FullPath) ? GetFile(pointer.FullPath) : null; }
         }
     }
 

@@ -93,9 +93,9 @@ namespace Daltemex.Presentation.Data
 
         public object Value { get { return Selection.Value; } set { Selection.Value = value; } }
 
-        public IDataSource DataSource { get { return null; } }
+        public IDataSource DataSource { get; set; }
 
-        public IDataPointer Pointer { get { return null; } }
+        public IDataPointer Pointer { get; set; }
 
         IDataSource IDataReference.DataSource
         {
