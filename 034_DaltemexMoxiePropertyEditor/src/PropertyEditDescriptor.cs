@@ -32,6 +32,7 @@ namespace Daltemex.Moxie.PropertyEditor
 		private string _Description;
 		private string _EditorTypeName;
 		private string _CategoryLocator;
+		private string _GroupName;
 		private bool _IsBindable;
 		private bool _IsBound;
 		private bool _IsEnabled = true;
@@ -54,6 +55,8 @@ namespace Daltemex.Moxie.PropertyEditor
 		public string EditorTypeName { get { return _EditorTypeName; } set { Set(ref _EditorTypeName, value); } }
 		public string CategoryLocator { get { return _CategoryLocator; } set { Set(ref _CategoryLocator, value); } }
 		public string CategoryName { get { return _CategoryLocator; } }
+		/// <summary>The group the property is listed under within its category (null: none).</summary>
+		public string GroupName { get { return _GroupName; } set { Set(ref _GroupName, value); } }
 		public bool IsBindable { get { return _IsBindable; } set { Set(ref _IsBindable, value); } }
 		public bool IsBound { get { return _IsBound; } set { Set(ref _IsBound, value); } }
 		public bool IsEnabled { get { return _IsEnabled; } set { Set(ref _IsEnabled, value); } }

@@ -456,7 +456,7 @@ namespace Daltemex.Presentation.Design
             List<PropertyItem> properties = new List<PropertyItem>();
             // Every dependency property registered for the element's runtime type is listed, apart
             // from transforms and the zone reference, which are left out of this dialog.
-            foreach (DependencyProperty property in PropertyManager.GetPropertiesForOwner(element.GetType()))
+            foreach (DependencyProperty property in Daltemex.Presentation.PropertyManager.GetPropertiesForOwner(element.GetType()))
             {
                 // exclude some properties
                 if (property == SceneElement.TransformsProperty || property == ZoneSceneElement.ZoneProperty)

@@ -255,7 +255,7 @@ namespace Daltemex.Presentation.Design
 				}
 				else
 				{
-					if (!SelectData(null, predicate, out value, false))
+					if (!SelectData((IDataReference)null, predicate, out value, false))
 						return;
 				}
 

@@ -151,7 +151,7 @@ namespace Daltemex.Presentation.Design
 			// The selection is copied before it is checked. Clearing the list and adding the zone
 			// again re-raises selection change for the single selected zone, which refreshes
 			// panels bound to it.
-			var selectedZones = _selectedZones.ToArray();
+			var selectedZones = _selectedZones.ToArray<BaseZone>();
 
 			// Check if only the zone is selected.
 			if (selectedZones.Length == 1 && selectedZones[0] == zone)

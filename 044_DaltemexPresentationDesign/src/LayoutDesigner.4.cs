@@ -276,7 +276,7 @@ namespace Daltemex.Presentation.Design
           {
             // If even one selected text zone has StaticData as its source, data formatting is
             // disabled for the whole selection. Zones that are not text zones are ignored.
-            var tz = this._selectedZones.AsEnumerable().FirstOrDefault((z) => z is TextZone && (z as TextZone).Source is StaticData) as BaseZone;
+            var tz = this._selectedZones.AsEnumerable<BaseZone>().FirstOrDefault((z) => z is TextZone && (z as TextZone).Source is StaticData) as BaseZone;
             this._DataFormatEnabled.IsEnabled = (tz == null);
           }
         }
@@ -305,7 +305,7 @@ namespace Daltemex.Presentation.Design
           {
             // This applies the same StaticData rule as data formatting. Any static-source text
             // zone disables auto-decrease for every selected zone.
-            var tz = this._selectedZones.AsEnumerable().FirstOrDefault((z) => z is TextZone && (z as TextZone).Source is StaticData) as BaseZone;
+            var tz = this._selectedZones.AsEnumerable<BaseZone>().FirstOrDefault((z) => z is TextZone && (z as TextZone).Source is StaticData) as BaseZone;
             this._TextAutoDecreaseEnabled.IsEnabled = (tz == null);
           }
         }

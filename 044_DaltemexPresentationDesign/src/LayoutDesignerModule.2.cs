@@ -881,7 +881,7 @@ namespace Daltemex.Presentation.Design
                 {
                     // A newly created "Files" folder is given every access attribute. The field is
                     // added when absent; otherwise its type and value are overwritten.
-                    if (backboneConnection.TryAppendPublishFolder(selectedFolder, "Files", ref contentFolder))
+                    if (backboneConnection.TryAppendPublishFolder(selectedFolder, "Files", out contentFolder))
                     {
                         AccessAttributes attributes = AccessAttributes.All;
                         MetaDataField field;

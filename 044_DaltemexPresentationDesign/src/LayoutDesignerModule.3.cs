@@ -696,7 +696,7 @@ namespace Daltemex.Presentation.Design
         {
             var services = new ServiceContainer();
 
-            services.AddService(typeof(Daltemex.Presentation.Data.IDataSourceProvider), new DataSourceProvider(_localBackboneServer));
+            services.AddService(typeof(Daltemex.Presentation.Data.IDataSourceProvider), new Daltemex.Presentation.Data.DataSourceProvider(_localBackboneServer));
             services.AddService(typeof(IMapContainerService), new MapContainerService(services));
             services.AddService(typeof(IValueConverter), new Daltemex.Presentation.Data.DataConverter());
 

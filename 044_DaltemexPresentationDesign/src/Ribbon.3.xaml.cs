@@ -808,7 +808,7 @@ namespace Daltemex.Presentation.Design
                 rendererProperty;
             WebRendererType webRenderer = wrapper.GetWebRendererType();
 
-            if (wrapper.Browser == BrowserType.IE)
+            if (wrapper.Browser == WebBrowserType.IE)
             {
                 factory = _ieWebZoneFactory;
                 sourceProperty = WebZone.SourceProperty;

@@ -162,7 +162,7 @@ namespace Daltemex.Presentation.Design
 
         private void GridColorPicker_SelectionChanged(object sender, RoutedEventArgs e)
         {
-            this.UpdateLastUsedBrush(this._GridColorBrush, ref this._LastUsedGridColorBrush, this.GridColorPicker.SelectedBrush);
+            UpdateLastUsedBrush(this._GridColorBrush, ref this._LastUsedGridColorBrush, this.GridColorPicker.SelectedBrush);
         }
 
         private void GuideColorPicker_SelectionChanged(object sender, RoutedEventArgs e)
@@ -172,7 +172,7 @@ namespace Daltemex.Presentation.Design
             GuideColor = GuideColorPicker.SelectedBrush;
 
             // need to manually update the last used brush because this doesn't get propagated to us
-            this.UpdateLastUsedBrush(this._GuideColorLastUsed, ref this._LastUsedGuideColorBrush, this.GuideColorPicker.SelectedBrush);
+            UpdateLastUsedBrush(this._GuideColorLastUsed, ref this._LastUsedGuideColorBrush, this.GuideColorPicker.SelectedBrush);
         }
 
         private void _Ribbon_Initialized(object sender, EventArgs e)

@@ -58,31 +58,6 @@ namespace Daltemex.Data
         }
 
         /// <summary>
-        /// Appends a folder of the name to the parent (or takes the one there) when the user may add folders to it;
-        /// false, and folder left as it was, when not.
-        /// </summary>
-        public bool TryAppendPublishFolder(BackboneDataFolder parent, string name, ref BackboneDataFolder folder)
-        {
-            if (parent == null || !CanAppendPublish(parent) || !HasAccess(parent, AccessAttributes.CanAddFolders))
-            {
-                return false;
-            }
-            folder = AppendPublishFolder(parent, name);
-            return true;
-        }
-
-        /// <summary>Appends the item to the folder when the user may add items to it; false when not.</summary>
-        public bool TryAppendPublishItem(BackboneDataFolder folder, BackboneDataItem item)
-        {
-            if (folder == null || item == null || !CanAppendPublish(folder) || !HasAccess(folder, AccessAttributes.CanAddItems))
-            {
-                return false;
-            }
-            AppendPublishItem(folder, item);
-            return true;
-        }
-
-        /// <summary>
         /// Keeps the PNG picture as the item's thumbnail: an image item under ThumbnailsPath named for the item's guid,
         /// whose locator the item's "Thumbnail" system metadata names. No picture removes the thumbnail.
         /// </summary>
@@ -156,57 +131,6 @@ namespace Daltemex.Data
             }
             var parentPath = path.Substring(0, separator);
             return source[source.ResolvePointer(parentPath)] as BackboneDataFolder;
-        }
-    }
-
-    public partial class BackboneDataItem
-    {
-        private EventHandler _IsValueLatestChanged;
-        private BackboneConnection _WatchedConnection;
-
-        /// <summary>
-        /// Whether the value is the data server's latest: its connection keeps the tree in step while connected, so an
-        /// item of a connection that is not connected may be behind; an item of no connection is its own latest.
-        /// </summary>
-        public bool IsValueLatest
-        {
-            get
-            {
-                var connection = Store as BackboneConnection;
-                return connection == null || connection.IsConnected;
-            }
-        }
-
-        /// <summary>Raised when the value becomes the latest again (its connection connects).</summary>
-        public event EventHandler IsValueLatestChanged
-        {
-            add
-            {
-                _IsValueLatestChanged += value;
-                var connection = Store as BackboneConnection;
-                if (connection != null && _WatchedConnection == null)
-                {
-                    _WatchedConnection = connection;
-                    connection.StateChanged += Connection_StateChanged;
-                }
-            }
-            remove
-            {
-                _IsValueLatestChanged -= value;
-                if (_IsValueLatestChanged == null && _WatchedConnection != null)
-                {
-                    _WatchedConnection.StateChanged -= Connection_StateChanged;
-                    _WatchedConnection = null;
-                }
-            }
-        }
-
-        private void Connection_StateChanged(object sender, StateEventArgs e)
-        {
-            if (IsValueLatest)
-            {
-                _IsValueLatestChanged?.Invoke(this, EventArgs.Empty);
-            }
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Daltemex.Common;
 
@@ -69,9 +70,14 @@ namespace Daltemex.Data
         }
 
         /// <summary>The uploads this publication waits for.</summary>
-        public IEnumerable<IProgress> Children
+        public ReadOnlyCollection<IProgress> Children
         {
-            get { return new IProgress[0]; }
+            get { return new ReadOnlyCollection<IProgress>(new IProgress[0]); }
+        }
+
+        IEnumerable<IProgress> IGroupProgress.Children
+        {
+            get { return Children; }
         }
 
         internal void OnComplete()

@@ -27,6 +27,14 @@ namespace Daltemex.Presentation.Media3D
         public static readonly DependencyProperty RotationYAxisProperty = PropertyManager.Register<double>("RotationYAxis", typeof(ZoneSceneElement));
         public static readonly DependencyProperty RotationZAxisProperty = PropertyManager.Register<double>("RotationZAxis", typeof(ZoneSceneElement));
 
+        public ZoneSceneElement() { }
+
+        /// <summary>An element showing the zone in the scene.</summary>
+        public ZoneSceneElement(BaseZone zone)
+        {
+            Zone = zone;
+        }
+
         public BaseZone Zone { get { return (BaseZone)GetValue(ZoneProperty); } set { SetValue(ZoneProperty, value); } }
 
         public double RotationXAxis { get { return (double)GetValue(RotationXAxisProperty); } set { SetValue(RotationXAxisProperty, value); } }

@@ -66,6 +66,12 @@ namespace DevComponents.WPF.Controls
 
         public PropertyDescriptor Property { get; private set; }
 
+        /// <summary>The property's name.</summary>
+        public string Name
+        {
+            get { return Property.Name; }
+        }
+
         public object Value
         {
             get { return Property.GetValue(_target); }

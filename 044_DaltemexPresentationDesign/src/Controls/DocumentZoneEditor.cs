@@ -12,6 +12,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using Table = System.Windows.Documents.Table;
+using TableCell = System.Windows.Documents.TableCell;
 
 namespace Daltemex.Presentation.Design.Controls
 {

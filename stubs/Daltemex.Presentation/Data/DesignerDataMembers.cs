@@ -62,30 +62,6 @@ namespace Daltemex.Presentation.Data
             return new FileSystemDataItem(new FilePointer(Path.GetFullPath(path), PointerType.Folder));
         }
     }
-
-    /// <summary>Turns a data value into the type of the property it is shown in (through the type's converter).</summary>
-    public class DataConverter : IValueConverter
-    {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            if (value == null || targetType == null || targetType.IsInstanceOfType(value))
-                return value;
-            if (targetType == typeof(string))
-                return System.Convert.ToString(value, culture ?? CultureInfo.CurrentCulture);
-            var converter = TypeDescriptor.GetConverter(targetType);
-            if (converter.CanConvertFrom(value.GetType()))
-                return converter.ConvertFrom(null, culture ?? CultureInfo.CurrentCulture, value);
-            var text = System.Convert.ToString(value, CultureInfo.InvariantCulture);
-            if (converter.CanConvertFrom(typeof(string)))
-                return converter.ConvertFromString(null, culture ?? CultureInfo.CurrentCulture, text);
-            return System.Windows.DependencyProperty.UnsetValue;
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return Convert(value, targetType, parameter, culture);
-        }
-    }
 }
 
 namespace Daltemex.Presentation.ChartElements

@@ -36,6 +36,9 @@ namespace Daltemex.Presentation.Data
         IDataSource GetDataSource(string name);
 
         IDataReference ResolveReference(IDataReference reference);
+
+        /// <summary>The reference written as text ("source:path", a bare path being the data server's), bound to its source; null for no text.</summary>
+        IDataReference ResolveReference(string reference);
     }
 
     /// <summary>Data sources of a designer: the data server's connection and the fixed local and internet sources.</summary>
@@ -65,6 +68,13 @@ namespace Daltemex.Presentation.Data
                 return reference;
             var source = GetDataSource(value.DataSourceName);
             return source == null ? reference : new ValueReference(source, source.ResolvePointer(value.Path));
+        }
+
+        public IDataReference ResolveReference(string reference)
+        {
+            if (string.IsNullOrEmpty(reference))
+                return null;
+            return ResolveReference((IDataReference)new ValueReferenceConverter().ConvertFrom(null, CultureInfo.InvariantCulture, reference));
         }
     }
 
@@ -262,6 +272,14 @@ namespace Daltemex.Presentation.Data
         public object this[IDataPointer pointer]
         {
             get { return pointer == null ? null : pointer.FullPath; }
+        }
+
+        /// <summary>An address pointer (empty when made without an address).</summary>
+        public class InternetPointer : FilePointer
+        {
+            public InternetPointer() : this(string.Empty) { }
+
+            public InternetPointer(string address) : base(address, PointerType.File) { }
         }
     }
 

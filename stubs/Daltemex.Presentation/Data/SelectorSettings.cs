@@ -111,11 +111,4 @@ namespace Daltemex.Presentation.Data
     {
         IDataReference DataReference { get; }
     }
-
-    /// <summary>The media a property shows while it is bound to data: the value the binding last gave.</summary>
-    public class BindingValueMediaSelector : MediaSelector
-    {
-        public BindingValueMediaSelector() { }
-        public BindingValueMediaSelector(IDataReference dataReference) : base(dataReference) { }
-    }
 }

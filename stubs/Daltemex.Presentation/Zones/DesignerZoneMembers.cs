@@ -254,12 +254,12 @@ namespace Daltemex.Presentation.Zones
 
     public partial class ShapeZone
     {
-        /// <summary>The zone's shape (its ShapeType setting).</summary>
+        /// <summary>The zone's shape (its ShapeType setting; setting none leaves it as it is).</summary>
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public ShapeType Shape
+        public ShapeType? Shape
         {
             get { return ShapeType; }
-            set { ShapeType = value; }
+            set { if (value.HasValue) ShapeType = value.Value; }
         }
     }
 

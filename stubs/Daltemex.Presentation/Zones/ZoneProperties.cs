@@ -163,10 +163,10 @@ namespace Daltemex.Presentation.Zones
 
     public partial class ChartZone : BaseZone
     {
-        public static readonly DependencyProperty AppearanceProperty = PropertyManager.Register<object>("Appearance", typeof(ChartZone));
-        public object Appearance { get { return (object)GetValue(AppearanceProperty); } set { SetValue(AppearanceProperty, value); } }
-        public static readonly DependencyProperty AxesProperty = PropertyManager.Register<object>("Axes", typeof(ChartZone));
-        public object Axes { get { return (object)GetValue(AxesProperty); } set { SetValue(AxesProperty, value); } }
+        public static readonly DependencyProperty AppearanceProperty = PropertyManager.Register<DependencyObject>("Appearance", typeof(ChartZone));
+        public DependencyObject Appearance { get { return (DependencyObject)GetValue(AppearanceProperty); } set { SetValue(AppearanceProperty, value); } }
+        public static readonly DependencyProperty AxesProperty = PropertyManager.Register<System.Collections.Generic.IList<DependencyObject>>("Axes", typeof(ChartZone));
+        public System.Collections.Generic.IList<DependencyObject> Axes { get { return (System.Collections.Generic.IList<DependencyObject>)GetValue(AxesProperty); } set { SetValue(AxesProperty, value); } }
         public static readonly DependencyProperty ChartTypeProperty = PropertyManager.Register<ChartType?>("ChartType", typeof(ChartZone));
         public ChartType? ChartType { get { return (ChartType?)GetValue(ChartTypeProperty); } set { SetValue(ChartTypeProperty, value); } }
     }

@@ -25,7 +25,7 @@ namespace Daltemex.Presentation.Design.Views.Ribbon
                 var wmpsel = value as MediaZoneTypeWrapper;
                 if (wmpsel.MediaPlayer == MediaPlayerTypes.Windows)
                 {
-                    if (wmpsel.FeatureCategory == MediaZoneFeatureCategory.BasicHosted)
+                    if (wmpsel.FeatureCategory == MediaZoneFeaturesAndRenderingCategory.Default)
                     {
                         image = MediaZoneImages.WMPlayerImage;
                     }
@@ -36,7 +36,7 @@ namespace Daltemex.Presentation.Design.Views.Ribbon
                 }
                 else if (wmpsel.MediaPlayer == MediaPlayerTypes.VLC)
                 {
-                    if (wmpsel.FeatureCategory == MediaZoneFeatureCategory.BasicHosted)
+                    if (wmpsel.FeatureCategory == MediaZoneFeaturesAndRenderingCategory.Default)
                     {
                         image = MediaZoneImages.VLCPlayerImage;
                     }
@@ -47,7 +47,7 @@ namespace Daltemex.Presentation.Design.Views.Ribbon
                 }
                 else if (wmpsel.MediaPlayer == MediaPlayerTypes.WebStream)
                 {
-                    if (wmpsel.FeatureCategory == MediaZoneFeatureCategory.BasicHosted)
+                    if (wmpsel.FeatureCategory == MediaZoneFeaturesAndRenderingCategory.Default)
                     {
                         image = MediaZoneImages.StreamPlayerImage;
                     }
@@ -58,7 +58,7 @@ namespace Daltemex.Presentation.Design.Views.Ribbon
                 }
                 else if (wmpsel.MediaPlayer == MediaPlayerTypes.Mpv)
                 {
-                    if (wmpsel.FeatureCategory == MediaZoneFeatureCategory.BasicHosted)
+                    if (wmpsel.FeatureCategory == MediaZoneFeaturesAndRenderingCategory.Default)
                     {
                         image = MediaZoneImages.MpvPlayerImage;
                     }
