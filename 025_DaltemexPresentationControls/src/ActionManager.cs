@@ -21,7 +21,9 @@ namespace Daltemex.Presentation.Controls
     public enum ActionWizardPages
     {
         SelectEvent,
-        EditEventProperties
+        EditEventProperties,
+        // The name 065's dialog manager gives the action's own page, where an edit starts.
+        Action = EditEventProperties
     }
 
     /// <summary>

@@ -207,6 +207,20 @@ namespace Daltemex.Presentation.Controls
         BackgroundApplicationLeft,
         BackgroundApplicationWidth,
         BackgroundApplicationHeight,
+        // The names 065's playlist and item property dialogs give these properties.
+        ActiveAudioControl__AudioMute = IsMuted,
+        AudioMute = IsMuted,
+        ActiveAudioControl__AudioVolume = Volume,
+        ActiveAudioControl__Balance = Balance,
+        AudioBalance = Balance,
+        ActiveVisualControl__Effects = ZoneEffect,
+        Effects = ZoneEffect,
+        MediaPlayer__MediaPlayerType = MediaPlayerType,
+        MediaPlayer__MediaRender = MediaRenderer,
+        MediaPlayer__PDFInterval = PDFPageInterval,
+        GalleryPDFPageInterval = PDFPageInterval,
+        MediaPlayer__PDFPages = PDFDisplayPages,
+        LogContent = IsLogging,
     }
 
     /// <summary>

@@ -18,7 +18,7 @@ namespace Daltemex.Presentation.Controls
 	/// folders and data on the data server or the disk, data bindings, converters (saved as XAML items or files),
 	/// transitions and message boxes, shown over the module's main window.
 	/// </summary>
-	public class DialogManager : IDialogManager
+	public partial class DialogManager : IDialogManager
 	{
 		public const string ConverterFileExtension = ".xaml";
 

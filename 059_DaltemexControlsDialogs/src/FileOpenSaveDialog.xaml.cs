@@ -44,7 +44,10 @@ namespace Daltemex.Controls.Dialogs
             Small = SmallIcon,
             Normal = LargeIcon,
             // The player views' (067) name of the file list's detail view.
-            FileView = Details
+            FileView = Details,
+            // The Playlist Builder's (065) names of the detail view and of the picture view it opens playlists in.
+            DetailsView = Details,
+            Display = Thumbnails
         }
 
         #region [Fields]

@@ -28,6 +28,11 @@ namespace Daltemex.Playlists.Builder
             ActionManager = manager;
         }
 
+        public DialogManager(Daltemex.Data.LocalBackboneServer localServer, Window mainWindow, AddInBase moduleRef)
+            : base(localServer, mainWindow, moduleRef)
+        {
+        }
+
         public bool EditAction(PresentationEvent presEvent, Action currentAction, out Action newAction)
         {
             AddActionWizard wizard = new AddActionWizard(CurrentConnection);

@@ -13,7 +13,6 @@ using Daltemex.Module.ZoneModuleCommon;
 using Daltemex.Presentation;
 using Daltemex.Presentation.Controls;
 using Daltemex.Presentation.Zones;
-using Daltemex.Presentation.Containers;
 
 using Daltemex.Controls;
 using Daltemex.Controls.Commands;

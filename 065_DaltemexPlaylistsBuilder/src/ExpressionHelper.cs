@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using Daltemex.Controls;
 using Daltemex.Controls.Dialogs;
-using Daltemex.Controls.Dialogs.Enumerations;
 using Daltemex.Presentation.Playlists;
 using System;
 using System.Windows;

@@ -10,7 +10,7 @@ namespace Daltemex.Playlists.Builder {
     /// IPlaylistActionManager interface
     /// Defines the methods available for playlist actions management
     /// </summary>
-    interface IPlaylistActionManager {
+    interface IPlaylistActionManager : Daltemex.Presentation.Controls.IActionManager {
         /// <summary>
         /// Adds the same action under one event to every item in the sequence; an empty sequence
         /// changes nothing.

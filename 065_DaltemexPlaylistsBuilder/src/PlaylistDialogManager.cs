@@ -19,16 +19,11 @@ namespace Daltemex.Playlists.Builder
     using Daltemex.Module;
     using Daltemex.Presentation;
     using Daltemex.Presentation.Controls;
-    using Daltemex.Presentation.Moxie;
     using Daltemex.Presentation.Playlists;
     using Daltemex.Presentation.Transitions;
     using Daltemex.Presentation.Zones;
     using Daltemex.Presentation.Zones.Resources;
-    using Daltemex.Presentation.Extentions;
-    using Daltemex.Utilities;
     using System.Windows.Controls.Primitives;
-    using Daltemex.Support;
-    using Daltemex.Controls.Warning;
     using System.Windows.Resources;
 
     /// <summary>

@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
-using Daltemex.Configuration.Resources;
 using Daltemex.Controls;
 using Daltemex.Data;
 using Daltemex.Module;

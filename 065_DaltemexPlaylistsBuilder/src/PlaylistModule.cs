@@ -16,6 +16,7 @@ using Daltemex.Data;
 using Daltemex.Presentation.Playlists;
 using Daltemex.StaticWebServer;
 using Daltemex.Presentation.Transitions;
+using Daltemex.Presentation.Effects;
 
 namespace Daltemex.Playlists.Builder
 {

@@ -12,6 +12,7 @@ using Daltemex.Data;
 using Daltemex.Presentation.Playlists;
 using Daltemex.StaticWebServer;
 using System.Windows.Data;
+using DataSourceProvider = Daltemex.Presentation.Data.DataSourceProvider;
 
 namespace Daltemex.Playlists.Builder
 {

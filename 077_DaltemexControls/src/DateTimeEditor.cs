@@ -33,6 +33,9 @@ namespace Daltemex.Controls
         TimeHHMMSS = 3,
         TimeMMSS = 4,
         // The name the time-span editor gives its days-to-seconds form, shown as hours to seconds.
-        TimeDDHHMMSS = TimeHHMMSS
+        TimeDDHHMMSS = TimeHHMMSS,
+        // The names 065's rule builder gives the time forms without and with seconds.
+        Time = TimeHHMM,
+        TimeFull = TimeHHMMSS
     }
 }

@@ -8,7 +8,7 @@ namespace Daltemex.Data
     /// (the item "||System|Global Defaults|Default Log Configuration", the XML of 056's ClientLogServerConfiguration):
     /// CurrentClientLoggingAgentConfiguration is the last one read, null while there is none that reads.
     /// </summary>
-    public class ClientLoggingConfigurationMonitor
+    public partial class ClientLoggingConfigurationMonitor
     {
         public const string DefaultLogConfigurationPath = "||System|Global Defaults|Default Log Configuration";
 

@@ -17,6 +17,7 @@ namespace Daltemex.Data
             Content,
             ConversionDataObject,
             Ctrl,
+            Ctrl_Local,
             Data,
             DataItem,
             DataItems,
@@ -92,6 +93,8 @@ namespace Daltemex.Data
                     return "||Data|Sources";
                 case DestinationType.Ctrl:
                     return "||Data|Control";
+                case DestinationType.Ctrl_Local:
+                    return "||Data|Control|Local";
                 case DestinationType.Data:
                     return "||Data";
                 case DestinationType.DataItem:

@@ -44,7 +44,7 @@ namespace Daltemex.Data
         }
 
         /// <summary>The field as data of its own: an item with the field's name, value and type.</summary>
-        public static explicit operator BackboneData(MetaDataField field)
+        public static implicit operator BackboneData(MetaDataField field)
         {
             return field == null ? null : new BackboneDataItem(field.Name, field.Value, field.DataType ?? BackboneDataType.UnknownDataType);
         }

@@ -7,7 +7,7 @@ namespace Daltemex.Presentation
     /// one the preview works for; and the player selected in a player view, whose offsets a preview applies (null
     /// while none or several players are selected).
     /// </summary>
-    public static class PreviewDialogManager
+    public static partial class PreviewDialogManager
     {
         private static readonly object Gate = new object();
         private static AddInBase _module;

@@ -14,7 +14,7 @@ using System.Windows.Media;
 
 namespace Syncfusion.Windows.Tools.Controls
 {
-    public class TreeViewAdv : TreeView
+    public partial class TreeViewAdv : TreeView
     {
         private Point? _dragOrigin;
 

@@ -43,7 +43,11 @@ namespace Daltemex.Common
         DeleteAccess = Delete,
         GetPermissions = ViewPermission,
         BackboneCoreSystemReadPermission = ViewPermission,
-        BackboneCoreSystemUpdatePermission = ChangePermission
+        BackboneCoreSystemUpdatePermission = ChangePermission,
+        // The names 065's save check gives these rights.
+        UserRead = Read,
+        UserWrite = Write,
+        UserAll = All
     };
 
     public static class AccessPermissionsCommon

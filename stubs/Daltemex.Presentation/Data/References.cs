@@ -34,7 +34,7 @@ namespace Daltemex.Presentation.Data
     }
 
     /// <summary>Data sources of a designer: the data server's connection and the fixed local and internet sources.</summary>
-    public class DataSourceProvider : IDataSourceProvider
+    public partial class DataSourceProvider : IDataSourceProvider
     {
         readonly Dictionary<string, IDataSource> _Sources = new Dictionary<string, IDataSource>(StringComparer.OrdinalIgnoreCase);
 

@@ -597,32 +597,4 @@ namespace Daltemex.Presentation.Wayfinding.Data
             return true;
         }
     }
-
-    /// <summary>The map containers of the zones a designer's services know.</summary>
-    public interface IMapContainerService
-    {
-        MapContainer GetMapContainer(string location);
-    }
-
-    public class MapContainerService : IMapContainerService
-    {
-        readonly Dictionary<string, MapContainer> _Containers = new Dictionary<string, MapContainer>(StringComparer.OrdinalIgnoreCase);
-
-        public MapContainerService(IServiceProvider services)
-        {
-            Services = services;
-        }
-
-        public IServiceProvider Services { get; private set; }
-
-        public MapContainer GetMapContainer(string location)
-        {
-            MapContainer container;
-            if (location == null)
-                return null;
-            if (!_Containers.TryGetValue(location, out container))
-                _Containers[location] = container = new MapContainer();
-            return container;
-        }
-    }
 }
