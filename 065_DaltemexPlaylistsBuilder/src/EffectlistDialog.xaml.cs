@@ -13,6 +13,7 @@ using Daltemex.Module.ZoneModuleCommon;
 using Daltemex.Presentation;
 using Daltemex.Presentation.Controls;
 using Daltemex.Presentation.Zones;
+using Daltemex.Presentation.Containers;
 
 using Daltemex.Controls;
 using Daltemex.Controls.Commands;

@@ -478,6 +478,7 @@ namespace Daltemex.Playlists.Builder
             SavePlayerSettings();
 
             RemoteDataServer = LocalServer.Connect(serverIdentifier);
+            ((DialogManager)Dialogs).CurrentConnection = RemoteDataServer;
 
             // If the data server is already connected, no Initialized event will follow, so the
             // connected-state setup runs directly. Otherwise it waits for the server's events.

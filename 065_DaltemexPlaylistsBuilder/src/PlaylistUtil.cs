@@ -131,7 +131,6 @@ namespace Daltemex.Playlists.Builder
                 {
                     return true;
                 }
-                return false;
             }
             return false;
         }
