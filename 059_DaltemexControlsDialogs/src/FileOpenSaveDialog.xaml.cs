@@ -40,14 +40,14 @@ namespace Daltemex.Controls.Dialogs
             ListView = List,
             // 058's item dialog's name for the plain list.
             Simple = List,
+            // The Playlist Builder's (065) names of the detail view and of the picture view it opens playlists in.
+            DetailsView = Details,
+            Display = Thumbnails,
             // The script dialogs' (043) names of the small and large icon views.
             Small = SmallIcon,
             Normal = LargeIcon,
             // The player views' (067) name of the file list's detail view.
-            FileView = Details,
-            // The Playlist Builder's (065) names of the detail view and of the picture view it opens playlists in.
-            DetailsView = Details,
-            Display = Thumbnails
+            FileView = Details
         }
 
         #region [Fields]

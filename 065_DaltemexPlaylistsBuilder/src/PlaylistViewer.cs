@@ -13,6 +13,7 @@ using Daltemex.Presentation.Playlists;
 using Daltemex.StaticWebServer;
 using System.Windows.Data;
 using DataSourceProvider = Daltemex.Presentation.Data.DataSourceProvider;
+using EnvironmentService = Daltemex.Presentation.Design.EnvironmentService;
 
 namespace Daltemex.Playlists.Builder
 {

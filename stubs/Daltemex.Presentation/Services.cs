@@ -1,34 +1,7 @@
-// Stand-in for the layout engine's services a player's or designer's zones are given (Daltemex.Presentation,
-// Daltemex.Presentation.Data): where the zones run (design or play, and the data server), the formatter of bound values,
-// and the converter of bound values to the type of the property they are bound to.
+// Stand-in for the layout engine's data services (Daltemex.Presentation.Data): the formatter of bound values a player's
+// or designer's zones are given, and the reference a path written as text names.
 using System;
-using System.ComponentModel;
-using System.Globalization;
-using System.Windows.Data;
 using Daltemex.Data;
-
-namespace Daltemex.Presentation
-{
-    public interface IEnvironmentService
-    {
-        /// <summary>True in a designer, false in a player (or a preview).</summary>
-        bool InDesignMode { get; }
-
-        BackboneConnection DataServer { get; }
-    }
-
-    public class EnvironmentService : IEnvironmentService
-    {
-        public EnvironmentService(bool inDesignMode)
-        {
-            InDesignMode = inDesignMode;
-        }
-
-        public bool InDesignMode { get; private set; }
-
-        public BackboneConnection DataServer { get; set; }
-    }
-}
 
 namespace Daltemex.Presentation.Data
 {
@@ -44,34 +17,6 @@ namespace Daltemex.Presentation.Data
         {
             string formatted;
             return Formatter.TryFormat(value, descriptor, out formatted) ? formatted : value;
-        }
-    }
-
-    /// <summary>Converts a bound value to the type of its property (through the type's converter); null when it cannot.</summary>
-    public class DataConverter : IValueConverter
-    {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            if (value == null || targetType == null || targetType.IsInstanceOfType(value))
-                return value;
-            if (targetType == typeof(string))
-                return System.Convert.ToString(value, culture);
-            try
-            {
-                var converter = TypeDescriptor.GetConverter(targetType);
-                if (converter.CanConvertFrom(value.GetType()))
-                    return converter.ConvertFrom(null, culture, value);
-                return System.Convert.ChangeType(value, targetType, culture);
-            }
-            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is NotSupportedException || e is OverflowException)
-            {
-                return null;
-            }
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return Convert(value, targetType, parameter, culture);
         }
     }
 

@@ -37,17 +37,17 @@ namespace Daltemex.Common
         Full = All,
         // The name 058's save check gives the right to write into a folder.
         NonInheritedWriteAccess = Write,
+        // The names 065's save check gives these rights.
+        UserRead = Read,
+        UserWrite = Write,
+        UserAll = All,
         // The names 033's permission editor gives these rights.
         ReadAccess = Read,
         UpdateAccess = ChangeMetadata,
         DeleteAccess = Delete,
         GetPermissions = ViewPermission,
         BackboneCoreSystemReadPermission = ViewPermission,
-        BackboneCoreSystemUpdatePermission = ChangePermission,
-        // The names 065's save check gives these rights.
-        UserRead = Read,
-        UserWrite = Write,
-        UserAll = All
+        BackboneCoreSystemUpdatePermission = ChangePermission
     };
 
     public static class AccessPermissionsCommon

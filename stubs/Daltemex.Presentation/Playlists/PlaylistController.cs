@@ -281,13 +281,23 @@ namespace Daltemex.Presentation.Playlists
                 handler(Playlist, EventArgs.Empty);
         }
 
-        /// <summary>The linked playlist's items become those of the file (read only); its settings too, unless it overrides them.</summary>
+        /// <summary>
+        /// The linked playlist's items become those of the file (read only); its settings too, unless it overrides them. A
+        /// file that is not a playlist leaves the linked playlist as it is.
+        /// </summary>
         static void Fill(Playlist linked, string xml)
         {
             if (string.IsNullOrEmpty(xml))
                 return;
             var file = new Playlist(null, linked.LocalServer);
-            file.LoadPlaylistFromXml(xml);
+            try
+            {
+                file.LoadPlaylistFromXml(xml);
+            }
+            catch (Daltemex.Presentation.Data.PresentationLoadException)
+            {
+                return;
+            }
             if (!linked.OverrideLinkProperties)
                 linked.TransferLinkedPlaylistProperties(file);
             linked.Items.Clear();
