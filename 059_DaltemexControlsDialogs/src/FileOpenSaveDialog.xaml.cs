@@ -47,7 +47,14 @@ namespace Daltemex.Controls.Dialogs
             Small = SmallIcon,
             Normal = LargeIcon,
             // The player views' (067) name of the file list's detail view.
-            FileView = Details
+            FileView = Details,
+            // The script editor's (046) name of the item list's detail view.
+            Item = Details,
+            // The player and script managers' (040, 055) names of the same view in their default views' dialog.
+            Files = Details,
+            TreeOnly = Details,
+            // The Map Builder's (017) name of the view its map and image dialogs open in.
+            SpecifyLocation = Details
         }
 
         #region [Fields]
@@ -280,7 +287,7 @@ namespace Daltemex.Controls.Dialogs
 
         #region [Constructors]
         public FileOpenSaveDialog(string dialogId, string dialogTitle, string selectButtonCaption, bool showLocalFileSystem,
-            bool isOpenDialog, LocalBackboneServer localBackboneConnection, FileViews defaultView)
+            bool isOpenDialog, LocalBackboneServer localBackboneConnection, FileViews defaultView = FileViews.Details)
         {
             // The wait cursor is always reset in the finally block, even if building the window
             // throws.

@@ -75,6 +75,8 @@ namespace Daltemex.Controls
             MoxieSchedule, MoxieSchedules, Name, New, Next, Note, OK, Open, Paste, PlayerNotRunning, Playlist, PressF1, 
             Preview, Properties, QuickTime, Redo, Remove, Replace, Reset, Restore, Row, Save, SaveAs, Schedule, Select, 
             SelectAll, Sheet, To, True, Undo, Unknown, Value, Version, View, Width, WindowsMedia,
+            // The names 045's data manager gives its menu and button texts.
+            MoCmn_Format_HeaderCopy, MoCmn_Format_HeaderSelectAll, MC_CANCEL, MC_OK, CommandCut, CommandCopy, CommandPaste,
             // The name 025's effect list gives its Cancel button.
             CancelButton,
             // The names 058's schedule and item dialogs give.
@@ -83,14 +85,16 @@ namespace Daltemex.Controls
             // The name 033's context menu gives.
             AddUser,
             // The names 043 and 067 give.
-            HelpCommonInit, ViewMenu, PlayerStatusNotRunning
+            HelpCommonInit, ViewMenu, PlayerStatusNotRunning,
+            // The name 010's connection check gives the status of a player whose screen is off.
+            MonitorOff
         }
 
         /// <summary>
         /// Parses text through the type's converter, so localized display text maps back to the
         /// enum; empty text or a failed parse gives defaultValue.
         /// </summary>
-        public static T GetEnumFromString<T>(string value, T defaultValue)
+        public static T GetEnumFromString<T>(this string value, T defaultValue)
             where T : struct
         {
             var converter = TypeDescriptor.GetConverter(typeof(T));

@@ -110,6 +110,7 @@ namespace DataServerStandIn
             else if (File.Exists(ItemFile(names)))
             {
                 File.Delete(ItemFile(names));
+                File.Delete(ContentFile(names));
             }
             else
             {

@@ -1,24 +1,15 @@
-// Stand-in for the layout engine's data sources over the Studio's local server (Daltemex.Presentation.Data): the
-// designers and the playlist previews hand the engine their LocalBackboneServer; its "Backbone" source is a
-// connection to the local server's data server, made when a reference is first resolved.
+// Stand-in for the layout engine's data source over the Studio's local server (Daltemex.Presentation.Data): the
+// designers and the playlist previews hand the engine their LocalBackboneServer; its "Backbone" source is the local
+// server's connection to its data server, looked up when a reference is resolved.
 using System;
 using Daltemex.Data;
 
 namespace Daltemex.Presentation.Data
 {
-    public partial class DataSourceProvider
-    {
-        public DataSourceProvider(LocalBackboneServer localServer)
-            : this(localServer == null ? null : new LocalServerDataSource(localServer))
-        {
-        }
-    }
-
-    /// <summary>The data server the local server is set up for, connected on first use.</summary>
+    /// <summary>The data server the local server is connected to, as it is when a reference is resolved.</summary>
     public class LocalServerDataSource : IDataSource
     {
         readonly LocalBackboneServer _LocalServer;
-        BackboneConnection _Connection;
 
         public LocalServerDataSource(LocalBackboneServer localServer)
         {
@@ -27,20 +18,15 @@ namespace Daltemex.Presentation.Data
             _LocalServer = localServer;
         }
 
-        /// <summary>The connection (null while the local server names no data server).</summary>
+        /// <summary>The connection (null while the local server is connected to no data server).</summary>
         public BackboneConnection Connection
         {
-            get
-            {
-                if (_Connection == null && _LocalServer.DataServers.Count > 0)
-                    _Connection = _LocalServer.Connect(_LocalServer.DataServers[0]);
-                return _Connection;
-            }
+            get { return _LocalServer.DataServerConnection; }
         }
 
         public IDataPointer ResolvePointer(string path)
         {
-            var connection = Connection;
+            IDataSource connection = Connection;
             return connection == null ? null : connection.ResolvePointer(path);
         }
 
@@ -48,9 +34,8 @@ namespace Daltemex.Presentation.Data
         {
             get
             {
-                var connection = Connection;
-                var backbonePointer = pointer as BackboneDataPointer;
-                return connection == null || backbonePointer == null ? null : connection[backbonePointer];
+                IDataSource connection = Connection;
+                return connection == null ? null : connection[pointer];
             }
         }
     }
