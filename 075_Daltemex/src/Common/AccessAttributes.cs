@@ -44,6 +44,10 @@ namespace Daltemex.Common
         Administrator = ChangePermission,
         // The name 058's save check gives the right to write into a folder.
         NonInheritedWriteAccess = Write,
+        // The names 065's save check gives these rights.
+        UserRead = Read,
+        UserWrite = Write,
+        UserAll = All,
         // The names 033's permission editor gives these rights.
         ReadAccess = Read,
         UpdateAccess = ChangeMetadata,
