@@ -9,8 +9,8 @@ namespace Daltemex.Presentation.Controls
 		Stack<Window> _WindowStack;
 
 		/// <summary>
-		/// The windows open over one another, the main window at the bottom: a dialog is owned by the window on top and
-		/// is pushed while it is shown.
+		/// The owners of the open dialogs: the main window at the bottom, each open dialog above its owner, so a dialog
+		/// opened from another is owned by it (the designers push a dialog while it shows and pop it when it closes).
 		/// </summary>
 		protected Stack<Window> WindowStack
 		{
@@ -19,8 +19,7 @@ namespace Daltemex.Presentation.Controls
 				if (_WindowStack == null)
 				{
 					_WindowStack = new Stack<Window>(4);
-					if (MainWindow != null)
-						_WindowStack.Push(MainWindow);
+					_WindowStack.Push(MainWindow);
 				}
 				return _WindowStack;
 			}

@@ -551,7 +551,7 @@ namespace Daltemex.Presentation.Design
                     var playlistZone = zone as PlaylistZone;
                     if (playlistZone != null)
                     {
-                        return playlistZone.Playlist;
+                        return playlistZone.Playlist as IMediaSelector;
                     }
                 }
                 else if (zoneType == ZoneType.LayoutZone)

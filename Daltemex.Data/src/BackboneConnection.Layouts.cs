@@ -9,9 +9,6 @@ namespace Daltemex.Data
         public const string System = "System";
     }
 
-    /// <summary>Resolves the locators a connection's tree does not hold (the designer's own lookup ranges) to data.</summary>
-    public delegate BackboneData PropertyResolver(LocatorTokenCollection tokens);
-
     /// <summary>
     /// What the designers save layouts through: folders and items appended where the user may write, the thumbnails shown
     /// for items, folders found by path, and locators resolved with the designer's own lookups.
@@ -140,19 +137,6 @@ namespace Daltemex.Data
         public BackboneData this[BackboneDataPointer pointer]
         {
             get { return pointer == null ? null : pointer.Data; }
-        }
-    }
-
-    public partial class ClientLoggingConfigurationMonitor
-    {
-        /// <summary>Whether new content zones log their content by default (false while there is no configuration).</summary>
-        public bool DefaultContentLoggingProperty
-        {
-            get
-            {
-                var configuration = CurrentClientLoggingAgentConfiguration;
-                return configuration != null && configuration.DefaultContentLoggingSetting;
-            }
         }
     }
 }

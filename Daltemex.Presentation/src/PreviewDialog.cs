@@ -4,18 +4,23 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Daltemex.Data;
 using Daltemex.Module;
+using Daltemex.Presentation.Playlists;
+using Daltemex.Presentation.Zones;
 
 namespace Daltemex.Presentation
 {
     /// <summary>
-    /// The preview window the modules' Preview command opens: PlayItem shows the item selected (045's data manager);
-    /// PlaybackLayout plays a layout the way a player shows it (the layout's content at its size, on a black
-    /// background). The layout renderer that plays media is not in the suite: for an item the window names the item and
-    /// its path.
+    /// The preview window the modules' Preview command opens on the item selected (045's data manager): PlayItem shows
+    /// the item in it. The layout renderer that plays layouts and media is not in the suite: the window names the item
+    /// and its path. A playlist (065) plays through its controller in a playlist zone until another is shown or the
+    /// window is closed. PlaybackLayout plays a layout (044) the way a player shows it: the layout's content at its size,
+    /// on a black background.
     /// </summary>
     public class PreviewDialog : Window
     {
         private readonly TextBlock _Text = new TextBlock { Margin = new Thickness(12), TextWrapping = TextWrapping.Wrap };
+        private PlaylistZone _Zone;
+        private TimeManager _TimeManager;
         private readonly Viewbox _Stage = new Viewbox { Stretch = Stretch.Uniform };
 
         public PreviewDialog(BackboneConnection connection, LocalBackboneServer localServer, AddInBase module)
@@ -26,6 +31,7 @@ namespace Daltemex.Presentation
             Width = 480;
             Height = 320;
             Content = _Text;
+            Closed += PreviewDialog_Closed;
             if (module != null && module.Host != null && module.Host.ApplicationMainForm != null && module.Host.ApplicationMainForm.IsVisible)
             {
                 Owner = module.Host.ApplicationMainForm;
@@ -41,24 +47,44 @@ namespace Daltemex.Presentation
         /// <summary>The item played last; null before the first.</summary>
         public BackboneDataItem Item { get; private set; }
 
-        /// <summary>The layout playing (null while none is).</summary>
-        public PresentationFile CurrentLayout { get; private set; }
-
         /// <summary>Plays the item in the window.</summary>
         public void PlayItem(BackboneDataItem item)
         {
-            StopPlayback();
+            StopPlaying();
             Item = item;
             Title = item == null ? string.Empty : item.Name;
             _Text.Text = item == null ? string.Empty : item.Pointer.FullPath;
+            Content = _Text;
         }
 
-        /// <summary>Plays the layout (a copy loaded for the preview), titled with its name.</summary>
+        /// <summary>Plays the playlist from its first item (its linked playlists read first), in place of what played.</summary>
+        public void PlayPlaylist(Playlist playlist)
+        {
+            StopPlaying();
+            if (playlist == null)
+                return;
+            if (playlist.DataServer == null)
+                playlist.DataServer = Connection;
+            var controller = new PlaylistController(playlist, false);
+            playlist.Controller = controller;
+            controller.LookForAllLinkedPlaylistsAndStartSubscriptions(false);
+            _Zone = new PlaylistZone(playlist) { IsLogging = false };
+            Content = _Zone;
+            Title = playlist.Name;
+            _TimeManager = new TimeManager(_Zone.Timeline);
+            _TimeManager.Run();
+            controller.Play(true);
+        }
+
+        /// <summary>The layout playing (null while none is).</summary>
+        public PresentationFile CurrentLayout { get; private set; }
+
+        /// <summary>Plays the layout (a copy loaded for the preview), titled with its name, in place of what played.</summary>
         public void PlaybackLayout(PresentationFile file, string xml, string name)
         {
             if (file == null)
                 throw new ArgumentNullException("file");
-            StopPlayback();
+            StopPlaying();
             CurrentLayout = file;
             Title = string.IsNullOrEmpty(name) ? Title : name;
             Width = 800;
@@ -68,21 +94,31 @@ namespace Daltemex.Presentation
             Content = _Stage;
         }
 
-        /// <summary>Stops the layout playing and closes it.</summary>
-        public void StopPlayback()
+        private void StopPlaying()
         {
-            if (CurrentLayout == null)
-                return;
-            _Stage.Child = null;
-            Content = _Text;
-            CurrentLayout.Close();
-            CurrentLayout = null;
+            if (CurrentLayout != null)
+            {
+                _Stage.Child = null;
+                Content = _Text;
+                CurrentLayout.Close();
+                CurrentLayout = null;
+            }
+            if (_TimeManager != null)
+            {
+                _TimeManager.Stop();
+                _TimeManager = null;
+            }
+            if (_Zone != null)
+            {
+                _Zone.Close();
+                _Zone = null;
+                Content = _Text;
+            }
         }
 
-        protected override void OnClosed(EventArgs e)
+        private void PreviewDialog_Closed(object sender, EventArgs e)
         {
-            StopPlayback();
-            base.OnClosed(e);
+            StopPlaying();
         }
     }
 

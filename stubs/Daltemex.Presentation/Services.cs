@@ -1,35 +1,52 @@
-// Stand-in for the layout engine's services a designer hands its zones (Daltemex.Presentation): the formatter data values
-// are shown through, the scripting service script zones run against, and the Internet Explorer host window web zones
-// share (Daltemex.Presentation.Zones.Resources). Internet Explorer is an outside program: the host window is a plain WPF
-// window that stays hidden.
+// Stand-in for the layout engine's data services (Daltemex.Presentation.Data): the formatter of bound values a player's
+// or designer's zones are given, and the reference a path written as text names; the scripting service script zones run
+// against, and the Internet Explorer host window web zones share (Daltemex.Presentation.Zones.Resources). Internet
+// Explorer is an outside program: the host window is a plain WPF window that stays hidden.
 using System;
-using System.Globalization;
 using Daltemex.Data;
-using Daltemex.Presentation.Data;
 
-namespace Daltemex.Presentation
+namespace Daltemex.Presentation.Data
 {
-    /// <summary>Formats data values for display.</summary>
     public interface IDataFormatterService
     {
-        /// <summary>The value as text: through the format descriptor when it reads the value, else in the current culture.</summary>
-        string Format(object value, FormatDescriptor descriptor);
+        /// <summary>The value as the descriptor formats it (as it is, when the descriptor cannot format it).</summary>
+        string Format(string value, FormatDescriptor descriptor);
     }
 
     public class DataFormaterService : IDataFormatterService
     {
-        public string Format(object value, FormatDescriptor descriptor)
+        public string Format(string value, FormatDescriptor descriptor)
         {
-            if (value == null)
-                return string.Empty;
-            var text = Convert.ToString(value, CultureInfo.InvariantCulture);
             string formatted;
-            if (descriptor != null && descriptor.TryFormat(text, out formatted))
-                return formatted;
-            return Convert.ToString(value, CultureInfo.CurrentCulture);
+            return Formatter.TryFormat(value, descriptor, out formatted) ? formatted : value;
         }
     }
 
+    public static class DataSourceProviderText
+    {
+        /// <summary>
+        /// The reference a path written as text names (as a reference shows itself): a data-server locator ("||...") on
+        /// the data server, an internet address on the internet, any other path on this machine; bound to the
+        /// provider's source of that kind. Null for no text.
+        /// </summary>
+        public static IDataReference ResolveReference(this IDataSourceProvider provider, string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return null;
+            string source;
+            if (path.StartsWith(BackboneDataPointer.RootPath, StringComparison.Ordinal))
+                source = ValueReference.BackboneSourceName;
+            else if (Uri.IsWellFormedUriString(path, UriKind.Absolute) && !new Uri(path).IsFile)
+                source = ValueReference.InternetSourceName;
+            else
+                source = ValueReference.LocalSourceName;
+            return provider.ResolveReference(new ValueReference(source, path));
+        }
+    }
+}
+
+namespace Daltemex.Presentation
+{
     /// <summary>What script zones run their scripts against: the data server connection of the program.</summary>
     public interface IScriptingServiceProvider
     {

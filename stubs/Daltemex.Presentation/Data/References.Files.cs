@@ -52,9 +52,12 @@ namespace Daltemex.Presentation.Data
 
     public partial class DataSourceProvider
     {
-        /// <summary>The sources of a designer whose local server is connected: data-server references resolve on its connection.</summary>
+        /// <summary>
+        /// The sources of a designer over its local server: data-server references resolve on the local server's connection,
+        /// also where it connects after the provider is made (065 makes its action manager's before).
+        /// </summary>
         public DataSourceProvider(LocalBackboneServer localServer)
-            : this(localServer == null ? null : localServer.DataServerConnection)
+            : this(localServer == null ? null : new LocalServerDataSource(localServer))
         {
         }
     }

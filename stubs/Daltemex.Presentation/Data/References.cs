@@ -36,9 +36,6 @@ namespace Daltemex.Presentation.Data
         IDataSource GetDataSource(string name);
 
         IDataReference ResolveReference(IDataReference reference);
-
-        /// <summary>The reference written as text ("source:path", a bare path being the data server's), bound to its source; null for no text.</summary>
-        IDataReference ResolveReference(string reference);
     }
 
     /// <summary>Data sources of a designer: the data server's connection and the fixed local and internet sources.</summary>
@@ -68,13 +65,6 @@ namespace Daltemex.Presentation.Data
                 return reference;
             var source = GetDataSource(value.DataSourceName);
             return source == null ? reference : new ValueReference(source, source.ResolvePointer(value.Path));
-        }
-
-        public IDataReference ResolveReference(string reference)
-        {
-            if (string.IsNullOrEmpty(reference))
-                return null;
-            return ResolveReference((IDataReference)new ValueReferenceConverter().ConvertFrom(null, CultureInfo.InvariantCulture, reference));
         }
     }
 

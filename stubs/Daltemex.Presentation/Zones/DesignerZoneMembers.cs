@@ -141,8 +141,6 @@ namespace Daltemex.Presentation.Zones
     {
         public static readonly DependencyProperty RecursionIDProperty = PropertyManager.Register<Guid>("RecursionID", typeof(PlaylistZone));
         public Guid RecursionID { get { return (Guid)GetValue(RecursionIDProperty); } set { SetValue(RecursionIDProperty, value); } }
-        public static readonly DependencyProperty IsLoggingProperty = PropertyManager.Register<bool>("IsLogging", typeof(PlaylistZone));
-        public bool IsLogging { get { return (bool)GetValue(IsLoggingProperty); } set { SetValue(IsLoggingProperty, value); } }
     }
 
     public partial class MediaZone

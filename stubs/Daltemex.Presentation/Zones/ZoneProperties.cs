@@ -479,8 +479,8 @@ namespace Daltemex.Presentation.Zones
 
     public partial class PlaylistZone : BaseZone
     {
-        public static readonly DependencyProperty PlaylistProperty = PropertyManager.Register<IMediaSelector>("Playlist", typeof(PlaylistZone));
-        public IMediaSelector Playlist { get { return (IMediaSelector)GetValue(PlaylistProperty); } set { SetValue(PlaylistProperty, value); } }
+        public static readonly DependencyProperty PlaylistProperty = PropertyManager.Register<object>("Playlist", typeof(PlaylistZone));
+        public object Playlist { get { return (object)GetValue(PlaylistProperty); } set { SetValue(PlaylistProperty, value); } }
     }
 
     public partial class QRCodeZone : BaseZone

@@ -133,34 +133,4 @@ namespace Daltemex.Presentation
             return new ZoneTimeline(Zone);
         }
     }
-
-    /// <summary>The clock a designer previews a layout's moment with; the renderer's animations are not rebuilt.</summary>
-    public class TimeManager
-    {
-        public TimeManager(ZoneTimeline timeline)
-        {
-            if (timeline == null)
-                throw new ArgumentNullException("timeline");
-            Timeline = timeline;
-        }
-
-        public ZoneTimeline Timeline { get; private set; }
-
-        /// <summary>The moment last sought to.</summary>
-        public TimeSpan CurrentTime { get; private set; }
-
-        public bool IsShutdown { get; private set; }
-
-        public void Seek(TimeSpan time)
-        {
-            if (IsShutdown)
-                throw new InvalidOperationException("The time manager is shut down.");
-            CurrentTime = time;
-        }
-
-        public void Shutdown()
-        {
-            IsShutdown = true;
-        }
-    }
 }
