@@ -5,6 +5,9 @@ using Daltemex.Presentation.Design.Dialogs;
 using Strings = Daltemex.Presentation.Design.Properties.Resources;
 using Daltemex.Presentation.Design.Views.Ribbon;
 using Daltemex.Presentation.Design.Views.Ribbon.WebZoneTypeSelector;
+using Daltemex.Data;
+using Daltemex.Data.Tests;
+using Daltemex.Presentation.Players;
 using Daltemex.Presentation.Zones;
 using Daltemex.Presentation.Zones.Resources;
 using Xunit;
@@ -104,6 +107,54 @@ namespace Daltemex.LayoutDesigner.Tests
             Assert.Equal(WebRendererType.GECKO_LIGHT, new WebZoneTypeWrapper(WebZoneFeaturesAndRenderingCategory.WpfDaltemexSnapshotMethod, WebBrowserType.Gecko).GetWebRendererType());
             Assert.Equal(WebRendererType.CHROMIUM_INTEROP, new WebZoneTypeWrapper(WebZoneFeaturesAndRenderingCategory.NativeWinFormHosted, WebBrowserType.Chromium).GetWebRendererType());
             Assert.Equal(WebRendererType.IE_LIGHT, new WebZoneTypeWrapper(WebZoneFeaturesAndRenderingCategory.NativeWinFormHosted, (WebBrowserType)9).GetWebRendererType());
+        }
+    }
+
+    public class PlayerPickerTests
+    {
+        sealed class PickerWindow : ISelectPlayerView
+        {
+            public bool? Result;
+
+            public ISelectPlayerViewModel Model { get; set; }
+
+            public void Close(bool? result)
+            {
+                Result = result;
+            }
+        }
+
+        [Fact]
+        public void ThePickerClosesWithTheChosenPlayerOnly()
+        {
+            using (var fixture = new DataServerFixture())
+            {
+                var connection = fixture.Connect();
+                var player = fixture.On(() =>
+                {
+                    var folder = connection.EnsureFullPath("||Players|Lobby");
+                    connection.AppendPublishItem(connection.EnsureFullPath("||Players|Lobby|Data"),
+                        new BackboneDataItem("Name", "Lobby screen", BackboneDataType.StringDataType));
+                    return new PlayerFolder(connection, folder);
+                });
+                Assert.Equal("||Players|Lobby", player.BackboneLocator);
+                DataServerFixture.WaitFor(() => player.Name == "Lobby screen");
+
+                var window = new PickerWindow();
+                var model = new SelectPlayerViewModel(window);
+                Assert.Same(model, window.Model);
+                Assert.False(model.OKCommand.CanExecute(null));
+
+                window.Model.SelectedPlayer = player;
+                Assert.True(model.OKCommand.CanExecute(null));
+                model.OKCommand.Execute(null);
+                Assert.True(window.Result);
+
+                // Anything but a player clears the choice.
+                window.Model.SelectedPlayer = "Lobby";
+                Assert.Null(model.SelectedPlayer);
+                Assert.False(model.OKCommand.CanExecute(null));
+            }
         }
     }
 }
