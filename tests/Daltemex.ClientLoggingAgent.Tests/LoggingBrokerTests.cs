@@ -24,6 +24,8 @@ public class LoggingBrokerTests : IDisposable
     private readonly string _Logs;
     private readonly string _Containers;
     private readonly int _Port;
+    private static readonly string Daltemex = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Daltemex");
+    private readonly bool _CreatedDaltemex = !Directory.Exists(Daltemex);
 
     public LoggingBrokerTests()
     {
@@ -38,7 +40,7 @@ public class LoggingBrokerTests : IDisposable
 
     public void Dispose()
     {
-        foreach (var folder in new[] { _Root, _Logs, _Containers })
+        foreach (var folder in new[] { _Root, _Logs, _CreatedDaltemex ? Daltemex : _Containers })
         {
             try { Directory.Delete(folder, true); } catch (IOException) { }
         }

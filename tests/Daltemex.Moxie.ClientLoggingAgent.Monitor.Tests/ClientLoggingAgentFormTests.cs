@@ -19,12 +19,14 @@ public class ClientLoggingAgentFormTests : IDisposable
 {
     private readonly string _Client = "CLA" + Guid.NewGuid().ToString("N").Substring(0, 8);
     private readonly string _Database = Path.Combine(Path.GetTempPath(), "cla-monitor-" + Guid.NewGuid().ToString("N"));
+    private static readonly string Daltemex = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Daltemex");
+    private readonly bool _CreatedDaltemex = !Directory.Exists(Daltemex);
 
     public void Dispose()
     {
         var cache = CommonMethods.BuildCacheConfigForLoggingService();
         foreach (var folder in new[] { _Database, Path.Combine(cache.Substring(0, cache.LastIndexOf(Path.DirectorySeparatorChar)), "CLA Simulators", _Client),
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Daltemex", "Moxie", "Compressed Logs", _Client) })
+            _CreatedDaltemex ? Daltemex : Path.Combine(Daltemex, "Moxie", "Compressed Logs", _Client) })
         {
             try { Directory.Delete(folder, true); } catch (IOException) { }
         }

@@ -209,8 +209,11 @@ namespace Daltemex.Script.Editor.Module.Tests
             Assert.NotNull(throttler.LastFlushed);
 
             flushed.Reset();
+            var first = throttler.LastFlushed;
             throttler.IsTimerEnabled = true;
             Assert.True(flushed.WaitOne(TimeSpan.FromSeconds(5)));
+            // the timer's thread marks the time after the handlers have run
+            Assert.True(SpinWait.SpinUntil(() => throttler.LastFlushed != first, 5000));
             throttler.IsTimerEnabled = false;
             lock (batches) Assert.Equal(new[] { "three" }, batches[1]);
 
