@@ -166,7 +166,8 @@ namespace Daltemex.Presentation.Zones
         public static readonly DependencyProperty AppearanceProperty = PropertyManager.Register<DependencyObject>("Appearance", typeof(ChartZone));
         public DependencyObject Appearance { get { return (DependencyObject)GetValue(AppearanceProperty); } set { SetValue(AppearanceProperty, value); } }
         public static readonly DependencyProperty AxesProperty = PropertyManager.Register<System.Collections.Generic.IList<DependencyObject>>("Axes", typeof(ChartZone));
-        public System.Collections.Generic.IList<DependencyObject> Axes { get { return (System.Collections.Generic.IList<DependencyObject>)GetValue(AxesProperty); } set { SetValue(AxesProperty, value); } }
+        /// <summary>The chart's axes (none while unset).</summary>
+        public System.Collections.Generic.IList<DependencyObject> Axes { get { return (System.Collections.Generic.IList<DependencyObject>)GetValue(AxesProperty) ?? new DependencyObject[0]; } set { SetValue(AxesProperty, value); } }
         public static readonly DependencyProperty ChartTypeProperty = PropertyManager.Register<ChartType?>("ChartType", typeof(ChartZone));
         public ChartType? ChartType { get { return (ChartType?)GetValue(ChartTypeProperty); } set { SetValue(ChartTypeProperty, value); } }
     }
