@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
+using Daltemex.Presentation.Zones;
 
 namespace Daltemex.Presentation.Controls
 {
@@ -22,6 +23,12 @@ namespace Daltemex.Presentation.Controls
 				}
 				return _WindowStack;
 			}
+		}
+
+		/// <summary>The root of the layout the dialogs pick zones from (none here; a designer's dialog manager gives its own).</summary>
+		protected virtual BaseZone GetRootZone()
+		{
+			return null;
 		}
 	}
 }

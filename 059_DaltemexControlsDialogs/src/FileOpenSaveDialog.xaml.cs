@@ -48,6 +48,11 @@ namespace Daltemex.Controls.Dialogs
             Normal = LargeIcon,
             // The player views' (067) name of the file list's detail view.
             FileView = Details,
+            // The layout designer's (044) names: layout previews as thumbnails, the content and the data server and
+            // disk lists as details.
+            Previews = Thumbnails,
+            Content = Details,
+            BackboneAndFileSystem = Details,
             // The script editor's (046) name of the item list's detail view.
             Item = Details,
             // The player and script managers' (040, 055) names of the same view in their default views' dialog.

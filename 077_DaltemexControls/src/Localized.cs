@@ -86,6 +86,8 @@ namespace Daltemex.Controls
             AddUser,
             // The names 043 and 067 give.
             HelpCommonInit, ViewMenu, PlayerStatusNotRunning,
+            // The names 044's file filters and timeline tab give.
+            AnyMediaFiles, History,
             // The name 010's connection check gives the status of a player whose screen is off.
             MonitorOff
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using Daltemex.Data;
 using Daltemex.Module;
 using Daltemex.Presentation.Playlists;
@@ -12,13 +13,15 @@ namespace Daltemex.Presentation
     /// The preview window the modules' Preview command opens on the item selected (045's data manager): PlayItem shows
     /// the item in it. The layout renderer that plays layouts and media is not in the suite: the window names the item
     /// and its path. A playlist (065) plays through its controller in a playlist zone until another is shown or the
-    /// window is closed.
+    /// window is closed. PlaybackLayout plays a layout (044) the way a player shows it: the layout's content at its size,
+    /// on a black background.
     /// </summary>
     public class PreviewDialog : Window
     {
         private readonly TextBlock _Text = new TextBlock { Margin = new Thickness(12), TextWrapping = TextWrapping.Wrap };
         private PlaylistZone _Zone;
         private TimeManager _TimeManager;
+        private readonly Viewbox _Stage = new Viewbox { Stretch = Stretch.Uniform };
 
         public PreviewDialog(BackboneConnection connection, LocalBackboneServer localServer, AddInBase module)
         {
@@ -73,8 +76,33 @@ namespace Daltemex.Presentation
             controller.Play(true);
         }
 
+        /// <summary>The layout playing (null while none is).</summary>
+        public PresentationFile CurrentLayout { get; private set; }
+
+        /// <summary>Plays the layout (a copy loaded for the preview), titled with its name, in place of what played.</summary>
+        public void PlaybackLayout(PresentationFile file, string xml, string name)
+        {
+            if (file == null)
+                throw new ArgumentNullException("file");
+            StopPlaying();
+            CurrentLayout = file;
+            Title = string.IsNullOrEmpty(name) ? Title : name;
+            Width = 800;
+            Height = 600;
+            Background = Brushes.Black;
+            _Stage.Child = file.Content;
+            Content = _Stage;
+        }
+
         private void StopPlaying()
         {
+            if (CurrentLayout != null)
+            {
+                _Stage.Child = null;
+                Content = _Text;
+                CurrentLayout.Close();
+                CurrentLayout = null;
+            }
             if (_TimeManager != null)
             {
                 _TimeManager.Stop();
@@ -97,10 +125,14 @@ namespace Daltemex.Presentation
     public static partial class PreviewDialogManager
     {
         private static PreviewDialog _Dialog;
+        private static BackboneConnection _Connection;
+        private static LocalBackboneServer _LocalServer;
 
         /// <summary>Creates the preview window on the connection for the module, unless one is open on it already.</summary>
         public static void InitializePreviewDialog(BackboneConnection connection, LocalBackboneServer localServer, AddInBase module)
         {
+            _Connection = connection;
+            _LocalServer = localServer;
             if (_Dialog != null && _Dialog.Connection == connection)
             {
                 return;
@@ -121,9 +153,16 @@ namespace Daltemex.Presentation
             return _Dialog != null && _Dialog.IsVisible;
         }
 
-        /// <summary>The preview window; null before InitializePreviewDialog.</summary>
+        /// <summary>
+        /// The preview window; after one was closed, a new one on the connection InitializePreviewDialog set last (null
+        /// before InitializePreviewDialog).
+        /// </summary>
         public static PreviewDialog GetPreviewDialog()
         {
+            if (_Dialog == null && _Connection != null)
+            {
+                InitializePreviewDialog(_Connection, _LocalServer, _module);
+            }
             return _Dialog;
         }
     }

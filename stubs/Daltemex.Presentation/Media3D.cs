@@ -7,7 +7,7 @@ using Daltemex.Presentation.Zones;
 
 namespace Daltemex.Presentation.Media3D
 {
-    public abstract class SceneElement : Freezable
+    public abstract partial class SceneElement : Freezable
     {
         public static readonly DependencyProperty NameProperty = PropertyManager.Register<string>("Name", typeof(SceneElement));
 
@@ -26,6 +26,14 @@ namespace Daltemex.Presentation.Media3D
         public static readonly DependencyProperty RotationXAxisProperty = PropertyManager.Register<double>("RotationXAxis", typeof(ZoneSceneElement));
         public static readonly DependencyProperty RotationYAxisProperty = PropertyManager.Register<double>("RotationYAxis", typeof(ZoneSceneElement));
         public static readonly DependencyProperty RotationZAxisProperty = PropertyManager.Register<double>("RotationZAxis", typeof(ZoneSceneElement));
+
+        public ZoneSceneElement() { }
+
+        /// <summary>An element showing the zone in the scene.</summary>
+        public ZoneSceneElement(BaseZone zone)
+        {
+            Zone = zone;
+        }
 
         public BaseZone Zone { get { return (BaseZone)GetValue(ZoneProperty); } set { SetValue(ZoneProperty, value); } }
 

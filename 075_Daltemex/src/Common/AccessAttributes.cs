@@ -55,6 +55,9 @@ namespace Daltemex.Common
         GetPermissions = ViewPermission,
         BackboneCoreSystemReadPermission = ViewPermission,
         BackboneCoreSystemUpdatePermission = ChangePermission,
+        // The names 044's save checks give the rights to read and write, and to send (publish) into a folder.
+        ReadWrite = Write,
+        Send = ChangeValue,
         // The script editor's (046) name of every right on a script it saves.
         ReadWriteExecAll = All,
         // The names 010's folder rights check gives these rights.
