@@ -29,13 +29,20 @@ namespace Daltemex.Data
         private BackboneDataFolder _Root;
         private ConnectionState _State;
         private volatile bool _Disconnecting;
+        private readonly System.Collections.Concurrent.ConcurrentQueue<string[]> _Events = new System.Collections.Concurrent.ConcurrentQueue<string[]>();
 
         internal BackboneConnection(LocalBackboneServer localServer, BackboneServerIdentifier serverIdentifier, Dispatcher dispatcher)
         {
             LocalServer = localServer;
             ServerIdentifier = serverIdentifier;
             Dispatcher = dispatcher;
-            _Channel.EventReceived += fields => Post(() => ApplyEvent(fields));
+            // The changes are applied in the order they came: Mono's dispatcher may run posted work out of order
+            // while a frame is pushed, so each post applies what is queued.
+            _Channel.EventReceived += fields =>
+            {
+                _Events.Enqueue(fields);
+                Post(ApplyEvents);
+            };
             _Channel.Closed += (s, e) => Post(() => OnLost());
         }
 
@@ -489,6 +496,15 @@ namespace Daltemex.Data
         private void Post(Action action)
         {
             Dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
+        }
+
+        private void ApplyEvents()
+        {
+            string[] fields;
+            while (_Events.TryDequeue(out fields))
+            {
+                ApplyEvent(fields);
+            }
         }
 
         /// <summary>A change made by another client, applied to the tree without writing it back.</summary>

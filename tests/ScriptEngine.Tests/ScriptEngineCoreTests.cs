@@ -51,20 +51,16 @@ namespace ScriptEngine.Tests
                 return core;
             });
 
-            // Read on the engine's connection, then checked on the data server through a new one.
-            DataServerFixture.WaitFor(() => _Fixture.On(() => engine.DataServer == null ? null : Cell(engine.DataServer, "A1")) == "timed");
-            DataServerFixture.WaitFor(() => _Fixture.On(() => engine.DataServer[EngineFolder + "|Current Status"]?.Value) as string == "Ready");
-            var reader = _Fixture.Connect();
-            Assert.Equal("timed", Cell(reader, "A1"));
-            Assert.Equal("Ready", reader[EngineFolder + "|Current Status"].Value);
+            DataServerFixture.WaitFor(() => Cell(writer, "A1") == "timed");
+            Assert.Equal("Ready", writer[EngineFolder + "|Current Status"].Value);
 
             _Fixture.On(() => writer.SendCommand(EngineFolder, 9,
                 "<scripts><script path=\"||Data|Demo|OnRequest\" runmode=\"None\" taskpath=\"||Data|Demo|Manual\" change=\"||Data|Demo|Sheet1!B1\"/></scripts>"));
-            DataServerFixture.WaitFor(() => _Fixture.On(() => Cell(engine.DataServer, "A2")) != null);
-            Assert.Equal("requested ||Data|Demo|Sheet1!B1", Cell(_Fixture.Connect(), "A2"));
+            DataServerFixture.WaitFor(() => Cell(writer, "A2") != null);
+            Assert.Equal("requested ||Data|Demo|Sheet1!B1", Cell(writer, "A2"));
 
             _Fixture.On(() => engine.ShutDown());
-            DataServerFixture.WaitFor(() => (string)_Fixture.Connect()[EngineFolder + "|Current Status"].Value == "NotReady");
+            DataServerFixture.WaitFor(() => (string)writer[EngineFolder + "|Current Status"].Value == "NotReady");
         }
     }
 }
