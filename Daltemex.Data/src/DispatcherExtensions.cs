@@ -55,9 +55,13 @@ namespace Daltemex.Data
                 EventHandler finished = (s, e) => done.Set();
                 operation.Completed += finished;
                 operation.Aborted += finished;
-                if (operation.Status == DispatcherOperationStatus.Pending || operation.Status == DispatcherOperationStatus.Executing)
+                // Mono's dispatcher sets the status and then reads the Completed handlers with no barrier between,
+                // so a handler added at that moment may be missed: the status is looked at again now and then.
+                var end = timeout == Timeout.InfiniteTimeSpan ? DateTime.MaxValue : DateTime.UtcNow + timeout;
+                while ((operation.Status == DispatcherOperationStatus.Pending || operation.Status == DispatcherOperationStatus.Executing)
+                    && DateTime.UtcNow < end)
                 {
-                    done.Wait(timeout);
+                    done.Wait(50);
                 }
                 operation.Completed -= finished;
                 operation.Aborted -= finished;

@@ -16,9 +16,10 @@ namespace DedicatedDataPipeCommunication
         void Connect(string rid);
 
         /// <summary>
-        /// A round trip, so the server has ended the session when it returns.
+        /// One way: the server ends the session by dropping its channel, which a reply could not
+        /// outrun.
         /// </summary>
-        [OperationContract]
+        [OperationContract(IsOneWay = true)]
         void Disconnect(string rid);
 
         /// <summary>

@@ -101,7 +101,12 @@ namespace Daltemex.Data.Tests
 
         public static void WaitFor(Func<bool> condition)
         {
-            var end = DateTime.UtcNow + Wait;
+            WaitFor(condition, Wait);
+        }
+
+        public static void WaitFor(Func<bool> condition, TimeSpan wait)
+        {
+            var end = DateTime.UtcNow + wait;
             while (!condition())
             {
                 if (DateTime.UtcNow > end)

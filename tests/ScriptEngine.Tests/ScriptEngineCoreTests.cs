@@ -51,7 +51,18 @@ namespace ScriptEngine.Tests
                 return core;
             });
 
-            DataServerFixture.WaitFor(() => Cell(writer, "A1") == "timed");
+            try
+            {
+                // The timed task runs at once and then each minute (its interval).
+                DataServerFixture.WaitFor(() => Cell(writer, "A1") == "timed", TimeSpan.FromSeconds(75));
+            }
+            catch (TimeoutException)
+            {
+                var status = writer[EngineFolder + "|Current Status"];
+                var own = engine.DataServer;
+                throw new TimeoutException(string.Format("No timed run was seen: engine status {0}, its connection initialized {1}, A1 there {2}.",
+                    status == null ? "(none)" : status.Value, own != null && own.IsInitialized, own == null ? "(no connection)" : Cell(own, "A1")));
+            }
             Assert.Equal("Ready", writer[EngineFolder + "|Current Status"].Value);
 
             _Fixture.On(() => writer.SendCommand(EngineFolder, 9,

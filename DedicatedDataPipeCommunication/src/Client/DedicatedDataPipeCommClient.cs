@@ -136,7 +136,7 @@ namespace DedicatedDataPipeCommunication.Client
                     _rid = null;
                 }
 
-                // The server has ended the session: the channel is dropped without the closing
+                // The server ends the session itself: the channel is dropped without the closing
                 // handshake (which Mono's net.tcp duplex channel only ends at its close timeout).
                 channel.Abort();
             }
