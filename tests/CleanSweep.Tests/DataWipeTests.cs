@@ -7,20 +7,26 @@ using Xunit;
 /// <summary>
 /// The "/c" wipe on the folders the code names: CommonApplicationData\Daltemex\Moxie (under Mono
 /// /usr/share/Daltemex/Moxie) and LocalApplicationData\Daltemex (here pointed at a temporary folder
-/// through XDG_DATA_HOME), run through Silent.Execute as CleanSweepConsole runs it.
+/// through XDG_DATA_HOME), run through Silent.Execute as CleanSweepConsole runs it. A Moxie folder
+/// that is already there (another suite's data) is set aside for the test and put back after it.
 /// </summary>
 public class DataWipeTests : IDisposable
 {
     private readonly string _Moxie = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Daltemex", "Moxie");
     private readonly string _Local = Path.Combine(Path.GetTempPath(), "cleansweep-local-" + Guid.NewGuid().ToString("N"));
     private readonly string _OldXdg = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+    private readonly string _SetAside;
     private readonly bool _CreatedDaltemex;
 
     public DataWipeTests()
     {
         string daltemex = Path.GetDirectoryName(_Moxie);
         _CreatedDaltemex = !Directory.Exists(daltemex);
-        Assert.False(Directory.Exists(_Moxie), "a real " + _Moxie + " exists: not wiping it");
+        if (Directory.Exists(_Moxie))
+        {
+            _SetAside = _Moxie + ".set-aside-" + Guid.NewGuid().ToString("N");
+            Directory.Move(_Moxie, _SetAside);
+        }
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", _Local);
     }
 
@@ -31,6 +37,7 @@ public class DataWipeTests : IDisposable
         string daltemex = Path.GetDirectoryName(_Moxie);
         if (_CreatedDaltemex && Directory.Exists(daltemex)) Directory.Delete(daltemex, true);
         else if (Directory.Exists(_Moxie)) Directory.Delete(_Moxie, true);
+        if (_SetAside != null) Directory.Move(_SetAside, _Moxie);
     }
 
     private string Lay(params string[] parts)
