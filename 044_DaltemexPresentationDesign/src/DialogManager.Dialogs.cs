@@ -68,15 +68,7 @@ namespace Daltemex.Presentation.Design
         public bool SelectNewEffect(out Effect newEffect)
         {
             var dialog = new SelectEffectDialog(WindowStack.Peek());
-            WindowStack.Push(dialog);
-            try
-            {
-                dialog.ShowDialog();
-            }
-            finally
-            {
-                WindowStack.Pop();
-            }
+            ShowDialog(dialog);
             newEffect = dialog.DialogResult ? dialog.SelectedEffect : null;
             return newEffect != null;
         }
@@ -84,15 +76,7 @@ namespace Daltemex.Presentation.Design
         public bool EditEffect(Effect currentEffect, out Effect newEffect)
         {
             var dialog = new SelectEffectDialog(WindowStack.Peek()) { ExistingEffect = currentEffect };
-            WindowStack.Push(dialog);
-            try
-            {
-                dialog.ShowDialog();
-            }
-            finally
-            {
-                WindowStack.Pop();
-            }
+            ShowDialog(dialog);
             newEffect = dialog.DialogResult ? dialog.SelectedEffect : null;
             return newEffect != null;
         }
