@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Threading;
 using Daltemex.Data;
 using Xunit;
@@ -18,17 +17,7 @@ namespace Daltemex.Data.Tests
         /// <summary>An initialized connection of a running local server of the named application.</summary>
         private BackboneConnection Connect(string application)
         {
-            var initialized = new ManualResetEvent(false);
-            var connection = _Fixture.On(() =>
-            {
-                var local = new LocalBackboneServer();
-                local.StartServer(Guid.NewGuid(), Assembly.GetExecutingAssembly(), application, new Version(1, 0));
-                var c = local.Connect(local.DataServers[0]);
-                c.Initialized += (s, e) => initialized.Set();
-                return c;
-            });
-            Assert.True(initialized.WaitOne(TimeSpan.FromSeconds(20)));
-            return connection;
+            return _Fixture.Connect(Guid.NewGuid(), application, new Version(1, 0));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Threading;
 using Daltemex.Data;
@@ -84,10 +85,34 @@ namespace Daltemex.Data.Tests
         /// <summary>A new local server and an initialized connection made on the dispatcher thread.</summary>
         public BackboneConnection Connect()
         {
+            return Connect(On(() => new LocalBackboneServer()));
+        }
+
+        /// <summary>
+        /// An initialized connection of a local server started as the application, as the applications make theirs:
+        /// the server started with the application's Guid, its first data server connected once the server is initialized.
+        /// </summary>
+        public BackboneConnection Connect(Guid application, string name, Version version)
+        {
+            var local = On(() => new LocalBackboneServer());
+            var started = new ManualResetEvent(false);
+            On(() =>
+            {
+                local.Initialized += (s, e) => started.Set();
+                local.StartServer(application, Assembly.GetExecutingAssembly(), name, version);
+            });
+            if (!started.WaitOne(Wait))
+            {
+                throw new TimeoutException("The local server was not initialized.");
+            }
+            return Connect(local);
+        }
+
+        private BackboneConnection Connect(LocalBackboneServer local)
+        {
             var initialized = new ManualResetEvent(false);
             var connection = On(() =>
             {
-                var local = new LocalBackboneServer();
                 var c = local.Connect(local.DataServers[0]);
                 c.Initialized += (s, e) => initialized.Set();
                 return c;

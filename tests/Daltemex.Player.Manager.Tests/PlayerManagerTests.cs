@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
 using Daltemex.Configuration;
@@ -53,23 +52,7 @@ namespace Daltemex.Player.Manager.Tests
         /// </summary>
         private BackboneConnection Start(Guid application, string name)
         {
-            var local = _Fixture.On(() => new LocalBackboneServer());
-            var started = new ManualResetEvent(false);
-            _Fixture.On(() =>
-            {
-                local.Initialized += (s, e) => started.Set();
-                local.StartServer(application, Assembly.GetExecutingAssembly(), name, new Version(8, 1));
-            });
-            Assert.True(started.WaitOne(TimeSpan.FromSeconds(20)));
-            var initialized = new ManualResetEvent(false);
-            var connection = _Fixture.On(() =>
-            {
-                var c = local.Connect(local.DataServers[0]);
-                c.Initialized += (s, e) => initialized.Set();
-                return c;
-            });
-            Assert.True(initialized.WaitOne(TimeSpan.FromSeconds(20)));
-            return connection;
+            return _Fixture.Connect(application, name, new Version(8, 1));
         }
 
         /// <summary>A player with its items; its configuration points at the transmission schedule when one is given.</summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Threading;
 using System.Xml.Linq;
 using Daltemex.Data;
 using Daltemex.Data.Tests;
@@ -28,17 +26,7 @@ namespace Daltemex.PlayerView.Common.Tests
 
         private BackboneConnection StartPlayer()
         {
-            var initialized = new ManualResetEvent(false);
-            var connection = _Fixture.On(() =>
-            {
-                var local = new LocalBackboneServer();
-                local.StartServer(Guid.NewGuid(), Assembly.GetExecutingAssembly(), "Lobby Player", new Version(1, 0));
-                var c = local.Connect(local.DataServers[0]);
-                c.Initialized += (s, e) => initialized.Set();
-                return c;
-            });
-            Assert.True(initialized.WaitOne(TimeSpan.FromSeconds(20)));
-            return connection;
+            return _Fixture.Connect(Guid.NewGuid(), "Lobby Player", new Version(1, 0));
         }
 
         [Fact]

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using Daltemex.Data;
 using Daltemex.Data.Tests;
 using Daltemex.Script.RunRequests;
@@ -24,16 +22,7 @@ namespace Daltemex.Script.Dialogs.Tests
         /// <summary>A connection of a running local server (the Studio's), once it found the data server reachable.</summary>
         private BackboneConnection StartStudio()
         {
-            var initialized = new ManualResetEvent(false);
-            var connection = _Fixture.On(() =>
-            {
-                var local = new LocalBackboneServer();
-                local.StartServer(Guid.NewGuid(), Assembly.GetExecutingAssembly(), "Studio", new Version(1, 0));
-                var c = local.Connect(local.DataServers[0]);
-                c.Initialized += (s, e) => initialized.Set();
-                return c;
-            });
-            Assert.True(initialized.WaitOne(TimeSpan.FromSeconds(20)));
+            var connection = _Fixture.Connect(Guid.NewGuid(), "Studio", new Version(1, 0));
             DataServerFixture.WaitFor(() => _Fixture.On(() => connection.LocalServer.IsDataServerConnected));
             return connection;
         }

@@ -35,16 +35,7 @@ namespace Daltemex.Script.Editor.Module.Tests
         /// <summary>A connection of the module's running local server (the base starts it as "Script Editor").</summary>
         private BackboneConnection StartModule()
         {
-            var initialized = new ManualResetEvent(false);
-            var connection = _Fixture.On(() =>
-            {
-                var local = new LocalBackboneServer();
-                local.StartServer(new Guid("B703F490-0535-4ca8-A1CA-BBCF58A4AB29"), Assembly.GetExecutingAssembly(), "Script Editor", new Version(1, 0));
-                var c = local.Connect(local.DataServers[0]);
-                c.Initialized += (s, e) => initialized.Set();
-                return c;
-            });
-            Assert.True(initialized.WaitOne(TimeSpan.FromSeconds(20)));
+            var connection = _Fixture.Connect(new Guid("B703F490-0535-4ca8-A1CA-BBCF58A4AB29"), "Script Editor", new Version(1, 0));
             DataServerFixture.WaitFor(() => _Fixture.On(() => connection.LocalServer.IsDataServerConnected));
             return connection;
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
 using Daltemex.Common;
@@ -31,16 +30,7 @@ namespace Daltemex.SystemManager.Tests
 
         private BackboneConnection StartPlayer()
         {
-            var initialized = new ManualResetEvent(false);
-            var player = _Fixture.On(() =>
-            {
-                var local = new LocalBackboneServer();
-                local.StartServer(new Guid(KnownMoxieFullTrustApps.PlayerApplicationGuid), Assembly.GetExecutingAssembly(), PlayerName, new Version(6, 0));
-                var c = local.Connect(local.DataServers[0]);
-                c.Initialized += (s, e) => initialized.Set();
-                return c;
-            });
-            Assert.True(initialized.WaitOne(TimeSpan.FromSeconds(20)));
+            var player = _Fixture.Connect(new Guid(KnownMoxieFullTrustApps.PlayerApplicationGuid), PlayerName, new Version(6, 0));
             _Fixture.On(() =>
             {
                 var settings = player.AppendPublishFolder(player.ApplicationRemoteFolder, "Settings");
