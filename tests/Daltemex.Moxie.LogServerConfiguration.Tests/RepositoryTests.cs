@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Reflection;
+using System.ServiceModel.Configuration;
 using System.Threading;
 using Daltemex.Moxie.ContentLogging.Configuration;
 using Daltemex.Moxie.ContentLogging.Configuration.Model;
@@ -119,5 +121,16 @@ public class RepositoryTests : IDisposable
             broker.Stop();
             server.Stop();
         }
+    }
+
+    [Fact]
+    public void TheWizardsPipeClientFindsTheLogServersEndpointInTheWizardsConfiguration()
+    {
+        // 014's client reads the running program's configuration: here the wizard's own .exe.config.
+        var configuration = ConfigurationManager.OpenExeConfiguration(typeof(MoxieLogServerConfigRepositoryService).Assembly.Location);
+        var endpoint = ServiceModelSectionGroup.GetSectionGroup(configuration).Client.Endpoints[0];
+        Assert.Equal(new Uri("net.pipe://localhost/DaltemexMoxieLogServer"), endpoint.Address);
+        Assert.Equal("netNamedPipeBinding", endpoint.Binding);
+        Assert.Equal(typeof(IIPCMessageService).FullName, endpoint.Contract);
     }
 }
