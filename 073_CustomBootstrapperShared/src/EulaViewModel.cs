@@ -3,7 +3,7 @@ using System.ComponentModel;
 
 namespace CustomBootstrapperShared
 {
-    public class EulaViewModel
+    public class EulaViewModel : INotifyPropertyChanged
     {
         private ICommand _NextCommand;
 

@@ -6,7 +6,7 @@ namespace CustomBootstrapperMoxie
     public partial class Finish : UserControl
     {
         /// <summary>
-        /// Closing page of the wizard; it has no content of its own.
+        /// Closing page of the wizard: the launch option and the Finish button of FinishViewModel.
         /// </summary>
         public Finish()
         {
