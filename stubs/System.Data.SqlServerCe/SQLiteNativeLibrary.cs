@@ -9,7 +9,7 @@ namespace System.Data.SqlServerCe
 {
     internal static class SQLiteNativeLibrary
     {
-        private const string FileName = "SQLite.Interop.dll";
+        private const string FileName = "libe_sqlite3.so";
         private static readonly object Sync = new object();
         private static bool _placed;
 
