@@ -295,8 +295,8 @@ namespace Daltemex.Data
         }
 
         /// <summary>
-        /// Asks the server whether the local copy of the item is the latest; the answer comes as
-        /// IsLatestQueryCompleted with the user state.
+        /// Asks the server whether the local copy of the item is the latest (a file item's copy is its file: one whose
+        /// file is not on this computer is not); the answer comes as IsLatestQueryCompleted with the user state.
         /// </summary>
         public void IsLatest(BackboneData data, object userState)
         {
@@ -308,7 +308,8 @@ namespace Daltemex.Data
                 {
                     var answer = _Channel.Request("GET", data.FullPath);
                     var item = data as BackboneDataItem;
-                    result = item != null && answer.Length > 0 && answer[0] == item.ValueText;
+                    result = item != null && answer.Length > 0 && answer[0] == item.ValueText
+                        && (item.DataType.StorageType != StorageType.File || LocalFile(item) != null);
                 }
                 catch (Exception ex)
                 {
