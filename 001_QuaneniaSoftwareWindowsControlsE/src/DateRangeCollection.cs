@@ -562,10 +562,10 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 		/// <returns>The date collection.</returns>
 		public static IDateRangeCollection FromMonthAndDayOfWeek(DateTime date, DayOfWeek dayOfWeek) {
 			SimpleDateRangeCollection result = new SimpleDateRangeCollection();
-			// The number of days comes from the current culture's calendar, while new
-			// DateTime(year, month, day) interprets its arguments in the Gregorian calendar. The
-			// weekday test uses the current culture's calendar as well.
-			int daysInMonth = CultureInfo.CurrentCulture.Calendar.GetDaysInMonth(date.Year, date.Month);
+			// The number of days comes from the Gregorian calendar, matching new
+			// DateTime(year, month, day), which interprets its arguments in the Gregorian calendar. The
+			// weekday test uses the current culture's calendar.
+			int daysInMonth = DateTime.DaysInMonth(date.Year, date.Month);
 
 			for (int day = 1; day <= daysInMonth; day++) {
 				DateTime currentDate = new DateTime(date.Year, date.Month, day);
@@ -590,7 +590,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 		/// <returns>The date collection.</returns>
 		public static IDateRangeCollection FromMonthAndWeek(DateTime date, int week, CalendarWeekRule calendarWeekRule, DayOfWeek firstDayOfWeek) {
 			SimpleDateRangeCollection result = new SimpleDateRangeCollection();
-			int daysInMonth = CultureInfo.CurrentCulture.Calendar.GetDaysInMonth(date.Year, date.Month);
+			int daysInMonth = DateTime.DaysInMonth(date.Year, date.Month);
 
 			for (int day = 1; day <= daysInMonth; day++) {
 				DateTime currentDate = new DateTime(date.Year, date.Month, day);
