@@ -172,8 +172,8 @@ namespace ComponentArt.Win.UI.Input
             set
             {
                 // The local copy is always kept, so the orientation survives until a chart is
-                // ready and is pushed to it by OnChartChanged.
-                if (isChartReady)
+                // attached and is pushed to it by OnChartChanged.
+                if (Chart != null)
                     Chart.AxisOrientation = value;
                 _localOrientation = value;
             }
