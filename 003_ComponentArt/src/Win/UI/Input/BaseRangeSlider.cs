@@ -1014,7 +1014,7 @@ namespace ComponentArt.Win.UI.Input
                 moveThumb(leftValueAfterMove, rightValueAfterMove, true);
                 object boundLeftValue = Axis.GetAxisValue(_leftValue);
                 object boundRightvalue = Axis.GetAxisValue(_rightValue);
-                if (compareAxisValues(startingLeftValue, boundLeftValue) == 0)
+                if (compareAxisValues(startingLeftValue, boundLeftValue) != 0)
                 {
                     // fire event
                     FireSelectionChangingEvent(
