@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace ComponentArt.Win.UI.Input
 {
@@ -29,13 +30,13 @@ namespace ComponentArt.Win.UI.Input
             // through to the quoted branch.
             if (this.DataFieldValue is int || this.DataFieldValue is double)
             {
-                valStr = this.DataFieldValue.ToString();
+                valStr = Convert.ToString(this.DataFieldValue, CultureInfo.InvariantCulture);
             }
             else if (this.DataFieldValue is DateTime)
             {
-                // A DateTime is quoted using ToString(), so its text follows the current culture's
-                // date format.
-                valStr = "'" + this.DataFieldValue.ToString() + "'";
+                // A DateTime is quoted using the invariant culture, so its text does not depend on
+                // the current culture's date format.
+                valStr = "'" + ((DateTime)this.DataFieldValue).ToString(CultureInfo.InvariantCulture) + "'";
             }
             else if (this.DataFieldValue is object[])
             {
@@ -46,7 +47,7 @@ namespace ComponentArt.Win.UI.Input
                     // only between elements; an empty array gives "()".
                     if (valStr.Length > 1)
                         valStr += ",";
-                    valStr += "'" + o.ToString().Replace("'", "''") + "'";
+                    valStr += "'" + Convert.ToString(o, CultureInfo.InvariantCulture).Replace("'", "''") + "'";
                 }
                 valStr += ")";
             }
@@ -91,10 +92,10 @@ namespace ComponentArt.Win.UI.Input
                 case ComboBoxDataConditionOperand.Contains:
                     // Contains and StartsWith build their pattern from the raw value, not valStr;
                     // a null value gives "LIKE '%%'".
-                    operandStr = tmpStr + " LIKE '%" + Convert.ToString(DataFieldValue).Replace("'", "''") + "%'";
+                    operandStr = tmpStr + " LIKE '%" + Convert.ToString(DataFieldValue, CultureInfo.InvariantCulture).Replace("'", "''") + "%'";
                     break;
                 case ComboBoxDataConditionOperand.StartsWith:
-                    operandStr = tmpStr + " LIKE '" + Convert.ToString(DataFieldValue).Replace("'", "''") + "%'";
+                    operandStr = tmpStr + " LIKE '" + Convert.ToString(DataFieldValue, CultureInfo.InvariantCulture).Replace("'", "''") + "%'";
                     break;
                 case ComboBoxDataConditionOperand.In:
                     // A scalar value is wrapped so "[A] IN ('x')" stays valid, since valStr only
