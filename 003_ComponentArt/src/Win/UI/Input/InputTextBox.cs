@@ -27,8 +27,8 @@ namespace ComponentArt.Win.UI.Input
         private bool _inputDisabled = false;
         /// <summary>
         /// Holds the key recorded by OnInputTextBoxKeyPress until the key-press event is raised. A
-        /// key that the restriction rejects does not overwrite it, so the previously recorded key
-        /// stays here.
+        /// key that the restriction rejects does not overwrite it; PreviewKeyDown clears it to
+        /// Key.None first, so no earlier key stays here.
         /// </summary>
         private Key _realKey;
         #endregion
@@ -220,12 +220,14 @@ namespace ComponentArt.Win.UI.Input
         }
         
         /// <summary>
-        /// Raises the event for whatever _realKey holds when KeyDown arrives. If KeyDown also
-        /// reaches the control after PreviewKeyDown, a Back press is reported twice.
+        /// Raises the event for the key _realKey holds when KeyDown arrives, unless the key was
+        /// rejected and _realKey is still Key.None. If KeyDown also reaches the control after
+        /// PreviewKeyDown, a Back press is reported twice.
         /// </summary>
         private void InputTextBox_KeyDown(object sender, KeyEventArgs e)
         {
-                OnInputTextBoxRealKeyPress(true);
+                if (_realKey != Key.None)
+                    OnInputTextBoxRealKeyPress(true);
         }
 
         /// <summary>
@@ -234,6 +236,7 @@ namespace ComponentArt.Win.UI.Input
         /// </summary>
         private void InputTextBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
+            _realKey = Key.None;
             OnKeyDown(e);
         }
 
