@@ -120,8 +120,8 @@ namespace ComponentArt.Win.UI.Input
                     value = Maximum;
                 }
 
-                // The label is the value's default string form.
-                drawSingleTickMark(value, GetPositionForAxisValue(value, SliderAxisValueRangeEdges.Center), value.ToString());
+                // The label is the value rounded to DecimalRounding places, in its default string form.
+                drawSingleTickMark(value, GetPositionForAxisValue(value, SliderAxisValueRangeEdges.Center), roundDataPoint(value).ToString());
             }
         }
         #endregion
