@@ -140,6 +140,8 @@ namespace ComponentArt.Win.UI.Input
         /// </returns>
         public override object GetAxisValue(double pixel)
         {
+            if (items.Count < 1)
+                return null;
             return items[GetNearestTickMarkIndex(pixel)];
         }
         #endregion
