@@ -110,8 +110,11 @@ namespace ComponentArt.Win.UI.Input
         /// </returns>
         public override object GetAxisValue(double pixel)
         {
-            // Requires a non-null, non-empty Tickmarks list. Otherwise the index is -1.
-            return Tickmarks[GetNearestTickMarkIndex(pixel)];
+            // A null or empty Tickmarks list gives index -1 and no value.
+            int index = GetNearestTickMarkIndex(pixel);
+            if (index < 0)
+                return null;
+            return Tickmarks[index];
         }
         #endregion
 
