@@ -619,12 +619,15 @@ namespace ComponentArt.Win.UI.Input
             elMainGrid = (Grid)GetTemplateChild(orientationPrefix + "Layout");
             if (elMainGrid != null)
             {
+                AxisOrientExpress oldGrid = this.MainGrid;
+                String oldPrefix = AxisOrientation == Orientation.Vertical ? "H_" : "V_";
                 this.MainGrid = new AxisOrientExpress(this, this.elMainGrid);
-                // Template-resource defaults are applied only when the caller has set no template,
-                // so explicit values survive re-templating and orientation changes.
-                if (this.TopLeftTickMarkTemplate == null)
+                // Template-resource defaults are applied only when the caller has set no template
+                // or the template is the previous orientation's default, so explicit values survive
+                // re-templating and orientation changes.
+                if (this.TopLeftTickMarkTemplate == null || (oldGrid != null && object.ReferenceEquals(this.TopLeftTickMarkTemplate, oldGrid.HostControl.Resources[oldPrefix + "TopLeftTickMarkTemplate"])))
                     this.TopLeftTickMarkTemplate = (DataTemplate)MainGrid.HostControl.Resources[orientationPrefix + "TopLeftTickMarkTemplate"];
-                if (this.BottomRightTickMarkTemplate == null)
+                if (this.BottomRightTickMarkTemplate == null || (oldGrid != null && object.ReferenceEquals(this.BottomRightTickMarkTemplate, oldGrid.HostControl.Resources[oldPrefix + "BottomRightTickMarkTemplate"])))
                     this.BottomRightTickMarkTemplate = (DataTemplate)MainGrid.HostControl.Resources[orientationPrefix + "BottomRightTickMarkTemplate"];
 
                 Grid hidingGrid = (Grid)GetTemplateChild((AxisOrientation == Orientation.Vertical ? "H_" : "V_") + "Layout");
