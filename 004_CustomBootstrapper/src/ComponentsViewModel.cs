@@ -163,7 +163,7 @@ namespace CustomBootstrapper
 
     /// <summary>
     /// When the list is empty, the "None" placeholder is added to the collection itself rather than
-    /// only returned. It therefore stays in the list for any later reader.
+    /// only returned. It is removed again when a real prerequisite is added later.
     /// </summary>
     public ObservableCollection<string> Prerequisites
     {
@@ -325,6 +325,7 @@ namespace CustomBootstrapper
         && _Prerequisites != null && !OSInfo.Is64BitOperatingSystem)
       {
         var sqlms = string.Format(Res.MissingAutomaticPrerequisite, Res.SQLCE32);
+        _Prerequisites.Remove("None");
         _Prerequisites.Add(sqlms);
       }
 
@@ -333,6 +334,7 @@ namespace CustomBootstrapper
         && _Prerequisites != null && OSInfo.Is64BitOperatingSystem)
       {
         var sqlms = string.Format(Res.MissingAutomaticPrerequisite, Res.SQLCE64);
+        _Prerequisites.Remove("None");
         _Prerequisites.Add(sqlms);
       }
 
@@ -413,6 +415,7 @@ namespace CustomBootstrapper
         if (IsMediaPlayerRequiredAndNotInstalled)
         {
           var mediaplayerstring = string.Format(Res.MissingManualPrerequisite, Res.MediaPlayer10);
+          _Prerequisites.Remove("None");
           _Prerequisites.Add(mediaplayerstring);
         }
       }
