@@ -92,15 +92,6 @@ namespace CustomBootstrapper
 
         public void Configure()
         {
-            // Runs on a pool thread while the UI starts. UpdateValidStatus marshals through
-            // BootstrapperDispatcher, which this thread may reach before line 102 assigns it; the
-            // install button stays hidden until the result arrives.
-            Task.Factory.StartNew(() =>
-            {
-                var canInstall = ExtractComponentsFromBundle();
-                UpdateValidStatus(canInstall);
-            });
-
             // The dialog offers only OK, so a missing runtime always ends the run here with exit
             // code 0.
             if(!RegistryDetection.DetectNET461orNewerInstalled())
@@ -127,6 +118,15 @@ namespace CustomBootstrapper
             BuildViewModels();
             BuildPages();
             WireSequence();
+
+            // Runs on a pool thread once the pages exist. UpdateValidStatus marshals through
+            // BootstrapperDispatcher, assigned above; the install button stays hidden until the
+            // result arrives.
+            Task.Factory.StartNew(() =>
+            {
+                var canInstall = ExtractComponentsFromBundle();
+                UpdateValidStatus(canInstall);
+            });
 
             // Show the first page before Show so the window never appears empty.
             ShowWelcomePage();
