@@ -528,7 +528,7 @@ namespace DevComponents.WPF.Controls
         /// Gets a value indicating whether an item can be removed from the collection.
         /// </summary>
         /// <returns>true if an item can be removed from the collection; otherwise, false.</returns>
-        public bool CanRemove { get { return !_IsGrouping; } }
+        public bool CanRemove { get { return false; } }
         /// <summary>
         /// Canceling an edit is not supported by this view.
         /// </summary>
@@ -652,7 +652,7 @@ namespace DevComponents.WPF.Controls
                 // With no sort descriptions left, the cached sequence is kept only while a filter
                 // applies, rebuilt as the filtered source in source order. Otherwise it is dropped
                 // so reads fall through to the source collection.
-                _FilteredAndSortedItems = _IsSorted && _IsFiltered ? _SourceCollection.Cast<object>().Where(i => Filter(i)).ToArray() : null;
+                _FilteredAndSortedItems = _IsFiltered ? _SourceCollection.Cast<object>().Where(i => Filter(i)).ToArray() : null;
                 _IsSorted = false;
             }
             else if (collectionChangedArgs.Action != NotifyCollectionChangedAction.Add || collectionChangedArgs.NewStartingIndex > 0)
@@ -988,11 +988,29 @@ namespace DevComponents.WPF.Controls
                 }
             }
 
+            if (_IsSorted || _IsFiltered)
+            {
+                IEnumerable<object> items = _SourceCollection.Cast<object>();
+                if (_IsFiltered)
+                {
+                    items = items.Where(i => Filter(i));
+                }
+                if (_IsSorted)
+                {
+                    items = ApplySortDescriptions(items, _SortDescriptions);
+                }
+                _FilteredAndSortedItems = items.ToArray();
+            }
+
             // While grouping, a raw source event does not describe the group list, so the groups
             // are rebuilt instead of forwarding it.
             if (_IsGrouping)
             {
                 ApplyGroupDescriptions();
+            }
+            else if (_IsSorted || _IsFiltered)
+            {
+                FireCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             }
             else
             {
