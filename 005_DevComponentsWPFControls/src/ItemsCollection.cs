@@ -415,8 +415,8 @@ namespace DevComponents.WPF.Controls
          {
             EnsureCollection(false);
             // With no source and no provider, _CollectionView stays null here and this getter
-            // throws; CanSort below behaves the same way.
-            return _CollectionView.CanFilter;
+            // returns false; CanSort below behaves the same way.
+            return _CollectionView != null && _CollectionView.CanFilter;
          }
       }
 
@@ -425,7 +425,7 @@ namespace DevComponents.WPF.Controls
          get
          {
             EnsureCollection(false);
-            return _CollectionView.CanSort;
+            return _CollectionView != null && _CollectionView.CanSort;
          }
       }
 
@@ -448,7 +448,7 @@ namespace DevComponents.WPF.Controls
 
             // Filter is kept in _Filter while no view exists and is moved onto the view when a
             // source is connected.
-            SetEffectiveGroupDescriptions(new ObservableCollection<GroupDescription>());
+            SetEffectiveSortDescriptions(new SortDescriptionCollection());
             return _EffectiveSortDescriptions;
          }
       }
@@ -1016,7 +1016,10 @@ namespace DevComponents.WPF.Controls
 
          if (_Collection == null)
          {
+            if (_CollectionView != null && _CollectionView.CanFilter)
+               _Filter = _CollectionView.Filter;
             _CollectionView = null;
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             return;
          }
 
@@ -1099,9 +1102,9 @@ namespace DevComponents.WPF.Controls
          }
          else
          {
-            // _CollectionView is dereferenced without a null check; callers reach here from
+            // _CollectionView may be null here; callers reach here from
             // SetEffectiveGroupDescriptions, which may run before any source is connected.
-            if (_CollectionView.CanGroup)
+            if (_CollectionView != null && _CollectionView.CanGroup)
             {
                using (DeferRefresh())
                {
