@@ -103,10 +103,10 @@ namespace DevComponents.WPF.Controls
                             if (!double.IsNaN(newMinWidth))
                             {
                                 // If the height was restored too, Width becomes Manual, so neither
-                                // dimension is sized to content any more; otherwise only Width is
+                                // dimension is sized to content any more; otherwise only Height is
                                 // kept.
                                 if (newSizeToContent != SizeToContent.Manual)
-                                    newSizeToContent = newSizeToContent == SizeToContent.Width ? SizeToContent.Manual : SizeToContent.Width;
+                                    newSizeToContent = newSizeToContent == SizeToContent.Width ? SizeToContent.Manual : SizeToContent.Height;
 
                                 window.SetCurrentValue(
                                     FrameworkElement.MinWidthProperty,
