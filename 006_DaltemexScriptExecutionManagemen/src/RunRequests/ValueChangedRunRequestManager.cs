@@ -142,10 +142,11 @@ namespace Daltemex.Script.Execution.Management.RunRequests
                     HookUpScriptTasks( e.NewItems );
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    // After a Reset the collection no longer lists the old items, so this can
-                    // unhook only tasks still present; watchers for tasks that were cleared stay
-                    // in the map.
-                    UnhookScriptEvents( ScriptTasks );
+                    // After a Reset the collection no longer lists the old items, so every task
+                    // in the map is unhooked, read on the dispatcher, before the current ones are hooked.
+                    List<ScriptTaskDecorator> watchedTasks = null;
+                    Connection.Dispatcher.InvokeAndWait( (Action)( () => watchedTasks = new List<ScriptTaskDecorator>( _ScriptEventWatchers.Keys ) ) );
+                    UnhookScriptEvents( watchedTasks );
                     HookUpScriptTasks( ScriptTasks );
                     break;
                 // Order does not affect watching, so a move needs nothing.
