@@ -306,7 +306,7 @@ namespace Daltemex.Script.Execution.Management
 				// Null locators and null paths are skipped so that dictionary keys are never null.
 				foreach(Locator locator in locators.Where(locator => locator != null && locator.Path != null))
 				{
-					EnsureStartMonitorForLocator(locator);
+					EnsureStartMonitorForLocator(locator.Path);
 				}
 				EnsureDataItemDelayedProcessing();
 			}
