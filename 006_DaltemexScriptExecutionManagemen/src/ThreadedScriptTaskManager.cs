@@ -163,6 +163,7 @@ namespace Daltemex.Script.Execution.Management
             _ProcessPendingRunsTimer.Enabled = true;
 
             _CleanUpFaultedActiveRunsTimer.Elapsed += _CleanUpFaultedActiveRunsTimer_Elapsed;
+            _CleanUpFaultedActiveRunsTimer.Enabled = true;
 
             _ManualRunRequestManager = new ManualRunRequestManager(Connection, ScriptTasks, ManualRunRequests);
             _ManualRunRequestManager.RunRequested += IRunRequestManager_RunRequested;
@@ -413,6 +414,7 @@ namespace Daltemex.Script.Execution.Management
         private void RemovePendingRuns(ScriptTaskDecorator scriptTask)
         {
             lock (_PendingRuns)
+            lock (_RunQueueLockObject)
             {
                 // The matches are copied to an array first, because removing items while
                 // enumerating the collection itself would throw.
@@ -790,9 +792,9 @@ namespace Daltemex.Script.Execution.Management
         private void OnRunFailed(ScriptItemRunner scriptItemRunner, string[] errors)
         {
             _TraceSource.TraceInformation("Run Failed");
-            // Both RunStart and RunEnd are read with .Value, so the runner must have set both
-            // before it reports a failure.
-            if (scriptItemRunner != null) OnScriptRunFailed(scriptItemRunner.ScriptEvent, scriptItemRunner.ScriptItem, errors, scriptItemRunner.RunStart.Value, scriptItemRunner.RunEnd.Value);
+            // A run time the runner has not set is passed as the time the failure is reported, so a
+            // failure is still reported.
+            if (scriptItemRunner != null) OnScriptRunFailed(scriptItemRunner.ScriptEvent, scriptItemRunner.ScriptItem, errors, scriptItemRunner.RunStart.GetValueOrDefault(DateTime.Now), scriptItemRunner.RunEnd.GetValueOrDefault(DateTime.Now));
         }
 
 
@@ -890,7 +892,9 @@ namespace Daltemex.Script.Execution.Management
         {
             try
             {
-                _longRunningTaskExecutionCancellationTokenSource.Cancel();
+                var source = _longRunningTaskExecutionCancellationTokenSource;
+                _longRunningTaskExecutionCancellationTokenSource = new CancellationTokenSource();
+                source.Cancel();
             }
             catch (Exception e)
             {
