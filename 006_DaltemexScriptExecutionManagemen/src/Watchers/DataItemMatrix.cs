@@ -39,7 +39,7 @@ namespace Daltemex.Script.Execution.Management.Watchers
 				goto case NotifyCollectionChangedAction.Replace;
 
 			case NotifyCollectionChangedAction.Remove:
-				foreach (IDataItem item in e.NewItems)
+				foreach (IDataItem item in e.OldItems)
 				{
 					item.ValueChanged -= dataItem_ValueChanged;
 				}
