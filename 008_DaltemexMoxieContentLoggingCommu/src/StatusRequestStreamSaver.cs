@@ -219,6 +219,7 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Common
                     if (EnsureStorageFolder(fullPath))
                     {
                         fullPathDirectory = fullPath;
+                        fileName = filteredFileName;
                         
                         string pathAndFileName = Path.Combine(fullPathDirectory, filteredFileName);
 
