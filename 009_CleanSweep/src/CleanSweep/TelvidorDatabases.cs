@@ -31,7 +31,7 @@ namespace CleanSweep
         /// <param name="str"></param>
         public bool NotSqlFolder(string str)
         {
-            if (str.ToUpper().Contains("SQLLINK"))
+            if (str.ToUpperInvariant().Contains("SQLLINK"))
             {
                 _DeletingErrors.Add("Skipped deleting " + str);
                 return false;
@@ -232,6 +232,7 @@ namespace CleanSweep
                     }
                     finally
                     {
+                        impersonatedUser.Dispose();
                         impersonatedUser = null;
                     }
                     return;
@@ -321,7 +322,7 @@ namespace CleanSweep
                             }
                         }
                         else
-                            if (fileInfo.Name.ToLower().EndsWith(profileExtension) == true)
+                            if (fileInfo.Name.ToLowerInvariant().EndsWith(profileExtension) == true)
                         {
                             try
                             {
@@ -417,7 +418,7 @@ namespace CleanSweep
                                         }
                                     }
                                     else
-                                        if (fileInfo.Name.ToLower().EndsWith(profileExtension) == true)
+                                        if (fileInfo.Name.ToLowerInvariant().EndsWith(profileExtension) == true)
                                     {
                                         try
                                         {
@@ -499,6 +500,7 @@ namespace CleanSweep
                     }
                     finally
                     {
+                        impersonatedUser.Dispose();
                         impersonatedUser = null;
                     }
                 }
@@ -546,7 +548,7 @@ namespace CleanSweep
                                 }
                             }
                             else
-                                if (fileInfo.Name.ToLower().EndsWith(profileExtension) == true)
+                                if (fileInfo.Name.ToLowerInvariant().EndsWith(profileExtension) == true)
                             {
                                 try
                                 {
