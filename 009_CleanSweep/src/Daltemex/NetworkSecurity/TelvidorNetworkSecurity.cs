@@ -61,6 +61,7 @@ namespace Daltemex.NetworkSecurity
                 if (returnValue == false)
                 {
                     SecuUtil32.CloseHandle(tokenHandle);
+                    tokenHandle = IntPtr.Zero;
                     throw new ApplicationException("Failed to duplicate token", null);
                 }
 
@@ -72,6 +73,13 @@ namespace Daltemex.NetworkSecurity
             catch (Exception ex)
             {
                 throw new ApplicationException(ex.Message, ex);
+            }
+            finally
+            {
+                if (dupeTokenHandle != IntPtr.Zero)
+                    SecuUtil32.CloseHandle(dupeTokenHandle);
+                if (tokenHandle != IntPtr.Zero)
+                    SecuUtil32.CloseHandle(tokenHandle);
             }
         }
 
