@@ -581,9 +581,10 @@ namespace Daltemex.SystemManager
                 }
                 catch (Exception ex)
                 {
-                    // Exceptions from the prompt or save are only logged; the close continues
-                    // unless already cancelled.
+                    // Exceptions from the prompt or save are logged and cancel the close, so
+                    // unsaved changes are kept.
                     LogAction(GetDockWindowFileName(pDockWindow) + " threw " + ex.Message);
+                    e.Cancel = true;
                 }
             }
 
