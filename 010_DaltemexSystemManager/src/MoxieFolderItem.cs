@@ -815,7 +815,7 @@ namespace Daltemex.SystemManager
             // keep sampling until it's there, but only if it's not there yet and 
             //   for a relatively long time (because we'll find it eventually, 
             //   or know it's not there yet eventually)
-            return _connection.GetDataFromPath(Folder.Pointer.FullPath + propertyPath).Timeout(DsRequestTimeout, Observable.Return((BackboneData)null))
+            return _connection.GetDataFromPath(propertyPath).Timeout(DsRequestTimeout, Observable.Return((BackboneData)null))
                               .Sequence(d => d == null, PropertySearchInterval).Where(d => d != null).Take(1);
         }
 
