@@ -325,8 +325,7 @@ namespace Daltemex.SystemManager
         public void UpdateColumnCulture(MetaDataStorage metaDataStorage)
         {
             // The list is cleared first and rebuilt through EnableColumn. EnableColumn also makes
-            // every column with a LocalizedItem header visible, including property columns that
-            // were hidden before.
+            // every metadata column visible, while property columns that were hidden stay hidden.
             _metadataColumns.Clear();
 
             foreach (DataGridColumn c in Grid.Columns)
@@ -344,7 +343,10 @@ namespace Daltemex.SystemManager
                         // and only the displayed text changes culture.
                         cName.LocalizedName = SystemManagerCommon.ResourceLookup.GetResourceString(cName.Name.ToString());
 
-                        EnableColumn(cName.Name.ToString());
+                        if (c.Visibility == Visibility.Visible)
+                        {
+                            EnableColumn(cName.Name.ToString());
+                        }
                     }
                     else //meta data colummns
                     {
