@@ -19,7 +19,8 @@ namespace Daltemex.SystemManager
 
         public SystemManagerCustomMetadata(BackboneConnection connection, LocalBackboneServer localServer)
         {
-            LocalServer = new LocalBackboneServer();
+            Connection = connection;
+            LocalServer = localServer;
         }
     }
 }
