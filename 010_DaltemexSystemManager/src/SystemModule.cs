@@ -317,7 +317,7 @@ namespace Daltemex.SystemManager
 			RefreshPassPhrasesViewModel();
 			RefreshStudioInactivityConfiguration();
 
-			ClientLoggingConfigurationMonitor configurationMonitor = _moduleOptions.Connection.LoggingConfigurationMonitor;
+			ClientLoggingConfigurationMonitor configurationMonitor = _moduleOptions != null && _moduleOptions.Connection != null ? _moduleOptions.Connection.LoggingConfigurationMonitor : null;
 			if (_moduleOptions != null && _moduleOptions.ConfigurationShim != null && configurationMonitor != null && configurationMonitor.CurrentClientLoggingAgentConfiguration != null)
 			{
 				_moduleOptions.ConfigurationShim.CopyFromConfig(configurationMonitor.CurrentClientLoggingAgentConfiguration);
@@ -869,8 +869,11 @@ namespace Daltemex.SystemManager
                 TransmissionScheduleViewModelFactory.UpdateModelFromViewModel(vm, model);
                 string data = TransmissionScheduleFactory.GetString(model);
 
-                PersistTransmissionSchedule(path, data, "tsched");
-                vm.StoragePath = path;
+                pathOk = PersistTransmissionSchedule(path, data, "tsched");
+                if (pathOk)
+                {
+                    vm.StoragePath = path;
+                }
             }
 
             return pathOk;
@@ -2303,9 +2306,9 @@ namespace Daltemex.SystemManager
 								resource.SystemMetadata.Add("Extension", new MetaDataField("Extension", extension));
 							}
 
-							// Overwriting an existing server item stamps it with the playlist data
-							// type, while new items get PlayerViewDataType.
-							resource.DataType = BackboneDataType.PlaylistDataType;
+							// Overwriting an existing server item stamps it with PlayerViewDataType,
+							// the same data type new items get.
+							resource.DataType = BackboneDataType.PlayerViewDataType;
 							resource.Value = data;
 							return true;
 						}
