@@ -1748,7 +1748,7 @@ namespace Daltemex.SystemManager
 
         private static string SwitchQuotes(string value)
         {
-            return value.Replace('"', '\'');
+            return value.Replace("'", "&apos;").Replace('"', '\'');
         }
 
         /// <summary>
