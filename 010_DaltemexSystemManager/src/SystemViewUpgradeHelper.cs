@@ -19,7 +19,7 @@ namespace Daltemex.SystemManager
             }
 
             // Release versions are 4 digits format major.minor.build.buildrevision
-            if ( version.Minor < 9 || ( version.Minor == 9 && version.Build == 4297) )
+            if ( version.Major < 6 || ( version.Major == 6 && ( version.Minor < 9 || ( version.Minor == 9 && version.Build == 4297) ) ) )
             {
                 // Version 6.09 Build 4297
                 Version6_09AddConnected.Upgrade(rootElement);
