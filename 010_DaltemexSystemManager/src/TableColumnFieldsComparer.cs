@@ -24,9 +24,9 @@ namespace Daltemex.SystemManager {
 		/// </summary>
 		static SystemModule _ModuleRef;
 		/// <summary>
-		/// Static, so every new comparer replaces the sort columns of all existing ones.
+		/// The sort columns of this comparer.
 		/// </summary>
-		static Dictionary<string, ListSortDirection?> _sortDescriptions;
+		Dictionary<string, ListSortDirection?> _sortDescriptions;
 
 		static Regex sRegex = new Regex(@"[\W\.]*([\w-[\d]]+|[\d]+)", RegexOptions.Compiled);
 		static PlayerIdLookupColumnConverter _PlayerLookupConverter;
