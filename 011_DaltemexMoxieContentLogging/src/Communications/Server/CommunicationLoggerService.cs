@@ -166,8 +166,9 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Server
         /// <returns></returns>
         private bool PassphraseIsValid(string forest, string domain, string clientId, string passphrase)
         {
-            //if the passphrase is empty, then it means the certificate was not used for encryption so we do not need to validate the passphrase
-            if (string.IsNullOrEmpty(passphrase)) return true;
+            //an empty passphrase is accepted only when no client certificate is configured, since then there is nothing to validate against
+            if (string.IsNullOrEmpty(passphrase))
+                return LogServerConfig == null || string.IsNullOrEmpty(LogServerConfig.ClientCertificate);
 
             var decryptedPassphrase = DecryptPassphrase(passphrase);
             var parts = decryptedPassphrase.Split(',');
