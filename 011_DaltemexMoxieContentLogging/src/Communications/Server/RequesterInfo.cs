@@ -73,7 +73,7 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Server
 
         public void Close()
         {
-            if (_LastRunningTask != null && _LastRunningTask.Status != TaskStatus.Running)
+            if (_LastRunningTask != null && _LastRunningTask.IsCompleted)
             {
                 _LastRunningTask.Dispose();
             }
