@@ -368,7 +368,8 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
 
             Version upgradedVersion = _708RTMVersion;
 
-            if (currentVersion == _610RTMVersion && upgradedVersion == _611RTMVersion)
+            // A 6.10 database is first brought to 6.11 and then goes on to be stamped 7.8.
+            if (currentVersion == _610RTMVersion)
             {
                 string schemaScript = GetUpgradeScriptScript(LogSchemaVersion.DaltemexLog610Rtm, LogSchemaVersion.DaltemexLog611Rtm);
                 ExecuteScript(connection, transaction, schemaScript);
@@ -426,7 +427,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
 
             foreach (var sqlCode in scriptsToExecute)
             {
-                updatedText = Regex.Replace(sqlCode, @"[/][*]{6}(\w|\W)*[*]{6}[/]", Environment.NewLine);
+                updatedText = Regex.Replace(sqlCode, @"[/][*]{6}(\w|\W)*?[*]{6}[/]", Environment.NewLine);
                 try
                 {
                     DatabaseHelper.Execute(updatedText, connection, transaction);
