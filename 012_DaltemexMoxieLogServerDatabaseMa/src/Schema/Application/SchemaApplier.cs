@@ -76,10 +76,10 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
                 string connString = connStringFactory.EnsureDatabaseNameOnConnectionString(databaseName, connectionString);
                 connection = new SqlConnection(connString);
                 connection.Open();
-                // Both old-schema probes always run, even when the first one matches, so the trace
-                // shows both flags.
+                // The 6.09 probe runs only when the 6.08 probe does not match, since a 6.08
+                // database lacks the version procedure.
                 var is608 = Is608LogSchema(connection);
-                var is609 = Is609LogSchema(connection);
+                var is609 = !is608 && Is609LogSchema(connection);
                 // Any old schema is reported as plain DaltemexLog and the schema-name procedure is
                 // not called, since older databases may lack it.
                 if (is608 || is609)
