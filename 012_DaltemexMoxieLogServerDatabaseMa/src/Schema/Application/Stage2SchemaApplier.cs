@@ -149,7 +149,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
                 return false;
             }
 
-            if (version < _611RTMStage2Version)
+            if (version < _708RTMStage2Version)
             {
                 errors = null;
                 return true;
@@ -471,7 +471,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
         {
             Version databaseVersion = this.GetVersion(databaseName, connectionString);
             Version currentVersion = _708RTMStage2Version;
-            if (databaseVersion == _610RTMStage2Version && currentVersion == _611RTMStage2Version)
+            if (databaseVersion == _610RTMStage2Version)
             {
                 string upgradeScript = this.GetUpgradeScriptScript(StageSchemaVersion.DaltemexLog610Stage2Rtm, StageSchemaVersion.DaltemexLog611Stage2Rtm);
                 this.ExecuteScript(connection, transaction, upgradeScript);
