@@ -376,9 +376,9 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
             Version databaseVersion = this.GetVersion(databaseName, connectionString);
             Version currentVersion = _708RTMStatusSchemaVersion;
             string upgradeScript;
-            // With the current version fixed at 7.8, only a 6.11 database matches a branch; every
-            // other version throws below.
-            if (databaseVersion == this._610RTMStatusSchemaVersion && currentVersion == this._611RTMStatusSchemaVersion)
+            // A 6.10 database is first brought to 6.11 and then continues to the 6.11 to 7.8 step;
+            // every other version throws below.
+            if (databaseVersion == this._610RTMStatusSchemaVersion)
             {
                 upgradeScript = this.GetUpgradeScriptScript(StatusSchemaVersion.DaltemexLog610StatusRtm, StatusSchemaVersion.DaltemexLog611StatusRtm);
                 this.ExecuteScript(connection, transaction, upgradeScript);
@@ -388,7 +388,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
                                              _611RTMStatusSchemaVersion.MajorRevision,
                                              connection,
                                              transaction);
-                return;
+                databaseVersion = this._611RTMStatusSchemaVersion;
             }
 
             // Upgrades 6.11 to 7.8 in a single step and records the new version in the same
