@@ -87,6 +87,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Validation
             bool result = false;
 
             string[] listToCheck = null;
+            bool versionRecognized = false;
             // first the status
             if (this._SchemaType == DatabaseSchemaType.DaltemexLogStatus)
             {
@@ -94,6 +95,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Validation
                 if (version != StatusSchemaVersion.None)
                 {
                     listToCheck = StatusSchemaObjects.GetObjectList(objectType, version);
+                    versionRecognized = true;
                 }
             }
             else if (this._SchemaType == DatabaseSchemaType.DaltemexLog)
@@ -102,6 +104,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Validation
                 if (version != LogSchemaVersion.None)
                 {
                     listToCheck = LogSchemaObjects.GetObjectList(objectType, version);
+                    versionRecognized = true;
                 }
             }
             else if (this._SchemaType == DatabaseSchemaType.DaltemexLogStage1)
@@ -110,6 +113,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Validation
                 if (version != StageSchemaVersion.None)
                 {
                     listToCheck = Stage1SchemaObjects.GetObjectList(objectType, version);
+                    versionRecognized = true;
                 }
             }
             else if (this._SchemaType == DatabaseSchemaType.DaltemexLogStage2)
@@ -118,16 +122,17 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Validation
                 if (version != StageSchemaVersion.None)
                 {
                     listToCheck = Stage2SchemaObjects.GetObjectList(objectType, version);
+                    versionRecognized = true;
                 }
             }
 
 
-            // An unrecognized version yields no list, and that counts as valid: it is traced as an
-            // error but returns true, so a database at an unknown version passes validation.
+            // An unrecognized version yields no list and is reported as invalid; a recognized
+            // version with an empty list has nothing to check and counts as valid.
             if (listToCheck == null || listToCheck.Count() == 0)
             {
                 _TraceSource.TraceEvent(TraceEventType.Error, 0, "SchemaValidator  {0} on object type {1} zero list to check", this._SchemaType, objectType);
-                return true;
+                return versionRecognized;
             }
 
             SqlDbObjectNameListVerifier verifier = new SqlDbObjectNameListVerifier();
@@ -216,8 +221,8 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Validation
             return StageSchemaVersion.None;
         }
         /// <summary>
-        /// Versions outside 6.10, 6.11 and 7.8 map to None, which the validator then treats as
-        /// nothing to check.
+        /// Versions outside 6.10, 6.11 and 7.8 map to None, which the validator then reports as
+        /// invalid.
         /// </summary>
         private LogSchemaVersion GetLogSchemaVersion(string connectionString)
         {
@@ -246,6 +251,10 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Validation
             if (version.Major == 6 && version.Minor == 10)
             {
                 return StatusSchemaVersion.DaltemexLog610StatusRtm;
+            }
+            if (version.Major == 7 && version.Minor == 8)
+            {
+                return StatusSchemaVersion.DaltemexLog708StatusRtm;
             }
 
             return StatusSchemaVersion.None;
