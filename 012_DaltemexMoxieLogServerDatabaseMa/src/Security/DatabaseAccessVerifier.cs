@@ -160,6 +160,26 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Security
         }
 
 
+        private static bool CanOpenConnection(string connectionString)
+        {
+            if (string.IsNullOrEmpty(connectionString))
+            {
+                return false;
+            }
+            try
+            {
+                using (var conn = new SqlConnection(connectionString))
+                {
+                    conn.Open();
+                }
+                return true;
+            }
+            catch (SqlException)
+            {
+                return false;
+            }
+        }
+
         private static void EnsureFlatLogPrimaryKey(string sqlConnectionStringNoInitialCatalog, string dbName)
         {
             var builder = new SqlConnectionStringBuilder(sqlConnectionStringNoInitialCatalog)
@@ -240,7 +260,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Security
             // allow creating it; if it does, the database must allow updating its schema.
             _TraceSource.TraceEvent(TraceEventType.Information, 0, "VerifyDatabaseAccessInternal was called.");
 
-            string connectionString;
+            string connectionString = null;
             try
             {
                 connectionString = new SqlClientConnectionStringFactory().GetAConnectionStringNoCatalog(config);
@@ -254,9 +274,9 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Security
                 _TraceSource.TraceEvent(TraceEventType.Error, 0,
                                         "UNABLE TO VERIFY WHETHER DATABASE {0} exists -> {1} {2}", dbName,
                                         sqlException.Message, sqlException.StackTrace);
-                // This compares against the HRESULT carried by SqlException, the same value for
-                // every SqlException, so this test alone does not single out connection failures.
-                if (sqlException.ErrorCode == FAILED_TO_CONNECT)
+                // The HRESULT carried by SqlException is the same value for every SqlException,
+                // so a fresh connection attempt decides whether the server was reachable.
+                if (sqlException.ErrorCode == FAILED_TO_CONNECT && !CanOpenConnection(connectionString))
                 {
                     return DatabaseAccessVerifierResponse.CouldNotConnectToServer;
                 }
@@ -474,7 +494,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Security
             string dbName = config.DatabaseName;
 
             // Get the non-database, ie serveronly, portion of the connection string.
-            string connectionstringServerOnly;
+            string connectionstringServerOnly = null;
             try
             {
                 connectionstringServerOnly = new SqlClientConnectionStringFactory().GetAConnectionStringNoCatalog(config);
@@ -488,7 +508,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Security
                 _TraceSource.TraceEvent(TraceEventType.Error, 0,
                                                              " UNABLE TO VERIFY WHETHER DATABASE {0} exists -> {1} {2}", dbName,
                                                              sqlException.Message, sqlException.StackTrace);
-                if (sqlException.ErrorCode == FAILED_TO_CONNECT)
+                if (sqlException.ErrorCode == FAILED_TO_CONNECT && !CanOpenConnection(connectionstringServerOnly))
                 {
                     reasons = DatabaseAccessVerifierResponse.CouldNotConnectToServer;
                 }
