@@ -411,6 +411,7 @@ namespace Daltemex.Moxie.NamedPipes
                 if (disposing)
                 {
                     // Get rid of managed resources
+                    Stop();
                     if (_PipeFactory != null)
                     {
                         try
@@ -581,8 +582,8 @@ namespace Daltemex.Moxie.NamedPipes
         /// <param name="syncContext">Synchronous Context.</param>
         public NamedPipesServer(INamedPipesServerHost hostApplication, SynchronizationContext syncContext)
         {
-            // The list is not locked in RegisterForServerMessages, but SendMessageToClient locks
-            // _SendLock while reading and removing entries.
+            // RegisterForServerMessages and SendMessageToClient both lock _SendLock while adding,
+            // reading and removing entries.
             _ClientRequestCallbackList = new List<IIPCMessageServiceCallback>();
             _HostApplication = hostApplication;
             _SyncContext = syncContext;
@@ -642,7 +643,10 @@ namespace Daltemex.Moxie.NamedPipes
             if (aCallback != null)
             {
                 // A client that registers twice is added twice and receives each broadcast twice.
-                _ClientRequestCallbackList.Add(aCallback);
+                lock (_SendLock)
+                {
+                    _ClientRequestCallbackList.Add(aCallback);
+                }
             }
         }
 
@@ -730,7 +734,7 @@ namespace Daltemex.Moxie.NamedPipes
 
         private void BackgroundWorkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            ArgumentObject aArgumentObject = e.Result as ArgumentObject;
+            ArgumentObject aArgumentObject = e.Error == null ? e.Result as ArgumentObject : null;
             if (aArgumentObject != null
                 && _HostApplication != null)
             {
