@@ -357,11 +357,14 @@ namespace Daltemex.ClientLoggingAgent
                     _NextReconcileRequest = DateTime.UtcNow.AddMinutes(10);
                     Thread.Sleep(10000);
                     ProcessCompressedLogsOnFileSystem(_FolderContainerPath);
-                    TaskMainLogicTimerStart();
                 }
                 catch (Exception)
                 {
 
+                }
+                finally
+                {
+                    if (_TaskLogicTimer == null) TaskMainLogicTimerStart();
                 }
                 
             }
@@ -978,7 +981,17 @@ namespace Daltemex.ClientLoggingAgent
             if (File.Exists(compressedFilePath) )
             {
                 if (!IsEmptyStatusFile(compressedFilePath))
-                    DecompressStatusFile(compressedFilePath, out statusLogPath);
+                {
+                    try
+                    {
+                        DecompressStatusFile(compressedFilePath, out statusLogPath);
+                    }
+                    catch (OutOfMemoryException) { throw; }
+                    catch (Exception ex)
+                    {
+                        CommonMethods.UpdateEventLog(EventLogEntryType.Error, string.Format(CultureInfo.InvariantCulture, Resources.StatusFileDecompressError, ex.Message), EventLogArea.ContentLogging);
+                    }
+                }
                 else
                     CommonMethods.TryDeleteFile(compressedFilePath);
                
@@ -2044,6 +2057,8 @@ namespace Daltemex.ClientLoggingAgent
         {
             if (_TaskUploadContainer != null)
             {
+                try
+                {
                 switch (_TaskUploadContainer.Result)
                 {
                     case 0:
@@ -2075,7 +2090,11 @@ namespace Daltemex.ClientLoggingAgent
                         }
                 }
 
-                TaskUploadReset();
+                }
+                finally
+                {
+                    TaskUploadReset();
+                }
             }
         }
 
