@@ -59,22 +59,27 @@ namespace Daltemex.Moxie.ClientLoggingAgent.Status.Client.SqlCE
                     throw new InvalidOperationException("The repository is already open.");
 
                 bool isConnected = false;
-                // The loop retries with no delay and no limit until the file opens, so Open blocks
-                // indefinitely while the database stays unavailable.
+                // A failure to open the file is reported to the caller at once and leaves the
+                // connector closed.
                 while(!isConnected)
                 {
                     try {
                         Connection = new SQLiteConnection(this._ConnectionString);
                         Connection.Open();
                         isConnected = true;
-                    } catch(Exception ) {
+                    } catch(Exception e) {
                         isConnected = false;
+                        if(Connection != null) {
+                            Connection.Dispose();
+                            Connection = null;
+                        }
+                        throw new InvalidOperationException("Failed to open the database file. " + e.Message, e);
                     }
                 }
 
                 try {
-                    // ApplySchema swallows its own exceptions, so this catch block only runs for
-                    // errors raised outside the inner try.
+                    // ApplySchema passes its exceptions on, so a failed schema creation closes the
+                    // connection here.
                     ApplySchema();
                 } catch(Exception e) {
 
@@ -144,6 +149,7 @@ namespace Daltemex.Moxie.ClientLoggingAgent.Status.Client.SqlCE
                     ApplyNew610Schema();
                 }
             } catch(Exception ) {
+                throw;
             }
             
         }
