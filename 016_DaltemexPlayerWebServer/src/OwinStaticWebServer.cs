@@ -102,6 +102,8 @@ namespace Daltemex.PlayerWebServer
             if (_runningWebApplication != null)
             {
                 _runningWebApplication.Dispose();
+                _runningWebApplication = null;
+                isStarted = false;
             }
         }
 
