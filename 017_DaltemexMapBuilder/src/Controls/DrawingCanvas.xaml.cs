@@ -319,12 +319,14 @@ namespace Daltemex.MapBuilder.Controls
             foreach (var thumb in thumbs)
             {
                 thumb.IsSelected = false;
+                _SelectedItems.Remove(thumb);
                 DeleteThumb(thumb);
             }
             {
                 var cVisuals = SelectedItems.OfType<ConnectionVisual>().ToList();
                 foreach (ConnectionVisual visual in cVisuals)
                 {
+                    _SelectedItems.Remove(visual);
                     DeleteConnectionVisual(visual);
                 }
             }
