@@ -106,11 +106,15 @@ namespace Daltemex.MapBuilder.Controls
 
         public void MoveTo(Point p)
         {
+            double dx = p.X - (originalLeft * this.Scale - 8);
+            double dy = p.Y - (originalTop * this.Scale - 8);
             _Children.ForEach(s =>
             {
-                Canvas.SetLeft(s, p.X);
-                Canvas.SetTop(s, p.Y);
+                s.Move(dx, dy, this.Scale);
             });
+
+            originalLeft += dx / this.Scale;
+            originalTop += dy / this.Scale;
 
 
             Canvas.SetLeft(this, p.X);
