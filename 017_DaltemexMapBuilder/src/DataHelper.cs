@@ -149,7 +149,11 @@ namespace Daltemex.MapBuilder
             if (localbackbone == null || string.IsNullOrEmpty(key)) { return; }
             // All local settings live in "defaultsection", keyed by name and version. refObject is
             // left unchanged when the guard returns early.
-            localbackbone.Configuration.TryGetSetting("defaultsection", key, version, out refObject);
+            string storedValue;
+            if (localbackbone.Configuration.TryGetSetting("defaultsection", key, version, out storedValue))
+            {
+                refObject = storedValue;
+            }
         }
 
         internal static void SaveLocalConfig(
