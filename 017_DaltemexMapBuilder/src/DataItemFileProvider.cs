@@ -165,6 +165,16 @@ namespace Daltemex.MapBuilder
                 if (_BackboneDataItemPointer != null && _BackboneDataItemPointer.IsValid)
                 {
                     _FileDataItem = _Connection[_BackboneDataItemPointer] as BackboneDataItem;
+                    if (_FileDataItem == null)
+                    {
+                        MapImageArgs args = new MapImageArgs()
+                        {
+                            Resolved = false,
+                            ErrorMessage = string.Format(CultureInfo.InvariantCulture, Resources.UnableToLocate, _BackboneDataItemPointer)
+                        };
+                        OnDataSourceResolvedFailed(args);
+                        return;
+                    }
                     SetSource(_FileDataItem);
                 }
 
