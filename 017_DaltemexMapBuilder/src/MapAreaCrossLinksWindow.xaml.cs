@@ -184,6 +184,11 @@ namespace Daltemex.MapBuilder
                _CrossAreaLinks.Remove(targetMapLink);
             }
 
+            if (returnedLink == null)
+            {
+                return;
+            }
+
             var mapAreaMapLink = new MapAreaMapLink()
             {
                 Link = returnedLink,
