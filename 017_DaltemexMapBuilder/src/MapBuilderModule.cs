@@ -195,8 +195,8 @@ namespace Daltemex.MapBuilder
 			MainContent.FocusVisualStyle = null;
 
 			e.Properties.OptionsContent = OptionsContent;
-			// The ribbon is cached after the first read and not cleared in Deactivated, so on a
-			// later activation it keeps the DesignerManager it was first built with.
+			// The ribbon is cached after the first read and cleared in Deactivated, so on a
+			// later activation it is rebuilt with the newly created DesignerManager.
 			e.Properties.RibbonContent = RibbonContent;
 
 			e.Properties.StatusBarContent = StatusBarContent;
@@ -222,7 +222,7 @@ namespace Daltemex.MapBuilder
 
 		/// <summary>
 		/// Shutdown runs before the references are cleared so the old manager can release its work;
-		/// the ribbon and status bar are kept.
+		/// the ribbon is dropped so it is rebuilt with the next manager, and the status bar is kept.
 		/// </summary>
 		private void Deactivated(object sender, ModuleEventArgs e)
 		{
@@ -234,6 +234,7 @@ namespace Daltemex.MapBuilder
 			_MainForm = null;
 			_OptionsContent = null;
 			_DesignerManager = null;
+			_RibbonContent = null;
 		}
 
 		private void LostFocus(object sender, ModuleEventArgs e)
@@ -387,7 +388,7 @@ namespace Daltemex.MapBuilder
 			commandBindingCollection.Add(new CommandBinding(
 				MapBuilderCommands.AlignLeft,
 				OnExecutedAlignCommand,
-				OnCanExecuteAlways));
+				OnCanExecuteAlign));
 
 			commandBindingCollection.Add(new CommandBinding(
 				MapBuilderCommands.AlignHorzCenter,
@@ -397,12 +398,12 @@ namespace Daltemex.MapBuilder
 			commandBindingCollection.Add(new CommandBinding(
 				MapBuilderCommands.AlignRight,
 				OnExecutedAlignCommand,
-				OnCanExecuteAlways));
+				OnCanExecuteAlign));
 
 			commandBindingCollection.Add(new CommandBinding(
 				MapBuilderCommands.AlignTop,
 				OnExecutedAlignCommand,
-				OnCanExecuteAlways));
+				OnCanExecuteAlign));
 
 			commandBindingCollection.Add(new CommandBinding(
 				MapBuilderCommands.AlignVertCenter,
@@ -412,7 +413,7 @@ namespace Daltemex.MapBuilder
 			commandBindingCollection.Add(new CommandBinding(
 				MapBuilderCommands.AlignBottom,
 				OnExecutedAlignCommand,
-				OnCanExecuteAlways));
+				OnCanExecuteAlign));
 
 			commandBindingCollection.Add(new CommandBinding(
 				MapBuilderCommands.AlignToLine,
