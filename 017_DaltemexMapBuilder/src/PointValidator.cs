@@ -146,10 +146,9 @@ namespace Daltemex.MapBuilder
                 return;
             }
 
-            // The source property is read through UniqueStringValidator's attached property, not
-            // this class's own SourceDependencyPropertyProperty. If only PointValidator's property
-            // is set, sourceProperty may be null and nothing is pushed.
-            DependencyProperty sourceProperty = UniqueStringValidator.GetSourceDependencyProperty(obj);
+            // The source property is read through this class's own SourceDependencyPropertyProperty.
+            // If it is not set, sourceProperty is null and nothing is pushed.
+            DependencyProperty sourceProperty = GetSourceDependencyProperty(obj);
             SetValidationRulesProperties(tb, sourceProperty);
 
         }
