@@ -174,8 +174,8 @@ namespace Daltemex.MapBuilder
         #endregion
 
         /// <summary>
-        /// Only the connection mode and the Both mode are handled here, so any other mode changes
-        /// nothing during the drag.
+        /// The connection mode and the Both mode are handled explicitly; any other mode runs the
+        /// point selection pass during the drag.
         /// </summary>
         private void UpdateSelection()
         {
@@ -191,7 +191,10 @@ namespace Daltemex.MapBuilder
                 // connection pass then appends to.
                 UpdatePointSelection();
                 UpdateConnectionSelection();
+                return;
             }
+
+            UpdatePointSelection();
         }
 
         private void UpdateConnectionSelection()
