@@ -90,7 +90,7 @@ namespace Daltemex.MapBuilder {
         private static void Loaded(object sender, RoutedEventArgs e) {
             FrameworkElement element = sender as FrameworkElement;
             // The handler is detached first so it runs once per subscription. Unloaded is then
-            // hooked to clear the list.
+            // hooked to re-arm this handler for the next load.
             element.Loaded -= Loaded;
             element.Unloaded += Unloaded;
             DependencyProperty sourceProperty = GetSourceDependencyProperty(element);
@@ -101,9 +101,9 @@ namespace Daltemex.MapBuilder {
         private static void Unloaded(object sender, RoutedEventArgs e) {
             FrameworkElement element = sender as FrameworkElement;
             element.Unloaded -= Unloaded;
-            // If the list was set, clearing it raises OnAttachedPropertyChanged. On an initialized
-            // element this resets the rule's ExistingNames to null.
-            SetStringList(element, null);
+            // The list is kept so that the rule is wired again with it when the element is loaded
+            // again.
+            element.Loaded += Loaded;
         }
 
         /// <summary> Sets the Attached StringList to the UniqueStringValidationRule. </summary>
