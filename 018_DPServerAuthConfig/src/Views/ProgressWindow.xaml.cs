@@ -34,7 +34,10 @@ namespace DPServerAuthConfig.Views
             // rather than called here.
             Action openDialog = delegate
             {
-                ShowDialog();
+                if (_timer.IsEnabled)
+                {
+                    ShowDialog();
+                }
             };
 
             this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, openDialog);
@@ -43,7 +46,10 @@ namespace DPServerAuthConfig.Views
         public void StopProgress()
         {
             _timer.Stop();
-            this.DialogResult = true;
+            if (this.IsVisible)
+            {
+                this.DialogResult = true;
+            }
             this.Close();
         }
 
