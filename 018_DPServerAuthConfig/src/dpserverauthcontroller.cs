@@ -35,6 +35,7 @@ namespace DPServerAuthConfig
         private string _lastUsedPassword;
         private DelegateCommand<object> _generateCertficateCmd;
         private ProgressWindow _progress;
+        private bool _generationRunning;
         public DPServerAuthController(MainWindow form)
         {
             // The storage path starts empty, so the repository and view-model have no record file
@@ -227,6 +228,7 @@ namespace DPServerAuthConfig
             // Generate is disabled before the work starts so it cannot be pressed a second time
             // while the script runs.
             viewModel.CanExecuteGenerate = false;
+            _generationRunning = true;
             _generateCertficateCmd.RaiseCanExecuteChanged();
             _progress = new ProgressWindow();
             _progress.Owner = (Window)Application.Current.MainWindow;
@@ -237,7 +239,7 @@ namespace DPServerAuthConfig
             string lastThumbprint = null;
             Action action = new Action(() =>
             {
-                var filePath = mainViewModel.StorageFilePath;
+                var filePath = System.IO.Path.Combine(mainViewModel.StorageFilePath, DataPipeServerClientRecordsFileName);
                 var scriptPath = System.IO.Path.Combine(mainViewModel.PowershellScriptsPath, PowershellGenerateClientCertFileName);
                 var commandArgs = PowershellSession.BuildGenerateCommandArguments(viewModel, filePath, _lastUsedPassword);
                 var gs = new PowershellSession(scriptPath, commandArgs);
@@ -251,6 +253,7 @@ namespace DPServerAuthConfig
             {
                 _progress.StopProgress();
                 _progress.Owner = null;
+                _generationRunning = false;
                 viewModel.GenerateCertificateCompleted = true;
                 viewModel.GenVisibility = Visibility.Visible;
                 LoadStateFromRepository();
@@ -281,6 +284,18 @@ namespace DPServerAuthConfig
             // dispatcher.
             Task.Run(action).ContinueWith(r =>
                 {
+                    if (r.IsFaulted)
+                    {
+                        _progress.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
+                        {
+                            _progress.StopProgress();
+                            _progress.Owner = null;
+                            _generationRunning = false;
+                            if (_generateCertficateCmd != null) _generateCertficateCmd.RaiseCanExecuteChanged();
+                            MessageBox.Show(r.Exception.GetBaseException().Message, "Error", MessageBoxButton.OK);
+                        }));
+                        return;
+                    }
                     threadDispatch(_progress.Dispatcher);
 
                 }
@@ -317,7 +332,7 @@ namespace DPServerAuthConfig
             {
                 if (PowershellScriptIsMissing(_recordsViewModel.PowershellScriptsPath, PowershellRemoveClientRecordFileName)) return;
 
-                var dpsClientRecordsFullFilePath = mainViewModel.StorageFilePath;
+                var dpsClientRecordsFullFilePath = System.IO.Path.Combine(mainViewModel.StorageFilePath, DataPipeServerClientRecordsFileName);
                 var scriptFilePath = System.IO.Path.Combine(mainViewModel.PowershellScriptsPath, PowershellRemoveClientRecordFileName);
                 // The selection is copied to an array so that later UI selection changes cannot
                 // alter the loop on the worker thread.
@@ -370,6 +385,10 @@ namespace DPServerAuthConfig
         private bool CanExecuteGenerateCertificate(ClientRecordViewModel viewModel)
         {
             if (viewModel.GenerateCertificateCompleted)
+            {
+                return false;
+            }
+            if (_generationRunning)
             {
                 return false;
             }
