@@ -148,8 +148,15 @@ namespace Daltemex.Moxie.LogServer.Service
         private void OnStopInteral()
         {
             // Asks the SCM for 3000 ms extra so the broker stop can finish before the service is
-            // treated as unresponsive.
-            RequestAdditionalTime(3000);
+            // treated as unresponsive. Outside a pending state (system shutdown) no extra time can
+            // be requested, so the stop continues without it.
+            try
+            {
+                RequestAdditionalTime(3000);
+            }
+            catch (InvalidOperationException)
+            {
+            }
             EnsureStartupDelayTimerIsDisposed(_StartupTimer);
             // Cleared so a later Elapsed handler finds no timer to dispose again.
             _StartupTimer = null;
