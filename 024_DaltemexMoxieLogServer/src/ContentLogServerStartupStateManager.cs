@@ -215,7 +215,7 @@ namespace Daltemex.Moxie.LogServer
 
         public List<Tuple<Guid, string>> NewContentLogFiles { get { return _NewContentLogFiles; } }
 
-        public List<Tuple<Guid, string>> AckNackFilesReadyForClients { get { return _AckNackFilesIncompleted; } }
+        public List<Tuple<Guid, string>> AckNackFilesReadyForClients { get { return _AckNackFilesReadyForClients; } }
 
         public List<Tuple<Guid, string>> ZipFilesUnpacked { get { return _ZipFilesUnpacked; } }
 
