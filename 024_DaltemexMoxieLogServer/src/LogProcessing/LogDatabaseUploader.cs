@@ -321,15 +321,15 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
                     _EventLogWriter.Write(Resources.ApplicationName, message, EventLogEntryType.Error, EventLogArea.MoxieLogServerDatabaseUploaderShutdownTaskWait);
                 }
 
+                _Task.Dispose();
+                _Task = null;
+
                 _CancellationTokenSource.Dispose();
                 _CancellationTokenSource = null;
 
                 // Goes back to the default token, which can never be cancelled, just as before the
                 // first start.
                 _CancellationToken = new CancellationToken();
-
-                _Task.Dispose();
-                _Task = null;
 
                 if (LogServerPerformanceCounter.MonitorIsConnected())
                 {
@@ -527,8 +527,10 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
                     {
                         LogServerPerformanceCounter.SendMessageToMonitor(0, Resources.LogDatabaseUploaderWorkCycleError);
                         LogServerPerformanceCounter.SendMessageToMonitor(0, ex.Message);
-                        Sleep(TimeSpan.FromSeconds(1), _CancellationToken);
                     }
+
+                    LogServerTraces.DatabaseUploadProcessorTrace.TraceEvent(TraceEventType.Error, 0, "Error in database upload work cycle. {0}", ex.Message);
+                    _CancellationToken.WaitHandle.WaitOne(TimeSpan.FromSeconds(1));
                 }
             }
         }
