@@ -216,6 +216,7 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
                     _EventLogWriter.LogProcessingServiceStartError(exception.GetType().Name, exception.Message);
                     // Logged here with type and message, then logged again by the outer handler,
                     // so one start failure writes two event log entries.
+                    ReleasePartialStartup();
                     throw;
                 }
             }
@@ -238,6 +239,81 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
             // then throws during startup.
             string drive = Path.GetPathRoot(CurrentConfiguration.Cache.CacheLocation).Substring(0, 1).ToLower(CultureInfo.InvariantCulture);
             return drive;
+        }
+
+        /// <summary>
+        /// Stops and disposes whatever OnStartup had built before it failed, in the same order as
+        /// OnShutdown, carrying on past any step that throws, and clears the fields.
+        /// </summary>
+        private void ReleasePartialStartup()
+        {
+            if (_FolderCleanupService != null) _FolderCleanupService.Faulted -= _FolderCleanupService_Faulted;
+            if (_StatusFileWriterService != null) _StatusFileWriterService.Faulted -= _StatusFileWriterService_Faulted;
+            if (_StatusRequestFileReaderService != null) _StatusRequestFileReaderService.Faulted -= _StatusRequestFileReaderService_Faulted;
+            if (_RetryLogDatabaseUploader != null) _RetryLogDatabaseUploader.Faulted -= _RetryLogDatabaseUploader_Faulted;
+            if (_RetryLogDatabaseUploaderMonitor != null) _RetryLogDatabaseUploaderMonitor.Faulted -= _RetryDatabaseConnectionMonitor_Faulted;
+            if (_NewLogDatabaseUploader != null) _NewLogDatabaseUploader.Faulted -= _NewLogDatabaseUploader_Faulted;
+            if (_NewLogDatabaseUploaderMonitor != null) _NewLogDatabaseUploaderMonitor.Faulted -= _NewDatabaseConnectionMonitor_Faulted;
+            if (_ContainerUnpackagerService != null) _ContainerUnpackagerService.Faulted -= _ContainerUnpackagerService_Faulted;
+            if (_StorageSpaceWatcherService != null) _StorageSpaceWatcherService.Faulted -= _StorageSpaceWatcherService_Faulted;
+
+            TryRun(() => _FolderCleanupService?.StopService());
+            TryRun(() => _StatusFileWriterMonitor?.StopMonitor());
+            TryRun(() => _StatusFileWriterService?.StopService());
+            TryRun(() => _StatusRequestFileReaderMonitor?.StopMonitor());
+            TryRun(() => _StatusRequestFileReaderService?.StopService());
+            TryRun(() => _RetryStatusRepositoryConnectionMonitor?.StopMonitor());
+            TryRun(() => _RetryLogDatabaseUploaderMonitor?.StopService());
+            TryRun(() => _RetryLogDatabaseUploader?.Shutdown());
+            TryRun(() => _NewStatusRepositoryConnectionMonitor?.StopMonitor());
+            TryRun(() => _NewLogDatabaseUploaderMonitor?.StopService());
+            TryRun(() => _NewLogDatabaseUploader?.Shutdown());
+            TryRun(() => _ContainerUnpackagerMonitor?.StopMonitor());
+            TryRun(() => _ContainerUnpackagerService?.StopService());
+            TryRun(() => _StorageSpaceWatcherService?.Shutdown());
+            TryRun(() => _ContainerRepositoryService?.StopService());
+            TryRun(() => _StatusRepository?.StopService());
+
+            TryRun(() => _FolderCleanupService?.Dispose());
+            TryRun(() => _StatusFileWriterService?.Dispose());
+            TryRun(() => _StatusRequestFileReaderService?.Dispose());
+            TryRun(() => _RetryLogDatabaseUploaderMonitor?.Dispose());
+            TryRun(() => _RetryLogDatabaseUploader?.Dispose());
+            TryRun(() => _NewLogDatabaseUploaderMonitor?.Dispose());
+            TryRun(() => _NewLogDatabaseUploader?.Dispose());
+            TryRun(() => _ContainerUnpackagerService?.Dispose());
+            TryRun(() => _StorageSpaceWatcherService?.Dispose());
+            TryRun(() => _ContainerRepositoryService?.Dispose());
+
+            _FolderCleanupService = null;
+            _StatusFileWriterMonitor = null;
+            _StatusFileWriterService = null;
+            _StatusRequestFileReaderMonitor = null;
+            _StatusRequestFileReaderService = null;
+            _RetryStatusRepositoryConnectionMonitor = null;
+            _RetryLogDatabaseUploaderMonitor = null;
+            _RetryLogDatabaseUploader = null;
+            _RetrySqlContentLoggingService = null;
+            _NewStatusRepositoryConnectionMonitor = null;
+            _NewLogDatabaseUploaderMonitor = null;
+            _NewLogDatabaseUploader = null;
+            _NewSqlContentLoggingService = null;
+            _ContainerUnpackagerMonitor = null;
+            _ContainerUnpackagerService = null;
+            _StorageSpaceWatcherService = null;
+            _ContainerRepositoryService = null;
+            _StatusRepository = null;
+        }
+
+        private static void TryRun(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private void OnShutdown()
@@ -620,9 +696,8 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
                     throw new InvalidOperationException("Already started.");
                 }
 
-                // OnStartup throws on the first component that fails, so _IsStarted stays false
-                // and components already started stay running and subscribed; a later Shutdown
-                // throws "Already shutdown." and cannot stop them.
+                // OnStartup throws on the first component that fails, so _IsStarted stays false;
+                // before throwing it stops and releases the components it had already started.
                 OnStartup();
 
                 // Set only after OnStartup returns without throwing, so a failed start leaves the
@@ -696,7 +771,9 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
                     // A restart is the only way new settings reach running components, since each
                     // one receives its configuration values when it is created.
                     OnShutdown();
+                    _IsStarted = false;
                     OnStartup();
+                    _IsStarted = true;
                 }
             }
             finally
@@ -789,14 +866,15 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
                         // another thread waits for the whole restart, including the five-second
                         // pause.
                         OnShutdown();
+                        _IsStarted = false;
                         // Pause between tearing down and rebuilding so a fault caused by a brief
                         // outage has a chance to clear before the components start again.
                         Sleep(TimeSpan.FromSeconds(5));
                         _EventLogWriter.LogProcessingServiceStartingDueToFault();
-                        // If this throws, the exception leaves the Faulted handler and _IsStarted
-                        // stays true even though the components were already shut down and set to
-                        // null.
+                        // If this throws, the exception leaves the Faulted handler and the service
+                        // is left reported as stopped.
                         OnStartup();
+                        _IsStarted = true;
                     }
                 }
                 finally
