@@ -214,15 +214,15 @@ namespace Daltemex.Moxie.LogServer
                 // set this so that the next start up will not restart the processors due to  signalling of  data server present
                 _MLSCRequestedStopProcessing = true;
 
-                // Shutdown is called only when the object reports IsStarted as false, so a host or
-                // service that is running is left alone by this method.
-                if (_CommLoggingServerHost != null && !_CommLoggingServerHost.IsStarted)
+                // Shutdown is called only when the object reports IsStarted as true, so a host or
+                // service that is not running is left alone by this method.
+                if (_CommLoggingServerHost != null && _CommLoggingServerHost.IsStarted)
                 {
                     _CommLoggingServerHost.Shutdown();
                     // enough to kill this one since data would be sent  to this
                 }
 
-                if (_LogProcessorService != null && !_LogProcessorService.IsStarted)
+                if (_LogProcessorService != null && _LogProcessorService.IsStarted)
                 {
                     _LogProcessorService.Shutdown();
                 }
@@ -324,7 +324,7 @@ namespace Daltemex.Moxie.LogServer
 				if (_NamedPipeServer != null)
 				{
 					StatusMessage(TraceEventType.Information, "Log Server configuration initialzed");
-					_NamedPipeServer.SendMessageToClient(new IPCMessageData { Key = (int)LogServerNamedPipeMessage.ConfigResponse, Value = _CurrentConfigurationString });
+					_NamedPipeServer.SendMessageToClient(new IPCMessageData { Key = (int)LogServerNamedPipeMessage.ConfigResponse, Value = _MoxieClientService.LoggingConfigurationValue });
 					_SendConfigToMonitorRequest = true;
 				}
 			}
