@@ -28,6 +28,7 @@ namespace Daltemex.Moxie.LogServer.Moxie
         private string _DataItemValue;
 
         private Daltemex.Data.BackboneDataItem _DefaultLogServerDataItem;
+        private bool _RetryingDefaultLogConfig;
 
 
         public event PropertyChangedEventHandler PropertyChanged
@@ -229,9 +230,19 @@ namespace Daltemex.Moxie.LogServer.Moxie
             }
             catch (Exception)
             {
-                // Any failure while reading the item starts the resolve over. If the item keeps
-                // failing immediately, this recursion does not stop.
-                SubscribeToDefaultLogServerItem();
+                // Any failure while reading the item starts the resolve over. A failure during
+                // that restarted resolve is passed to the caller instead of retrying again.
+                if (_RetryingDefaultLogConfig)
+                    throw;
+                _RetryingDefaultLogConfig = true;
+                try
+                {
+                    SubscribeToDefaultLogServerItem();
+                }
+                finally
+                {
+                    _RetryingDefaultLogConfig = false;
+                }
             }
 
         }
