@@ -269,7 +269,7 @@ namespace Daltemex.Presentation.Controls
 
         private void CanExecuteAddAction(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = (SelectedEvent != null);
+            e.CanExecute = (SelectedEventManager != null && SelectedEvent != null);
         }
 
         private void ExecuteAddAction(object sender, ExecutedRoutedEventArgs e)
@@ -521,7 +521,7 @@ namespace Daltemex.Presentation.Controls
             {
                 bool valid = false;
 
-                if (Clipboard.ContainsText())
+                if (this.SelectedEventManager != null && Clipboard.ContainsText())
                 {
                     string text = Clipboard.GetText();
                     valid = this.IsValidXml(text);                        
