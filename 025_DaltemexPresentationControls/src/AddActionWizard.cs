@@ -394,6 +394,9 @@ namespace Daltemex.Presentation.Controls
                         _invokeScripWizardPage.Content = CreateInvokeScripContent();
                     }
 
+                    // requery after Command has been carried out
+                    Dispatcher.BeginInvoke( DispatcherPriority.DataBind, new InvokeMethodCallback( RequeryInvokeScriptActionCanContinue ) );
+
                     result = _invokeScripWizardPage;
                     break;
             }
