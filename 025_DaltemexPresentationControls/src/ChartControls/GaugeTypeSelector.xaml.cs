@@ -16,10 +16,12 @@ namespace Daltemex.Presentation.Controls.ChartControls
     public partial class GaugeTypeSelector : Window
     {
         /// <summary>
-        /// Remembers the first non-null gauge type assigned, so that Cancel can put it back. It is
-        /// never updated by later selections.
+        /// Remembers the non-null gauge type assigned before the window loads, so that Cancel can put
+        /// it back. It is never updated by later selections.
         /// </summary>
         private GaugeType _IntialGaugeType;
+
+        private bool _HasIntialGaugeType;
 
         /// <summary>
         /// Gets or sets the selected gauge type.
@@ -105,7 +107,7 @@ namespace Daltemex.Presentation.Controls.ChartControls
             // SourceProperty.
             if (this.SelectedGaugeType.HasValue)
             {
-                this.SelectedGaugeType = _IntialGaugeType;
+                this.SelectedGaugeType = _HasIntialGaugeType ? _IntialGaugeType : (GaugeType?)null;
             }
             this.DialogResult = false;
         }
@@ -148,9 +150,10 @@ namespace Daltemex.Presentation.Controls.ChartControls
                 this._SelectorGaugeType.SelectedItems.Clear();
                 this._SelectorGaugeCategory.SelectedItems.Clear();
             }
-            else if (oldValue == null)
+            else if (oldValue == null && !this.IsLoaded)
             {
                 this._IntialGaugeType = newVal.Value;
+                this._HasIntialGaugeType = true;
             }
 
             // Every change is pushed to the bound property at once, not only on OK. That is why
