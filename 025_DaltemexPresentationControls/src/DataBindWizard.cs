@@ -378,8 +378,8 @@ namespace Daltemex.Presentation.Controls
 
         private WizardPage GetConverterEditorModeSelectorPage(WizardPage source, object parameter)
         {
-            // The selector page and its view model are built once; later visits reuse the same
-            // page and its previous choice.
+            // The selector page and its view model are built once per window (CleanUpOnExit drops
+            // them); later visits reuse the same page and its previous choice.
             if (_SelectConverterEditorModeWizardPage != null) return _SelectConverterEditorModeWizardPage;
                     
             // The view model shares the SelectedConverters list, so it sees the chain this wizard
@@ -515,9 +515,12 @@ namespace Daltemex.Presentation.Controls
             if (_ConverterEditorNewStaticWizardPage == null)
             {
                 var page = new StaticConverterPage();
-               // A new table starts from an empty converter list, while edits to it are recorded
-               // in UpdatedConverters.
-               var vm = new StaticConverterViewModel(TargetType, new List<IValueConverter>(), UpdatedConverters, this.Dialogs, false, false);                                    
+               // A new table starts from the chosen converter, while edits to it are recorded in
+               // UpdatedConverters.
+               var source = new List<IValueConverter>();
+               if (converter != null)
+                   source.Add(converter);
+               var vm = new StaticConverterViewModel(TargetType, source, UpdatedConverters, this.Dialogs, false, false);                                    
 
                 vm.View = page;
                 page.DataContext = vm;
@@ -584,6 +587,7 @@ namespace Daltemex.Presentation.Controls
                         cVm.Close();
                     }
                 }
+                _SelectConverterEditorModeWizardPage = null;
                 
                 // Only the link page subscribes, so this is the only handler to detach here. It
                 // sits inside the selector check because the link page can only be reached through
@@ -592,6 +596,7 @@ namespace Daltemex.Presentation.Controls
                 {
                     linkviewModel.Completed -= CanContinueChange;
                     linkviewModel = null;
+                    _ConverterEditorLinkToWizardPage = null;
                 }    
             }
         }
