@@ -76,7 +76,7 @@ namespace Daltemex.Presentation.Controls.Dialogs
 			{
 				if(!c.IsNeutralCulture && !c.Equals(CultureInfo.InvariantCulture))
 				{
-					var ri = new RegionInfo(c.LCID);
+					var ri = new RegionInfo(c.Name);
 					var cm = new CurrencyItemModel
 						{ 
 							Locale = c,
