@@ -75,8 +75,12 @@ namespace Daltemex.Presentation.Controls
                     return null;
                 }
                 // The text is read as "computer|application|…". Text with fewer than two non-empty
-                // parts makes pair[1] throw.
+                // parts has no match.
                 var pair = strValue.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
+                if (pair.Length < 2)
+                {
+                    return null;
+                }
                 var targetServers = local.DataServers.Where(s => string.Compare(s.ComputerName, pair[0], StringComparison.OrdinalIgnoreCase) == 0 && string.Compare(s.ApplicationName, pair[1], StringComparison.OrdinalIgnoreCase) == 0);
                 // Connects to the first matching data server only. Returns null when no server
                 // matches.
