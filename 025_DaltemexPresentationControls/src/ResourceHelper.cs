@@ -76,10 +76,14 @@ namespace Daltemex.Presentation.Controls
         private static IEnumerable<string> LoadStringSet(Assembly assembly)
         {
             List<string> strings = new List<string>();
-            // Every manifest resource is read as a .resources stream. An embedded file of another
-            // format makes the ResourceReader throw, and the throw leaves the assembly uncached.
+            // Only manifest resources named as compiled .resources streams are read; embedded files
+            // of other formats are skipped.
             foreach (string resourceName in assembly.GetManifestResourceNames())
             {
+                if (!resourceName.EndsWith(".resources", StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
                 Stream resourceStream = assembly.GetManifestResourceStream(resourceName);
                 ResourceReader input = null;
                 try
