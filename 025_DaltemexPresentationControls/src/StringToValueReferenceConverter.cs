@@ -41,7 +41,7 @@ namespace Daltemex.Presentation.Controls
             }
             else
             {
-                return values;
+                return null;
             }
 
             return resObj;
