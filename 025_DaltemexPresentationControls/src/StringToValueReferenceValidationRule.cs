@@ -28,9 +28,9 @@ namespace Daltemex.Presentation.Controls
             if (values == null || values.Count() != 2)
                 return new ValidationResult(false, null);
 
-            // The hard cast throws when the first item is anything other than a ValueReference,
-            // including UnsetValue.
-            Presentation.Data.ValueReference valueRef = (Presentation.Data.ValueReference)values[0];
+            // A first item that is anything other than a ValueReference,
+            // including UnsetValue, fails validation.
+            Presentation.Data.ValueReference valueRef = values[0] as Presentation.Data.ValueReference;
             if (valueRef == null)
                 return new ValidationResult(false, null);
 
