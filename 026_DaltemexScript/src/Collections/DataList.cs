@@ -165,9 +165,8 @@ namespace Daltemex.Script.Collections
 
         public void Remove(string keyColumnName, object keyValue)
         {
-            // Comparing two object values with == compares references. Boxed value types such as
-            // two separately boxed ints never match, while interned strings do.
-            Remove(dict => dict.ContainsKey(keyColumnName) && dict[keyColumnName] == keyValue);
+            // Values are compared with object.Equals, so boxed value types and equal strings match.
+            Remove(dict => dict.ContainsKey(keyColumnName) && Equals(dict[keyColumnName], keyValue));
         }
 
         public bool IsColumnNameValid(string columnName)
@@ -192,9 +191,9 @@ namespace Daltemex.Script.Collections
                 throw new ArgumentException("The data set does not contain the column name " + columnName + ".");
             }
 
-            // This uses the same reference comparison, so the first row whose key holds the same
-            // instance is the one returned.
-            return _Items.FirstOrDefault(dict => dict.ContainsKey(columnName) && dict[columnName] == value);
+            // This uses the same value comparison, so the first row whose key holds an equal
+            // value is the one returned.
+            return _Items.FirstOrDefault(dict => dict.ContainsKey(columnName) && Equals(dict[columnName], value));
         }
 
         private object GetValue(int index, string columnName)
@@ -206,16 +205,15 @@ namespace Daltemex.Script.Collections
 
             var dict = _Items[index];
 
-            return dict[columnName];
+            return dict.ContainsKey(columnName) ? dict[columnName] : null;
         }
 
         public T GetValue<T>(int index, string columnName)
         {
             var val = GetValue(index, columnName);
 
-            // A null stored value makes val.GetType() throw a NullReferenceException before this
-            // check can run.
-            if (!typeof(T).IsAssignableFrom(val.GetType()))
+            // A null stored value is accepted only when T can hold null.
+            if (val == null ? default(T) != null : !typeof(T).IsAssignableFrom(val.GetType()))
             {
                 throw new ArgumentException("The value for column " + columnName + " cannot be assigned to the type " + typeof(T).Name + ".");
             }
@@ -252,11 +250,11 @@ namespace Daltemex.Script.Collections
 
         public T GetValue<T>(string keyColumnName, object keyValue, string findColumnName)
         {
-            // When no row or no value is found this returns null, and the GetType call below then
-            // throws.
+            // When no row or no value is found this returns null, which, like a null stored value,
+            // is accepted only when T can hold null.
             var val = GetValue(keyColumnName, keyValue, findColumnName);
 
-            if (!typeof(T).IsAssignableFrom(val.GetType()))
+            if (val == null ? default(T) != null : !typeof(T).IsAssignableFrom(val.GetType()))
             {
                 throw new ArgumentException("The value for column " + findColumnName + " cannot be assigned to the type " + typeof(T).Name + ".");
             }
