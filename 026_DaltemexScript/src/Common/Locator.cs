@@ -116,9 +116,14 @@ namespace Daltemex.Script.Common
         }
 
         /// <summary>
-        /// This overrides Equals without GetHashCode, so equal Locators can hash differently in
-        /// dictionaries.
+        /// Hashes with the same culture-sensitive comparison that Equals uses, so equal Locators
+        /// hash alike in dictionaries.
         /// </summary>
+        public override int GetHashCode()
+        {
+            return Path == null ? 0 : System.StringComparer.CurrentCulture.GetHashCode(Path);
+        }
+
         public override bool Equals(object obj)
         {
             if (!(obj is Locator))
