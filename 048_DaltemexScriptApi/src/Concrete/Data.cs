@@ -392,8 +392,14 @@ namespace Daltemex.Script.Api.Concrete
         /// </summary>
         private void DataPipeFlushTimerOnElapsed(object sender, System.Timers.ElapsedEventArgs elapsedEventArgs)
         {
-            FlushAllPendingUpdates();
-            _dataPipeFlushTimerRunning = false;
+            try
+            {
+                FlushAllPendingUpdates();
+            }
+            finally
+            {
+                _dataPipeFlushTimerRunning = false;
+            }
         }
                 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 namespace Daltemex.Script.Common.Synchronous {
@@ -15,16 +16,19 @@ namespace Daltemex.Script.Common.Synchronous {
             // Blocks the calling thread until the sequence ends. Calling this on the thread the
             // observable is scheduled on would never return.
             var waitHandle = new ManualResetEventSlim(initialState: false);
-            // Errors only release the wait and are otherwise swallowed, so the caller cannot tell
-            // a failure from completion.
+            // Errors release the wait and are rethrown on the calling thread.
+            Exception error = null;
             observable.Subscribe(
                 _ => { },
-                _ => waitHandle.Set(),
+                e => { error = e; waitHandle.Set(); },
                 () => waitHandle.Set());
 
             // No timeout here; a sequence that never ends blocks forever unless the source applies
             // one.
             waitHandle.Wait();
+            if (error != null) {
+                ExceptionDispatchInfo.Capture(error).Throw();
+            }
         }
 
         /// <summary>
@@ -36,12 +40,16 @@ namespace Daltemex.Script.Common.Synchronous {
             // Same as the overload above, with onNext run for each value before the wait is
             // released.
             var waitHandle = new ManualResetEventSlim(initialState: false);
+            Exception error = null;
             observable.Subscribe(
                 onNext,
-                _ => waitHandle.Set(),
+                e => { error = e; waitHandle.Set(); },
                 () => waitHandle.Set());
 
             waitHandle.Wait();
+            if (error != null) {
+                ExceptionDispatchInfo.Capture(error).Throw();
+            }
         }
     }
 }
