@@ -137,7 +137,7 @@ namespace Daltemex.Script.Common.Synchronous {
                         var cell = _DataServer[pointer] as BackboneDataCell;
                         return cell.Value as string;
                     }
-                    var o = _Connection.SelectMany(c => c.GetDataFromPath(location).Select(d => d.Value))
+                    var o = _Connection.SelectMany(c => c.GetDataFromPath($"{location}!{loc.ToString()}").Select(d => d.Value))
                         .Timeout(Timeout).FirstOrDefault();
                     // Throws if the server query returns no value.
                     return o.ToString();
