@@ -6,7 +6,7 @@ namespace Daltemex.Script.Extensions
     public static class BackboneDataFolderExtensionMethods
     {
         /// <summary>
-        /// Tests the folder's direct parent against possibleAncestor and each of its ancestors. A
+        /// Tests the folder's direct parent and each of its ancestors against possibleAncestor. A
         /// folder with no parent is never a descendant.
         /// </summary>
         public static bool IsDescendantOf(this BackboneDataFolder folder, BackboneDataFolder possibleAncestor)
@@ -16,9 +16,9 @@ namespace Daltemex.Script.Extensions
                 throw new ArgumentNullException("possibleAncestor");
             }
 
-            for (var ancestor = possibleAncestor; ancestor != null; ancestor = ancestor.Parent)
+            for (var ancestor = folder.Parent; ancestor != null; ancestor = ancestor.Parent)
             {
-                if (folder.Parent == ancestor)
+                if (ancestor == possibleAncestor)
                 {
                     return true;
                 }
