@@ -6,7 +6,7 @@ namespace Daltemex.Script.Extensions
     public static class BackboneDataItemExtensionMethods
     {
         /// <summary>
-        /// Returns true when the item's parent folder is possibleAncestor or one of the folders
+        /// Returns true when possibleAncestor is the item's parent folder or one of the folders
         /// above it.
         /// </summary>
         public static bool IsDescendantOf(this BackboneDataItem item, BackboneDataFolder possibleAncestor)
@@ -16,9 +16,9 @@ namespace Daltemex.Script.Extensions
                 throw new ArgumentNullException("possibleAncestor");
             }
 
-            for (var ancestor = possibleAncestor; ancestor != null; ancestor = ancestor.Parent)
+            for (var ancestor = item.Parent; ancestor != null; ancestor = ancestor.Parent)
             {
-                if (item.Parent == ancestor)
+                if (ancestor == possibleAncestor)
                 {
                     return true;
                 }
