@@ -15,11 +15,12 @@ namespace Daltemex.Script.Util
             foreach (var pi in properties) {
                 var sVal = pi.GetValue(source, null);
                 // The destination must have the same properties, or reading them throws.
-                var dVal = pi.GetValue(destination, null);
+                var dpi = destination.GetType().GetProperty(pi.Name);
+                var dVal = dpi.GetValue(destination, null);
                 // With onlyCopyWhenDifferent, equal values are left alone so their setters are not
                 // called.
                 if (onlyCopyWhenDifferent == false || !Equals(sVal, dVal)) {
-                    pi.SetValue(destination, sVal, null);
+                    dpi.SetValue(destination, sVal, null);
                 }
             }
         }
