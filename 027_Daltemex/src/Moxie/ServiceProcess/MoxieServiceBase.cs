@@ -169,7 +169,11 @@ namespace Daltemex.Moxie.ServiceProcess
 
 			// Runs teardown synchronously on the execution thread at Send priority, ahead of
 			// queued work. The stop call blocks until it returns.
-			Dispatcher.FromThread(_ExecutionThread).Invoke(ascyOperation, DispatcherPriority.Send);
+			Dispatcher dispatcher = _ExecutionThread == null ? null : Dispatcher.FromThread(_ExecutionThread);
+			if (dispatcher != null)
+			{
+				dispatcher.Invoke(ascyOperation, DispatcherPriority.Send);
+			}
 		}
 
 		void _StartupTimer_Elapsed(object sender, ElapsedEventArgs e)
