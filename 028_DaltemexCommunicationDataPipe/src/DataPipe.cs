@@ -42,8 +42,7 @@ namespace Daltemex.Communication.DataPipe
     /// </summary>
     private const int UPDATE_TIME = 15;
     /// <summary>
-    /// Used as a countdown of one-second sleeps between reconnect attempts, so 15000 means roughly
-    /// 15000 seconds per wait.
+    /// Wait between reconnect attempts in milliseconds, counted down in one-second sleeps.
     /// </summary>
     private const int RECONNECT_TIME = 15000;
     private const int CHECK_UPDATE_TIME = 10000;
@@ -231,10 +230,11 @@ namespace Daltemex.Communication.DataPipe
       }
       try
       {
+        AttachSocketHandlers();
         _TelvidorSocket.RemoteHost = _Host;
         _TelvidorSocket.RemotePort = _Port;
-        // This overload sets the endpoint without calling Connect, so it returns the current
-        // handle, which is 0 until a connect event has succeeded at least once.
+        _TelvidorSocket.Connect();
+        // Returns the current handle, which is 0 until a connect event has succeeded at least once.
         return _SocketHandle;
       }
       catch (Exception ex)
@@ -263,6 +263,7 @@ namespace Daltemex.Communication.DataPipe
         RemoveSecureServer();
       }
 
+      AttachSocketHandlers();
       _TelvidorSocket.RemoteHost = _Host;
       _TelvidorSocket.RemotePort = _Port;
       // The handle returned here is the one from before this connect; it becomes 1 only after the
@@ -987,11 +988,11 @@ namespace Daltemex.Communication.DataPipe
     private void AutoReconnect()
     {
       DisconnectFromServer();
-      // The parameterless ConnectToServer only sets host and port and does not connect, so this
-      // loop returns -1 only when the certificate load or the endpoint setting fails.
+      // The parameterless ConnectToServer returns -1 when the certificate load, the endpoint
+      // setting or the connect fails.
       while (this.ConnectToServer() == -1)
       {
-        for (int i = RECONNECT_TIME; i > 0; i--)
+        for (int i = RECONNECT_TIME / 1000; i > 0; i--)
         {
           if (ReconnectStatus != null)
             ReconnectStatus(null, new DPClientConnectionStatus(false, i));
@@ -1115,6 +1116,20 @@ namespace Daltemex.Communication.DataPipe
         _TelvidorSocket.OnSSLServerAuthentication -= _TelvidorSocket_OnSSLServerAuthentication;
         _TelvidorSocket.OnSSLStatus -= _TelvidorSocket_OnSSLStatus;
       }
+    }
+
+    private void AttachSocketHandlers()
+    {
+      _TelvidorSocket.OnConnected -= new TCPClient.OnConnectedHandler(telvidorSocket_OnConnect);
+      _TelvidorSocket.OnDisconnected -= new TCPClient.OnDisconnectedHandler(telvidorSocket_OnDisconnect);
+      _TelvidorSocket.OnDataIn -= new TCPClient.OnDataInHandler(telvidorSocket_OnReceive);
+      _TelvidorSocket.OnError -= new TCPClient.OnErrorHandler(_TelvidorSocket_OnError);
+      _TelvidorSocket.OnConnectionStatus -= new TCPClient.OnConnectionStatusHandler(_TelvidorSocket_OnConnectionStatus);
+      _TelvidorSocket.OnConnected += new TCPClient.OnConnectedHandler(telvidorSocket_OnConnect);
+      _TelvidorSocket.OnDisconnected += new TCPClient.OnDisconnectedHandler(telvidorSocket_OnDisconnect);
+      _TelvidorSocket.OnDataIn += new TCPClient.OnDataInHandler(telvidorSocket_OnReceive);
+      _TelvidorSocket.OnError += new TCPClient.OnErrorHandler(_TelvidorSocket_OnError);
+      _TelvidorSocket.OnConnectionStatus += new TCPClient.OnConnectionStatusHandler(_TelvidorSocket_OnConnectionStatus);
     }
 
     private string _previousCertLoadMessage;
