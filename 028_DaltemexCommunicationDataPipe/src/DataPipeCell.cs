@@ -388,11 +388,12 @@ namespace Daltemex.Communication.DataPipe
 
 		/// <summary>
 		/// Result follows the hash, so it is reversed: a cell with a larger hash sorts first. Cells
-		/// whose hashes are equal compare as 0 even when their rows differ.
+		/// whose hashes are equal are then ordered by row, in the same reversed direction.
 		/// </summary>
 		public int CompareTo(DataPipeCell other)
 		{
-			return Math.Min(1, Math.Max(-1, other.GetHashCode() - this.GetHashCode()));
+			int result = Math.Min(1, Math.Max(-1, other.GetHashCode() - this.GetHashCode()));
+			return result != 0 ? result : other.row.CompareTo(this.row);
 		}
     }
 }
