@@ -4,12 +4,12 @@ using System.Collections.Generic;
 namespace Daltemex.Communication.DataPipe
 {
     /// <summary>
-    /// index starts at 0 and MoveNext advances before returning true, so element 0 is never
+    /// index starts at -1 and MoveNext advances before returning true, so element 0 is the first
     /// produced by MoveNext. Current on an empty array throws.
     /// </summary>
     public class DataPipeEnumerator : IEnumerator <KeyValuePair <DataPipeCell, string>>, IEnumerator { 
         private DataPipeDataStruct[] dataPipeStructs;
-        private int index;
+        private int index = -1;
 
         public DataPipeEnumerator(DataPipeDataStruct[] dataPipeValues) { 
             this.dataPipeStructs = dataPipeValues;
@@ -41,7 +41,7 @@ namespace Daltemex.Communication.DataPipe
         }
 
         public void Reset() { 
-            this.index = 0;
+            this.index = -1;
         }
     }
 }
