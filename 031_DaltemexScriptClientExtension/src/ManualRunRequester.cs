@@ -31,8 +31,7 @@ namespace Daltemex.ScriptClientExtension
                 throw new ArgumentNullException(nameof(logManager));
 
             _logManager = logManager;
-            // Unlike logManager this may be null. RemoveScriptTask checks for it, but the
-            // run-ended and status-message paths call it without a check.
+            // Unlike logManager this may be null. Every use of it checks for null first.
             _taskStatusManager = taskStatusManager;
         }
 
@@ -111,7 +110,7 @@ namespace Daltemex.ScriptClientExtension
             if(!request.RunSuccessful)
             {
                 scriptStatusEventType = ScriptLogTimeType.LastRunFail;
-                _taskStatusManager.AddTaskStatus(request.TaskId, request.CompactErrorOutput());
+                _taskStatusManager?.AddTaskStatus(request.TaskId, request.CompactErrorOutput());
             }
             _logManager.AddExecutionLogs(request, scriptStatusEventType, (request.RunEndDateTime.HasValue ? request.RunEndDateTime.Value : DateTime.UtcNow));
             // The fail message is written on every run, including successful ones; an empty error
@@ -132,7 +131,7 @@ namespace Daltemex.ScriptClientExtension
 
         protected override void OnNotifyScriptTaskStatusMessageWritten(ScriptRunRequest request)
         {
-            _taskStatusManager.AddTaskStatus(request.TaskId, request.Output.TaskStatus);
+            _taskStatusManager?.AddTaskStatus(request.TaskId, request.Output.TaskStatus);
         }
 
 		private void Process(UnwrappedScriptTask task)
