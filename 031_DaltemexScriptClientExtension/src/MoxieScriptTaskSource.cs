@@ -46,10 +46,6 @@ namespace Daltemex.ScriptClientExtension
 			_connection = connection;
 			_scriptTaskManager = scriptTaskManager;
 			_scriptTasksDataItem = scriptTasksDataItem;
-
-			// Subscribed for the whole lifetime of this object, not only while monitoring, so
-			// latest-query results are still handled after StopMonitoring.
-			_connection.IsLatestQueryCompleted += DataServer_IsLatestQueryCompleted;
 		}
 
 		public void StartMonitoring()
@@ -57,6 +53,9 @@ namespace Daltemex.ScriptClientExtension
 			if (!_weAreMontoring)
 			{
 				_weAreMontoring = true;
+				// Subscribed only while monitoring, so latest-query results are ignored after
+				// StopMonitoring.
+				_connection.IsLatestQueryCompleted += DataServer_IsLatestQueryCompleted;
 				_scriptTasksDataItem.ValueChanged += ClientTasksDataItemOnValueChanged;
 				ResolveAndSubscribeToMoxieScriptTaskDefinitions();
 			}
@@ -67,6 +66,7 @@ namespace Daltemex.ScriptClientExtension
 			if (_weAreMontoring)
 			{
 				_scriptTasksDataItem.ValueChanged -= ClientTasksDataItemOnValueChanged;
+				_connection.IsLatestQueryCompleted -= DataServer_IsLatestQueryCompleted;
 				DisconnectAllSubscribedItems();
 				_weAreMontoring = false;
 			}
