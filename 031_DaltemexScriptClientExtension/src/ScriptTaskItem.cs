@@ -73,9 +73,14 @@ namespace Daltemex.ScriptClientExtension
                 else
                 {
                     ScriptEvent oldEvent = ScriptEvent;
+                    if (oldEvent == null)
+                    {
+                        ScriptEvent = new ScriptEvent();
+                        ScriptEvent.TaskId = _taskId;
+                    }
                     // A different script name, compared ignoring case, invalidates the cached
                     // script XML so the old script can't run under the new definition.
-                    if (string.Compare(oldEvent.ScriptName, newEvent.ScriptName, StringComparison.OrdinalIgnoreCase) != 0)
+                    else if (string.Compare(oldEvent.ScriptName, newEvent.ScriptName, StringComparison.OrdinalIgnoreCase) != 0)
                     {
                         _scriptXml = null;
                         TaskState = TaskState.WaitingForScriptXml;
@@ -105,6 +110,10 @@ namespace Daltemex.ScriptClientExtension
                 return TaskChanges.CouldNotParseTaskDefinition;
             }
             ScriptEvent oldEvent = ScriptEvent;
+            if (oldEvent == null)
+            {
+                return TaskChanges.ScriptLocatorChanged;
+            }
 
             TaskChanges changeState = TaskChanges.None;
             // A run mode change returns at once, so a script name change in the same update is
