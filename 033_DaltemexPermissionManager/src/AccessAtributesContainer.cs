@@ -84,6 +84,11 @@ namespace Daltemex.Permission.Manager
             {
                 _Write = value;
                 OnPropertyChanged();
+                // Granting Write forces Read on, mirroring the rule in Delete.
+                if (_Write == true)
+                {
+                    Read = true;
+                }
                 NotifyDependentPropertyChanges(nameof(Write));
             }
         }
