@@ -440,9 +440,9 @@ namespace Daltemex.Permission.Manager
                         viewList.Filter = new Predicate<object>(IsItemVisible);
 
                         viewList.Refresh();
-                        // Returns the raw list, not the sorted and filtered view built above, so
-                        // that view's sort and filter do not reach the bound tree.
-                        return dataList;
+                        // Returns the sorted and filtered view built above, so that view's sort
+                        // and filter reach the bound tree.
+                        return viewList;
                     }
                 }
             }
