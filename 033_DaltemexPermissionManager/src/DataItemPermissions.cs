@@ -99,12 +99,12 @@ namespace Daltemex.Permission.Manager
 
         /// <summary>
         /// Any add, remove or replace in PermissionList is raised as a PermissionList property
-        /// change, with the list itself as sender.
+        /// change, with this object as sender.
         /// </summary>
         void PermissionList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (PropertyChanged != null)
-                PropertyChanged(this.PermissionList, new PropertyChangedEventArgs("PermissionList"));
+                PropertyChanged(this, new PropertyChangedEventArgs("PermissionList"));
         }
 
         #region INotifyPropertyChanged interface
