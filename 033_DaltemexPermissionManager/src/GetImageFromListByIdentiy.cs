@@ -16,8 +16,10 @@ namespace Daltemex.Permission.Manager
 		{
 			ObservableCollection<IdentityAccessHolder> _PermList = values[0] as ObservableCollection<IdentityAccessHolder>;
 			Identity _Id = values[1] as Identity;
+			if (_PermList == null || _Id == null)
+				return Binding.DoNothing;
 			// The query is deferred, so it is evaluated by whoever enumerates the result; a null
-			// list or identity fails at that point, not here.
+			// list or identity yields no value.
 			var _temp = from _InAccess in _PermList where _InAccess.CoreIdentity.Name == _Id.Name select _InAccess;
 			return _temp;
 		}
