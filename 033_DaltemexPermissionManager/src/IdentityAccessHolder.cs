@@ -29,7 +29,15 @@ namespace Daltemex.Permission.Manager
             get { return _Permission; }
             set
             {
+                if (_EventReferenceCount > 0 && _Permission != null)
+                {
+                    _Permission.PropertyChanged -= new PropertyChangedEventHandler(Permission_PropertyChanged);
+                }
                 _Permission = value;
+                if (_EventReferenceCount > 0 && _Permission != null)
+                {
+                    _Permission.PropertyChanged += new PropertyChangedEventHandler(Permission_PropertyChanged);
+                }
                 OnPropertyChanged("Permission");
             }
         }
