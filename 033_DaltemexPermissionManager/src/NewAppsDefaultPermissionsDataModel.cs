@@ -168,9 +168,9 @@ namespace Daltemex.Permission.Manager
         private void DefaultPermissionFolderChildrenChanged(object sender, EventArgs e)
         {
 			var parentFolder = sender as BackboneDataFolder;
-			// Processing starts only when at least three children are present; a snapshot that
-			// delivers fewer is not shown.
-			if(parentFolder != null && parentFolder.Children.Count >=3)
+			// Processing starts as soon as at least one child is present; an empty snapshot
+			// is not shown.
+			if(parentFolder != null && parentFolder.Children.Count > 0)
 			{
 				ProcessDefaultPermissionFolder(parentFolder);
 			}
