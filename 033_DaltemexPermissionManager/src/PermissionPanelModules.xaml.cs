@@ -15,6 +15,8 @@ using System.Windows.Data;
 using System.Windows.Shell;
 using System.Text;
 using System.Reflection;
+using System.ComponentModel;
+using System.Globalization;
 
 namespace Daltemex.Permission.Manager
 {
@@ -428,7 +430,7 @@ namespace Daltemex.Permission.Manager
                 {
                     if (column.Visibility == Visibility.Visible)
                     {
-                        String headerName = column.Header.ToString();
+                        String headerName = GetInvariantHeaderName(column);
                         object ColumnData = GetColumnData(itemx, headerName);
                         if (firstElement)
                         {
@@ -456,9 +458,22 @@ namespace Daltemex.Permission.Manager
             }
         }
         /// <summary>
-        /// Matches on the displayed header text, so a column whose header no longer equals one of
-        /// these strings (for example after localization) copies as an empty string. Calling .Value
-        /// assumes the rights are set.
+        /// Returns the culture-invariant header text for a permission column, taken from the enum
+        /// name held in HeaderStringFormat. Other columns return their displayed header.
+        /// </summary>
+        private static string GetInvariantHeaderName(DataGridColumn column)
+        {
+            if (!string.IsNullOrEmpty(column.HeaderStringFormat) && Enum.IsDefined(typeof(PermissionType), column.HeaderStringFormat))
+            {
+                object value = Enum.Parse(typeof(PermissionType), column.HeaderStringFormat);
+                return TypeDescriptor.GetConverter(typeof(PermissionType)).ConvertToString(null, CultureInfo.InvariantCulture, value);
+            }
+            return column.Header.ToString();
+        }
+
+        /// <summary>
+        /// Matches on the culture-invariant header text, so a column whose header does not equal
+        /// one of these strings copies as an empty string. Calling .Value assumes the rights are set.
         /// </summary>
         private Object GetColumnData(IdentityAccessHolder _item, string _column)
         {
