@@ -284,7 +284,7 @@ namespace Daltemex.Permission.Manager
 
         /// <summary>
         /// Does nothing until both a permission list and an identity are set. Otherwise Perm
-        /// becomes the entry matched by Name, or null, and that raises a change so the tick images
+        /// becomes the entry matched by name, domain, forest and identity type, or null, and that raises a change so the tick images
         /// rebind.
         /// </summary>
         void Filter()
@@ -293,7 +293,10 @@ namespace Daltemex.Permission.Manager
             {
                 return;
             }
-            IdentityAccessHolder pi = PermList.PermissionList.Where(i => (i.CoreIdentity.Name == CurentId.Name)).FirstOrDefault<IdentityAccessHolder>();
+            IdentityAccessHolder pi = PermList.PermissionList.Where(i => (string.Compare(i.CoreIdentity.Name, CurentId.Name) == 0
+                                                                && string.Compare(i.CoreIdentity.Domain, CurentId.Domain) == 0
+                                                                && string.Compare(i.CoreIdentity.Forest, CurentId.Forest) == 0
+                                                                && i.CoreIdentity.TypeOfIdentity == CurentId.TypeOfIdentity)).FirstOrDefault<IdentityAccessHolder>();
             Perm = pi; 
         }
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
