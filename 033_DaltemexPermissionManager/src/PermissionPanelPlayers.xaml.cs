@@ -327,9 +327,11 @@ namespace Daltemex.Permission.Manager
 				ProcessDynamicListApplications(_AllApplications.DataFolders);
 			}
 
+			if (collection != null)
+				collection.CollectionChanged -= collection_CollectionChanged;
 			collection = _AllApplications.DataFolders;
-			// The handler is added on every connection change and never removed from the previous
-			// list.
+			// The handler moves from the previous list to the current one on every connection
+			// change.
 			collection.CollectionChanged += collection_CollectionChanged;
 
 		}
