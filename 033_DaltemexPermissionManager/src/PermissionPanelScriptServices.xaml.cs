@@ -19,6 +19,7 @@ namespace Daltemex.Permission.Manager
         private ScriptServicesPermissionsDataModel _Model;
 
         private Controls.StandardGrid.StandardGridControl _StandardGrid;
+        private Dictionary<DataGridColumn, string> _columnKeys = new Dictionary<DataGridColumn, string>();
 
         /// <summary>
         /// The same two placeholder rows are reused on every refresh and their flags are reset to
@@ -109,9 +110,9 @@ namespace Daltemex.Permission.Manager
                 {
                     if (column.Visibility == Visibility.Visible)
                     {
-                        // The lookup matches the displayed header text, so once a culture change
-                        // has translated the headers, every cell copies as empty.
-                        var columnData = GetColumnData(_item, column.Header.ToString());
+                        // The lookup uses the original header text kept before localization.
+                        string key;
+                        var columnData = GetColumnData(_item, _columnKeys.TryGetValue(column, out key) ? key : column.Header.ToString());
                         if (line)
                         {
                             // A selected item that is not an IdentityAccessHolder makes _item
@@ -155,6 +156,10 @@ namespace Daltemex.Permission.Manager
                         {
                             if (pair.Key.ToString().Equals(item.HeaderStringFormat))
                             {
+                                if (!_columnKeys.ContainsKey(item))
+                                {
+                                    _columnKeys[item] = Convert.ToString(item.Header);
+                                }
                                 item.Header = pair.Value;
                                 break;
                             }
