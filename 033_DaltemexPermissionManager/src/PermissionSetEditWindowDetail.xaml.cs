@@ -100,13 +100,16 @@ namespace Daltemex.Permission.Manager
         private void buttonRemove_Click(object sender, RoutedEventArgs e)
         {
             // Removal only hides rows and records them in _RemovedItems. The bound permission list
-            // still holds the items. A row with no generated container yields null here, and
-            // setting its Visibility throws.
+            // still holds the items. A row with no generated container yields null here and is
+            // not hidden.
             foreach (object selectedItem in listBoxUsersOrGroups.SelectedItems)
             {
                 _RemovedItems.Add(selectedItem);
                 ListBoxItem lbItem = listBoxUsersOrGroups.ItemContainerGenerator.ContainerFromItem(selectedItem) as ListBoxItem;
-                lbItem.Visibility = Visibility.Collapsed;
+                if (lbItem != null)
+                {
+                    lbItem.Visibility = Visibility.Collapsed;
+                }
             }
         }
 
