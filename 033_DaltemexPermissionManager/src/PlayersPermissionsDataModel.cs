@@ -288,13 +288,16 @@ namespace Daltemex.Permission.Manager
         private void GetPlayerFolders()
         {
             // Requires a non-null Connection; setting Connection to null throws here. Each
-            // assignment adds another CollectionChanged handler, and handlers from earlier lists
-            // stay attached.
+            // assignment moves the CollectionChanged handler from the earlier list to the new one.
             _AllApplications = Connection.GetDynamicList(IdTypeConstant.AnImApplication);
             // Players present at load are added here, so the loop after the hook-up finds them
             // already listed and skips them.
             ProcessDynamicListApplications(_AllApplications.DataFolders);
 
+            if (collection != null)
+            {
+                collection.CollectionChanged -= collection_CollectionChanged;
+            }
             collection = _AllApplications.DataFolders;
             // Only Remove and Add actions are handled. Reset, Replace and Move leave _PlayerList
             // unchanged.
