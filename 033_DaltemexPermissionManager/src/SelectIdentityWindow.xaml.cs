@@ -120,11 +120,10 @@ namespace Daltemex.Permission.Manager
             if (this.PointerToSelectedItem != null)
             {
                 permissions = DataItemPermissions.GetPermissions(this.PointerToSelectedItem);
-                if (permissions != null)
                 {
                     foreach (var item in this.SelectedIdentities)
                     {
-                        identityCoreContainer = permissions.PermissionList.Where(id => id.CoreIdentity.Name == item.Name && id.CoreIdentity.TypeOfIdentity == item.TypeOfIdentity && id.CoreIdentity.Forest == item.Forest && id.CoreIdentity.Domain == item.Domain).FirstOrDefault();
+                        identityCoreContainer = permissions == null ? null : permissions.PermissionList.Where(id => id.CoreIdentity.Name == item.Name && id.CoreIdentity.TypeOfIdentity == item.TypeOfIdentity && id.CoreIdentity.Forest == item.Forest && id.CoreIdentity.Domain == item.Domain).FirstOrDefault();
                         if (identityCoreContainer == null)
                         {
                             IdentityAccessHolder container = new IdentityAccessHolder(item);
