@@ -238,6 +238,12 @@ namespace Daltemex.Permission.Manager
 
         private void OnConnectionChanging(BackboneConnection connection)
         {
+            if (this.collection != null)
+            {
+                this.collection.CollectionChanged -= this.collection_CollectionChanged;
+                this.collection = null;
+            }
+
             if (this._SyncServiceList.Count > 0)
             {
                 this._SyncServiceList.Clear();
