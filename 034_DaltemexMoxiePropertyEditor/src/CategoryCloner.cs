@@ -30,7 +30,7 @@ namespace Daltemex.Moxie.PropertyEditor
 				DisplayName = original.DisplayName,
 				Description = original.Description,
 				HelpId = original.HelpId,
-				IconSource = new Uri(original.IconSource.AbsoluteUri),
+				IconSource = original.IconSource,
 				IsExpanded = original.IsExpanded,
 				IsSelectable = original.IsSelectable,
 				IsVisible = original.IsVisible,
