@@ -22,10 +22,13 @@ namespace Daltemex.Moxie.PropertyEditor
 			// Two null entries, or one instance compared with itself, count as equal.
 			if (ReferenceEquals(x, y)) { return 0; }
 
-			// Differing types always return 1 whichever argument comes first, so this order is not
-			// antisymmetric and must not drive a sort.
+			// Differing types are ordered by their qualified type name so the order stays antisymmetric.
 			if (x.PropertyType != y.PropertyType)
-				return 1;
+			{
+				int typeRetVal = string.Compare(x.PropertyType?.AssemblyQualifiedName ?? x.PropertyType?.ToString(),
+					y.PropertyType?.AssemblyQualifiedName ?? y.PropertyType?.ToString(), StringComparison.Ordinal);
+				return typeRetVal != 0 ? typeRetVal : 1;
+			}
 
 			int retVal = 0;
 			retVal = string.Compare(x.Name, y.Name, StringComparison.Ordinal);
