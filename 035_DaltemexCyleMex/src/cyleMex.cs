@@ -64,6 +64,7 @@ namespace Daltemex.CyleMex
         private bool _IsServerConnected = false;
         private AutoResetEvent _DataReady = new AutoResetEvent(false);
         private bool _ClientIsConnected = false;
+        private Socket _ListenerSock;
 
         /// <summary>
         /// Property used to see if the client and server are connected
@@ -123,6 +124,13 @@ namespace Daltemex.CyleMex
                     OnDisconnect(this, DisconnectArgs);
 
                 try { _StopServerEvent.Set(); }
+                catch { }
+
+                try
+                {
+                    if (_ListenerSock != null)
+                        _ListenerSock.Close();
+                }
                 catch { }
 
                 try
@@ -243,6 +251,7 @@ namespace Daltemex.CyleMex
             IPAddress ipAddress = IPAddress.Any;
             IPEndPoint localEndPoint = new IPEndPoint(ipAddress, _ServerPort);
             Socket listener = new Socket(AddressFamily.InterNetwork,SocketType.Stream, ProtocolType.Tcp);
+            _ListenerSock = listener;
 
             try
             {
@@ -286,6 +295,7 @@ namespace Daltemex.CyleMex
             IPAddress ipAddress = IPAddress.Any;
             IPEndPoint localEndPoint = new IPEndPoint(ipAddress, _ServerPort);
             Socket listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            _ListenerSock = listener;
 
             try
             {
@@ -354,15 +364,21 @@ namespace Daltemex.CyleMex
 
             // Get the socket that handles the client request.
             Socket listener = (Socket)ar.AsyncState;
-            Socket handler = listener.EndAccept(ar);
+            Socket handler;
+            try
+            {
+                handler = listener.EndAccept(ar);
+            }
+            catch (ObjectDisposedException) { return; }
+            catch (SocketException) { return; }
             // Holds only the most recently accepted client. PutClientString and DisconnectServer
             // act on that one socket.
             _ConnectedClientSock = handler;
 
             // Create the state object.
             TelvidorSocketState state = new TelvidorSocketState(handler);
-            // Bumps the shared counter without changing _SessionID. SendDisconnect reports the
-            // counter, so its ID moves with every accept.
+            // Bumps the shared counter without changing _SessionID. SendDisconnect reports
+            // _SessionID, so its ID does not move with accepts.
             _NextSocketID++;
             state.ClientHandle = handler.Handle.ToString();
             state.ClientIP = handler.RemoteEndPoint.ToString();
@@ -418,8 +434,8 @@ namespace Daltemex.CyleMex
                 SocketError Error;
                 int bytesRead = TelvidorSock.EndReceive(IAResult, out Error);
                 ProcessSocketErrorCode(Error);
-                // On the server side a zero-byte read just posts another receive rather than
-                // reporting a disconnect.
+                // On the server side a zero-byte read means the peer closed the connection and
+                // is reported as a disconnect.
                 if (bytesRead > 0)
                 {
                     string sData = System.Text.Encoding.UTF8.GetString(TelvidorSS.Buffer, 0, bytesRead);
@@ -439,10 +455,9 @@ namespace Daltemex.CyleMex
                 }
                 else
                 {
-                    // Wait for data again
-                    TelvidorSock.BeginReceive(TelvidorSS.Buffer, 0, TelvidorSocketState.BUFFER_IN_SIZE, SocketFlags.None, out Error,
-                                    new System.AsyncCallback(AsyncReadServerCallback), TelvidorSS);
-                    ProcessSocketErrorCode(Error);
+                    // The peer closed the connection
+                    TelvidorSock.Close();
+                    ProcessSocketErrorCode(SocketError.Disconnecting);
                 }
             }
             catch (Exception e)
@@ -659,9 +674,9 @@ namespace Daltemex.CyleMex
         {
             if (OnDisconnect != null)
             {
-                // Uses the shared static counter, not _SessionID, so this ID can differ from the
-                // one DisconnectServer and DisconnectClientSocket report.
-                ClientDisconnectEventArgs ClientDisconnectArgs = new ClientDisconnectEventArgs(_NextSocketID);
+                // Uses _SessionID, the same ID DisconnectServer and DisconnectClientSocket
+                // report.
+                ClientDisconnectEventArgs ClientDisconnectArgs = new ClientDisconnectEventArgs(this._SessionID);
                 OnDisconnect(this, ClientDisconnectArgs);
             }
         }
@@ -773,8 +788,9 @@ namespace Daltemex.CyleMex
                         Send(_Sock, S_ToSend);
 
                         // Loop quickly back up to wait for data to be ready
-                        _DataReady.WaitOne();
-                        // The WaitOne above consumes the auto-reset signal from the next
+                        if (WaitHandle.WaitAny(WaitHandles) == 0)
+                            break;
+                        // The wait above consumes the auto-reset signal from the next
                         // PutClientString. Setting it again makes the WaitAny at the top of the
                         // loop return at once with index 1, so that data goes out on the next
                         // pass.
