@@ -527,8 +527,8 @@ namespace Daltemex.Studio
 
         /// <summary>
         /// Copies the monitor executable into the common application data folder under
-        /// Daltemex\Moxie, overwriting any earlier copy. The returned path is the copied-from path
-        /// beside the entry assembly, and it is null when that directory cannot be found.
+        /// Daltemex\Moxie, overwriting any earlier copy. The returned path is the copied path in
+        /// that folder, and it is null when the entry assembly directory cannot be found.
         /// </summary>
         private static string CopyStudioUpgradeHelperApp()
         {
@@ -539,6 +539,7 @@ namespace Daltemex.Studio
                 var targetFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                 targetFolder = Path.Combine(targetFolder, DaltemexPathSegment, MoxiePathSegment, StudioUpgradeMonitorExeName);
                 File.Copy(assemblyPath, targetFolder, true);
+                assemblyPath = targetFolder;
             }
             else
             {
