@@ -105,17 +105,17 @@ namespace Daltemex.Studio.ChildItems
             }
             else if (s == "Bold")
             {
-                // Bold, Italic and Red write the fields directly, so no property change is raised
+                // Bold, Italic and Red go through the setters, so a property change is raised
                 // for them.
-                fontWeight = FontWeights.Bold;
+                FontWeight = FontWeights.Bold;
             }
             else if (s == "Italic")
             {
-                fontStyle = FontStyles.Italic;
+                FontStyle = FontStyles.Italic;
             }
             else if (s == "Red")
             {
-                foreground = Brushes.Red;
+                Foreground = Brushes.Red;
             }
         }
 
