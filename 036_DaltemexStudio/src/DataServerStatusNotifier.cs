@@ -47,6 +47,12 @@ namespace Daltemex.Studio
             ConnectChangeSource source,
             bool connected)
         {
+            if (_Timer != null)
+            {
+                _Timer.Tick -= TimerTick;
+                _Timer.Stop();
+            }
+
             // This form of the DispatcherTimer constructor starts the timer at once. The source
             // and state are read at tick time, so the latest call's values are the ones shown.
             _Timer = new DispatcherTimer(
