@@ -36,6 +36,7 @@ namespace Daltemex.Studio
         /// </summary>
         private string LocalizedDataTimeString(string dateStr)
         {
+            if (dateStr.IndexOf(" ") < 0) return dateStr;
             var dateString = dateStr.Substring(0, dateStr.IndexOf(" "));
             var timeString = dateStr.Substring(dateStr.IndexOf(" ") + 1);
 
