@@ -40,41 +40,40 @@ namespace Daltemex.Studio
         #region Events
         public event EventHandler<ModuleEventArgs> PostDeactivated
         {
-            // Subscribes the handler's Invoke method rather than the handler itself, so removal
-            // only succeeds when the same delegate instance is passed back; a fresh delegate built
-            // from the same method is a different target and stays attached.
-            add { postDeactivatedHandler += value.Invoke; }
-            remove { postDeactivatedHandler -= value.Invoke; }
+            // Subscribes the handler itself, so removal succeeds with any delegate built from the
+            // same method and target.
+            add { postDeactivatedHandler += value; }
+            remove { postDeactivatedHandler -= value; }
         }
         
         public event EventHandler<ModuleEventArgs> PostLostFocus
         {
-            add { postLostFocusHandler += value.Invoke; }
-            remove { postLostFocusHandler -= value.Invoke; }
+            add { postLostFocusHandler += value; }
+            remove { postLostFocusHandler -= value; }
         }
         
         public event EventHandler<ModuleEventArgs> PostUnloaded
         {
-            add { postUnloadedHandler += value.Invoke; }
-            remove { postUnloadedHandler -= value.Invoke; }
+            add { postUnloadedHandler += value; }
+            remove { postUnloadedHandler -= value; }
         }
         
         public event EventHandler<ModuleEventArgs> PreActivated
         {
-            add { preActivatedHandler += value.Invoke; }
-            remove { preActivatedHandler -= value.Invoke; }
+            add { preActivatedHandler += value; }
+            remove { preActivatedHandler -= value; }
         }
         
         public event EventHandler<ModuleEventArgs> PreGotFocus
         {
-            add { preGotFocusHandler += value.Invoke; }
-            remove { preGotFocusHandler -= value.Invoke; }
+            add { preGotFocusHandler += value; }
+            remove { preGotFocusHandler -= value; }
         }
         
         public event EventHandler<ModuleEventArgs> PreLoaded
         {
-            add { preLoadedHandler += value.Invoke; }
-            remove { preLoadedHandler -= value.Invoke; }
+            add { preLoadedHandler += value; }
+            remove { preLoadedHandler -= value; }
         }
         #endregion
         
