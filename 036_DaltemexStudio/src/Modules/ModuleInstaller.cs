@@ -79,7 +79,7 @@ namespace Daltemex.Studio.Modules
 
 			try
 			{
-				var currentFiles = Directory.GetFiles(folderPath);
+				var currentFiles = Directory.GetFiles(folderPath, "*", SearchOption.AllDirectories);
 				using (var zipFile = new ZipFile(zipFilePath))
 				{
 					foreach (var entry in zipFile)
@@ -88,7 +88,7 @@ namespace Daltemex.Studio.Modules
 						{
 							// The match is an exact, case-sensitive string compare against
 							// Path.Combine of the folder and entry name.
-							var currentFile = currentFiles.FirstOrDefault(f => f == Path.Combine(folderPath, entry.FileName));
+							var currentFile = currentFiles.FirstOrDefault(f => f == Path.Combine(folderPath, entry.FileName.Replace('/', Path.DirectorySeparatorChar)));
 							if (currentFile == null)
 							{
 								return true;
@@ -182,12 +182,12 @@ namespace Daltemex.Studio.Modules
 
 		private static bool InstallModuleIntoFolder(string folderPath, string path)
 		{
-			// Create directory if missing.
-			if (!Directory.Exists(folderPath))
-				Directory.CreateDirectory(folderPath);
-
 			try
 			{
+				// Create directory if missing.
+				if (!Directory.Exists(folderPath))
+					Directory.CreateDirectory(folderPath);
+
 				using (var module = new ZipFile(path))
 				{
 					// Every entry is resolved to a full path and checked against the install
