@@ -227,10 +227,10 @@ namespace Daltemex.Studio
 
                             // A numeric Language attribute is ignored and "en" is kept. Only a
                             // non-numeric value is used as the language code. A missing attribute
-                            // also fails the parse, so GetAttribute returns null here.
+                            // also fails the parse, and then "en" is kept.
                             if (!int.TryParse(xmlIn.GetAttribute("Language"), out languageIndex))
                             {
-                                languageCode = xmlIn.GetAttribute("Language");
+                                languageCode = xmlIn.GetAttribute("Language") ?? languageCode;
                             }
 
                             bool value;
