@@ -194,7 +194,7 @@ namespace Daltemex.Studio.RSS
                         NewsItem feedItem = null;
                         try
                         {
-                            // Channel parsing throws when title, description or link is absent,
+                            // Channel parsing throws when title is absent,
                             // because ParseElement reads .Value without a null check.
                             feedItem = ParseElement(channelElements);
                         }
@@ -377,8 +377,8 @@ namespace Daltemex.Studio.RSS
         }
 
         /// <summary>
-        /// Converts an item or channel element to a NewsItem; title, description and link must
-        /// exist or this throws NullReferenceException.
+        /// Converts an item or channel element to a NewsItem; title must exist or this throws
+        /// NullReferenceException, while a missing description or link becomes an empty string.
         /// </summary>
         private static NewsItem ParseElement(XElement element)
         {
@@ -394,8 +394,8 @@ namespace Daltemex.Studio.RSS
             }            
             return new NewsItem{
                 Title = RSSHtmlParser.CleanString(element.Element("title").Value),
-                Description = element.Element("description").Value,
-                Link = element.Element("link").Value,
+                Description = (string)element.Element("description") ?? String.Empty,
+                Link = (string)element.Element("link") ?? String.Empty,
                 PublishDate = publishDate.ToLocalTime()
             };
         }
@@ -442,8 +442,8 @@ namespace Daltemex.Studio.RSS
                      {
                          _isQuerying = false;
                      }
-                     // Refreshed is raised even after a parse failure, with a null document that
-                     // clears the cached feed.
+                     // After a parse failure Refreshed is not raised and the cached feed is kept.
+                     if (document == null) return;
                      _dispatcher.BeginInvoke(new Action<XDocument>(OnRefreshed), DispatcherPriority.Background, document);
                  };
 
