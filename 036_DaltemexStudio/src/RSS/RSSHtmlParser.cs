@@ -111,7 +111,7 @@ namespace Daltemex.Studio.RSS
                     if (segment.StartsWith("</"))
                     {
                         //End Tag
-                        if (type == "a" || type == "b" || type == "li")
+                        if ((type == "a" && elementStack.Peek() is Hyperlink) || type == "b" || type == "li")
                             elementStack.Pop();
                     }
                     else if (segment.EndsWith("/>"))
