@@ -90,6 +90,8 @@ namespace Daltemex.Studio.RecentItems
             {
                 // Leave the value alone
             }
+
+            reader.Skip();
         }
 
         public void WriteXml(XmlWriter writer)
@@ -101,7 +103,7 @@ namespace Daltemex.Studio.RecentItems
             writer.WriteAttributeString("Path", Path);
             writer.WriteAttributeString("Pinned", IsSet.ToString());
             // Converted to UTC so that the AssumeUniversal read returns the same instant.
-            string lastUsed = LastUsed.ToUniversalTime().ToString(DateTimeFormat);
+            string lastUsed = LastUsed.ToUniversalTime().ToString(DateTimeFormat, CultureInfo.InvariantCulture);
             writer.WriteAttributeString("LastUsed", lastUsed);
 
             writer.WriteEndElement();
