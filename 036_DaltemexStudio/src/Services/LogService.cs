@@ -40,20 +40,22 @@ namespace Daltemex.Studio.Services
         }
 
         /// <summary>
-        /// Each call opens a new tool window owned by the main form with a new list box that is not
+        /// Each call opens a new tool window owned by the main form with a new list box that is
         /// filled from the stored items.
         /// </summary>
         public void Show()
         {
             ListBox = new System.Windows.Forms.ListBox();
             ListBox.Font = new Font("Terminal", 10);
+            foreach (var item in items)
+                ListBox.Items.Add(item.DateTime + " [" + item.Category + "] " + item.Text);
             var view = new Window
             {
                 Owner = App.MainForm,
                 WindowStyle = WindowStyle.ToolWindow,
                 Width = 400,
                 Height = 600,
-                Content = ListBox
+                Content = new System.Windows.Forms.Integration.WindowsFormsHost { Child = ListBox }
             };
 
             view.Show();
