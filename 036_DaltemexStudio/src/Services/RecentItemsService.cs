@@ -79,10 +79,10 @@ namespace Daltemex.Studio.Services
             )
         {
             ObservableCollection<OMST.RecentItem> items = GetRecentItems();
-            // Nothing is inserted into an empty list; it skips the duplicate and size checks that
-            // Add makes.
-            if (IsNullOrEmpty(items)) return;
-            items.Insert(0, new OMST.RecentItem(item));
+            // Nothing is inserted when there is no list; otherwise the duplicate and size checks
+            // of Add apply.
+            if (IsNull(items)) return;
+            Add(item);
         }
 
         public void Remove(
