@@ -61,9 +61,9 @@ namespace Daltemex.Studio
             // label as a prefix.
             UserName = "User";
 
-            // Shows the connected text even though IsDataServerConnected was just set to false;
+            // Shows the not-connected text to match IsDataServerConnected being false;
             // callers must set both to keep them in step.
-            ServerStatus = Properties.Resources.DataServerConnected;
+            ServerStatus = Properties.Resources.DataServerNotConnected;
             SqlServerStatus = Properties.Resources.SqlDatabaseNotConnected;
         }
 
