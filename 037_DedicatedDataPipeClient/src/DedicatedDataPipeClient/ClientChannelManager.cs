@@ -106,12 +106,12 @@ namespace DedicatedDataPipeClient
 
             _serverListeningAddress = serverListeningAddress;
             _port = port;
+            _keepAliveFreqInMinutes = keepAliveFrequencyInMinutes;
 
             try
             {
-                // The keep-alive frequency is given only to the factory here;
-                // _keepAliveFreqInMinutes is not changed, so Start re-arms the timer with the old
-                // interval.
+                // The keep-alive frequency is stored above and given to the factory here, so
+                // Start re-arms the timer with the new interval.
                 _factory.UpdateCommClient(_client, _serverListeningAddress, _port, keepAliveFrequencyInMinutes);
                 Start();
             }
