@@ -44,9 +44,9 @@ namespace Daltemex.Login
         }
 
         /// <summary>
-        /// Returns void, so callers cannot await it and must poll Completed. Completed is not set
-        /// when building the client fails, so a caller waiting on Completed alone never sees that
-        /// failure; it appears only in Errors.
+        /// Returns void, so callers cannot await it and must poll Completed. Completed is also set
+        /// when building the client fails, so a caller waiting on Completed must check Success;
+        /// the failure details appear only in Errors.
         /// </summary>
         public static async void LoginAzureAdClient(string clientId, string tenantId)
         {
@@ -73,6 +73,7 @@ namespace Daltemex.Login
             catch (Exception e)
             {
                 Errors.Add(e.Message);
+                Completed = true;
                 return;
             }
 
@@ -83,11 +84,12 @@ namespace Daltemex.Login
         {
             var groups = await SearchForGroups(groupStr);
 
-            // Returns the first match after sorting by display name, which is not necessarily an
-            // exact name match.
-            if (groups.Count>0)
+            // Returns the first group, after sorting by display name, whose name matches exactly
+            // (ignoring case, as directory names do).
+            var exact = groups.OfType<TelvidorGroups.Group>().FirstOrDefault(g => string.Equals(g.GroupName, groupStr, StringComparison.OrdinalIgnoreCase));
+            if (exact != null)
             {
-                return groups[0];
+                return exact;
             }
             else
             {
