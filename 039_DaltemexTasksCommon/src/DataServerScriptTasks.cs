@@ -24,14 +24,22 @@ namespace Daltemex.Tasks.Common
             // Builds a new list on every call, so callers can change it without touching the
             // shared collection. The tasks inside are the shared instances.
             List<ScriptTask> playerManagerTasks = new List<ScriptTask>();
-            foreach (ScriptTask task in AllScriptTasks())
+            _tasksReaderWriterLock.EnterReadLock();
+            try
             {
-                // Only CommandEvent tasks count as player-manager tasks. Every other run mode is
-                // left out.
-                if (task.RunMode == Daltemex.Script.RunRequests.ScriptRunMode.CommandEvent)
+                foreach (ScriptTask task in AllScriptTasks())
                 {
-                    playerManagerTasks.Add(task);
+                    // Only CommandEvent tasks count as player-manager tasks. Every other run mode is
+                    // left out.
+                    if (task.RunMode == Daltemex.Script.RunRequests.ScriptRunMode.CommandEvent)
+                    {
+                        playerManagerTasks.Add(task);
+                    }
                 }
+            }
+            finally
+            {
+                _tasksReaderWriterLock.ExitReadLock();
             }
 
             return playerManagerTasks;
@@ -50,22 +58,30 @@ namespace Daltemex.Tasks.Common
 
         public static void CloseScriptTaskCollections()
         {
-            if (_allScriptTasks != null)
+            _tasksReaderWriterLock.EnterWriteLock();
+            try
             {
-                // Handlers are detached before the collection is cleared and set to null.
-                // Otherwise a late server event could reach UpdateScriptTask and enumerate a null
-                // collection.
-                ClearTaskSubscriptions();
+                if (_allScriptTasks != null)
+                {
+                    // Handlers are detached before the collection is cleared and set to null.
+                    // Otherwise a late server event could reach UpdateScriptTask and enumerate a null
+                    // collection.
+                    ClearTaskSubscriptions();
 
-                if (_globalTasksDataItem != null)
-                    _globalTasksDataItem.ValueChanged -= GlobalTasksDataItemOnValueChanged;
-                _allScriptTasks.Clear();
-                // Setting this to null lets a later Initialize call build the collection again.
-                // Initialize checks for null to decide whether to run.
-                _allScriptTasks = null;
+                    if (_globalTasksDataItem != null)
+                        _globalTasksDataItem.ValueChanged -= GlobalTasksDataItemOnValueChanged;
+                    _allScriptTasks.Clear();
+                    // Setting this to null lets a later Initialize call build the collection again.
+                    // Initialize checks for null to decide whether to run.
+                    _allScriptTasks = null;
 
-                if (_taskXml != null)
-                    _taskXml.Clear();
+                    if (_taskXml != null)
+                        _taskXml.Clear();
+                }
+            }
+            finally
+            {
+                _tasksReaderWriterLock.ExitWriteLock();
             }
         }
 
@@ -200,9 +216,10 @@ namespace Daltemex.Tasks.Common
 
         /// <summary>
         /// Guards _allScriptTasks and _allTasksDataItems against server callbacks that may arrive
-        /// on other threads.
+        /// on other threads. Recursion is allowed because a handler of the collection's changes,
+        /// raised under the write lock, may read the tasks again on the same thread.
         /// </summary>
-        private static readonly ReaderWriterLockSlim _tasksReaderWriterLock = new ReaderWriterLockSlim();
+        private static readonly ReaderWriterLockSlim _tasksReaderWriterLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
 
         /// <summary>
         /// The collection of all script tasks references via the Assignable Items
@@ -342,7 +359,7 @@ namespace Daltemex.Tasks.Common
                 _tasksReaderWriterLock.EnterWriteLock();
                 try
                 {
-                    if (!_allTasksDataItems.Contains(dataItem))
+                    if (_allScriptTasks != null && !_allTasksDataItems.Contains(dataItem))
                     {
                         _allTasksDataItems.Add(dataItem);
 
@@ -385,6 +402,9 @@ namespace Daltemex.Tasks.Common
             _tasksReaderWriterLock.EnterWriteLock();
             try
             {
+                if (_allScriptTasks == null)
+                    return;
+
                 // Removal runs before additions, all under the write lock, so readers never see a
                 // half-updated list.
                 RemoveMissingScriptTasks(globalTasksList);
@@ -630,10 +650,18 @@ namespace Daltemex.Tasks.Common
         /// <returns>null if not found or a script task if found.</returns>
         private static ScriptTask GetScript(string taskPath)
         {
-            foreach (ScriptTask script in _allScriptTasks)
+            _tasksReaderWriterLock.EnterReadLock();
+            try
             {
-                if (String.Compare(taskPath, script.TaskPath, StringComparison.OrdinalIgnoreCase) == 0)
-                    return script;
+                foreach (ScriptTask script in _allScriptTasks)
+                {
+                    if (String.Compare(taskPath, script.TaskPath, StringComparison.OrdinalIgnoreCase) == 0)
+                        return script;
+                }
+            }
+            finally
+            {
+                _tasksReaderWriterLock.ExitReadLock();
             }
 
             return null;
@@ -702,6 +730,9 @@ namespace Daltemex.Tasks.Common
             _tasksReaderWriterLock.EnterReadLock();
             try
             {
+                if (_allScriptTasks == null)
+                    return;
+
                 foreach (var scriptTask in _allScriptTasks)
                 {
                     if (String.Compare(scriptTask.TaskPath, taskPath, StringComparison.OrdinalIgnoreCase) == 0)
