@@ -58,7 +58,7 @@ namespace Daltemex.Tasks.Common
                     if (column.Visibility == Visibility.Visible)
                     {
                         // Each cell's text comes from GetTaskData, which casts the column header
-                        // to TaskColumnsEnum. A header that is not that enum throws here.
+                        // to TaskColumnsEnum. A header that is not that enum gives an empty cell.
                         object taskValue = GetTaskData(task, column.Header);
                         if (firstRow)
                         {
@@ -98,8 +98,10 @@ namespace Daltemex.Tasks.Common
         /// <returns></returns>
         private static object GetTaskData(ScriptTask task, object key)
         {
-            // Headers must be boxed TaskColumnsEnum values. An enum value with no case below
-            // passes a null value to the converter.
+            // Headers that are not boxed TaskColumnsEnum values give an empty string. An enum
+            // value with no case below passes a null value to the converter.
+            if (!(key is TaskColumnsEnum))
+                return string.Empty;
             TaskColumnsEnum column = (TaskColumnsEnum)key;
 
             object taskValue = null;
