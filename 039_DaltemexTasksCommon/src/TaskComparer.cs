@@ -14,10 +14,9 @@ namespace Daltemex.Tasks.Common
 	public class TaskComparer : IComparer
 	{
 		/// <summary>
-		/// The field is static, so constructing a new comparer replaces the sort keys for every
-		/// existing instance.
+		/// The field is per instance, so each comparer keeps its own sort keys.
 		/// </summary>
-		private static Dictionary<string, ListSortDirection?> _sortDescriptions;
+		private Dictionary<string, ListSortDirection?> _sortDescriptions;
 
 		public TaskComparer(Dictionary<string, ListSortDirection?> sortDescriptions)
 		{
