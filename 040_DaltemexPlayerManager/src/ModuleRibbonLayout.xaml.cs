@@ -36,7 +36,7 @@ namespace Daltemex.Player.Manager
             //Going to hide the first elements as there is a blank rendering. 
             var ribbonItemCollection = ribbon.Items;
 
-            if (ribbonItemCollection.Count >= 0)
+            if (ribbonItemCollection.Count > 0)
             {
                 //First one is the Ribbon tab from the modules - which just has the page selection buttons
                 //Second one is the Ribbon tab from Moxie - which has page commands
