@@ -403,14 +403,14 @@ namespace Daltemex.Player.Manager
       if (ModuleMainForm != null)
       {
         ModuleMainForm.ShutDownRequest = true;
-        if (_transmissionScheduleMonitor != null)
+        // The unload is cancelled when the main form refuses to shut down. The schedule monitor
+        // is stopped only once the main form has agreed.
+        if (ModuleMainForm.RequestShutDown() == false)
+          e.Cancel = true;
+        else if (_transmissionScheduleMonitor != null)
         {
           _transmissionScheduleMonitor.Shutdown();
         }
-        // The unload is cancelled when the main form refuses to shut down. The schedule monitor
-        // has already been stopped by then.
-        if (ModuleMainForm.RequestShutDown() == false)
-          e.Cancel = true;
       }
     }
 
@@ -2298,7 +2298,7 @@ namespace Daltemex.Player.Manager
             {
               item.SystemMetadata.Add("Extension", new MetaDataField("Extension", "Playerview"));
             }
-            item.DataType = BackboneDataType.PlaylistDataType;
+            item.DataType = BackboneDataType.PlayerViewDataType;
             item.Value = data;
             return true;
           }
@@ -2624,7 +2624,7 @@ namespace Daltemex.Player.Manager
 
     private void CanExecuteClearSpot(object sender, CanExecuteRoutedEventArgs e)
     {
-      if (!ModuleMainForm.ShutDownRequest && LocalServer.IsDataServerConnected)
+      if (!ModuleMainForm.ShutDownRequest && LocalServer.IsDataServerConnected && ModuleMainForm.ActiveGridView != null)
       {
         // Enabled when any selected player has a spot schedule to clear.
         e.CanExecute = ModuleMainForm.ActiveGridView.SelectedPlayers.Any(p => p.Config != null && !string.IsNullOrEmpty(p.Config.SpotSchedule));
