@@ -173,9 +173,11 @@ namespace Daltemex.ErrorHandling.IReport
             {
                 // The silent path shows no dialogs. A missing file or an upload failure surfaces
                 // as an error to the outer Catch.
-                var incident = GenerateIncident(reportOptions.ErrorPath);
-
-                return UploadIncident(incident)
+                return Observable.Defer(() =>
+                        {
+                            var incident = GenerateIncident(reportOptions.ErrorPath);
+                            return UploadIncident(incident);
+                        })
                         .Do((report) => PersistIncidentReport(report))
                         .Select(r => new Unit());
             }
