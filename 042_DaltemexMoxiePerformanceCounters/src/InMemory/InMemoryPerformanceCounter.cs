@@ -170,10 +170,13 @@ namespace Daltemex.Moxie.PerformanceCounters.InMemory
         /// </returns>
         public long Decrement()
         {
-            // The read of Value and the write back are separate steps. Two threads calling this at
-            // once can lose a change, for example both read 5 and both write 4.
-            this.Value = Value - 1;
-            return this.Value;
+            // The read of Value and the write back are done under one lock, so two threads calling
+            // this at once each apply their change.
+            lock (_ValueLockObject)
+            {
+                this.Value = Value - 1;
+                return this.Value;
+            }
         }
 
         /// <summary>
@@ -184,10 +187,13 @@ namespace Daltemex.Moxie.PerformanceCounters.InMemory
         /// </returns>
         public long Increment()
         {
-            // Not atomic: the read and the write happen under separate lock acquisitions, so
-            // concurrent increments can be lost.
-            this.Value = Value + 1;
-            return this.Value;
+            // Atomic: the read and the write happen under one lock acquisition, so
+            // concurrent increments are all applied.
+            lock (_ValueLockObject)
+            {
+                this.Value = Value + 1;
+                return this.Value;
+            }
         }
 
         /// <summary>
@@ -201,8 +207,11 @@ namespace Daltemex.Moxie.PerformanceCounters.InMemory
         {
             // Overflow wraps silently in an unchecked context, for example long.MaxValue + 1
             // becomes long.MinValue.
-            this.Value = Value + value;
-            return this.Value;
+            lock (_ValueLockObject)
+            {
+                this.Value = Value + value;
+                return this.Value;
+            }
         }
 
         /// <summary>
