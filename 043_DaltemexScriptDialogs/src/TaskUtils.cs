@@ -219,16 +219,16 @@ namespace Daltemex.Script.Dialogs
                 {
                     BackboneConnection backboneConnection = taskDialog.SelectedBackboneConnection;
                     BackboneDataFolder selectedFolder = taskDialog.SelectedBackboneDataFolder;
+                    if (backboneConnection == null || selectedFolder == null)
+                    {
+                        return false;
+                    }
+
                     // Data server paths are joined with "|", so the pointer is looked up as folder
                     // path plus item name.
                     string fullFolderPath = selectedFolder.ToString() + "|";
 
                     BackboneDataPointer pointer = backboneConnection.ResolvePointer(fullFolderPath + value);
-
-                    if (backboneConnection == null && selectedFolder == null)
-                    {
-                        return false;
-                    }
 
                     // Saving is refused in the root folder and in any folder that fails
                     // CheckFolderAccess.
@@ -474,9 +474,9 @@ namespace Daltemex.Script.Dialogs
                 return task;
             }
 
-            // Off, OnStartup and ValueChangeAndTimed reset both parts. ValueChange clears only
-            // watched locators, Timed resets only the schedule, and other modes are left as they
-            // are.
+            // Off and OnStartup reset both parts. ValueChange resets only the schedule, Timed
+            // clears only watched locators, and ValueChangeAndTimed and other modes are left as
+            // they are.
             switch (task.RunMode)
             {
                 case ScriptRunMode.Off:
@@ -485,16 +485,14 @@ namespace Daltemex.Script.Dialogs
                     break;
 
                 case ScriptRunMode.ValueChange:
-                    ResetValueChangeSettings(task);
+                    ResetTimedValues(task.TimedSettings);
                     break;
 
                 case ScriptRunMode.Timed:
-                    ResetTimedValues(task.TimedSettings);
+                    ResetValueChangeSettings(task);
                     break;
                     
                 case ScriptRunMode.ValueChangeAndTimed:
-                    ResetTimedValues(task.TimedSettings);
-                    ResetValueChangeSettings(task);
                     break;
 
                 case ScriptRunMode.OnStartup:
