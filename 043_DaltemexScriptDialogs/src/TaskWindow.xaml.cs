@@ -406,7 +406,7 @@ namespace Daltemex.Script.Dialogs
         {
             // Relies on Connection and its LocalServer being set. Save and Save As need a script
             // name and a connected data server.
-            bool enableButtons = (!string.IsNullOrEmpty(ScriptTask.ScriptName) && Connection.LocalServer.IsDataServerConnected);
+            bool enableButtons = (!string.IsNullOrEmpty(ScriptTask?.ScriptName) && Connection.LocalServer.IsDataServerConnected);
             _saveAsButton.IsEnabled = enableButtons;
             _RunModeComboBox.IsEnabled = enableButtons;
             // This must run before Save copies Save As below. In Between mode an invalid or
@@ -493,7 +493,7 @@ namespace Daltemex.Script.Dialogs
         private void ComputeOneTimeRadioButtonState()
         {
             // time based
-            if (_scriptTask.RunMode == ScriptRunMode.Time)
+            if (_scriptTask?.RunMode == ScriptRunMode.Time)
             {
                 // one day event
                 if (!_scriptTask.TimedSettings.AllDay)
