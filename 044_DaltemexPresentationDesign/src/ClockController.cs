@@ -108,7 +108,7 @@ namespace Daltemex.Presentation.Design
 
         public void PositionClock(TimeSpan clockPosition)
         {
-            if (_Timeline != null)
+            if (_Timeline != null && _Timeline.Duration.HasTimeSpan)
             {
                 // Positions past the end are clamped to the duration; with a 10 s timeline, 12 s
                 // becomes 10 s. Earlier positions are not clamped.
