@@ -362,7 +362,7 @@ namespace Daltemex.Presentation.Design
                 //show mouse position
                 _MouseIndicator = new Line();
                 // The mouse marker exists only when ticks are shown; the public methods that show
-                // or hide it assume it is there.
+                // it assume it is there.
                 this.ClipToBounds = true;
                 this.Children.Add(_MouseIndicator);
                 _MouseIndicator.Visibility = Visibility.Hidden;
@@ -589,7 +589,10 @@ namespace Daltemex.Presentation.Design
 
         private void HideMousePasiveIndicatorInternal()
         {
-            _MouseIndicator.Visibility = System.Windows.Visibility.Collapsed;
+            if (_MouseIndicator != null)
+            {
+                _MouseIndicator.Visibility = System.Windows.Visibility.Collapsed;
+            }
         }
 
         private void HideMovingRectangle()
