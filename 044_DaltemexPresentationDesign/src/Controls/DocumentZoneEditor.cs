@@ -418,9 +418,11 @@ namespace Daltemex.Presentation.Design.Controls
                 VerticalAlignment oldVerticalAlignment = CurrentZone.VerticalAlignment;
                 VerticalAlignment newVerticalAlignment = _RichTextBox.VerticalAlignment;
                 CurrentZone.VerticalAlignment = _RichTextBox.VerticalAlignment;
-                // Casting the selection's font size to double throws if the selection spans mixed
-                // sizes, because GetPropertyValue then returns UnsetValue.
-                CurrentZone.FontSize = (double)(TextSelection.GetPropertyValue(TextElement.FontSizeProperty));
+                // A selection spanning mixed sizes makes GetPropertyValue return UnsetValue, and
+                // the zone's font size is then left as it is.
+                object selectionFontSize = TextSelection.GetPropertyValue(TextElement.FontSizeProperty);
+                if (selectionFontSize is double)
+                    CurrentZone.FontSize = (double)selectionFontSize;
                 OnEditCommitted(CurrentZone, oldValue, newValue, oldVerticalAlignment, newVerticalAlignment);
             }
             _RichTextBox.ReleaseMouseCapture();
