@@ -106,7 +106,7 @@ namespace Daltemex.Presentation.Design.Controls
         {
             SortComparerProperty = DependencyProperty.Register("SortComparer", typeof(IListSorter), typeof(MultiSelectTree), new PropertyMetadata(null, SortComparerPropertyChanged));
             SelectedItemsProperty = DependencyProperty.Register("SelectedItems", typeof(IList), typeof(MultiSelectTree), new PropertyMetadata(null, SelectedItemsPropertyChanged));
-            SelectionChangedEvent = EventManager.RegisterRoutedEvent("SelectionChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(MultiSelectTree));
+            SelectionChangedEvent = EventManager.RegisterRoutedEvent("SelectionChanged", RoutingStrategy.Bubble, typeof(SelectionChangedEventHandler), typeof(MultiSelectTree));
         }
 
         public MultiSelectTree()
@@ -348,6 +348,7 @@ namespace Daltemex.Presentation.Design.Controls
             }
             List<MultiSelectTreeItem> secondParents = new List<MultiSelectTreeItem>();
             MultiSelectTreeItem lastCommonParent = null;
+            IEnumerable commonChildren = null;
             for (MultiSelectTreeItem parent = lastItem; parent != null; parent = parent.ParentTreeItem)
             {
                 secondParents.Add(parent);
@@ -365,12 +366,21 @@ namespace Daltemex.Presentation.Design.Controls
                     }
 
                     lastCommonParent = parent;
+                    commonChildren = parent.Children;
                     break;
                 }
             }
 
+            if (lastCommonParent == null && Children.Contains(firstParents[firstParents.Count - 1]) && Children.Contains(secondParents[secondParents.Count - 1]))
+            {
+                // Root items share the tree itself as their common parent.
+                firstParents.Add(null);
+                secondParents.Add(null);
+                commonChildren = Children;
+            }
+
             // There must be a common parent, the root tree
-            if (lastCommonParent != null)
+            if (commonChildren != null)
             {
                 List<MultiSelectTreeItem> retval = new List<MultiSelectTreeItem>();
 
@@ -394,7 +404,7 @@ namespace Daltemex.Presentation.Design.Controls
                 // Walks the ancestor's children in order. The first chain met opens the range and
                 // the second chain closes it. Siblings in between are taken whole with all their
                 // descendants.
-                foreach (MultiSelectTreeItem item in lastCommonParent.Children)
+                foreach (MultiSelectTreeItem item in commonChildren)
                 {
                     if (firstParents.Contains(item))
                     {
@@ -536,6 +546,10 @@ namespace Daltemex.Presentation.Design.Controls
                     items = GetChildrenDown(item, findItem, depthHint, out found);
                     retval.Add(item);
                     retval.AddRange(items);
+                    if (found)
+                    {
+                        break;
+                    }
                 }
                 else
                 {
@@ -604,7 +618,7 @@ namespace Daltemex.Presentation.Design.Controls
             }
             if (raiseEvent)
             {
-                OnSelectedItemsChanged(new RoutedEventArgs(SelectionChangedEvent));
+                OnSelectedItemsChanged(new SelectionChangedEventArgs(SelectionChangedEvent, selected ? new object[0] : new object[] { data }, selected ? new object[] { data } : new object[0]));
             }
         }
 
