@@ -224,8 +224,8 @@ namespace Daltemex.Presentation.Design.Controls
 
 		private void Sort()
 		{
-			// The cast throws if the default view of ItemsSource is not a ListCollectionView.
-			ListCollectionView view = (ListCollectionView)CollectionViewSource.GetDefaultView(ItemsSource);
+			// Sorting is skipped if the default view of ItemsSource is not a ListCollectionView.
+			ListCollectionView view = CollectionViewSource.GetDefaultView(ItemsSource) as ListCollectionView;
 			if (view != null)
 			{
 				view.CustomSort = (IComparer)SortComparer;
@@ -316,11 +316,13 @@ namespace Daltemex.Presentation.Design.Controls
 		protected override void OnVisualParentChanged(DependencyObject oldParent)
 		{
 			// When reparented, the item copies the tree's sort descriptions and re-reports a
-			// selection it already holds. ParentTree is used without a null check here.
+			// selection it already holds. Sort descriptions are copied only when a tree is found.
 			if (Parent != null)
 			{
 				Items.SortDescriptions.Clear();
-				foreach (SortDescription description in ParentTree.Items.SortDescriptions)
+				MultiSelectTree tree = ParentTree;
+				if (tree != null)
+				foreach (SortDescription description in tree.Items.SortDescriptions)
 				{
 					Items.SortDescriptions.Add(description);
 				}
