@@ -224,15 +224,13 @@ namespace Daltemex.Presentation.Design.Controls
             }
             else if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Move)
             {
-                int newItemStartingIndex = e.NewStartingIndex;
-                int oldItemStartingIndex = e.OldStartingIndex;
-                foreach (var item in e.OldItems)
+                // Rebuilds the displayed list from the first 10 brushes of the source, since the
+                // source indices need not line up with the displayed list.
+                var temp = ((System.Collections.Generic.IEnumerable<SolidColorBrush>)sender).ToArray();
+                _RecentItemsSelector.Brushes.Clear();
+                for (int i = 0; i < 10 && i < temp.Length; i++)
                 {
-                    // Uses the source indices directly, so this assumes the displayed list still
-                    // lines up one-to-one with the source.
-                    _RecentItemsSelector.Brushes.Move(oldItemStartingIndex, newItemStartingIndex);
-                    newItemStartingIndex++;
-                    oldItemStartingIndex++;
+                    _RecentItemsSelector.Brushes.Add(temp[i]);
                 }
             }
         }
