@@ -226,6 +226,8 @@ namespace Daltemex.Presentation.Design.Controls
                 Name = zt.Zone.Name;
                 IsLocked = zt.Zone.IsLocked;
                 Visible = zt.Zone.Visible;
+                var shapeZone = zt.Zone as ShapeZone;
+                if (shapeZone != null) _LastShape = shapeZone.Shape;
 
                 zt.Zone.PropertyChanged += Zone_PropertyChanged;
 
@@ -329,18 +331,13 @@ namespace Daltemex.Presentation.Design.Controls
                     var designer = Manager as LayoutDesigner;
                     var zone = sender as ShapeZone;
 
+                    // The previous shape is the one last seen on the zone; it is kept current
+                    // even while undoing or redoing.
+                    ShapeType? originalValue = _LastShape;
+                    if (zone != null) _LastShape = zone.Shape;
+
                     if (designer == null || zone == null || designer.UndoManager.IsUndoing || designer.UndoManager.IsRedoing)
                         break;
-
-                    // The previous shape is not available here, so it is inferred: Arrow1Left and
-                    // Polygon6Sided are paired, as are Arrow2Right and Square; for any other shape
-                    // the recorded old value stays Arrow1Left.
-                    ShapeType originalValue = ShapeType.Arrow1Left;
-
-                    if (zone.Shape == ShapeType.Arrow1Left || zone.Shape == ShapeType.Polygon6Sided)
-                        originalValue = zone.Shape == ShapeType.Polygon6Sided ? ShapeType.Arrow1Left : ShapeType.Polygon6Sided;
-                    else if (zone.Shape == ShapeType.Arrow2Right || zone.Shape == ShapeType.Square)
-                        originalValue = zone.Shape == ShapeType.Square ? ShapeType.Arrow2Right : ShapeType.Square;
 
                     var pa = designer.GetPropertyChangedUndoAction(zone, ShapeZone.ShapeTypeProperty, originalValue, zone.Shape);
                     Manager.CurrentDesign.UndoManager.Add(pa);
@@ -556,7 +553,7 @@ namespace Daltemex.Presentation.Design.Controls
             }
 
             // With no children the span is zero, which becomes the 1 ms minimum below.
-            if (_Children.Count == 0) maxEnd = minBegin;
+            if (_Children.Count == 0) maxEnd = minBegin = new TimeSpan(0);
 
             BeginTime = BeginTime + minBegin;
 
@@ -675,6 +672,7 @@ namespace Daltemex.Presentation.Design.Controls
         bool _IgnoreUp;
         bool _IgnoreDown;
         bool _IgnoreUpdate;
+        ShapeType? _LastShape;
 
         /// <summary>
         /// Brings the child nodes into line with the group's current children: closes and removes
