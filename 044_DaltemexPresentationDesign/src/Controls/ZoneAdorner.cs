@@ -532,7 +532,7 @@ namespace Daltemex.Presentation.Design.Controls
             // Moves are truncated toward zero to whole units. For example, 3.9 becomes 3 and -3.9
             // becomes -3.
             Vector truncatedVector = new Vector(Math.Truncate(moveVector.X), Math.Truncate(moveVector.Y));
-            if (truncatedVector.Y + truncatedVector.X != 0)
+            if (truncatedVector.Y != 0 || truncatedVector.X != 0)
             {
                 if (selectedZone)
                 {
