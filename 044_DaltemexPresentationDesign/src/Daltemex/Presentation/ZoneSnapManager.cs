@@ -2,6 +2,7 @@ namespace Daltemex.Presentation
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Linq;
     using System.Windows;
     using System.Windows.Controls;
@@ -440,10 +441,9 @@ namespace Daltemex.Presentation
                         {
                             foreach (XAttribute att in node.Attributes())
                             {
-                                int locationX = 0;
-                                // Values that are not whole numbers, or are negative, are skipped;
-                                // a decimal such as 10.5 is skipped too.
-                                if (Int32.TryParse(att.Value, out locationX) && locationX >= 0)
+                                double locationX = 0;
+                                // Values that are not numbers, or are negative, are skipped.
+                                if (Double.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out locationX) && locationX >= 0)
                                 {
                                     GuideLine guide = new GuideLine(true, _GuidesColor, _GuidesLocked, locationX, 0, _MaxWidth, _MaxHeight);
                                     // Loaded guides start hidden whatever the current guide
@@ -457,8 +457,8 @@ namespace Daltemex.Presentation
                         {
                             foreach (XAttribute att in node.Attributes())
                             {
-                                int locationY = 0;
-                                if (Int32.TryParse(att.Value, out locationY) && locationY >= 0)
+                                double locationY = 0;
+                                if (Double.TryParse(att.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out locationY) && locationY >= 0)
                                 {
                                     GuideLine guide = new GuideLine(false, _GuidesColor, _GuidesLocked, 0, locationY, _MaxWidth, _MaxHeight);
                                     guide.Visibility = Visibility.Hidden;
