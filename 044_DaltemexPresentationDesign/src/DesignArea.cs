@@ -689,10 +689,10 @@ namespace Daltemex.Presentation.Design
 			// zoom rather than replacing it. For example, a page of 800x600 with a rectangle of
 			// 200x300 gives ratios of 4 and 2, so a zoom of 1 becomes 2.
 			Zoom = Math.Min(zoomWidth, zoomHeight) * Zoom;
-			// The rectangle's corner is passed straight through as the scroll offset. Each setter
-			// then clamps it to the new extent, which already reflects the new zoom.
-			SetHorizontalOffset(rectangle.Left);
-			SetVerticalOffset(rectangle.Top);
+			// The rectangle's corner is shifted by the padding band and scaled by the new zoom to
+			// give the scroll offset. Each setter then clamps it to the new extent.
+			SetHorizontalOffset((rectangle.Left + _Content.RenderSize.Width * PaddingPercent / 2.0) * Zoom);
+			SetVerticalOffset((rectangle.Top + _Content.RenderSize.Height * PaddingPercent / 2.0) * Zoom);
 		}
 		/// <summary>
 		/// Arranges child elements of this panel during layout pass.
@@ -704,6 +704,11 @@ namespace Daltemex.Presentation.Design
 			// The viewport size is captured here, and every scroll calculation reads it, so
 			// offsets set before the first arrange see an empty viewport.
 			_ViewportSize = finalSize;
+			if (_Content == null)
+			{
+				_BackgroundGradientRect.Arrange(new Rect(finalSize));
+				return finalSize;
+			}
 			// The page and the adorner canvas are both arranged at the origin at their natural
 			// size. Their on-screen position and scale come only from the shared transform group.
 			Rect rect = new Rect(0.0, 0.0, _Content.DesiredSize.Width, _Content.DesiredSize.Height);
