@@ -625,7 +625,7 @@ namespace Daltemex.Presentation.Design
                         // Strips the extension so the prompt proposes the bare name, e.g.
                         // "Rates.convert" becomes "Rates", provided _DataConverterExtension holds
                         // "convert" without the dot.
-                        filename = filename.Substring(0, filename.IndexOf('.' + _DataConverterExtension));
+                        filename = filename.Substring(0, filename.IndexOf('.' + _DataConverterExtension, StringComparison.OrdinalIgnoreCase));
                     }
 
                     saveAsDialog.InitialDirectorySelectedItemName = filename;
