@@ -407,7 +407,8 @@ namespace Daltemex.Presentation.Design
                 // The chosen folder is remembered for the next open; UpdateBackboneValue only
                 // writes when the item already exists, which the SetupParam call above ensures for
                 // the empty-folder case.
-                UpdateBackboneValue(this.CurrentConnection.LocalServer, "Default Folder", newFolder.FullPath);
+                if (this.CurrentConnection.LocalServer != null)
+                    UpdateBackboneValue(this.CurrentConnection.LocalServer, "Default Folder", newFolder.FullPath);
                 return true;
             }
 
