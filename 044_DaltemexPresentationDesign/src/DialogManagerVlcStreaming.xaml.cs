@@ -65,7 +65,12 @@ namespace Daltemex.Presentation.Design
 		{
 			base.OnClosed(e);
 
-			_Grid.Children.Remove(_streamPlayer);
+			_StreamPreview.Child = null;
+			var disposablePlayer = _streamPlayer as IDisposable;
+			if (disposablePlayer != null)
+			{
+				disposablePlayer.Dispose();
+			}
 			_streamPlayer = null;
 		}
 
