@@ -170,6 +170,8 @@ namespace Daltemex.Presentation.Design.Dialogs
         private void btnTest_Click(object sender, RoutedEventArgs e)
         {
             var wp = _processList.SelectedItem as WindowProcess;
+            if (wp == null)
+                return;
 
             var applicationSelectionExpression = "Name: \"" + wp.Name + "\"" + (_cbUseTitle.IsChecked.Value ? ", Title: \"" + wp.WindowTitle + "\"" : string.Empty);
 
