@@ -85,9 +85,11 @@ namespace Daltemex.Presentation.Design
 
         public void ToggleBullet()
         {
-            // The cast throws when the selection has mixed sizes, since GetTextProperty then
-            // returns null.
-            var fontSize = (double)GetTextProperty(this.Editor.TextSelection, TextElement.FontSizeProperty);
+            // When the selection has mixed sizes, GetTextProperty returns null, so the size at the
+            // start of the selection is used.
+            TextSelection textSelection = this.Editor.TextSelection;
+            var fontSize = GetTextProperty(textSelection, TextElement.FontSizeProperty) as double?
+                ?? (double)new TextRange(textSelection.Start, textSelection.Start).GetPropertyValue(TextElement.FontSizeProperty);
             this.Editor.ToggleBullet(fontSize);
         }
 
