@@ -54,6 +54,7 @@ namespace Daltemex.Presentation.Design
                     // The indicator is repositioned with the stored length and reference value at
                     // the new zoom.
                     UpdateMoveIndicatorOnZoom();
+                    InvalidateVisual();
                 }
             }
         }
