@@ -22,8 +22,8 @@ using System.Windows.Data;
             if (methodName != null)
             {
                 // values[1] is expected to be a List<object> whenever a name is present; any other
-                // type leaves parms null and Count throws.
-                List<object> parms = values[1] as List<object>;
+                // type is treated as an empty argument list.
+                List<object> parms = values[1] as List<object> ?? new List<object>();
 
                 returnValue.AppendFormat("{0}(", methodName);
                 for (Int32 i = 0; i < parms.Count; i++)
