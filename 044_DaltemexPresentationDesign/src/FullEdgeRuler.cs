@@ -156,8 +156,7 @@ namespace Daltemex.Presentation.Design
             SetupMoveIndicator();
 
             // The mouse indicator exists only when ticks are shown at construction.
-            // PasiveMouseMove, HidePasiveMouseIndicator and the move methods all touch
-            // _MouseIndicator and expect it to be non-null.
+            // PasiveMouseMove touches _MouseIndicator and expects it to be non-null.
             if (ShowTicks)
             {
                 _MouseIndicator = new Line();
@@ -239,10 +238,11 @@ namespace Daltemex.Presentation.Design
         public void EnsureMoveRect(double selectionWidth, double selectionHeight, double referenceLeft, double referenceTop)
         {
             HideMousePasiveIndicatorInternal();
+            _MoveIndicatorNaturalLength = IsVertical ? selectionHeight : selectionWidth;
+            _MoveIndicator.Width = _MoveIndicatorNaturalLength * _Zoom;
             ShowMovingRectangle();
 
             double left;
-            _MoveIndicator.Width = _MoveIndicatorNaturalLength * _Zoom;
                     
             if (IsVertical)
             {
@@ -498,7 +498,8 @@ namespace Daltemex.Presentation.Design
 
         private void HideMousePasiveIndicatorInternal()
         {
-            _MouseIndicator.Visibility = System.Windows.Visibility.Collapsed;
+            if (_MouseIndicator != null)
+                _MouseIndicator.Visibility = System.Windows.Visibility.Collapsed;
         }
 
         private void HideMovingRectangle()
