@@ -155,7 +155,10 @@ namespace Daltemex.Presentation.Design
                     {
                         _ShapeZoneBackgroundEnabled.IsEnabled = !cutObBG;
                     }
-                    _ShapeZoneBackgroundEnabled.IsEnabled = _ShapeZoneCutoutBackgroundEnabled.IsEnabled;
+                    else
+                    {
+                        _ShapeZoneBackgroundEnabled.IsEnabled = _ShapeZoneCutoutBackgroundEnabled.IsEnabled;
+                    }
                 }
             };
             CreatePropertyWrapper(ShapeZone.BackgroundApplicationProperty, PropertyGroup.ShapeBG, _ShapeZoneCutoutBackgroundApplicationEnabled.Dependency).ValueChanged += delegate(Object sender, EventArgs e)
