@@ -123,12 +123,9 @@ namespace Daltemex.Presentation.Design
         if (propWrapper.Value is WebRendererType)
         {
           var renderEngine = (WebRendererType)propWrapper.Value;
-          // This only ever turns the WPF-compatible group on. A non-WPF renderer leaves the flag
-          // as it was, so turning it off relies on ComputeWebZonesSelection.
-          if (WebRendererFactory.IsWpfRenderer(renderEngine))
-          {
-            this._wpfRendererCompatible.IsEnabled = true;
-          }
+          // The WPF-compatible group is turned on for a WPF renderer and off for any other
+          // renderer.
+          this._wpfRendererCompatible.IsEnabled = WebRendererFactory.IsWpfRenderer(renderEngine);
 
           // Automation tasks are disabled for Cef and WebKit and enabled for every other renderer,
           // WebView2 included. This is recomputed on every renderer change, so switching renderers
