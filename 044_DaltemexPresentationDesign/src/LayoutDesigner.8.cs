@@ -50,11 +50,11 @@ namespace Daltemex.Presentation.Design {
 			// Gives the new row an equal share of the rendered height. For example, a 300 high
 			// zone with 2 rows gives 300 / 3 = 100 for the new row.
 			double newRowHeight = totalSize / (_TableZoneEditor.Rows.Count + 1);
-			// Inserts the placeholder at index 0 with height 0, so the resize helper always sees
-			// the new slot at index 0 whatever the target row is. The placeholder only changes the
-			// count, and the shown code never reorders the row definitions.
-			_TableZoneEditor.Rows.Insert( 0, new RowDefinition{ Height = new GridLength( 0 ) } );
-			double[] list = Table.CalculateColumnRowResize(0, newRowHeight, totalSize,
+			// Inserts the placeholder at the target row with height 0, so the resize helper sees
+			// the new slot at that index. The placeholder keeps the existing heights aligned with
+			// their rows, and the shown code never reorders the row definitions.
+			_TableZoneEditor.Rows.Insert( row, new RowDefinition{ Height = new GridLength( 0 ) } );
+			double[] list = Table.CalculateColumnRowResize(row, newRowHeight, totalSize,
 														  _TableZoneEditor.Rows.Select(r => r.Height.Value).ToArray());
 			var lgl = new GridLength[_TableZoneEditor.Rows.Count];
 			for(int index = 0; index < _TableZoneEditor.Rows.Count; index++){
@@ -90,8 +90,8 @@ namespace Daltemex.Presentation.Design {
 		private void InsertNewColumn(int column){
 			double totalSize = _TableZoneEditor.CurrentZone.RenderSize.Width;
 			double newColSize = totalSize / (_TableZoneEditor.Columns.Count + 1);
-			_TableZoneEditor.Columns.Insert( 0, new ColumnDefinition{ Width = new GridLength( 0 ) } );
-			double[] list = Table.CalculateColumnRowResize(0, newColSize, totalSize,
+			_TableZoneEditor.Columns.Insert( column, new ColumnDefinition{ Width = new GridLength( 0 ) } );
+			double[] list = Table.CalculateColumnRowResize(column, newColSize, totalSize,
 														  _TableZoneEditor.Columns.Select(r => r.Width.Value).ToArray());
 			for(int index = 0; index < _TableZoneEditor.Columns.Count; index++)
 				_TableZoneEditor.Columns[index].Width = new GridLength(list[index], GridUnitType.Star);
