@@ -183,6 +183,8 @@ namespace Daltemex.Presentation.Design
 			// One update wraps every removal, so the undo actions for a multi-zone delete are
 			// recorded inside a single update scope.
 			BeginUpdate();
+			try
+			{
 			// Each RemoveZone call takes the zone out of SelectedZones through OnZoneRemoved, so
 			// the loop always reads index 0 and stops once the selection is empty. A locked zone
 			// makes RemoveZone throw before it leaves the selection, which ends the loop with an
@@ -192,7 +194,11 @@ namespace Daltemex.Presentation.Design
 				var zone = SelectedZones[0];
 				RemoveZone(zone);
 			}
-			EndUpdate();
+			}
+			finally
+			{
+				EndUpdate();
+			}
 		}
 
 		/// <summary>
