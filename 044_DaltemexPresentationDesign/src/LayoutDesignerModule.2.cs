@@ -473,12 +473,18 @@ namespace Daltemex.Presentation.Design
             }
 
             // Close ALL Tab Windows in the TabControl
-            while (_moxieTabControl.Items.Count > 0)
+            int index = 0;
+            while (_moxieTabControl.Items.Count > index)
             {
-                DockWindow window = _moxieTabControl.Items[0] as DockWindow;
+                int count = _moxieTabControl.Items.Count;
+                DockWindow window = _moxieTabControl.Items[index] as DockWindow;
                 if (window != null)
                 {
                     window.Close();
+                }
+                if (_moxieTabControl.Items.Count == count)
+                {
+                    index++;
                 }
             }
 
