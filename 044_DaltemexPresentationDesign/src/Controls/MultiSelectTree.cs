@@ -142,9 +142,9 @@ namespace Daltemex.Presentation.Design.Controls
 
         private void Sort()
         {
-            // The cast assumes the default view is a ListCollectionView. That is what WPF creates
-            // for IList sources.
-            var view = (System.Windows.Data.ListCollectionView)System.Windows.Data.CollectionViewSource.GetDefaultView(ItemsSource);
+            // Sorting is skipped if the default view is not a ListCollectionView, which WPF
+            // creates only for IList sources.
+            var view = System.Windows.Data.CollectionViewSource.GetDefaultView(ItemsSource) as System.Windows.Data.ListCollectionView;
             if (view != null)
             {
                 view.CustomSort = (IComparer)SortComparer;
@@ -195,10 +195,11 @@ namespace Daltemex.Presentation.Design.Controls
 
             if (newValue != null)
             {
-                var view = (System.Windows.Data.ListCollectionView)System.Windows.Data.CollectionViewSource.GetDefaultView(ItemsSource);
+                var view = System.Windows.Data.CollectionViewSource.GetDefaultView(ItemsSource) as System.Windows.Data.ListCollectionView;
                 // The new source's view gets the current comparer. A null comparer leaves it
-                // unsorted.
-                view.CustomSort = (IComparer)SortComparer;
+                // unsorted, and a source whose view is not a ListCollectionView is not sorted.
+                if (view != null)
+                    view.CustomSort = (IComparer)SortComparer;
             }
         }
 
