@@ -255,6 +255,12 @@ namespace Daltemex.Permission.Manager
 
 		private void OnConnectionChanging(BackboneConnection connection)
 		{
+			if (collection != null)
+			{
+				collection.CollectionChanged -= collection_CollectionChanged;
+				collection = null;
+			}
+
 			if (_ScriptServiceList.Count > 0)
 			{
 				_ScriptServiceList.Clear();
