@@ -252,7 +252,7 @@ namespace Daltemex.Permission.Manager
 
         foreach (var column in columns) {
           if (column.Visibility == Visibility.Visible) {
-            var data = GetColumnData(itemHolder, column.Header.ToString());
+            var data = GetColumnData(itemHolder, GetInvariantHeaderName(column));
 
             // The first visible column always takes the holder's name rather than its looked-up
             // data.
@@ -276,8 +276,20 @@ namespace Daltemex.Permission.Manager
     }
 
     /// <summary>
-    /// Looks up values by English header text, so after a culture change localized headers match
-    /// nothing and give an empty string; "None" is converted directly, not through Value.
+    /// Returns the culture-invariant header text for a permission column, taken from the enum
+    /// name held in HeaderStringFormat. Other columns return their displayed header.
+    /// </summary>
+    private static string GetInvariantHeaderName(DataGridColumn column) {
+      if (!string.IsNullOrEmpty(column.HeaderStringFormat) && Enum.IsDefined(typeof(PermissionType), column.HeaderStringFormat)) {
+        object value = Enum.Parse(typeof(PermissionType), column.HeaderStringFormat);
+        return System.ComponentModel.TypeDescriptor.GetConverter(typeof(PermissionType)).ConvertToString(null, System.Globalization.CultureInfo.InvariantCulture, value);
+      }
+      return column.Header.ToString();
+    }
+
+    /// <summary>
+    /// Looks up values by the culture-invariant header text, so any other header gives an empty
+    /// string; "None" is converted directly, not through Value.
     /// </summary>
     private object GetColumnData(IdentityAccessHolder _item, String _column) {
       if (_column.Equals("Read")) {
