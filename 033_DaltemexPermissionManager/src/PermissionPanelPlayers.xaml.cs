@@ -172,9 +172,9 @@ namespace Daltemex.Permission.Manager
 				{
 					if (_Column.Visibility == Visibility.Visible)
 					{
-						// Matching is on the header text, so a localized header gets an empty
-						// string from GetColumnData.
-						object _Value = GetColumnData(_InOfIdentity, _Column.Header.ToString());
+						// Matching is on the culture-invariant header text, so a localized header
+						// still finds its value.
+						object _Value = GetColumnData(_InOfIdentity, GetInvariantHeaderName(_Column));
 						// The first visible column always receives the identity name, whatever
 						// that column holds.
 						if (firstCell)
@@ -281,12 +281,26 @@ namespace Daltemex.Permission.Manager
 		}
 
 		/// <summary>
+		/// Returns the culture-invariant header text for a permission column, taken from the enum
+		/// name held in HeaderStringFormat. Other columns return their displayed header.
+		/// </summary>
+		private static string GetInvariantHeaderName(DataGridColumn column)
+		{
+			if (!string.IsNullOrEmpty(column.HeaderStringFormat) && Enum.IsDefined(typeof(PermissionType), column.HeaderStringFormat))
+			{
+				object value = Enum.Parse(typeof(PermissionType), column.HeaderStringFormat);
+				return TypeDescriptor.GetConverter(typeof(PermissionType)).ConvertToString(null, System.Globalization.CultureInfo.InvariantCulture, value);
+			}
+			return column.Header.ToString();
+		}
+
+		/// <summary>
 		/// Get the specific column data for the grid only.
 		/// </summary>
 		private object GetColumnData(IdentityAccessHolder _item, string _column)
 		{
-			// These literals are the English headers; with another UI culture no column matches
-			// and each cell is empty.
+			// These literals are the culture-invariant headers; any other text gives an empty
+			// cell.
 			if (_column.Equals("Read")) return _item.Permission.Read.Value.ToString();
 			else if (_column.Equals("Access")) return _item.Permission.AppAccess.Value.ToString();
 			else if (_column.Equals("Manage Metadata")) return _item.Permission.ChangeMetadata.Value.ToString();
