@@ -198,7 +198,7 @@ namespace Daltemex.Permission.Manager
         /// <summary>
         /// values[0] is the tree node and values[1] the selected identity. Only folders are looked
         /// up here, so an item node gives null. The result is the identity's own entry, found by
-        /// Name, or null when it has none.
+        /// name, domain, forest and identity type, or null when it has none.
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -223,7 +223,10 @@ namespace Daltemex.Permission.Manager
                 return null;
             }
 
-            IdentityAccessHolder pi = permList.PermissionList.Where(pi1 => pi1.Name == rController.Name).FirstOrDefault<IdentityAccessHolder>();
+            IdentityAccessHolder pi = permList.PermissionList.Where(pi1 => string.Compare(pi1.CoreIdentity.Name, rController.Name) == 0
+                                                                && string.Compare(pi1.CoreIdentity.Domain, rController.Domain) == 0
+                                                                && string.Compare(pi1.CoreIdentity.Forest, rController.Forest) == 0
+                                                                && pi1.CoreIdentity.TypeOfIdentity == rController.TypeOfIdentity).FirstOrDefault<IdentityAccessHolder>();
 
             return pi;
         }
@@ -452,7 +455,10 @@ namespace Daltemex.Permission.Manager
                 return null;
             }
 
-            IdentityAccessHolder pi = PermList.PermissionList.Where(pi1 => pi1.Name == rController.Name).FirstOrDefault<IdentityAccessHolder>();
+            IdentityAccessHolder pi = PermList.PermissionList.Where(pi1 => string.Compare(pi1.CoreIdentity.Name, rController.Name) == 0
+                                                                && string.Compare(pi1.CoreIdentity.Domain, rController.Domain) == 0
+                                                                && string.Compare(pi1.CoreIdentity.Forest, rController.Forest) == 0
+                                                                && pi1.CoreIdentity.TypeOfIdentity == rController.TypeOfIdentity).FirstOrDefault<IdentityAccessHolder>();
             if (pi != null)
             {
                 if (attribute == "Read")
@@ -492,8 +498,8 @@ namespace Daltemex.Permission.Manager
     }
 
     /// <summary>
-    /// Returns the selected identity's Permission object for one item, matched by Name only. When
-    /// either input or the entry is missing, it gives null.
+    /// Returns the selected identity's Permission object for one item, matched by name, domain,
+    /// forest and identity type. When either input or the entry is missing, it gives null.
     /// </summary>
     public class GetPermissionForItemAndGroup : IMultiValueConverter
     {
@@ -507,7 +513,10 @@ namespace Daltemex.Permission.Manager
                 return null;
             }
 
-            IdentityAccessHolder pi = PermList.PermissionList.Where(pi1 => pi1.Name == rController.Name).FirstOrDefault<IdentityAccessHolder>();
+            IdentityAccessHolder pi = PermList.PermissionList.Where(pi1 => string.Compare(pi1.CoreIdentity.Name, rController.Name) == 0
+                                                                && string.Compare(pi1.CoreIdentity.Domain, rController.Domain) == 0
+                                                                && string.Compare(pi1.CoreIdentity.Forest, rController.Forest) == 0
+                                                                && pi1.CoreIdentity.TypeOfIdentity == rController.TypeOfIdentity).FirstOrDefault<IdentityAccessHolder>();
             if (pi != null)
             {
                 return pi.Permission;
