@@ -58,6 +58,30 @@ namespace Daltemex.Permission.Manager.Tests
         }
 
         [Fact]
+        public void GrantingWriteInTheEditWindowGrantsReadWithIt()
+        {
+            var rights = new AccessAtributesContainer { Read = false };
+            rights.Write = true;
+            Assert.True(rights.Read);
+        }
+
+        [Fact]
+        public void TheNewAppDefaultsTabListsAPlaceholderAddedAlone()
+        {
+            using (var fixture = new DataServerFixture())
+            {
+                var connection = fixture.Connect();
+                fixture.On(() => connection.EnsureFullPath("||Default Permissions"));
+                var model = fixture.On(() => new NewAppsDefaultPermissionsDataModel { Connection = connection });
+
+                fixture.On(() => connection.EnsureFullPath("||Default Permissions|Players"));
+
+                DataServerFixture.WaitFor(() => fixture.On(() => model.NewAppPlaceHolderList.Count) == 1);
+                Assert.Equal("Players", fixture.On(() => model.NewAppPlaceHolderList[0].Name));
+            }
+        }
+
+        [Fact]
         public void AMixedEditKeepsTheRightsItLeavesUndecided()
         {
             var existing = new AccessAtributesContainer { Write = true, ViewPermission = true };
