@@ -150,4 +150,42 @@ public class CyleMexTests
         Assert.False(atClient.LastConnect.Connected);
         Assert.False(client.IsConnected);
     }
+
+    [Fact]
+    public void DisconnectServerStopsListening()
+    {
+        var server = new cyleMex();
+        var client = new cyleMex();
+        var atClient = new Probe(client);
+        int port = FreePort();
+        Connect(server, client, port);
+        WaitFor(() => atClient.Text.Length > 0);
+        client.DisconnectClientSocket(client, 0);
+        server.DisconnectServer();
+
+        // The listener is closed with the server, so the port takes no new client.
+        var late = new cyleMex();
+        Assert.Equal(-1, late.ConnectClientSocket("127.0.0.1", port));
+    }
+
+    [Fact]
+    public void ServerReportsAClientThatClosesWithItsSessionId()
+    {
+        var server = new cyleMex();
+        var client = new cyleMex();
+        var atServer = new Probe(server);
+        var atClient = new Probe(client);
+        Connect(server, client, FreePort());
+        try
+        {
+            WaitFor(() => atClient.Text.Length > 0);
+            client.DisconnectClientSocket(client, 0);
+            WaitFor(() => atServer.Disconnects == 1);
+            Assert.Equal(server.SessionID, atServer.LastDisconnectId);
+        }
+        finally
+        {
+            server.DisconnectServer();
+        }
+    }
 }
