@@ -7,7 +7,9 @@ using System.Reflection;
 using Daltemex.ClientLoggingAgent;
 using Daltemex.ClientLoggingAgent.Services;
 using Daltemex.Moxie.ClientLoggingAgent.Status.Client.SqlCE;
+using Daltemex.Moxie.ContentLogging.ActiveDirectory;
 using Daltemex.Moxie.ContentLogging.Configuration;
+using Daltemex.Moxie.ContentLogging.IO;
 using Daltemex.Moxie.ContentLogging.Packaging;
 using Xunit;
 
@@ -85,5 +87,28 @@ public class LoggingBrokerTests : IDisposable
         Assert.True(repository.TryGetAllContentLogRecord(out records, out errors));
         Assert.Empty(records);
         repository.Close();
+    }
+
+    [Fact]
+    public void AgentStartsPastAStatusFileLeftBrokenByTheLastRun()
+    {
+        // The status file of the last run, in the folder the agent reads at startup, is not a
+        // compressed file.
+        string forest, domain, server;
+        string[] errors;
+        var folder = new FileSystemSafeNameConverter().TryGetSafeActiveDirectoryFolderNames(ActiveDirectoryHelper.GetForestName(), out forest, ActiveDirectoryHelper.GetCurrentDomain(), out domain, _Client, out server, out errors)
+            ? Path.Combine(_Logs, forest, domain, server)
+            : Path.Combine(_Logs, ActiveDirectoryHelper.GetForestName(), ActiveDirectoryHelper.GetCurrentDomain(), _Client);
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "status.ovxgz"), "Guid,Status");
+
+        var configuration = new ClientLogServerConfiguration
+        {
+            LogServer = "127.0.0.1", Protocol = "Http", HttpPort = _Port, MinimumFreeDiskPercent = 0,
+            StatusRequestFrequency = TimeSpan.FromSeconds(2), ContainerPackageFrequency = TimeSpan.FromSeconds(1),
+        };
+        var broker = new LoggingBroker(new MockConfigurationMonitorService(configuration), null, _Client, Path.Combine(_Root, "db"));
+        broker.Start();
+        broker.Stop();
     }
 }
