@@ -91,9 +91,11 @@ namespace Daltemex.Presentation.Controls
           return null;
 
         // The pointer text is split on "|" with empty parts dropped; the first two parts are
-        // matched to a data server's computer and application names, so fewer than two parts
-        // throws an index error.
+        // matched to a data server's computer and application names; fewer than two parts has no
+        // match.
         string[] arr = pointer.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
+        if (arr.Length < 2)
+          return null;
         // The first matching data server decides the result; when none matches, null is returned.
         foreach (var daServerId in server.DataServers.Where(s => string.Compare(s.ComputerName, arr[0], StringComparison.OrdinalIgnoreCase) == 0 &&
                                                                  string.Compare(s.ApplicationName, arr[1], StringComparison.OrdinalIgnoreCase) == 0))
