@@ -699,7 +699,7 @@ namespace Daltemex.MapBuilder
                     this.DrawingSurface.PointsHostCanvas.InvalidateVisual();
                 }
 
-                this.DrawingSurface.SelectedItems.Clear();
+                this.DrawingSurface.UnSelectAll();
             }
         }
         
