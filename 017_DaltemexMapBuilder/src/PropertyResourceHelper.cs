@@ -39,9 +39,11 @@ namespace Daltemex.MapBuilder {
             List<string> result = new List<string>();
             string[] resources = assembly.GetManifestResourceNames();
             foreach(string resourcesName in resources) {
-                // Every manifest resource is read as a .resources file. ResourceReader throws on a
-                // stream in another format; the exception propagates and nothing is cached for the
-                // assembly.
+                // Only manifest resources named as compiled .resources files are read; embedded
+                // files of other formats are skipped.
+                if(!resourcesName.EndsWith(".resources", StringComparison.OrdinalIgnoreCase)) {
+                    continue;
+                }
                 Stream stream = assembly.GetManifestResourceStream(resourcesName);
                 ResourceReader reader = null;
                 try {
