@@ -49,8 +49,8 @@ namespace Daltemex.Presentation.Design
             new Dictionary<Assembly, IEnumerable<string>>();
 
         /// <summary>
-        /// Reads every manifest resource as a .resources stream and collects its string keys; keys
-        /// of any other type are skipped.
+        /// Reads every manifest resource named as a .resources stream and collects its string keys;
+        /// embedded files of other formats and keys of any other type are skipped.
         /// </summary>
         static IEnumerable<string> LoadStringSet(Assembly assembly)
         {
@@ -58,6 +58,8 @@ namespace Daltemex.Presentation.Design
             var resources = assembly.GetManifestResourceNames();
             for(var i=0; i<resources.Length; i++)
             {
+                if (!resources[i].EndsWith(".resources", StringComparison.OrdinalIgnoreCase))
+                    continue;
                 Stream resourceStream = assembly.GetManifestResourceStream(resources[i]);
                 ResourceReader reader = null;
                 try
