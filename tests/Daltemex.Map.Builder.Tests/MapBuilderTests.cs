@@ -209,6 +209,26 @@ namespace Daltemex.MapBuilder.Tests
         }
 
         [Fact]
+        public void AnAreaImageLocatorThatNamesNoDataItemReportsTheFailure()
+        {
+            using (var fixture = new DataServerFixture())
+            {
+                var connection = fixture.Connect();
+                var failures = new List<EventArgs>();
+                fixture.On(() =>
+                {
+                    connection.EnsureFullPath("||Data|Maps");
+                    var provider = new DataItemFileProvider();
+                    provider.DataSourceResolvedFailed += (s, e) => failures.Add(e);
+                    provider.SetDataReference(new ValueReference(connection, connection.ResolvePointer("||Data|Maps")));
+                });
+
+                var failure = Assert.IsType<MapImageArgs>(Assert.Single(failures));
+                Assert.False(failure.Resolved);
+            }
+        }
+
+        [Fact]
         public void AMapIsSavedOnlyIntoAFolderOfTheConnectedServerWithTheRightsToWriteAndGoThrough()
         {
             BackboneDataItem none;
