@@ -1607,7 +1607,7 @@ namespace Daltemex.SystemManager
 
         private static string SwitchQuotes(string value)
         {
-            return value.Replace('"', '\'');
+            return value.Replace("'", "&apos;").Replace('"', '\'');
         }
 
         /// <summary>
