@@ -2935,11 +2935,12 @@ namespace Daltemex.PlayerView.Common
 		}
 
 		/// <summary>
-		/// Replaces every double quote, including any inside attribute values.
+		/// Escapes every apostrophe as &amp;apos;, then replaces every double quote, including any inside
+		/// attribute values.
 		/// </summary>
 		private static string SwitchQuotes(string value)
 		{
-			return value.Replace('"', '\'');
+			return value.Replace("'", "&apos;").Replace('"', '\'');
 		}
 
 		private void TaskDataItem_ValueChanged(object sender, EventArgs e)
