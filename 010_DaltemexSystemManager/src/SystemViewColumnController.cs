@@ -349,9 +349,10 @@ namespace Daltemex.SystemManager {
             // Is this a system column?
             if ( DefinedPropertyColumns.Contains( localizedColumn.Name.ToString() ) ) {
                localizedColumn.LocalizedName = SystemManagerCommon.ResourceLookup.GetResourceString(localizedColumn.Name.ToString());
-               // This makes every system column visible and enabled again, including any the user
-               // had hidden.
-               EnableColumn(localizedColumn.Name.ToString());
+               // Only system columns that are visible are enabled again, so columns the user had
+               // hidden stay hidden.
+               if ( column.Visibility == Visibility.Visible )
+                  EnableColumn(localizedColumn.Name.ToString());
 
             } else {
                // A new LocalizedItem replaces the header instance for the lookup. EnableColumn
