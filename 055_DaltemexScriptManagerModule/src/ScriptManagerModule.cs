@@ -2934,7 +2934,7 @@ namespace Daltemex.Script.Manager.Module
                                 extensionField.Value = "Playerview";
                             else
                                 existingItem.SystemMetadata.Add("Extension", new MetaDataField("Extension", "Playerview"));
-                            existingItem.DataType = BackboneDataType.PlaylistDataType;
+                            existingItem.DataType = BackboneDataType.PlayerViewDataType;
                             existingItem.Value = data;
                             return true;
                         }
