@@ -19,9 +19,9 @@ namespace Daltemex.PlayerView.Common
         /// </summary>
         private static Regex sRegex = new Regex("[\\W\\.]*([\\w-[\\d]]+|[\\d]+)", RegexOptions.Compiled);
         /// <summary>
-        /// Static, so constructing a new comparer replaces the sort keys used by every instance.
+        /// The sort columns of this comparer.
         /// </summary>
-        private static Dictionary<string, ListSortDirection?> _sortDescriptions;
+        private Dictionary<string, ListSortDirection?> _sortDescriptions;
         private MetaDataDictionary leftMetadata;
         private MetaDataDictionary rightMetadata;
 
