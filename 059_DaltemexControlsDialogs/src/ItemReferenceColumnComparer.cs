@@ -15,10 +15,9 @@ namespace Daltemex.Controls.Dialogs
     public class ItemReferenceColumnComparer : IComparer
     {
         /// <summary>
-        /// The field is static, so constructing another comparer changes the sort for every
-        /// existing instance.
+        /// The sort columns of this comparer.
         /// </summary>
-        private static Dictionary<string, ListSortDirection?> _sortDescriptions;
+        private Dictionary<string, ListSortDirection?> _sortDescriptions;
 
         public ItemReferenceColumnComparer(Dictionary<string, ListSortDirection?> sortDescriptions)
         {
