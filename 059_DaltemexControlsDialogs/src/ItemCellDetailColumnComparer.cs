@@ -15,10 +15,9 @@ namespace Daltemex.Controls.Dialogs
     public class ItemCellDetailColumnComparer : IComparer
     {
         /// <summary>
-        /// The field is static, so every new instance replaces the sort descriptions used by all
-        /// instances.
+        /// The sort columns of this comparer.
         /// </summary>
-        private static Dictionary<string, ListSortDirection?> _sortDescriptions;
+        private Dictionary<string, ListSortDirection?> _sortDescriptions;
 
         public ItemCellDetailColumnComparer(Dictionary<string, ListSortDirection?> sortDescriptions)
         {
