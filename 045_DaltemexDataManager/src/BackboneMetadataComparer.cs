@@ -23,10 +23,9 @@ namespace Daltemex.DataManager
         /// </summary>
         static Regex sRegex = new Regex(@"[\W\.]*([\w-[\d]]+|[\d]+)", RegexOptions.Compiled);
         /// <summary>
-        /// Static, so every instance shares the sort descriptions passed to the most recently
-        /// constructed comparer.
+        /// The sort columns of this comparer.
         /// </summary>
-        static Dictionary<string, ListSortDirection?> _sortDescriptions;
+        Dictionary<string, ListSortDirection?> _sortDescriptions;
 
         public BackboneMetadataComparer(Dictionary<string, ListSortDirection?> sortDescriptions)
         {
