@@ -24,11 +24,9 @@ namespace Daltemex.Script.Manager.Module
     public class TaskColumnComparer : IComparer
     {
         /// <summary>
-        /// The field is static, so every instance shares the sort dictionary most recently passed
-        /// to a constructor, and constructing a new comparer changes the ordering of all older
-        /// ones.
+        /// The sort columns of this comparer.
         /// </summary>
-        private static Dictionary<string, ListSortDirection?> _sortDescriptions;
+        private Dictionary<string, ListSortDirection?> _sortDescriptions;
 
         public TaskColumnComparer(Dictionary<string, ListSortDirection?> sortDescriptions)
         {
