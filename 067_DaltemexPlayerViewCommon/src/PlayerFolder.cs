@@ -3009,7 +3009,7 @@ namespace Daltemex.PlayerView.Common
         /// Creates a backbone query in the form of an observer sequence.  This sequence ends after the first
         /// non-null value is found.
         /// </summary>
-        /// <param name="propertyPath">The folder path |Data|* for a property item.</param>
+        /// <param name="propertyPath">The full path of a property item.</param>
         /// <returns>An observer sequence which can be used to handle this value in pulses.</returns>
         private IObservable<BackboneData> GetData(string propertyPath)
         {
@@ -3017,7 +3017,7 @@ namespace Daltemex.PlayerView.Common
             // null. Sequence retries every _propertySearchInterval (10 s) while the result is
             // null, and the null results are filtered out, so only a real item ends the sequence.
             return
-                this._connection.GetDataFromPath(this.Folder.Pointer.FullPath + propertyPath).Timeout(_dsRequestTimeout, Observable.Return<BackboneData>(null)).Sequence(d => d == null, PlayerFolder._propertySearchInterval).Where(d => d != null).Take(1);
+                this._connection.GetDataFromPath(propertyPath).Timeout(_dsRequestTimeout, Observable.Return<BackboneData>(null)).Sequence(d => d == null, PlayerFolder._propertySearchInterval).Where(d => d != null).Take(1);
         }
 
         /// <summary>
