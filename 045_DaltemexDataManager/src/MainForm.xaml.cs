@@ -723,7 +723,10 @@ namespace Daltemex.DataManager
                 }
                 catch (Exception ex)
                 {
+                    // An exception from the prompt or save cancels the close, so unsaved changes
+                    // are kept.
                     ex.ToString();
+                    e.Cancel = true;
                 }
             }
 
