@@ -32,6 +32,18 @@ namespace Daltemex.SystemManager.Tests
         }
 
         [Fact]
+        public void ASystemViewOfALaterMajorRelease_IsLeftAsItIs()
+        {
+            var view = XElement.Parse("<SystemView Version=\"7.0.100.0\"><Columns><column name=\"0\" columnIndex=\"0\" /><column name=\"3\" columnIndex=\"1\" /></Columns></SystemView>");
+
+            Assert.True(SystemViewUpgradeHelper.TryUpgrade(view));
+
+            var columns = view.Element("Columns").Elements("column").ToList();
+            Assert.Equal(new[] { "0", "3" }, columns.Select(c => (string)c.Attribute("name")));
+            Assert.Equal(new[] { "0", "1" }, columns.Select(c => (string)c.Attribute("columnIndex")));
+        }
+
+        [Fact]
         public void HoursDisabledInTheEditor_AreThoseTheSavedScheduleStopsTransmissionIn()
         {
             var schedule = TransmissionScheduleFactory.CreateDefaultTransmissionSchedule();
