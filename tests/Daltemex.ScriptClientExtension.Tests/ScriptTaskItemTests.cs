@@ -27,5 +27,21 @@ namespace Daltemex.ScriptClientExtension.Tests
             Assert.False(item.TaskCanRun);
             Assert.Equal("||Data|Tasks|T", item.ScriptEvent.TaskId);
         }
+
+        [Fact]
+        public void AValidDefinition_AfterAnUnparsableOne_IsTaken()
+        {
+            var item = new ScriptTaskItem("||Data|Tasks|T");
+            item.SetTaskXml("<ScriptEvent><RunMode>Never</RunMode></ScriptEvent>");
+            Assert.False(item.TaskCanRun);
+
+            Assert.Equal(TaskChanges.ScriptLocatorChanged, item.DetermineTaskDefinitionChanges(Task("||Data|S", "Timed")));
+            item.SetTaskXml(Task("||Data|S", "Timed"));
+            item.SetScriptXml("<ScriptItem><Script>pass</Script></ScriptItem>");
+
+            Assert.True(item.TaskCanRun);
+            Assert.Equal("||Data|S", item.ScriptEvent.ScriptName);
+            Assert.Equal("||Data|Tasks|T", item.ScriptEvent.TaskId);
+        }
     }
 }
