@@ -550,9 +550,9 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
             string commandScript;
             foreach (string sqlCommandText in sqlStatements)
             {
-                // Removes every block opened and closed by six asterisks; the match is greedy, so
-                // it runs from the first opening to the last closing in the batch.
-                commandScript = Regex.Replace(sqlCommandText, @"[/][*]{6}(\w|\W)*[*]{6}[/]", Environment.NewLine);
+                // Removes every block opened and closed by six asterisks; the match is lazy, so
+                // each block ends at its own closing.
+                commandScript = Regex.Replace(sqlCommandText, @"[/][*]{6}(\w|\W)*?[*]{6}[/]", Environment.NewLine);
                 // Substitution happens per batch, after comments are removed, so a placeholder
                 // inside such a removed block is never replaced.
                 commandScript = commandScript.Replace(Stage1DatabaseNamePlaceHolder, _Stage1DatabaseName);
