@@ -258,9 +258,9 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
             foreach (string querystring in sqlStatements)
             {
                 // Replaces each block comment opened and closed by six asterisks with a newline
-                // before running the batch; the pattern is greedy, so everything from the first
-                // such opener to the last such closer in a batch is replaced.
-                alteredSqlStatement = Regex.Replace(querystring, "[/][*]{6}(\\w|\\W)*[*]{6}[/]", Environment.NewLine);
+                // before running the batch; the pattern is lazy, so each such block ends at its
+                // own closer.
+                alteredSqlStatement = Regex.Replace(querystring, "[/][*]{6}(\\w|\\W)*?[*]{6}[/]", Environment.NewLine);
                 try
                 {
                     DatabaseHelper.Execute(alteredSqlStatement, connection, transaction);
