@@ -144,4 +144,61 @@ public class NamedPipesServerTests
             Assert.Single(first.Received);
         }
     }
+
+    private class FailingHost : INamedPipesServerHost
+    {
+        public event EventHandler<EventArgs<IPCMessageData>> ClientRequestAdded;
+
+        public IPCMessageData ProcessClientRequest(IPCMessageData message)
+        {
+            throw new InvalidOperationException("host failed");
+        }
+    }
+
+    /// <summary>Runs what the worker posts at its end, keeping what it throws.</summary>
+    private class RecordingContext : SynchronizationContext
+    {
+        public readonly List<Exception> Thrown = new List<Exception>();
+        public readonly ManualResetEvent Done = new ManualResetEvent(false);
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            try
+            {
+                d(state);
+            }
+            catch (Exception ex)
+            {
+                lock (Thrown) Thrown.Add(ex);
+            }
+            finally
+            {
+                Done.Set();
+            }
+        }
+    }
+
+    [Fact]
+    public void HostRequestThatThrowsDoesNotThrowWhenTheWorkerCompletes()
+    {
+        var previous = SynchronizationContext.Current;
+        var context = new RecordingContext();
+        using (var server = new NamedPipesServer(new FailingHost(), null))
+        {
+            var client = new Client();
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                client.Call(s => s.RequestInformationFromHost(new IPCMessageData { Key = 7, Value = "counters" }), server);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
+
+            Assert.True(context.Done.WaitOne(TimeSpan.FromSeconds(10)));
+            Assert.Empty(context.Thrown);
+            Assert.Empty(client.Received);
+        }
+    }
 }
