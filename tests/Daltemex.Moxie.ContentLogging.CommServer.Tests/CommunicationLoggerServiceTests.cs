@@ -21,7 +21,7 @@ public class CommunicationLoggerServiceTests : IDisposable
     private WebServiceHost _Host;
     private string _BaseAddress;
 
-    private void StartHost(int minimumPercentFreeSpace)
+    private void StartHost(int minimumPercentFreeSpace, string clientCertificate = null)
     {
         CommunicationServiceCacheConfigHolder.CacheConfig = new LogServerCacheConfiguration { CacheLocation = _Cache };
         _SpaceWatcher = new FileSystemStorageSpaceWatcherService("CommServer tests", "/", minimumPercentFreeSpace, TimeSpan.FromSeconds(30));
@@ -31,7 +31,8 @@ public class CommunicationLoggerServiceTests : IDisposable
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         var config = new LogServerCommunicationConfiguration { LogServerName = "127.0.0.1", Protocol = LogServerProtocol.Http, HttpPort = port };
-        _Host = CommunicationLogServiceFactory.GetCommunicationHost(config, new CommunicationLoggerService(_SpaceWatcher));
+        // The log server's host (024) hands the service its communication settings.
+        _Host = CommunicationLogServiceFactory.GetCommunicationHost(config, new CommunicationLoggerService(_SpaceWatcher) { LogServerConfig = clientCertificate == null ? null : new LogServerCommunicationConfiguration { ClientCertificate = clientCertificate } });
         _Host.Open();
         _BaseAddress = _Host.BaseAddresses[0].ToString().TrimEnd('/');
     }
@@ -127,5 +128,16 @@ public class CommunicationLoggerServiceTests : IDisposable
         Assert.Equal(HttpStatusCode.OK, Post("GetStatus/forest.example/DOMAIN/CLIENT01", new byte[0], out response));
 
         Assert.Equal(new byte[] { 9, 8, 7 }, response);
+    }
+
+    [Fact]
+    public void UploadWithoutPassphraseIsRefusedWhenAClientCertificateIsConfigured()
+    {
+        StartHost(0, "client certificate passphrase");
+        byte[] response;
+
+        Assert.NotEqual(HttpStatusCode.OK, Post("UploadContainer/" + Uri.EscapeDataString(EncodedName(Guid.NewGuid() + ".ovxgz")), new byte[] { 1, 2, 3 }, out response));
+
+        Assert.Empty(Directory.GetFiles(_Cache, "*", SearchOption.AllDirectories));
     }
 }
