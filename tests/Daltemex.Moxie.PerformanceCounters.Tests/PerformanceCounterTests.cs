@@ -149,4 +149,24 @@ public class PerformanceCounterTests
         var empty = new PerformanceSnapshot(time);
         Assert.True(new PerformanceCounterCategorySnapshotCollectionComparer().Compare(empty.Categories, make(1, time).Categories) < 0);
     }
+
+    [Fact]
+    public void ConcurrentIncrementsAndDecrementsAreAllCounted()
+    {
+        var counter = new InMemoryPerformanceCounter("Requests");
+        var threads = Enumerable.Range(0, 4).Select(i => new System.Threading.Thread(() =>
+        {
+            for (int n = 0; n < 50000; n++)
+            {
+                counter.Increment();
+                counter.IncrementBy(2);
+                counter.Decrement();
+            }
+        })).ToArray();
+        foreach (var thread in threads) thread.Start();
+        foreach (var thread in threads) thread.Join();
+
+        Assert.Equal(4 * 50000 * 2, counter.Value);
+        Assert.Equal(4 * 50000 * 3, counter.Samples);
+    }
 }
