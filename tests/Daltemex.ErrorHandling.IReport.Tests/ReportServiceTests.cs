@@ -147,4 +147,18 @@ public class ReportServiceTests
         oldLog.SetAttributeValue("version", "1.0");
         Assert.Null(RestartDelay("C:\\app.exe", oldLog));
     }
+
+    [Fact]
+    public void SilentReportOfAnUnreadableErrorFileStillRestarts()
+    {
+        var error = TestProcess.TempPath("error.xml");
+        File.WriteAllText(error, "not an error report");
+        var marker = TestProcess.TempPath("restarted");
+        var restartOptions = new RestartOptions { ProcessID = int.MaxValue, ProcessPath = "/bin/touch", RestartArgs = marker, ExitOption = ExitOption.Kill };
+
+        new ReportService("/bin/touch").ReportIncident(new ReportOptions { ErrorPath = error, Silent = true }, restartOptions).FirstOrDefault();
+
+        Assert.False(File.Exists(Constants.IncidentsFile.LocalPath));
+        Assert.True(TestProcess.Appears(marker));
+    }
 }
