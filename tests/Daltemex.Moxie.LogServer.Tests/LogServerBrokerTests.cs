@@ -129,4 +129,31 @@ public class LogServerBrokerTests : IDisposable
         Assert.Equal("127.0.0.1", configuration.Communication.LogServerName);
         Assert.Null(ConfigurationHelpers.ExtractConfiguration("<ClientLogServerConfiguration />"));
     }
+
+    [Fact]
+    public void ConfigRequestWithStopProcessingShutsTheRunningHostDown()
+    {
+        var cache = Directory.CreateDirectory(Path.Combine(_Folder, "cache")).FullName;
+        var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        var configuration = ConfigurationHelpers.ExtractConfiguration(Configuration(cache, port));
+        var host = new CommunicationLoggingServerHost(configuration.Cache, configuration.Communication);
+        host.Startup();
+        try
+        {
+            // The host the broker would have started once its databases were there.
+            var broker = new LogServerBroker("Log Server");
+            typeof(LogServerBroker).GetField("_CommLoggingServerHost", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(broker, host);
+
+            Ask(broker, LogServerNamedPipeMessage.ConfigRequestWithStopProcessing);
+
+            Assert.False(host.IsStarted);
+        }
+        finally
+        {
+            if (host.IsStarted) host.Shutdown();
+        }
+    }
 }
