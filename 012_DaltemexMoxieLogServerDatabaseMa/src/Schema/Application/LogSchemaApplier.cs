@@ -108,8 +108,8 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
                 throw new ArgumentNullException("connectionString");
             }
 
-            // Upgrade is offered only when the database is older than 6.11 and not already 7.8;
-            // 6.11 itself and anything newer return false with no errors.
+            // Upgrade is offered when the database is older than 7.8; 7.8 itself and anything
+            // newer return false with no errors.
             Version version = GetVersion(databaseName, connectionString);
 
             if (IsVersionCurrent(version))
@@ -118,7 +118,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
                 return false;
             }
 
-            if( version < _611RTMVersion)
+            if( version < _708RTMVersion)
             {
                 errors =null;
                 return true;
