@@ -83,6 +83,17 @@ namespace CustomBootstrapperMoxie
 			}
 
 		
+			this._Engine.Log(LogLevel.Verbose, "Launching custom Bootstrapper UX");
+
+			BootstrapperDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+			// The apply step takes its parent window from Application.Current: this is that
+			// application, and the first window built becomes its MainWindow.
+			new System.Windows.Application();
+
+			this.BuildViewModels();
+			this.BuildPages();
+			this.WireSequence();
+
 			Task.Factory.StartNew(() =>
 			{
 				bool isValid = ExtractComponentsFromBundle();
@@ -105,17 +116,6 @@ namespace CustomBootstrapperMoxie
 				}
 
 			});
-
-			this._Engine.Log(LogLevel.Verbose, "Launching custom Bootstrapper UX");
-
-			BootstrapperDispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
-			// The apply step takes its parent window from Application.Current: this is that
-			// application, and the first window built becomes its MainWindow.
-			new System.Windows.Application();
-
-			this.BuildViewModels();
-			this.BuildPages();
-			this.WireSequence();
 
 			this.ShowWelcomePage();
 
