@@ -757,8 +757,8 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 				ActiveViewMode = CalendarViewMode.Decade;
 
 				// Apply active date
-				int m = Math.Min(ActiveDate.Month, CultureInfo.CurrentCulture.Calendar.GetMonthsInYear(x));
-				int d = Math.Min(ActiveDate.Day, CultureInfo.CurrentCulture.Calendar.GetDaysInMonth(x, m));
+				int m = Math.Min(ActiveDate.Month, CultureInfo.InvariantCulture.Calendar.GetMonthsInYear(x));
+				int d = Math.Min(ActiveDate.Day, DateTime.DaysInMonth(x, m));
 				ActiveDate = new DateTime(x, m, d);
 			}
 			finally {
@@ -780,8 +780,8 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 
 				// Apply active date
 				int y = item.Date.Year;
-				int m = Math.Min(item.Date.Month, CultureInfo.CurrentCulture.Calendar.GetMonthsInYear(y));
-				int d = Math.Min(ActiveDate.Day, CultureInfo.CurrentCulture.Calendar.GetDaysInMonth(y, m));
+				int m = Math.Min(item.Date.Month, CultureInfo.InvariantCulture.Calendar.GetMonthsInYear(y));
+				int d = Math.Min(ActiveDate.Day, DateTime.DaysInMonth(y, m));
 				ActiveDate = new DateTime(y, m, d);
 			}
 			finally {
@@ -819,8 +819,8 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 
 				// Apply active date
 				int y = item.Date.Year;
-				int m = Math.Min(this.ActiveDate.Month, CultureInfo.CurrentCulture.Calendar.GetMonthsInYear(y));
-				int d = Math.Min(ActiveDate.Day, CultureInfo.CurrentCulture.Calendar.GetDaysInMonth(y, m));
+				int m = Math.Min(this.ActiveDate.Month, CultureInfo.InvariantCulture.Calendar.GetMonthsInYear(y));
+				int d = Math.Min(ActiveDate.Day, DateTime.DaysInMonth(y, m));
 				ActiveDate = new DateTime(y, m, d);
 			}
 			finally {
