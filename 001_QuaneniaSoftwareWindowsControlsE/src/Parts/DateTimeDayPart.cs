@@ -161,14 +161,13 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 
 		/// <summary>
 		/// Gets an integer representing the maximum possible day of the specified
-		/// DateTime based on the current calendar.
+		/// DateTime based on the Gregorian calendar, which its Year, Month and Day use.
 		/// </summary>
 		/// <param name="dt"> DateTime to find the maximum date part of. </param>
 		/// <returns> The maximum possible day part value. </returns>
 		private static int GetDaysInMonth(DateTime dt)
 		{
-			var calendar = CultureInfo.CurrentCulture.DateTimeFormat.Calendar;
-			return calendar.GetDaysInMonth(dt.Year, dt.Month);
+			return DateTime.DaysInMonth(dt.Year, dt.Month);
 		}
 
 		/// <summary>
