@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+using System.Threading;
 using ComponentArt.Win.UI;
 using ComponentArt.Win.UI.Input;
 using Xunit;
@@ -28,6 +31,23 @@ public class InputTests
         MaskedInputTransform custom = new MaskedInputValidation.Custom(@"\d{3}", 8);
         Assert.True(custom.Validate("ab123"));
         Assert.False(custom.Validate("ab12"));
+    }
+
+    [Fact]
+    public void FilterNumbersAndDatesAreWrittenTheSameUnderAnyCulture()
+    {
+        CultureInfo old = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal("[Price] = 1.5", new ComboBoxDataCondition("Price", 1.5).ToSqlString());
+            Assert.Equal("[Added] > '03/01/2024 00:00:00'",
+                new ComboBoxDataCondition("Added", new DateTime(2024, 3, 1), ComboBoxDataConditionOperand.GreaterThan).ToSqlString());
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = old;
+        }
     }
 
     private class Control : IControl
