@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using CleanSweep;
 using Xunit;
 
@@ -75,6 +77,26 @@ public class DataWipeTests : IDisposable
         foreach (string path in wiped) Assert.False(File.Exists(path), path);
         foreach (string path in spared) Assert.True(File.Exists(path), path);
         Assert.True(Directory.Exists(Path.Combine(_Moxie, "Site1")));
+    }
+
+    [Fact]
+    public void CleanUnderATurkishCultureStillSparesSqlLinkAndDeletesProfiles()
+    {
+        string profile = Lay(_Moxie, "Site1", "User.PROFILE");
+        string sql = Lay(_Moxie, "SqlLink", "Backbone.sdf");
+        CultureInfo old = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("tr-TR");
+        try
+        {
+            Silent.Execute(new[] { "/c" });
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = old;
+        }
+
+        Assert.False(File.Exists(profile), profile);
+        Assert.True(File.Exists(sql), sql);
     }
 
     [Fact]
