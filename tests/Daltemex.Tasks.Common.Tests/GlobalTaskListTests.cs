@@ -135,5 +135,34 @@ namespace Daltemex.Tasks.Common.Tests
             _Fixture.On(() => DataServerScriptTasks.UpdateItemsAssignedTasks(assigned, new List<ITaskAssignable> { third }));
             Assert.Equal("Running " + Clock, _Fixture.On(() => assigned.Single().TaskCurrentStatus));
         }
+
+        [Fact]
+        public void AViewThatRefreshesTheAssignedTasksWhenTheListChanges_KeepsWorkingWhileTheListIsRebuilt()
+        {
+            var tasks = Initialize();
+            DataServerFixture.WaitFor(() => _Fixture.On(() => tasks.Count == 2 && tasks.All(t => t.Task != null)));
+            var player = new Player("<scripttasklist><task path=\"" + Clock + "\" active=\"true\" /></scripttasklist>");
+            var assigned = new ObservableCollection<ScriptTask>();
+            Exception error = null;
+            // As the Script Manager's views do: a change of the list refreshes the selected player's tasks.
+            _Fixture.On(() => tasks.CollectionChanged += (s, e) =>
+            {
+                try
+                {
+                    DataServerScriptTasks.UpdateItemsAssignedTasks(assigned, new List<ITaskAssignable> { player });
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            });
+
+            var other = _Fixture.Connect();
+            _Fixture.On(() => ((BackboneDataItem)other[GlobalTasks]).Value = List(Clock));
+            DataServerFixture.WaitFor(() => _Fixture.On(() => tasks.Count == 1));
+
+            Assert.Null(error);
+            Assert.Equal(Clock, _Fixture.On(() => assigned.Single().TaskPath));
+        }
     }
 }
