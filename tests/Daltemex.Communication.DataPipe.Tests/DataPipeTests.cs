@@ -118,6 +118,18 @@ namespace Daltemex.Communication.DataPipe.Tests
         }
 
         [Fact]
+        public void After_a_disconnect_a_new_connect_receives_data_again()
+        {
+            ConnectAndLoad();
+            _pipe.DisconnectFromServer();
+
+            _pipe.ConnectToServer("127.0.0.1", _server.Port);
+            _server.SetCell(5, 1, 1, "again");
+
+            Assert.True(SpinWait.SpinUntil(() => At(5, 1, 1) == "again", 30000));
+        }
+
+        [Fact]
         public void The_cell_table_survives_a_save_and_restore()
         {
             ConnectAndLoad();
@@ -152,6 +164,35 @@ namespace Daltemex.Communication.DataPipe.Tests
 
             Assert.Equal(new DataPipeCell(2, 3, 4), DataPipeCell.Parse("T2R3C4"));
             Assert.Equal("T2R3C4", new DataPipeCell(2, 3, 4, true).ToString());
+        }
+
+        [Fact]
+        public void Cells_whose_rows_differ_by_256_do_not_compare_equal()
+        {
+            var low = new DataPipeCell(1, 1, 1);
+            var high = new DataPipeCell(1, 257, 1);
+
+            Assert.NotEqual(0, low.CompareTo(high));
+            Assert.Equal(-low.CompareTo(high), high.CompareTo(low));
+            Assert.NotEqual(0, new DataPipeComparer().Compare(low, high));
+            Assert.Equal(-new DataPipeComparer().Compare(low, high), new DataPipeComparer().Compare(high, low));
+        }
+
+        [Fact]
+        public void The_enumerator_gives_every_cell_from_the_first()
+        {
+            var cells = new[] { new DataPipeDataStruct(new DataPipeCell(1, 1, 1), "first"), new DataPipeDataStruct(new DataPipeCell(1, 2, 1), "second") };
+            var values = new List<string>();
+
+            using (var enumerator = new DataPipeEnumerator(cells))
+            {
+                while (enumerator.MoveNext())
+                {
+                    values.Add(enumerator.Current.Value);
+                }
+            }
+
+            Assert.Equal(new[] { "first", "second" }, values);
         }
     }
 
