@@ -121,6 +121,26 @@ namespace Daltemex.Moxie.PropertyEditor.Tests
         }
 
         [Fact]
+        public void A_category_without_an_icon_or_with_a_relative_icon_can_be_cloned()
+        {
+            Assert.Null(CategoryCloner.GetClone(new Category("Content"), "Copy").IconSource);
+
+            var relative = new Uri("Images/icon.png", UriKind.Relative);
+            Assert.Equal(relative, CategoryCloner.GetClone(new Category("Content") { IconSource = relative }, "Copy").IconSource);
+        }
+
+        [Fact]
+        public void Descriptors_of_different_property_types_sort_the_same_way_whichever_comes_first()
+        {
+            var comparer = new PropertyEditDescriptorBasicComparer();
+            var width = new PropertyEditDescriptor("Width") { CategoryLocator = "Size", PropertyType = typeof(double) };
+            var name = new PropertyEditDescriptor("Name") { CategoryLocator = "Content", PropertyType = typeof(string) };
+
+            Assert.Equal(-Math.Sign(comparer.Compare(width, name)), Math.Sign(comparer.Compare(name, width)));
+            Assert.NotEqual(0, comparer.Compare(width, name));
+        }
+
+        [Fact]
         public void The_validators_of_a_property_answer_with_the_first_refusal_in_the_order_they_were_added()
         {
             var manager = new PropertyValueValidatorManager();
