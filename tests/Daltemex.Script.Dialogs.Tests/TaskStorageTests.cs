@@ -88,5 +88,36 @@ namespace Daltemex.Script.Dialogs.Tests
             Assert.Null(data);
             Assert.False(TaskUtils.SaveTaskDataToFileSystem(System.IO.Path.Combine(_Fixture.Folder, "no such folder", "x.task"), Task()));
         }
+
+        private ScriptEvent SaveAndLoad(ScriptEvent task)
+        {
+            var file = System.IO.Path.Combine(_Fixture.Folder, "Saved.task");
+            Assert.True(TaskUtils.SaveTaskDataToFileSystem(file, task));
+            string data;
+            Assert.True(TaskUtils.LoadTaskDataFromFileSystem(file, out data));
+            return ScriptEventProcessor.GetScriptTask(file, data);
+        }
+
+        [Fact]
+        public void ASavedTaskKeepsTheSettingsItsRunModeUses()
+        {
+            var watch = new ScriptEvent { ScriptName = "||Data|Scripts|Refresh", RunMode = ScriptRunMode.ValueChange };
+            watch.WatchedLocators.Add("||Data|Sources|DataPipe|Sheet 1!A1");
+            Assert.Equal(new[] { "||Data|Sources|DataPipe|Sheet 1!A1" }, SaveAndLoad(watch).WatchedLocators.Select(l => l.Path));
+
+            var timed = new ScriptEvent { ScriptName = "||Data|Scripts|Refresh", RunMode = ScriptRunMode.Timed };
+            timed.TimedSettings.AllDay = false;
+            timed.TimedSettings.Interval = 5000;
+            var savedTimed = SaveAndLoad(timed);
+            Assert.False(savedTimed.TimedSettings.AllDay);
+            Assert.Equal(5000, savedTimed.TimedSettings.Interval);
+
+            var both = new ScriptEvent { ScriptName = "||Data|Scripts|Refresh", RunMode = ScriptRunMode.ValueChangeAndTimed };
+            both.WatchedLocators.Add("||Data|Sources|DataPipe|Sheet 1!A1");
+            both.TimedSettings.Interval = 5000;
+            var savedBoth = SaveAndLoad(both);
+            Assert.Equal(new[] { "||Data|Sources|DataPipe|Sheet 1!A1" }, savedBoth.WatchedLocators.Select(l => l.Path));
+            Assert.Equal(5000, savedBoth.TimedSettings.Interval);
+        }
     }
 }
