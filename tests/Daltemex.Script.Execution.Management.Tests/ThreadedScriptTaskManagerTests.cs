@@ -150,5 +150,50 @@ namespace Daltemex.Script.Execution.Management.Tests
                 manager.Shutdown();
             }
         }
+
+        [Fact]
+        public void RunsAfterACancelOfLongRuns_StillRun()
+        {
+            var folder = Setup("AfterCancel", WriteCell("AfterCancel"),
+                "<ScriptEvent><ScriptName>||Data|AfterCancel|Scripts|Script</ScriptName><RunMode>Timed</RunMode><TimedSettings Interval=\"1000\"/></ScriptEvent>");
+            var manager = new ThreadedScriptTaskManager(_Connection, _Fixture.Dispatcher.Thread) { IsEnabled = true };
+            try
+            {
+                manager.CancelLongRunningScriptExecution();
+                _Fixture.On(() => manager.ScriptTasks.LinkToFolder(folder.FindChild("Tasks")));
+
+                var reader = _Fixture.Connect();
+                DataServerFixture.WaitFor(() => CellValue(reader, "AfterCancel") != null);
+                Assert.Equal("ran:None", CellValue(reader, "AfterCancel"));
+            }
+            finally
+            {
+                manager.Shutdown();
+            }
+        }
+
+        [Fact]
+        public void ValueChangedRequests_StopForTasksClearedFromTheCollection()
+        {
+            var folder = Setup("Cleared", WriteCell("Cleared"),
+                "<ScriptEvent><ScriptName>||Data|Cleared|Scripts|Script</ScriptName><RunMode>ValueChanged</RunMode>" +
+                "<WatchedLocators><WatchedLocator>||Data|Cleared|Input</WatchedLocator></WatchedLocators></ScriptEvent>");
+            var tasks = new ScriptTaskDecoratorCollection();
+            var manager = new RunRequests.ValueChangedRunRequestManager(_Connection, tasks) { IsEnabled = true };
+            var requests = 0;
+            manager.RunRequested += (s, e) => Interlocked.Increment(ref requests);
+            _Fixture.On(() => tasks.LinkToFolder(folder.FindChild("Tasks")));
+            var reader = _Fixture.Connect();
+            Thread.Sleep(3000);
+            _Fixture.On(() => reader["||Data|Cleared|Input"].Value = "changed");
+            DataServerFixture.WaitFor(() => Volatile.Read(ref requests) > 0);
+
+            _Fixture.On(() => tasks.LinkToFolder(null));
+            var before = Volatile.Read(ref requests);
+            _Fixture.On(() => reader["||Data|Cleared|Input"].Value = "changed again");
+            Thread.Sleep(3000);
+
+            Assert.Equal(before, Volatile.Read(ref requests));
+        }
     }
 }
