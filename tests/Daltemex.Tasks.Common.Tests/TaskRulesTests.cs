@@ -1,3 +1,6 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Xml.Linq;
 using Daltemex.Script.RunRequests;
 using Xunit;
@@ -34,6 +37,19 @@ namespace Daltemex.Tasks.Common.Tests
                 "<moxieglobaltasks><Tasks><Task Name=\"No path\" /><Task Path=\"||A\" /><Task Path=\"||B\" Name=\"B\" /><Task Path=\"||b\" Name=\"again\" /><Task Path=\"||C\" Name=\"C\" /></Tasks></moxieglobaltasks>");
             Assert.Equal(new[] { "||A", "||B" }, tasks.Keys);
             Assert.Equal(string.Empty, tasks["||a"]);
+        }
+
+        [Fact]
+        public void EachTaskComparerSortsByItsOwnKeys()
+        {
+            var first = new ScriptTask(TaskActiveState.True, "||Data|Tasks|A") { Task = new ScriptEvent { ScriptName = "||Data|Scripts|Z" } };
+            var second = new ScriptTask(TaskActiveState.True, "||Data|Tasks|B") { Task = new ScriptEvent { ScriptName = "||Data|Scripts|Y" } };
+
+            IComparer byPath = new TaskComparer(new Dictionary<string, ListSortDirection?> { { "TaskPath", ListSortDirection.Ascending } });
+            IComparer byScript = new TaskComparer(new Dictionary<string, ListSortDirection?> { { "ScriptName", ListSortDirection.Ascending } });
+
+            Assert.True(byPath.Compare(first, second) < 0);
+            Assert.True(byScript.Compare(first, second) > 0);
         }
     }
 }
