@@ -267,11 +267,15 @@ namespace Daltemex.Script.Execution.Management
                     HookUpScriptTasks(e.NewItems);
                     break;
 
-                // Reset and Move carry no usable item lists, so every task is unhooked and hooked
-                // again; unhooking first keeps each handler attached only once.
+                // Reset and Move carry no usable item lists, and after a Reset the collection no
+                // longer lists the old items, so every task hooked so far (the ScriptItemManager's
+                // list, read on the execution thread) is unhooked and the current ones hooked again;
+                // unhooking first keeps each handler attached only once.
                 case NotifyCollectionChangedAction.Reset:
                 case NotifyCollectionChangedAction.Move:
-                    UnhookScriptTasks(ScriptTasks);
+                    ScriptTaskDecorator[] hookedTasks = null;
+                    Dispatcher.FromThread(ExecutionThread).InvokeAndWait((Action)(() => hookedTasks = _ScriptItemManager.ScriptTasks.ToArray()));
+                    UnhookScriptTasks(hookedTasks);
                     HookUpScriptTasks(ScriptTasks);
                     break;
             }
