@@ -897,16 +897,17 @@ namespace Daltemex.Schedule
                     {
                         var backboneConnection = dlg.SelectedBackboneConnection;
                         var selectedBackboneDataFolder = dlg.SelectedBackboneDataFolder;
+                        if (backboneConnection == null || selectedBackboneDataFolder == null)
+                        {
+                            return false;
+                        }
+
                         string pointer = selectedBackboneDataFolder + "|";
                         string message;
 
                         var xmlData = GetScheduleCollectionAsString(ActiveSchedule.SchedulerControl.Storage.Appointments.Items, ActiveSchedule.Tag);
                         var itemPointer = backboneConnection.ResolvePointer(pointer + saveTitle);
 
-                        if (backboneConnection == null && selectedBackboneDataFolder == null)
-                        {
-                            return false;
-                        }
                         // Saving straight into the root folder, or into a folder without
                         // inherited-free write access, is refused.
                         if (selectedBackboneDataFolder == backboneConnection.Root ||
