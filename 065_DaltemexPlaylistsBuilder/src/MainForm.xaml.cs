@@ -1627,6 +1627,11 @@ namespace Daltemex.Playlists.Builder
                 {
                     BackboneConnection remoteDataServer = fod.SelectedBackboneConnection;
                     var selectedFolder = fod.SelectedBackboneDataFolder;
+                    if (remoteDataServer == null || selectedFolder == null)
+                    {
+                        return false;
+                    }
+
                     string fullPath = selectedFolder.ToString() + "|";
 
                     ActivePlaylist.Name = itemName;
@@ -1634,11 +1639,6 @@ namespace Daltemex.Playlists.Builder
 
                     BackboneDataPointer selectedItemPointer = remoteDataServer.ResolvePointer(fullPath + itemName);
                     ActivePlaylist.BackboneDataPointer = selectedItemPointer;
-
-                    if (remoteDataServer == null && selectedFolder == null)
-                    {
-                        return false;
-                    }
 
                     // The data-server root never accepts playlists, whatever its access
                     // attributes.
