@@ -163,6 +163,7 @@ namespace Daltemex.Script.Execution.Management
             _ProcessPendingRunsTimer.Enabled = true;
 
             _CleanUpFaultedActiveRunsTimer.Elapsed += _CleanUpFaultedActiveRunsTimer_Elapsed;
+            _CleanUpFaultedActiveRunsTimer.Enabled = true;
 
             _ManualRunRequestManager = new ManualRunRequestManager(Connection, ScriptTasks, ManualRunRequests);
             _ManualRunRequestManager.RunRequested += IRunRequestManager_RunRequested;
@@ -266,11 +267,15 @@ namespace Daltemex.Script.Execution.Management
                     HookUpScriptTasks(e.NewItems);
                     break;
 
-                // Reset and Move carry no usable item lists, so every task is unhooked and hooked
-                // again; unhooking first keeps each handler attached only once.
+                // Reset and Move carry no usable item lists, and after a Reset the collection no
+                // longer lists the old items, so every task hooked so far (the ScriptItemManager's
+                // list, read on the execution thread) is unhooked and the current ones hooked again;
+                // unhooking first keeps each handler attached only once.
                 case NotifyCollectionChangedAction.Reset:
                 case NotifyCollectionChangedAction.Move:
-                    UnhookScriptTasks(ScriptTasks);
+                    ScriptTaskDecorator[] hookedTasks = null;
+                    Dispatcher.FromThread(ExecutionThread).InvokeAndWait((Action)(() => hookedTasks = _ScriptItemManager.ScriptTasks.ToArray()));
+                    UnhookScriptTasks(hookedTasks);
                     HookUpScriptTasks(ScriptTasks);
                     break;
             }
@@ -413,6 +418,7 @@ namespace Daltemex.Script.Execution.Management
         private void RemovePendingRuns(ScriptTaskDecorator scriptTask)
         {
             lock (_PendingRuns)
+            lock (_RunQueueLockObject)
             {
                 // The matches are copied to an array first, because removing items while
                 // enumerating the collection itself would throw.
@@ -790,9 +796,9 @@ namespace Daltemex.Script.Execution.Management
         private void OnRunFailed(ScriptItemRunner scriptItemRunner, string[] errors)
         {
             _TraceSource.TraceInformation("Run Failed");
-            // Both RunStart and RunEnd are read with .Value, so the runner must have set both
-            // before it reports a failure.
-            if (scriptItemRunner != null) OnScriptRunFailed(scriptItemRunner.ScriptEvent, scriptItemRunner.ScriptItem, errors, scriptItemRunner.RunStart.Value, scriptItemRunner.RunEnd.Value);
+            // A run time the runner has not set is passed as the time the failure is reported, so a
+            // failure is still reported.
+            if (scriptItemRunner != null) OnScriptRunFailed(scriptItemRunner.ScriptEvent, scriptItemRunner.ScriptItem, errors, scriptItemRunner.RunStart.GetValueOrDefault(DateTime.Now), scriptItemRunner.RunEnd.GetValueOrDefault(DateTime.Now));
         }
 
 
@@ -890,7 +896,9 @@ namespace Daltemex.Script.Execution.Management
         {
             try
             {
-                _longRunningTaskExecutionCancellationTokenSource.Cancel();
+                var source = _longRunningTaskExecutionCancellationTokenSource;
+                _longRunningTaskExecutionCancellationTokenSource = new CancellationTokenSource();
+                source.Cancel();
             }
             catch (Exception e)
             {

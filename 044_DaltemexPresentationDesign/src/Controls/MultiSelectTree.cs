@@ -106,7 +106,7 @@ namespace Daltemex.Presentation.Design.Controls
         {
             SortComparerProperty = DependencyProperty.Register("SortComparer", typeof(IListSorter), typeof(MultiSelectTree), new PropertyMetadata(null, SortComparerPropertyChanged));
             SelectedItemsProperty = DependencyProperty.Register("SelectedItems", typeof(IList), typeof(MultiSelectTree), new PropertyMetadata(null, SelectedItemsPropertyChanged));
-            SelectionChangedEvent = EventManager.RegisterRoutedEvent("SelectionChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(MultiSelectTree));
+            SelectionChangedEvent = EventManager.RegisterRoutedEvent("SelectionChanged", RoutingStrategy.Bubble, typeof(SelectionChangedEventHandler), typeof(MultiSelectTree));
         }
 
         public MultiSelectTree()
@@ -142,9 +142,9 @@ namespace Daltemex.Presentation.Design.Controls
 
         private void Sort()
         {
-            // The cast assumes the default view is a ListCollectionView. That is what WPF creates
-            // for IList sources.
-            var view = (System.Windows.Data.ListCollectionView)System.Windows.Data.CollectionViewSource.GetDefaultView(ItemsSource);
+            // Sorting is skipped if the default view is not a ListCollectionView, which WPF
+            // creates only for IList sources.
+            var view = System.Windows.Data.CollectionViewSource.GetDefaultView(ItemsSource) as System.Windows.Data.ListCollectionView;
             if (view != null)
             {
                 view.CustomSort = (IComparer)SortComparer;
@@ -195,10 +195,11 @@ namespace Daltemex.Presentation.Design.Controls
 
             if (newValue != null)
             {
-                var view = (System.Windows.Data.ListCollectionView)System.Windows.Data.CollectionViewSource.GetDefaultView(ItemsSource);
+                var view = System.Windows.Data.CollectionViewSource.GetDefaultView(ItemsSource) as System.Windows.Data.ListCollectionView;
                 // The new source's view gets the current comparer. A null comparer leaves it
-                // unsorted.
-                view.CustomSort = (IComparer)SortComparer;
+                // unsorted, and a source whose view is not a ListCollectionView is not sorted.
+                if (view != null)
+                    view.CustomSort = (IComparer)SortComparer;
             }
         }
 
@@ -348,6 +349,7 @@ namespace Daltemex.Presentation.Design.Controls
             }
             List<MultiSelectTreeItem> secondParents = new List<MultiSelectTreeItem>();
             MultiSelectTreeItem lastCommonParent = null;
+            IEnumerable commonChildren = null;
             for (MultiSelectTreeItem parent = lastItem; parent != null; parent = parent.ParentTreeItem)
             {
                 secondParents.Add(parent);
@@ -365,12 +367,21 @@ namespace Daltemex.Presentation.Design.Controls
                     }
 
                     lastCommonParent = parent;
+                    commonChildren = parent.Children;
                     break;
                 }
             }
 
+            if (lastCommonParent == null && Children.Contains(firstParents[firstParents.Count - 1]) && Children.Contains(secondParents[secondParents.Count - 1]))
+            {
+                // Root items share the tree itself as their common parent.
+                firstParents.Add(null);
+                secondParents.Add(null);
+                commonChildren = Children;
+            }
+
             // There must be a common parent, the root tree
-            if (lastCommonParent != null)
+            if (commonChildren != null)
             {
                 List<MultiSelectTreeItem> retval = new List<MultiSelectTreeItem>();
 
@@ -394,7 +405,7 @@ namespace Daltemex.Presentation.Design.Controls
                 // Walks the ancestor's children in order. The first chain met opens the range and
                 // the second chain closes it. Siblings in between are taken whole with all their
                 // descendants.
-                foreach (MultiSelectTreeItem item in lastCommonParent.Children)
+                foreach (MultiSelectTreeItem item in commonChildren)
                 {
                     if (firstParents.Contains(item))
                     {
@@ -536,6 +547,10 @@ namespace Daltemex.Presentation.Design.Controls
                     items = GetChildrenDown(item, findItem, depthHint, out found);
                     retval.Add(item);
                     retval.AddRange(items);
+                    if (found)
+                    {
+                        break;
+                    }
                 }
                 else
                 {
@@ -604,7 +619,7 @@ namespace Daltemex.Presentation.Design.Controls
             }
             if (raiseEvent)
             {
-                OnSelectedItemsChanged(new RoutedEventArgs(SelectionChangedEvent));
+                OnSelectedItemsChanged(new SelectionChangedEventArgs(SelectionChangedEvent, selected ? new object[0] : new object[] { data }, selected ? new object[] { data } : new object[0]));
             }
         }
 
