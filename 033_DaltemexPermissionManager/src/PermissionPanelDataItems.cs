@@ -252,7 +252,7 @@ namespace Daltemex.Permission.Manager
 
         foreach (var column in columns) {
           if (column.Visibility == Visibility.Visible) {
-            var data = GetColumnData(itemHolder, GetInvariantHeaderName(column));
+            var data = GetColumnData(itemHolder, PermissionPanelModules.GetInvariantHeaderName(column));
 
             // The first visible column always takes the holder's name rather than its looked-up
             // data.
@@ -273,18 +273,6 @@ namespace Daltemex.Permission.Manager
         Clipboard.SetText(stringBuilder.ToString());
       } catch (Exception) {
       }
-    }
-
-    /// <summary>
-    /// Returns the culture-invariant header text for a permission column, taken from the enum
-    /// name held in HeaderStringFormat. Other columns return their displayed header.
-    /// </summary>
-    private static string GetInvariantHeaderName(DataGridColumn column) {
-      if (!string.IsNullOrEmpty(column.HeaderStringFormat) && Enum.IsDefined(typeof(PermissionType), column.HeaderStringFormat)) {
-        object value = Enum.Parse(typeof(PermissionType), column.HeaderStringFormat);
-        return System.ComponentModel.TypeDescriptor.GetConverter(typeof(PermissionType)).ConvertToString(null, System.Globalization.CultureInfo.InvariantCulture, value);
-      }
-      return column.Header.ToString();
     }
 
     /// <summary>

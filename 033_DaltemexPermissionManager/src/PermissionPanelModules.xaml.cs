@@ -459,9 +459,10 @@ namespace Daltemex.Permission.Manager
         }
         /// <summary>
         /// Returns the culture-invariant header text for a permission column, taken from the enum
-        /// name held in HeaderStringFormat. Other columns return their displayed header.
+        /// name held in HeaderStringFormat. Other columns return their displayed header. The other
+        /// permission panels copy their rows through it too.
         /// </summary>
-        private static string GetInvariantHeaderName(DataGridColumn column)
+        internal static string GetInvariantHeaderName(DataGridColumn column)
         {
             if (!string.IsNullOrEmpty(column.HeaderStringFormat) && Enum.IsDefined(typeof(PermissionType), column.HeaderStringFormat))
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows;
@@ -234,7 +233,7 @@ namespace Daltemex.Permission.Manager
                 {
                     if (c.Visibility == Visibility.Visible)
                     {
-                        Object itemCol = GetColumnData(idah, GetNeutralHeader(c));
+                        Object itemCol = GetColumnData(idah, PermissionPanelModules.GetInvariantHeaderName(c));
                         if (bFirstCol)
                         {
                             // The first visible column always receives the identity name, whatever
@@ -261,16 +260,6 @@ namespace Daltemex.Permission.Manager
         }
 
         //=========================== Private methods =============
-        private String GetNeutralHeader(DataGridColumn c)
-        {
-            System.ComponentModel.TypeConverter converter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(PermissionType));
-            foreach (Enum _perm in Enum.GetValues(typeof(PermissionType)))
-            {
-                if (_perm.ToString().Equals(c.HeaderStringFormat))
-                    return converter.ConvertToString(null, CultureInfo.InvariantCulture, _perm);
-            }
-            return c.Header.ToString();
-        }
         private Object GetColumnData(IdentityAccessHolder _item, String _column)
         {
             // Matches the neutral-culture header text; any other text returns an empty string.

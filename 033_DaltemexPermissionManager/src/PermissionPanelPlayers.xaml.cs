@@ -174,7 +174,7 @@ namespace Daltemex.Permission.Manager
 					{
 						// Matching is on the culture-invariant header text, so a localized header
 						// still finds its value.
-						object _Value = GetColumnData(_InOfIdentity, GetInvariantHeaderName(_Column));
+						object _Value = GetColumnData(_InOfIdentity, PermissionPanelModules.GetInvariantHeaderName(_Column));
 						// The first visible column always receives the identity name, whatever
 						// that column holds.
 						if (firstCell)
@@ -278,20 +278,6 @@ namespace Daltemex.Permission.Manager
 					}
 				}
 			}
-		}
-
-		/// <summary>
-		/// Returns the culture-invariant header text for a permission column, taken from the enum
-		/// name held in HeaderStringFormat. Other columns return their displayed header.
-		/// </summary>
-		private static string GetInvariantHeaderName(DataGridColumn column)
-		{
-			if (!string.IsNullOrEmpty(column.HeaderStringFormat) && Enum.IsDefined(typeof(PermissionType), column.HeaderStringFormat))
-			{
-				object value = Enum.Parse(typeof(PermissionType), column.HeaderStringFormat);
-				return TypeDescriptor.GetConverter(typeof(PermissionType)).ConvertToString(null, System.Globalization.CultureInfo.InvariantCulture, value);
-			}
-			return column.Header.ToString();
 		}
 
 		/// <summary>

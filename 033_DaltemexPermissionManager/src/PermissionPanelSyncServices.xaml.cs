@@ -134,7 +134,7 @@ namespace Daltemex.Permission.Manager
         {
           if ( column.Visibility == Visibility.Visible )
           {
-            object data = GetColumnData( item, GetInvariantHeaderName( column ) );
+            object data = GetColumnData( item, PermissionPanelModules.GetInvariantHeaderName( column ) );
             // The first visible column always takes the holder's Name, whatever that column's
             // header is.
             if ( firstColumn )
@@ -183,20 +183,6 @@ namespace Daltemex.Permission.Manager
           }
         }
       }
-    }
-
-    /// <summary>
-    /// Returns the culture-invariant header text for a permission column, taken from the enum
-    /// name held in HeaderStringFormat. Other columns return their displayed header.
-    /// </summary>
-    private static string GetInvariantHeaderName( DataGridColumn column )
-    {
-      if ( !string.IsNullOrEmpty( column.HeaderStringFormat ) && Enum.IsDefined( typeof( PermissionType ), column.HeaderStringFormat ) )
-      {
-        object value = Enum.Parse( typeof( PermissionType ), column.HeaderStringFormat );
-        return System.ComponentModel.TypeDescriptor.GetConverter( typeof( PermissionType ) ).ConvertToString( null, System.Globalization.CultureInfo.InvariantCulture, value );
-      }
-      return column.Header.ToString();
     }
 
     /// <summary>
