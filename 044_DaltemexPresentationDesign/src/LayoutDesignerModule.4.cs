@@ -214,12 +214,13 @@ namespace Daltemex.Presentation.Design
             // the local reference checked here.
             if (_pausedDesign != null)
             {
-                RemovePreviewMarker(_pausedDesign);
+                var pausedDesign = _pausedDesign;
+                RemovePreviewMarker(pausedDesign);
                 // Reactivates only if the paused design is still the current one. If the user
                 // switched tabs meanwhile, the other design is left as is.
-                if (_currentDesigner != null && _currentDesigner == _pausedDesign)
+                if (_currentDesigner != null && _currentDesigner == pausedDesign)
                 {
-                    ActivateDesigner(_pausedDesign);
+                    ActivateDesigner(pausedDesign);
                 }
             }
 
@@ -530,7 +531,10 @@ namespace Daltemex.Presentation.Design
             {
                 if (dialog.SelectedIsFromBackbone)
                 {
-                    SaveLayoutToDataServer(designer, dialog.SelectedItemFullName, dialog.SelectedBackboneConnection);
+                    if (!SaveLayoutToDataServer(designer, dialog.SelectedItemFullName, dialog.SelectedBackboneConnection))
+                    {
+                        return false;
+                    }
                 }
                 else if (!SaveLayoutToLocalFileSystem(designer, dialog.SelectedItemFullName))
                 {
@@ -711,7 +715,10 @@ namespace Daltemex.Presentation.Design
 
                     var settings = new XmlWriterSettings {Indent = true};
 
-                    designer.PresentationFile.ModifiedBy = _backboneConnection.LocalServer.UserName;
+                    if (_backboneConnection != null)
+                    {
+                        designer.PresentationFile.ModifiedBy = _backboneConnection.LocalServer.UserName;
+                    }
                     designer.PresentationFile.Save(XmlWriter.Create(file, settings));
 
                     // all good, remove auto save
