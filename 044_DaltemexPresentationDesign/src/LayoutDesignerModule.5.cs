@@ -326,7 +326,7 @@ namespace Daltemex.Presentation.Design
 
 
 
-        foreach (BaseZone zone in ZoneCol)
+        foreach (BaseZone zone in ZoneCol.ToList())
         {
           if (zone.ZoneType == ZoneType.WebBrowser)
           {
