@@ -418,8 +418,9 @@ namespace Daltemex.Presentation.Design
                 // before the services start.
                 Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Normal, action);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Trace.TraceError("Layout Designer activation failed: {0}", ex.ToString());
             }
         }
 
@@ -608,7 +609,7 @@ namespace Daltemex.Presentation.Design
         {
             // Connection events may be raised off the UI thread. The handler is marshalled onto
             // this dispatcher because it opens designers and touches UI objects.
-            Dispatcher.CurrentDispatcher.BeginInvoke(_backboneConnectionEstablishedHandler);
+            Dispatcher.BeginInvoke(_backboneConnectionEstablishedHandler);
         }
 
         private void CanAlignLeftSelectedZones(object sender, CanExecuteRoutedEventArgs e)
