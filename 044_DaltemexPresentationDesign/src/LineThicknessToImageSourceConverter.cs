@@ -37,9 +37,9 @@ using System.Windows.Media.Imaging;
                 return _ImageCache[value];
             }
 
-            // The value is formatted with the current culture, e.g. 1.5 gives "1.5 pt.png";
+            // The value is formatted with the invariant culture, e.g. 1.5 gives "1.5 pt.png";
             // thicknesses without a matching image file still produce a BitmapImage for that path.
-            var uri = new Uri(String.Format(ImagePath, value), UriKind.Relative);
+            var uri = new Uri(String.Format(CultureInfo.InvariantCulture, ImagePath, value), UriKind.Relative);
             var imageSource = new BitmapImage(uri);
 
             _ImageCache.Add(value, imageSource);
