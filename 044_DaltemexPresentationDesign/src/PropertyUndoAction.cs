@@ -175,9 +175,16 @@ namespace Daltemex.Presentation.Design
             if (dependencyProperty.Name.Equals(BaseDeviceZone.QAMChannelPropertyName))   // There may not be a more elegant way to detect if this is a BaseDeviceZone.
             {
                 QAMChannel qamChannel;
-                // The parse result is ignored, so a value that does not parse still goes to
-                // SetValue; any exception from that is swallowed.
-                QAMChannel.TryParse(value as string, out qamChannel);
+                // A value that is already a channel is used as is; a value that does not parse is
+                // not set, and any exception from SetValue is swallowed.
+                if (value is QAMChannel)
+                {
+                    qamChannel = (QAMChannel)value;
+                }
+                else if (!QAMChannel.TryParse(value as string, out qamChannel))
+                {
+                    return true;
+                }
 
                 // Set it if it successfully parses - won't set it if it doesn't (could throw or set it to empty string).
                 // Either way, we don't want to continue this code path.
