@@ -615,7 +615,7 @@ namespace Daltemex.Presentation.Design
             var thumb = sender as Thumb;
             var panel = thumb.Parent as Panel;
             // Dragging the grip resizes the drop-down panel by the vertical distance moved.
-            panel.Height = panel.ActualHeight + vertical;
+            panel.Height = Math.Max(0, panel.ActualHeight + vertical);
         }
 
 
@@ -701,8 +701,6 @@ namespace Daltemex.Presentation.Design
                     // current size, and text that does not parse is left as typed.
                     if (value >= 1 && value <= 2048) {
                         _TextWrapper.FontSize = value;
-                        // Line spacing is set to the same value as the font size here.
-                        _TextWrapper.LineSpacing = value;
                     }
                     else {
                         cb.Text = _TextWrapper.FontSize.ToString();
