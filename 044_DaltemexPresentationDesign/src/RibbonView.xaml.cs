@@ -312,8 +312,8 @@ namespace Daltemex.Presentation.Design
                 // PDF zone data source
                 else if (item.Property == PdfZone.SourceProperty)
                 {
-                    // Single throws unless exactly one PDF zone is selected.
-                    var pdfZone = Manager.SelectedZones.OfType<PdfZone>().Single();
+                    // Takes the first selected PDF zone, if any.
+                    var pdfZone = Manager.SelectedZones.OfType<PdfZone>().FirstOrDefault();
 
                     if (item.PropertyType == PropertyType.DataDialog)
                     {
@@ -341,6 +341,11 @@ namespace Daltemex.Presentation.Design
                     {
                         Manager.SetBinding(qrZone, QRCodeZone.SourceProperty, newBinding);
                     }
+                }
+                // Gauge Value bound as a data reference (IE user selected Gauge Value off of charting ribbon)
+                else if (item.Property == GaugeZone.ValueProperty)
+                {
+                    this.Manager.TryChangePropertyType(this.Manager.SelectedItems, GaugeZone.ValueProperty, PropertyType.DataReference);
                 }
             }
 
