@@ -299,10 +299,10 @@ namespace Daltemex.Presentation.Design
 				DashStyle style = CellBorderStyle;
 
 				// Only edges whose flag differs from the old value are touched, so untouched edges
-				// keep their existing brush and style. With a null old value every set flag is
-				// written, but edges whose flag is clear are left alone, e.g. new Top|Left with
-				// old null rewrites only top and left.
-				CellBorders changed = oldValue.HasValue ? (CellBorders)((Int32)borders ^ (Int32)oldValue.Value) : borders;
+				// keep their existing brush and style. With a null old value every edge is
+				// written, so set flags are drawn and clear flags are turned off, e.g. new
+				// Top|Left with old null draws top and left and clears the rest.
+				CellBorders changed = oldValue.HasValue ? (CellBorders)((Int32)borders ^ (Int32)oldValue.Value) : Design.CellBorders.All;
 				// A changed flag that is also set gets the current thickness. A changed flag that
 				// is clear gets thickness 0, which turns that edge off.
 				CellBorders enabled = borders & changed;
