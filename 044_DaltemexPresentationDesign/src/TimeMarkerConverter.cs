@@ -9,7 +9,7 @@ namespace Daltemex.Presentation.Design {
     /// </summary>
     public sealed class TimeMarkerConverter : IValueConverter {
         /// <summary>
-        /// Converts a TimeSpan value by parsing it back from its "s" formatted text.
+        /// Converts a TimeSpan value by parsing it back from its "c" formatted text.
         /// </summary>
         /// <param name="value">The TimeSpan value</param>
         /// <param name="targetType">Not used</param>
@@ -20,14 +20,14 @@ namespace Daltemex.Presentation.Design {
             if (value is TimeSpan) {
                 // The result is a TimeSpan rebuilt from text, so it is a new value, not the bound
                 // one.
-                return TimeSpan.Parse(((TimeSpan)value).ToString(@"s"));
+                return TimeSpan.Parse(((TimeSpan)value).ToString(@"c"), CultureInfo.InvariantCulture);
 
             }
             throw new ArgumentException("Value must be a TimeSpan.", "value");
         }
 
         /// <summary>
-        /// Converts a TimeSpan value back by parsing it from its "s" formatted text.
+        /// Converts a TimeSpan value back by parsing it from its "c" formatted text.
         /// </summary>
         /// <param name="value">The TimeSpan value</param>
         /// <param name="targetType">Not used</param>
@@ -38,7 +38,7 @@ namespace Daltemex.Presentation.Design {
             if (value is TimeSpan) {
                 // This is the same round trip as Convert, so source and target hold the same kind
                 // of value.
-                return TimeSpan.Parse(((TimeSpan)value).ToString(@"s"));
+                return TimeSpan.Parse(((TimeSpan)value).ToString(@"c"), CultureInfo.InvariantCulture);
             } throw new ArgumentException("Value must be a TimeSpan.", "value");
         }
 
