@@ -632,11 +632,11 @@ namespace Daltemex.Presentation.Design
 				_CurrentDesigner.IsModified = true;
 			}
 
-			// Changing only the direction keeps the current comparer. A new one is built only when
-			// none exists.
+			// Changing only the direction builds a new comparer of the current sort order, which
+			// takes the new direction.
 			if (TimelineSorter != null)
 			{
-				TimelineSorter.SortDirection = listSortDirection;
+				UpdateSortOrder(SortOrder);
 			}
 			else
 			{
