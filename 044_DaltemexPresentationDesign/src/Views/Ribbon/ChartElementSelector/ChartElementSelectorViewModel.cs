@@ -56,8 +56,8 @@ namespace Daltemex.Presentation.Design.Views.Ribbon.ChartElementSelector
                 var chart = _Manager.SelectedItems[0] as ChartZone;
                 if (chart != null)
                 {
-                    // Items are appended without clearing first, so successive selection changes
-                    // can add the same chart's elements again.
+                    // The list is cleared first, so it holds only the current chart's elements.
+                    ChartElementsWrappers.Clear();
                     ChartElementsWrappers.Add(chart.Appearance);
                     foreach (var axisItem in chart.Axes)
                     {
