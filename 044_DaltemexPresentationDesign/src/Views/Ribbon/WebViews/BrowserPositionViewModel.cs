@@ -22,13 +22,13 @@ namespace Daltemex.Presentation.Design.Views.Ribbon.WebViews
         private DelegateCommand<PropertyWrapper> _StaticCommand;
         private DelegateCommand<PropertyWrapper> _DataBoundCommand;
         /// <summary>
-        /// These four wrappers are static, so the first instance to be built fills them and every
-        /// later instance reuses them, whatever property manager it is given.
+        /// These four wrappers belong to this instance and are filled from the property manager
+        /// it is given.
         /// </summary>
-        private static PropertyWrapper _ieBrowserLeft;
-        private static PropertyWrapper _ieBrowserTop;
-        private static PropertyWrapper _wzmBrowserLeft;
-        private static PropertyWrapper _wzmBrowserTop;
+        private PropertyWrapper _ieBrowserLeft;
+        private PropertyWrapper _ieBrowserTop;
+        private PropertyWrapper _wzmBrowserLeft;
+        private PropertyWrapper _wzmBrowserTop;
 
         #endregion //Fields
 
@@ -141,8 +141,8 @@ namespace Daltemex.Presentation.Design.Views.Ribbon.WebViews
         public BrowserPositionViewModel(IBrowserPositionView view, IZonePropertyManager propertyManager)
         {
             _propertyManager = propertyManager;
-            // Must run before the wrappers are assigned below. Otherwise the static fields are
-            // still null on the first construction.
+            // Must run before the wrappers are assigned below. Otherwise the wrapper fields are
+            // still null.
             SetupPropertyWrappers(propertyManager);
 
             _StaticCommand = new DelegateCommand<PropertyWrapper>(this.ExecuteStatic);
@@ -205,8 +205,7 @@ namespace Daltemex.Presentation.Design.Views.Ribbon.WebViews
 
         private void SetupPropertyWrappers(IZonePropertyManager propertyManager)
         {
-            // Each lookup runs only while its static field is still null. A property that was not
-            // found is looked up again on the next construction.
+            // Each wrapper is looked up in the given manager; one it does not hold stays null.
             if (_ieBrowserLeft == null)
                 _ieBrowserLeft = propertyManager.PropertyWrappers.FirstOrDefault(pw => pw.Property == WebZone.BrowserLeftProperty);
             if (_ieBrowserTop == null)
