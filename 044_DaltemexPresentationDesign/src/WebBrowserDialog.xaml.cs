@@ -284,7 +284,7 @@ namespace Daltemex.Presentation.Design
 			}
 			else
 			{
-				VisibleRectangle = BrowserBounds;
+				VisibleRectangle = new Rect(BrowserBounds.X * WebZone.DpiFactor, BrowserBounds.Y * WebZone.DpiFactor, BrowserBounds.Width * WebZone.DpiFactor, BrowserBounds.Height * WebZone.DpiFactor);
 			}
 		}
 
