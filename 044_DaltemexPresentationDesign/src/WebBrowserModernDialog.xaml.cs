@@ -350,6 +350,7 @@ namespace Daltemex.Presentation.Design
             {
                 // The address box is synced to the page the browser actually reached, which can
                 // differ from the requested page after redirects or back and forward moves.
+                _ignoreUpdate = true;
                 UpdateSource( _browserController.CurrentPage );
                 _ignoreUpdate = false;
 
@@ -414,9 +415,9 @@ namespace Daltemex.Presentation.Design
                     }
                 }
 
-                // Local files use AbsolutePath, which keeps escape sequences such as %20, while
-                // web pages keep the full AbsoluteUri.
-                IDataPointer pointer = FileSystemDataSource.Local.ResolvePointer( newPath.AbsolutePath );
+                // Local files use LocalPath, which turns escape sequences such as %20 back into
+                // characters, while web pages keep the full AbsoluteUri.
+                IDataPointer pointer = FileSystemDataSource.Local.ResolvePointer( newPath.LocalPath );
                 Source = new ValueReference( FileSystemDataSource.Local, pointer );
             }
             else
