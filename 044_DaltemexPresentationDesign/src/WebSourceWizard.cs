@@ -80,7 +80,12 @@ namespace Daltemex.Presentation.Design
 		private void _InputUrlComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			// A typed entry that is not a Uri item gives null, which clears the frame.
-			_WebFrame.Source = _InputUrlComboBox.SelectedItem as Uri;
+			var selected = _InputUrlComboBox.SelectedItem as Uri;
+			if (selected != null)
+			{
+				_Source = selected;
+			}
+			_WebFrame.Source = selected;
 		}
 	}
 }
