@@ -89,14 +89,24 @@ namespace Daltemex.Presentation.Design {
         }
         
         protected override void OnCellPaddingPropertyChanged(Thickness? newValue, Thickness? oldValue) {
-            // Clearing the padding, a null value, changes nothing. Padding edits record no undo
-            // entry, unlike shading and borders.
+            // Clearing the padding, a null value, changes nothing. Padding edits record an undo
+            // entry, like shading and borders.
             if (newValue.HasValue) {
-                foreach (TableZone table in System.Linq.Enumerable.OfType<TableZone>(((ILayoutDesigner)(this._Manager)).SelectedZones)) {
+                ((ILayoutDesigner)(this._Manager)).BeginUpdate();
+                TableZone[] selectedTables = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.OfType<TableZone>(((ILayoutDesigner)(this._Manager)).SelectedZones));
+                System.Collections.Generic.Dictionary<TableZone, TableZoneTableCellPropertySerialization> undoItems = new System.Collections.Generic.Dictionary<TableZone, TableZoneTableCellPropertySerialization>();
+                foreach (TableZone table in selectedTables) {
+                    undoItems.Add(table, new TableZoneTableCellPropertySerialization(table, TableCell.PaddingProperty));
+                }
+                foreach (TableZone table in selectedTables) {
                     foreach (TableCell cell in table.Cells) {
                         cell.Padding = newValue.Value;
                     }
                 }
+                foreach (TableZone table in selectedTables) {
+                    this._Manager.AddTableZoneTableCellPropertyChangedUndoAction(table, undoItems[table], new TableZoneTableCellPropertySerialization(table, TableCell.PaddingProperty));
+                }
+                ((ILayoutDesigner)(this._Manager)).EndUpdate();
             }
         }
         
