@@ -76,8 +76,10 @@ namespace Daltemex.DataManager
                 leftString = (x as BackboneDataItem).Name;
                 rightString = (y as BackboneDataItem).Name;
 
-                // Items always sort ascending; the direction is not applied to them.
-                return this.Compare(leftString, rightString);
+                if (_sortDirection == ListSortDirection.Ascending)
+                    return this.Compare(leftString, rightString);
+                else
+                    return this.Compare(rightString, leftString);
             }
             
             // Do string comparisions
