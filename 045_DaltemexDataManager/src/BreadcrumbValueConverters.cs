@@ -23,14 +23,14 @@ namespace Daltemex.DataManager
                 switch (ot)
                 {
                     case OffsetType.RowOffset:
-                        // A "^" is inserted before the row or column part. Positions assume a
-                        // one-letter column and a one-digit row: "A1" with RowColumnOffset gives
-                        // "!^A^1". Longer names put the marks in the wrong places, and a name that
+                        // A "^" is inserted after the column or row part it marks. Positions assume
+                        // a one-letter column and a one-digit row: "A1" with RowColumnOffset gives
+                        // "!A^1^". Longer names put the marks in the wrong places, and a name that
                         // is too short throws.
-                        str = str.Insert(1, "^");
+                        str = str.Insert(2, "^");
                         break;
                     case OffsetType.ColumnOffset:
-                        str = str.Insert(2, "^");
+                        str = str.Insert(1, "^");
                         break;
                     case OffsetType.RowColumnOffset:
                         str = str.Insert(2, "^");
@@ -44,7 +44,7 @@ namespace Daltemex.DataManager
             }
             // A range name is assumed to be "A1:B2" (five characters). The later insert comes
             // first so the earlier index stays valid. In the row-and-column case, the indices 7
-            // and 3 count the two marks already inserted: "A1:B2" becomes "!^A^1:^B^2".
+            // and 3 count the two marks already inserted: "A1:B2" becomes "!A^1^:B^2^".
             if (value is BackboneDataSheetRange)
             {
                 switch (ot)
@@ -52,12 +52,12 @@ namespace Daltemex.DataManager
                     case OffsetType.None:
                         break;
                     case OffsetType.RowOffset:
-                        str = str.Insert(4, "^");
-                        str = str.Insert(1, "^");
-                        break;
-                    case OffsetType.ColumnOffset:
                         str = str.Insert(5, "^");
                         str = str.Insert(2, "^");
+                        break;
+                    case OffsetType.ColumnOffset:
+                        str = str.Insert(4, "^");
+                        str = str.Insert(1, "^");
                         break;
                     case OffsetType.RowColumnOffset:
                         str = str.Insert(4, "^");
