@@ -1350,11 +1350,10 @@ namespace Daltemex.DataManager
         {
             if (item != null)
             {
-                // A missing Extension field leaves extension null, and reading .Value would then
-                // throw. Callers therefore pass only items that carry system metadata with that
-                // field.
+                // A missing Extension field leaves extension null, and such an item is reported
+                // as not containing valid view information.
                 item.SystemMetadata.TryGetValue("Extension", out MetaDataField extension);
-                if ((extension.Value as string) == DataManagerViewExtension) // check if item is a backbone view item. Stored in extension field.
+                if ((extension?.Value as string) == DataManagerViewExtension) // check if item is a backbone view item. Stored in extension field.
                 {
                     if (checkForLatest && !item.IsValueLatest)
                     {
@@ -1870,7 +1869,7 @@ namespace Daltemex.DataManager
                         }
                     }
 
-                    return;
+                    continue;
                 }
                 else if (item is BackboneDataItem && _mainFormDm.CurrentServerExplorer.Connection.CanDelete((item as BackboneDataItem).Pointer) == false)
                 {
@@ -1943,7 +1942,7 @@ namespace Daltemex.DataManager
                 return;
             }
 
-            e.CanExecute = false;
+            e.CanExecute = true;
         }
 
         /// <summary>
@@ -2628,7 +2627,7 @@ namespace Daltemex.DataManager
                                 item.SystemMetadata.Add("Extension", new MetaDataField("Extension", extension));
                             }
 
-                            item.DataType = BackboneDataType.PlaylistDataType;
+                            item.DataType = BackboneDataType.DataManagerViewDataType;
                             item.Value = data;
                             return true;
                         }
@@ -2783,7 +2782,7 @@ namespace Daltemex.DataManager
             }
 
             double zoomValue = (double)e.Parameter;
-            _mainFormDm.CurrentServerExplorer.ZoomXMLViewer(Zoom.Value * 100.0);
+            _mainFormDm.CurrentServerExplorer.ZoomXMLViewer(zoomValue * 100.0);
         }
 
         private void OnPreviewCanExecuteCut(object sender, CanExecuteRoutedEventArgs e)
