@@ -494,9 +494,9 @@ namespace Daltemex.DataManager
         /// </summary>
         private void ExportOperationProgress(object sender, BackboneConnectionOperationProgressEventArgs args)
         {
-            // UserState.Equals throws if UserState is null. Events with a Guid other than
+            // Events whose UserState is null or a Guid other than
             // OperationGuid are ignored.
-            if (args.UserState.Equals(OperationGuid))
+            if (OperationGuid.Equals(args.UserState))
             {
                 // Error or warning events carry no stage or step, so they do not touch stage, step
                 // or progress.
