@@ -687,7 +687,7 @@ namespace Daltemex.DataManager
                     new XAttribute("name", item.Name),
                     new XAttribute("pointerPath", ((DataPointer)((BackboneData)item).Pointer).FullPath),
                     new XAttribute("pointerGuid", ((BackboneData)item).Pointer.Guid.ToString()),
-                    new XAttribute("selected", (item == Current_Item).ToString()),
+                    new XAttribute("selected", (_curSelectedTreeVItem != null && item == Current_Item).ToString()),
                     new XAttribute("expanded", false.ToString()));
                 folderElem.Add(dataItem);
             }
