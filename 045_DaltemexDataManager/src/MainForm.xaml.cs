@@ -725,7 +725,7 @@ namespace Daltemex.DataManager
                 {
                     // An exception from the prompt or save cancels the close, so unsaved changes
                     // are kept.
-                    ex.ToString();
+                    System.Windows.MessageBox.Show(ex.Message);
                     e.Cancel = true;
                 }
             }
