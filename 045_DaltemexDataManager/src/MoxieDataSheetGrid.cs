@@ -1076,7 +1076,10 @@ namespace Daltemex.DataManager
         protected override void OnExecutedCut(ExecutedRoutedEventArgs e)
         {
             // Copy the cell properties.
+            _CutCopyAction = PasteMode.None;
             OnExecutedCopy(e);
+            if (_CutCopyAction != PasteMode.Copy)
+                return;
 
             // This is set after OnExecutedCopy, which sets the mode to Copy on success; reversing
             // the order would turn every cut into a copy.
