@@ -115,6 +115,11 @@ namespace Daltemex.DataManager
         {
             foreach (var item in list)
             {
+                if (item == null || item.Pointer == null)
+                {
+                    continue;
+                }
+
                 // 1) Check whether a latest thumbnail exist
                 _connection.IsLatest(item, item.Pointer.FullPath);
                 item.ValueChanged += Item_ValueChanged;
