@@ -2365,14 +2365,14 @@ namespace Daltemex.DataManager
 				// A missing or empty list means no transfer is running.
 				return false;
 			}
-			// Only the first FileImport's transfer list is examined. Select produces one result
-			// per import, and the outer FirstOrDefault keeps only the first, which may be null. As
-			// a result, a running transfer in a later import does not make this return true.
+			// Every FileImport's transfer list is examined. Select produces one result per import,
+			// and the outer FirstOrDefault keeps the first non-null one. As a result, a running
+			// transfer in any import makes this return true.
 			var itemInProgress = _PendingFileImports
 				.Select(fi => 
 					fi.TransferList.FirstOrDefault(
 						p => p.TransmissionCompletedStatus == null))
-				.FirstOrDefault();
+				.FirstOrDefault(p => p != null);
 			return itemInProgress != null;
 		}
 
@@ -3017,10 +3017,10 @@ namespace Daltemex.DataManager
 			// fullPath is stored in a field because DoSelect may run later, from the sheet-loaded
 			// handler, after this handler has returned.
 			fullPath = (sender as ItemFindDialog).SelectedCellFullpath;
-			// The pointer part ends just before the '!'. The length passed is IndexOf('!') - 1, so
-			// one more character before the '!' is also dropped. If there is no '!', IndexOf
-			// returns -1, the length becomes -2, and Substring throws.
-			this._DataManagerPanel.SelectedPointer = this.Connection.ResolvePointer(fullPath.Substring(0, fullPath.IndexOf('!')-1));
+			// The pointer part ends just before the '!'. The length passed is IndexOf('!'), so
+			// only the '!' and what follows are dropped. If there is no '!', IndexOf returns -1
+			// and Substring throws.
+			this._DataManagerPanel.SelectedPointer = this.Connection.ResolvePointer(fullPath.Substring(0, fullPath.IndexOf('!')));
 			if (this._DataManagerPanel.DataSheetGrid != null)
 			{
 				this.DoSelect();
