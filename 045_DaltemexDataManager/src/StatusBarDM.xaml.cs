@@ -55,6 +55,11 @@ namespace Daltemex.DataManager
         {
             CurrentImageIndex = 0;
 
+            if (_HidingClock != null)
+            {
+                CancelHide();
+            }
+
             _BorderTextProgress.Visibility = Visibility.Visible;
 
             UpdateProgressText(firstMessage);
@@ -108,7 +113,7 @@ namespace Daltemex.DataManager
 
         private void StartHide()
         {
-            _OriginalOpacity = _BorderTextProgress.Opacity;
+            _OriginalOpacity = (double)_BorderTextProgress.GetAnimationBaseValue(Border.OpacityProperty);
             DoubleAnimation opacityAnimation = new DoubleAnimation(0, new Duration(HideDuration));
 
             opacityAnimation.BeginTime = HideBeginTime;
