@@ -168,6 +168,17 @@ namespace Daltemex.DataManager
       if (dataItem == null)
         throw new ArgumentNullException("dataItem");
 
+      // Release the item this wrapper watched before, so only the new one stays subscribed.
+      if (PointerToThumbnail != null)
+        PointerToThumbnail.PointerResolved -= PointerToThumbnail_PointerResolved;
+      if (_isSubscribed && ThumbnailDataItem != null)
+      {
+        ThumbnailDataItem.ValueChanged -= Thumbnail_ValueChanged;
+        ThumbnailDataItem.UnsubscribeToFile();
+        _isSubscribed = false;
+      }
+      ThumbnailDataItem = null;
+
       if (String.IsNullOrWhiteSpace(pathToThumbnailFile))
       {
         SetupDefaultIcon();
