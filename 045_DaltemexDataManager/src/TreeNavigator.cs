@@ -180,8 +180,7 @@ namespace Daltemex.DataManager
             else
             {
                 // Falls back to scrolling the parent panel to the item's index so a virtualized
-                // container gets created, then selects it if it appeared; the walk ends here
-                // either way.
+                // container gets created, then selects it and continues the walk if it appeared.
                 TreeViewItem itemContainer = this._CurrentItem as TreeViewItem;
                 if (itemContainer != null)
                 {
@@ -200,12 +199,14 @@ namespace Daltemex.DataManager
 
                         item.IsSelected = true;
 
+                        return this.ExpandCurrentNode();
                     }
 
                 }
 
-                // Returns true even if the item was never found, and ExpandTreeCompleted is not
-                // raised on this path.
+                // Returns true even if the item was never found, and ExpandTreeCompleted is still
+                // raised so waiting callers are notified.
+                this.OnTreeExpanded();
                 return true;
             }
 
