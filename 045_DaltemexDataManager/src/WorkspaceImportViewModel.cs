@@ -351,12 +351,12 @@ namespace Daltemex.DataManager
                 newString = builder.ToString();
                 // Each edit clears the validated flag; only a server reply sets it again.
                 _WorkspaceNameIsValid = false;
-                IsOKEnabled = !string.IsNullOrEmpty(newString);
+                IsOKEnabled = _ImportPackageIsValid && !string.IsNullOrEmpty(newString);
                 return true;
             }
 
             _WorkspaceNameIsValid = false;
-            IsOKEnabled = !string.IsNullOrEmpty(newString);
+            IsOKEnabled = _ImportPackageIsValid && !string.IsNullOrEmpty(newString);
             return false;
         }
 
@@ -405,6 +405,11 @@ namespace Daltemex.DataManager
                 return;
             }
 
+            if (validator != null && validator != _ZipValidator)
+            {
+                return;
+            }
+
             // Cleared first so a result that is cancelled or not valid never leaves the package
             // marked as valid.
             _ImportPackageIsValid = false;
@@ -425,7 +430,7 @@ namespace Daltemex.DataManager
         }
 
         /// <summary>
-        /// A new validator is made on every call, and the earlier one's handler is not removed.
+        /// A new validator is made on every call, and the earlier one is detached and cancelled.
         /// </summary>
         private void StartImportFileValidationInternal()
         {
@@ -433,6 +438,13 @@ namespace Daltemex.DataManager
             {
                 ImportPackageValidationStatusMsg = string.Format(CultureInfo.CurrentUICulture,
                     Resources.ValidatingImportFile, FilePathImportPackage);
+                _ImportPackageIsValid = false;
+                IsOKEnabled = false;
+                if (_ZipValidator != null)
+                {
+                    _ZipValidator.ValidationCompleted -= zipValidator_ValidationCompleted;
+                    _ZipValidator.Cancel();
+                }
                 _ZipValidator = new ZipFileValidator(FilePathImportPackage);
                 _ZipValidator.ValidationCompleted += zipValidator_ValidationCompleted;
                 _ZipValidator.Validate();
