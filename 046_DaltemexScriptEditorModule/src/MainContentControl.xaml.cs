@@ -196,6 +196,7 @@ namespace Daltemex.Script.Editor.Module
  private BackboneConnection _Connection;
  private int _LastNewScriptNumber;
  private bool _WasCanceled;
+ private bool _IsClosingAll;
  private FindReplaceWindow _CurrentScriptEditorFindReplaceWindow;
 
  #endregion //Fields
@@ -739,7 +740,7 @@ namespace Daltemex.Script.Editor.Module
  // gets no server.
  var sqlServerConnected = WeAreConnectedToDataServer() && (Connection.LocalServer.IsDataServerSqlConnected ?? false);
  if (!sqlServerConnected)
- FileOpenSaveDialog.CanNotSaveToDataServer(Connection.LocalServer.IsDataServerSqlConnected ?? false);
+ FileOpenSaveDialog.CanNotSaveToDataServer(Connection != null && Connection.LocalServer != null && (Connection.LocalServer.IsDataServerSqlConnected ?? false));
 
  var sfd = FileOpenSaveScriptDialogFactory.GetFileSaveScriptDialog(
  includeBackbone: true,
@@ -1099,6 +1100,7 @@ namespace Daltemex.Script.Editor.Module
  public bool TryCloseAllScripts()
  {
  _WasCanceled = false;
+ _IsClosingAll = true;
  // Closes tabs from the last one backwards. The Closing handler sets _WasCanceled when the user
  // cancels a prompt, which stops the loop and keeps the remaining tabs.
  while (_ScriptTabs.Items.Count > 0)
@@ -1111,10 +1113,12 @@ namespace Daltemex.Script.Editor.Module
  dockWindow.Close();
  if (_WasCanceled)
  {
+ _IsClosingAll = false;
  return false;
  }
  }
  }
+ _IsClosingAll = false;
  return true;
  }
 
@@ -1176,8 +1180,9 @@ namespace Daltemex.Script.Editor.Module
  scriptItem.PropertyChanged -= scriptItem_PropertyChanged;
  dockWindow.Closing -= dockWindow_Closing;
 
- // Creates a fresh script before closing the last tab, so the tab group never becomes empty.
- if (_ScriptTabs.TabWindowGroup.Items.Count == 1)
+ // Creates a fresh script before closing the last tab, so the tab group never becomes empty,
+ // except while all scripts are being closed.
+ if (_ScriptTabs.TabWindowGroup.Items.Count == 1 && !_IsClosingAll)
  NewScript();
 
  dockWindow.Close();
