@@ -27,7 +27,8 @@ namespace Daltemex.Script.Editor.Module
 
             var parameterString = parameter.ToString();
 
-            bool parameterisDecimal = decimal.TryParse(parameterString, out theParameter);
+            bool parameterisDecimal = decimal.TryParse(parameterString, NumberStyles.Number,
+                                                       CultureInfo.InvariantCulture, out theParameter);
 
             if (!parameterisDecimal)
                 return 0;
