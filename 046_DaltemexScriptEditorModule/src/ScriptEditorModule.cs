@@ -185,7 +185,7 @@ namespace Daltemex.Script.Editor.Module {
             if (HasConnection) {
                 if (this._mainContentControl != null) {
                     this._mainContentControl.Connection = this.Connection;
-                    if (!this._wireConnectivityEvents) {
+                    if (!this._wireConnectivityEvents && this.Connection.LocalServer != null) {
                         // A lambda cannot be removed later, so the flag is the only guard against
                         // attaching it twice.
                         this.Connection.LocalServer.IsDataServerConnectedChanged += (s, e1) => UpdateConnectivityStateForScriptingAPI();
