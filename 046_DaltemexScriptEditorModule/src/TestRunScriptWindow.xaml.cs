@@ -510,10 +510,12 @@ namespace Daltemex.Script.Editor.Module
         /// </summary>
         private void CellUpdatesTimer_Elapsed(object sender, EventArgs e)
         {
-            // Only reached after items were added, so Count - 1 is a valid index unless the list
-            // is cleared within the 50 ms window.
-            this._RunResultsTextBox.ScrollIntoView(
-                    this._RunResultsTextBox.Items[this._RunResultsTextBox.Items.Count - 1]);
+            // A new run may clear the list within the 50 ms window, so an empty list is skipped.
+            if (this._RunResultsTextBox.Items.Count > 0)
+            {
+                this._RunResultsTextBox.ScrollIntoView(
+                        this._RunResultsTextBox.Items[this._RunResultsTextBox.Items.Count - 1]);
+            }
 
             DebugLogUpdatesTimerDestroy();
         }
@@ -737,10 +739,13 @@ namespace Daltemex.Script.Editor.Module
         {
             // Multi-line text becomes one queued entry per line; an empty string or a trailing
             // newline queues an empty line.
-            foreach (var line in text.Split(new[] { Environment.NewLine },
-                StringSplitOptions.None))
+            lock (this._FlushLockObject)
             {
-                this._TextQueue.Enqueue(line);
+                foreach (var line in text.Split(new[] { Environment.NewLine },
+                    StringSplitOptions.None))
+                {
+                    this._TextQueue.Enqueue(line);
+                }
             }
 
             if (this.FlushOnAdd)
@@ -754,8 +759,11 @@ namespace Daltemex.Script.Editor.Module
         /// </summary>
         public void Clear()
         {
-            this._TextQueue.Clear();
-            this.LastFlushed = null;
+            lock (this._FlushLockObject)
+            {
+                this._TextQueue.Clear();
+                this.LastFlushed = null;
+            }
         }
 
         /// <summary>
@@ -772,8 +780,8 @@ namespace Daltemex.Script.Editor.Module
         /// <param name="maxMessages">The max messages.</param>
         public void Flush(int maxMessages)
         {
-            // Count is read outside the lock as a fast exit; Enqueue is not locked, so adding and
-            // flushing from different threads share an unsynchronised Queue.
+            // Count is read outside the lock as a fast exit; Enqueue and Clear take the same lock
+            // as the drain below.
             if (this._TextQueue.Count == 0)
             {
                 return;
