@@ -58,14 +58,14 @@ namespace Daltemex.Script.Api.Concrete
         /// </summary>
         public ICellLocation ToCellLocation(string cellName)
         {
-            // The pattern is not anchored and is case-sensitive, so "xAB12y" matches and "ab12"
-            // fails; the row is not range-checked, so "A0" yields row 0.
-            if (!Regex.IsMatch(cellName, "(?<Column>[A-Z]{1,2})(?<Row>\\d{1,3})"))
+            // The pattern is anchored and case-sensitive, so "xAB12y" and "ab12"
+            // fail; the row is not range-checked, so "A0" yields row 0.
+            if (!Regex.IsMatch(cellName, "^(?<Column>[A-Z]{1,2})(?<Row>\\d{1,3})$"))
             {
                 throw new ArgumentException("The cellName '" + cellName + "' is invalid.");
             }
 
-            var match = Regex.Match(cellName, "(?<Column>[A-Z]{1,2})(?<Row>\\d{1,3})");
+            var match = Regex.Match(cellName, "^(?<Column>[A-Z]{1,2})(?<Row>\\d{1,3})$");
             string column = match.Groups["Column"].Value;
             int columnNumber = this.ToColumnNumber(column);
             int row = int.Parse(match.Groups["Row"].Value);
