@@ -72,6 +72,26 @@ namespace Daltemex.Script.Execution.Tests
         }
 
         [Fact]
+        public void Run_RangeWriteOutsideTheRange_FailsAndLeavesTheNeighbourCell()
+        {
+            var connection = _Connection;
+            Publish(connection, "Sheet3", new BackboneDataSheet());
+            var runner = new ScriptRunner(
+                "sheet = Application.Data.GetSheet('||Data|Sheet3')\n" +
+                "sheet['C1'].Value = 'keep'\n" +
+                "sheet.GetCellRange('A1', 'B2').SetCellValue(2, 0, 'over')\n");
+            string[] errors = null;
+            runner.RunFailed += (s, e) => errors = e.Errors;
+
+            runner.Run(connection, null, null, false);
+
+            Assert.NotNull(errors);
+            var reader = _Fixture.Connect();
+            DataServerFixture.WaitFor(() => reader.ResolvePointer("||Data|Sheet3!C1").IsValid);
+            Assert.Equal("keep", reader["||Data|Sheet3!C1"].Value);
+        }
+
+        [Fact]
         public void Validator_SyntaxError_ReportedWithItsLine()
         {
             var messages = IronPythonScriptValidator.GetAllErrors("x = 1\nif x == 1:\n    y = = 2\n");

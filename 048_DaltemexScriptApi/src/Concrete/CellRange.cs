@@ -459,9 +459,8 @@ namespace Daltemex.Script.Api.Concrete
             {
                 throw new ArgumentOutOfRangeException("columnOffset");
             }
-            // Same loose bound as in GetCellValue, so a write can land one column or row outside
-            // the range.
-            if (columnOffset > this.ColumnCount)
+            // The offset must fall within the range.
+            if (columnOffset < 0 || columnOffset >= this.ColumnCount)
             {
                 throw new ArgumentOutOfRangeException("columnOffset");
             }
@@ -471,7 +470,7 @@ namespace Daltemex.Script.Api.Concrete
                 throw new ArgumentOutOfRangeException("rowOffset");
             }
 
-            if (rowOffset > this.RowCount)
+            if (rowOffset < 0 || rowOffset >= this.RowCount)
             {
                 throw new ArgumentOutOfRangeException("rowOffset");
             }
