@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Daltemex.Script.Common;
 
 namespace Daltemex.Script.Api.Concrete
@@ -21,12 +22,22 @@ namespace Daltemex.Script.Api.Concrete
                     _CaptureCellValueAssignments = value;
                     if (_CaptureCellValueAssignments)
                     {
-                        Cell.ValueAssigned += Cell_ValueAssigned;
+                        lock (_Capturing)
+                        {
+                            if (_Capturing.Count == 0)
+                                Cell.ValueAssigned += Cell_ValueAssignedShared;
+                            _Capturing.Add(new WeakReference(this));
+                        }
                         WriteLine("Started capturing cell value assignments");
                     }
                     else
                     {
-                        Cell.ValueAssigned -= Cell_ValueAssigned;
+                        lock (_Capturing)
+                        {
+                            _Capturing.RemoveAll(w => { object t = w.Target; return t == null || t == this; });
+                            if (_Capturing.Count == 0)
+                                Cell.ValueAssigned -= Cell_ValueAssignedShared;
+                        }
                         WriteLine("Stopped capturing cell value assignments");
                     }
                 }
@@ -39,8 +50,8 @@ namespace Daltemex.Script.Api.Concrete
         }
         
         /// <summary>
-        /// Detaches from the static event; while attached, that event keeps this object reachable,
-        /// so this runs only if the flag was already false.
+        /// Detaches from the static event; the event holds this object only weakly, so this runs
+        /// even while capturing is enabled.
         /// </summary>
         ~Debug()
         {
@@ -100,6 +111,24 @@ namespace Daltemex.Script.Api.Concrete
         private readonly IDebugListener _DebugListener;
         
         private bool _CaptureCellValueAssignments;
+
+        private static readonly List<WeakReference> _Capturing = new List<WeakReference>();
+
+        private static void Cell_ValueAssignedShared(object sender, CellValueAssignmentEventArgs e)
+        {
+            List<Debug> targets = new List<Debug>();
+            lock (_Capturing)
+            {
+                foreach (WeakReference w in _Capturing)
+                {
+                    Debug d = w.Target as Debug;
+                    if (d != null)
+                        targets.Add(d);
+                }
+            }
+            foreach (Debug d in targets)
+                d.Cell_ValueAssigned(sender, e);
+        }
 
         private void Cell_ValueAssigned(object sender, CellValueAssignmentEventArgs e)
         {
