@@ -99,8 +99,8 @@ namespace Daltemex.Script.Api.Concrete
         }
 
         /// <summary>
-        /// Multi-line messages are split on CRLF and each part stripped separately; no separators
-        /// are added back, so lines run together in the result.
+        /// Multi-line messages are split on CRLF and each part stripped separately; each line is
+        /// followed by a line terminator in the result.
         /// </summary>
         public string ReadAllText()
         {
@@ -112,12 +112,12 @@ namespace Daltemex.Script.Api.Concrete
                     var tokens = Regex.Split(item, "\r\n");
                     foreach (var t in tokens)
                     {
-                        result.Append(ParseTaskId(t));
+                        result.AppendLine(ParseTaskId(t));
                     }
                 }
                 else
                 {
-                    result.Append(ParseTaskId(item));
+                    result.AppendLine(ParseTaskId(item));
                 }
             }
             return result.ToString();
