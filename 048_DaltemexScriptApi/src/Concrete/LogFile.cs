@@ -165,9 +165,13 @@ namespace Daltemex.Script.Api.Concrete
         /// </summary>
         public void Clear()
         {
-            // Stops the pending flush; lines still in _textlogs are not removed, so they are
-            // written by the next timer that an Append starts.
+            // Stops the pending flush and discards lines still waiting in _textlogs.
             this.StopLogOutputTimer();
+
+            lock (this._logFileLock)
+            {
+                this._textlogs.Clear();
+            }
 
             if (this.Exists())
             {
@@ -185,8 +189,7 @@ namespace Daltemex.Script.Api.Concrete
         /// </summary>
         public void Delete()
         {
-            // As in Clear, any buffered lines survive and will recreate the file on the next
-            // flush.
+            // Any buffered lines survive and will recreate the file on the next flush.
             this.StopLogOutputTimer();
             if (this.Exists())
             {
