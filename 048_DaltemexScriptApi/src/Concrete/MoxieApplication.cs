@@ -715,9 +715,9 @@ namespace Daltemex.Script.Api.Concrete
                         appVer = verProp.Value as string;
                     }
 
-                    // Versions are compared as strings, ignoring case, not as numbers, so "10.0"
-                    // sorts below "7.05" and falls back to CurrentStatus.
-                    if (string.Compare(appVer, "7.05", true) >= 0)
+                    // Major versions are compared as numbers; within the same major version the
+                    // strings are compared ignoring case.
+                    if (CompareVersions(appVer, "7.05") >= 0)
                     {
                         _scriptStatusItem = GetProperty(MoxieApplicationProperty.Instance.ScriptStatus);
                     }
@@ -748,6 +748,21 @@ namespace Daltemex.Script.Api.Concrete
             }
 
             return null;
+        }
+
+        private static int CompareVersions(string left, string right)
+        {
+            int leftMajor, rightMajor;
+            var leftDot = left.IndexOf('.');
+            var rightDot = right.IndexOf('.');
+            if (int.TryParse(leftDot < 0 ? left : left.Substring(0, leftDot), out leftMajor) &&
+                int.TryParse(rightDot < 0 ? right : right.Substring(0, rightDot), out rightMajor) &&
+                leftMajor != rightMajor)
+            {
+                return leftMajor.CompareTo(rightMajor);
+            }
+
+            return string.Compare(left, right, true);
         }
 
         private CurrentStatusData GetScriptStatusData()
