@@ -5,6 +5,7 @@ namespace Daltemex.Script.Api.Concrete
     using System;
     using System.Collections.Generic;
     using System.Collections.Specialized;
+    using System.Globalization;
     using System.Linq;
     using System.Threading.Tasks;
     using System.Timers;
@@ -161,12 +162,16 @@ namespace Daltemex.Script.Api.Concrete
                 {
                     var tmpval = value;
                     this._isInDataItemUpdate = true;
+                    try
+                    {
                     //to cast double value content as string value into double type
                     if (this._dataItem.DataType == BackboneDataType.DoubleDataType)
                     {
-                        // Double items accept numeric text, so "3.5" is stored as the double 3.5.
-                        // Text that doesn't parse is assigned as given.
-                        if (double.TryParse(value.ToString(), out double dval))
+                        // Double items accept numeric text, so "3.5" is stored as the double 3.5;
+                        // text in the machine's own format is tried next. Text that doesn't parse
+                        // is assigned as given.
+                        if (double.TryParse(Convert.ToString(value, CultureInfo.InvariantCulture), NumberStyles.Float, CultureInfo.InvariantCulture, out double dval)
+                            || double.TryParse(Convert.ToString(value), out dval))
                         {
                             this._dataItem.Value = dval;
                         }
@@ -179,7 +184,11 @@ namespace Daltemex.Script.Api.Concrete
                     {
                         this._dataItem.Value = tmpval;
                     }
+                    }
+                    finally
+                    {
                     this._isInDataItemUpdate = false;
+                    }
                 });
             }
         }
@@ -402,6 +411,8 @@ namespace Daltemex.Script.Api.Concrete
             var handler = this._dataItemValueChangedHandler;
             if (handler != null)
             {
+                lock (_cellUpdateLock)
+                {
                 if (e.NewItems != null)
                 {
                     foreach (BackboneDataCell cell in e.NewItems)
@@ -422,6 +433,7 @@ namespace Daltemex.Script.Api.Concrete
                             _cellUpdatesLocators.Add(cell.Location.ToString());
                         }
                     }
+                }
                 }
             }
         }
