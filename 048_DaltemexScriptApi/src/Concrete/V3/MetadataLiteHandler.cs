@@ -335,11 +335,16 @@ namespace Daltemex.Script.Api.Concrete.V3
             if (e.PropertyName == "UserMetadata")
             {
                 var rawRetriever = _rawMetadataRetriever;
-                // When the change was made locally, _userMetadataRaw is not refreshed, so the next
-                // external change is diffed against the older snapshot and also reports the local
-                // edits.
-                if (IsLocalMetadataUpdate() || rawRetriever == null)
+                // When the change was made locally, _userMetadataRaw is refreshed without notifying
+                // subscribers, so the next external change is diffed against the current snapshot
+                // and reports only its own edits.
+                if (rawRetriever == null)
                 {
+                    return;
+                }
+                if (IsLocalMetadataUpdate())
+                {
+                    _userMetadataRaw = rawRetriever(_source);
                     return;
                 }
                 var newRawMetadata = rawRetriever(_source);
