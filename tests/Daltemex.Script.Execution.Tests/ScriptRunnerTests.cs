@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -109,6 +110,27 @@ namespace Daltemex.Script.Execution.Tests
 
             Assert.Contains(messages, m => m.Category == ValidationMessageCategory.Indentation && m.StartLine == 4);
             Assert.Contains(messages, m => m.Category == ValidationMessageCategory.Indentation && m.StartLine == 6 && m.Type == ValidationMessageType.Warning);
+        }
+
+        [Fact]
+        public void Run_FolderRequestForAnItemAndAMissingPath_AnswersNoneForBoth()
+        {
+            var connection = _Connection;
+            Publish(connection, "NotAFolder", "text");
+            var runner = new ScriptRunner(
+                "from System import Array, String\n" +
+                "Application.SetResponseTimeOut(5)\n" +
+                "folders = Application.GetMoxieFolders(Array[String](['||Data|NotAFolder', '||Data|NoSuchFolder']))\n" +
+                "Debug.WriteLine('folders: %s %s' % (folders[0] is None, folders[1] is None))\n");
+            var lines = new List<string>();
+            runner.DebugMessageWritten += (s, e) => lines.Add(e.Message);
+            string[] errors = null;
+            runner.RunFailed += (s, e) => errors = e.Errors;
+
+            runner.Run(connection, null, null, false);
+
+            Assert.True(errors == null, errors == null ? null : string.Join("\n", errors));
+            Assert.Contains("folders: True True", lines);
         }
 
         [Fact]

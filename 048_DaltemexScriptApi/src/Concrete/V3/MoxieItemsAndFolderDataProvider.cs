@@ -276,14 +276,17 @@ namespace Daltemex.Script.Api.Concrete.V3
             // Its slot in the result stays null.
             if (p.IsItem || !p.IsValid)
             {
-                // Only units of type Folder are scanned here. Is-latest units never drop an
-                // invalid or item pointer on this path.
-                foreach (DataProviderWorkUnit request in _pendingWork.Values.Where((x) => x.WorkType == DataProviderWorkType.Folder).ToArray())
+                // Units of type Folder and FolderIsLatest are scanned here. Is-latest units also
+                // drop the matching locator from their outstanding folders.
+                foreach (DataProviderWorkUnit request in _pendingWork.Values.Where((x) => x.WorkType == DataProviderWorkType.Folder || x.WorkType == DataProviderWorkType.FolderIsLatest).ToArray())
                 {
                     if (request.Locators.Contains(p.FullPath, StringComparer.OrdinalIgnoreCase))
                     {
                         request.ResolvingPointers.Remove(p);
                         p.PointerResolved -= Folder_PointerResolved;
+                        string locator = FindIsLatestLocator(request, p.FullPath);
+                        if (locator != null)
+                            request.IsLatestFolders.Remove(locator);
 
                         if (request.CanBatchSubscribe())
                             batchSubCollection.Add(request);
@@ -330,8 +333,8 @@ namespace Daltemex.Script.Api.Concrete.V3
                     if (request.Locators.Contains(v, StringComparer.OrdinalIgnoreCase))
                     {
                         BackboneDataFolder localFolder = _connection.GetFolder(p);
-                        // A null folder is still removed from the awaited pointers, but its
-                        // locator stays in IsLatestFolders.
+                        // A null folder is still removed from the awaited pointers, and its
+                        // locator is dropped from IsLatestFolders.
                         if (localFolder != null)
                         {
                             request.ResolvingPointers.Remove(p);
@@ -345,6 +348,10 @@ namespace Daltemex.Script.Api.Concrete.V3
                         else
                         {
                             request.ResolvingPointers.Remove(p);
+                            string locator = FindIsLatestLocator(request, v);
+                            if (locator != null)
+                                request.IsLatestFolders.Remove(locator);
+                            CheckIfRequestCanBeCompleted(request);
                         }
                     }
                 }
@@ -595,11 +602,12 @@ namespace Daltemex.Script.Api.Concrete.V3
 
                 foreach (DataProviderWorkUnit request in _pendingWork.Values.Where((x) => x.WorkType == DataProviderWorkType.FolderIsLatest).ToArray())
                 {
-                    // Paths are matched ordinally and with case here, unlike the ignore-case
-                    // matching used for locators elsewhere.
-                    if (request.IsLatestFolders.Contains(folder.Pointer.FullPath))
+                    // Paths are matched to locators ignoring case, with the root paths rewritten
+                    // as in Folder_PointerResolved.
+                    string locator = FindIsLatestLocator(request, folder.Pointer.FullPath);
+                    if (locator != null)
                     {
-                        request.IsLatestFolders.Remove(folder.Pointer.FullPath);
+                        request.IsLatestFolders.Remove(locator);
                         if (request.CanBatchSubscribe())
                             batchSubCollection.Add(request);
 
@@ -627,7 +635,7 @@ namespace Daltemex.Script.Api.Concrete.V3
                 var batchSubCollection = new List<DataProviderWorkUnit>();
                 foreach (DataProviderWorkUnit request in _pendingWork.Values.Where((x) => x.WorkType == DataProviderWorkType.FolderIsLatest).ToArray())
                 {
-                    if (request.IsLatestFolders.Contains(localFolder.Pointer.FullPath))
+                    if (FindIsLatestLocator(request, localFolder.Pointer.FullPath) != null)
                     {
                         request.Folders[localFolder.Pointer.FullPath] = localFolder;
                         // The subscription is kept in the unit so that CompleteWork can dispose it
@@ -654,6 +662,15 @@ namespace Daltemex.Script.Api.Concrete.V3
 
         private void LocalFolder_ChildrenChanged(object sender, EventArgs e)
         {
+        }
+
+
+        private static string FindIsLatestLocator(DataProviderWorkUnit request, string fullPath)
+        {
+            string v = fullPath;
+            if (v == "|Data") v = "||Data";
+            if (v == "|Network") v = "||Network";
+            return request.IsLatestFolders.FirstOrDefault((l) => string.Equals(l, v, StringComparison.OrdinalIgnoreCase));
         }
         #endregion
     }
