@@ -688,7 +688,8 @@ namespace Daltemex.Moxie.LogServerMonitor
             {
                 logs += item + "\r\n";
             }
-            Clipboard.SetText(logs);
+            if (!string.IsNullOrEmpty(logs))
+                Clipboard.SetText(logs);
         }
     }
 }
