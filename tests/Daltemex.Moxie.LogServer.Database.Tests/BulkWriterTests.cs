@@ -4,6 +4,7 @@ using Daltemex.Moxie.ContentLogging;
 using Daltemex.Moxie.ContentLogging.Configuration;
 using Daltemex.Moxie.ContentLogging.Factory;
 using Daltemex.Moxie.LogServer.Database;
+using Daltemex.Moxie.LogServer.Database.Monitoring;
 using Daltemex.Moxie.LogServer.Database.SqlClient;
 using Xunit;
 
@@ -66,5 +67,25 @@ public class BulkWriterTests
         config.DatabaseName = " ";
         var ex = Assert.Throws<ArgumentException>(() => new BulkSqlClientFlatContentLoggingService(config));
         Assert.Contains("DatabaseName is blank.", ex.Message);
+    }
+
+    [Fact]
+    public void ConnectionMonitorStillReportsAfterARestart()
+    {
+        var writer = new BulkSqlClientFlatContentLoggingService(Stage1());
+        var changed = new System.Threading.ManualResetEventSlim();
+        using (var monitor = new DatabaseConnectionMonitor(writer, "available", "unavailable"))
+        {
+            monitor.LastWriteSucceededChanged += (s, e) => changed.Set();
+            monitor.StartService();
+            monitor.StopService();
+            monitor.StartService();
+
+            writer.TryWriteLogs(new IContentLog[] { NewLog() }, out var written, out var failed, out var errors);
+
+            Assert.True(changed.Wait(TimeSpan.FromSeconds(10)));
+            Assert.False(monitor.LastWriteSucceeded);
+            monitor.StopService();
+        }
     }
 }

@@ -40,10 +40,9 @@ namespace Daltemex.Moxie.LogServer.Database.Monitoring
 
         private ConcurrentQueue<SuccessFailureRecord> _Queue;
         /// <summary>
-        /// Created once per instance, so after one stop its token stays cancelled and a restarted
-        /// loop ends at once.
+        /// Replaced on start once a stop has cancelled it, so a restarted loop gets a fresh token.
         /// </summary>
-        private readonly CancellationTokenSource _CancellationTokenSource = new CancellationTokenSource();
+        private CancellationTokenSource _CancellationTokenSource = new CancellationTokenSource();
         private CancellationToken _CancellationToken;
 
         private Task _Task;
@@ -187,6 +186,12 @@ namespace Daltemex.Moxie.LogServer.Database.Monitoring
 
                 _Monitorable.EstablishConnectionSucceeded += Monitorable_EstablishConnectionSucceeded;
                 _Monitorable.EstablishConnectionFailed += Monitorable_EstablishConnectionFailed;
+
+                if (_CancellationTokenSource.IsCancellationRequested)
+                {
+                    _CancellationTokenSource.Dispose();
+                    _CancellationTokenSource = new CancellationTokenSource();
+                }
 
                 _CancellationToken = _CancellationTokenSource.Token;
 
@@ -411,7 +416,7 @@ namespace Daltemex.Moxie.LogServer.Database.Monitoring
                                     exceptionStringGenerator = "\r\n\r\n" + _ExceptionStringGenerator.GetExceptionString(record.Exception);
                                 }
 
-                                string details = string.Format(CultureInfo.InvariantCulture, _ConnectionUnavailableMessage + exceptionStringGenerator);
+                                string details = string.Format(CultureInfo.InvariantCulture, "{0}{1}", _ConnectionUnavailableMessage, exceptionStringGenerator);
 
                                 _EventLogWriter.Write("Daltemex Moxie Log Server", details, System.Diagnostics.EventLogEntryType.Error, EventLogArea.DatabaseConnectionMonitoringError);
                             }
