@@ -271,6 +271,7 @@ namespace Daltemex.Moxie.LogServer.Database.Monitoring
                             {
                                 // Raised only once both databases are found; the loop then ends
                                 // and no later check is made.
+                                _LastWriteSucceeded = true;
                                 OnLastWriteSucceededChanged();
                                 break;
                             }
