@@ -124,7 +124,16 @@ namespace Daltemex.Moxie.LogServer.Database.SqlClient
                     // Rolls back only if the transaction was started; a connection failure leaves
                     // it null.
                     if (transaction != null)
-                        transaction.Rollback();
+                    {
+                        try
+                        {
+                            transaction.Rollback();
+                        }
+                        catch (Exception)
+                        {
+                            // The transaction may already be completed; the original error is reported below.
+                        }
+                    }
 
                     successfulContentLogs = null;
                     failedContentLogs = contentLogs;
