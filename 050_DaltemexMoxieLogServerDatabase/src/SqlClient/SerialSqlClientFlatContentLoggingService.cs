@@ -203,7 +203,16 @@ namespace Daltemex.Moxie.LogServer.Database.SqlClient
             catch (Exception ex)
             {
                 if (transaction != null)
-                    transaction.Rollback();
+                {
+                    try
+                    {
+                        transaction.Rollback();
+                    }
+                    catch (Exception)
+                    {
+                        // The transaction may already be gone; keep the original error.
+                    }
+                }
 
                 // Rollback runs before the rethrow so an OutOfMemoryException still leaves no
                 // partial row committed.
