@@ -20,9 +20,14 @@ namespace Daltemex.Moxie.Serialization
 
 		public void ReadXml(XmlReader reader)
 		{
-			// An empty container leaves the reader where it is and adds nothing.
-			if (reader == null || reader.IsEmptyElement)
+			// An empty container is stepped over and adds nothing.
+			if (reader == null)
                 return;
+			if (reader.IsEmptyElement)
+			{
+				reader.Read();
+				return;
+			}
 
             // Steps into the container. The loop reads sibling elements until the container's end
             // tag.
@@ -37,6 +42,7 @@ namespace Daltemex.Moxie.Serialization
                 this.Add((TKey)key, (TValue)val);
 				reader.Read();
 			}
+			reader.ReadEndElement();
 		}
 
 		public void WriteXml(XmlWriter writer)

@@ -27,4 +27,25 @@ public class LocalSheetsDictionaryTests
         var read = (LocalSheetsDictionary<string, string>)xmlSerializer.Deserialize(new StringReader("<LocalSheets />"));
         Assert.Empty(read);
     }
+
+    public class Folder
+    {
+        public LocalSheetsDictionary<string, string> Sheets { get; set; }
+        public string Name { get; set; }
+    }
+
+    [Fact]
+    public void MembersAfterTheSheetsAreStillRead()
+    {
+        var xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(Folder));
+        foreach (var sheets in new[] { new LocalSheetsDictionary<string, string>(), new LocalSheetsDictionary<string, string> { { "Prices", "a;b" } } })
+        {
+            var writer = new StringWriter();
+            xmlSerializer.Serialize(writer, new Folder { Sheets = sheets, Name = "Lobby" });
+
+            var read = (Folder)xmlSerializer.Deserialize(new StringReader(writer.ToString()));
+            Assert.Equal(sheets.Count, read.Sheets.Count);
+            Assert.Equal("Lobby", read.Name);
+        }
+    }
 }
