@@ -60,9 +60,9 @@ namespace MdscConfig
 
         private static void ServicesStartWorker_StatusChanged(object sender, AsyncServiceControlArgs e)
         {
-            // Reports completion as the stopped flag itself, so a finished start sets it to true
-            // and the restart loop would then keep waiting.
-            ServicesAreStopped = e.IsCompleted;
+            // Reports completion as the inverse of the stopped flag, so a finished start sets it to false
+            // and the restart loop then stops waiting.
+            ServicesAreStopped = !e.IsCompleted;
         }
 
         private static void ServiceStopAsyncWorker_StatusChanged(object sender, AsyncServiceControlArgs e)
