@@ -225,8 +225,13 @@ namespace MdscConfig
             }
 
             // Saving calls every handler field, so each of the eight sections must appear in the
-            // file. A missing one leaves its field null and throws here, after the stop and before
-            // any restart.
+            // file. A missing one leaves its field null and fails here, before anything is saved.
+            if (_databaseSetup == null || _sqlServerAccountSetup == null || _dataServerSetup == null ||
+                _fileCacheSetup == null || _clientIdentifierSetup == null || _messageEncryptionSetup == null ||
+                _failoverSetup == null || _permissionsSetup == null)
+            {
+                return WeFailedOnSection("MdscConfiguration (missing section)");
+            }
             SaveAllConfigurationSettingsToRegistry();
             RestartingAllServices();
             DisplaySuccess();
@@ -254,11 +259,16 @@ namespace MdscConfig
 
         /// <summary>
         /// This reads the values from _databaseSetup, so DatabaseSetup must come before
-        /// SQLServerAccount in the file. Otherwise _databaseSetup is null when this runs.
+        /// SQLServerAccount in the file. Otherwise this section fails.
         /// </summary>
         private bool SQLServerAccountSetup(XElement element)
         {
             DisplayConfigurationStep("SQL Server Account");
+            if (_databaseSetup == null)
+            {
+                Console.WriteLine("Error: DatabaseSetup must appear before SQLServerAccount");
+                return false;
+            }
             _sqlServerAccountSetup = new SQLServerAccountSetup(element, _databaseSetup.IsUsingSqlServer, _databaseSetup.SqlServerName, _databaseSetup.SqlDatabaseName, _databaseSetup.SqlServerPort);
             return _sqlServerAccountSetup.ProcessSettings();
         }

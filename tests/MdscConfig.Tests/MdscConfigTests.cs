@@ -70,4 +70,12 @@ public class MdscConfigTests : MdscTestSupport
 
         Assert.Contains("Unable to locate config file", Run(Path.Combine(_Folder, "missing.xml")));
     }
+
+    [Fact]
+    public void AFileWithoutASectionIsRefusedBeforeAnythingIsSaved()
+    {
+        var output = Run(Settings(s => System.Text.RegularExpressions.Regex.Replace(s.Replace("DataServerPort=\"8790\"", "DataServerPort=\"8797\""), "<FailOver[\\s\\S]*</FailOver>", "")));
+        Assert.Contains("MDSC Setup Failed", output);
+        Assert.NotEqual("8797", RegistryValue(@"DataServerCommunication\Port", "Port"));
+    }
 }
