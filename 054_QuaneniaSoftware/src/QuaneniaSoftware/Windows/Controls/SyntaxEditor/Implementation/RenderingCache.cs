@@ -55,12 +55,12 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation {
 			// Iterate the ranges
 			ITextRangeHighlighting previousRange = null;
 			// Ranges with no highlighting style are dropped, but they still become previousRange.
-			// A styled range that intersects an unstyled predecessor therefore extends the last
-			// recorded result.
+			// A styled range is merged only with a styled predecessor, which is the last recorded
+			// result.
 			foreach (ITextRangeHighlighting range in ranges) {
 				if (range.IsHighlightingStyleSet) {
 					// If there is a previous range, see if these two can be consolidated
-					if ((previousRange != null) && (previousRange.Intersects(range))) {
+					if ((previousRange != null) && previousRange.IsHighlightingStyleSet && (previousRange.Intersects(range))) {
 						ITextRangeHighlighting lastRange = results[results.Count - 1];
 						// Growing the last result covers both ranges: 0..5 followed by 4..9 yields
 						// 0..9.
@@ -406,7 +406,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation {
 					style.Bold.HasValue			? (style.Bold.Value ? FontWeights.Bold : FontWeights.Normal) : this.DefaultTextRunProperties.Typeface.Weight,
 					this.DefaultTextRunProperties.Typeface.Stretch
 				),
-				style.FontSize > 0d ? style.FontSize : this.DefaultTextRunProperties.FontRenderingEmSize,
+				style.FontSize > 0d ? style.FontSize * 96d / 72d : this.DefaultTextRunProperties.FontRenderingEmSize,
 				style.Foreground ?? this.DefaultTextRunProperties.ForegroundBrush,
 				null,
 				range.TextDecorations
