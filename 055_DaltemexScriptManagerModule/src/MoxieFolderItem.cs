@@ -462,6 +462,15 @@ namespace Daltemex.Script.Manager.Module
 
 		}
 
+		private string GetRelativeLocator(string locator)
+		{
+			foreach (var prefix in new[] { this.Folder.Pointer.FullPath, this.Folder.Pointer.ToString() })
+			{
+				if (!string.IsNullOrEmpty(prefix) && locator.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) return locator.Substring(prefix.Length);
+			}
+			return locator;
+		}
+
 		private static int GetSafeIntValue(BackboneData dataItem)
 		{
 			if (dataItem != null)
@@ -511,7 +520,7 @@ namespace Daltemex.Script.Manager.Module
 										// the search succeeds, UpdateDataItem raises the count and
 										// hooks up the replacement item.
 										this._subscribeCount--;
-										Action<Tuple<BackboneData, string, string, Action<BackboneData>>> action = t => this.GetProperty(t.Item2, t.Item3, t.Item4);
+										Action<Tuple<BackboneData, string, string, Action<BackboneData>>> action = t => this.GetProperty(this.GetRelativeLocator(t.Item2), t.Item3, t.Item4);
 										// This delay gives the server time to recreate the item,
 										// so the new search does not resolve to the deleted one.
 										DispatcherThreadOperation.DelayedBeginInvoke(TimeSpan.FromSeconds(3), action, DispatcherPriority.Render, tuple);
@@ -541,7 +550,7 @@ namespace Daltemex.Script.Manager.Module
 				_logDataItem.ValueChanged -= LogDataItem_ValueChanged;
 				_logDataItem.ValueChanged += LogDataItem_ValueChanged;
 
-				ProcessScriptLogData(_logDataItem.Value.ToString());
+				ProcessScriptLogData(_logDataItem.Value as string);
 			}
 		}
 
@@ -615,7 +624,7 @@ namespace Daltemex.Script.Manager.Module
 				datapointer.PointerResolved -= PlayerItemPointer_PointerResolved;
 				SetupItemSubscription(datapointer);
 			}
-			else this._subscribeCount++;
+			else UpdateDataItem(null, null, null, null);
 		}
 
 		private void ProcessPointers(IEnumerable<BackboneDataPointer> pointers)
@@ -1033,10 +1042,15 @@ namespace Daltemex.Script.Manager.Module
 
 		public bool UseScriptStatus
 		{
-			// This is an ordinal string compare, not a numeric one. For example, "10.0" sorts
-			// before "7.05", and an empty version (no version item yet) gives false, so the
+			// The major version is compared numerically; within major version 7 the text is
+			// compared ordinally. An empty version (no version item yet) gives false, so the
 			// current-status item is used.
-			get { return (this.Version.CompareTo("7.05") >= 0); }
+			get
+			{
+				int major;
+				if (int.TryParse(this.Version.Split('.')[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out major) && major != 7) return major > 7;
+				return (this.Version.CompareTo("7.05") >= 0);
+			}
 		}
 
 		#endregion

@@ -87,13 +87,13 @@ namespace Daltemex.Script.Manager.Module.Tests
         }
 
         /// <summary>The engine's row, made as the module makes it from the installed applications' list, once it read its items.</summary>
-        private MoxieFolderItem EngineRow()
+        private MoxieFolderItem EngineRow(int items = 7)
         {
             var applications = _Fixture.On(() => _Manager.GetDynamicList(IdTypeConstant.ApplicationStore));
             DataServerFixture.WaitFor(() => _Fixture.On(() =>
             {
                 var folder = applications.DataFolders.FirstOrDefault(f => f.FullPath == _Engine.ApplicationRemoteFolderLocator);
-                return folder != null && folder.Children.Sum(c => c.Items.Count) == 7;
+                return folder != null && folder.Children.Sum(c => c.Items.Count) == items;
             }));
             var row = _Fixture.On(() => new MoxieFolderItem(applications.DataFolders.First(f => f.FullPath == _Engine.ApplicationRemoteFolderLocator),
                 _Manager, KnownMoxieFullTrustApps.KnownMoxieApp.ScriptEngine, 0, 10));
@@ -134,6 +134,28 @@ namespace Daltemex.Script.Manager.Module.Tests
                 // An engine from version 7.05 on reports its tasks' status in its ScriptStatus item.
                 Assert.EndsWith(" Succeeded", clock.TaskCurrentStatus);
             });
+        }
+
+        [Fact]
+        public void AnEngineFromVersion10On_ReportsItsTasksStatusInItsScriptStatusItem()
+        {
+            _Fixture.On(() => ((BackboneDataItem)_Engine[new BackboneDataPointer(_Engine.ApplicationRemoteFolderLocator + "|Data|Version")]).Value = "10.0");
+            var row = EngineRow();
+            DataServerFixture.WaitFor(() => _Fixture.On(() => row.Version == "10.0"));
+            Assert.True(_Fixture.On(() => row.UseScriptStatus));
+        }
+
+        [Fact]
+        public void AnEngineWithoutAScriptStatusItem_IsFollowedAllTheSame()
+        {
+            _Fixture.On(() => _Engine.Delete(new BackboneDataPointer(_Engine.ApplicationRemoteFolderLocator + "|Data|ScriptStatus")));
+            var row = EngineRow(6);
+
+            // The item it could not find still counts, so the engine's own change is followed.
+            var own = EngineConfig();
+            own.ScriptTaskExecutionEnabled = false;
+            _Fixture.On(() => ((BackboneDataItem)_Engine[new BackboneDataPointer(_ConfigPath)]).Value = own.Value);
+            DataServerFixture.WaitFor(() => _Fixture.On(() => !row.ScriptTaskExecutionEnabled));
         }
 
         [Fact]
