@@ -88,6 +88,9 @@ namespace Daltemex.Script.Manager.Module
             string sortBindingPath = e.Column.SortMemberPath;
             // Clicking a column flips its direction, and an unsorted column starts at Descending
             // rather than Ascending, so the first click sorts high to low.
+            if ((System.Windows.Input.Keyboard.Modifiers & System.Windows.Input.ModifierKeys.Shift) != System.Windows.Input.ModifierKeys.Shift)
+                foreach (DataGridColumn other in dataGridView.Columns)
+                    if (other != e.Column) other.SortDirection = null;
             if (e.Column.SortDirection == null || e.Column.SortDirection == ListSortDirection.Ascending) e.Column.SortDirection = ListSortDirection.Descending;
             else e.Column.SortDirection = ListSortDirection.Ascending;
             // Counting stops at two because the only question is whether more than one column now
@@ -152,10 +155,9 @@ namespace Daltemex.Script.Manager.Module
         #region Public Methods
         public void SetColumnIndex(Controls.LocalizedItem columnId, int index)
         {
-            // The lookup is by the localized item's Name string, while FindColumn(object) only
-            // matches a ScriptEngineColumnsEnum, so a string yields null and the next line throws
-            // NullReferenceException.
-            var column = FindColumn(columnId.Name.ToString());
+            // The localized item's Name string is converted to a ScriptEngineColumnsEnum before the
+            // lookup, since FindColumn only matches headers holding the enum.
+            var column = FindColumn(GetColumEnum(columnId.Name.ToString()));
             column.DisplayIndex = index;
         }
 
