@@ -276,8 +276,9 @@ namespace Daltemex.Script.Manager.Module
          }
          _tasksGrid.AddContextMenu(PlayerCommon.CreateTaskListWindowContextMenu());
 
-         // Only add and remove notifications are handled here; tasks already present at binding
-         // time get no PropertyChanged handler from this control.
+         // Tasks already present at binding time get a PropertyChanged handler here; later adds
+         // and removes are handled by the collection notification.
+         SetupTaskEvents(Daltemex.Tasks.Common.DataServerScriptTasks.AllScriptTasks() as IList);
          Daltemex.Tasks.Common.DataServerScriptTasks.AllScriptTasks().CollectionChanged += TaskCollection_Changed;
       }
 
