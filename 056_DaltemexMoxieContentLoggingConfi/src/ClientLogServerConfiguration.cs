@@ -301,9 +301,15 @@ namespace Daltemex.Moxie.ContentLogging.Configuration
                     return false;
                 }
 
-                // A missing Version attribute makes Attribute return null and this line throw
-                // instead of returning false, because only XElement.Parse is wrapped in try.
-                System.Version version = System.Version.Parse(element.Attribute("Version").Value);
+                // A missing or malformed Version attribute is reported as a failure.
+                XAttribute versionAttribute = element.Attribute("Version");
+                System.Version version;
+                if (versionAttribute == null || !System.Version.TryParse(versionAttribute.Value, out version))
+                {
+                    result = null;
+                    errors = new string[1] { "Could not deserialize xml to an ClientLogServerConfiguration object." };
+                    return false;
+                }
                 IClientLogServerConfiguration deserializedValue = null;
 
                 // Only major version 2 is read; any other major version leaves deserializedValue
@@ -503,18 +509,19 @@ namespace Daltemex.Moxie.ContentLogging.Configuration
                 // On failure TryParse sets frequency to TimeSpan.Zero, overwriting the 30-second
                 // start value, so unparsable text gives a zero frequency.
                 TimeSpan.TryParse(element.Value, out frequency);
-                // Only minutes and seconds components are kept: 01:02:03 becomes 00:02:03, and
-                // days, hours and fractions are dropped.
-                config.StatusRequestFrequency = new TimeSpan(0, frequency.Minutes, frequency.Seconds);
+                // The parsed value is kept whole, including days, hours and fractions.
+                config.StatusRequestFrequency = frequency;
                 return;
             }
 
             if (string.Compare(name, "ContainerPackageFrequency", StringComparison.OrdinalIgnoreCase) == 0)
             {
                 TimeSpan frequency = new TimeSpan(0, 0, 30);
-                TimeSpan.TryParse(element.Value, out frequency);
-                // Same truncation as above: hours, days and fractions of a second are discarded.
-                config.ContainerPackageFrequency = new TimeSpan(0, frequency.Minutes, frequency.Seconds);
+                if (TimeSpan.TryParse(element.Value, out frequency))
+                {
+                    // The parsed value is kept whole, including days, hours and fractions.
+                    config.ContainerPackageFrequency = frequency;
+                }
                 return;
             }
 
