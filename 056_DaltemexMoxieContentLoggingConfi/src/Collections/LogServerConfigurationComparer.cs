@@ -35,9 +35,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Collections
 
             int compareResult = 0;
 
-            // Sections compare in a fixed order and the first difference is returned;
-            // Stage1Database, Stage2Database and DatabaseNamesPrefix are not compared, so changes
-            // there give 0.
+            // Sections compare in a fixed order and the first difference is returned.
             compareResult = new LogServerCommunicationConfigurationComparer().Compare(x.Communication, y.Communication);
             if (compareResult != 0)
             {
@@ -59,6 +57,24 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Collections
             }
 
             compareResult = comparer.Compare(x.LogDatabase, y.LogDatabase);
+            if (compareResult != 0)
+            {
+                return compareResult;
+            }
+
+            compareResult = comparer.Compare(x.Stage1Database, y.Stage1Database);
+            if (compareResult != 0)
+            {
+                return compareResult;
+            }
+
+            compareResult = comparer.Compare(x.Stage2Database, y.Stage2Database);
+            if (compareResult != 0)
+            {
+                return compareResult;
+            }
+
+            compareResult = string.CompareOrdinal(x.DatabaseNamesPrefix, y.DatabaseNamesPrefix);
             if (compareResult != 0)
             {
                 return compareResult;
