@@ -29,9 +29,9 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.SqlClient
             string connectionString = null;
             SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
             // The port is appended after a comma, so a DataSource of "db01" with TcpPort 1433
-            // becomes "db01,1433". When TcpPort is null it formats as empty, leaving a trailing
-            // comma such as "db01,".
-            builder.DataSource = string.Format(CultureInfo.InvariantCulture, "{0},{1}", configDetails.DataSource, configDetails.TcpPort);
+            // becomes "db01,1433". When TcpPort is null the DataSource is used alone, with no
+            // comma.
+            builder.DataSource = configDetails.TcpPort == null ? configDetails.DataSource : string.Format(CultureInfo.InvariantCulture, "{0},{1}", configDetails.DataSource, configDetails.TcpPort);
             // Set before the credentials so the UserID and Password below are only added when SQL
             // authentication is used.
             builder.IntegratedSecurity = configDetails.UseIntegratedSecurity;
@@ -65,9 +65,9 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.SqlClient
 
             string connectionString = null;
             SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder();
-            // Same "server,port" form as the no-catalog builder; a null TcpPort leaves a trailing
-            // comma.
-            builder.DataSource = string.Format(CultureInfo.InvariantCulture, "{0},{1}", configDetails.DataSource, configDetails.TcpPort);
+            // Same "server,port" form as the no-catalog builder; a null TcpPort leaves the
+            // DataSource alone.
+            builder.DataSource = configDetails.TcpPort == null ? configDetails.DataSource : string.Format(CultureInfo.InvariantCulture, "{0},{1}", configDetails.DataSource, configDetails.TcpPort);
             // An empty DatabaseName, the constructor default, is still assigned and gives an empty
             // Initial Catalog.
             builder.InitialCatalog = configDetails.DatabaseName;
