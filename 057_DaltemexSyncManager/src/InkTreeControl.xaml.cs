@@ -57,9 +57,23 @@ namespace Daltemex.SyncManager
       tree.NavigateToFolder(e.NewValue as InkFolderModel);
     }
 
+    private TreeViewItem FindRootItem(InkFolderModel itemFolder)
+    {
+      foreach (var entry in InkFolderTree.Items)
+      {
+        var node = entry as TreeViewItem;
+        var model = node != null ? node.DataContext as InkFolderModel : null;
+        if (model != null && model.Id.Equals(itemFolder.Id))
+        {
+          return node;
+        }
+      }
+      return null;
+    }
+
     /// <summary>
     /// Only top-level folders, whose path has no backslash, are acted on; expansion and selection
-    /// happen on _selectedTreeWiewItem, not on the item built from itemFolder.
+    /// happen on the root node whose folder id matches itemFolder.
     /// </summary>
     private void NavigateToFolder(InkFolderModel itemFolder)
     {
@@ -67,16 +81,19 @@ namespace Daltemex.SyncManager
       {
         if (!itemFolder.FolderPath.Contains(@"\"))
         {
-          // Must already point at the matching root node, which BuildTree sets before calling
-          // here.
-          var item = _selectedTreeWiewItem;
+          // The root node whose folder id matches itemFolder.
+          var item = FindRootItem(itemFolder);
+          if (item == null)
+          {
+            return;
+          }
           Mouse.SetCursor(Cursors.Wait);
           try
           {
           }
           finally
           {
-            // If _selectedTreeWiewItem is null this throws inside the finally block.
+            // item is the root node that holds itemFolder.
             item.IsExpanded = true;
             item.IsSelected = true;
             item.BringIntoView();
