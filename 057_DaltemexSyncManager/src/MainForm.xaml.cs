@@ -328,9 +328,9 @@ namespace Daltemex.SyncManager
                               serviceInstance.UnWireModelAndDependencies();
                               _ListOfSyncServiceInstance.Remove(serviceInstance);
                               _DwToSyncServiceInstance.Remove(serviceInstance.DisplayDockWindow);
-                              // The next folder added fills the active window instead of opening a
-                              // new tab.
-                              _GotFirstAllFolder = false;
+                              // Once the last service is gone, the next folder added fills the
+                              // placeholder window instead of opening a new tab.
+                              _GotFirstAllFolder = _ListOfSyncServiceInstance.Count > 0;
 
                               // serviceInstance is gone (we have to use eEventActionSource.Code or it wants to do an InsertClose)
                               serviceInstance.DisplayDockWindow.Close(eEventActionSource.Code, false);
