@@ -475,6 +475,10 @@ namespace Daltemex.SyncManager
 
         private void OnExecuteCopyLog(object sender, ExecutedRoutedEventArgs e)
         {
+            if (_MainForm.CurrentServiceInstance == null)
+            {
+                return;
+            }
             _MainForm.CurrentServiceInstance.DoCopyLog();
         }
 
