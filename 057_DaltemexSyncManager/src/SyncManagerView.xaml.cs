@@ -332,6 +332,10 @@ namespace Daltemex.SyncManager
 			// Sort action history.
 			ICollectionView actionDataView =
 				CollectionViewSource.GetDefaultView(ActionHistoryList.ItemsSource);
+			if (actionDataView == null)
+			{
+				return;
+			}
 
 			actionDataView.SortDescriptions.Clear();
 			SortDescription urlSD = new SortDescription(sortBy, direction);
