@@ -643,14 +643,16 @@ namespace Daltemex.SyncManager
                 ProcessNewDataItems(e.NewItems);
             }
 
-            // On Reset the event args normally carry null item lists; the process methods iterate
-            // them without a null check.
+            // On Reset the event args normally carry null item lists; only non-null lists are
+            // passed on to the process methods.
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
                 // process the old items in the service instance folder
-                ProcessOldDataItems(e.OldItems);
+                if (e.OldItems != null)
+                    ProcessOldDataItems(e.OldItems);
                 // process the new items in the service instance folder
-                ProcessNewDataItems(e.NewItems);
+                if (e.NewItems != null)
+                    ProcessNewDataItems(e.NewItems);
             }
         }
 
