@@ -118,7 +118,7 @@ namespace Daltemex.SyncManager
             {
                 try
                 {
-                    string s = Clipboard.GetText();
+                    string s = Clipboard.GetText().Trim();
                     return s;
                 }
                 catch (System.Exception)
@@ -231,7 +231,7 @@ namespace Daltemex.SyncManager
                 inkAssembledUrl = inkAssembledUrl.Substring(0, inkAssembledUrl.Length - 1);
             }
 
-            if (!inkAssembledUrl.EndsWith(".Ink", StringComparison.OrdinalIgnoreCase))
+            if (!inkAssembledUrl.Contains("/api/") && !inkAssembledUrl.EndsWith(".Ink", StringComparison.OrdinalIgnoreCase))
             {
                 inkAssembledUrl += ".ink";
             }
@@ -290,7 +290,7 @@ namespace Daltemex.SyncManager
                 if (restResponse.StatusCode.Equals(HttpStatusCode.OK))
                 { 
                     // get the folder contents from the deserialized response
-                    if (restResponse.Data.Contents != null)
+                    if (restResponse.Data != null && restResponse.Data.Contents != null)
                     {
                         UpdateFolderStatus(MessageResources.InkConnected);
                         _TaskDefinition.InkFolders.Clear();
@@ -321,7 +321,7 @@ namespace Daltemex.SyncManager
                                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                                     restResponse = await restClient.ExecuteAsync<FolderRoot>(request); 
                                     // get the next continue token
-                                    continueToken = restResponse.Data.ContinuationToken;
+                                    continueToken = restResponse.StatusCode.Equals(HttpStatusCode.OK) ? restResponse.Data.ContinuationToken : null;
                                     // if the data is sure (check with 200).
                                     // assemble the folders and files in a list<Processed> to be used later for
                                     // for display.
@@ -341,7 +341,8 @@ namespace Daltemex.SyncManager
                                 }
                                 catch (System.Exception ex)
                                 {
-                                    // start the do loop over
+                                    // stop requesting further pages
+                                    break;
                                 }
                             } while (!string.IsNullOrEmpty(continueToken));
                         }
@@ -408,8 +409,8 @@ namespace Daltemex.SyncManager
                     request.AddParameter(MessageResources.InkTextPlain, string.Empty, ParameterType.RequestBody);
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                     var restResponse = await restClient.ExecuteAsync<GalleryRoot>(request);
-                    // A non-OK status leaves InkStatus at "connecting" in this branch. While it
-                    // stays there, a save is possible only through the SourceDataServer.Path and
+                    // A non-OK status sets InkStatus to the unauthorized text. A save is then
+                    // possible only through the SourceDataServer.Path and
                     // GalleryName check.
                     if (restResponse.StatusCode.Equals(HttpStatusCode.OK))
                     {
@@ -446,6 +447,11 @@ namespace Daltemex.SyncManager
                             this.UpdateFolderStatus(MessageResources.InkNoGalleries);
                             TaskDefinition.InkSourceGallery.InkStatus = MessageResources.InkNoGalleries;
                         }
+                    }
+                    else
+                    {
+                        this.UpdateFolderStatus(Properties.Resources.UnauthorizedInkResource);
+                        TaskDefinition.InkSourceGallery.InkStatus = Properties.Resources.UnauthorizedInkResource;
                     }
                 }
                 catch (Exception ex)
@@ -688,9 +694,8 @@ namespace Daltemex.SyncManager
                 // and that the necesary source and destination are set wiht the right types
                 if (dialog.TaskDefinition.SyncTaskType == TaskType.Gallery)
                 {
-                    // For galleries, a loaded listing is enough to enable saving. Otherwise a
-                    // data-server path and a gallery name must both be set.
-                    bRes = (dialog.TaskDefinition.InkSourceGallery.InkStatus.Equals(MessageResources.InkGalleriesLoaded)) || ( (! string.IsNullOrEmpty(dialog.TaskDefinition.SourceDataServer.Path)) &&      // check the destination of the server folder has been chosen
+                    // For galleries, a data-server path and a gallery name must both be set.
+                    bRes = ( (! string.IsNullOrEmpty(dialog.TaskDefinition.SourceDataServer.Path)) &&      // check the destination of the server folder has been chosen
                     (!string.IsNullOrEmpty(dialog.TaskDefinition.InkSourceGallery.GalleryName))                                   // check that the REST call was made and the gallery name was retrieved
                     );
                 }
