@@ -516,7 +516,7 @@ namespace Daltemex.Schedule
 
         private void OnCanExecuteItemCopy(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (_moduleMainForm != null)
+            if (_moduleMainForm != null && _moduleMainForm.ActiveSchedule != null)
             {
                 e.CanExecute = _moduleMainForm.ActiveSchedule.SchedulerControl.SelectedAppointments.Count > 0;
             }
@@ -528,7 +528,7 @@ namespace Daltemex.Schedule
 
         private void OnCanExecuteItemCut(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (_moduleMainForm != null)
+            if (_moduleMainForm != null && _moduleMainForm.ActiveSchedule != null)
             {
                 e.CanExecute = _moduleMainForm.ActiveSchedule.SchedulerControl.SelectedAppointments.Count > 0;
             }
@@ -540,7 +540,7 @@ namespace Daltemex.Schedule
 
         private void OnCanExecuteItemPaste(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (_moduleMainForm != null)
+            if (_moduleMainForm != null && _moduleMainForm.ActiveSchedule != null)
             {
                 // Paste needs appointments on the clipboard and no selection in the active
                 // schedule.
@@ -555,7 +555,7 @@ namespace Daltemex.Schedule
 
         private void OnCanExecuteItemProperties(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (_moduleMainForm != null)
+            if (_moduleMainForm != null && _moduleMainForm.ActiveSchedule != null)
             {
                 // Properties and opening an item work on exactly one selected appointment.
                 e.CanExecute = _moduleMainForm.ActiveSchedule.SchedulerControl.SelectedAppointments.Count == 1;
