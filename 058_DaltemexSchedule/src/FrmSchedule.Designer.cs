@@ -1057,7 +1057,7 @@ namespace Daltemex.Schedule
                         imageList1.Images[5]);
                     ((DXSubMenuItem)e.Menu).Items.Insert(2, openItem);
                     Appointment a = _schedulerControl.SelectedAppointments[0];
-                    if (a != null)
+                    if (a != null && a.CustomFields["ItemType"] != null)
                     {
                         int itemType = (int)a.CustomFields["ItemType"];
                         openItem.Enabled = !(itemType == (int)ModuleCommon.ScheduledType.Playlist);
