@@ -563,7 +563,7 @@ namespace Daltemex.Schedule
                         {
                             OpenScheduleItem(Connection[pointer] as BackboneDataItem, dlg.SelectedBackboneConnection);
                         }
-                        else
+                        else if (pointer != null)
                         {
                             pointer.PointerResolved += Schedule_PointerResolved;
                         }
@@ -579,7 +579,7 @@ namespace Daltemex.Schedule
                             {
                                 OpenScheduleItem(Connection[pointer] as BackboneDataItem, dlg.SelectedBackboneConnection);
                             }
-                            else
+                            else if (pointer != null)
                             {
                                 pointer.PointerResolved += Schedule_PointerResolved;
                             }
@@ -673,7 +673,10 @@ namespace Daltemex.Schedule
                     }
                     else 
                     {
-                        pointer.PointerResolved += selectedValue_PointerResolved;
+                        if (pointer != null)
+                            pointer.PointerResolved += selectedValue_PointerResolved;
+                        else
+                            CouldNotLocate(fileName);
                     }
                 }
             }
