@@ -97,16 +97,18 @@ namespace Daltemex.Schedule
         // Activate the selected view...
         private void SetActiveView(SchedulerViewType view)
         {
-            // Only Week and the default branch write Tag. After Day or Month, Tag keeps the
-            // earlier view, so the next preview captures that older view.
+            // Every branch except Timeline writes Tag, so the next preview captures the
+            // view shown here.
             switch (view)
             {
                 case SchedulerViewType.Day:
                     _ModuleMainForm.ActiveSchedule.SchedulerControl.ActiveViewType = SchedulerViewType.Day;
+                    _ModuleMainForm.ActiveSchedule.SchedulerControl.Tag = SchedulerViewType.Day;
                     break;
 
                 case SchedulerViewType.Month:
                     _ModuleMainForm.ActiveSchedule.SchedulerControl.ActiveViewType = SchedulerViewType.Month;
+                    _ModuleMainForm.ActiveSchedule.SchedulerControl.Tag = SchedulerViewType.Month;
                     break;
 
                 case SchedulerViewType.Week:
