@@ -776,9 +776,10 @@ namespace Daltemex.Schedule
         {
             var startFull = dtStart.DateTime + timeStart.Time.TimeOfDay;
             var endFull = dtEnd.DateTime + timeEnd.Time.TimeOfDay;
-            // The all-day case and unequal times are accepted here. Only an interval with equal
-            // start and end is rejected, with the error shown.
-            if (startFull < endFull || _allDay || startFull != endFull)
+            // The all-day case, an end after the start and an end of 00:00 on the start's date
+            // (the end of that day, see DoAllDayCheck) are accepted here. Any other interval is
+            // rejected, with the error shown.
+            if (startFull < endFull || _allDay || (startFull != endFull && timeEnd.Time.TimeOfDay == TimeSpan.Zero && dtEnd.DateTime.Date == dtStart.DateTime.Date))
                 return true;
             ShowDateTimeError();
             return false;
@@ -1239,7 +1240,7 @@ namespace Daltemex.Schedule
         {
             if (string.IsNullOrEmpty(path)) return;
             const int iDataServer = 0;
-            if (_localServer.DataServers.Count >= 1) // we're using the first available DS
+            if (_localServer != null && _localServer.DataServers.Count >= 1) // we're using the first available DS
             {
                 var connection = _localServer.Connect(_localServer.DataServers[iDataServer]);
                 BackboneDataPointer pointer = connection.ResolvePointer(path);
@@ -1303,7 +1304,8 @@ namespace Daltemex.Schedule
             try
             {
                 Selection = _aptController.Description;
-                edStatus.Status = Appointments.Statuses[_aptController.StatusId];
+                if (_aptController.StatusId >= 0)
+                    edStatus.Status = Appointments.Statuses[_aptController.StatusId];
                 dtStart.DateTime = _aptController.Start;
                 dtEnd.DateTime = _aptController.End;
                 checkAllDay.Checked = _allDay;
