@@ -537,11 +537,11 @@ namespace Daltemex.Controls.Dialogs
 
             if (clipboardData.StartsWith("<LookupRange"))
             {
-                // Parse runs outside the try below, so text that starts with "<LookupRange" but is
-                // not well-formed XML throws out of the command handler.
-                var xEle = XElement.Parse(clipboardData);
                 try
                 {
+                    // Parse runs inside the try, so text that starts with "<LookupRange" but is
+                    // not well-formed XML is ignored.
+                    var xEle = XElement.Parse(clipboardData);
                     var pointervalue = xEle.Attribute("Pointer").Value;
 
                     if (!string.IsNullOrEmpty(pointervalue))
@@ -618,8 +618,9 @@ namespace Daltemex.Controls.Dialogs
             Trace.TraceInformation("grid_Unloaded;HashCode:" + sender.GetHashCode());
 
             // _dataSheetGrid still points to the last loaded grid, which may differ from the one
-            // unloading.
-            _dataSheetGrid.Model.SelectionChanged -= OnSheetGridCellSelectionChanged;
+            // unloading, so the handler is removed from the sender.
+            var unloadingGrid = sender as MoxieDataSheetGrid ?? _dataSheetGrid;
+            unloadingGrid.Model.SelectionChanged -= OnSheetGridCellSelectionChanged;
 
             var dataContext = (DataPipeOffsetExpanderViewModel)_offsetsExpander.DataContext;
             dataContext.LookupColumn = string.Empty;
