@@ -59,8 +59,8 @@ namespace Daltemex.Controls.Dialogs
         public string InitialDirectorySelectedFile { set { _InitialDirectorySelectedFile = value; } }
 
         /// <summary>
-        /// Connects and adds the root during construction, so the tree is filled before the control
-        /// is shown.
+        /// Connects during construction and adds the root once the connection is initialized, which
+        /// may be before the control is shown.
         /// </summary>
         public DataServerTreeControl ( LocalBackboneServer localBackboneConnection, BackboneServerIdentifier remoteServerIdentity, string initialDirectory )
         {
@@ -83,6 +83,11 @@ namespace Daltemex.Controls.Dialogs
         /// </summary>
         public void Shutdown ()
         {
+            // A connection still initializing would otherwise fill and navigate the closed tree.
+            if ( _RemoteServer != null )
+            {
+                _RemoteServer.Initialized -= _RemoteServer_Initialized;
+            }
             if ( _TreeNavigator != null )
             {
                 _TreeNavigator.Close ();
@@ -132,15 +137,18 @@ namespace Daltemex.Controls.Dialogs
 
         private void InitializeBackbone ()
         {
-            // If the connection is not yet initialized, the handler is hooked first and
-            // RemoteServerConnected is still called; it adds the root and navigates at once, and
-            // the event call then finds the flag set and does nothing.
+            // If the connection is not yet initialized, the handler is hooked and
+            // RemoteServerConnected runs when the Initialized event arrives; otherwise it is
+            // called at once.
             _RemoteServer = _LocalBackboneServer.Connect ( _RemoteServerIdentifier );
             if ( !( _RemoteServer.IsInitialized ) )
             {
                 _RemoteServer.Initialized += new EventHandler ( _RemoteServer_Initialized );
             }
-            RemoteServerConnected ();
+            else
+            {
+                RemoteServerConnected ();
+            }
         }
 
         private void _RemoteServer_Initialized ( object sender, EventArgs e )
