@@ -139,7 +139,7 @@ namespace Daltemex.Controls.Dialogs
                     return row;
             }
 
-            return row;
+            return 1;
         }
 
         /// <summary>

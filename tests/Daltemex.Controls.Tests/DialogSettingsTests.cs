@@ -47,4 +47,15 @@ namespace Daltemex.Controls.Tests
             Assert.Equal(400, sizes.GetValue("Width", 400));
         }
     }
+
+    /// <summary>059's reading of the cells of a pasted lookup range (DialogHelpers).</summary>
+    public class LookupCellTests
+    {
+        [Fact]
+        public void TheRowOfACell_IsItsNumber_OrOneWhenItHasNone()
+        {
+            Assert.Equal(12, DialogHelpers.GetRowValue("AB12"));
+            Assert.Equal(1, DialogHelpers.GetRowValue("AB"));
+        }
+    }
 }
