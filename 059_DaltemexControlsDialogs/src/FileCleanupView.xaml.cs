@@ -941,6 +941,7 @@ namespace Daltemex.Controls.Dialogs
                 SaveUserPreferredSplitterHorizontalPosition();
                 SaveUserPreferredSplitterVerticalPosition();
                 _viewModel.BeignUsed.CollectionChanged -= BeignUsed_CollectionChanged;
+                _viewModel.NotBeignUsed.CollectionChanged -= WithoutRefernces_CollectionChanged;
                 _viewModel.Close();
             }
             this.SizeChanged -= SizeChanged_Dialog;
