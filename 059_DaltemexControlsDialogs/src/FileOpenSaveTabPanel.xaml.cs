@@ -364,7 +364,13 @@ namespace Daltemex.Controls.Dialogs
             else if (selectedFile.Contains(@"\\") || selectedFile.Contains("||") || selectedFile.Contains(@":\") ||
                      selectedFile.Contains(Path.DirectorySeparatorChar.ToString()))
             {
+               int caretIndex = _FileNameTextBox.CaretIndex;
                OnSelectionChanged(StripOutFileName(selectedFile), StripOutFolderPath(selectedFile));
+               // Keep the typed path in the box so Enter can still navigate to it.
+               _InternalTextBoxUpdate = true;
+               _FileNameTextBox.Text = selectedFile;
+               _FileNameTextBox.CaretIndex = Math.Min(caretIndex, selectedFile.Length);
+               _InternalTextBoxUpdate = false;
             }
             else
             {
