@@ -716,6 +716,7 @@ namespace Daltemex.Controls.Dialogs
                 // The view model outlives the dialog, so this handler is detached before Close to
                 // stop it calling back into the closed window.
                 _viewModel.ReferencedBy.CollectionChanged -= ReferencedBy_CollectionChanged;
+                _viewModel.ReferencesUsedByThisItem.CollectionChanged -= ReferencesUsedByThisItem_CollectionChanged;
                 _viewModel.Close();
             }
             // These handlers are detached to match those attached in Window_Loaded.
@@ -762,7 +763,7 @@ namespace Daltemex.Controls.Dialogs
             // Check if position is valid. If it was originally (almost) at 0, then
             // the random wouldn't always allow a positive position. So repeat the operation
             // with non-negative values until a valid value is reached.
-            while (newPosition < 0)
+            while (newPosition < 0 && originalPosition + variance - 1 >= 0)
             {
                 newPosition = originalPosition;
                 newPosition += rand.Next(-variance, variance);                    // Using Random here can be ok, since it's not supposed to be part of a security protocal.
