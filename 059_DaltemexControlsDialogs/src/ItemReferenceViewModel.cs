@@ -530,7 +530,19 @@ namespace Daltemex.Controls.Dialogs
                     RaiseCanExecuteChanged();
                 }
             },
-                                               a => (Clipboard.ContainsText() && Clipboard.GetText().StartsWith("||Data")));
+                                               a =>
+                                               {
+                                                   // Another process may hold the clipboard open, so a failure
+                                                   // simply reports Paste as unavailable.
+                                                   try
+                                                   {
+                                                       return Clipboard.ContainsText() && Clipboard.GetText().StartsWith("||Data");
+                                                   }
+                                                   catch (Exception)
+                                                   {
+                                                       return false;
+                                                   }
+                                               });
         }
 
         private ICommand NewRefreshCommand()
