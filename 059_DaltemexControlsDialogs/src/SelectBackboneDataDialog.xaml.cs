@@ -497,9 +497,9 @@ namespace Daltemex.Controls.Dialogs
         void Window_Loaded(object sender, RoutedEventArgs e)
         {
             WindowHelper.RemoveMinMax(this);
-            // Runs only if no Selection was given; a given Selection already triggered resolution
-            // in its setter.
-            if( this.Selection == string.Empty )
+            // Runs if no Selection was given, or if its setter ran before a server was available;
+            // otherwise the setter already triggered resolution.
+            if( string.IsNullOrEmpty(this.Selection) || _openWindows == null )
                 TryToResolveSelectionString();
 
         }
