@@ -281,7 +281,7 @@ namespace Daltemex.Controls.Dialogs
         {
             _cellDetailItemCollection.Clear();
             // The selected item is passed as the container and the working locator as the item
-            // used, the reverse of the order used for sheets in LocatorReferenceResolved.
+            // used, the same order used for sheets in LocatorReferenceResolved.
             var details = _dataServer.GetUsageDetailForItem(selectedRefItem.Locator, WorkingLocatorReference.Locator);
             foreach(CellLocatorDetail d in details)
             {
@@ -421,7 +421,7 @@ namespace Daltemex.Controls.Dialogs
                             if (refItem.LocatorType.Equals((int)_DataServerDataType.Sheet))
                             {
                                 // Sheet has cell information that should be added to the reference list
-                                var details = _dataServer.GetUsageDetailForItem(WorkingLocatorReference.Locator, refItem.Locator);
+                                var details = _dataServer.GetUsageDetailForItem(refItem.Locator, WorkingLocatorReference.Locator);
                                 foreach (CellLocatorDetail c in details)
                                 {
                                     ReferenceItem r = GridControlHelper.BuildReferenceItemDetail(e.ReferenceItemFullPath, c);
