@@ -137,7 +137,7 @@ namespace Daltemex.Controls.Dialogs
         {
             // there must be a selected item
             if (colorListBox.SelectedItems != null && colorListBox.SelectedItems.Count > 0
-                && ViewModel != null && ViewModel.Count > 1)
+                && ViewModel != null && ViewModel.Count > colorListBox.SelectedItems.Count)
             {
                 e.CanExecute = true;
             }
