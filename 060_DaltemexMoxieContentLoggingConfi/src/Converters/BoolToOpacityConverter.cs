@@ -9,14 +9,14 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Converters
     public class BoolToOpacityConverter : IValueConverter
     {
         /// <summary>
-        /// Maps true to 100 and false to 50; any non-bool input falls through to 100.
+        /// Maps true to 1.0 and false to 0.5; any non-bool input falls through to 100.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (value is bool)
             {
                 bool boolValue = (bool)value;
-                return boolValue ? 100 : 50;
+                return boolValue ? 1.0 : 0.5;
             }
             // woun't go to here because we can only source from a bool property
             return 100;
