@@ -167,9 +167,11 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Database
                 Stage1ToStage2JobCreator creator = new Stage1ToStage2JobCreator(jobName, jobDesc, tsqlCommand);
                 string connectionString = new SqlClientConnectionStringFactory().GetAConnectionStringWithCatalog(configDetails);
                 string[] stringDate = null;
-                // The result of TryCreateJob and its out array are not checked, so a failed
-                // creation is not reported from here.
-                creator.TryCreateJob(configDetails.DatabaseName, connectionString, out stringDate);
+                // A failed creation is reported by throwing, with the messages from TryCreateJob.
+                if (!creator.TryCreateJob(configDetails.DatabaseName, connectionString, out stringDate))
+                {
+                    throw new InvalidOperationException(stringDate == null ? jobName : string.Join(Environment.NewLine, stringDate));
+                }
             }
 
             if (action == DatabaseAction.CreateStage2ToLogJob)
@@ -180,7 +182,10 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Database
                 Stage2ToLogJobCreator creator = new Stage2ToLogJobCreator(jobName, jobDesc, tsqlCommand);
                 string connectionString = new SqlClientConnectionStringFactory().GetAConnectionStringWithCatalog(configDetails);
                 string[] stringDate = null;
-                creator.TryCreateJob(configDetails.DatabaseName, connectionString, out stringDate);
+                if (!creator.TryCreateJob(configDetails.DatabaseName, connectionString, out stringDate))
+                {
+                    throw new InvalidOperationException(stringDate == null ? jobName : string.Join(Environment.NewLine, stringDate));
+                }
             }
         }
 
