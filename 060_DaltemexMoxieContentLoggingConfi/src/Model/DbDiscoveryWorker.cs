@@ -172,7 +172,7 @@ internal class DbDiscoveryWorker :IDisposable
 
             // The token only stops this task if cancellation comes before it starts. Each check
             // sees the token only when it is started.
-            Task.Factory.StartNew(action, _CancellationTaskSource.Token);
+            Task.Factory.StartNew(action, null, _CancellationTaskSource.Token);
         }
 
         /// <summary>
