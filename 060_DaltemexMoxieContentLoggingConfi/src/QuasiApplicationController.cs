@@ -108,7 +108,7 @@ internal class QuasiApplicationController
     void _Repository_RepositoryServiceStateChanged(object sender, LogServerConfigRepositoryEventArgs e)
     {
         // Only notifications raised off the UI thread are marshalled to UpdateStatus. Ones raised
-        // on the UI thread are not handled.
+        // on the UI thread call it directly.
         if (!_MainWindow.Dispatcher.CheckAccess() )
         {
             Action updateStatusAction = () =>
@@ -117,6 +117,10 @@ internal class QuasiApplicationController
                                         };
 
             _MainWindow.Dispatcher.BeginInvoke(updateStatusAction, DispatcherPriority.Normal, new object[] { });
+        }
+        else
+        {
+            UpdateStatus(e);
         }
     }
 }
