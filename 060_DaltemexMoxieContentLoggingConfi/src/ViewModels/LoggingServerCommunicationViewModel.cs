@@ -216,9 +216,8 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.ViewModels
                 if (value != _selfSigned)
                 {
                     _selfSigned = value;
-                    // The notified name "SelfSigned" differs from the property name IsSelfSigned,
-                    // so bindings to IsSelfSigned get no update from this.
-                    NotifyPropertyChanged("SelfSigned");
+                    // Bindings to IsSelfSigned are updated through this notification.
+                    NotifyPropertyChanged(nameof(IsSelfSigned));
                 }
             }
         }
