@@ -105,4 +105,16 @@ public class PageRulesTests : IDisposable
         Assert.Empty(page.VerificationStatus);
         Assert.True(page.IsNextButtonAllowed());
     }
+
+    [Fact]
+    public void LeavingWindowsAuthenticationNeedsANewCheckOfTheGeneralAccount()
+    {
+        var page = new SqlGeneralOptionViewModel();
+        page.UserName = "moxie";
+        page.Password = "secret";
+        Assert.True(page.IsNextButtonAllowed());
+
+        page.UseWindowsAuthentication = false;
+        Assert.False(page.IsNextButtonAllowed());
+    }
 }

@@ -62,9 +62,9 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.ViewModels
 				_UseWindowsAuthentication = value;
 				_UseSqlServerAuthentication = !value;
 				_ConfigOptions.UseWindowsAuthenticationForGenOperations = _UseWindowsAuthentication;
-				// Passing false keeps the verification results when switching away from Windows
-				// authentication; only an actual credential change forces a new check.
-				EnsureUiUpdatesOnAuthTypeChanges(false);
+				// Passing true drops the verification results when switching away from Windows
+				// authentication, so the SQL Server credentials must be checked again.
+				EnsureUiUpdatesOnAuthTypeChanges(true);
 				NotifyPropertyChanged("UseWindowsAuthentication");
 			}
 		}
@@ -162,11 +162,11 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.ViewModels
 			LogServerDatabaseConfiguration dbConfig;
 			DatabaseAccessVerifierResponse triageResponse = DatabaseAccessVerifierResponse.General_Error;
 			bool verificationStatusForAllDatabases;
+			bool allDatabasesVerified = true;
 
 			VerificationStatus.Clear();
 
-			// _WeHaveAccessRights ends up reflecting only the last database in the list, because
-			// each pass overwrites it.
+			// _WeHaveAccessRights ends up true only when every database in the list verifies.
 			foreach (var dbName in dbs)
 			{
 				dbPort = _ConfigOptions.DatabasePortNumber;
@@ -187,7 +187,10 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.ViewModels
 				DisplayVerificationFailedInfo(missingPerms, triageResponse, dbName);
 
 				_WeHaveAccessRights = false;
+				allDatabasesVerified = false;
 			}
+
+			_WeHaveAccessRights = allDatabasesVerified;
 
 		}
 
