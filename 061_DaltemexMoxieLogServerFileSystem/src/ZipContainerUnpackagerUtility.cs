@@ -63,12 +63,14 @@ namespace Daltemex.Moxie.LogServer.FileSystem
                 throw new ArgumentNullException("logFileName");
             }
 
-            if (logFileName.StartsWith(rootPath, StringComparison.OrdinalIgnoreCase))
+            var root = rootPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            if (logFileName.Length > root.Length
+                && logFileName.StartsWith(root, StringComparison.OrdinalIgnoreCase)
+                && (logFileName[root.Length] == Path.DirectorySeparatorChar || logFileName[root.Length] == Path.AltDirectorySeparatorChar))
             {
                 // The "+ 1" skips the separator after the root, so "C:\logs" and "C:\logs\a\b.xml"
-                // give "a\b.xml". A root given with its own trailing separator loses the first
-                // character of the result.
-                var relative = logFileName.Substring(rootPath.Length + 1);
+                // give "a\b.xml". A trailing separator on the root is ignored.
+                var relative = logFileName.Substring(root.Length + 1);
                 return relative;
             }
             // Paths outside the root come back unchanged, i.e. still absolute.
@@ -103,8 +105,8 @@ namespace Daltemex.Moxie.LogServer.FileSystem
         }
 
         /// <summary>
-        /// The container is deleted before its logs are recorded. If AddContentLogStatuses throws,
-        /// the container is gone but the extracted files stay on disk.
+        /// The container is deleted after its logs are recorded. If AddContentLogStatuses throws,
+        /// the container stays on disk along with the extracted files.
         /// </summary>
         public bool TryUnpackAndDeleteContainer(ContainerFile containerFile, out ContentLogRecord[] contentLogRecords, CancellationToken cancellationToken)
         {
@@ -142,16 +144,6 @@ namespace Daltemex.Moxie.LogServer.FileSystem
                 }
             }
 
-            // The container is deleted before its logs are recorded. Failing to delete returns no
-            // records, even when the logs were unpacked.
-            bool deleteContainer = TryDeleteContainer(containerFile);
-            if (!deleteContainer)
-            {
-                LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.MscuDecompressErrorsPerSec, 1);
-                contentLogRecords = new ContentLogRecord[0];
-                return false;
-            }
-
             sw.Stop();
 
             if (tryDecompress)
@@ -168,9 +160,9 @@ namespace Daltemex.Moxie.LogServer.FileSystem
 
                     foreach (var unzipfile in unzipfiles)
                     {
-                        // Cancellation throws partway through the list, after the container is
-                        // deleted and before any status is stored, so none of the extracted logs
-                        // are recorded.
+                        // Cancellation throws partway through the list, before the container is
+                        // deleted and before any status is stored, so the container stays on disk
+                        // to be processed again.
                         cancellationToken.ThrowIfCancellationRequested();
 
                         if (unzipfile != null)
@@ -221,7 +213,7 @@ namespace Daltemex.Moxie.LogServer.FileSystem
                 else
                 {
                     LogServerFileSystemTraces.LogServerFileSystemTrace.TraceInformation("Container Processor TryUnpack  container did not have any logs");
-                    // Decompression succeeded with no file list, so the container has been
+                    // Decompression succeeded with no file list, so the container is
                     // deleted, no statuses are stored, and the call returns false.
                     allIsSuccess = false;
                 }
@@ -263,6 +255,16 @@ namespace Daltemex.Moxie.LogServer.FileSystem
                 }
 
                 allIsSuccess = false;
+            }
+
+            // The container is deleted after its logs are recorded. Failing to delete returns no
+            // records, even when the logs were unpacked.
+            bool deleteContainer = TryDeleteContainer(containerFile);
+            if (!deleteContainer)
+            {
+                LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.MscuDecompressErrorsPerSec, 1);
+                contentLogRecords = new ContentLogRecord[0];
+                return false;
             }
 
             contentLogRecords = cleanLogRecords.ToArray();

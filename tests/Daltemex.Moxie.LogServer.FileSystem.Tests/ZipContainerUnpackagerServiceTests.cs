@@ -73,4 +73,27 @@ public class ZipContainerUnpackagerServiceTests : IDisposable
         Assert.All(recorded, s => Assert.Equal(Path.Combine("Containers", "2024", "05", "06", "07", "08", "09", s.LogId + ".ContentLog"), s.LogFilePath));
         Assert.All(recorded, s => Assert.Equal((int)ContentLogStatus.Unpackaged, s.Status));
     }
+
+    [Fact]
+    public void ContainerStaysWhenItsLogsCannotBeRecorded()
+    {
+        var container = WriteContainer(Guid.NewGuid(), Guid.NewGuid());
+        var attempts = 0;
+        var statusRepository = new Mock<ILogServerStatusRepository>();
+        statusRepository.Setup(r => r.CanConnect()).Returns(true);
+        statusRepository.Setup(r => r.AddContentLogStatuses(It.IsAny<ContentLogStatusType[]>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()))
+            .Callback(() => Interlocked.Increment(ref attempts)).Throws(new InvalidOperationException("status database down"));
+        var containers = new ZipContainerRepositoryService(_Root);
+        var spaceWatcher = new Mock<IStorageSpaceWatcherService>();
+        spaceWatcher.Setup(w => w.IsSpaceAvailable).Returns(true);
+        var unpacker = new ZipContainerUnpackagerService(_Root, containers, statusRepository.Object, spaceWatcher.Object);
+
+        containers.StartService();
+        unpacker.StartService();
+        WaitFor(() => attempts > 0);
+        unpacker.StopService();
+
+        Assert.True(attempts > 0);
+        Assert.True(File.Exists(container));
+    }
 }
