@@ -32,7 +32,7 @@ namespace Daltemex.ErrorHandling.Common
                 currentException = currentException.InnerException;
             }
 
-            LogMessageInternal(TraceEventType.Critical, "Exception:" + sb.ToString(), null, _TraceSource);
+            LogMessageInternal(TraceEventType.Critical, "Exception:{0}", new object[] { sb.ToString() }, _TraceSource);
         }
 
         /// <summary>

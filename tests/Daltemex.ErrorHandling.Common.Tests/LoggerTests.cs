@@ -50,4 +50,11 @@ public class LoggerTests
         string line = LastLine("Unable to Log message");
         Assert.DoesNotContain("msg-3", line);
     }
+
+    [Fact]
+    public void LogExceptionKeepsBracesInTheMessage()
+    {
+        Logger.LogException(new InvalidOperationException("bad item {id} msg-4"));
+        Assert.StartsWith("Critical|", LastLine("msg-4"));
+    }
 }
