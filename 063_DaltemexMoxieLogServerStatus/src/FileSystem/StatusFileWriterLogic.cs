@@ -356,9 +356,9 @@ public class StatusFileWriterLogic
 
             string[] errorStrings = null;
 
-            // After compression succeeds, errors from the delete and the rename are only logged,
-            // not thrown. If the rename fails, the temp compressed file stays under its "~" name
-            // and is deleted at the start of the next call.
+            // After compression succeeds, an error from the delete is only logged, not thrown.
+            // An error from the rename is logged and rethrown, so no records are deleted; the temp
+            // compressed file stays under its "~" name and is deleted at the start of the next call.
             if (compressorService.TryCompress(new[] { statusFilePath }, tempCompressedStatusFilePath, out errorStrings))
             {
                 // Delete the non-compressed status file
@@ -389,6 +389,7 @@ public class StatusFileWriterLogic
                 {
                     _EventLogWriter.StatusFileWriterErrorRenamingTempCompressedStatusFile(tempCompressedStatusFilePath, compressedStatusFilePath,
                         exception.GetType().Name, exception.Message);
+                    throw;
                 }
             }
             else
