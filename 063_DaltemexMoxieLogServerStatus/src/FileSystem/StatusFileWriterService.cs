@@ -178,11 +178,14 @@ namespace Daltemex.Moxie.LogServer.Status.FileSystem
                 _EventLogWriter.StatusFileWriterServiceStopping();
                 _CancellationTokenSource.Cancel();
                 // Waits at most two minutes. If that runs out, only an event log entry is written,
-                // and the task and token source are still disposed below.
+                // and the still running task and its token source are left undisposed.
                 if (!_Task.Wait(TimeSpan.FromMinutes(2))) _EventLogWriter.StatusFileWriterServiceStopTaskWaitTimeout();
-                _Task.Dispose();
+                else
+                {
+                    _Task.Dispose();
+                    _CancellationTokenSource.Dispose();
+                }
                 _Task = null;
-                _CancellationTokenSource.Dispose();
                 _CancellationTokenSource = null;
                 _EventLogWriter.StatusFileWriterServiceStopped();
             }
