@@ -433,22 +433,28 @@ namespace Daltemex.Moxie.LogServer.Status.FileSystem
 				// Cancellation ends any Sleep wait at once (it throws OperationCanceledException)
 				// and is also checked after each file.
 				_CancellationTokenSource.Cancel();
-				// Waits at most 15 seconds; the return value is not checked, so stopping goes on
-				// even if a file is still being processed.
-				_WorkTask.Wait(TimeSpan.FromSeconds(15));
+				// Waits at most 15 seconds; stopping goes on even if a file is still being
+				// processed, and an unfinished task is then left undisposed and keeps its
+				// cancelled token, so it ends after that file.
+				bool workFinished = _WorkTask.Wait(TimeSpan.FromSeconds(15));
 
 				FileInfo fi = null;
 				// Drops files that were queued but not yet processed. They are not lost on disk,
 				// because the next scan after a restart finds them again.
 				while (_FileQueue.TryDequeue(out fi)) { }
 
-				_WorkTask.Dispose();
+				if (workFinished)
+				{
+					_WorkTask.Dispose();
+				}
 				_WorkTask = null;
 
-				_CancellationTokenSource.Dispose();
+				if (workFinished)
+				{
+					_CancellationTokenSource.Dispose();
+					_CancellationToken = new CancellationToken();
+				}
 				_CancellationTokenSource = null;
-
-				_CancellationToken = new CancellationToken();
 
 				_FileQueue = null;
 
