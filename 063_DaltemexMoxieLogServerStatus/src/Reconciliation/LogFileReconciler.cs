@@ -372,11 +372,12 @@ namespace Daltemex.Moxie.LogServer.Status.Reconciliation
             {
                 return logFileName;
             }
-            if (logFileName.StartsWith(_RootFolder, StringComparison.OrdinalIgnoreCase))
+            var root = _RootFolder.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            if (logFileName.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
             {
                 // This assumes exactly one separator follows the root. For example, root "C:\Logs"
                 // and file "C:\Logs\a\b.contentLog" give "a\b.contentLog". The match ignores case.
-                var relativeFilename = logFileName.Substring(_RootFolder.Length + 1);
+                var relativeFilename = logFileName.Substring(root.Length + 1);
                 return relativeFilename;
             }
             // A path outside the root is returned unchanged, so the caller still gets a non-empty,
