@@ -140,16 +140,25 @@ namespace Daltemex.Script.Service
         {
             if (Connection != null)
             {
-                // Setting ApplicationFolder raises ApplicationFolderChanged. On the first connect
-                // this runs the one-time wiring before the manager exists, so the folder setup
+                if (ApplicationFolder != null)
+                {
+                    ApplicationFolder.TasksFolderChanged -= ApplicationFolder_TasksFolderChanged;
+                    ApplicationFolder.RunRequestsFolderChanged -= ApplicationFolder_RunRequestsFolderChanged;
+                    ApplicationFolder.ScriptEngineSettingsDataItemChanged -= ApplicationFolder_ScriptEngineSettingsDataItemChanged;
+                }
+
+                ApplicationFolderChanged -= ScriptEngineComponent_ApplicationFolderChanged;
+                ApplicationFolderChanged += ScriptEngineComponent_ApplicationFolderChanged;
+
+                // Setting ApplicationFolder raises ApplicationFolderChanged. On each connect
+                // this runs the per-folder wiring before the manager exists, so the folder setup
                 // there only logs that the manager is null.
                 ApplicationFolder = new ScriptEngineFolderDecorator(Connection, Connection.ApplicationRemoteFolder, true);
 
                 _DataPipeSheetEnsurer = new DataPipeSheetEnsurer(Connection);
 
                 // The manager is created after the folder is set, and it links its own folders
-                // here. This covers every connect, including connects after the one-time wiring
-                // has been removed.
+                // here. This covers every connect.
                 CreateScriptManager();
             }
         }
@@ -329,7 +338,7 @@ namespace Daltemex.Script.Service
         {
             if (ApplicationFolder != null)
             {
-                // Only execute this bit of code once.
+                // Only execute this bit of code once per connect.
                 this.ApplicationFolderChanged -= this.ScriptEngineComponent_ApplicationFolderChanged;
 
                 // Settings load before the folders are linked, so the manager's enabled state can
