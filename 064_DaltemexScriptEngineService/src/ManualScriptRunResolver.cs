@@ -127,6 +127,7 @@ namespace Daltemex.ScriptEngine.Service
 						ScriptInfo.Add(itemLocator, new ScriptCommandInfo(runmodeValue) { Path = taskpath,ChangedItemLocator = changeLocator});
 					}
 				}
+				OnRunScriptCommand(this, new LocatorsEventArgs(ScriptInfo));
 			}
 			catch (Exception ex)
 			{
