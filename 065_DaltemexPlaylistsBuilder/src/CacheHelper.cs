@@ -3,6 +3,7 @@ using Daltemex.Presentation;
 using Daltemex.Presentation.Data;
 using Daltemex.Presentation.Playlists;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows.Threading;
@@ -129,7 +130,7 @@ namespace Daltemex.Playlists.Builder
         public void CacheContent(BackboneConnection remoteServer)
         {
             _RemoteServer = remoteServer;
-            foreach (var reference in _CachingList)
+            foreach (var reference in new List<ValueReference>(_CachingList))
             {
 				if(reference.DataSource is BackboneConnection)
 				{
@@ -165,6 +166,7 @@ namespace Daltemex.Playlists.Builder
                 BackboneDataPointer pointer = reference.Pointer as BackboneDataPointer;
                 if (pointer != null)
                 {
+                    pointer.PointerResolved -= dataPointer_PointerResolved;
                     //If not resolved, not possible to be subscribed.
                     BackboneDataItem item = _RemoteServer[pointer] as BackboneDataItem;
                     if (item != null && item.DataType.StorageType == StorageType.File)
@@ -189,7 +191,7 @@ namespace Daltemex.Playlists.Builder
             if (dataItem != null && dataItem.DataType.StorageType == StorageType.File)
             {
                 Uri value = dataItem.Value as Uri;
-                if (string.IsNullOrEmpty(dataItem.Value.ToString()) || value.IsAbsoluteUri == false || File.Exists(value.LocalPath) == false)
+                if (dataItem.Value == null || string.IsNullOrEmpty(dataItem.Value.ToString()) || value == null || value.IsAbsoluteUri == false || File.Exists(value.LocalPath) == false)
                 {
                     // The handler is attached before SubscribeToFile so that a value change raised
                     // while subscribing is not missed.
