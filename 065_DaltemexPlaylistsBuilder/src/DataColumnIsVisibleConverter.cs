@@ -33,8 +33,10 @@ namespace Daltemex.Playlists.Builder
 			if (values == null || values [0] == null)
 				return Visibility.Collapsed;
 
-			// If the first value is not a PlayItem, the cast yields null and the next line throws.
+			// If the first value is not a PlayItem, the cast yields null and the column collapses.
 			PlayItem item = values[0] as PlayItem;
+			if (item == null)
+				return Visibility.Collapsed;
 
 			if (item.PlayType == PlaylistType.Data)
 			{

@@ -68,6 +68,13 @@ namespace Daltemex.Playlists.Builder.Tests
         }
 
         [Fact]
+        public void Data_columns_collapse_while_the_binding_holds_no_item_yet()
+        {
+            var converter = new DataColumnIsVisibleConverter();
+            Assert.Equal("Collapsed", converter.Convert(new object[] { new object() }, typeof(object), null, CultureInfo.InvariantCulture).ToString());
+        }
+
+        [Fact]
         public void The_action_dialog_names_the_events_and_lists_them_in_playing_order()
         {
             var converter = new PlaylistEventConverter();
