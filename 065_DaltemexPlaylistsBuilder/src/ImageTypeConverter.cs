@@ -36,8 +36,8 @@ namespace Daltemex.Playlists.Builder
 					return Images.Missing;
 				}
 
-				// If values[0] was not a PlayItem, item is null and this line throws.
-				if (!item.IsPlaylist)
+				// If values[0] was not a PlayItem, item is null and the time-based icon below is used.
+				if ((item != null) && !item.IsPlaylist)
 				{
 					// A thumbnail overrides the type icon for non-playlist items.
 					if (item.Thumbnail != null)
@@ -60,7 +60,7 @@ namespace Daltemex.Playlists.Builder
 				}
 				// Playlists are chosen by PlayType rather than ItemType; a PlayType not listed
 				// falls through to the time-based icon below.
-				if (item.IsPlaylist)
+				if ((item != null) && item.IsPlaylist)
 				{
 					switch (item.PlayType)
 					{
