@@ -2196,6 +2196,7 @@ namespace Daltemex.Playlists.Builder
         {
             _Expressions.Clear();
             _Expressions.Add(new LogicExpression());
+            _SelectedIndex = 0;
             InitializeEditors();
             Modified = true;
         }
