@@ -173,7 +173,7 @@ namespace Daltemex.Playlists.Builder
                         // one after the previous new item. This keeps multiple added items in
                         // their chosen order. With nothing selected, insertion is anchored on the
                         // target playlist.
-                        PlayItem previousItem = ActiveMoxieTreeVisual.MoxieTree.SelectedItems[0] as PlayItem;
+                        PlayItem previousItem = ActiveMoxieTreeVisual.MoxieTree.SelectedItems.Count > 0 ? ActiveMoxieTreeVisual.MoxieTree.SelectedItems[0] as PlayItem : null;
 
                         if (previousItem == null)
                         {
@@ -388,12 +388,15 @@ namespace Daltemex.Playlists.Builder
                 {
                     SetPlaylistModified(true);
 
-                    // The new playlist is inserted only when something in the tree is selected.
-                    // Without a selection it is created and highlighted but never added to the
-                    // parent.
+                    // The new playlist is inserted after the selected tree item. Without a
+                    // selection it is anchored on the parent.
                     if (ActiveMoxieTreeVisual.MoxieTree.SelectedItem != null)
                     {
                         AddNewPlaylistItem(parent, item, ActiveMoxieTreeVisual.MoxieTree.SelectedItem as PlayItem);
+                    }
+                    else
+                    {
+                        AddNewPlaylistItem(parent, item, parent);
                     }
 
                     ActiveMoxieTreeVisual.HilightItem(item);
@@ -1739,9 +1742,10 @@ namespace Daltemex.Playlists.Builder
 
                 var isDataServerConnected = LocalServer.IsDataServerConnected;
 
-                // A description without a leading "*" is taken as an existing save location.
+                // A non-empty description without a leading or trailing "*" is taken as an
+                // existing save location.
                 // Saving in place also needs a connected data server; otherwise Save As is shown.
-                if (!itemName.StartsWith("*") && isDataServerConnected)
+                if (!string.IsNullOrEmpty(itemName) && !itemName.StartsWith("*") && !itemName.EndsWith("*") && isDataServerConnected)
                 {
                     // Playlist has already been saved at least once and the DataServer was connected 
                     return SavePlaylist(itemName);
@@ -3207,7 +3211,7 @@ namespace Daltemex.Playlists.Builder
             {
                 string xmlData = playlist.ToXmlString();
                 // A name that is not a locator is written as a local file. Write errors are
-                // swallowed, and the playlist is still marked saved.
+                // reported, and the playlist stays unsaved.
                 if (IsLocalFile(fileName))
                 {
                     try
@@ -3219,6 +3223,8 @@ namespace Daltemex.Playlists.Builder
                     }
                     catch
                     {
+                        ShowAccessDeniedMessage(Properties.Resources.UnableToSaveFileChanges);
+                        return false;
                     }
                     SetPlaylistModified(false);
                 }
@@ -3249,8 +3255,8 @@ namespace Daltemex.Playlists.Builder
                     }
                 }
             }
-            // Only the access-denied path returns false. Every other outcome reports success to
-            // the caller.
+            // Only the access-denied and local write failure paths return false. Every other
+            // outcome reports success to the caller.
             return true;
         }
 
