@@ -168,7 +168,7 @@ namespace Daltemex.Playlists.Builder {
         }
 
         public static RoutedCommand SelectDataSource {
-            get { return GetCommand(PlaylistCommandId.SelectGalleryFolder); }
+            get { return GetCommand(PlaylistCommandId.SelectDataSource); }
         }
 
         public static RoutedCommand OpenInLayoutDesigner {
