@@ -445,11 +445,11 @@ namespace Daltemex.Playlists.Builder
                         break;
                     case ResourceEnums.PlaylistSettings.MediaPlayerType:
 
-                        // Unboxes directly. This editor exists only for gallery playlists,
-                        // together with MediaRenderer.
-                        int index = (int)GetEditorValue(_Editors, ResourceEnums.PlaylistSettings.MediaPlayerType);
+                        // A blank (mixed) value counts as not Native. This editor exists only for
+                        // gallery playlists, together with MediaRenderer.
+                        object index = GetEditorValue(_Editors, ResourceEnums.PlaylistSettings.MediaPlayerType);
 
-                        if (index == (int)MediaPlayerTypes.Native)
+                        if (index != null && (int)index == (int)MediaPlayerTypes.Native)
                         {
                             // The Native player supports only the Native renderer, so that
                             // renderer is forced and then locked.
@@ -472,8 +472,8 @@ namespace Daltemex.Playlists.Builder
 
             /// <summary>
             /// Writes the edited value to every selected item. Most branches swallow cast failures,
-            /// so a blank mixed value (null) leaves the items unchanged. EvaluteUpcoming,
-            /// PlaybackItemCount and the TimeSpan settings have no try block and can throw.
+            /// so a blank mixed value (null) leaves the items unchanged. EvaluteUpcoming and the
+            /// TimeSpan settings have no try block and can throw.
             /// </summary>
             protected override void CommitSourceValue(object value)
             {
@@ -640,6 +640,8 @@ namespace Daltemex.Playlists.Builder
                         break;
                     case ResourceEnums.PlaylistSettings.PlaybackItemCount:
 
+                        if (value == null) break;
+
                         double itemCount2 = (double)value;
 
                         foreach (var playItem in _SelectedItems)
@@ -735,6 +737,8 @@ namespace Daltemex.Playlists.Builder
                     case ResourceEnums.PlaylistSettings.DataDrivenDataSource:
 
                         string text = value as string;
+
+                        if (text == null) break;
 
                         foreach (var playItem in _SelectedItems)
                         {
@@ -850,6 +854,8 @@ namespace Daltemex.Playlists.Builder
                         {
                             var transition = value as Transition;
 
+                            if (transition == null && !IsModified) break;
+
                             foreach (var playItem in _SelectedItems)
                             {
                                 playItem.TransitionIn = transition;
@@ -865,6 +871,8 @@ namespace Daltemex.Playlists.Builder
                         try
                         {
                             var effects = value as ZoneEffect;
+
+                            if (effects == null && !IsModified) break;
 
                             foreach (var playItem in _SelectedItems)
                             {
@@ -894,6 +902,8 @@ namespace Daltemex.Playlists.Builder
                     case ResourceEnums.PlaylistSettings.AudioMute:
                         // Compares the text form rather than unboxing, so a bool and the string
                         // "True" are both accepted.
+                        if (value == null) break;
+
                         bool mute = value.ToString().ToLower().Equals("true");
 
                         foreach (var playItem in _SelectedItems)
@@ -1316,7 +1326,7 @@ namespace Daltemex.Playlists.Builder
             /// </summary>
             private void CheckOverrideSettings()
             {
-                bool value = (bool)GetEditorValue(_Editors, ResourceEnums.PlaylistSettings.OverrideLinkedProperties);
+                bool value = (GetEditorValue(_Editors, ResourceEnums.PlaylistSettings.OverrideLinkedProperties) as bool?) == true;
 
                 if (!value)
                 {
@@ -1375,14 +1385,13 @@ namespace Daltemex.Playlists.Builder
 
             /// <summary>
             /// The item count applies only to Random cycling, and only while the cycle editor
-            /// itself is enabled. The Value cast assumes the cycle editor holds a non-null boxed
-            /// int.
+            /// itself is enabled. A blank (mixed) cycle value leaves the item count disabled.
             /// </summary>
             private void CheckPlaybackItemCount()
             {
                 PlaylistProperty playbackCycle = GetEditor(_Editors, ResourceEnums.PlaylistSettings.PlaybackCycle);
 
-                if (playbackCycle != null && playbackCycle.IsEnabled)
+                if (playbackCycle != null && playbackCycle.IsEnabled && playbackCycle.Value != null)
                 {
                     PlaylistItemCycleType cycleType = (PlaylistItemCycleType)playbackCycle.Value;
 
@@ -2442,7 +2451,7 @@ namespace Daltemex.Playlists.Builder
             // Prompt opening explorer
             if (parameter != null && parameter.IsEnabled)
             {
-                BackboneDataPointer Directorypointer = PlaylistUtil.SelectNewFolder(Application.Current.MainWindow, parameter.Value.ToString(), LocalServer);
+                BackboneDataPointer Directorypointer = PlaylistUtil.SelectNewFolder(Application.Current.MainWindow, Convert.ToString(parameter.Value), LocalServer);
 
                 if (Directorypointer != null)
                 {
@@ -2678,9 +2687,9 @@ namespace Daltemex.Playlists.Builder
 
            Nullable<bool> result = WindowShowDialog(dialog);
 
-           // Any result other than null applies the effects, including Cancel (false). The effect
+           // Only OK (true) applies the effects. The effect
            // list is copied into a new ZoneEffect.
-           if (result != null)
+           if (result == true)
            {
                var newEffect = new ZoneEffect();
 
