@@ -889,6 +889,8 @@ namespace Daltemex.Playlists.Builder
                     case ResourceEnums.PlayItemSettings.AudioMute:
                         // Compares the text form without regard to case, so both a bool and the
                         // string "True" count as muted.
+                        if (value == null)
+                            break;
                         var mute = (value.ToString().ToLower().Equals("true"));
                         foreach (var playItem in _selectedItems)
                         {
@@ -1116,8 +1118,8 @@ namespace Daltemex.Playlists.Builder
                             // For mixed selections, the duration is editable only for Duration
                             // playback. Media editors are disabled when the first item is a
                             // layout.
-                            var playTypeValue = (PlaylistItemDurationType)GetEditorValue(_editors, ResourceEnums.PlayItemSettings.PlayType);
-                            if (playTypeValue == PlaylistItemDurationType.Duration)
+                            var playTypeValue = GetEditorValue(_editors, ResourceEnums.PlayItemSettings.PlayType);
+                            if (playTypeValue != null && (PlaylistItemDurationType)playTypeValue == PlaylistItemDurationType.Duration)
                             {
                                 SetEditorState(_editors, ResourceEnums.PlayItemSettings.PlayDuration, true);
                             }
