@@ -338,10 +338,11 @@ namespace Daltemex.Playlists.Builder
 
         private void OnCanExecuteOutlining(object sender, CanExecuteRoutedEventArgs e)
         {
-            // ActivePlaylist is read here without a null check; MainFormChecksOut does not check
+            // ActivePlaylist is checked for null here; MainFormChecksOut does not check
             // it.
             e.CanExecute = MainFormChecksOut()
                             && SomethingIsSelected()
+                            && _ModuleMainForm.ActivePlaylist != null
                             && _ModuleMainForm.ActivePlaylist.Items.Count > 0;
             e.Handled = true;
         }
@@ -1076,8 +1077,8 @@ namespace Daltemex.Playlists.Builder
             if (_ModuleMainForm != null)
             {
                 _ModuleMainForm.ShutDownRequest = true;  // don't let events respond during this process, such as ActiveItemChanged
-                // Unloading is cancelled when the form refuses to shut down; ShutDownRequest stays
-                // true in that case.
+                // Unloading is cancelled when the form refuses to shut down; RequestShutDown
+                // clears ShutDownRequest either way.
                 if (!_ModuleMainForm.RequestShutDown())
                 {
                     e.Cancel = true;
