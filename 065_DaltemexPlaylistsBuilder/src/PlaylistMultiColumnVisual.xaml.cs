@@ -72,7 +72,7 @@ namespace Daltemex.Playlists.Builder
             get
             {
                 var constructed_response = _PlaylistTree.Items;               
-                return BrowseNodes(constructed_response);
+                return BrowseContainers(_PlaylistTree);
             }
         }
 
@@ -241,6 +241,30 @@ namespace Daltemex.Playlists.Builder
                 }
             }
         }
+
+        private static IEnumerable<TreeViewItemAdv> BrowseContainers(ItemsControl parent)
+        {
+            foreach (object o in parent.Items)
+            {
+                TreeViewItemAdv node = (o as TreeViewItemAdv) ?? (parent.ItemContainerGenerator.ContainerFromItem(o) as TreeViewItemAdv);
+                if (node == null)
+                {
+                    continue;
+                }
+
+                if (node.Header == null)
+                {
+                    yield break;
+                }
+
+                yield return node;
+
+                foreach (TreeViewItemAdv n in BrowseContainers(node))
+                {
+                    yield return n;
+                }
+            }
+        }
         #endregion
 
         #region Functions - Public
@@ -309,7 +333,7 @@ namespace Daltemex.Playlists.Builder
         public void ClipboardGetSelectedItems(bool cut)
         {
             ClipboardCopySelectedAppointments();
-            if (cut)
+            if (cut && _ClipboardCopied)
             {
                 DeleteSelectedItems();
             }
@@ -922,15 +946,18 @@ namespace Daltemex.Playlists.Builder
         #region Functions - Private
         private void ClipboardCopySelectedAppointments()
         {
+            _ClipboardCopied = false;
             try
             {
-                DataObject obj2 = new DataObject(_PlaylistClipboardStr, SelectedToXml());
+                string xml = SelectedToXml();
+                DataObject obj2 = new DataObject(_PlaylistClipboardStr, xml);
                 if (obj2 != null)
                 {
                     // The clipboard holds only the custom XML format after this. Clipboard errors
                     // are swallowed, leaving the previous contents.
                     System.Windows.Clipboard.Clear();
                     System.Windows.Clipboard.SetDataObject(obj2);
+                    _ClipboardCopied = !string.IsNullOrEmpty(xml);
                 }                
             }
             catch (Exception)
@@ -1272,7 +1299,7 @@ namespace Daltemex.Playlists.Builder
             {                
                 this.ProcessRemoteServerPlayItem(itemPointer);
             }
-            else
+            else if (itemPointer != null)
             {
                 itemPointer.PointerResolved += DataServerPointerResolved;
             }
@@ -1517,12 +1544,12 @@ namespace Daltemex.Playlists.Builder
                 {
                     if (item.IsPlaylist)
                     {
-                        // Only the first playlist is serialized from SelectedItems[0] rather than
-                        // from the loop item. A non-playlist item seen earlier sets the flag, so
-                        // later playlists take the else branch.
+                        // Only the first playlist has its root label replaced. A non-playlist
+                        // item seen earlier sets the flag, so later playlists take the else
+                        // branch.
                         if (!playlistDone)
                         {
-                            XElement ele = ((_PlaylistTree.SelectedItems[0] as Playlist)).PlaylistToXmlElement();
+                            XElement ele = (item as Playlist).PlaylistToXmlElement();
                             var att = ele.FirstAttribute;
                             if (att != null)
                             {
@@ -1531,7 +1558,7 @@ namespace Daltemex.Playlists.Builder
                                 // so a paste does not reproduce the root label.
                                 if (att.Value.ToString().Equals("Root Playlist"))
                                 {
-                                    att.Value = ((PlayItem)(_PlaylistTree.SelectedItems[0] as Playlist)).Name;
+                                    att.Value = item.Name;
                                 }
                             }
 
@@ -1737,6 +1764,7 @@ namespace Daltemex.Playlists.Builder
         private List<KeyValuePair<string, BitmapSource>> _DataItemThumbnails;
         private DispatcherTimer _PlaylistViewTimer;
         private Playlist importTarget;
+        private bool _ClipboardCopied;
         #endregion
 
         #region UI Area / Event Code
@@ -2221,9 +2249,9 @@ namespace Daltemex.Playlists.Builder
             TreeViewItemAdv tvi = this.MoxieTree.ItemContainerGenerator.ContainerFromItem(this.HostedPlaylist) as TreeViewItemAdv;
             if (tvi != null)
             {
-                // The first expansion uses ExpandAll, which sets the flag. After that, ticks keep
-                // returning without further expanding.
-                if (!this.InitialExpandAllCalled)
+                // The first expansion uses ExpandAll, which sets the flag. After that, ticks
+                // expand again while any node is still collapsed.
+                if (!this.InitialExpandAllCalled || !TreeViewHelper.AreAllExpanded(this.MoxieTree))
                 {
                     tvi.IsExpanded = true;
                     this.ExpandAll();
