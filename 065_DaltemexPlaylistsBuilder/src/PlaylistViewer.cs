@@ -181,7 +181,9 @@ namespace Daltemex.Playlists.Builder
                 // reconnecting the streaming locator each time.
                 _PlaylistZone.Services = GetServices();
                 // A new time manager drives the zone timeline for this run; the one from an
-                // earlier play is replaced without being stopped here.
+                // earlier play is stopped before it is replaced.
+                if (_TimeManager != null)
+                    _TimeManager.Stop();
                 _TimeManager = new TimeManager(_PlaylistZone.Timeline);
                 _TimeManager.Run();
                 // Only a paused controller is restarted here; from any other state the running
@@ -251,9 +253,11 @@ namespace Daltemex.Playlists.Builder
         #region Private Functions
         private Size GetClientSize(Size windowSize)
         {
-            // This assumes the parent is a FrameworkElement; with no parent or another kind of
-            // parent this throws a NullReferenceException.
-            return new Size((this.Parent as FrameworkElement).ActualWidth, (this.Parent as FrameworkElement).ActualHeight);
+            // With no parent or a parent that is not a FrameworkElement, a zero size is returned.
+            FrameworkElement parent = this.Parent as FrameworkElement;
+            if (parent == null)
+                return new Size(0, 0);
+            return new Size(parent.ActualWidth, parent.ActualHeight);
         }
 
         private IServiceProvider GetServices()
