@@ -283,9 +283,12 @@ namespace Daltemex.Playlists.Builder
             var currentContainer = parentContainer;
             foreach (var itemToSelect in parents)
             {
-                // Once one step gives null, the next step throws on the null container rather than
-                // returning false.
+                // Once one step gives null, the item cannot be reached and false is returned.
                 currentContainer = currentContainer.ItemContainerGenerator.ContainerFromItem(itemToSelect) as TreeViewItemAdv;
+                if (currentContainer == null)
+                {
+                    return false;
+                }
             }
             if (currentContainer != null)
             {
