@@ -81,9 +81,9 @@ namespace Daltemex.LogViewer.FilterParser
             if (node.Attributes != null)
             {
                 Field = node.Attributes["Field"].Value;
-                // FField is set from the FullName attribute with no fallback, so a missing
-                // FullName throws here, before the try block below is reached.
-                FField = node.Attributes["FullName"].Value;
+                // FField is set from the FullName attribute, falling back to Field when it is
+                // missing.
+                FField = node.Attributes["FullName"] != null ? node.Attributes["FullName"].Value : Field;
                 // An unknown or empty restriction name falls back to Is instead of failing.
                 Restriction = GetEnumFromString(node.Attributes["Restriction"].Value, FilterEvaluateEnum.Is);
                 Type = node.Attributes["Type"].Value;

@@ -53,11 +53,11 @@ public class FilterParserTests
         Assert.False(parser.TryLoad("<Filters Limit=\"5\">"));
         Assert.False(parser.TryLoad("<Filters><Filter/></Filters>"));
 
-        // A filter without FullName stops the load; the ones before it stay.
-        Assert.False(parser.TryLoad("<Filters Limit=\"1\">" +
+        // A filter without FullName takes its Field as the full name.
+        Assert.True(parser.TryLoad("<Filters Limit=\"1\">" +
             "<Filter Field=\"LogType\" FullName=\"Type\" Type=\"string\" Restriction=\"Is\" Table=\"\" LowerBounds=\"Error\"/>" +
             "<Filter Field=\"LogType\" Type=\"string\" Restriction=\"Is\" Table=\"\" LowerBounds=\"Error\"/></Filters>"));
-        Assert.Single(parser.GetFilters());
+        Assert.Equal(new[] { "Type", "LogType" }, parser.GetFilters().Select(f => f.FullName).ToArray());
     }
 
     private static Filter NewFilter(string type, FilterEvaluateEnum restriction, params string[] bounds)
