@@ -23,6 +23,10 @@ namespace Daltemex.LogViewer.FilterParser
                 {
                     XmlDocument xmlDocument = new XmlDocument();
                     xmlDocument.XmlResolver = null;
+                    if (!(value is string))
+                    {
+                        return null;
+                    }
                     xmlDocument.LoadXml((value as string));
                     XmlNodeList logs = xmlDocument.GetElementsByTagName("Log");
                     for (int x = 0; x < logs.Count; x++)
