@@ -17,7 +17,7 @@ namespace Daltemex.LogViewer.FilterParser
             string parm = parameter as string;
             UTCToLocalConverter converter = new UTCToLocalConverter();
 
-            if (parm != null && parm != "")
+            if (parm != null && parm != "" && value is string)
             {
                 try
                 {
