@@ -39,9 +39,9 @@ namespace Daltemex.LogViewer.FilterParser
                                         {
                                             // Drops the text after the last space. For example,
                                             // "2024-01-05 10:00:00" becomes "2024-01-05". Text
-                                            // without a space throws ArgumentOutOfRangeException,
-                                            // which the XmlException catch does not handle.
-                                            return node.InnerText.Substring(0, node.InnerText.LastIndexOf(' '));
+                                            // without a space is returned whole.
+                                            int space = node.InnerText.LastIndexOf(' ');
+                                            return space < 0 ? node.InnerText : node.InnerText.Substring(0, space);
                                         }
                                         else if (targetType == typeof(DateTime))
                                         {
