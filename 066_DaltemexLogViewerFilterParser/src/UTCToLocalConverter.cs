@@ -35,14 +35,14 @@ namespace Daltemex.LogViewer.FilterParser
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A string comes back as a local DateTime object, not as UTC text. A DateTime comes
-            // back as a UTC string, so the two branches return different types.
+            // A string is read as local time and comes back as UTC text. A DateTime comes
+            // back as a UTC string, so both branches return the same type.
             if (value.GetType() == typeof(string))
             {
                 DateTime newDate;
                 if (DateTime.TryParseExact((value as string), DateTimeFormat, null, DateTimeStyles.AssumeLocal, out newDate))
                 {
-                    return newDate.ToLocalTime();
+                    return newDate.ToUniversalTime().ToString(DateTimeFormat);
                 }
             }
             else if (value.GetType() == typeof(DateTime))
