@@ -364,7 +364,9 @@ namespace Daltemex.PlayerView.Common
         private void MoxieDataSheetGrid_Unloaded(object sender, RoutedEventArgs e)
         {
             Trace.TraceInformation(String.Format("MoxieDataSheetGrid_Unloaded;HashCode:{0}", sender.GetHashCode()));
+            var dataSheet = _dataSheet;
             UnsubscribeToAllCellValueChanges();
+            _dataSheet = dataSheet;
             this.Model.QueryCellInfo -= Model_QueryCellInfo;
             this.Model.CommitCellInfo -= Model_CommitCellInfo;
             this.Model.SelectionChanging -= Model_SelectionChanging;
@@ -831,9 +833,9 @@ namespace Daltemex.PlayerView.Common
             switch (e.Key)
             {
                 case Key.Delete:
-                    // Delete runs Clear Contents, and then the base key handling still runs.
-                    // Exceptions from the base handling are swallowed.
-                    ClearContentsCommand.Execute(null, this);
+                    // Outside cell editing, Delete runs Clear Contents, and then the base key
+                    // handling still runs. Exceptions from the base handling are swallowed.
+                    if (!this.CurrentCell.IsEditing) ClearContentsCommand.Execute(null, this);
                     break;
             }
 
@@ -896,7 +898,9 @@ namespace Daltemex.PlayerView.Common
         {
             // Cut copies first and only records the source sheet. The source cells are cleared
             // later, when Paste runs.
+            _cutCopyAction = PasteMode.None;
             OnExecutedCopy(e);
+            if (_cutCopyAction != PasteMode.Copy) return;
 
             _cutCopyAction = PasteMode.Cut;
             _sourceSheet = this.DataSheet;
@@ -977,6 +981,12 @@ namespace Daltemex.PlayerView.Common
             // Each line of text fills one row and each tab-separated value fills the next column,
             // starting from the current cell. For example, "a\tb\nc" pasted at B2 gives B2=a, C2=b
             // and B3=c.
+            // On the same sheet, the cut source is cleared before pasting, so overlapping cells
+            // keep the pasted values.
+            if (_cutCopyAction == PasteMode.Cut && _sourceSheet.Equals(this.DataSheet))
+            {
+                ClearContentsCommand.Execute(_lastSelection, this);
+            }
             using (System.IO.TextReader textReader = new System.IO.StringReader(clipboardText))
             {
                 string line = textReader.ReadLine();
@@ -988,7 +998,7 @@ namespace Daltemex.PlayerView.Common
                         CellLocation pos = new CellLocation(currentRow, currentColumn);
                         // The data cell is created first, so that setting the grid value commits
                         // to an existing data cell.
-                        if (_dataSheet[pos] == null)
+                        if (_dataSheet != null && _dataSheet[pos] == null)
                         {
                             _dataSheet.CreateCell(pos);
                         }
@@ -1004,14 +1014,10 @@ namespace Daltemex.PlayerView.Common
 
             if (_cutCopyAction == PasteMode.Cut)
             {
-                // On the same sheet, the source cells are cleared through Clear Contents. For
-                // another sheet, the source data cells are emptied directly, and cells that do not
-                // exist there are skipped.
-                if (_sourceSheet.Equals(this.DataSheet))
-                {
-                    ClearContentsCommand.Execute(_lastSelection, this);
-                }
-                else
+                // On the same sheet, the source cells were already cleared through Clear Contents
+                // before pasting. For another sheet, the source data cells are emptied directly,
+                // and cells that do not exist there are skipped.
+                if (!_sourceSheet.Equals(this.DataSheet))
                 {
                     GridRangeInfo rg;
                     int row;
