@@ -2698,9 +2698,8 @@ namespace Daltemex.PlayerView.Common
 				player.AllowLogUpdates = true;
 				PlaybackArea.DataContext = player;
 
-				// The collection handler is removed from _debugLog's source, but ScriptLogView
-				// attaches it to _PreviewTransmissionLog's source, so the two lists must not
-				// differ for the handler to be balanced.
+				// The collection handler is removed from _debugLog's source, the same source
+				// that ScriptLogView attaches it to, so the handler stays balanced.
 				if (_debugLog.ItemsSource != null)
 				{
 					((INotifyCollectionChanged)_debugLog.ItemsSource).CollectionChanged -= DebugLog_CollectionChanged;
@@ -2756,9 +2755,9 @@ namespace Daltemex.PlayerView.Common
 						player.SetCurrentPlayerToMode(PreviewState.ScriptLogView);
 						LoadAssignedTasks(player);
 
-						if (_PreviewTransmissionLog.ItemsSource != null)
+						if (_debugLog.ItemsSource != null)
 						{
-							((INotifyCollectionChanged)_PreviewTransmissionLog.ItemsSource).CollectionChanged +=
+							((INotifyCollectionChanged)_debugLog.ItemsSource).CollectionChanged +=
 																										DebugLog_CollectionChanged;
 						}
 						break;
