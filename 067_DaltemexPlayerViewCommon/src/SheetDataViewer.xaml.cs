@@ -514,14 +514,13 @@ namespace Daltemex.PlayerView.Common
                     DataReferences.Clear();
                 }
                 // A pointer that is not yet valid subscribes to resolution and starts the resolver
-                // later. A null pointer throws there, and the empty catch swallows that, which
-                // also skips the display update below.
+                // later. A null pointer starts no resolver, and the display update below still runs.
                 var inferenceRef = _connection.ResolvePointer(assignedItem);
                 if (inferenceRef != null && inferenceRef.IsValid)
                 {
                     StartResolver(inferenceRef);
                 }
-                else
+                else if (inferenceRef != null)
                 {
                     inferenceRef.PointerResolved += ItemPointer_PointerResolved;
                 }
