@@ -26,8 +26,8 @@ namespace Daltemex.PlayerView.Common
         public ICommand OKCommand => _okCommand;
 
         /// <summary>
-        /// The change event names "Players", not "SelectedPlayers", so bindings to SelectedPlayers
-        /// are not refreshed.
+        /// The change event names "SelectedPlayers", so bindings to SelectedPlayers
+        /// are refreshed.
         /// </summary>
         public List<PlayerFolder> SelectedPlayers
         {
@@ -41,7 +41,7 @@ namespace Daltemex.PlayerView.Common
                 if (_players != value)
                 {
                     _players = value;
-                    OnPropertyChanged("Players");
+                    OnPropertyChanged("SelectedPlayers");
                 }
             }
         }
@@ -93,8 +93,8 @@ namespace Daltemex.PlayerView.Common
         }
 
         /// <summary>
-        /// Copies the tasks into a new list. No view is attached here, so running OK would fail on
-        /// a null View.
+        /// Copies the tasks into a new list. No view is attached here, so running OK has no view
+        /// to close.
         /// </summary>
         public TaskSelectionViewModel(IEnumerable<ScriptTask> tasks)
         {
@@ -112,7 +112,7 @@ namespace Daltemex.PlayerView.Common
 
         private void ExecuteOk(object parameter)
         {
-            View.Close(true);
+            View?.Close(true);
         }
     }
 }
