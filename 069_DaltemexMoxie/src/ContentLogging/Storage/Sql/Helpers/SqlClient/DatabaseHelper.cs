@@ -444,7 +444,7 @@ DROP DATABASE[{0}];", EscapeIdentifier(databaseName));
             // one.
             var command = GetCommand(sql, connection, transaction);
             command.Parameters.Add(new SqlParameter("@objname", oldName));
-            command.Parameters.Add(new SqlParameter("@newname ", newName));
+            command.Parameters.Add(new SqlParameter("@newname", newName));
             // sp_rename can rename any object in the current database, so this also renames things
             // that are not tables.
             command.CommandType = CommandType.StoredProcedure;
@@ -463,7 +463,7 @@ DROP DATABASE[{0}];", EscapeIdentifier(databaseName));
             // The connection has to be open already; this method neither opens nor closes it.
             var command = GetCommand(sql, connection, transaction);
             command.Parameters.Add(new SqlParameter("@objname", oldName));
-            command.Parameters.Add(new SqlParameter("@newname ", newName));
+            command.Parameters.Add(new SqlParameter("@newname", newName));
             command.CommandType = CommandType.StoredProcedure;
             command.ExecuteNonQuery();
         }
