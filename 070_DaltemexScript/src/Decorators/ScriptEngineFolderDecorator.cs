@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Daltemex.Script.Service.Settings;
 using Daltemex.Data;
 
@@ -148,7 +149,9 @@ namespace Daltemex.Script.Decorators
                 if (HeartbeatTimeDataItem != null)
                 {
                     DateTime heartbeatTime;
-                    if (DateTime.TryParse(HeartbeatTimeDataItem.Value.ToString(), out heartbeatTime))
+                    string heartbeatText = HeartbeatTimeDataItem.Value.ToString();
+                    if (DateTime.TryParse(heartbeatText, CultureInfo.InvariantCulture, DateTimeStyles.None, out heartbeatTime)
+                        || DateTime.TryParse(heartbeatText, out heartbeatTime))
                     {
                         return heartbeatTime;
                     }
@@ -171,8 +174,8 @@ namespace Daltemex.Script.Decorators
                     {
                         // Twelve-hour clock with an AM/PM marker; for example 14:05:09 on 3 March
                         // 2021 is written as "2021-03-03 02:05:09 PM", which the getter reads back
-                        // as 14:05:09 under a culture whose AM/PM designators match.
-                        HeartbeatTimeDataItem.Value = value.Value.ToString("yyyy-MM-dd hh:mm:ss tt");
+                        // as 14:05:09 whatever the current culture's AM/PM designators are.
+                        HeartbeatTimeDataItem.Value = value.Value.ToString("yyyy-MM-dd hh:mm:ss tt", CultureInfo.InvariantCulture);
                     }
                 }
 
