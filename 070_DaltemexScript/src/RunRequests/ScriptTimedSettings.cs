@@ -361,9 +361,9 @@ namespace Daltemex.Script.RunRequests
         {
             var nowUtc = DateTime.UtcNow;
 
-            // The weekday is taken from the UTC date, while IsRunnableAtTime checks the window
+            // The weekday is taken from the local date, as IsRunnableAtTime checks the window
             // against the local time of day.
-            if (!IsRunnableOnDayOfWeek(nowUtc.DayOfWeek))
+            if (!IsRunnableOnDayOfWeek(nowUtc.ToLocalTime().DayOfWeek))
             {
                 return false;
             }
@@ -414,8 +414,8 @@ namespace Daltemex.Script.RunRequests
             
             if (!lastRunDateTime.HasValue)
             {
-                // With no last run, the search starts from the current UTC time.
-                nextContender = DateTime.UtcNow;
+                // With no last run, the search starts from the current local time.
+                nextContender = DateTime.Now;
             }
             else
             {
