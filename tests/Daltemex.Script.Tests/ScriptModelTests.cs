@@ -97,5 +97,18 @@ namespace Daltemex.Script.Tests
             Assert.True(settings.LogSuccessfulRuns);
             Assert.Equal(1, changed);
         }
+
+        [Fact]
+        public void NextRunTime_FindsTheNearestWindowOnAnAllowedDay()
+        {
+            var wednesday = new DateTime(2024, 1, 3);
+            TimeSpan eight = TimeSpan.FromHours(8), five = TimeSpan.FromHours(17);
+
+            // An overnight window not yet reached today opens at its start, not at midnight.
+            Assert.Equal(wednesday.AddHours(22), TimeRangeHelper.GetNextAvailableDateTimeNext7Days(wednesday.AddHours(12), TimeSpan.FromHours(22), TimeSpan.FromHours(6), true, true, true, true, true, true, true));
+            // Friday's window follows an early Wednesday off, and a Wednesday whose window has passed.
+            Assert.Equal(wednesday.AddDays(2) + eight, TimeRangeHelper.GetNextAvailableDateTimeNext7Days(wednesday.AddHours(7), eight, five, new[] { DayOfWeek.Friday }));
+            Assert.Equal(wednesday.AddDays(2) + eight, TimeRangeHelper.GetNextAvailableDateTimeNext7Days(wednesday.AddHours(18), eight, five, new[] { DayOfWeek.Wednesday, DayOfWeek.Friday }));
+        }
     }
 }

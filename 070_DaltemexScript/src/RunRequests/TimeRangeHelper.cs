@@ -175,8 +175,8 @@ namespace Daltemex.Script.RunRequests
                 {
                     // The window has not yet been reached today, so the result is today's date at
                     // StartTime. When start is after end, MissedTimeSpan is always false and the
-                    // result is 00:00 of the target's date.
-                    TimeSpan timeOfDay = new TimeSpan();
+                    // result is StartTime of the target's date.
+                    TimeSpan timeOfDay = startTime;
                     if (startTime < endTime)
                     {
                         timeOfDay = startTime;
@@ -186,15 +186,15 @@ namespace Daltemex.Script.RunRequests
                 }
             }
             
-            // Later days are searched only when the target's time is inside or past the window;
-            // otherwise the result is null.
-            if (FallsBetween(startTime, endTime, targetDateTime.TimeOfDay) || MissedTimeSpan(startTime, endTime, targetDateTime.TimeOfDay))
+            // Later days are searched when the target's day is not available or its time is
+            // inside or past the window; otherwise the result is null.
+            if (!availableDays.Contains(targetDateTime.DayOfWeek) || FallsBetween(startTime, endTime, targetDateTime.TimeOfDay) || MissedTimeSpan(startTime, endTime, targetDateTime.TimeOfDay))
             {
-                // false sorts before true, so days on or after the target's weekday come first,
+                // false sorts before true, so days after the target's weekday come first,
                 // then by enum value (Sunday 0 to Saturday 6). From Wednesday, {Monday, Friday}
-                // picks Friday and {Monday} picks Monday. The target's own weekday sorts first and
-                // yields the same weekday a week later.
-                var nextDayOfWeek = availableDays.OrderBy(item => item < targetDateTime.DayOfWeek).ThenBy(item => item.GetHashCode()).First();
+                // picks Friday and {Monday} picks Monday. The target's own weekday sorts with the
+                // earlier days and yields the same weekday a week later.
+                var nextDayOfWeek = availableDays.OrderBy(item => item <= targetDateTime.DayOfWeek).ThenBy(item => item.GetHashCode()).First();
                 
                 var nextDateTime = GetMidnightOnNextDayOfWeek(targetDateTime, nextDayOfWeek);
                 // Overnight windows start the chosen day at midnight.
