@@ -394,8 +394,8 @@ namespace Daltemex.EnterpriseSetupLibrary {
 		#endregion
 
 		/// <summary>
-		/// Reads every record, logs analyzer errors sorted by code, then writes the relative-path
-		/// updates in one update scope. The connection is disposed only on the success path.
+		/// Reads every record, logs analyzer errors sorted by code, then, with repair set, writes the
+		/// relative-path updates in one update scope. The connection is disposed only on the success path.
 		/// </summary>
 		private bool DoAnalysis(IBackboneSqlConnection sqlReader, bool repair) {
 			var builder = new System.Text.StringBuilder();
@@ -441,7 +441,7 @@ namespace Daltemex.EnterpriseSetupLibrary {
 			builder.Append(Environment.NewLine);
 			var folders = analzyzer.UpdateRelativePathsFiles(sqlReader.Items);
 			var countdowntot = folders.Count;
-			if (countdowntot > 0) {
+			if (repair && countdowntot > 0) {
 				var count = 0;
 				// All record updates share one BeginUpdate scope, which is disposed after the last
 				// record is written.
