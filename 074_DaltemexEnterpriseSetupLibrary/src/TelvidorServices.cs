@@ -188,10 +188,9 @@ namespace Daltemex.EnterpriseSetupLibrary
             // dependencies on given Services.
             foreach (ServiceController svcCtrl in ServiceController.GetServices())
             {
-                // DependentServices of svcCtrl lists the services that depend on svcCtrl. A match
-                // here therefore records svcCtrl, the service that depCtrl depends on, not the
-                // dependent itself.
-                foreach (ServiceController depSvcCtrl in svcCtrl.DependentServices)
+                // ServicesDependedOn of svcCtrl lists the services that svcCtrl depends on. A match
+                // here therefore records svcCtrl, the service that depends on the given service.
+                foreach (ServiceController depSvcCtrl in svcCtrl.ServicesDependedOn)
                 {
                     foreach (string s in arrServiceNames)
                     {
@@ -206,7 +205,7 @@ namespace Daltemex.EnterpriseSetupLibrary
                             }
 
                             namesOfSvcToBeStopped.Add(svcCtrl.DisplayName);
-                            // The status recorded is the dependent's when it is stopped, otherwise
+                            // The status recorded is the given service's when it is stopped, otherwise
                             // svcCtrl's own. This keeps the two output lists index-aligned, one
                             // status per recorded name.
                             if (depSvcCtrl.Status == ServiceControllerStatus.Stopped)
