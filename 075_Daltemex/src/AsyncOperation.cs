@@ -85,8 +85,12 @@ namespace Daltemex
 
         internal void Complete(object result)
         {
-			// Only a second completion is rejected; an aborted operation can still complete and is
-			// then marked Completed.
+			// A second completion is rejected; the completion of an aborted operation is ignored and
+			// the operation stays Aborted.
+			if (this.Status == DispatcherOperationStatus.Aborted)
+			{
+				return;
+			}
 			if (this.Status == DispatcherOperationStatus.Completed)
 			{
 				throw new InvalidOperationException("Operation has already completed.");
