@@ -25,10 +25,10 @@ namespace Daltemex.Common
       if (value != null)
       {
         // Cuts the text before the first "(", together with the one character in front of it.
-        // Example: "Name (x)" becomes "Name". A value that starts with "(" makes Substring throw,
+        // Example: "Name (x)" becomes "Name". A value that starts with "(" becomes empty,
         // and a value that is not a string makes the cast throw.
         result = ((string)value).Contains("(") ?
-          ((string)value).Substring(0, ((string)value).IndexOf("(") - 1) : (string)value;
+          ((string)value).Substring(0, Math.Max(0, ((string)value).IndexOf("(") - 1)) : (string)value;
       }
 
       return result;
