@@ -101,7 +101,10 @@ namespace Daltemex.Common.Diagnostics
             }
             catch
             {
-
+                if (!_IgnoreExceptions)
+                {
+                    throw;
+                }
             }
         }
 
