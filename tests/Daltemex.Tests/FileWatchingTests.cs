@@ -49,5 +49,25 @@ namespace Daltemex.Tests
                 watcher.StopService();
             }
         }
+
+        [Fact]
+        public void Space_watcher_measures_the_room_left_against_the_whole_drive()
+        {
+            var drive = new DriveInfo("/");
+            var freePercent = (int)(100 * drive.AvailableFreeSpace / drive.TotalSize);
+            // One more byte leaves about freePercent of the drive free: under a minimum two points
+            // higher, above one two points lower.
+            using (var watcher = new FileSystemStorageSpaceWatcherService("Daltemex tests", "/", freePercent + 2, TimeSpan.FromMinutes(1)))
+            {
+                watcher.Startup();
+                for (int i = 0; i < 200 && watcher.PercentAvailableFreeSpace == 0; i++)
+                    Thread.Sleep(50);
+
+                Assert.False(watcher.CanWriteFile(1));
+                watcher.MinimumPercentAvailableFreeSpace = Math.Max(0, freePercent - 2);
+                Assert.True(watcher.CanWriteFile(1));
+                watcher.Shutdown();
+            }
+        }
     }
 }

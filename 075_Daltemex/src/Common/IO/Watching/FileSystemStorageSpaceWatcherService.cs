@@ -479,7 +479,7 @@ namespace Daltemex.Common.IO.Watching
         private bool CanWriteFileInternal(long fileSize)
         {
             var spaceRemaining = this._CurrentAvaliableFreeSpace - fileSize;
-            var percentageSpaceRemaining = 100.0d * ((1.0d * spaceRemaining) / (1.0d * this._CurrentAvaliableFreeSpace));
+            var percentageSpaceRemaining = 100.0d * ((1.0d * spaceRemaining) / (1.0d * this._TotalDriveSize));
             return percentageSpaceRemaining >= this._MinimumPercentAvailableFreeSpace;
         }
         #endregion
