@@ -394,7 +394,7 @@ namespace Daltemex.Common.IO.Watching
                         if (!File.Exists(item.FullName))
                         {
                             this._Dictionary.Remove(key);
-                            this.OnDeleted(this._FolderPath, key);
+                            this.OnDeleted(this._FolderPath, Path.GetFileName(item.FullName));
                         }
                     }
 
