@@ -114,7 +114,7 @@ namespace Daltemex.Common
 					}
 
 					string subject = certificate.Subject.ToUpper();
-					if (subject.Contains("CN=DALTEMEX CORPORATION") && subject.Contains("OU=DEVELOPMENT") && subject.Contains("O=DALTEMEX CORPORATION"))
+					if (subject.Contains("CN=DALTEMEX CORPORATION") && subject.Contains("OU=DEVELOPMENT") && subject.Contains("O=DALTEMEX CORPORATION") && isTrustedChain(certificate))
 					{
                         return true;
 					}
@@ -123,6 +123,17 @@ namespace Daltemex.Common
 				}
 			}
 			return false;
+		}
+
+		private static bool isTrustedChain(System.Security.Cryptography.X509Certificates.X509Certificate certificate)
+		{
+			var cert2 = new System.Security.Cryptography.X509Certificates.X509Certificate2(certificate);
+			var chain = new System.Security.Cryptography.X509Certificates.X509Chain();
+			// The package's signer must chain to a trusted root. Revocation lists are not fetched (the
+			// machine may be offline) and an expired signer still counts, as a timestamped package stays valid.
+			chain.ChainPolicy.RevocationMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.NoCheck;
+			chain.ChainPolicy.VerificationFlags = System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreNotTimeValid;
+			return chain.Build(cert2);
 		}
 
         public static KnownMoxieApp GetApplicationTypeFromGuid(string guidStr)
