@@ -171,7 +171,14 @@ namespace Daltemex.Common
                 string domain;
                 // A user name may carry a domain part; it is split before the share login.
                 NetworkShareAccesser.GetDomainAndUser(_networkCredential.UserName, out domain, out user);
-                networkShare = NetworkShareAccesser.Access(domain, user, SecureHelper.SecureStringToString(_networkCredential.SecurePassword));
+                if (!String.IsNullOrEmpty(domain))
+                {
+                    networkShare = NetworkShareAccesser.Access(computer, domain, user, SecureHelper.SecureStringToString(_networkCredential.SecurePassword));
+                }
+                else
+                {
+                    networkShare = NetworkShareAccesser.Access(computer, user, SecureHelper.SecureStringToString(_networkCredential.SecurePassword));
+                }
                 bNetworkShareAccess = true;
                 // The root of the computer, for example \\server\, is probed after login.
                 bPathIsValid = Directory.Exists(string.Format(@"\\{0}\", computer));
