@@ -274,7 +274,7 @@ namespace Daltemex.Common
 				var process = new Process();
 				try
 				{
-					process.StartInfo.FileName = Path.GetFileName(_MonitorPath);
+					process.StartInfo.FileName = Path.GetFullPath(_MonitorPath);
 
 					var path = Path.GetFullPath(_MonitorPath);
 					path = path.Substring(0, path.LastIndexOf("\\", StringComparison.Ordinal));
@@ -285,6 +285,10 @@ namespace Daltemex.Common
 					process.Start();
 				}
 				catch (InvalidOperationException)
+				{
+					OnStartingMonitorFailed();
+				}
+				catch (System.ComponentModel.Win32Exception)
 				{
 					OnStartingMonitorFailed();
 				}
