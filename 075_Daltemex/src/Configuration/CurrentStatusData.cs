@@ -224,11 +224,10 @@ namespace Daltemex.Configuration
             //pre v3.1 message format contains "UTC" and it follows a date-time string
             if (statusStr.Contains("UTC"))
             {
-                // Assumes a 19-character date plus a space precedes "UTC". The second argument is
-                // a length, so the cut can run past "UTC"; the check below trims it off again. If
-                // "UTC" starts earlier than 20 characters in, the Substring call throws outside
-                // the try block.
-                string datetime = statusStr.Substring(statusStr.IndexOf("UTC") - 20, statusStr.IndexOf("UTC", System.StringComparison.OrdinalIgnoreCase)).Trim();
+                // Assumes a 19-character date plus a space precedes "UTC". At most the 20
+                // characters just before "UTC" are taken.
+                int utcIndex = statusStr.IndexOf("UTC", System.StringComparison.Ordinal);
+                string datetime = statusStr.Substring(Math.Max(0, utcIndex - 20), Math.Min(utcIndex, 20)).Trim();
 
                 // the datetime must equal "2011-02-28 17:50:25" that is 19 characters long.
                 // if it still contains 'UTC', we must trim this otherwise the tryparse below does not work.
@@ -243,7 +242,7 @@ namespace Daltemex.Configuration
 
                     DateTime localdate;
                     if (DateTime.TryParseExact(
-                        datetime, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal,
+                        datetime, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal,
                         out localdate))
                     {
                         // update date to CurrentStatusData formated variable
