@@ -86,13 +86,18 @@ namespace Daltemex.Controls
     {
       List<T> removedItems = new List<T>(count);
 
-      // Removes from the same index each time because the later items shift down. The owner is not
-      // told about these removals.
+      // Removes from the same index each time because the later items shift down. The owner is
+      // told about these removals once they are all done.
       for (int i = 0; i < count; i++)
       {
         T item = _DefinitionSource[index];
         removedItems.Add(item);
         _DefinitionSource.RemoveAt(index);
+      }
+
+      foreach (T removedItem in removedItems)
+      {
+        _Owner.RemoveDefinition(removedItem);
       }
     }
 
