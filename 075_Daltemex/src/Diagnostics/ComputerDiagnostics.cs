@@ -115,7 +115,7 @@ namespace Daltemex.Diagnostics
         /// <returns></returns>
         [DllImport("psapi.dll", SetLastError = true)]
         static extern bool EnumProcessModules(IntPtr hProcess,
-            [Out][In][MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.U4)]
+            [Out][In][MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.SysInt)]
             IntPtr[] lphModule,
             uint cb,
             [MarshalAs(UnmanagedType.U4)]
@@ -368,9 +368,9 @@ namespace Daltemex.Diagnostics
                                     diskData.Description = logicalDisk[ "Description" ] as string;
                                     diskData.VolumeName = logicalDisk[ "VolumeName" ] as string;
                                     diskData.ProviderName = logicalDisk[ "ProviderName" ] as string;
-                                    // The WMI value must unbox to the DriveType enum; any other
-                                    // boxed type throws and the disk is skipped with a trace line.
-                                    diskData.DriveType = (DriveType)logicalDisk[ "DriveType" ];
+                                    // The WMI value is unboxed as uint, then converted to the DriveType
+                                    // enum; a failure skips the disk with a trace line.
+                                    diskData.DriveType = (DriveType)(uint)logicalDisk[ "DriveType" ];
                                     // Unboxing to ulong? accepts a null value, as for a drive with
                                     // no media.
                                     diskData.FreeSpace = (ulong?)logicalDisk[ "FreeSpace" ];
