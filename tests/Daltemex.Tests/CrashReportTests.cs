@@ -28,5 +28,16 @@ namespace Daltemex.Tests
         {
             Assert.Throws<ArgumentNullException>(() => ExceptionSerializer.Serialize(null));
         }
+
+        [Fact]
+        public void A_type_load_report_keeps_its_loader_exceptions_past_empty_entries()
+        {
+            var thrown = new System.Reflection.ReflectionTypeLoadException(new[] { typeof(string), null }, new Exception[] { null, new TypeLoadException("missing") });
+
+            var info = ExceptionSerializer.Serialize(thrown).Element("ExceptionInformation");
+
+            Assert.Equal("ReflectionTypeLoadException", (string)info.Attribute("ExceptionType"));
+            Assert.Equal("missing", (string)info.Element("LoaderExceptions").Element("LoaderException").Element("ExceptionInformation").Attribute("Message"));
+        }
     }
 }

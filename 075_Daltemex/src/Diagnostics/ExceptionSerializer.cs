@@ -112,8 +112,8 @@ namespace Daltemex.Diagnostics
             if ((reflectionTypeLoaderException != null) && (reflectionTypeLoaderException.LoaderExceptions.Length > 0))
             {
                 // Loader entries can be null in a ReflectionTypeLoadException's array;
-                // GetExceptionInformation would then throw and drop the whole exception section.
-                yield return new XElement("LoaderExceptions", reflectionTypeLoaderException.LoaderExceptions.Select(e => new XElement("LoaderException", GetExceptionInformation(e))));
+                // those entries are skipped.
+                yield return new XElement("LoaderExceptions", reflectionTypeLoaderException.LoaderExceptions.Where(e => e != null).Select(e => new XElement("LoaderException", GetExceptionInformation(e))));
             }
             var fileNotFoundException = exception as System.IO.FileNotFoundException;
             if (fileNotFoundException != null)
@@ -147,8 +147,8 @@ namespace Daltemex.Diagnostics
                             new XAttribute("HandleCount", processInformation.HandleCount),
                             new XAttribute("Memory", processInformation.PhysicalMemory),
                             new XAttribute("PeakMemory", processInformation.PhysicalMemoryPeak),
-                            new XAttribute("VirtualMemory", processInformation.VirtualMemoryPeak),
-                            new XAttribute("PeakVirtualMemory", processInformation.PhysicalMemoryPeak));
+                            new XAttribute("VirtualMemory", processInformation.VirtualMemory),
+                            new XAttribute("PeakVirtualMemory", processInformation.VirtualMemoryPeak));
                     }
                     catch (Exception ex)
                     {
@@ -232,7 +232,7 @@ namespace Daltemex.Diagnostics
             {
                 environmentInformation.Add(
                     new XAttribute("OperatingSystemName", osInfo.Name),
-                    new XAttribute("OperatingSystemBuild", osInfo.Name),
+                    new XAttribute("OperatingSystemBuild", osInfo.BuildNumber),
                     new XAttribute("FreePhysicalMemory", osInfo.FreePhysicalMem),
                     new XAttribute("TotalPhysicalMemory", osInfo.TotalPhysicalMem),
                     new XAttribute("FreeVirtualMemory", osInfo.FreeVirtualMem),
