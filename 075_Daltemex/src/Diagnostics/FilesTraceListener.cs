@@ -160,7 +160,10 @@ namespace Daltemex.Diagnostics
                 if (this._FileDate == DateTime.Now.Date)
                     return writer;
                 else
+                {
                     this.CloseWriter();
+                    writer = null;
+                }
             }
 
             // Flush passes false so that it never creates an empty file just to flush it.
