@@ -33,7 +33,7 @@ namespace Daltemex.Diagnostics
 
             // An unnumbered "app.dmp" parses to 0, so the next dump after it is "app (1).dmp".
             var lastNumber = Directory.GetFiles(tempPath, process.ProcessName + "*.dmp")
-                .Select(f => (int?)GetFileNumber(f, nameLength))
+                .Select(f => (int?)GetFileNumber(Path.GetFileName(f), nameLength))
                 .OrderByDescending(i => i).FirstOrDefault();
 
             string filename;
@@ -77,7 +77,7 @@ namespace Daltemex.Diagnostics
         }
 
         /// <summary>
-        /// Scans the full path from the given index for the first run of digits; with no digits it
+        /// Scans the file name from the given index for the first run of digits; with no digits it
         /// returns 0.
         /// </summary>
         private static int GetFileNumber(string filepath, int startIndex)
