@@ -422,7 +422,8 @@ namespace Daltemex.Diagnostics
         public WcfTraceListener()
         {
             // Fires at once and then every second until the first Tick re-arms it.
-            _Timer = new Timer(Tick, null, 0, 1000);
+            _Timer = new Timer(Tick, null, Timeout.Infinite, Timeout.Infinite);
+            _Timer.Change(0, 1000);
         }
 
         public WcfTraceListener(int portNumber, string servicePath) : this()
@@ -473,8 +474,11 @@ namespace Daltemex.Diagnostics
             try
             {
                 var callback = OperationContext.Current.GetCallbackChannel<ITraceListenerCallback>();
-                if (!_Subscriptions.Contains(callback))
-                    _Subscriptions.Add(callback);
+                lock (_Subscriptions)
+                {
+                    if (!_Subscriptions.Contains(callback))
+                        _Subscriptions.Add(callback);
+                }
 
                 return true;
             }
@@ -489,8 +493,11 @@ namespace Daltemex.Diagnostics
             try
             {
                 var callback = OperationContext.Current.GetCallbackChannel<ITraceListenerCallback>();
-                if (_Subscriptions.Contains(callback))
-                    _Subscriptions.Remove(callback);
+                lock (_Subscriptions)
+                {
+                    if (_Subscriptions.Contains(callback))
+                        _Subscriptions.Remove(callback);
+                }
 
                 return true;
             }
@@ -511,23 +518,29 @@ namespace Daltemex.Diagnostics
 
             // Iterating from the end means RemoveAt(i) leaves the lower indices, still to be
             // visited, on the same entries.
-            var callbacks = _Subscriptions.ToArray();
-            for (var i = callbacks.Length - 1; i >= 0; i--)
+            lock (_Subscriptions)
             {
-                var callback = callbacks[i];
-                // Channels that are closed or faulted are dropped instead of queued.
-                if (((ICommunicationObject)callback).State == CommunicationState.Opened)
+                var callbacks = _Subscriptions.ToArray();
+                for (var i = callbacks.Length - 1; i >= 0; i--)
                 {
-                    // The remote call is not made here. It is queued and run by Tick on the timer
-                    // thread, so a slow viewer does not hold up the code that writes the trace.
-                    _CallbackInvocationQueue.Enqueue(new CallbackInvocationRequest(callback, () =>
+                    var callback = callbacks[i];
+                    // Channels that are closed or faulted are dropped instead of queued.
+                    if (((ICommunicationObject)callback).State == CommunicationState.Opened)
                     {
-                        callback.Trace(message);
-                    }));
-                }
-                else
-                {
-                    _Subscriptions.RemoveAt(i);
+                        // The remote call is not made here. It is queued and run by Tick on the timer
+                        // thread, so a slow viewer does not hold up the code that writes the trace.
+                        lock (_CallbackInvocationQueue)
+                        {
+                            _CallbackInvocationQueue.Enqueue(new CallbackInvocationRequest(callback, () =>
+                            {
+                                callback.Trace(message);
+                            }));
+                        }
+                    }
+                    else
+                    {
+                        _Subscriptions.RemoveAt(i);
+                    }
                 }
             }
         }
@@ -541,9 +554,15 @@ namespace Daltemex.Diagnostics
         {
             _Timer.Change(Timeout.Infinite, Timeout.Infinite);
 
-            while (_CallbackInvocationQueue.Count > 0)
+            while (true)
             {
-                var entry = _CallbackInvocationQueue.Dequeue();
+                CallbackInvocationRequest entry;
+                lock (_CallbackInvocationQueue)
+                {
+                    if (_CallbackInvocationQueue.Count == 0)
+                        break;
+                    entry = _CallbackInvocationQueue.Dequeue();
+                }
                 try
                 {
                     entry.Method();
@@ -552,7 +571,10 @@ namespace Daltemex.Diagnostics
                 {
                     // A callback that throws is unsubscribed. Requests already queued for it are
                     // still tried.
-                    _Subscriptions.Remove(entry.Callback);
+                    lock (_Subscriptions)
+                    {
+                        _Subscriptions.Remove(entry.Callback);
+                    }
                 }
             }
 
