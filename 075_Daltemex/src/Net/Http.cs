@@ -203,8 +203,8 @@ namespace Daltemex.Net
 		}
 
 		/// <summary>
-		/// Despite the parameter name, a full filename works: the text after the first dot is used,
-		/// e.g. "Show.Logo.PNG" gives "show".
+		/// Despite the parameter name, a full filename works: the text after the last dot is used,
+		/// e.g. "Show.Logo.PNG" gives "png".
 		/// </summary>
 		public static void SetContentType( string extension, WebOperationContext operationContext = null )
 		{
@@ -215,7 +215,7 @@ namespace Daltemex.Net
 			{
 				// The lookbehind needs a dot, so input without one matches nothing and yields an
 				// empty key, which is never in the table.
-				var ext = Regex.Match( extension, @"(?<=\.)[a-zA-Z0-9]+" ).Value.ToLower();
+				var ext = Regex.Match( extension, @"(?<=\.)[a-zA-Z0-9]+", RegexOptions.RightToLeft ).Value.ToLower();
 				string mimeVal;
 				// Unknown extensions leave the content type unchanged.
 				if ( _MimeTypes.Value.TryGetValue( ext, out mimeVal ) )
