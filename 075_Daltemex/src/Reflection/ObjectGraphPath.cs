@@ -132,6 +132,10 @@ namespace Daltemex.Reflection
                 var propertyName = GetPropertyName(fullPropertyName);
 
                 // Get the property info from our current object.
+                if (current == null)
+                {
+                    error = true; break;
+                }
                 var propertyInfo = current.GetType().GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
                 if (propertyInfo == null)
                 {
@@ -150,7 +154,7 @@ namespace Daltemex.Reflection
 
                     // We also need to use a different mechanism to determine the PropertyInfo in the
                     // case of an indexer.
-                    propertyInfo = GetInt32IndexerProperty(current);
+                    propertyInfo = current == null ? null : GetInt32IndexerProperty(current);
                     if (propertyInfo == null)
                     {
                         error = true; break;
