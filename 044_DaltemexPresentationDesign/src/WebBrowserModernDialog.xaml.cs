@@ -146,7 +146,8 @@ namespace Daltemex.Presentation.Design
             {
                 // Without a cover window the whole visible page area becomes the visible
                 // rectangle.
-                VisibleRectangle = BrowserBounds;
+                VisibleRectangle = new Rect( BrowserBounds.X * WebZoneModern.DpiFactor, BrowserBounds.Y * WebZoneModern.DpiFactor,
+                                             BrowserBounds.Width * WebZoneModern.DpiFactor, BrowserBounds.Height * WebZoneModern.DpiFactor );
             }
         }
 
