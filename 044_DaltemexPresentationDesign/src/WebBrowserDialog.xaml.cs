@@ -338,7 +338,7 @@ namespace Daltemex.Presentation.Design
 						}
 					}
 				}
-				var pointer = FileSystemDataSource.Local.ResolvePointer(newPath.AbsolutePath);
+				var pointer = FileSystemDataSource.Local.ResolvePointer(newPath.LocalPath);
 				Source = new ValueReference(FileSystemDataSource.Local, pointer);
 			}
 			else
