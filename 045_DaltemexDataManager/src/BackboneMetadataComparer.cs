@@ -128,32 +128,32 @@ namespace Daltemex.DataManager
                     // Try comparing Values
                     if (direction == ListSortDirection.Ascending)
                     {
-                        // The typed CompareTo calls take the other side as object, so both values
-                        // must have the same type or CompareTo throws.
-                        if (leftValue is DateTime)
+                        // The typed CompareTo calls take the other side as object, so they are
+                        // used only when both values have the same type.
+                        if (leftValue is DateTime && rightValue is DateTime)
                         {
                             DateTime x = (DateTime)leftValue;
                             return x.CompareTo( rightValue);
                         }
 
-                        if (leftValue is TimeSpan)
+                        if (leftValue is TimeSpan && rightValue is TimeSpan)
                         {
                             TimeSpan y = (TimeSpan)leftValue;
                             return y.CompareTo(rightValue);
                         }
 
-                        if (leftValue is int)
+                        if (leftValue is int && rightValue is int)
                         {
                             int x = (int)leftValue;
                             return x.CompareTo(rightValue);
                         }
 
-                        if (leftValue is double)
+                        if (leftValue is double && rightValue is double)
                         {
                             double x = (double)leftValue;
                             return x.CompareTo(rightValue);
                         }
-                        if (leftValue is bool)
+                        if (leftValue is bool && rightValue is bool)
                         {
                             bool x = (bool)leftValue;
                             return x.CompareTo(rightValue);
@@ -164,27 +164,27 @@ namespace Daltemex.DataManager
                     {
                         // Descending tests the type of the right value and compares right to left,
                         // which reverses the order.
-                        if (rightValue is DateTime)
+                        if (rightValue is DateTime && leftValue is DateTime)
                         {
                             return ((DateTime)rightValue).CompareTo(leftValue);
                         }
 
-                        if (rightValue is TimeSpan)
+                        if (rightValue is TimeSpan && leftValue is TimeSpan)
                         {
                             return ((TimeSpan)rightValue).CompareTo(leftValue);
                         }
 
-                        if (rightValue is int)
+                        if (rightValue is int && leftValue is int)
                         {
                             return ((int)rightValue).CompareTo(leftValue);
                         }
 
-                        if (rightValue is double)
+                        if (rightValue is double && leftValue is double)
                         {
                             return ((double)rightValue).CompareTo(leftValue);
                         }
 
-                        if (rightValue is bool)
+                        if (rightValue is bool && leftValue is bool)
                         {
                             return ((bool)rightValue).CompareTo(leftValue);
                         }
