@@ -351,9 +351,8 @@ namespace Daltemex.DataManager
 
         private void ImportOperationProgress(object sender, BackboneConnectionOperationProgressEventArgs args)
         {
-            // Unlike the other handlers this assumes UserState is non-null; Equals on a boxed Guid
-            // is false for any other type.
-            if (args.UserState.Equals(OperationGuid))
+            // Events whose UserState is null or a Guid other than OperationGuid are ignored.
+            if (OperationGuid.Equals(args.UserState))
             {
                 // Events that carry errors or warnings do not update stage, step or progress.
                 if (args.HasErrorsOrWarnings)
