@@ -179,5 +179,17 @@ namespace Daltemex.Script.Execution.Tests
             Assert.True(runner.RunEnd.HasValue);
             Assert.Contains(runner.FinalVariableValues, v => v.StartsWith("n = "));
         }
+
+        [Fact]
+        public void Run_WriteLeftToTheFlushTimer_IsWrittenBeforeRunReturns()
+        {
+            var connection = _Connection;
+            Publish(connection, "Sheet2", new BackboneDataSheet());
+            var runner = new ScriptRunner("Application.Data.GetSheet('||Data|Sheet2')['C3'].Value = 'sent'\n");
+
+            runner.Run(connection, null, null, false);
+
+            Assert.Equal("sent", _Fixture.On(() => connection.ResolvePointer("||Data|Sheet2!C3").IsValid ? (string)connection["||Data|Sheet2!C3"].Value : null));
+        }
     }
 }

@@ -387,19 +387,13 @@ namespace Daltemex.Script.Api.Concrete
         #region Timer event handling methods
 
         /// <summary>
-        /// Runs on a thread-pool thread from System.Timers; the flag is cleared only after the
-        /// flush, so writes made during the flush queue without starting a second timer.
+        /// Runs on a thread-pool thread from System.Timers; the flag is cleared before the
+        /// flush, so writes made during the flush start a new timer.
         /// </summary>
         private void DataPipeFlushTimerOnElapsed(object sender, System.Timers.ElapsedEventArgs elapsedEventArgs)
         {
-            try
-            {
-                FlushAllPendingUpdates();
-            }
-            finally
-            {
-                _dataPipeFlushTimerRunning = false;
-            }
+            _dataPipeFlushTimerRunning = false;
+            FlushAllPendingUpdates();
         }
                 
         /// <summary>
@@ -493,6 +487,11 @@ namespace Daltemex.Script.Api.Concrete
         private void _Disposer_DisposeRequested(object sender, EventArgs e)
         {
             EndUpdate();
+            if (_dataPipeFlushTimer != null)
+            {
+                _dataPipeFlushTimer.Stop();
+            }
+            FlushAllPendingUpdates();
 
             for (int i = _Disposables.Count - 1; i >= 0; i--)
             {
