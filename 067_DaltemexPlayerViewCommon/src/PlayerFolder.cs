@@ -929,10 +929,9 @@ namespace Daltemex.PlayerView.Common
 
                         this.NotifyCurrentStatusChanged();
 
-                        // This is an ordinal string compare on the version text, not a numeric
-                        // one. For example "7.04" is less than "7.05", but "10.0" also sorts below
-                        // "7.05". An empty version sorts below as well.
-                        if (String.Compare(this.Version, "7.05") < 0)
+                        // Below 7.05 as UseScriptStatus compares it: "7.04" is below, "10.0" is
+                        // not, and an empty version is below as well.
+                        if (!this.UseScriptStatus)
                         {
                             //  fire ConfigurationChanged event on players below version 7.05
                             EventHandler configHandlers = this._ConfigurationChanged;
@@ -1933,8 +1932,10 @@ namespace Daltemex.PlayerView.Common
         {
             get
             {
-                // This uses the same ordinal string comparison against "7.05". An empty Version is
-                // lower, so script status is not used until the version item has arrived.
+                // The major version is compared numerically, then the text against "7.05". An empty
+                // Version is lower, so script status is not used until the version item has arrived.
+                int major;
+                if (int.TryParse(this.Version.Split('.')[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out major) && major != 7) return major > 7;
                 return this.Version.CompareTo("7.05") >= 0;
             }
         }
