@@ -23,7 +23,7 @@ namespace Daltemex.Script.Api.Concrete
         private string _logFileName;
         /// <summary>
         /// Counts calls to Append, not lines already written to disk; Clear and Delete reset it
-        /// even while buffered messages are still waiting.
+        /// and discard the buffered messages.
         /// </summary>
         private int _messageCount;
         private string _timeStampFormat = "yyyy-MM-dd HH:mm:ss";
@@ -189,8 +189,14 @@ namespace Daltemex.Script.Api.Concrete
         /// </summary>
         public void Delete()
         {
-            // Any buffered lines survive and will recreate the file on the next flush.
+            // Stops the pending flush and discards lines still waiting in _textlogs.
             this.StopLogOutputTimer();
+
+            lock (this._logFileLock)
+            {
+                this._textlogs.Clear();
+            }
+
             if (this.Exists())
             {
                 lock (this._logFileLock)
