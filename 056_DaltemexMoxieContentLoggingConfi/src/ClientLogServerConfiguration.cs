@@ -506,11 +506,11 @@ namespace Daltemex.Moxie.ContentLogging.Configuration
             if (string.Compare(name, "StatusRequestFrequency", StringComparison.OrdinalIgnoreCase) == 0)
             {
                 TimeSpan frequency = new TimeSpan(0, 0, 30);
-                // On failure TryParse sets frequency to TimeSpan.Zero, overwriting the 30-second
-                // start value, so unparsable text gives a zero frequency.
-                TimeSpan.TryParse(element.Value, out frequency);
-                // The parsed value is kept whole, including days, hours and fractions.
-                config.StatusRequestFrequency = frequency;
+                if (TimeSpan.TryParse(element.Value, out frequency))
+                {
+                    // The parsed value is kept whole, including days, hours and fractions.
+                    config.StatusRequestFrequency = frequency;
+                }
                 return;
             }
 
