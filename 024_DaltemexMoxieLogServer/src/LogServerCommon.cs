@@ -132,9 +132,11 @@ namespace Daltemex.Moxie.LogServer
                 return logFileName;
             }
 
-            if (logFileName.StartsWith(rootPath, StringComparison.OrdinalIgnoreCase))
+            string root = rootPath.TrimEnd('\\', '/');
+            if (logFileName.Length > root.Length && logFileName.StartsWith(root, StringComparison.OrdinalIgnoreCase)
+                && (logFileName[root.Length] == '\\' || logFileName[root.Length] == '/'))
             {
-                string fileName = logFileName.Substring(rootPath.Length + 1);
+                string fileName = logFileName.Substring(root.Length + 1);
                 return fileName;
             }
 
