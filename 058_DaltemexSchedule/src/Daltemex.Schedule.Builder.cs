@@ -569,7 +569,7 @@ namespace Daltemex.Schedule
         private void OnCanExecuteOpenMoxieItem(object sender, CanExecuteRoutedEventArgs e)
         {
             // Opening an item needs both the data server and its SQL connection.
-            if (_moduleMainForm != null && _moduleMainForm.LocalServer.IsDataServerConnected && _moduleMainForm.LocalServer.IsDataServerSqlConnected == true)
+            if (_moduleMainForm != null && _moduleMainForm.ActiveSchedule != null && _moduleMainForm.LocalServer.IsDataServerConnected && _moduleMainForm.LocalServer.IsDataServerSqlConnected == true)
             {
                 e.CanExecute = _moduleMainForm.ActiveSchedule.SchedulerControl.SelectedAppointments.Count == 1;
             }
