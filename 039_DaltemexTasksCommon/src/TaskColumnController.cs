@@ -1134,6 +1134,16 @@ namespace Daltemex.Tasks.Common
             // DoManualGridSort, so both paths share keys.
             var sColumn = e.Column.Header.ToString();
 
+            // Without Shift the click starts a single-column sort, so the other columns drop
+            // their direction.
+            if ((Keyboard.Modifiers & ModifierKeys.Shift) != ModifierKeys.Shift)
+            {
+                foreach (DataGridColumn other in subjectDataGrid.Columns.Where(c => c != e.Column))
+                {
+                    other.SortDirection = null;
+                }
+            }
+
             // Flips the column's visible arrow: Descending becomes Ascending, and anything else
             // (Ascending or null) becomes Descending.
             if (e.Column.SortDirection != null && e.Column.SortDirection == ListSortDirection.Descending)
