@@ -301,7 +301,7 @@ namespace Daltemex.Controls.RelationshipLookup {
             Random random = new Random();
             double ret = originalPosition;
             ret += random.Next(-variance, variance);
-            while (ret < 0) {
+            while (ret < 0 && originalPosition + variance - 1 >= 0) {
                 ret = originalPosition;
                 ret += random.Next((int)-variance, (int)variance);
             }
