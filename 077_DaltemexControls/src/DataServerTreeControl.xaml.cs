@@ -100,6 +100,8 @@ namespace Daltemex.Controls
         /// </summary>
         public void Shutdown()
             {
+            if (_RemoteServer != null)
+                _RemoteServer.Initialized -= new EventHandler(_RemoteServer_Initialized);
             if (_TreeNavigator != null)
                 {
                 _TreeNavigator.Close();
@@ -145,11 +147,12 @@ namespace Daltemex.Controls
         private void InitializeBackbone()
             {
             _RemoteServer = _LocalBackboneServer.Connect(_RemoteServerIdentifier);
-            // If the server is not ready yet, connection work waits for Initialized; the call
-            // below then does nothing because Root is not yet usable.
+            // If the server is not ready yet, connection work waits for Initialized; otherwise it
+            // runs at once.
             if (!_RemoteServer.IsInitialized)
                 _RemoteServer.Initialized += new EventHandler(_RemoteServer_Initialized);
-            RemoteServerConnected();
+            else
+                RemoteServerConnected();
             }
 
         void _RemoteServer_Initialized(object sender, EventArgs e)
