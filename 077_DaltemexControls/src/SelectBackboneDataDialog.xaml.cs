@@ -372,8 +372,8 @@ namespace Daltemex.Controls
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             WindowHelper.RemoveMinMax(this);
-            // A non-empty Selection was already resolved in its setter.
-            if(Selection == string.Empty)
+            // A non-empty Selection was already resolved in its setter, unless no server was set yet.
+            if(string.IsNullOrEmpty(Selection) || _OpenWindows == null)
             {
                 TryToResolveSelectionString();
             }
