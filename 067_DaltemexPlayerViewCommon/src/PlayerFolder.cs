@@ -2823,7 +2823,7 @@ namespace Daltemex.PlayerView.Common
                     this.ConfigDataItemChanged();
                     this.NotifyLocalSheetReload();
                 }
-                else if (itemName.Equals("CurrentSchedule", StringComparison.OrdinalIgnoreCase))
+                else if (itemName.Equals("CurrentAssignment", StringComparison.OrdinalIgnoreCase))
                 {
                     this.NotifyAssignedItem();
                     this.NotifyLocalSheetReload();
