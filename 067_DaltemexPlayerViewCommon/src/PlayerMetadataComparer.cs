@@ -77,9 +77,8 @@ namespace Daltemex.PlayerView.Common
                 // field name is the text after the first colon.
                 if (s.Contains(PlayerViewResources.Player + ":"))
                 {
-                    // Value is read without a check, so a metadata key with a null direction
-                    // throws here.
-                    retval = MetadataFieldCompare(s.Substring(s.IndexOf(":") + 1), _sortDescriptions[s].Value);
+                    // A metadata key with a null direction sorts ascending.
+                    retval = MetadataFieldCompare(s.Substring(s.IndexOf(":") + 1), _sortDescriptions[s] ?? ListSortDirection.Ascending);
                 }
                 else
                 {
