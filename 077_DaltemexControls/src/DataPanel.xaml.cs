@@ -575,7 +575,8 @@ namespace Daltemex.Controls
     private void grid_Unloaded(object sender, RoutedEventArgs e)
     {
       Trace.TraceInformation(String.Format("grid_Unloaded;HashCode:{0}", sender.GetHashCode()));
-      _dataSheetGrid.Model.SelectionChanged -= OnSheetGridCellSelectionChanged;
+      var unloadingGrid = sender as MoxieDataSheetGrid ?? _dataSheetGrid;
+      unloadingGrid.Model.SelectionChanged -= OnSheetGridCellSelectionChanged;
     }
 
     private void SetSourceToGrid(BackboneDataItem di)
