@@ -472,8 +472,8 @@ namespace Daltemex.Playlists.Builder
 
             /// <summary>
             /// Writes the edited value to every selected item. Most branches swallow cast failures,
-            /// so a blank mixed value (null) leaves the items unchanged. EvaluteUpcoming and the
-            /// TimeSpan settings have no try block and can throw.
+            /// so a blank mixed value (null) leaves the items unchanged. The TimeSpan settings have
+            /// no try block and can throw.
             /// </summary>
             protected override void CommitSourceValue(object value)
             {
@@ -583,6 +583,8 @@ namespace Daltemex.Playlists.Builder
 
                         break;
                     case ResourceEnums.PlaylistSettings.EvaluteUpcoming:
+
+                        if (value == null) break;
 
                         // Numeric editors deliver double; the count is truncated to int. For
                         // example, 3.7 is stored as 3.
