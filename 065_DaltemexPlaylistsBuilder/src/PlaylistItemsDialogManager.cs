@@ -1095,8 +1095,8 @@ namespace Daltemex.Playlists.Builder
                         {
                             SetEditorState(_editors, ResourceEnums.PlayItemSettings.PlayType, false);
 
-                            // The cast assumes the PlayType editor holds a non-null int.
-                            var value = (int)GetEditorValue(_editors, ResourceEnums.PlayItemSettings.PlayType);
+                            // A blank (mixed) play type is forced to Duration as well.
+                            var value = GetEditorValue(_editors, ResourceEnums.PlayItemSettings.PlayType) as int?;
                             if (value != (int)PlaylistItemDurationType.Duration)
                             {
                                 _changingPlayState = true;
