@@ -284,7 +284,7 @@ namespace Daltemex.Presentation.Design
 			}
 			else
 			{
-				VisibleRectangle = BrowserBounds;
+				VisibleRectangle = new Rect(BrowserBounds.X * WebZone.DpiFactor, BrowserBounds.Y * WebZone.DpiFactor, BrowserBounds.Width * WebZone.DpiFactor, BrowserBounds.Height * WebZone.DpiFactor);
 			}
 		}
 
@@ -338,7 +338,7 @@ namespace Daltemex.Presentation.Design
 						}
 					}
 				}
-				var pointer = FileSystemDataSource.Local.ResolvePointer(newPath.AbsolutePath);
+				var pointer = FileSystemDataSource.Local.ResolvePointer(newPath.LocalPath);
 				Source = new ValueReference(FileSystemDataSource.Local, pointer);
 			}
 			else

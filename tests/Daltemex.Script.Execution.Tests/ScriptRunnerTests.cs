@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -72,6 +73,26 @@ namespace Daltemex.Script.Execution.Tests
         }
 
         [Fact]
+        public void Run_RangeWriteOutsideTheRange_FailsAndLeavesTheNeighbourCell()
+        {
+            var connection = _Connection;
+            Publish(connection, "Sheet3", new BackboneDataSheet());
+            var runner = new ScriptRunner(
+                "sheet = Application.Data.GetSheet('||Data|Sheet3')\n" +
+                "sheet['C1'].Value = 'keep'\n" +
+                "sheet.GetCellRange('A1', 'B2').SetCellValue(2, 0, 'over')\n");
+            string[] errors = null;
+            runner.RunFailed += (s, e) => errors = e.Errors;
+
+            runner.Run(connection, null, null, false);
+
+            Assert.NotNull(errors);
+            var reader = _Fixture.Connect();
+            DataServerFixture.WaitFor(() => reader.ResolvePointer("||Data|Sheet3!C1").IsValid);
+            Assert.Equal("keep", reader["||Data|Sheet3!C1"].Value);
+        }
+
+        [Fact]
         public void Validator_SyntaxError_ReportedWithItsLine()
         {
             var messages = IronPythonScriptValidator.GetAllErrors("x = 1\nif x == 1:\n    y = = 2\n");
@@ -89,6 +110,27 @@ namespace Daltemex.Script.Execution.Tests
 
             Assert.Contains(messages, m => m.Category == ValidationMessageCategory.Indentation && m.StartLine == 4);
             Assert.Contains(messages, m => m.Category == ValidationMessageCategory.Indentation && m.StartLine == 6 && m.Type == ValidationMessageType.Warning);
+        }
+
+        [Fact]
+        public void Run_FolderRequestForAnItemAndAMissingPath_AnswersNoneForBoth()
+        {
+            var connection = _Connection;
+            Publish(connection, "NotAFolder", "text");
+            var runner = new ScriptRunner(
+                "from System import Array, String\n" +
+                "Application.SetResponseTimeOut(5)\n" +
+                "folders = Application.GetMoxieFolders(Array[String](['||Data|NotAFolder', '||Data|NoSuchFolder']))\n" +
+                "Debug.WriteLine('folders: %s %s' % (folders[0] is None, folders[1] is None))\n");
+            var lines = new List<string>();
+            runner.DebugMessageWritten += (s, e) => lines.Add(e.Message);
+            string[] errors = null;
+            runner.RunFailed += (s, e) => errors = e.Errors;
+
+            runner.Run(connection, null, null, false);
+
+            Assert.True(errors == null, errors == null ? null : string.Join("\n", errors));
+            Assert.Contains("folders: True True", lines);
         }
 
         [Fact]
@@ -136,6 +178,18 @@ namespace Daltemex.Script.Execution.Tests
             Assert.NotNull(errors);
             Assert.True(runner.RunEnd.HasValue);
             Assert.Contains(runner.FinalVariableValues, v => v.StartsWith("n = "));
+        }
+
+        [Fact]
+        public void Run_WriteLeftToTheFlushTimer_IsWrittenBeforeRunReturns()
+        {
+            var connection = _Connection;
+            Publish(connection, "Sheet2", new BackboneDataSheet());
+            var runner = new ScriptRunner("Application.Data.GetSheet('||Data|Sheet2')['C3'].Value = 'sent'\n");
+
+            runner.Run(connection, null, null, false);
+
+            Assert.Equal("sent", _Fixture.On(() => connection.ResolvePointer("||Data|Sheet2!C3").IsValid ? (string)connection["||Data|Sheet2!C3"].Value : null));
         }
     }
 }

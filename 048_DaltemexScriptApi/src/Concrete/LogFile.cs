@@ -23,7 +23,7 @@ namespace Daltemex.Script.Api.Concrete
         private string _logFileName;
         /// <summary>
         /// Counts calls to Append, not lines already written to disk; Clear and Delete reset it
-        /// even while buffered messages are still waiting.
+        /// and discard the buffered messages.
         /// </summary>
         private int _messageCount;
         private string _timeStampFormat = "yyyy-MM-dd HH:mm:ss";
@@ -165,9 +165,13 @@ namespace Daltemex.Script.Api.Concrete
         /// </summary>
         public void Clear()
         {
-            // Stops the pending flush; lines still in _textlogs are not removed, so they are
-            // written by the next timer that an Append starts.
+            // Stops the pending flush and discards lines still waiting in _textlogs.
             this.StopLogOutputTimer();
+
+            lock (this._logFileLock)
+            {
+                this._textlogs.Clear();
+            }
 
             if (this.Exists())
             {
@@ -185,9 +189,14 @@ namespace Daltemex.Script.Api.Concrete
         /// </summary>
         public void Delete()
         {
-            // As in Clear, any buffered lines survive and will recreate the file on the next
-            // flush.
+            // Stops the pending flush and discards lines still waiting in _textlogs.
             this.StopLogOutputTimer();
+
+            lock (this._logFileLock)
+            {
+                this._textlogs.Clear();
+            }
+
             if (this.Exists())
             {
                 lock (this._logFileLock)
