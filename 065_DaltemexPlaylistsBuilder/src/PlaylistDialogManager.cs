@@ -856,8 +856,6 @@ namespace Daltemex.Playlists.Builder
                         {
                             var transition = value as Transition;
 
-                            if (transition == null && !IsModified) break;
-
                             foreach (var playItem in _SelectedItems)
                             {
                                 playItem.TransitionIn = transition;
@@ -873,8 +871,6 @@ namespace Daltemex.Playlists.Builder
                         try
                         {
                             var effects = value as ZoneEffect;
-
-                            if (effects == null && !IsModified) break;
 
                             foreach (var playItem in _SelectedItems)
                             {
