@@ -446,14 +446,10 @@ namespace Daltemex.Moxie.LogServer.Status.FileSystem
 				if (workFinished)
 				{
 					_WorkTask.Dispose();
-				}
-				_WorkTask = null;
-
-				if (workFinished)
-				{
 					_CancellationTokenSource.Dispose();
 					_CancellationToken = new CancellationToken();
 				}
+				_WorkTask = null;
 				_CancellationTokenSource = null;
 
 				_FileQueue = null;
