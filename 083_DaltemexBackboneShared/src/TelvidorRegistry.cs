@@ -745,7 +745,10 @@ namespace Daltemex.BackboneShared
                 // Stored as the text "True" or "False" without encryption, which matches how
                 // GetDirectoryServices reads it.
                 if (rootKey != null)
+                {
                     rootKey.SetValue("UsePermissions", usePermissions.ToString());
+                    rootKey.Close();
+                }
             }
         }
         #endregion
@@ -1202,6 +1205,7 @@ namespace Daltemex.BackboneShared
      
             //save the value
             sk1.SetValue(name, value);
+            sk1.Close();
         }
         #endregion
         
