@@ -24,7 +24,11 @@ namespace Daltemex.Permission.Manager.Tests
                     return connection.ResolvePointer("||System|Installed|Daltemex.Schedule.module");
                 });
                 var user = new Identity { Name = Environment.UserName, Domain = Environment.UserDomainName, Forest = Environment.UserDomainName, TypeOfIdentity = GroupTypeEnum.User };
+                // Requests run side by side, so the model asks only once the right is set.
+                var set = false;
+                connection.SetPermissionsCompleted += (sender, e) => set = true;
                 fixture.On(() => connection.SetPermissions(schedule, AccessAttributes.Read, user, false, null));
+                DataServerFixture.WaitFor(() => set);
 
                 var model = fixture.On(() => new ModulesPermissionsDataModel { Connection = connection });
 
