@@ -164,18 +164,7 @@ namespace Daltemex.MapBuilder
 
                 if (_BackboneDataItemPointer != null && _BackboneDataItemPointer.IsValid)
                 {
-                    _FileDataItem = _Connection[_BackboneDataItemPointer] as BackboneDataItem;
-                    if (_FileDataItem == null)
-                    {
-                        MapImageArgs args = new MapImageArgs()
-                        {
-                            Resolved = false,
-                            ErrorMessage = string.Format(CultureInfo.InvariantCulture, Resources.UnableToLocate, _BackboneDataItemPointer)
-                        };
-                        OnDataSourceResolvedFailed(args);
-                        return;
-                    }
-                    SetSource(_FileDataItem);
+                    SetSource(_BackboneDataItemPointer);
                 }
 
             }
@@ -194,6 +183,29 @@ namespace Daltemex.MapBuilder
                 }
                 SetSource(uri);
             }
+        }
+
+        /// <summary>
+        /// Sets the source from the data item that the resolved pointer points at.
+        /// </summary>
+        /// <param name="pointer">The resolved pointer.</param>
+        private void SetSource(BackboneDataPointer pointer)
+        {
+            // The item is looked up through the connection stored at SetDataReference time. A
+            // null item is reported the same way as an invalid pointer.
+            BackboneDataItem item = _Connection[pointer] as BackboneDataItem;
+            if (item == null)
+            {
+                MapImageArgs args = new MapImageArgs()
+                {
+                    Resolved = false,
+                    ErrorMessage = string.Format(CultureInfo.InvariantCulture, Resources.UnableToLocate, pointer)
+                };
+                OnDataSourceResolvedFailed(args);
+                return;
+            }
+
+            SetSource(item);
         }
 
         /// <summary>
@@ -268,21 +280,7 @@ namespace Daltemex.MapBuilder
 
             if (bdp.IsValid)
             {
-                // The item is looked up through the connection stored at SetDataReference time. A
-                // null item is reported the same way as an invalid pointer.
-                BackboneDataItem item = _Connection[bdp] as BackboneDataItem;
-                if (item == null)
-                {
-                    MapImageArgs args = new MapImageArgs()
-                    {
-                        Resolved = false,
-                        ErrorMessage = string.Format(CultureInfo.InvariantCulture, Resources.UnableToLocate, bdp)
-                    };
-                    OnDataSourceResolvedFailed(args);
-                    return;
-                }
-
-                SetSource(item);
+                SetSource(bdp);
             }
             else // pointer is not valid
             {
