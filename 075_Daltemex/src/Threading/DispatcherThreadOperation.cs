@@ -34,6 +34,11 @@ namespace Daltemex.Threading {
             /// The return value from the invoked delegate.
             /// </summary>
             public Object          Result;
+
+            /// <summary>
+            /// The exception thrown by the invoked delegate, if any.
+            /// </summary>
+            public Exception       Error;
         }
 
         #endregion
@@ -66,6 +71,9 @@ namespace Daltemex.Threading {
                 // Non-blocking wait that reenters the dispatcher message loop
                 // The frame's Continue property is set to false when the delegate has returned
                 Dispatcher.PushFrame(frame);
+                if (container.Error != null) {
+                    throw container.Error;
+                }
             }
         }
 
@@ -96,6 +104,9 @@ namespace Daltemex.Threading {
                 // Non-blocking wait that reenters the dispatcher message loop
                 // The frame's Continue property is set to false when the delegate has returned
                 Dispatcher.PushFrame(frame);
+                if (container.Error != null) {
+                    throw container.Error;
+                }
 
                 // A null result becomes default(TResult), so a value type gets its zero value
                 // instead of failing the unboxing cast.
@@ -125,9 +136,14 @@ namespace Daltemex.Threading {
             // This runs on a thread pool thread, so the handler must not touch WPF objects owned
             // by the dispatcher thread. Parameters must match the delegate signature in number and
             // type or DynamicInvoke throws.
-            container.Result = container.Handler.DynamicInvoke(container.Parameters);
-            // If DynamicInvoke throws, this line is skipped and the pushed frame never exits.
-            container.Frame.Continue = false;
+            try {
+                container.Result = container.Handler.DynamicInvoke(container.Parameters);
+            } catch (Exception ex) {
+                container.Error = ex;
+            } finally {
+                // Runs even if DynamicInvoke throws, so the pushed frame always exits.
+                container.Frame.Continue = false;
+            }
         }
         #endregion
         #region Dispatcher Delay
@@ -152,8 +168,10 @@ namespace Daltemex.Threading {
 
             // A time already past, or equal to now, becomes a zero delay and runs at once.
             TimeSpan time = TimeSpan.Zero;
-            // The comparison uses UtcNow, so dateTime must be in UTC; a local time is out by the
-            // UTC offset. Example: a local time one hour ahead of UTC is run one hour late.
+            // The comparison uses UtcNow, so a dateTime of local kind is converted to UTC first.
+            if (dateTime.Kind == DateTimeKind.Local) {
+                dateTime = dateTime.ToUniversalTime();
+            }
             DateTime now = DateTime.UtcNow;
 
             if (dateTime > now) {
