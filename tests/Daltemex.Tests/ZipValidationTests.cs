@@ -32,5 +32,19 @@ namespace Daltemex.Tests
                 Assert.False(new ZipFileValidator(folder.File("none.zip")).SyncValidate());
             }
         }
+
+        [Fact]
+        public void Workspace_archive_still_passes_after_an_earlier_validation_was_cancelled()
+        {
+            using (var folder = new TempFolder())
+            {
+                Zip(folder.File("workspace.zip"), "items/" + Guid.NewGuid() + ".FolderItem");
+                var validator = new ZipFileValidator(folder.File("workspace.zip"));
+                validator.Validate();
+                validator.Cancel();
+
+                Assert.True(validator.SyncValidate());
+            }
+        }
     }
 }

@@ -90,6 +90,11 @@ namespace Daltemex.ZipUtil
         {
             bool valid = false;
 
+            if (this._TokenSource == null)
+            {
+                this._CancellationToken = CancellationToken.None;
+            }
+
             // The task gets no token of its own. Result is null when the path is empty or the file
             // is missing, and that maps to false.
             Task<ZipValidationEventArgs> task = new Task<ZipValidationEventArgs>(() =>
@@ -210,7 +215,7 @@ namespace Daltemex.ZipUtil
 
             task.ContinueWith(new Action<Task<ZipValidationEventArgs>>((ante) =>
             {
-                OnValidationCompleted(ante.Result);
+                OnValidationCompleted(ante.Result ?? new ZipValidationEventArgs(false, this.FilePath, string.Empty));
                 return;
             }), TaskContinuationOptions.OnlyOnRanToCompletion);
 
