@@ -253,9 +253,8 @@ namespace Daltemex.Controls.BreadcrumbBar
 
                 if (hasRowOff)
                 {
-                    // This reads the SelectedOffset already stored, not offstr, so an earlier
-                    // offset is carried into the new one.
-                    offstr += SelectedOffset + @"R";
+                    // Only the flags of the new reference are kept.
+                    offstr += @"R";
                 }
 
                 SelectedOffset = offstr;
@@ -402,9 +401,9 @@ namespace Daltemex.Controls.BreadcrumbBar
                     return;
                 }
 
-                // With the split count limit, any entries past the 15th stay joined inside the
-                // last piece. That piece then fails Guid parsing and is skipped.
-                var favoriteIdArray = favoriteIdString.Split(new[] { ',' }, MaxNumFavoritesEntries);
+                // With the split count limit, any entries past the 15th stay joined inside one
+                // extra last piece. That piece then fails Guid parsing and is skipped.
+                var favoriteIdArray = favoriteIdString.Split(new[] { ',' }, MaxNumFavoritesEntries + 1);
 
                 foreach (var idString in favoriteIdArray)
                 {
