@@ -623,6 +623,7 @@ namespace Daltemex.Controls
             var fieldsOnGroup = xFields.Where(f => f.Group.FirstAttribute.Value.Equals(SelectedGroup.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase)).FirstOrDefault().Fields;
             foreach (var field in fieldsOnGroup)
             {
+                flag = false;
                 foreach (var item in xFields)
                 {
                     // The selected group itself is skipped, so a field only counts as shared when
@@ -753,25 +754,32 @@ namespace Daltemex.Controls
                 // example, "Yes","No" gives "Yes,No".
                 new_choices = new_choices.Remove(new_choices.LastIndexOf(","), 1);
             }
+            bool isChoice = "Choice".Equals(FieldType) || "SingleChoice".Equals(FieldType);
             int i = Fields.IndexOf(SelectedField);
             Fields[i].FirstAttribute.SetValue(FieldName);
             Fields[i].FirstAttribute.NextAttribute.SetValue(FieldType);
-            // The last attribute is taken to be format. For non-choice types Choices is usually
-            // empty, so this sets their format to an empty string.
-            Fields[i].LastAttribute.SetValue(new_choices);
+            // The last attribute is taken to be format. Only choice types have their format
+            // replaced by the choices.
+            if (isChoice)
+            {
+                Fields[i].LastAttribute.SetValue(new_choices);
+            }
             // This must run before the lookup below, because Fields and the selected group must
             // agree before SelectedField is found again by its new name.
             UpdateFieldsOnGroup();
             // Setting SelectedField goes through OnPropertyChanged, which reloads FieldName,
             // FieldType and Choices from the updated element.
             SelectedField = Fields.Where(f => f.FirstAttribute.Value.Equals(FieldName, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
-            _metaDataFile.Elements("group").Where(f => f.FirstAttribute.Value.Equals(groupName, StringComparison.OrdinalIgnoreCase)).FirstOrDefault().Elements("field").Where(f => f.FirstAttribute.Value.Equals(SelectedField.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase)).FirstOrDefault().LastAttribute.SetValue(new_choices);
+            if (isChoice)
+            {
+                _metaDataFile.Elements("group").Where(f => f.FirstAttribute.Value.Equals(groupName, StringComparison.OrdinalIgnoreCase)).FirstOrDefault().Elements("field").Where(f => f.FirstAttribute.Value.Equals(SelectedField.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase)).FirstOrDefault().LastAttribute.SetValue(new_choices);
+            }
             // Every group is scanned and not only groupName, because the same field name can
             // appear in several groups.
             foreach (var group in _metaDataFile.Elements("group"))
             {
                 var itemOnGroup = group.Elements("field").Where(f => f.FirstAttribute.Value.Equals(SelectedField.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
-                if (itemOnGroup != null)
+                if (itemOnGroup != null && isChoice)
                 {
                     _metaDataFile.Elements("group").Where(f => f.FirstAttribute.Value.Equals(group.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase)).FirstOrDefault().Elements("field").Where(f => f.FirstAttribute.Value.Equals(itemOnGroup.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase)).FirstOrDefault().LastAttribute.SetValue(new_choices);
                 }
@@ -782,7 +790,7 @@ namespace Daltemex.Controls
             foreach (var group in _defaultMetadataFile.Elements("group"))
             {
                 var itemOnGroup = group.Elements("field").Where(f => f.FirstAttribute.Value.Equals(SelectedField.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
-                if (itemOnGroup != null)
+                if (itemOnGroup != null && isChoice)
                 {
                     _defaultMetadataFile.Elements("group").Where(f => f.FirstAttribute.Value.Equals(group.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase)).FirstOrDefault().Elements("field").Where(f => f.FirstAttribute.Value.Equals(itemOnGroup.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase)).FirstOrDefault().LastAttribute.SetValue(new_choices);
                 }
@@ -823,6 +831,7 @@ namespace Daltemex.Controls
             }
             catch (Exception)
             {
+                throw;
             }
         }
         #endregion
