@@ -110,10 +110,10 @@ namespace Daltemex.Controls
         {
             var text = textBlock.Text;
 
-            // EndsWith throws when EndingWithMatchString is null and the text is trimmed and
-            // non-null, so the property must be set before trimming can occur.
+            // A null EndingWithMatchString never matches, so no mark is shown while it is unset.
             if (isTrimming
                 && text != null
+                && textBlock.EndingWithMatchString != null
                 && text.EndsWith(textBlock.EndingWithMatchString, StringComparison.OrdinalIgnoreCase))
             {
                 textBlock.ShouldDisplayMark = true;
