@@ -304,7 +304,7 @@ namespace Daltemex.Controls
         }
 
         /// <summary>
-        /// countToAdd = Count - _MaxColumn. Above 1 it trims back to _MaxColumn entries. Otherwise
+        /// countToAdd = Count - _MaxColumn. Above 1 it trims back to _MaxColumn + 1 entries. Otherwise
         /// the loop runs 1 - countToAdd times: with Count 3 and _MaxColumn 5 (countToAdd -2) it
         /// adds 3, giving 6 columns for indices 0..5.
         /// </summary>
@@ -313,7 +313,7 @@ namespace Daltemex.Controls
             var countToAdd = _ColumnDefinitions.Count - _MaxColumn;
             if (countToAdd > 1)
             {
-                _ColumnDefinitions.RemoveRange(_MaxColumn, countToAdd);
+                _ColumnDefinitions.RemoveRange(_MaxColumn + 1, countToAdd - 1);
             }
             else
             {
@@ -337,7 +337,7 @@ namespace Daltemex.Controls
             var countToAdd = _RowDefinitions.Count - _MaxRow;
             if (countToAdd > 1)
             {
-                _RowDefinitions.RemoveRange(_MaxRow, countToAdd);
+                _RowDefinitions.RemoveRange(_MaxRow + 1, countToAdd - 1);
             }
             else
             {
@@ -508,13 +508,23 @@ namespace Daltemex.Controls
             if (!double.IsInfinity(constraint.Width))
                 childConstraint.Width -= _HeaderWidth;
 
+            double childWidth = 0;
+            double childHeight = 0;
             for (int i = 0; i < VisualChildrenCount; i++)
             {
                 UIElement child = GetVisualChild(i) as UIElement;
                 child.Measure(childConstraint);
+                childWidth = Math.Max(childWidth, child.DesiredSize.Width);
+                childHeight = Math.Max(childHeight, child.DesiredSize.Height);
             }
-            // Reports the full constraint, so the control takes all offered space.
-            return constraint;
+            // Reports the full constraint where finite, so the control takes all offered space;
+            // an infinite side reports the children's size plus the header.
+            Size result = constraint;
+            if (double.IsInfinity(result.Width))
+                result.Width = childWidth + _HeaderWidth;
+            if (double.IsInfinity(result.Height))
+                result.Height = childHeight + _HeaderHeight;
+            return result;
         }
         #endregion
         protected override void OnPreviewMouseMove(MouseEventArgs e)
@@ -651,12 +661,14 @@ namespace Daltemex.Controls
         {
             DataGridItem entry = element as DataGridItem;
 
-            // Maxima are rebuilt from the remaining logical children so rows and columns can
+            // Maxima are rebuilt from the containers of the remaining items so rows and columns can
             // shrink after an item is removed.
             _MaxRow = 0;
             _MaxColumn = 0;
-            foreach (DataGridItem child in LogicalTreeHelper.GetChildren(this))
+            foreach (object remaining in Items)
             {
+                DataGridItem child = ItemContainerGenerator.ContainerFromItem(remaining) as DataGridItem;
+                if (child == null || child == entry) continue;
                 if (child.Row > _MaxRow) _MaxRow = child.Row;
                 if (child.Column > _MaxColumn) _MaxColumn = child.Column;
             }
