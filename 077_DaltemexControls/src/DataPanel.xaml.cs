@@ -777,6 +777,11 @@ namespace Daltemex.Controls
     /// </summary>
     private void TryToSelectItem()
     {
+      if (_pathItems == null)
+      {
+        return;
+      }
+
       int count = _pathItems.Count;
 
       if (count > 1)
