@@ -457,7 +457,7 @@ namespace Daltemex.Controls
         {
             // Returns null when there is no Extension field, and callers check for that. An empty
             // string is a different result.
-            return HasExtension(dItem) ? dItem.SystemMetadata["Extension"].Value.ToString() : null;
+            return HasExtension(dItem) ? dItem.SystemMetadata["Extension"].Value?.ToString() : null;
         }
 
         public static string GetFormatedDouble(string format, double value)

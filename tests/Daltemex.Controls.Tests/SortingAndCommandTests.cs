@@ -176,5 +176,14 @@ namespace Daltemex.Controls.Tests
             Assert.False(DataUtil.IsValidMediaExtension(null));
             Assert.Null(DataUtil.GetFileExtension(new BackboneDataItem("d", "x", BackboneDataType.StringDataType)));
         }
+
+        [Fact]
+        public void AnExtensionFieldWithoutValue_GivesNoExtension()
+        {
+            var item = new BackboneDataItem("e", "file", BackboneDataType.UnknownFileDataType);
+            item.SystemMetadata.Add("Extension", new MetaDataField("Extension", null, BackboneDataType.StringDataType));
+
+            Assert.Null(DataUtil.GetFileExtension(item));
+        }
     }
 }
