@@ -163,7 +163,7 @@ namespace Daltemex.Controls
                     control._AlignPanel.HorizontalAlignment = HorizontalAlignment.Left;
                     break;
                 default:
-                    control._AlignPanel.HorizontalAlignment = HorizontalAlignment.Left;
+                    control._AlignPanel.HorizontalAlignment = HorizontalAlignment.Right;
                     break;
             }
         }
@@ -259,7 +259,7 @@ namespace Daltemex.Controls
                     if (textboxPropertyInfo != null)
                     {
                         textboxPropertyInfo.SetValue(textbox, "", null);
-                        textboxPropertyInfo.SetValue(textbox.Width, 0, null);
+                        textbox.Width = 0;
                     }
                 }
             }
@@ -281,12 +281,13 @@ namespace Daltemex.Controls
 
         /// <summary>
         /// Only date types clamp the day, because the date fields are hidden for time-only types.
-        /// For example, day 31 with month 4 becomes 30. DaysInMonth throws if the year or month
-        /// field is empty or out of range.
+        /// For example, day 31 with month 4 becomes 30. Empty fields are skipped. DaysInMonth throws
+        /// if the year or month field is out of range.
         /// </summary>
         void DateTimeEdit_LostFocus(object sender, RoutedEventArgs e)
         {
-            if (DateTimeType == DateTimeEditTypeEnum.Date || DateTimeType == DateTimeEditTypeEnum.DateTime)
+            if ((DateTimeType == DateTimeEditTypeEnum.Date || DateTimeType == DateTimeEditTypeEnum.DateTime)
+                && _Year.Value.HasValue && _Month.Value.HasValue && _Day.Value.HasValue)
             {
                 int daysInMonth = DateTime.DaysInMonth(_Year.Value.Value, this._Month.Value.Value);
                 if (_Day.Value.Value > daysInMonth)
@@ -859,7 +860,7 @@ namespace Daltemex.Controls
         /// </summary>
         private void DateTimeEditor_OnLostFocus(object sender, RoutedEventArgs e)
         {
-            if (this is TimeSpanEditor)
+            if (this is TimeSpanEditor && _Hour.Value.HasValue && _Minute.Value.HasValue && _Seconds.Value.HasValue)
             {
                 var tse = this as TimeSpanEditor;
                 var timeSpan = new TimeSpan(_Hour.Value.Value, _Minute.Value.Value, _Seconds.Value.Value);
