@@ -51,7 +51,7 @@ namespace Daltemex.Controls
 			get 
 			{	return DateTimeEditor.Value.Value.ToString("HH:mm:ss");	}
 		    set 
-		    {	DateTimeEditor.Value = (DateTime.ParseExact(value, "HH:mm:ss", null));	}
+		    {	DateTimeEditor.Value = (DateTimeEditor.Value ?? DateTime.Today).Date + DateTime.ParseExact(value, "HH:mm:ss", null).TimeOfDay;	}
 		}
 		
 		#endregion
