@@ -297,15 +297,15 @@ namespace Daltemex.Controls.Dialogs
       if (!String.IsNullOrEmpty(filters))
       {
         string[] test = new string[20];
-        // Split on ';' yields one entry per pattern, so "Layouts|*.layout;*.play" gives
-        // "Layouts|*.layout" and "*.play".
-        test = filters.Split(';');
+        // Split on ';' and '|' yields one entry per pattern or description, so
+        // "Layouts|*.layout;*.play" gives "Layouts", "*.layout" and "*.play".
+        test = filters.Split(';', '|');
 
         foreach (string s in test)
         {
           if (s.IndexOf("*.") >= 0)  // we need to have an filter type to proceed
           {
-            // Takes everything after the first "*.", so "Layouts|*.layout" becomes "layout" and
+            // Takes everything after the first "*.", so "*.layout" becomes "layout" and
             // then "LAYOUT".
             string suffix = s.Substring(s.IndexOf("*.") + 2);
             // A "*.*" pattern means every extension is allowed, so the list is emptied and
