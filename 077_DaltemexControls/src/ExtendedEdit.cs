@@ -116,9 +116,17 @@ namespace Daltemex.Controls
             {
                 // Any result that is not a string, including null, becomes a null InternalValue.
                 object result = newValue.Convert(value, typeof(string), null, CultureInfo.CurrentUICulture);
-                // The InternalValue change callback runs here with the new converter in place, so
-                // ConvertBack is applied and the result is written back to Content.
-                InternalValue = result as string;
+                // The flag keeps the InternalValue change callback from writing ConvertBack of this
+                // text back to Content.
+                _InternalUpdate = true;
+                try
+                {
+                    InternalValue = result as string;
+                }
+                finally
+                {
+                    _InternalUpdate = false;
+                }
             }
             else
             {
