@@ -238,13 +238,6 @@ namespace Daltemex.Controls.EyeDropperTool
             var path = String.Format(@"C:\temp\a\test_{0}.bmp", call);
 
        
-            try
-            {
-                bitmap.Save(path);
-            }
-            catch (Exception)
-            {
-            }
             call++;
 
             IntPtr hBitmap;
