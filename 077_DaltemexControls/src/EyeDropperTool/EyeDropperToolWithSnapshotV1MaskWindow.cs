@@ -247,8 +247,12 @@ namespace Daltemex.Controls.EyeDropperTool
 
             IntPtr ptr = result.GetHbitmap();
 
-            // The record now holds the new bitmap, graphics and handle. The earlier ones are no
-            // longer referenced from it.
+            // The record now holds the new bitmap, graphics and handle. The earlier ones are
+            // released first.
+            record.ScreenGDIGraphics?.Dispose();
+            record.ScreenSnapshot?.Dispose();
+            if (record.GDIPtr != IntPtr.Zero)
+                UnsafeNativeMethods.DeleteObject(record.GDIPtr);
             record.ScreenSnapshot = result;
             record.ScreenGDIGraphics = g;
             record.GDIPtr = ptr;
