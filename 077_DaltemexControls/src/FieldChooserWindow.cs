@@ -170,7 +170,7 @@ namespace Daltemex.Controls
 		{	
 			CollectionViewGroup GroupSelected = SelectedGroup as CollectionViewGroup;
 			
-			if (GroupSelected.Name.ToString().Equals("All", StringComparison.OrdinalIgnoreCase) || GroupSelected.Name.ToString().Equals("Metadata", StringComparison.OrdinalIgnoreCase))
+			if (GroupSelected != null && (GroupSelected.Name.ToString().Equals("All", StringComparison.OrdinalIgnoreCase) || GroupSelected.Name.ToString().Equals("Metadata", StringComparison.OrdinalIgnoreCase)))
 			{	Properties = FieldChooser.SortedPropertiesView;	}
 			else
 			{	Properties = FieldChooser.UnsortedPropertiesView;	}
