@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Security;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -74,6 +75,11 @@ namespace Daltemex.Controls
                 if (menuItem != null)
                 {
                     _SplitTypeHeader.Text = menuItem.Header.ToString();
+                    var leaf = menuItem as FilterMenuItem;
+                    if (leaf != null && leaf.Field != null)
+                    {
+                        _field = leaf.Field;
+                    }
                 }
                 // This only refreshes when _field differs from the last one applied, tracked by
                 // full name.
@@ -121,7 +127,7 @@ namespace Daltemex.Controls
                 string upper = string.Empty;
                 // Unrecognized modifier text falls back to Is, which selects the single-bound
                 // output below.
-                var localizedEnum = Localized.GetEnumFromString(_SBModifier.Text, Localized.EvaluateEnum.Is);
+                var localizedEnum = GetEvalEnumFromString(_SBModifier.Text);
                 switch (_type.ToLower())
                 {
                         #region Datetime
@@ -180,6 +186,10 @@ namespace Daltemex.Controls
                         {
                             lower = (_value1 as SpinEdit).Value.ToString();
                         }
+                        else if (_value1 is TextBox)
+                        {
+                            lower = (_value1 as TextBox).Text;
+                        }
                         if (localizedEnum == Localized.EvaluateEnum.IsInRange && (_value2 is SpinEdit))
                         {
                             upper = (_value2 as SpinEdit).Value.ToString();
@@ -217,15 +227,15 @@ namespace Daltemex.Controls
                         #region Bool
                     case "bool":
                     case "boolean":
-                        // The localized Yes/No shown to the user is written as the localized
-                        // True/False resource text; any other combo text leaves the bound empty.
+                        // The localized Yes/No shown to the user is written as true/false; any
+                        // other combo text leaves the bound empty.
                         if ((_value1 is ComboBox) && (_value1 as ComboBox).Text == Properties.Resources.YesNoEnum_Yes)
                         {
-                            lower = Daltemex.Controls.Properties.Resources.TrueFalseEnum_True;
+                            lower = "true";
                         }
                         else if ((_value1 is ComboBox) && (_value1 as ComboBox).Text == Properties.Resources.YesNoEnum_No)
                         {
-                            lower = Daltemex.Controls.Properties.Resources.TrueFalseEnum_False;
+                            lower = "false";
                         }
                         break;
                         #endregion
@@ -252,16 +262,16 @@ namespace Daltemex.Controls
                 {
                     res += string.Format(
                         " LowerBounds='{0}' UpperBounds='{1}'/>\r\n",
-                        lower,
-                        upper);
+                        SecurityElement.Escape(lower),
+                        SecurityElement.Escape(upper));
                 }
                 else
                 {
                     res +=
                         string.Format(
                             " LowerBounds='{0}' UpperBounds='{1}'/>\r\n",
-                            lower,
-                            lower);
+                            SecurityElement.Escape(lower),
+                            SecurityElement.Escape(lower));
                 }
             }
             return res;
@@ -413,7 +423,7 @@ namespace Daltemex.Controls
                         }
                         break;
                     // "int" is not listed here although GenerateXml writes it, so an int filter
-                    // falls to the default branch and looks for a TextBox that does not exist.
+                    // falls to the default branch, which fills the TextBox its editor is.
                     case "integer":
                     case "long":
                         if (_value1 is SpinEdit)
@@ -944,10 +954,9 @@ namespace Daltemex.Controls
                 {
                     // ReSharper disable once PossibleNullReferenceException
                     _value2.Width = GetPreferedSize(_type);
-                    // Compared case-sensitively against the raw field type, unlike the lower-cased
-                    // switch above; a type spelled with capitals takes the non-disksize branch and
-                    // the unit combos are not shown.
-                    if (_type != "disksize")
+                    // Compared against the lower-cased field type, like the switch above, so the
+                    // unit combos are shown for any spelling of the type.
+                    if (_type.ToLower() != "disksize")
                     {
                         _panel.Children.Add((UIElement)_value1);
                         _panel.Children.Add(new TextBlock
@@ -984,7 +993,7 @@ namespace Daltemex.Controls
                 _panel.Orientation = Orientation.Horizontal;
                 _value1.Width = Double.NaN;
                 _value1.MinWidth = GetPreferedSize(_type.ToLower());
-                if (_type != "disksize")
+                if (_type.ToLower() != "disksize")
                 {
                     _panel.Children.Add((UIElement)_value1);
                 }
