@@ -21,9 +21,9 @@ namespace Daltemex.Controls
             }
 
 
-            // If either array is missing, the foreach loops below throw a NullReferenceException.
-            var userSelectedItms = values[1] as Array;
-            var systemSelectedItms = values[2] as Array;
+            // A missing array is treated as empty, so its loop below adds nothing.
+            var userSelectedItms = values[1] as Array ?? new string[0];
+            var systemSelectedItms = values[2] as Array ?? new string[0];
 
             // A HashSet removes duplicates, so two selectors that map to the same property, such
             // as Frame and plain Width, add that field only once.
