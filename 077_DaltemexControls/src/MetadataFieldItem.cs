@@ -268,6 +268,10 @@ namespace Daltemex.Controls
             // the data type's default instead of an empty value.
             if (commonValue == null)
             {
+                if (_TypeAndFormatDescriptor == null)
+                {
+                    return commonValue;
+                }
                 if (_TypeAndFormatDescriptor.FieldType == BackboneDataType.IntegerDataType)
                 {
                     // Integer fields are handed to the editor as a double, the same as a stored
