@@ -67,7 +67,7 @@ namespace Daltemex.Controls
                 return null;
             }
 
-            if (values[0] is double)
+            if (values[0] is double && values[1] is double)
             {
                 modelValue = (double)values[0];
             }
@@ -78,8 +78,8 @@ namespace Daltemex.Controls
 
             if (string.Compare(tag, "min", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                // The item width is fixed at 12, and values[1] is cast without a type check, so a
-                // non-double there throws.
+                // The item width is fixed at 12, and values[1] is the track width, checked above to
+                // be a double.
                 resultant = GetMin(modelValue, 12, (double)values[1]);
             }
 
