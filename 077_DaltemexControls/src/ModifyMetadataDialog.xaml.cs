@@ -206,10 +206,11 @@ namespace Daltemex.Controls
         #region Down Command
         private void Down_CanExecute(object sender, System.Windows.Input.CanExecuteRoutedEventArgs e)
         {
-            // The last field can't move down. A field not in Fields gives -1, which passes this
-            // check.
+            // The last field can't move down. A field not in Fields gives -1, which also
+            // disables the command.
             e.CanExecute = ((DataContext as CustomMetadataViewModel) != null
                            && (DataContext as CustomMetadataViewModel).SelectedField != null
+                           && (DataContext as CustomMetadataViewModel).Fields.IndexOf((DataContext as CustomMetadataViewModel).SelectedField) >= 0
                            && (DataContext as CustomMetadataViewModel).Fields.IndexOf((DataContext as CustomMetadataViewModel).SelectedField) < (DataContext as CustomMetadataViewModel).Fields.Count - 1); ;
         }
 
