@@ -120,9 +120,9 @@ namespace Daltemex.Controls
             }
 
             ViewName = ViewFullPath.Substring(viewPathPosition + 1);
-            // Drops the character just before the "|" as well, so "a:|b" gives the path "a" and
+            // Takes everything before the "|", so "a|b" gives the path "a" and
             // the name "b".
-            ViewPath = ViewFullPath.Substring(0, viewPathPosition - 1);
+            ViewPath = ViewFullPath.Substring(0, viewPathPosition);
         }
 
         #region INotifyPropertyChanged Members

@@ -73,6 +73,15 @@ namespace Daltemex.Controls.Tests
         }
 
         [Fact]
+        public void FullPath_IsSplitAtTheLastSeparator()
+        {
+            var item = new ModuleDefaultViewItem("||Data|Views|A");
+
+            Assert.Equal("||Data|Views", item.ViewPath);
+            Assert.Equal("A", item.ViewName);
+        }
+
+        [Fact]
         public void SettingsWithoutAnIdentifier_AreRefused()
         {
             Assert.Throws<ArgumentException>(() => new ModuleDefaultViewsSettingsData(new LocalBackboneServer(), " "));
