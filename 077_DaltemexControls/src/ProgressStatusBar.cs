@@ -242,6 +242,7 @@ namespace Daltemex.Controls
 
       this._IsHiding = false;
       this.Opacity = this._OriginalOpacity;
+      this.Visibility = Visibility.Visible;
     }
 
     #endregion
