@@ -158,6 +158,9 @@ namespace Daltemex.Controls
       // Both template parts are required; a template without them makes these lines throw.
       this._ItemsListBox = this.GetTemplateChild(ItemsListBoxPart) as ListBox;
       this._ItemsListBox.SelectionMode = this.SelectionMode;
+
+      // Items added to SelectedItems before the template existed are applied now.
+      this.SelectedItems_CollectionChanged(this._SelectedItems, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
       this._ItemsListBox.SelectionChanged += this.ItemsListBox_SelectionChanged;
 
       this._GroupSelector = this.GetTemplateChild(GroupSelectorPart) as Selector;
@@ -189,7 +192,8 @@ namespace Daltemex.Controls
     private void ItemsListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
       // The flag stops the matching change in SelectedItems from echoing back into the ListBox.
-      if (!this._InternalSelectionUpdate)
+      // Changes bubbling up from selectors inside item templates are ignored.
+      if (!this._InternalSelectionUpdate && e.OriginalSource == this._ItemsListBox)
       {
         this._InternalSelectionUpdate = true;
 
