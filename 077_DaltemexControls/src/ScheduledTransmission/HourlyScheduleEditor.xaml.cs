@@ -305,6 +305,11 @@ namespace Daltemex.Controls.ScheduledTransmission
 
         private void HoursByDayView_MouseMove(object sender, MouseEventArgs e)
         {
+            if (_inSelectionMode && e.LeftButton != MouseButtonState.Pressed)
+            {
+                _inSelectionMode = false;
+            }
+
             if (_inSelectionMode)
             {
                 var currPoint = e.GetPosition(_hoursByDayView);
