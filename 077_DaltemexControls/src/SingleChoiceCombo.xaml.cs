@@ -76,8 +76,8 @@ namespace Daltemex.Controls
 				//create the new item
 				var cbi = new ComboBoxItem();
 
-				//record the name
-				cbi.Name = item;
+				//record the content
+				cbi.Content = item;
 
 				//add the item
 				_singleChoiceCombo.Items.Add(cbi);
