@@ -76,10 +76,10 @@ namespace Daltemex.Controls
                 if (string.IsNullOrEmpty(strProperty1Value) || string.IsNullOrEmpty(strProperty2Value))
                     return 0;
 
-                // Ascending is 0 in ListSortDirection, so ascending multiplies by -1 and
-                // descending by 1. For "a" against "b", CompareTo gives -1, ascending yields 1 and
-                // descending yields -1.
-                return (((int) this._SortDirection == 0 ? -1 : 1)*  strProperty1Value.CompareTo(strProperty2Value));
+                // Ascending is 0 in ListSortDirection, so ascending multiplies by 1 and
+                // descending by -1. For "a" against "b", CompareTo gives -1, ascending yields -1 and
+                // descending yields 1.
+                return (((int) this._SortDirection == 0 ? 1 : -1)*  strProperty1Value.CompareTo(strProperty2Value));
             }
         }
         #endregion
@@ -343,12 +343,12 @@ namespace Daltemex.Controls
                 ViewComparer.SortDirection = direction;
                 ViewComparer.SortBy = sortBy;
 
-                // Throws if the default view is not a ListCollectionView; the null check below can
-                // never be reached, because the explicit cast throws before that.
-                ListCollectionView dataView = (ListCollectionView)CollectionViewSource.GetDefaultView(this.ItemsSource);
-                // CustomSort is given a new comparer with only the direction, not the ViewComparer
-                // that holds the property name.
-                dataView.CustomSort = new Daltemex.Controls.NaturalSortComparer(direction);
+                // The view is null if the default view is not a ListCollectionView, and is then
+                // left unsorted.
+                ListCollectionView dataView = CollectionViewSource.GetDefaultView(this.ItemsSource) as ListCollectionView;
+                // CustomSort is given the ViewComparer that holds the property name and direction.
+                if (dataView != null)
+                    dataView.CustomSort = this.ViewComparer;
 
                 if (dataView != null)
                     dataView.Refresh();
