@@ -33,9 +33,9 @@ namespace Daltemex.Controls
             {
                 T value = this[i];
                 int j;
-                // Shifts earlier items one place right while the comparer returns 1 for them
-                // against value.
-                for (j = i; j > 0 && comparer.Compare(this[j - 1], value) == 1; j--)
+                // Shifts earlier items one place right while the comparer returns a positive value
+                // for them against value.
+                for (j = i; j > 0 && comparer.Compare(this[j - 1], value) > 0; j--)
                 {
                     this[j] = this[j - 1];
                 }
@@ -202,10 +202,11 @@ namespace Daltemex.Controls
 
             foreach (FilterField mi in sortList)
             {
-                if (!sLast.Equals(mi.DisplayString) && !gLast.Equals(mi.Group))
+                if (!sLast.Equals(mi.DisplayString) || !gLast.Equals(mi.Group))
                 {
                     allLogItems.Add(mi);
                     sLast = mi.DisplayString;
+                    gLast = mi.Group;
                 }
             }
 

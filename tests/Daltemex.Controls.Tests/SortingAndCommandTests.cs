@@ -61,6 +61,16 @@ namespace Daltemex.Controls.Tests
             Assert.Equal(new[] { "Zulu", "Alpha" }, Sorted(ListSortDirection.Ascending, second, first));
         }
 
+        [Fact]
+        public void SortableCollection_SortsWithAComparerGivingAnyPositiveValue()
+        {
+            var numbers = new SortableObservableCollection<int>(new System.Collections.ObjectModel.ObservableCollection<int> { 30, 10, 20 });
+
+            numbers.Sort(Comparer<int>.Create((a, b) => a - b));
+
+            Assert.Equal(new[] { 10, 20, 30 }, numbers);
+        }
+
         /// <summary>Builds ||Data|Sources|DataPipe with the items in it (the folders' AddChild is the library's own).</summary>
         private static void Attach(BackboneDataFolder root, BackboneDataFolder data, BackboneDataFolder sources, BackboneDataFolder pipe, params BackboneDataItem[] items)
         {
