@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Windows;
@@ -23,6 +24,7 @@ namespace Daltemex.Controls
         private int _TraversalRadius = 3;
         private bool _ShowValues = true;
         private WebPanel _WebPanel;
+        private Dictionary<Node, int> _VisitLevels = new Dictionary<Node, int>();
 
         public bool ShowValues
         {
@@ -158,6 +160,8 @@ namespace Daltemex.Controls
             Node node = this.NodesControl.SelectedItem as Node;
             if (node != null)
             {
+                _VisitLevels.Clear();
+                _VisitLevels[node] = 0;
                 SetVisibility(node, null, 1);
                 
                 if(_WebPanel != null)
@@ -169,16 +173,18 @@ namespace Daltemex.Controls
         }
 
         /// <summary>
-        /// Depth-first walk that skips only the node it came from. A cycle in the graph makes it
-        /// recurse without end.
+        /// Depth-first walk that skips the node it came from and any node already reached at an
+        /// equal or shorter distance.
         /// </summary>
         private void SetVisibility(Node currentNode, Node excludeNode, int level)
         {
             bool tooFar = level > _TraversalRadius;
             foreach (Node node in currentNode.Siblings)
             {
-                if (node != excludeNode)
+                int seenLevel;
+                if (node != excludeNode && !(_VisitLevels.TryGetValue(node, out seenLevel) && seenLevel <= level))
                 {
+                    _VisitLevels[node] = level;
                     if (tooFar)
                     {
                         // The running location animation is cleared so a hidden node stops moving.
