@@ -37,14 +37,6 @@ namespace Daltemex.Controls
             set
             {
                 SetValue(ForceIntegerProperty, value);
-                // The allowed characters are rebuilt from the current culture's decimal separator
-                // each time this is set. This field is static, so the latest setter on any
-                // instance applies to all of them.
-                _validChars = "0123456789-+" + System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
-                // Everything from '+' onward is cut off, which removes both '+' and the decimal
-                // separator. Whole-number mode then allows only digits and '-'.
-                if (value)
-                    _validChars = _validChars.Substring(0, _validChars.LastIndexOf('+'));
             }
         }
 
@@ -492,12 +484,12 @@ namespace Daltemex.Controls
                 {
                     var maximum = setter.Maximum.Value;
 
-                    // A value above Maximum beeps and keeps the current value rather than clamping
-                    // to Maximum. For example, with Maximum 10 and current 7, entering 12 gives 7.
+                    // A value above Maximum beeps and becomes the smaller of the current value and
+                    // Maximum. For example, with Maximum 10 and current 7, entering 12 gives 7.
                     if (castedValue > maximum)
                     {
                         SystemSounds.Beep.Play();
-                        return valueToCompare;
+                        return Math.Min(valueToCompare, maximum);
                     }
                 }
 
@@ -588,6 +580,17 @@ namespace Daltemex.Controls
 
             if (setter != null)
                 setter.CoerceValue(ValueProperty);
+        }
+
+        /// <summary>
+        /// The allowed characters for this instance, built from the current culture's decimal
+        /// separator. In whole-number mode everything from '+' onward is cut off, which removes
+        /// both '+' and the decimal separator, so only digits and '-' are allowed.
+        /// </summary>
+        private string GetValidChars()
+        {
+            var chars = "0123456789-+" + System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+            return ForceInteger ? chars.Substring(0, chars.LastIndexOf('+')) : chars;
         }
 
         /// <summary>
@@ -711,14 +714,15 @@ namespace Daltemex.Controls
                 {
                     var text = textBox.Text;
                     var selection = textBox.SelectionStart;
+                    var owner = textBox.TemplatedParent as SpinEdit;
+                    var validChars = owner != null ? owner.GetValidChars() : _validChars;
 
-                    // A leading decimal separator is dropped and the caret moves to the end. The
-                    // check after the loop then puts the "0" back when the separator is all that
-                    // remains.
+                    // A leading decimal separator gets a "0" put in front of it, and the caret
+                    // moves one place right to allow for the added zero.
                     if (text.StartsWith(new string(decimalChar, 1)))
                     {
-                        text = text.Substring(1);
-                        selection = text.Length;
+                        text = "0" + text;
+                        selection++;
                     }
 
                     // ReSharper disable once ForCanBeConvertedToForeach
@@ -730,7 +734,7 @@ namespace Daltemex.Controls
                         // The backslash is checked separately from _validChars. Each character
                         // that is dropped moves the caret back by one, so it stays beside the same
                         // typed character.
-                        if (_validChars.Contains(ch) && ch != '\\')
+                        if (validChars.Contains(ch) && ch != '\\')
                         {
                             if (ch == '-')
                             {
@@ -903,11 +907,12 @@ namespace Daltemex.Controls
             var aChar = GetCharFromKey(e.Key);
 
             string aCharToString = aChar.ToString();
+            var validChars = GetValidChars();
 
             // This looks at the substring from '-' onward, meaning '-', '+' and, when decimals are
             // allowed, the separator. In whole-number mode with Minimum exactly 0, sign, plus and
             // period keys are blocked, except the two minus keys.
-            if (_validChars.Substring(_validChars.IndexOf('-')).Contains(aCharToString)
+            if (validChars.Substring(validChars.IndexOf('-')).Contains(aCharToString)
                 || e.Key == Key.OemPeriod
                 || e.Key == Key.Decimal
                 || e.Key == Key.OemPlus || e.Key == Key.Add || e.Key == Key.OemMinus || e.Key == Key.Subtract)
