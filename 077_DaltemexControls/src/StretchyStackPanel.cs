@@ -88,7 +88,10 @@ namespace Daltemex.Controls
                     new Size(Math.Max(child.MinWidth, availableSize.Width - width), availableSize.Height));
                 width += child.DesiredSize.Width;
             }
-            return availableSize;
+            return new Size(double.IsInfinity(availableSize.Width) ? width : availableSize.Width,
+                double.IsInfinity(availableSize.Height)
+                    ? Children.Cast<UIElement>().Select(c => c.DesiredSize.Height).DefaultIfEmpty(0).Max()
+                    : availableSize.Height);
         }
 
         #endregion
