@@ -202,7 +202,14 @@ namespace Daltemex.Controls
                 VisibleTabs = 0;
                 IsTabListFull = false;
             }
-            return new Size(totalWidth, availableSize.Height);
+            var height = availableSize.Height;
+            if (double.IsInfinity(height))
+            {
+                height = 0.0;
+                foreach (UIElement child in Children)
+                    height = Math.Max(height, child.DesiredSize.Height);
+            }
+            return new Size(totalWidth, height);
         }
         #endregion //Methods
 
