@@ -206,6 +206,7 @@ namespace Daltemex.Controls
         private static void MaxTimeValuePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var _Value = (TimeSpan)e.NewValue;
+            (d as TimeMarkerEditor)?.DoValueChanged();
         }
 
         private static void OnMinimumTotalSecondsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
