@@ -5,8 +5,8 @@ using System.Windows;
 namespace Daltemex.Controls
 {
     /// <summary>
-    /// Edits a TimeSpan through the date-time editor by keeping the time of day of its DateTime
-    /// Value.
+    /// Edits a TimeSpan through the date-time editor as the distance of its DateTime Value from
+    /// the date that Value was built on.
     /// </summary>
     public class TimeSpanEditor : DateTimeEditor
     {
@@ -62,6 +62,10 @@ namespace Daltemex.Controls
         /// Static, so the flag is shared by every editor instance on the thread.
         /// </summary>
         private static bool _InternalUpdate = false;
+        /// <summary>
+        /// Date that Value was last built on; TimeValue is Value less this date.
+        /// </summary>
+        private DateTime _BaseDate;
 
         public TimeSpanEditor()
         {
@@ -76,6 +80,7 @@ namespace Daltemex.Controls
 
             // Gives the base editor a fixed date at midnight so the time of day starts at zero.
             DateTime startYear = new DateTime(2001, 1, 1, 0, 0, 0);
+            _BaseDate = startYear;
             Value = startYear;
         }
 
@@ -125,9 +130,8 @@ namespace Daltemex.Controls
                 // out of it.
                 _InternalUpdate = true;
 
-                // Only the time of day is kept, so spans of a day or more cannot come from the
-                // editor.
-                TimeValue = editField.Value.TimeOfDay;
+                // The span is measured from the date Value was built on, so whole days are kept.
+                TimeValue = editField.Value - _BaseDate;
 
                 if (TimeValue == TimeSpan.Zero)
                 {
@@ -178,7 +182,8 @@ namespace Daltemex.Controls
         private void DoValueChanged()
         {
             // Today's date plus the span; spans of 24 hours or more move onto a later date.
-            Value = DateTime.Now.Date + TimeValue;
+            _BaseDate = DateTime.Now.Date;
+            Value = _BaseDate + TimeValue;
         }
     }
 }
