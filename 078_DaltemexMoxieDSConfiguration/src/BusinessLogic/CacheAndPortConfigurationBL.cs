@@ -210,9 +210,10 @@ namespace Daltemex.Moxie.DSConfiguration.BusinessLogic
                 return false;
 
             if (_hasCacheLocationChanged && _isCacheMoveRequired && _commPortsViewModel.IgnoreCacheMove)
-                return true; //user has chosen to ignore cache move requirement
-
-            if (_hasCacheLocationChanged && _isCacheMoveRequired)
+            {
+                //user has chosen to ignore cache move requirement
+            }
+            else if (_hasCacheLocationChanged && _isCacheMoveRequired)
                 return false; //user has chosen to change cache located but cache move required needs to be performed
 
             if(_commPortsViewModel.DedicatedDataPipeIsUsed && (_commPortsViewModel.DedicatedDataPipePort == _commPortsViewModel.DataServerPort))
