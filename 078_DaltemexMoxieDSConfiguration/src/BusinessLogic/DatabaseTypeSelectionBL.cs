@@ -21,8 +21,8 @@ namespace Daltemex.Moxie.DSConfiguration.BusinessLogic
         #region Private attributes
 
         /// <summary>
-        /// Original server, port and name are captured at first Initialize to detect edits that
-        /// need a new create/update.
+        /// Original server, port and name are captured at first Initialize and after each successful
+        /// create/update to detect edits that need a new create/update.
         /// </summary>
         private readonly DatabaseConfigOptionsViewModel _dbViewModel;
         /// <summary>
@@ -169,8 +169,8 @@ namespace Daltemex.Moxie.DSConfiguration.BusinessLogic
         #region Support
 
         /// <summary>
-        /// True while name, server or port differ from the values loaded at first Initialize; a
-        /// successful create/update clears it.
+        /// True while name, server or port differ from the values loaded at first Initialize or used
+        /// by the last successful create/update; a successful create/update clears it.
         /// </summary>
         public bool HaveSqlServerDetailsChanged()
         {
@@ -361,6 +361,9 @@ namespace Daltemex.Moxie.DSConfiguration.BusinessLogic
                             // The changed flag is cleared only on success; after a failure it
                             // stays set, so the page stays invalid.
                             _sqlServerDetailsHaveChanged = false;
+                            _originalDatabaseName = databaseName;
+                            _originalDatabaseServerName = serverName;
+                            _originalDatabaseServerPort = serverPort;
                         }
                         else
                         {
