@@ -12,7 +12,7 @@ namespace Daltemex.Moxie.DSConfiguration.Controls
     public static readonly DependencyProperty PasswordProperty =
     DependencyProperty.RegisterAttached(
     "Password", typeof (string), typeof (PasswordEditorExtension),
-    new FrameworkPropertyMetadata(null, OnPasswordPropertyChanged));
+    new FrameworkPropertyMetadata(null, OnPasswordPropertyChanged, OnCoercePassword));
 
     /// <summary>
     /// Shared by all boxes; it stops the change coming back from the box from writing Password
@@ -40,6 +40,23 @@ namespace Daltemex.Moxie.DSConfiguration.Controls
         SetPassword(control, control.Password);
         IsUpdating = false;
       }
+    }
+
+    /// <summary>
+    /// Runs on every set, also when a binding brings a value equal to the current one and the
+    /// change callback does not run, so every bound box is subscribed.
+    /// </summary>
+    private static object OnCoercePassword(DependencyObject sender, object value)
+    {
+      var control = sender as PasswordBox;
+
+      if (control != null)
+      {
+        control.PasswordChanged -= PasswordChangeNotification;
+        control.PasswordChanged += PasswordChangeNotification;
+      }
+
+      return value;
     }
 
     private static void OnPasswordPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
