@@ -18,6 +18,8 @@ namespace Daltemex.Moxie.DSConfiguration.Views
         /// </summary>
         private readonly System.ComponentModel.BackgroundWorker backgroundWorker1 = new System.ComponentModel.BackgroundWorker();
 
+        private bool windowClosing;
+
         /// <summary>
         /// A window built with this constructor starts work on Loaded. One built with the
         /// parameterless constructor has no Worker and never starts anything.
@@ -204,6 +206,10 @@ namespace Daltemex.Moxie.DSConfiguration.Views
         /// </summary>
         void TriggerWork()
         {
+            if (windowClosing)
+            {
+                return;
+            }
             // hook up events
             this.backgroundWorker1.DoWork += new System.ComponentModel.DoWorkEventHandler(this.backgroundWorker1_DoWork);
             this.backgroundWorker1.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(this.backgroundWorker1_ProgressChanged);
@@ -216,6 +222,7 @@ namespace Daltemex.Moxie.DSConfiguration.Views
         /// </summary>
         void EvaluateCacheMoveProgress_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            windowClosing = true;
             Worker.ProgressChanged -= Worker_ProgressChanged;
             backgroundWorker1.DoWork -= new System.ComponentModel.DoWorkEventHandler(this.backgroundWorker1_DoWork);
             backgroundWorker1.ProgressChanged -= new System.ComponentModel.ProgressChangedEventHandler(this.backgroundWorker1_ProgressChanged);
