@@ -52,6 +52,20 @@ public class FileCompressorServiceTests : IDisposable
     }
 
     [Fact]
+    public void GZipReadsAnArchiveAnotherReaderHoldsOpen()
+    {
+        var service = new GZipFileCompressorService();
+        string[] names, errors;
+        Assert.True(service.TryCompress(new[] { "a.txt" }, "pack.ovxgz", out errors));
+
+        using (new FileStream("pack.ovxgz", FileMode.Open, FileAccess.Read, FileShare.Read))
+        {
+            Assert.True(service.TryQueryContents("pack.ovxgz", out names, out errors));
+        }
+        Assert.Equal(new[] { "a.txt" }, names);
+    }
+
+    [Fact]
     public void GZipRefusesEntryOutsideTargetFolder()
     {
         var service = new GZipFileCompressorService();

@@ -40,7 +40,7 @@ namespace Daltemex.Moxie.Compression.GZip
             FileStream zippedStream = null;
             try
             {
-                zippedStream = new FileStream(sourceFileName, FileMode.Open);
+                zippedStream = new FileStream(sourceFileName, FileMode.Open, FileAccess.Read, FileShare.Read);
                 using (var rawStream = new MemoryStream())
                 {
                     using (var zipStream = new GZipStream(zippedStream, CompressionMode.Decompress, CompressionLevel.Default))
