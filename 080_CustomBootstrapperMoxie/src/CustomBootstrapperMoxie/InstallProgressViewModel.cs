@@ -286,6 +286,18 @@ namespace CustomBootstrapperMoxie
             catch (Exception processGetException)
             {
                 _mainViewModel.Bootstrapper.Engine.Log(LogLevel.Verbose, "failed to obtain process for the application : " + processGetException.Message);
+
+                // The process has already gone, so the tool that ran is the first row left in launch order.
+                InstallComponent launchedComponent = _featuresAndPackagesTobeInstalled.Find(item => item.Name.Equals(Resources.MoxieFeatureDataServerConfiguration, StringComparison.InvariantCultureIgnoreCase))
+                    ?? _featuresAndPackagesTobeInstalled.Find(item => item.Name.Equals(Resources.MoxieFeatureDataServerConnection, StringComparison.InvariantCultureIgnoreCase))
+                    ?? _featuresAndPackagesTobeInstalled.Find(item => item.Name.Equals(Resources.MoxieFeatureLogServerConfiguration, StringComparison.InvariantCultureIgnoreCase));
+
+                if (launchedComponent != null)
+                {
+                    launchedComponent.InstallState = InstallState.Installed;
+                    _featuresAndPackagesTobeInstalled.Remove(launchedComponent);
+                    _numberApprovedLanchApps--;
+                }
             }
 
             //launch the next app already approved
