@@ -24,6 +24,7 @@ namespace DedicatedDataPipeCommon
         private bool _IsRunning;
         private Thread _PumpThread;
         private readonly object _SyncRoot = new object();
+        private readonly object _PublishLock = new object();
 
         public MessageHandler()
         {
@@ -125,12 +126,15 @@ namespace DedicatedDataPipeCommon
 
         private void RunPump()
         {
-            while (_IsRunning)
+            while (_IsRunning && ReferenceEquals(_PumpThread, Thread.CurrentThread))
             {
                 T message;
                 if (TryDequeue(out message))
                 {
-                    _NotificationSubject.OnNext(message);
+                    lock (_PublishLock)
+                    {
+                        _NotificationSubject.OnNext(message);
+                    }
                     DecrementPerfCounterValue();
                 }
                 else

@@ -36,6 +36,46 @@ namespace DedicatedDataPipeCommon.Tests
 
             Assert.Equal(new[] { "immediate", "high", "normal", "low", "background" }, delivered);
         }
+
+        [Fact]
+        public void A_restart_while_a_subscriber_is_still_busy_leaves_one_pump_publishing()
+        {
+            var handler = new MessageHandler<string>();
+            IMessageQueue<string> queue = handler;
+            IMessagePump<string> pump = handler;
+            var slowStarted = new ManualResetEventSlim();
+            var slowRelease = new ManualResetEventSlim();
+            var firstStarted = new ManualResetEventSlim();
+            var done = new CountdownEvent(3);
+            var busy = 0;
+            var overlapped = false;
+
+            using (pump.MessageReceived.Subscribe(m =>
+            {
+                if (Interlocked.Increment(ref busy) > 1) overlapped = true;
+                if (m == "slow") { slowStarted.Set(); slowRelease.Wait(30000); }
+                else { if (m == "first") firstStarted.Set(); Thread.Sleep(300); }
+                Interlocked.Decrement(ref busy);
+                done.Signal();
+            }))
+            {
+                pump.Start();
+                queue.Enqueue("slow");
+                Assert.True(slowStarted.Wait(30000));
+                // Stop gives up waiting after one second while the subscriber still runs.
+                pump.Stop();
+                pump.Start();
+                slowRelease.Set();
+                Thread.Sleep(200);
+                queue.Enqueue("first");
+                Assert.True(firstStarted.Wait(30000));
+                queue.Enqueue("second");
+                Assert.True(done.Wait(30000));
+                pump.Stop();
+            }
+
+            Assert.False(overlapped);
+        }
     }
 
     public class DedicatedTransportFormattersTests
