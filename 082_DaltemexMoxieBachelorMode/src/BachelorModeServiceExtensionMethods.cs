@@ -21,7 +21,7 @@ namespace Daltemex.Moxie.BachelorMode
                 DateTime dateValue = (DateTime)(object)value;
 
                 serialized = dateValue.ToString(
-                    "yyyy-MM-dd HH:mm:ss.fffffff");
+                    "yyyy-MM-dd HH:mm:ss.fffffff", CultureInfo.InvariantCulture);
             }
             else
             {

@@ -47,6 +47,27 @@ namespace Daltemex.Moxie.BachelorMode.Tests
         }
 
         [Fact]
+        public void DateTime_RoundTrips_UnderACultureWithAnotherCalendar()
+        {
+            IBachelorModeService service = new InMemoryBachelorModeService();
+            var when = new DateTime(2024, 5, 6, 7, 8, 9, 123);
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("th-TH");
+            try
+            {
+                service.SetValue("When", when);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            DateTime read;
+            Assert.True(service.TryGetValue("When", out read));
+            Assert.Equal(when, read);
+        }
+
+        [Fact]
         public void BlankKey_Rejected()
         {
             IBachelorModeService service = new InMemoryBachelorModeService();
