@@ -433,9 +433,6 @@ namespace Daltemex.BackboneShared
             clone.DataFolderGuid = source.DataFolderGuid;
             clone.DataFolderId = source.DataFolderId;
             clone.DataType = source.DataType;
-            // Dirty is copied midway, so later setters that see a change turn the clone Dirty
-            // again even when the source was clean.
-            clone.Dirty = source.Dirty;
             // GuidAsGuid is copied after Guid, so the source's GuidAsGuid wins over the one parsed
             // from the text.
             clone.Guid = source.Guid;
@@ -454,6 +451,8 @@ namespace Daltemex.BackboneShared
             clone.UserMetaData = source.UserMetaData;
             // Assigned after DataType so the file check in the Value setter applies to File items.
             clone.Value = source.Value;
+            // Last, so the clone ends with the source's Dirty state regardless of the setters above.
+            clone.Dirty = source.Dirty;
             return clone;
         }
 

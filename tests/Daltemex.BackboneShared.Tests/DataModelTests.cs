@@ -39,6 +39,17 @@ public class DataModelTests
     }
 
     [Fact]
+    public void ExactCloneOfACleanItemIsClean()
+    {
+        var source = new DataItem { Name = "Price", Value = "12.5", Owner = "ds1" };
+        source.Dirty = false;
+
+        var clone = DataItem.ExactClone(source);
+        Assert.Equal("12.5", clone.Value);
+        Assert.False(clone.Dirty);
+    }
+
+    [Fact]
     public void NewFolderIsLinkedToItsParent()
     {
         var parent = new DataFolder { Id = 8, Guid = System.Guid.NewGuid().ToString() };
