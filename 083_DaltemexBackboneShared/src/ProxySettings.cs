@@ -30,6 +30,7 @@ namespace Daltemex.BackboneShared
       if (telvidorRegNameValuePair == null)
       {
         telvidorRegNameValuePair = new TelvidorRegNameValuePair(name, value);
+        ProxyValues.Add(telvidorRegNameValuePair);
       }
       else
       {

@@ -44,6 +44,20 @@ public class RegistrySettingsTests
     }
 
     [Fact]
+    public void ProxySettingNotYetStoredIsKeptAndSaved()
+    {
+        ProxySettings.Load();
+        ProxySettings.Edit("ProxyScratchDir", "/var/cache/proxy");
+        Assert.Equal("/var/cache/proxy", ProxySettings.FindValue("ProxyScratchDir"));
+        ProxySettings.Save();
+
+        using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Daltemex\Moxie\Proxy\ProxyScratchDir"))
+        {
+            Assert.Equal("/var/cache/proxy", (string)key.GetValue("ProxyScratchDir"));
+        }
+    }
+
+    [Fact]
     public void LocalEmbeddedDatasourceIsReportedAsSQLite()
     {
         DatabaseSettings.Load();
