@@ -583,9 +583,8 @@ namespace Daltemex.BackboneShared
             if (root == null)
                 root = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Daltemex\Moxie");
 
-            // Writes to the DataServerCommunication key, the same place as
-            // SaveDataServerPortValues, not to DedicatedDataPipe.
-            EditDataServerPort(root, dsValues);                
+            // Writes to the DedicatedDataPipe key that LoadDedicatedDataPipeValues reads.
+            EditDedicatedDataPipe(root, dsValues);                
         }
         #endregion
         
