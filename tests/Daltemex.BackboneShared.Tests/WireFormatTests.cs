@@ -132,6 +132,24 @@ public class WireFormatTests
     }
 
     [Fact]
+    public void BatchItemWithUnsetStringsGoesOutEmpty()
+    {
+        var sent = new DedicatedTransportContainer(DedicatedTransportDataType.DataPipeBatchResponse, "rid-1", "machine-a");
+        var payload = Payload();
+        payload.Item.Owner = null;
+        payload.Item.SystemMetaData = null;
+        ((DedicatedBatchResponse)sent.TelvidorDataTypeFactory.TelvidorType).Items.Add(payload);
+
+        long unread;
+        var received = RoundTrip(sent, out unread);
+
+        var item = ((DedicatedBatchResponse)received.TelvidorDataTypeFactory.TelvidorType).Items.Single().Item;
+        Assert.Equal("Price", item.Name);
+        Assert.Equal(string.Empty, item.Owner);
+        Assert.Equal(string.Empty, item.SystemMetaData);
+    }
+
+    [Fact]
     public void SubscribeConstructorBuildsABatchSubscribeAndNullsGoOutEmpty()
     {
         var sent = new DedicatedTransportContainer(null, null);

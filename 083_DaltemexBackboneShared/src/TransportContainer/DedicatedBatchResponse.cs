@@ -133,8 +133,7 @@ namespace Daltemex.BackboneShared.TransportContainer
         }
 
         /// <summary>
-        /// Each string goes out length-prefixed by BinaryWriter; the fields not wrapped in
-        /// EnsureNotNull are passed straight to Write as they stand.
+        /// Each string goes out length-prefixed by BinaryWriter; a null string goes out empty.
         /// </summary>
         internal static void Serialize(BinaryWriter binaryWriter, IDataItem itemValue)
         {
@@ -144,7 +143,7 @@ namespace Daltemex.BackboneShared.TransportContainer
                 binaryWriter.Write(itemValue.DataFolderId);
                 binaryWriter.Write(itemValue.BackboneId);
                 binaryWriter.Write(itemValue.DataType);
-                binaryWriter.Write(itemValue.Guid);
+                binaryWriter.Write(Helpers.EnsureNotNull(itemValue.Guid));
                 binaryWriter.Write(itemValue.Id);
                 // Formatted with the current culture's calendar and separators; Deserialize parses
                 // with DateTime.TryParse.
@@ -154,12 +153,12 @@ namespace Daltemex.BackboneShared.TransportContainer
 
                 binaryWriter.Write(Helpers.EnsureNotNull(itemValue.OriginMachineName));
                 binaryWriter.Write(Helpers.EnsureNotNull(itemValue.OriginQueueName));
-                binaryWriter.Write(itemValue.Owner);
+                binaryWriter.Write(Helpers.EnsureNotNull(itemValue.Owner));
 
                 binaryWriter.Write(Helpers.EnsureNotNull(itemValue.Value));
 
-                binaryWriter.Write(itemValue.SystemMetaData);
-                binaryWriter.Write(itemValue.UserMetaData);
+                binaryWriter.Write(Helpers.EnsureNotNull(itemValue.SystemMetaData));
+                binaryWriter.Write(Helpers.EnsureNotNull(itemValue.UserMetaData));
                 binaryWriter.Write(itemValue.IdType);
 
                 binaryWriter.Write(itemValue.CrcName);
