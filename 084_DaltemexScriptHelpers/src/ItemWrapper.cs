@@ -57,7 +57,7 @@ namespace Daltemex.Script.Helpers
             get
             {
                 // Item is non-null after construction, because the constructor rejects null.
-                return Convert.ChangeType(Item.Value,typeof(object));
+                return Item.Value;
             }
 
             // If the item raises its own ValueChanged on assignment, listeners are notified twice

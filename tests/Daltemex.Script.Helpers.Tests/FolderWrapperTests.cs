@@ -85,5 +85,14 @@ namespace Daltemex.Script.Helpers.Tests
             Assert.Equal(1, changes);
             Assert.Equal(2, wrapper.Value);
         }
+
+        [Fact]
+        public void ItemWrapper_ReadsAFileItemsValue()
+        {
+            var file = new Uri("file:///media/logo.png");
+            var wrapper = new ItemWrapper(new BackboneDataItem("Logo", file, BackboneDataType.UnknownFileDataType));
+
+            Assert.Equal(file, wrapper.Value);
+        }
     }
 }
