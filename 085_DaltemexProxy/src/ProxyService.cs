@@ -36,7 +36,19 @@ namespace Daltemex.Proxy
 			// overlap the next tick. It is re-armed only on failure, so it stays off after
 			// success.
 			_Tmr.Enabled = false;
-			InitializeBackboneHelper();
+			try
+			{
+				InitializeBackboneHelper();
+			}
+			catch
+			{
+				if (_BackboneHelper != null)
+				{
+					_BackboneHelper.Dispose();
+					_BackboneHelper = null;
+				}
+				_Tmr.Enabled = true;
+			}
 		}
 
 		private void InitializeBackboneHelper()
