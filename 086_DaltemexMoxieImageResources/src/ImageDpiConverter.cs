@@ -87,9 +87,9 @@ namespace Daltemex.Moxie.ImageResources
             {
                 return GetImageResourse(name);
             }
-            // Relies on GetImageResourse having run once, since the placeholder key is only set
-            // there.
-            return _cachedImages[_missingImagePath];
+            // GetImageResourse sets the placeholder key on first use and returns the placeholder
+            // for an empty name.
+            return GetImageResourse(name);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
