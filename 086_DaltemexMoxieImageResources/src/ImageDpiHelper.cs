@@ -44,10 +44,10 @@ namespace Daltemex.Moxie.ImageResources
             IntPtr hDc, int nIndex);
         public static int DetermineDpiFactor()
         {
-            // After the first call the raw GDI value is cached, so later calls return that raw
-            // value cast to int rather than a bucket.
+            // After the first call the raw GDI value is cached, and later calls map that cached
+            // value to the same bucket.
             if (!(xDpiFactor == 0))
-                return (int)xDpiFactor;
+                return xDpiFactor <= 100 ? 96 : xDpiFactor <= 150 ? 144 : 192;
 
             var g = System.Drawing.Graphics.FromHwnd(System.IntPtr.Zero);
             var desktop = g.GetHdc();

@@ -34,6 +34,15 @@ public class ImageResourcesTests
         }
     }
 
+    [Fact]
+    public void LaterCallsGiveTheSameDpiBucketAsTheFirst()
+    {
+        // The raw DPI the first call read through gdi32 and kept.
+        typeof(ImageDpiHelper).GetField("xDpiFactor", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 120.0);
+
+        Assert.Equal(144, ImageDpiHelper.DetermineDpiFactor());
+    }
+
     [Theory]
     [InlineData(96.0, 86.0, 106.0)]
     [InlineData(120.0, 96.0, 116.0)]
