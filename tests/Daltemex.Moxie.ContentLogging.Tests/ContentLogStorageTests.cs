@@ -99,4 +99,16 @@ public class ContentLogRulesTests
         b.Metadata.Add("Extra", "1", LogKeyValuePairDataType.Text);
         Assert.True(new ContentLogKeyValuePairCollectionComparer().Compare(a.Metadata, b.Metadata) < 0);
     }
+
+    [Fact]
+    public void LogsWithoutIdsAreComparedByTheirOtherFields()
+    {
+        var a = ContentLogStorageTests.NewLog();
+        var b = ContentLogStorageTests.NewLog();
+        a.Id = null;
+        b.Id = null;
+        b.LogType = "StopEvent";
+
+        Assert.NotEqual(0, new ContentLogComparer().Compare(a, b));
+    }
 }

@@ -31,8 +31,8 @@ namespace Daltemex.Moxie.ContentLogging.Collections
             int ret = 0;
 
 
-            // A missing Id sorts first. When both Ids are missing, the method returns equal at
-            // once and never compares the later fields.
+            // A missing Id sorts first. When both Ids are missing, the later fields decide the
+            // order.
             if (!x.Id.HasValue && y.Id.HasValue)
             {
                 return -1;
@@ -41,15 +41,10 @@ namespace Daltemex.Moxie.ContentLogging.Collections
             {
                 return 1;
             }
-            if (!x.Id.HasValue && !y.Id.HasValue)
-            {
-                return 0;
-            }
-
             ret = 0;
             // Guid ordering decides almost every comparison, because ids from the factory are
-            // unique. Later fields only matter when Ids are equal.
-            ret = x.Id.Value.CompareTo(y.Id.Value);
+            // unique. Later fields only matter when Ids are equal or both missing.
+            ret = x.Id.HasValue ? x.Id.Value.CompareTo(y.Id.Value) : 0;
             if (ret != 0)
             {
                 return ret;
