@@ -102,7 +102,7 @@ namespace Daltemex.Moxie.ContentLogging.Status
                 // added back unchanged below.
                 var fileNameWithoutExtension = Path.GetFileNameWithoutExtension(itemPath);
                 var newFileNameNoExtension = _StatusConverter.ModifyAppendPrefix(fileNameWithoutExtension, toStatus);
-                if (newFileNameNoExtension == null)
+                if (string.IsNullOrEmpty(newFileNameNoExtension))
                 {
                     errors = new string[] {"unable to modify or append extension"};
                     newPath = null;
@@ -111,9 +111,9 @@ namespace Daltemex.Moxie.ContentLogging.Status
 
                 var directory = Path.GetDirectoryName(itemPath);
                 var extension = Path.GetExtension(itemPath);
-                // A backslash separator is hard-coded here, so the path is only valid on Windows.
-                var newFullPath = string.Format(CultureInfo.InvariantCulture, "{0}\\{1}{2}", directory,
-                    newFileNameNoExtension, extension);
+                // The new path keeps the original directory part, which may be empty for a bare file name.
+                var newFullPath = Path.Combine(directory ?? string.Empty,
+                    newFileNameNoExtension + extension);
                 FileStatusManager.UpdateStatusSingle(itemPath, newFullPath, _CanOverWrite);
                 newPath = newFullPath;
                 errors = null;
