@@ -82,7 +82,7 @@ public class ContentLogRulesTests
 
         Assert.False(new ContentLogKeyValuePairValidator().IsValid(log.Metadata[1], out var errors));
         Assert.Contains("DataType property has a value of 'Unknown'.", errors);
-        new ContentLogKeyValuePairCollectionValidator().IsValid(log.Metadata, out errors);
+        Assert.False(new ContentLogKeyValuePairCollectionValidator().IsValid(log.Metadata, out errors));
         Assert.Contains("IContentLogKeyValuePair object at index '1' is invalid.", errors);
     }
 

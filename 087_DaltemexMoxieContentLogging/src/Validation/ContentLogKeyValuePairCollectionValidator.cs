@@ -29,11 +29,11 @@ namespace Daltemex.Moxie.ContentLogging.Validation
                         i);
                     allErrors.Add(tempMessage);
                     allErrors.AddRange(localErrors);
+                    isValid = false;
                 }
             }
             errors = allErrors.ToArray();
-            // isValid is never set to false, so this always returns true. Callers have to inspect
-            // errors to detect failures.
+            // isValid is false when any entry is invalid; errors lists the details of each failure.
             return isValid;
         }
     }
