@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using Daltemex.Moxie.ContentLogging;
 using Daltemex.Moxie.ContentLogging.Collections;
@@ -9,6 +10,7 @@ using Daltemex.Moxie.ContentLogging.Logger;
 using Daltemex.Moxie.ContentLogging.Serialization;
 using Daltemex.Moxie.ContentLogging.Storage.FileSystem;
 using Daltemex.Moxie.ContentLogging.Validation;
+using Daltemex.Moxie.ContentLogging.Watchdog.FileSystem;
 using Daltemex.Moxie.Serialization;
 using Xunit;
 
@@ -110,5 +112,31 @@ public class ContentLogRulesTests
         b.LogType = "StopEvent";
 
         Assert.NotEqual(0, new ContentLogComparer().Compare(a, b));
+    }
+
+    [Fact]
+    public void WatchingResumesAfterAStop()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "watch-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        try
+        {
+            using (var watchdog = new MultipleDirectoryWatchdog(folder, ".contentlog", SearchOption.AllDirectories))
+            {
+                var added = new ManualResetEventSlim();
+                watchdog.FilesAdded += (s, e) => added.Set();
+                watchdog.StartWatching();
+                watchdog.StopWatching();
+                watchdog.StartWatching();
+                File.WriteAllText(Path.Combine(folder, Guid.NewGuid().ToString("D") + ".contentlog"), "<ContentLog/>");
+
+                Assert.True(added.Wait(15000));
+                watchdog.StopWatching();
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
     }
 }

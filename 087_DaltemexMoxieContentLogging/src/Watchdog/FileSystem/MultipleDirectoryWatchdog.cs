@@ -21,7 +21,7 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 
 		private SearchOption _SearchOption = SearchOption.AllDirectories;
 
-		private readonly CancellationTokenSource cts = new CancellationTokenSource();
+		private CancellationTokenSource cts = new CancellationTokenSource();
 
 		private readonly ManualResetEventSlim mres = new ManualResetEventSlim();
 
@@ -75,8 +75,14 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 		{
 			// The loop runs on a pool task; cancelling the token ends it, and Stop also sets the
 			// event so a pending wait returns.
-			Task.Factory.StartNew(() => { TimerCallBack(cts.Token); }, cts.Token);
+			if (cts.IsCancellationRequested)
+			{
+				cts = new CancellationTokenSource();
+			}
+			mres.Reset();
 			_CanContinue = true;
+			CancellationToken token = cts.Token;
+			Task.Factory.StartNew(() => { TimerCallBack(token); }, token);
 		}
 
 		public void StopWatching()
