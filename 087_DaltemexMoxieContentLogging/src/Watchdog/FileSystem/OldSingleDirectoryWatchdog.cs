@@ -19,7 +19,7 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 
 		private const int _ExecutionTime = 1000;
 
-		private readonly CancellationTokenSource cts = new CancellationTokenSource();
+		private CancellationTokenSource cts = new CancellationTokenSource();
 
 		private readonly ManualResetEventSlim mres = new ManualResetEventSlim();
 
@@ -80,8 +80,14 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 
 		public void StartWatching()
 		{
-			Task.Factory.StartNew(() => { TimerCallBack(cts.Token); }, cts.Token);
+			if (cts.IsCancellationRequested)
+			{
+				cts = new CancellationTokenSource();
+			}
+			mres.Reset();
 			_CanContinue = true;
+			CancellationToken token = cts.Token;
+			Task.Factory.StartNew(() => { TimerCallBack(token); }, token);
 		}
 
 		public void StopWatching()
