@@ -212,12 +212,11 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Client
 		{
 			lock (_SyncGate)
 			{
-				// The old factory is closed before its replacement is built, so at most one
-				// factory is open at a time; if the build then throws, _WebChannelFactory still
-				// points at the closed one.
-				TryTransitionToClosedCurrentFactory(_WebChannelFactory);
+				// The replacement is built before the old factory is closed, so if the build
+				// throws, _WebChannelFactory still points at the open previous one.
 				//create a the new one 
 				WebChannelFactory<ICommunicationLoggerServer> newWebChannelFactory = WebChannelFactoryBuilder.CreateWebChannelFactory(config);
+				TryTransitionToClosedCurrentFactory(_WebChannelFactory);
 				// Swapped inside the lock so GetCommLoggerClientInternal never hands a client a
 				// factory that is being replaced.
 				_WebChannelFactory = newWebChannelFactory;
@@ -261,24 +260,28 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Client
 		/// <param name="newConfig">New config.</param>
 		private void UpdateConfigurationInternal(ICommunicationLoggerClientEndpointConfig newConfig)
 		{
-			// Cleared before the protocol check so the value always matches the config being
-			// applied.
-			_passphrase = string.Empty;
-
-			// Protocol must be non-null here; a null value throws NullReferenceException before
-			// the factory is touched.
-			if (newConfig.ServerConfig.Protocol.Equals("https", StringComparison.OrdinalIgnoreCase))
+			lock (_SyncGate)
 			{
-				// load client certificate
+				// Starts empty before the protocol check so the value always matches the config
+				// being applied.
+				string passphrase = string.Empty;
 
-				_passphrase = newConfig.ClientCertificate;
+				// Protocol must be non-null here; a null value throws NullReferenceException before
+				// the factory is touched.
+				if (newConfig.ServerConfig.Protocol.Equals("https", StringComparison.OrdinalIgnoreCase))
+				{
+					// load client certificate
+
+					passphrase = newConfig.ClientCertificate;
+				}
+
+				// Reset factory
+				UpdateFactory(newConfig);
+				// Assigned after the factory is rebuilt, so if building fails _CurrentConfig still
+				// describes the previous configuration.
+				_passphrase = passphrase;
+				_CurrentConfig = newConfig;
 			}
-
-			// Reset factory
-			UpdateFactory(newConfig);
-			// Assigned after the factory is rebuilt, so if building fails _CurrentConfig still
-			// describes the previous configuration.
-			_CurrentConfig = newConfig;
 		}
 
 		/// <summary>

@@ -76,4 +76,17 @@ public class ClientServerTests : IDisposable
 
         Assert.False(File.Exists(statusFile));
     }
+
+    [Fact]
+    public void ClientStillReachesTheServerAfterAFailedConfigurationUpdate()
+    {
+        IClientLogServerConfiguration proxyConfig;
+        string[] errors;
+        Assert.True(ClientLogServerConfiguration.OnTryDeserializeFromXElement(File.ReadAllText("ClientLogServerConfiguration.xml"), out proxyConfig, out errors));
+        // A proxy turned on before its host name is filled in: the new factory cannot be built.
+        ((ClientLogServerConfiguration)proxyConfig).UseHttpProxy = true;
+        Assert.ThrowsAny<UriFormatException>(() => _ClientService.UpdateConfiguration(proxyConfig));
+
+        _ClientService.GetCommunicationLoggerClient().DeleteStatus();
+    }
 }
