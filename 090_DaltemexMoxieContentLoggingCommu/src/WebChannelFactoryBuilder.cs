@@ -12,6 +12,9 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Client
 {
     internal static class WebChannelFactoryBuilder
     {
+        private static readonly object CertificateCallbackLock = new object();
+        private static bool certificateCallbackRegistered;
+
         #region Public methods
 
         /// <summary>
@@ -68,11 +71,18 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Client
             {
                 binding = new WebHttpBinding(WebHttpSecurityMode.Transport);
                 binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
-                // This handler is added to a process-wide callback and is never removed, so each
-                // https factory built adds one more handler to the chain.
-                ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) =>
-                    WebChannelLoggerClient.IncreaseConnectionCount(sender, certificate, chain, sslPolicyErrors)
-                    && sslPolicyErrors == SslPolicyErrors.None;
+                // This handler is added to a process-wide callback only once, however many
+                // https factories are built.
+                lock (CertificateCallbackLock)
+                {
+                    if (!certificateCallbackRegistered)
+                    {
+                        ServicePointManager.ServerCertificateValidationCallback += (sender, certificate, chain, sslPolicyErrors) =>
+                            WebChannelLoggerClient.IncreaseConnectionCount(sender, certificate, chain, sslPolicyErrors)
+                            && sslPolicyErrors == SslPolicyErrors.None;
+                        certificateCallbackRegistered = true;
+                    }
+                }
             }
 
             // Set binding configuration.
