@@ -517,9 +517,9 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Client
                 }
                 catch (ProtocolException ex)
                 {
-                    // The ProtocolException is traced and not rethrown, so the caller returns
-                    // normally.
+                    // The ProtocolException is traced and rethrown, so the caller sees the failure.
                     CommunicationsTraces.CommunicationTrace.TraceInformation("Error: {0}", ex);
+                    throw;
                 }
             }
         }
@@ -616,9 +616,9 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Client
                 }
                 catch (ProtocolException ex)
                 {
-                    // The ProtocolException is traced and not rethrown, so the caller returns
-                    // normally.
+                    // The ProtocolException is traced and rethrown, so the caller sees the failure.
                     CommunicationsTraces.CommunicationTrace.TraceInformation("Error: {0}", ex);
+                    throw;
                 }
             }
         }
