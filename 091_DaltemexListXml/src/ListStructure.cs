@@ -27,6 +27,11 @@ namespace Daltemex.ListXml
         /// </summary>
         private Dictionary<Guid, Child> _ItemChildren;
         /// <summary>
+        ///     The list most recently returned by the getter. The XML reader fills that list, so
+        ///     its entries are copied into the structure after reading.
+        /// </summary>
+        private List<Child> _LastItemChildren;
+        /// <summary>
         /// The getter returns a new list built from the dictionary values. Changing that list does
         /// not change this structure, so to change it, assign the whole list back.
         /// </summary>
@@ -35,7 +40,8 @@ namespace Daltemex.ListXml
             get
             {
                 CreateItemChildren();
-                return _ItemChildren.Values.ToList();
+                _LastItemChildren = _ItemChildren.Values.ToList();
+                return _LastItemChildren;
             }
 
             // Assigning a list replaces every entry. Each child's GUID becomes its key, so GUIDs
@@ -335,9 +341,11 @@ namespace Daltemex.ListXml
 
             // and stuff it into the structure.
             structure = new ListStructure();
-            // The setter adds entries with Dictionary.Add, so the same GUID appearing twice in the
-            // input throws here.
-            structure.ItemChildren = children;
+            // AddChild keeps only the first entry for a GUID that appears more than once.
+            foreach (Child child in children)
+            {
+                structure.AddChild(child.ChildGuid, null);
+            }
             return true;
         }
 
@@ -377,7 +385,7 @@ namespace Daltemex.ListXml
 
             // With XmlResolver set to null, external entities and DTDs referenced by the input are
             // never fetched.
-            XmlReader reader = new XmlTextReader(stream) { XmlResolver = null };
+            XmlReader reader = new XmlTextReader(stream) { XmlResolver = null, DtdProcessing = DtdProcessing.Ignore };
 
             // See if we can parse it as KX6 or 7.
             if (deser.CanDeserialize(reader))
@@ -385,6 +393,15 @@ namespace Daltemex.ListXml
                 try
                 {
                     stucture = deser.Deserialize(reader) as ListStructure;
+                    if (stucture != null && stucture._LastItemChildren != null)
+                    {
+                        List<Child> read = stucture._LastItemChildren;
+                        stucture._LastItemChildren = null;
+                        foreach (Child child in read)
+                        {
+                            stucture.AddChild(child.ChildGuid, null);
+                        }
+                    }
                     return !(stucture == null);
                 }
                 catch (InvalidOperationException)

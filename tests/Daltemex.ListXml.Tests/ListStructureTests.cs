@@ -40,11 +40,9 @@ public class ListStructureTests
         Assert.Contains("<ChildGuid>" + First + "</ChildGuid>", xml);
         Assert.Contains("<ChildGuid>" + Second + "</ChildGuid>", xml);
 
-        // Read back through TryParse6_07. The children are not asserted: XmlSerializer fills the
-        // copy that the ItemChildren getter returns, so they are lost (reported, left as written).
         ListStructure copy;
         Assert.True(ListStructure.TryParse(xml, out copy));
-        Assert.NotNull(copy);
+        Assert.Equal(Children(TwoChildren()), Children(copy));
     }
 
     [Fact]
@@ -93,11 +91,12 @@ public class ListStructureTests
     }
 
     [Fact]
-    public void LineFormWithRepeatedGuidThrows()
+    public void LineFormKeepsARepeatedGuidOnce()
     {
         ListStructure list;
         string guid = First.ToString("N");
-        Assert.Throws<ArgumentException>(() => ListStructure.TryParse("1\r\n2\r\n" + guid + "\r\n" + guid, out list));
+        Assert.True(ListStructure.TryParse("1\r\n2\r\n" + guid + "\r\n" + guid, out list));
+        Assert.Equal(new[] { First }, Children(list));
     }
 
     [Fact]
