@@ -277,7 +277,7 @@ namespace Daltemex.Controls.RelationshipLookup
         /// </summary>
         private void LocatorReferenceResolved(object sender, TelvidorLocatorReferenceArgs e)
         {
-            if (String.Compare(e.OriginalLocator, _workingLocator.Locator, StringComparison.OrdinalIgnoreCase) == 0)
+            if (_workingLocator != null && String.Compare(e.OriginalLocator, _workingLocator.Locator, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 // I don't want update messages for item in the collection already.
                 if (this._workingReferenceItemCollection != null && 
@@ -314,7 +314,7 @@ namespace Daltemex.Controls.RelationshipLookup
                 pointer.PointerResolved -= ReferenceLocatorPointerResolved;
                 // Failure is reported only for the working item; a referenced item that fails to
                 // resolve keeps the icon it was built with.
-                if (string.Compare(pointer.FullPath, _workingLocator.Locator, StringComparison.OrdinalIgnoreCase) == 0)
+                if (e.Successful || string.Compare(pointer.FullPath, _workingLocator.Locator, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     if (e.Successful)
                     {
