@@ -12,7 +12,7 @@ namespace Daltemex.Media.DirectShow
     public class AnalogCaptureDevice : CaptureDevice
     {
         private Filter _CaptureFilter;
-        private CrossbarSetting[] _CrossbarOptions;
+        private CrossbarSetting[] _CrossbarOptions = (CrossbarSetting[])Enum.GetValues(typeof(CrossbarSetting));
         private CrossbarFilter _CrossbarFilter;
         private TVTunerFilter _TvTunerFilter;
         private CrossbarSetting _CrossbarSetting;
@@ -48,8 +48,8 @@ namespace Daltemex.Media.DirectShow
         {
             get
             {
-                // Returns a copy so callers cannot change the internal array; this throws if the
-                // options array was never assigned.
+                // Returns a copy so callers cannot change the internal array, which lists every
+                // crossbar setting.
                 return (CrossbarSetting[])this._CrossbarOptions.Clone();
             }
         }
