@@ -159,9 +159,10 @@ namespace Daltemex.Media.DirectShow
         // route the specified input and output - specify pins by pin index
         public void Route(int outputPin, int inputPin)
         {
-            // The HRESULT from the crossbar is discarded, so a rejected route passes silently
-            // here.
-            InternalCrossbar.Route(outputPin, inputPin);
+            // A failure HRESULT from the crossbar is raised as a DirectShowException.
+            int hr = InternalCrossbar.Route(outputPin, inputPin);
+            if (hr < 0)
+                throw DirectShowException.FromHResult(hr);
         }
 
 
@@ -185,8 +186,10 @@ namespace Daltemex.Media.DirectShow
                 throw new ApplicationException("Unable to find a the corresponding input pin that matches the specified connection type.");
             }
 
-            // As in the index overload, the HRESULT is ignored once both pins are found.
-            InternalCrossbar.Route(outputPin, inputPin);
+            // As in the index overload, a failure HRESULT is raised once both pins are found.
+            int hr = InternalCrossbar.Route(outputPin, inputPin);
+            if (hr < 0)
+                throw DirectShowException.FromHResult(hr);
         }
 
 
