@@ -790,6 +790,7 @@ namespace Daltemex.Media.DirectShow
                 Filter newInstance = matches.Where(f => f.Name.Equals(_Name, StringComparison.InvariantCultureIgnoreCase)).Single();
 
                 _BaseFilter = newInstance.InternalFilter;
+                GC.SuppressFinalize(newInstance);
             }
         }
 
