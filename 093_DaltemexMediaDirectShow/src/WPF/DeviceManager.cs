@@ -322,7 +322,13 @@ namespace Daltemex.Media.DirectShow.WPF
                 currentPlayer.Close();
                 currentPlayer.Dispose();
 
-                return GetPlayer(index) as T;
+                var newPlayer = GetPlayer(index) as T;
+                if (newPlayer == null)
+                {
+                    throw new InvalidOperationException("Unable to create correct player.");
+                }
+
+                return newPlayer;
             }
 
             return player;
