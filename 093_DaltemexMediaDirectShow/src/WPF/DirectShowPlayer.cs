@@ -415,6 +415,8 @@ namespace Daltemex.Media.DirectShow.WPF
             _Player.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
             {
                 // _FilterGraph is read when this action runs, not when it is queued.
+                if (_FilterGraph == null || _Player == null)
+                    return;
                 _FilterGraph.Run();
 
                 _Player.Pause();
