@@ -52,13 +52,13 @@ namespace Daltemex.QuickLink.DataAccess.ConnectionProvider
                         _connection = tempConnection;
                         _connection.Open();
 
-                        // A closed cached connection is reopened only when its Database value
-                        // exists as a file.
+                        // A closed cached connection is reopened only when its resolved Database
+                        // path exists as a file.
                         if (!_connectionDictionary.ContainsKey(connectionInformation.ConnectionKey))
                             _connectionDictionary.Add(connectionInformation.ConnectionKey, _connection);
                     }
                 }
-                else if (_connection.State == System.Data.ConnectionState.Closed && File.Exists(_connection.Database))
+                else if (_connection.State == System.Data.ConnectionState.Closed && File.Exists(_connection.Database.Contains("|DataDirectory|") ? AppDomain.CurrentDomain.BaseDirectory + _connection.Database.Replace("|DataDirectory|", "\\App_Data") : _connection.Database))
                     _connection.Open();
 
                 return _connection;
