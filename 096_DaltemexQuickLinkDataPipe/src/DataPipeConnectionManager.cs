@@ -267,6 +267,24 @@ namespace Daltemex.QuickLink.DataPipe
         /// </summary>
         private static void Init()
         {
+            if (_PrimaryDataPipe != null)
+            {
+                _PrimaryDataPipe.Connected -= _DataPipe_Connected;
+                _PrimaryDataPipe.DataReceived -= _DataPipe_DataReceived;
+                _PrimaryDataPipe.Disconnected -= _DataPipe_Disconnected;
+                _PrimaryDataPipe.DisconnectFromServer();
+            }
+
+            if (_BackupDataPipe != null)
+            {
+                _BackupDataPipe.Connected -= _BackupDataPipe_Connected;
+                _BackupDataPipe.DataReceived -= _BackupDataPipe_DataReceived;
+                _BackupDataPipe.Disconnected -= _BackupDataPipe_Disconnected;
+                _BackupDataPipe.DisconnectFromServer();
+                _BackupDataPipe = null;
+                IsBackupConnected = false;
+            }
+
             _PrimaryDataPipe = new global::Daltemex.Communication.DataPipe.DataPipe();
             _PrimaryDataPipe.Host = _dataPipeConfig.Host;
             _PrimaryDataPipe.Port = Convert.ToInt32(_dataPipeConfig.Port, CultureInfo.CurrentCulture);

@@ -93,6 +93,19 @@ namespace Daltemex.QuickLink.DataPipe.Tests
         }
 
         [Fact]
+        public void Opening_again_while_on_the_backup_replaces_its_connection()
+        {
+            Assert.True(SpinWait.SpinUntil(() => _pipe.Service.IsBackupConnected, 30000));
+
+            // Each sign-in opens the pipe again, here while the primary is down.
+            _pipe.Service.Open();
+
+            Assert.True(SpinWait.SpinUntil(() => _pipe.Service.IsBackupConnected && _pipe.Server.ClientCount == 1, 30000));
+            Assert.True(_pipe.Client.UpdateCell("4!A2", "again"));
+            Assert.True(SpinWait.SpinUntil(() => _pipe.Server.GetCell(4, 2, 1) == "again", 30000));
+        }
+
+        [Fact]
         public void Reads_a_cell_and_a_sheet_from_the_server()
         {
             // Sheet names are taken over with the first cells received after the initial load.
