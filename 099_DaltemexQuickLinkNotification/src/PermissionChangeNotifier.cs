@@ -133,10 +133,11 @@ namespace Daltemex.QuickLink.Notification
                 {
                     // The equality checks run before the all-editors expansion in BuildLists, so
                     // they compare the permissions as the caller supplied them. A change that only
-                    // toggles AllEditorsApprove is caught by the third condition below.
+                    // toggles AllEditorsApprove, or RequiresApproval while AllEditorsApprove is on, is
+                    // caught by the last two conditions below.
                     groupsPermissionsEqual = IsGroupPermissionCollectionEquals(currentZone.GroupPermissions, changedZone.GroupPermissions);
                     zonePermissionsEqual = IsZonePermissionCollectionEquals(currentZone.ZonePermissions, changedZone.ZonePermissions);
-                    if (groupsPermissionsEqual && zonePermissionsEqual && currentZone.AllEditorsApprove == changedZone.AllEditorsApprove)
+                    if (groupsPermissionsEqual && zonePermissionsEqual && currentZone.AllEditorsApprove == changedZone.AllEditorsApprove && (currentZone.RequiresApproval == changedZone.RequiresApproval || !changedZone.AllEditorsApprove))
                     {
                         // Nothing differs between the two zones, so no e-mail is stored and the
                         // call still counts as a success.
