@@ -45,8 +45,7 @@ namespace Daltemex.QuickLink.Notification.Service
         {
             try
             {
-                // The permission-level value is passed where group ids are expected, so the result
-                // depends on the group whose id equals that number.
+                // The permission-level value is resolved to the ids of the groups at that level.
                 return GetPreBuildListOfSpecificPermissionLevel(new[] { (long) PermissionLevel.Administrator });
             }
             catch
@@ -369,7 +368,8 @@ namespace Daltemex.QuickLink.Notification.Service
         {
             try
             {
-                var users = _userRepository.GetUserListByGroupIdList(permissionLevels);
+                var groupIds = permissionLevels.SelectMany(l => _groupRepository.GetGroupByPermissionLevel((PermissionLevel) l)).Select(g => g.Id).ToArray();
+                var users = _userRepository.GetUserListByGroupIdList(groupIds);
                 // A null or empty user list gives an empty array rather than null.
                 if (users == null || users.Count() == 0)
                 {

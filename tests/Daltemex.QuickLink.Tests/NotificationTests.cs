@@ -109,6 +109,22 @@ public class NotificationTests
     }
 
     [Fact]
+    public void AdministratorNoticesReachTheMembersOfEveryAdministratorGroup()
+    {
+        using (var site = new QuickLinkSite())
+        {
+            var context = TestRequestContext.For(site.AddMember(1, "ada"), PermissionLevel.Administrator);
+            CustomError error;
+            var group = new Group { Name = "IT", PermissionLevelId = (int)PermissionLevel.Administrator };
+            site.Resolve<IGroupManager>().AddGroup(context, group, out error);
+            site.AddMember(group.Id, "ivan");
+
+            var recipients = site.Resolve<IEmailRecipientFactory>().GetOptionChangeRecipients();
+            Assert.Equal(new[] { "ada", "ivan" }, recipients.Select(r => r.DisplayName).OrderBy(n => n));
+        }
+    }
+
+    [Fact]
     public void ChangedZoneGroupsMailRevokeAndWelcomeNotices()
     {
         using (var site = new QuickLinkSite())
