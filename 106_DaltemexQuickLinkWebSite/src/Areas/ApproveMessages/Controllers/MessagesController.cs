@@ -97,8 +97,10 @@ namespace Daltemex.QuickLink.WebSite.Areas.ApproveMessages.Controllers
                         foreach (var mapping in pendingApprovalContent.ZoneDataPipeMappingCollection)
                         {
                             // Takes the first pipe entry that belongs to this mapping; if none
-                            // matches, the next line throws on null and the search fails.
+                            // matches, the mapping is skipped.
                             var contentDataPipe = mapping.ContentDataPipe.Where(c => c.ZoneDataPipeMappingId == mapping.Id).FirstOrDefault();
+                            if (contentDataPipe == null)
+                                continue;
                             // Overwritten on each mapping, so the row keeps the PendingApproval of
                             // the last mapping in the collection.
                             pendingApproval.PendingApproval = contentDataPipe.PendingApproval;
