@@ -115,6 +115,18 @@ public class ManageTests
     }
 
     [Fact]
+    public void AnAuditLogPurgeWithOnlyItsStartIsDoneAndAnswered()
+    {
+        using (var site = new WebSite())
+        {
+            DefineMessagesTests.AddLayout(site);
+            var log = site.Controller<AuditLogController>("admin");
+            Assert.Equal("OK", WebSite.Json(log.Purge(0, null))["Status"]);
+            Assert.Equal("AuditLog", ((AuditLogModel)((ViewResult)log.Search()).Model).Records.Single().Section);
+        }
+    }
+
+    [Fact]
     public void TheHomePageShowsTheNewsFeedSetUnderOptions()
     {
         using (var site = new WebSite())

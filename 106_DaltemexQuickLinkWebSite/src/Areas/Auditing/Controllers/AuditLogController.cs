@@ -195,9 +195,9 @@ namespace Daltemex.QuickLink.WebSite.Areas.Auditing.Controllers
                         return base.Json(new { Result = "ERROR", Message = Resources.AuditLogResource.ErrorDateRange });
 
                     _auditLogCleaner.ClearRange(ctx, fromDate, toDate);
-                    // Reached when exactly one bound is given or both are, so the .Value on
-                    // whichever bound is null throws and the catch below logs and rethrows.
-                    _notificationManager.SendAuditLogPurge(ctx, fromDate.Value, toDate.Value, false);
+                    // Reached when exactly one bound is given or both are; a missing lower bound
+                    // is reported as the earliest date and a missing upper bound as now.
+                    _notificationManager.SendAuditLogPurge(ctx, fromDate ?? DateTime.MinValue, toDate ?? DateTime.UtcNow, false);
                 }
 
                 return base.Json(new Daltemex.QuickLink.DataObjects.CustomMessage() { Message = Resources.AuditLogResource.NotificationLogCleaned, Status = "OK" });
