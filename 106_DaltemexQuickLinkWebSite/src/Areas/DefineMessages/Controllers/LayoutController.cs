@@ -121,7 +121,8 @@ namespace Daltemex.QuickLink.WebSite.Areas.DefineMessages.Controllers
         {
             try
             {
-                // When model state is invalid nothing is saved, yet "OK" is still returned below.
+                // When model state is invalid nothing is saved and an error is returned.
+                if (!ModelState.IsValid) return Json(new { Result = "ERROR", Message = LayoutResources.ErrorGeneric }, "text/html");
                 if (ModelState.IsValid)
                 {
                     // Results use the "text/html" content type, unlike most other JSON actions in
