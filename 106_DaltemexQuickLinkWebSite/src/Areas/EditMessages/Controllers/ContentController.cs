@@ -335,6 +335,10 @@ namespace Daltemex.QuickLink.WebSite.Areas.EditMessages.Controllers
             try
             {
                 var contentItem = _contentManager.GetContentItemById(contentId);
+                if (!_zoneManager.HasAccess(GetCurrentRequestContext(), GroupPermissionType.View, new Zone { Id = contentItem.ZoneId }))
+                {
+                    return new ContentResult { Content = ContentItemResource.AccessDenied, ContentType = "text/html" };
+                }
                 var contentInfo = new ContentModel
                 {
                     ContentItemId = contentItem.Id,
@@ -603,6 +607,11 @@ namespace Daltemex.QuickLink.WebSite.Areas.EditMessages.Controllers
             if (string.IsNullOrEmpty(fileName))
             {
                 return Json(new { Result = "ERROR", Message = "fileName missing." }, "text/html");
+            }
+
+            if (!_zoneManager.HasAccess(GetCurrentRequestContext(), GroupPermissionType.View, new Zone { Id = zoneId }))
+            {
+                return Json(new { Result = "ERROR", Message = ContentItemResource.AccessDenied }, "text/html");
             }
 
             var metadatas = _contentManager.GetMetadataByFileName(zoneId, fileName);
