@@ -79,6 +79,17 @@ public class ManageTests
     }
 
     [Fact]
+    public void PostingNoMembersForTheAdministratorsKeepsThem()
+    {
+        using (var site = new WebSite())
+        {
+            var groups = site.Controller<GroupsController>("admin");
+            Assert.Equal("E10006", WebSite.Json(groups.Members((int)WebSite.Administrators, null, null))["ErrorCode"]);
+            Assert.NotEmpty(((MemberCollection)((PartialViewResult)groups.SearchMember(WebSite.Administrators, null)).Model).Records);
+        }
+    }
+
+    [Fact]
     public void PreferencesStartFromTheLevelAndAreSavedForTheUser()
     {
         using (var site = new WebSite())

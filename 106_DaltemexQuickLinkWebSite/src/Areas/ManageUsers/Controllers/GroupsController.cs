@@ -422,8 +422,8 @@ namespace Daltemex.QuickLink.WebSite.Areas.ManageUsers.Controllers
             if (sids == null)
             {
                 // A null sids array means the group should end up with no members, so every
-                // current member is removed. Unlike DeleteMember, this action does not apply the
-                // rule that keeps the permission level 1 group from being emptied.
+                // current member is removed, except that the permission level 1 group is never
+                // emptied.
                 sids = new List<string>().ToArray();
                 // Reset together with sids so the length check passes for the empty case.
                 isUserMap = new List<bool>().ToArray();
@@ -450,6 +450,13 @@ namespace Daltemex.QuickLink.WebSite.Areas.ManageUsers.Controllers
             for (var i = 0; i < sids.Length; i++)
             {
                 memberList.Add(new User { UniqueIdentifier = sids[i], IsGroup = isUserMap[i] });
+            }
+
+            if (mngGroup.PermissionLevelId == 1 && mngGroup.UserCollection.Any() && mngGroup.UserCollection.All(w => !memberList.Select(o => o.UniqueIdentifier).Contains(w.UniqueIdentifier)))
+            {
+                customError.ErrorCode = "E10006";
+                customError.ErrorMessage = ErrorLogResources.E10006;
+                return Json(customError);
             }
 
             // Both sets are computed lazily from the current member list. removedMembers is
