@@ -97,15 +97,18 @@ namespace Daltemex.QuickLink.WebSite.Controllers
                         if (httpappObj["LoginSessionCount"] != null)
                         {
                             var loginSessionCount = (Dictionary<string, bool>)httpappObj["LoginSessionCount"];
-                            // A second sign-in from the same session overwrites its entry, so each
-                            // session is counted once.
-                            if (!loginSessionCount.ContainsKey(Session.SessionID))
+                            lock (loginSessionCount)
                             {
-                                loginSessionCount.Add(Session.SessionID, true);
-                            }
-                            else
-                            {
-                                loginSessionCount[Session.SessionID] = true;
+                                // A second sign-in from the same session overwrites its entry, so each
+                                // session is counted once.
+                                if (!loginSessionCount.ContainsKey(Session.SessionID))
+                                {
+                                    loginSessionCount.Add(Session.SessionID, true);
+                                }
+                                else
+                                {
+                                    loginSessionCount[Session.SessionID] = true;
+                                }
                             }
                             httpappObj["LoginSessionCount"] = loginSessionCount;
                             // Open is called on every sign-in, even when the feed is already open.
@@ -150,11 +153,16 @@ namespace Daltemex.QuickLink.WebSite.Controllers
                     var loginSessionCount = (Dictionary<string, bool>)httpappObj["LoginSessionCount"];
                     // Remove does nothing when the session never signed in, so a repeated sign-off
                     // is harmless.
-                    loginSessionCount.Remove(Session.SessionID);
+                    bool anySignedIn;
+                    lock (loginSessionCount)
+                    {
+                        loginSessionCount.Remove(Session.SessionID);
+                        anySignedIn = loginSessionCount.ContainsValue(true);
+                    }
                     httpappObj["LoginSessionCount"] = loginSessionCount;
                     // When no signed-in session is left, the feed is shut down unless its config
                     // is set to stay connected; a missing config leaves it open.
-                    if (!loginSessionCount.ContainsValue(true))
+                    if (!anySignedIn)
                     {
                         var currentDataPipeConfig = _dataPipeManager.GetDataPipeConfig();
                         if (currentDataPipeConfig != null && !currentDataPipeConfig.StayConnected)
