@@ -119,6 +119,47 @@ public class ConfigurationTests
     }
 
     [Fact]
+    public void PoolOfASiteIsFoundByTheSitesPoolName()
+    {
+        using (var install = new InstallFolder())
+        {
+            var iis = new InternetInformationServicesManager();
+            var site = NewSite(install, "PoolSite");
+            site.ApplicationPoolModel.Name = "PoolSitePool";
+            iis.CreateApplicationPool(site.ApplicationPoolModel);
+            iis.CreateWebsite(site);
+            RegistryManager.QuickLinkSiteId = iis.GetWebsiteIdByName("PoolSite");
+
+            Assert.True(iis.StopApplicaitonPool());
+
+            iis.RemoveWebsite("PoolSite");
+            iis.RemoveApplicationPool("PoolSitePool");
+        }
+    }
+
+    [Fact]
+    public void UpdateWithACertificateNotFoundKeepsTheHttpsBinding()
+    {
+        using (var install = new InstallFolder())
+        {
+            var iis = new InternetInformationServicesManager();
+            var site = NewSite(install, "HttpsSite");
+            iis.CreateApplicationPool(site.ApplicationPoolModel);
+            iis.CreateWebsite(site);
+            // The HTTPS binding the site has; its port stays 0, as the port setters need a message box.
+            var bindings = new ServerManager().Sites["HttpsSite"].Bindings;
+            bindings.Add("*:0:", new byte[] { 1 }, "My").Protocol = "https";
+
+            RegistryManager.QuickLinkSiteId = iis.GetWebsiteIdByName("HttpsSite");
+            iis.UpdateWebsite(site);
+            Assert.Contains(bindings, b => b.Protocol == "https");
+
+            iis.RemoveWebsite("HttpsSite");
+            iis.RemoveApplicationPool("HttpsSite");
+        }
+    }
+
+    [Fact]
     public void SiteConnectionStringsPointAtTheDatabaseFiles()
     {
         using (var install = new InstallFolder())
@@ -140,5 +181,15 @@ public class ConfigurationTests
             Assert.Equal(@"Data Source=|DataDirectory|\QuickLinkNotification.sdf;Max Database Size = 128;", Value("QuickLinkNotificationsConnection"));
             Assert.Equal("kept", Value("Other"));
         }
+    }
+
+    private static SiteModel NewSite(InstallFolder install, string name)
+    {
+        var site = new SiteModel { ApplicationPoolModel = new ApplicationPoolModel() };
+        site.Name = name;
+        site.SitePath = install.Path;
+        site.SelectedSslCertificate = new SslCertificateModel { Name = "test", SerialNumber = "01" };
+        site.ApplicationPoolModel.RuntimeVersion = "v4.0";
+        return site;
     }
 }

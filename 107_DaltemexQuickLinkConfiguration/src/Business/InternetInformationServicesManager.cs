@@ -213,7 +213,7 @@ namespace Daltemex.QuickLink.Configuration.Business
 				using (ServerManager serverManager = new ServerManager())
 				{
 					// The pool is found through the site model's pool name, which
-					// PopulateSiteModel takes from the site's own name. If no pool has that name,
+					// PopulateSiteModel takes from the site's root application. If no pool has that name,
 					// the indexer gives null and State throws.
 					ApplicationPool applicationPool = serverManager.ApplicationPools[quicklinkSite.ApplicationPoolModel.Name];
 					// Starting and Stopping are skipped because the pool is already changing
@@ -567,11 +567,6 @@ namespace Daltemex.QuickLink.Configuration.Business
 						}
 					}
 
-					if (httpsIndex != -1)
-					{
-						site.Bindings.RemoveAt(httpsIndex);
-					}
-
 					// add https binding
 					string storeName = string.Empty;
 					X509Certificate2Collection certificates = FindCertificate(
@@ -579,10 +574,15 @@ namespace Daltemex.QuickLink.Configuration.Business
 						X509FindType.FindBySerialNumber,
 						out storeName);
 
-					// The old HTTPS binding has already been removed at this point. If no
-					// certificate matches, the site is left with no HTTPS binding.
+					// The old HTTPS binding is removed only when a certificate matches. If no
+					// certificate matches, the site keeps its current HTTPS binding.
 					if (certificates != null && certificates.Count > 0)
 					{
+						if (httpsIndex != -1)
+						{
+							site.Bindings.RemoveAt(httpsIndex);
+						}
+
 						X509Certificate certificate = certificates[0];
 						Binding binding = site.Bindings.Add(
 							string.Concat("*:", siteModel.BindingHttps, ":"),
@@ -854,10 +854,9 @@ namespace Daltemex.QuickLink.Configuration.Business
 		private SiteModel PopulateSiteModel(Site site)
 		{
 			var siteModel = new SiteModel();
-			// The pool is looked up using the site name, not the site's own pool setting. This
-			// only matches when the pool and site share a name, and an empty model is used
-			// otherwise.
-			var appPoolModel = GetApplicationPoolByName(site.Name);
+			// The pool is looked up using the pool name of the site's root application. An
+			// empty model is used when no pool has that name.
+			var appPoolModel = GetApplicationPoolByName(site.Applications["/"].ApplicationPoolName);
 
 			siteModel.SslCertificateCollection = GetSslCertificates();
 
@@ -871,6 +870,12 @@ namespace Daltemex.QuickLink.Configuration.Business
 			}
 
 			siteModel.Name = site.Name;
+			// The name setter gives the pool the site's name; a pool that was found keeps its own.
+			if (appPoolModel != null)
+			{
+				siteModel.ApplicationPoolModel.Name = site.Applications["/"].ApplicationPoolName;
+			}
+
 			// The root application and root virtual directory must exist. Without them the indexer
 			// returns null and this line throws.
 			siteModel.SitePath = site.Applications["/"].VirtualDirectories["/"].PhysicalPath;
