@@ -428,9 +428,21 @@ namespace Daltemex.QuickLink.Configuration.ViewModels
                 {
                     iisManager.CreateApplicationPool(SiteModel.ApplicationPoolModel);
 
-                    // The id is only stored and the rollback flag only set when creation succeeds,
-                    // yet the created message is added either way.
-                    if (iisManager.CreateWebsite(SiteModel))
+                    // CreateWebsite returns true or throws (e.g. on a duplicate name); when it
+                    // throws, the new pool is removed again.
+                    bool isWebsiteCreated;
+                    try
+                    {
+                        isWebsiteCreated = iisManager.CreateWebsite(SiteModel);
+                    }
+                    catch
+                    {
+                        iisManager.RemoveApplicationPool(SiteModel.ApplicationPoolModel.Name);
+                        throw;
+                    }
+
+                    // The id is only stored and the rollback flag only set when creation succeeds.
+                    if (isWebsiteCreated)
                     {
                         IsWebsiteCreatedByTool = true;
                         // IIS assigns the id, so it is read back by name to be stored in the
