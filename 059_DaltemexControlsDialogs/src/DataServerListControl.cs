@@ -424,7 +424,7 @@ namespace Daltemex.Controls.Dialogs
 
             if (!string.IsNullOrEmpty(filters))
             {
-                string[] splitFilters = filters.Split(';');
+                string[] splitFilters = filters.Split(';', '|');
 
                 foreach (var filter in splitFilters)
                 {
