@@ -168,7 +168,7 @@
                 // Filters use the file-dialog form. For example, "Images|*.png;*.JPG" splits into
                 // parts that add "PNG" and "JPG". A part without "*." is ignored.
                 string [] filter = new string [20];
-                filter = filters.Split(';');
+                filter = filters.Split(';', '|');
                 foreach (string f in filter)
                 {
                     if (0 <= f.IndexOf("*."))
