@@ -294,7 +294,8 @@ namespace Daltemex.Controls.RelationshipLookup {
         
         /// <summary>
         /// The offset is drawn from [-variance, variance - 1], because Random.Next excludes its
-        /// upper bound. Draws repeat until the result is not negative. For example, a Left of 50
+        /// upper bound. Draws repeat until the result is not negative, when such a result can be
+        /// drawn; otherwise the first draw is kept. For example, a Left of 50
         /// with a variance of 100 gives a value in [-50, 49], redrawn until it is 0 or more.
         /// </summary>
         private double GetPositiveLocation(double originalPosition, int variance) {
