@@ -297,10 +297,11 @@ namespace Daltemex.QuickLink.WebSite.Areas.DefineMessages.Controllers
             if (displayImage == null || displayImage.DisplayImageUpload == null)
                 return Json(new { Result = "ERROR", Message = LibraryResource.NoFileMessage }, "text/html");
 
-            // Only the declared content type is checked, which the browser sets, not the file
-            // bytes.
+            // The declared content type, which the browser sets, must be an image type and the
+            // file name must carry a known image extension.
             if (!displayImage.DisplayImageUpload.ContentType.StartsWith("image/",
-                StringComparison.OrdinalIgnoreCase))
+                StringComparison.OrdinalIgnoreCase)
+                || Array.IndexOf(new[] { ".png", ".jpg", ".jpeg", ".gif", ".bmp", ".ico", ".webp" }, Path.GetExtension(displayImage.DisplayImageUpload.FileName ?? string.Empty).ToLowerInvariant()) < 0)
                 return Json(new { Result = "ERROR", Message = LibraryResource.ImageOnlyErrorMessage }, "text/html");
 
             _libraryManager.CreateFile(GetCurrentRequestContext(), displayImage.DisplayImageUpload.FileName, LibraryType.LibraryLayout,
