@@ -471,8 +471,10 @@ namespace Daltemex.QuickLink.WebSite.Areas.DefineMessages.Controllers
         {
             if (displayImage != null && displayImage.DisplayImageUpload != null)
             {
-                // The check uses only the content type sent by the client.
-                if (!displayImage.DisplayImageUpload.ContentType.StartsWith("image/", StringComparison.OrdinalIgnoreCase))
+                // The content type sent by the client must be an image type and the file name
+                // must carry a known image extension.
+                if (!displayImage.DisplayImageUpload.ContentType.StartsWith("image/", StringComparison.OrdinalIgnoreCase)
+                    || Array.IndexOf(new[] { ".png", ".jpg", ".jpeg", ".gif", ".bmp", ".ico", ".webp" }, Path.GetExtension(displayImage.DisplayImageUpload.FileName ?? string.Empty).ToLowerInvariant()) < 0)
                 {
                     return Json(new { Result = "ERROR", Message = LibraryResource.ImageOnlyErrorMessage }, "text/html");
                 }
