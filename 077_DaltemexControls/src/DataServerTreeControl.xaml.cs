@@ -185,7 +185,12 @@ namespace Daltemex.Controls
             _BackboneListView = value;
             // May be null when the list view is assigned before the server connects;
             // RemoteServerConnected sets it again afterwards.
-            _BackboneListView.RemoteServer = RemoteServer;
+            if (_BackboneListView != null)
+                {
+                _BackboneListView.RemoteServer = RemoteServer;
+                if (_RemoteServerConnected)
+                    _BackboneListView.RemoteTree = this.BackboneTree;
+                }
             }
 
         /// <summary>
