@@ -190,7 +190,14 @@ namespace Daltemex.Controls.Dialogs
         private void AssignListView ( DataServerListControl value )
         {
             _BackboneListView = value;
-            _BackboneListView.RemoteServer = _RemoteServer;
+            if ( _BackboneListView != null )
+            {
+                _BackboneListView.RemoteServer = _RemoteServer;
+                if ( _RemoteServerConnected )
+                {
+                    _BackboneListView.RemoteTree = BackboneTree;
+                }
+            }
         }
 
         private void BackboneItemExpanded ( object sender, RoutedEventArgs e )
