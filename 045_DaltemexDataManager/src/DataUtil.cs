@@ -492,7 +492,7 @@ namespace Daltemex.DataManager
         {
             // Returns null, not empty, when there is no extension entry.
             if (HasExtension(dItem))
-                return dItem.SystemMetadata["Extension"].Value.ToString();
+                return dItem.SystemMetadata["Extension"].Value?.ToString();
 
             return null;
         }
