@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Linq;
 using Daltemex.Moxie.ContentLogging;
 using Daltemex.Moxie.ContentLogging.Collections;
@@ -9,6 +10,7 @@ using Daltemex.Moxie.ContentLogging.Logger;
 using Daltemex.Moxie.ContentLogging.Serialization;
 using Daltemex.Moxie.ContentLogging.Storage.FileSystem;
 using Daltemex.Moxie.ContentLogging.Validation;
+using Daltemex.Moxie.ContentLogging.Watchdog.FileSystem;
 using Daltemex.Moxie.Serialization;
 using Xunit;
 
@@ -82,7 +84,7 @@ public class ContentLogRulesTests
 
         Assert.False(new ContentLogKeyValuePairValidator().IsValid(log.Metadata[1], out var errors));
         Assert.Contains("DataType property has a value of 'Unknown'.", errors);
-        new ContentLogKeyValuePairCollectionValidator().IsValid(log.Metadata, out errors);
+        Assert.False(new ContentLogKeyValuePairCollectionValidator().IsValid(log.Metadata, out errors));
         Assert.Contains("IContentLogKeyValuePair object at index '1' is invalid.", errors);
     }
 
@@ -98,5 +100,43 @@ public class ContentLogRulesTests
         Assert.NotEqual(0, new ContentLogComparer().Compare(a, b));
         b.Metadata.Add("Extra", "1", LogKeyValuePairDataType.Text);
         Assert.True(new ContentLogKeyValuePairCollectionComparer().Compare(a.Metadata, b.Metadata) < 0);
+    }
+
+    [Fact]
+    public void LogsWithoutIdsAreComparedByTheirOtherFields()
+    {
+        var a = ContentLogStorageTests.NewLog();
+        var b = ContentLogStorageTests.NewLog();
+        a.Id = null;
+        b.Id = null;
+        b.LogType = "StopEvent";
+
+        Assert.NotEqual(0, new ContentLogComparer().Compare(a, b));
+    }
+
+    [Fact]
+    public void WatchingResumesAfterAStop()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "watch-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        try
+        {
+            using (var watchdog = new MultipleDirectoryWatchdog(folder, ".contentlog", SearchOption.AllDirectories))
+            {
+                var added = new ManualResetEventSlim();
+                watchdog.FilesAdded += (s, e) => added.Set();
+                watchdog.StartWatching();
+                watchdog.StopWatching();
+                watchdog.StartWatching();
+                File.WriteAllText(Path.Combine(folder, Guid.NewGuid().ToString("D") + ".contentlog"), "<ContentLog/>");
+
+                Assert.True(added.Wait(15000));
+                watchdog.StopWatching();
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
     }
 }

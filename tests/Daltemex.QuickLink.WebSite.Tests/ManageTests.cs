@@ -79,6 +79,17 @@ public class ManageTests
     }
 
     [Fact]
+    public void PostingNoMembersForTheAdministratorsKeepsThem()
+    {
+        using (var site = new WebSite())
+        {
+            var groups = site.Controller<GroupsController>("admin");
+            Assert.Equal("E10006", WebSite.Json(groups.Members((int)WebSite.Administrators, null, null))["ErrorCode"]);
+            Assert.NotEmpty(((MemberCollection)((PartialViewResult)groups.SearchMember(WebSite.Administrators, null)).Model).Records);
+        }
+    }
+
+    [Fact]
     public void PreferencesStartFromTheLevelAndAreSavedForTheUser()
     {
         using (var site = new WebSite())
@@ -111,6 +122,18 @@ public class ManageTests
             Assert.Equal("OK", WebSite.Json(log.Purge(null, null))["Status"]);
             var left = (AuditLogModel)((ViewResult)log.Search()).Model;
             Assert.Equal("AuditLog", left.Records.Single().Section);
+        }
+    }
+
+    [Fact]
+    public void AnAuditLogPurgeWithOnlyItsStartIsDoneAndAnswered()
+    {
+        using (var site = new WebSite())
+        {
+            DefineMessagesTests.AddLayout(site);
+            var log = site.Controller<AuditLogController>("admin");
+            Assert.Equal("OK", WebSite.Json(log.Purge(0, null))["Status"]);
+            Assert.Equal("AuditLog", ((AuditLogModel)((ViewResult)log.Search()).Model).Records.Single().Section);
         }
     }
 
