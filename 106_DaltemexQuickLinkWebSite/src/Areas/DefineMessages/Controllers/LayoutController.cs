@@ -12,6 +12,7 @@ using Daltemex.QuickLink.Resources;
 using Daltemex.QuickLink.DataObjects;
 using Daltemex.QuickLink.WebSite.App_Start;
 using Daltemex.QuickLink.WebSite.Controllers;
+using Daltemex.QuickLink.WebSite.Helpers;
 
 namespace Daltemex.QuickLink.WebSite.Areas.DefineMessages.Controllers
 {
@@ -301,7 +302,7 @@ namespace Daltemex.QuickLink.WebSite.Areas.DefineMessages.Controllers
             // file name must carry a known image extension.
             if (!displayImage.DisplayImageUpload.ContentType.StartsWith("image/",
                 StringComparison.OrdinalIgnoreCase)
-                || Array.IndexOf(new[] { ".png", ".jpg", ".jpeg", ".gif", ".bmp", ".ico", ".webp" }, Path.GetExtension(displayImage.DisplayImageUpload.FileName ?? string.Empty).ToLowerInvariant()) < 0)
+                || !UploadedImage.HasImageExtension(displayImage.DisplayImageUpload.FileName))
                 return Json(new { Result = "ERROR", Message = LibraryResource.ImageOnlyErrorMessage }, "text/html");
 
             _libraryManager.CreateFile(GetCurrentRequestContext(), displayImage.DisplayImageUpload.FileName, LibraryType.LibraryLayout,

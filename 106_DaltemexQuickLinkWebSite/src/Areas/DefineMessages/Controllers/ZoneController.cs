@@ -13,6 +13,7 @@ using Daltemex.QuickLink.Resources;
 using Daltemex.QuickLink.WebSite.App_Start;
 using Daltemex.QuickLink.WebSite.Areas.DefineMessages.Models;
 using Daltemex.QuickLink.WebSite.Controllers;
+using Daltemex.QuickLink.WebSite.Helpers;
 using Daltemex.QuickLink.WebSite.Models;
 using System;
 using System.Collections.Generic;
@@ -474,7 +475,7 @@ namespace Daltemex.QuickLink.WebSite.Areas.DefineMessages.Controllers
                 // The content type sent by the client must be an image type and the file name
                 // must carry a known image extension.
                 if (!displayImage.DisplayImageUpload.ContentType.StartsWith("image/", StringComparison.OrdinalIgnoreCase)
-                    || Array.IndexOf(new[] { ".png", ".jpg", ".jpeg", ".gif", ".bmp", ".ico", ".webp" }, Path.GetExtension(displayImage.DisplayImageUpload.FileName ?? string.Empty).ToLowerInvariant()) < 0)
+                    || !UploadedImage.HasImageExtension(displayImage.DisplayImageUpload.FileName))
                 {
                     return Json(new { Result = "ERROR", Message = LibraryResource.ImageOnlyErrorMessage }, "text/html");
                 }

@@ -231,7 +231,7 @@ namespace Daltemex.QuickLink.WebSite.Areas.Options.Controllers
                         // The client-declared type must start with "image/" in any letter case,
                         // and the file name must carry a known image extension.
                         if (!brandConfig.BrandingLogoUpload.ContentType.StartsWith("image/", StringComparison.OrdinalIgnoreCase)
-                            || !IsAllowedLogoExtension(brandConfig.BrandingLogoUpload.FileName))
+                            || !UploadedImage.HasImageExtension(brandConfig.BrandingLogoUpload.FileName))
                         {
                             return Json(new { status = "ERROR", message = AppSettingResource.BrandInvalidFormatError, formName = "Brand" }, "text/html");
                         }
@@ -635,13 +635,6 @@ namespace Daltemex.QuickLink.WebSite.Areas.Options.Controllers
             }
 
             return bytes;
-        }
-
-        private static bool IsAllowedLogoExtension(string fileName)
-        {
-            string[] allowed = { ".png", ".jpg", ".jpeg", ".gif", ".bmp", ".ico", ".webp" };
-            string extension = Path.GetExtension(fileName ?? string.Empty).ToLowerInvariant();
-            return Array.IndexOf(allowed, extension) >= 0;
         }
 
         private static string GenerateUploadedFileName(BrandConfigModel brandModel)
