@@ -122,8 +122,6 @@ namespace Daltemex.QuickLink.WebSite.Areas.DefineMessages.Controllers
         {
             try
             {
-                // When model state is invalid nothing is saved and an error is returned.
-                if (!ModelState.IsValid) return Json(new { Result = "ERROR", Message = LayoutResources.ErrorGeneric }, "text/html");
                 if (ModelState.IsValid)
                 {
                     // Results use the "text/html" content type, unlike most other JSON actions in
@@ -145,6 +143,11 @@ namespace Daltemex.QuickLink.WebSite.Areas.DefineMessages.Controllers
 
                     // The image name is passed both inside the layout and as its own argument.
                     _layoutManager.AddLayout(layout, layout.ImageName, GetCurrentRequestContext());
+                }
+                else
+                {
+                    // When model state is invalid nothing is saved and an error is returned.
+                    return Json(new { Result = "ERROR", Message = LayoutResources.ErrorGeneric }, "text/html");
                 }
                 return Json(new { Result = "OK" }, "text/html");
             }
