@@ -348,10 +348,10 @@ namespace Daltemex.Controls
                 ListCollectionView dataView = CollectionViewSource.GetDefaultView(this.ItemsSource) as ListCollectionView;
                 // CustomSort is given the ViewComparer that holds the property name and direction.
                 if (dataView != null)
+                {
                     dataView.CustomSort = this.ViewComparer;
-
-                if (dataView != null)
                     dataView.Refresh();
+                }
             }
 
         }
