@@ -209,11 +209,8 @@ namespace Daltemex.Moxie.DSConfiguration.BusinessLogic
             if (string.IsNullOrEmpty(_commPortsViewModel.CacheLocation))
                 return false;
 
-            if (_hasCacheLocationChanged && _isCacheMoveRequired && _commPortsViewModel.IgnoreCacheMove)
-            {
-                //user has chosen to ignore cache move requirement
-            }
-            else if (_hasCacheLocationChanged && _isCacheMoveRequired)
+            // A required cache move blocks the change unless the user has chosen to ignore it.
+            if (_hasCacheLocationChanged && _isCacheMoveRequired && !_commPortsViewModel.IgnoreCacheMove)
                 return false; //user has chosen to change cache located but cache move required needs to be performed
 
             if(_commPortsViewModel.DedicatedDataPipeIsUsed && (_commPortsViewModel.DedicatedDataPipePort == _commPortsViewModel.DataServerPort))
