@@ -856,7 +856,8 @@ namespace Daltemex.QuickLink.Configuration.Business
 			var siteModel = new SiteModel();
 			// The pool is looked up using the pool name of the site's root application. An
 			// empty model is used when no pool has that name.
-			var appPoolModel = GetApplicationPoolByName(site.Applications["/"].ApplicationPoolName);
+			string poolName = site.Applications["/"].ApplicationPoolName;
+			var appPoolModel = GetApplicationPoolByName(poolName);
 
 			siteModel.SslCertificateCollection = GetSslCertificates();
 
@@ -873,7 +874,7 @@ namespace Daltemex.QuickLink.Configuration.Business
 			// The name setter gives the pool the site's name; a pool that was found keeps its own.
 			if (appPoolModel != null)
 			{
-				siteModel.ApplicationPoolModel.Name = site.Applications["/"].ApplicationPoolName;
+				siteModel.ApplicationPoolModel.Name = poolName;
 			}
 
 			// The root application and root virtual directory must exist. Without them the indexer
