@@ -23,7 +23,7 @@ namespace Daltemex.Moxie.LogServer.Flattening.Hashing
 			// Sorting makes the hash independent of the input order of the items.
 			var dvs = obj.OrderBy(kvp => kvp.Name)
 				.ThenBy(kvp => kvp.DataType)
-				.ThenBy(kvp => (object)kvp.Value)
+				.ThenBy(kvp => kvp.Value)
 				.ToArray();
 
 			//Start of the string to hash.
@@ -44,8 +44,7 @@ namespace Daltemex.Moxie.LogServer.Flattening.Hashing
 				builder.Append(factory.GetHashableString(dv));
 			}
 
-			var result = builder.ToString();
-			return result;
+			return builder.ToString();
 		}
 	}
 }

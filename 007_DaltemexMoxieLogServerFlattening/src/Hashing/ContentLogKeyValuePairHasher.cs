@@ -40,8 +40,7 @@ namespace Daltemex.Moxie.LogServer.Flattening.Hashing
 			var factory = new ContentLogKeyValuePairHashableStringFactory();
 			builder.Append(factory.GetHashableString(obj));
 
-			var result = builder.ToString();
-			return result;
+			return builder.ToString();
 		}
 	}
 }

@@ -21,11 +21,9 @@ namespace Daltemex.Moxie.LogServer.Flattening.Serialization
 			}
 			var binaryBytes = value.Select((b) =>
 			{
-				var hexByte = b.ToString("X2", CultureInfo.InvariantCulture);
-				return hexByte;
+				return b.ToString("X2", CultureInfo.InvariantCulture);
 			}).ToArray();
-			var result = string.Concat(binaryBytes);
-			return result;
+			return string.Concat(binaryBytes);
 		}
 	}
 }

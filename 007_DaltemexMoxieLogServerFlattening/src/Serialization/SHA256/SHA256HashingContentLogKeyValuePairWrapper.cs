@@ -45,15 +45,13 @@ namespace Daltemex.Moxie.LogServer.Flattening.Serialization.SHA256
 			}
 			// The hex check is case-insensitive, so lower-case input passes; the stored HashText
 			// keeps the caller's casing.
-			bool flag = Regex.IsMatch(hashText.ToUpper(CultureInfo.InvariantCulture), "^[0-9A-F]+$");
-			if (!flag)
+			if (!Regex.IsMatch(hashText.ToUpper(CultureInfo.InvariantCulture), "^[0-9A-F]+$"))
 			{
 				throw new ArgumentException("Not a hexidecimal string.", "hash");
 			}
 			// 64 hex characters encode 32 bytes, the size of a SHA-256 digest. The length of the
 			// Hash array itself is not checked against the text.
-			int length = hashText.Length;
-			if (length != 64)
+			if (hashText.Length != 64)
 			{
 				throw new ArgumentException("Hexidecimal string is not 32 bytes in length.", "hash");
 			}
