@@ -158,7 +158,7 @@ namespace ComponentArt.Win.UI.Input
 
         public object SelectionStart
         {
-            get { return (object)GetValue(SelectionStartProperty); }
+            get { return GetValue(SelectionStartProperty); }
             set { SetValue(SelectionStartProperty, value); }
         }
         public static readonly DependencyProperty SelectionStartProperty =
@@ -222,7 +222,7 @@ namespace ComponentArt.Win.UI.Input
         {
             if (!_axisInitialized)
                 return 0;
-            return Math.Round((double)Axis.GetPositionForAxisValue(x, SliderAxisValueRangeEdges.AllEdges)).CompareTo(Math.Round((double)Axis.GetPositionForAxisValue(y, SliderAxisValueRangeEdges.AllEdges)));
+            return Math.Round(Axis.GetPositionForAxisValue(x, SliderAxisValueRangeEdges.AllEdges)).CompareTo(Math.Round(Axis.GetPositionForAxisValue(y, SliderAxisValueRangeEdges.AllEdges)));
         }
 
 
@@ -260,7 +260,7 @@ namespace ComponentArt.Win.UI.Input
         
         public object SelectionEnd
         {
-            get { return (object)GetValue(SelectionEndProperty); }
+            get { return GetValue(SelectionEndProperty); }
             set { SetValue(SelectionEndProperty, value); }
         }
         public static readonly DependencyProperty SelectionEndProperty =
@@ -520,8 +520,8 @@ namespace ComponentArt.Win.UI.Input
         {
             if (!_axisInitialized)
                 return 0;
-            object axisValueAtLeft = Axis.GetAxisValue((double)leftValue);
-            object axisValueAtRight = Axis.GetAxisValue((double)rightValue);
+            object axisValueAtLeft = Axis.GetAxisValue(leftValue);
+            object axisValueAtRight = Axis.GetAxisValue(rightValue);
 
             int selectedTicks = 0;
             for (object a = axisValueAtLeft; a != null && compareAxisValues(a, axisValueAtRight) == -1; a = Axis.GetAxisValue(a, SliderTickMarkTraversalDirection.Up, SliderTickMarkKind.AnyKind))

@@ -14,7 +14,7 @@ namespace ComponentArt.Win.UI.Input
         internal string getItemText()
         {
             ItemText = (TextBlock)ComponentArt.Win.UI.Utils.Visual.FindElementByName(this, "ItemText");
-            if ((object)ItemText != null && ItemText.Text != null)
+            if (ItemText != null && ItemText.Text != null)
             {
                 return ItemText.Text;
             }

@@ -153,7 +153,7 @@ namespace ComponentArt.Win.UI.Input
         /// </summary>
         private double roundResult(double n)
         {
-            return SmallChange * (double)System.Math.Round(n / this.SmallChange);
+            return SmallChange * System.Math.Round(n / this.SmallChange);
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace ComponentArt.Win.UI.Input
         /// </returns>
         public override object GetAxisValue(double pixel)
         {
-            pixel = (double)System.Math.Round(pixel);
+            pixel = System.Math.Round(pixel);
 
             // Only pixels on the track map to a value. Pixels past the end give Maximum, and
             // negative pixels give null rather than Minimum. Example: a 300 px track over 0..100
@@ -238,7 +238,7 @@ namespace ComponentArt.Win.UI.Input
             if (dataPos < 0)
                 return Double.NaN;
 
-            return (double)System.Math.Round(dataPos);
+            return System.Math.Round(dataPos);
         }
 
         #endregion

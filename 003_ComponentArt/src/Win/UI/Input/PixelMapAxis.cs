@@ -97,7 +97,7 @@ namespace ComponentArt.Win.UI.Input
 
         private double roundResult(double n)
         {
-            return SmallChange * (double)System.Math.Round(n / this.SmallChange);
+            return SmallChange * System.Math.Round(n / this.SmallChange);
         }
 
 
@@ -155,7 +155,7 @@ namespace ComponentArt.Win.UI.Input
             int pos = GetNearestTickMarkIndex(dataValue);
             // The index is -1 only when Tickmarks is empty.
             if (pos > -1)
-                return (double)System.Math.Round(Tickmarks[pos]);
+                return System.Math.Round(Tickmarks[pos]);
             else
                 return Double.NaN;
         }

@@ -884,7 +884,7 @@ namespace ComponentArt.Win.UI.Input
 
         public object SelectionStart
         {
-            get { return (object)this.GetValue(SelectionStartProperty); }
+            get { return this.GetValue(SelectionStartProperty); }
             set { this.SetValue(SelectionStartProperty, value); }
         }
 
@@ -989,7 +989,7 @@ namespace ComponentArt.Win.UI.Input
 
         public object SelectionEnd
         {
-            get { return (object)this.GetValue(SelectionEndProperty); }
+            get { return this.GetValue(SelectionEndProperty); }
             set { this.SetValue(SelectionEndProperty, value); }
         }
 
@@ -1424,8 +1424,7 @@ namespace ComponentArt.Win.UI.Input
         /// </summary>
         internal bool IsWithinSnapThreshold(double point, double snapPoint)
         {
-            bool result = (Math.Abs(point - snapPoint) <= this.SnapThreshold);
-            return result;
+            return (Math.Abs(point - snapPoint) <= this.SnapThreshold);
         }
 
 
