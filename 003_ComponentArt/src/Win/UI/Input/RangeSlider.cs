@@ -1348,9 +1348,9 @@ namespace ComponentArt.Win.UI.Input
             object rightVal = Axis.GetAxisValue(rightValue);
             int count = 0;
 
-            for (object obj = leftVal; obj != null
-                && compareAxisValues(obj, rightVal) == -1;
-                obj = Axis.GetAxisValue(obj, SliderTickMarkTraversalDirection.Increasing, SliderTickMarkKind.None)
+            for (object tickValue = leftVal; tickValue != null
+                && compareAxisValues(tickValue, rightVal) == -1;
+                tickValue = Axis.GetAxisValue(tickValue, SliderTickMarkTraversalDirection.Increasing, SliderTickMarkKind.None)
                 )
             {
                 count += 1;
