@@ -533,8 +533,7 @@ namespace CustomBootstrapper
         if (drive.IsReady && drive.Name == driveName)
         {
           double bytesToMegBytes = 1024 * 1024 * 1024;
-          var availableSpace = drive.TotalFreeSpace / bytesToMegBytes;
-          return availableSpace;
+          return drive.TotalFreeSpace / bytesToMegBytes;
         }
       }
       // -1 signals that no ready drive matched the root.
