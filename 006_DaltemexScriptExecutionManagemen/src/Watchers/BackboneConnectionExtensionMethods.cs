@@ -177,13 +177,11 @@ namespace Daltemex.Script.Execution.Management.Watchers
 			}
 			else if (bdp is DynamicBackboneDataPointer)
 			{
-				IDataItemScriptValueMonitor res = TryGetADynamicLocatorMonitor(backboneConnection, bdp);
-				return res;
+				return TryGetADynamicLocatorMonitor(backboneConnection, bdp);
 			}
 			else if (bdp.Type == PointerType.Range)
 			{
-				IDataItemScriptValueMonitor res = GetARangeMonitor(backboneConnection, bdp);
-				return res;
+				return GetARangeMonitor(backboneConnection, bdp);
 			}
 
 			// An unsupported pointer type gives null rather than an exception, so callers must
@@ -236,8 +234,7 @@ namespace Daltemex.Script.Execution.Management.Watchers
 				}
 				if (dynamicValue is BackboneDataSheetRange)
 				{
-					IDataItemScriptValueMonitor resultRange = GetARangeMonitor(backboneConnection, dynamicValue.Pointer);
-					return resultRange;
+					return GetARangeMonitor(backboneConnection, dynamicValue.Pointer);
 				}
 				// Caught just below, so an unsupported target ends up as a null result.
 				throw new ArgumentException("The path " + bdp.FullPath + " does not resolve to a BackboneDataCell or range");
