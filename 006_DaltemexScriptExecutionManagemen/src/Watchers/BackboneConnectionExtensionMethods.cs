@@ -127,9 +127,9 @@ namespace Daltemex.Script.Execution.Management.Watchers
 					{
 						// The cell path is rebuilt from the range's parent path, giving paths like
 						// "Parent!C3", and each cell is resolved on its own.
-						string d = ((Locator) bdp.FullPath).ParentPath;
-						d += "!" + ExcelStyleHelper.NumberToColumnHeaderLetters(c) + r;
-						IDataItem currentCellIDataItem = GetIDataItem(backboneConnection, d);
+						string cellPath = ((Locator) bdp.FullPath).ParentPath;
+						cellPath += "!" + ExcelStyleHelper.NumberToColumnHeaderLetters(c) + r;
+						IDataItem currentCellIDataItem = GetIDataItem(backboneConnection, cellPath);
 						dataItemMatrix.Add(c - startCellLocation.Column, r - startCellLocation.Row, currentCellIDataItem);
 					}
 				}
@@ -212,9 +212,9 @@ namespace Daltemex.Script.Execution.Management.Watchers
 			{
 				for (int r = startCellLocation.Row; r <= endCellLocation.Row; ++r)
 				{
-					string d = ((Locator) bdp.FullPath).ParentPath;
-					d += "!" + ExcelStyleHelper.NumberToColumnHeaderLetters(c) + r;
-					IDataItem currentCellIDataItem = GetIDataItem(backboneConnection, d);
+					string cellPath = ((Locator) bdp.FullPath).ParentPath;
+					cellPath += "!" + ExcelStyleHelper.NumberToColumnHeaderLetters(c) + r;
+					IDataItem currentCellIDataItem = GetIDataItem(backboneConnection, cellPath);
 					dataItemMatrix.Add(c - startCellLocation.Column, r - startCellLocation.Row, currentCellIDataItem);
 				}
 			}
