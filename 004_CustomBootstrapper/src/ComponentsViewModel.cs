@@ -532,8 +532,8 @@ namespace CustomBootstrapper
       {
         if (drive.IsReady && drive.Name == driveName)
         {
-          double bytesToMegBytes = 1024 * 1024 * 1024;
-          return drive.TotalFreeSpace / bytesToMegBytes;
+          double bytesPerGigabyte = 1024 * 1024 * 1024;
+          return drive.TotalFreeSpace / bytesPerGigabyte;
         }
       }
       // -1 signals that no ready drive matched the root.
