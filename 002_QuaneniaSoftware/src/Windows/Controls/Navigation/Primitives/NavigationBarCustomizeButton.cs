@@ -10,10 +10,10 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
             IsPopupOpenPropertyKey = System.Windows.DependencyProperty.RegisterReadOnly(global::Module.a("" , stringKey), typeof(bool), typeof(NavigationBarCustomizeButton), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)false));
             IsPopupOpenProperty = IsPopupOpenPropertyKey.DependencyProperty;
             System.Windows.Automation.AutomationProperties.NameProperty.OverrideMetadata(typeof(NavigationBarCustomizeButton), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)global::Module.a("" , stringKey)));
-            System.Windows.Controls.Control.IsTabStopProperty.OverrideMetadata(typeof(NavigationBarCustomizeButton), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)false));
-            System.Windows.FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(NavigationBarCustomizeButton), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)typeof(NavigationBarCustomizeButton)));
-            System.Windows.UIElement.FocusableProperty.OverrideMetadata(typeof(NavigationBarCustomizeButton), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)false));
-            System.Windows.UIElement.SnapsToDevicePixelsProperty.OverrideMetadata(typeof(NavigationBarCustomizeButton), (System.Windows.PropertyMetadata)new System.Windows.FrameworkPropertyMetadata((object)true));
+            System.Windows.Controls.Control.IsTabStopProperty.OverrideMetadata(typeof(NavigationBarCustomizeButton), new System.Windows.FrameworkPropertyMetadata(false));
+            System.Windows.FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(NavigationBarCustomizeButton), new System.Windows.FrameworkPropertyMetadata(typeof(NavigationBarCustomizeButton)));
+            System.Windows.UIElement.FocusableProperty.OverrideMetadata(typeof(NavigationBarCustomizeButton), new System.Windows.FrameworkPropertyMetadata(false));
+            System.Windows.UIElement.SnapsToDevicePixelsProperty.OverrideMetadata(typeof(NavigationBarCustomizeButton), new System.Windows.FrameworkPropertyMetadata(true));
         }
         private System.Windows.Controls.Primitives.CustomPopupPlacement[] OnCustomPopupPlacement(System.Windows.Size popupSize, System.Windows.Size targetSize, System.Windows.Point offset) {
             System.Windows.Controls.Primitives.CustomPopupPlacement primitives1;
@@ -37,7 +37,7 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
         private void OnContextMenuClosed(object sender, System.Windows.RoutedEventArgs e) {
             System.Windows.Controls.ContextMenu contextMenu = (System.Windows.Controls.ContextMenu) sender;
             this.IsPopupOpen = false;
-            this.contextMenu = (System.Windows.Controls.ContextMenu) null;
+            this.contextMenu = null;
             contextMenu.Closed -= new System.Windows.RoutedEventHandler(this.OnContextMenuClosed);
         }
 
@@ -86,8 +86,8 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
             }
 
             System.Windows.Controls.MenuItem menuItem1 = new System.Windows.Controls.MenuItem();
-            menuItem1.Header = (object) QuaneniaSoftware.Products.Navigation.SR.GetString(QuaneniaSoftware.Products.Navigation.SRName.UINavigationBarCustomizeMenuItemAddRemoveButtonsText);
-            this.contextMenu.Items.Add((object) menuItem1);
+            menuItem1.Header = QuaneniaSoftware.Products.Navigation.SR.GetString(QuaneniaSoftware.Products.Navigation.SRName.UINavigationBarCustomizeMenuItemAddRemoveButtonsText);
+            this.contextMenu.Items.Add(menuItem1);
 
             System.Collections.Generic.List<NavigationPane> navigationPaneList = new System.Collections.Generic.List<NavigationPane>();
             for (int index = 0; index < ancestor.Items.Count; index++) {
@@ -96,12 +96,12 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
                     continue;
 
                 System.Windows.Controls.MenuItem menuItem2 = new System.Windows.Controls.MenuItem();
-                menuItem2.Command = (System.Windows.Input.ICommand) NavigationBarCommands.TogglePaneVisibility;
-                menuItem2.CommandParameter = (object) container;
-                menuItem2.CommandTarget = (System.Windows.IInputElement) ancestor;
+                menuItem2.Command = NavigationBarCommands.TogglePaneVisibility;
+                menuItem2.CommandParameter = container;
+                menuItem2.CommandTarget = ancestor;
                 menuItem2.IsCheckable = true;
                 menuItem2.IsChecked = container.Visibility == System.Windows.Visibility.Visible;
-                menuItem2.Header = (object) container.Title;
+                menuItem2.Header = container.Title;
                 System.Windows.Media.ImageSource icon = container.ImageSourceSmall ?? container.ImageSourceLarge;
                 if (icon != null) {
                     System.Windows.Controls.Image image = new System.Windows.Controls.Image();
@@ -109,22 +109,22 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
                     image.Height = 16.0;
                     image.Stretch = System.Windows.Media.Stretch.Uniform;
                     image.Source = icon;
-                    menuItem2.Icon = (object) image;
+                    menuItem2.Icon = image;
                 }
-                menuItem1.Items.Add((object) menuItem2);
+                menuItem1.Items.Add(menuItem2);
 
                 if (container.Visibility == System.Windows.Visibility.Visible && (container.DesiredSize.Height == 0.0 || container.ActualHeight == 0.0))
                     navigationPaneList.Add(container);
             }
 
             if (navigationPaneList.Count > 0) {
-                this.contextMenu.Items.Add((object) new System.Windows.Controls.Separator());
+                this.contextMenu.Items.Add(new System.Windows.Controls.Separator());
                 foreach (NavigationPane navigationPane in navigationPaneList) {
                     System.Windows.Controls.MenuItem menuItem2 = new System.Windows.Controls.MenuItem();
-                    menuItem2.Command = (System.Windows.Input.ICommand) NavigationBarCommands.SelectPane;
-                    menuItem2.CommandParameter = (object) navigationPane;
-                    menuItem2.CommandTarget = (System.Windows.IInputElement) ancestor;
-                    menuItem2.Header = (object) navigationPane.Title;
+                    menuItem2.Command = NavigationBarCommands.SelectPane;
+                    menuItem2.CommandParameter = navigationPane;
+                    menuItem2.CommandTarget = ancestor;
+                    menuItem2.Header = navigationPane.Title;
                     System.Windows.Media.ImageSource source = navigationPane.ImageSourceSmall ?? navigationPane.ImageSourceLarge;
                     if (source != null) {
                         System.Windows.Controls.Image image = new System.Windows.Controls.Image();
@@ -132,19 +132,19 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
                         image.Height = 16.0;
                         image.Stretch = System.Windows.Media.Stretch.Uniform;
                         image.Source = source;
-                        menuItem2.Icon = (object) image;
+                        menuItem2.Icon = image;
                     }
                     menuItem2.IsEnabled = navigationPane.IsEnabled;
-                    this.contextMenu.Items.Add((object) menuItem2);
+                    this.contextMenu.Items.Add(menuItem2);
                 }
             }
 
             ContextMenuItemRoutedEventArgs e = new ContextMenuItemRoutedEventArgs(this.contextMenu, NavigationBar.CustomizeButtonClickEvent, ancestor);
             ancestor.OnCustomizeButtonClick(e);
             if (e.Item == null)
-                this.contextMenu = (System.Windows.Controls.ContextMenu) null;
+                this.contextMenu = null;
             else if (e.Item.Items.Count == 0) {
-                this.contextMenu = (System.Windows.Controls.ContextMenu) null;
+                this.contextMenu = null;
             } else {
                 this.IsPopupOpen = true;
                 this.contextMenu = e.Item;
@@ -154,7 +154,7 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
         }
         public bool IsPopupOpen {
             get => (bool) this.GetValue(NavigationBarCustomizeButton.IsPopupOpenProperty);
-            private set => this.SetValue(NavigationBarCustomizeButton.IsPopupOpenPropertyKey, (object) value);
+            private set => this.SetValue(NavigationBarCustomizeButton.IsPopupOpenPropertyKey, value);
         }
         protected override void OnClick() {
             base.OnClick();
