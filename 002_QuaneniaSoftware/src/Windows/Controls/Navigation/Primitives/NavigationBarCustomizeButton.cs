@@ -16,21 +16,21 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
             System.Windows.UIElement.SnapsToDevicePixelsProperty.OverrideMetadata(typeof(NavigationBarCustomizeButton), new System.Windows.FrameworkPropertyMetadata(true));
         }
         private System.Windows.Controls.Primitives.CustomPopupPlacement[] OnCustomPopupPlacement(System.Windows.Size popupSize, System.Windows.Size targetSize, System.Windows.Point offset) {
-            System.Windows.Controls.Primitives.CustomPopupPlacement primitives1;
-            System.Windows.Controls.Primitives.CustomPopupPlacement primitives2;
+            System.Windows.Controls.Primitives.CustomPopupPlacement placement;
+            System.Windows.Controls.Primitives.CustomPopupPlacement fallbackPlacement;
             if (this.FlowDirection == System.Windows.FlowDirection.LeftToRight) {
-                primitives1 = new System.Windows.Controls.Primitives.CustomPopupPlacement(new System.Windows.Point(targetSize.Width, targetSize.Height / 2.0), System.Windows.Controls.Primitives.PopupPrimaryAxis.Horizontal);
-                primitives2 = new System.Windows.Controls.Primitives.CustomPopupPlacement(new System.Windows.Point(-popupSize.Width, targetSize.Height / 2.0), System.Windows.Controls.Primitives.PopupPrimaryAxis.Horizontal);
+                placement = new System.Windows.Controls.Primitives.CustomPopupPlacement(new System.Windows.Point(targetSize.Width, targetSize.Height / 2.0), System.Windows.Controls.Primitives.PopupPrimaryAxis.Horizontal);
+                fallbackPlacement = new System.Windows.Controls.Primitives.CustomPopupPlacement(new System.Windows.Point(-popupSize.Width, targetSize.Height / 2.0), System.Windows.Controls.Primitives.PopupPrimaryAxis.Horizontal);
                 return new System.Windows.Controls.Primitives.CustomPopupPlacement[2] {
-                    primitives1,
-                    primitives2
+                    placement,
+                    fallbackPlacement
                 };
             }
-            System.Windows.Controls.Primitives.CustomPopupPlacement primitives3 = new System.Windows.Controls.Primitives.CustomPopupPlacement(new System.Windows.Point(-targetSize.Width - popupSize.Width, targetSize.Height / 2.0), System.Windows.Controls.Primitives.PopupPrimaryAxis.Horizontal);
-            System.Windows.Controls.Primitives.CustomPopupPlacement primitives4 = new System.Windows.Controls.Primitives.CustomPopupPlacement(new System.Windows.Point(0.0, targetSize.Height / 2.0), System.Windows.Controls.Primitives.PopupPrimaryAxis.Horizontal);
+            System.Windows.Controls.Primitives.CustomPopupPlacement rightToLeftPlacement = new System.Windows.Controls.Primitives.CustomPopupPlacement(new System.Windows.Point(-targetSize.Width - popupSize.Width, targetSize.Height / 2.0), System.Windows.Controls.Primitives.PopupPrimaryAxis.Horizontal);
+            System.Windows.Controls.Primitives.CustomPopupPlacement rightToLeftFallbackPlacement = new System.Windows.Controls.Primitives.CustomPopupPlacement(new System.Windows.Point(0.0, targetSize.Height / 2.0), System.Windows.Controls.Primitives.PopupPrimaryAxis.Horizontal);
             return new System.Windows.Controls.Primitives.CustomPopupPlacement[2] {
-                primitives3,
-                primitives4
+                rightToLeftPlacement,
+                rightToLeftFallbackPlacement
             };
         }
 
@@ -85,9 +85,9 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
                 this.contextMenu.Items.Add(optionsItem);
             }
 
-            System.Windows.Controls.MenuItem menuItem1 = new System.Windows.Controls.MenuItem();
-            menuItem1.Header = QuaneniaSoftware.Products.Navigation.SR.GetString(QuaneniaSoftware.Products.Navigation.SRName.UINavigationBarCustomizeMenuItemAddRemoveButtonsText);
-            this.contextMenu.Items.Add(menuItem1);
+            System.Windows.Controls.MenuItem addRemoveButtonsItem = new System.Windows.Controls.MenuItem();
+            addRemoveButtonsItem.Header = QuaneniaSoftware.Products.Navigation.SR.GetString(QuaneniaSoftware.Products.Navigation.SRName.UINavigationBarCustomizeMenuItemAddRemoveButtonsText);
+            this.contextMenu.Items.Add(addRemoveButtonsItem);
 
             System.Collections.Generic.List<NavigationPane> navigationPaneList = new System.Collections.Generic.List<NavigationPane>();
             for (int index = 0; index < ancestor.Items.Count; index++) {
@@ -95,13 +95,13 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
                 if (container == null)
                     continue;
 
-                System.Windows.Controls.MenuItem menuItem2 = new System.Windows.Controls.MenuItem();
-                menuItem2.Command = NavigationBarCommands.TogglePaneVisibility;
-                menuItem2.CommandParameter = container;
-                menuItem2.CommandTarget = ancestor;
-                menuItem2.IsCheckable = true;
-                menuItem2.IsChecked = container.Visibility == System.Windows.Visibility.Visible;
-                menuItem2.Header = container.Title;
+                System.Windows.Controls.MenuItem paneItem = new System.Windows.Controls.MenuItem();
+                paneItem.Command = NavigationBarCommands.TogglePaneVisibility;
+                paneItem.CommandParameter = container;
+                paneItem.CommandTarget = ancestor;
+                paneItem.IsCheckable = true;
+                paneItem.IsChecked = container.Visibility == System.Windows.Visibility.Visible;
+                paneItem.Header = container.Title;
                 System.Windows.Media.ImageSource icon = container.ImageSourceSmall ?? container.ImageSourceLarge;
                 if (icon != null) {
                     System.Windows.Controls.Image image = new System.Windows.Controls.Image();
@@ -109,9 +109,9 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
                     image.Height = 16.0;
                     image.Stretch = System.Windows.Media.Stretch.Uniform;
                     image.Source = icon;
-                    menuItem2.Icon = image;
+                    paneItem.Icon = image;
                 }
-                menuItem1.Items.Add(menuItem2);
+                addRemoveButtonsItem.Items.Add(paneItem);
 
                 if (container.Visibility == System.Windows.Visibility.Visible && (container.DesiredSize.Height == 0.0 || container.ActualHeight == 0.0))
                     navigationPaneList.Add(container);
@@ -120,11 +120,11 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
             if (navigationPaneList.Count > 0) {
                 this.contextMenu.Items.Add(new System.Windows.Controls.Separator());
                 foreach (NavigationPane navigationPane in navigationPaneList) {
-                    System.Windows.Controls.MenuItem menuItem2 = new System.Windows.Controls.MenuItem();
-                    menuItem2.Command = NavigationBarCommands.SelectPane;
-                    menuItem2.CommandParameter = navigationPane;
-                    menuItem2.CommandTarget = ancestor;
-                    menuItem2.Header = navigationPane.Title;
+                    System.Windows.Controls.MenuItem paneItem = new System.Windows.Controls.MenuItem();
+                    paneItem.Command = NavigationBarCommands.SelectPane;
+                    paneItem.CommandParameter = navigationPane;
+                    paneItem.CommandTarget = ancestor;
+                    paneItem.Header = navigationPane.Title;
                     System.Windows.Media.ImageSource source = navigationPane.ImageSourceSmall ?? navigationPane.ImageSourceLarge;
                     if (source != null) {
                         System.Windows.Controls.Image image = new System.Windows.Controls.Image();
@@ -132,10 +132,10 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
                         image.Height = 16.0;
                         image.Stretch = System.Windows.Media.Stretch.Uniform;
                         image.Source = source;
-                        menuItem2.Icon = image;
+                        paneItem.Icon = image;
                     }
-                    menuItem2.IsEnabled = navigationPane.IsEnabled;
-                    this.contextMenu.Items.Add(menuItem2);
+                    paneItem.IsEnabled = navigationPane.IsEnabled;
+                    this.contextMenu.Items.Add(paneItem);
                 }
             }
 
