@@ -1652,11 +1652,11 @@
 				UIElement child = this.Child;
 				if (child != null) {
 					Size desiredSize = child.DesiredSize;
-					double x1 = desiredSize.Width;
-					double y1 = desiredSize.Height;
-					double left = ((finalSize.Width - x1) / 2);
-					double top = ((finalSize.Height - y1) / 2);
-					child.Arrange(new Rect(left, top, x1, y1));
+					double width = desiredSize.Width;
+					double height = desiredSize.Height;
+					double left = ((finalSize.Width - width) / 2);
+					double top = ((finalSize.Height - height) / 2);
+					child.Arrange(new Rect(left, top, width, height));
 					childSize = child.RenderSize;
 				}
 
