@@ -41,9 +41,9 @@ internal static class MaskAutomatonCache
 					}
 					if (list != null)
 					{
-						foreach (string item2 in list)
+						foreach (string deadMask in list)
 						{
-							cache.Remove(item2);
+							cache.Remove(deadMask);
 						}
 					}
 				}

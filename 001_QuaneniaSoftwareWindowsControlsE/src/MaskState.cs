@@ -92,19 +92,19 @@ internal class MaskState
 			if (!hasNextTransitions.HasValue)
 			{
 				hasNextTransitions = false;
-				if (Automaton.b().TryGetValue(Id, out var value))
+				if (Automaton.b().TryGetValue(Id, out var transitions))
 				{
-					foreach (KeyValuePair<d2, int> item in value)
+					foreach (KeyValuePair<d2, int> transitionEntry in transitions)
 					{
-						if (!Automaton.b().TryGetValue(item.Value, out var value2))
+						if (!Automaton.b().TryGetValue(transitionEntry.Value, out var nextTransitions))
 						{
 							continue;
 						}
-						if (value2 == null)
+						if (nextTransitions == null)
 						{
 							continue;
 						}
-						if (value2.Count != 0)
+						if (nextTransitions.Count != 0)
 						{
 							hasNextTransitions = true;
 							break;
@@ -135,7 +135,7 @@ internal class MaskState
 			if (!isSimple.HasValue)
 			{
 				isSimple = true;
-				if (Automaton.b().TryGetValue(Id, out var value) && 1 == value.Count)
+				if (Automaton.b().TryGetValue(Id, out var transitions) && 1 == transitions.Count)
 				{
 					isSimple = !transition.p();
 				}
@@ -151,19 +151,19 @@ internal class MaskState
 			if (!isFixedCharacter.HasValue)
 			{
 				isFixedCharacter = false;
-				if (Automaton.b().TryGetValue(Id, out var value))
+				if (Automaton.b().TryGetValue(Id, out var transitions))
 				{
-					bool flag = false;
-					foreach (KeyValuePair<d2, int> item in value)
+					bool sawTransition = false;
+					foreach (KeyValuePair<d2, int> transitionEntry in transitions)
 					{
-						if (item.Value == Id)
+						if (transitionEntry.Value == Id)
 						{
 							continue;
 						}
-						if (!flag)
+						if (!sawTransition)
 						{
-							flag = true;
-							isFixedCharacter = item.Key.p();
+							sawTransition = true;
+							isFixedCharacter = transitionEntry.Key.p();
 						}
 						else
 						{
@@ -179,11 +179,11 @@ internal class MaskState
 
 	public bool CanAccept(char character, bool option)
 	{
-		if (Automaton.b().TryGetValue(Id, out var value))
+		if (Automaton.b().TryGetValue(Id, out var transitions))
 		{
-			foreach (KeyValuePair<d2, int> item in value)
+			foreach (KeyValuePair<d2, int> transitionEntry in transitions)
 			{
-				if (item.Key.a(character, option))
+				if (transitionEntry.Key.a(character, option))
 				{
 					return true;
 				}
@@ -195,18 +195,18 @@ internal class MaskState
 
 	public bool CanAcceptNext(char character, bool option)
 	{
-		if (Automaton.b().TryGetValue(Id, out var value))
+		if (Automaton.b().TryGetValue(Id, out var transitions))
 		{
 			bool result = false;
-			foreach (KeyValuePair<d2, int> item in value)
+			foreach (KeyValuePair<d2, int> transitionEntry in transitions)
 			{
-				if (!Automaton.b().TryGetValue(item.Value, out var value2))
+				if (!Automaton.b().TryGetValue(transitionEntry.Value, out var nextTransitions))
 				{
 					continue;
 				}
-				foreach (KeyValuePair<d2, int> item2 in value2)
+				foreach (KeyValuePair<d2, int> nextTransitionEntry in nextTransitions)
 				{
-					if (item2.Key.a(character, option))
+					if (nextTransitionEntry.Key.a(character, option))
 					{
 						result = true;
 						return result;

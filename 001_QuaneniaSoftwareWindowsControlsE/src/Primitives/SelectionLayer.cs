@@ -141,9 +141,9 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 		                using (IEnumerator<Rect> enumerator = bounds.GetEnumerator()) {
 		                    while (enumerator.MoveNext()) {
 		                        Rect r = enumerator.Current;
-		                        double val1 = Math.Floor(r.Left);
-		                        double val2 = Math.Ceiling(r.Right);
-		                        drawingContext.DrawRectangle(selectionBrush, null, new Rect(val1, 0, val2 - val1 + 1, height));
+		                        double left = Math.Floor(r.Left);
+		                        double right = Math.Ceiling(r.Right);
+		                        drawingContext.DrawRectangle(selectionBrush, null, new Rect(left, 0, right - left + 1, height));
 		                    }
 		                }
 		            }

@@ -167,14 +167,14 @@ internal class Set<T> : ICollection<T>, ICollection
 
     public override int GetHashCode()
     {
-        int num = 0;
+        int hashCode = 0;
         using IEnumerator<T> enumerator = GetEnumerator();
         while (enumerator.MoveNext())
         {
             T current = enumerator.Current;
-            num ^= current.GetHashCode();
+            hashCode ^= current.GetHashCode();
         }
-        return num;
+        return hashCode;
     }
 
     public Set<T> Intersection(IEnumerable<T> items)
@@ -237,7 +237,7 @@ internal class Set<T> : ICollection<T>, ICollection
     {
         StringBuilder stringBuilder = new StringBuilder();
         stringBuilder.Append(Module.a("昕㤁䣥貚脸", 4));
-        bool flag = true;
+        bool isFirst = true;
         using IEnumerator<T> enumerator = GetEnumerator();
         while (enumerator.MoveNext())
         {
@@ -247,9 +247,9 @@ internal class Set<T> : ICollection<T>, ICollection
                 stringBuilder.Append(Module.a("昕㤁䣥貚脸", 4));
                 break;
             }
-            if (flag)
+            if (isFirst)
             {
-                flag = false;
+                isFirst = false;
             }
             else
             {
