@@ -32,46 +32,46 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 			}
 			PathGeometry pathGeometry = new PathGeometry();
 			pathGeometry.FillRule = FillRule.Nonzero;
-			IList<IList<TextBounds>> list = new List<IList<TextBounds>>();
+			IList<IList<TextBounds>> boundsList = new List<IList<TextBounds>>();
 			TextPosition firstPosition = range.FirstPosition;
 			TextPosition lastPosition = range.LastPosition;
-			IEditorViewLine viewLine = view.GetViewLine(firstPosition);
-			IEditorViewLine viewLine2 = view.GetViewLine(lastPosition);
-			TextBounds characterBounds = viewLine.GetCharacterBounds(firstPosition);
-			TextBounds textBounds = viewLine2.GetCharacterBounds(lastPosition);
-			int num = (int)Math.Round(characterBounds.IsLeftToRight ? characterBounds.Left : characterBounds.Right);
-			int num2 = (int)Math.Round(textBounds.IsLeftToRight ? textBounds.Left : textBounds.Right);
-			Range range2 = new Range(num, num2);
-			range2.Normalize();
-			bool flag = range2.Length == 0;
+			IEditorViewLine firstViewLine = view.GetViewLine(firstPosition);
+			IEditorViewLine lastViewLine = view.GetViewLine(lastPosition);
+			TextBounds firstCharacterBounds = firstViewLine.GetCharacterBounds(firstPosition);
+			TextBounds lastCharacterBounds = lastViewLine.GetCharacterBounds(lastPosition);
+			int firstX = (int)Math.Round(firstCharacterBounds.IsLeftToRight ? firstCharacterBounds.Left : firstCharacterBounds.Right);
+			int lastX = (int)Math.Round(lastCharacterBounds.IsLeftToRight ? lastCharacterBounds.Left : lastCharacterBounds.Right);
+			Range xRange = new Range(firstX, lastX);
+			xRange.Normalize();
+			bool flag = xRange.Length == 0;
 			if (flag)
 			{
-				range2 = new Range(0, 3578000);
+				xRange = new Range(0, 3578000);
 			}
-			foreach (IEditorViewLine editorViewLine2 in visibleViewLines)
+			foreach (IEditorViewLine visibleLine in visibleViewLines)
 			{
-				if (!range.IntersectsWith(new TextPositionRange(editorViewLine2.StartPosition, editorViewLine2.EndPosition)))
+				if (!range.IntersectsWith(new TextPositionRange(visibleLine.StartPosition, visibleLine.EndPosition)))
 				{
-					if (!editorViewLine2.HasHardLineBreak)
+					if (!visibleLine.HasHardLineBreak)
 					{
 						continue;
 					}
-					TextPosition endPosition = editorViewLine2.EndPosition;
+					TextPosition endPosition = visibleLine.EndPosition;
 					if (endPosition.Line != range.StartPosition.Line || endPosition.Character >= range.StartPosition.Character)
 					{
 						continue;
 					}
 				}
-				TextPositionRange range3 = new TextPositionRange(editorViewLine2.LocationToPosition((double)range2.Min, LocationToPositionAlgorithm.BestFit, true), editorViewLine2.LocationToPosition((double)range2.Max, LocationToPositionAlgorithm.BestFit, true));
-				IList<TextBounds> textBounds2 = editorViewLine2.GetTextBounds(range3);
-				if (textBounds2.Count > 0)
+				TextPositionRange lineRange = new TextPositionRange(visibleLine.LocationToPosition((double)xRange.Min, LocationToPositionAlgorithm.BestFit, true), visibleLine.LocationToPosition((double)xRange.Max, LocationToPositionAlgorithm.BestFit, true));
+				IList<TextBounds> lineBounds = visibleLine.GetTextBounds(lineRange);
+				if (lineBounds.Count > 0)
 				{
-					list.Add(textBounds2);
-					foreach (TextBounds textBounds3 in textBounds2)
+					boundsList.Add(lineBounds);
+					foreach (TextBounds bounds in lineBounds)
 					{
-						if (textBounds3.IsYValid)
+						if (bounds.IsYValid)
 						{
-							Rect rect = new Rect(Math.Round(textBounds3.Left) + 0.5, Math.Round(textBounds3.Top) + 0.5, Math.Max(0.0, Math.Round(textBounds3.Right) - Math.Round(textBounds3.Left) - 1.0), Math.Max(0.0, Math.Round(textBounds3.Height - 1.0)));
+							Rect rect = new Rect(Math.Round(bounds.Left) + 0.5, Math.Round(bounds.Top) + 0.5, Math.Max(0.0, Math.Round(bounds.Right) - Math.Round(bounds.Left) - 1.0), Math.Max(0.0, Math.Round(bounds.Height - 1.0)));
 							RectangleGeometry rectangleGeometry = new RectangleGeometry();
 							rectangleGeometry.Rect = rect;
 							RectangleGeometry rectangleGeometry2 = rectangleGeometry;
@@ -81,7 +81,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 					}
 				}
 			}
-			SpanGeometryBuilder.CombineRectsIntoPolygons(pathGeometry, list);
+			SpanGeometryBuilder.CombineRectsIntoPolygons(pathGeometry, boundsList);
 			pathGeometry.Freeze();
 			return pathGeometry.GetOutlinedPathGeometry();
 		}
@@ -114,41 +114,41 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 			}
 			PathGeometry pathGeometry = new PathGeometry();
 			pathGeometry.FillRule = FillRule.Nonzero;
-			IList<IList<TextBounds>> list = new List<IList<TextBounds>>();
-			foreach (IEditorViewLine editorViewLine2 in visibleViewLines)
+			IList<IList<TextBounds>> boundsList = new List<IList<TextBounds>>();
+			foreach (IEditorViewLine visibleLine in visibleViewLines)
 			{
-				if (textRange.IntersectsWith(editorViewLine2.TextRange))
+				if (textRange.IntersectsWith(visibleLine.TextRange))
 				{
-					IList<TextBounds> list2 = editorViewLine2.GetTextBounds(textRange);
-					if (list2.Count > 0)
+					IList<TextBounds> lineBounds = visibleLine.GetTextBounds(textRange);
+					if (lineBounds.Count > 0)
 					{
 						if (extendToEdgesOfSingleLine)
 						{
-							TextBounds textBounds = list2[0];
-							if (textBounds.Left == 0.0 && textRange.StartOffset < editorViewLine2.StartOffset)
+							TextBounds textBounds = lineBounds[0];
+							if (textBounds.Left == 0.0 && textRange.StartOffset < visibleLine.StartOffset)
 							{
 								textBounds = new TextBounds(-1.0, textBounds.Top, textBounds.Width + 1.0, textBounds.Height, textBounds.FlowDirection);
-								list2[0] = textBounds;
+								lineBounds[0] = textBounds;
 							}
-							if (textRange.EndOffset > editorViewLine2.EndOffset)
+							if (textRange.EndOffset > visibleLine.EndOffset)
 							{
-								if (list2.Count == 1)
+								if (lineBounds.Count == 1)
 								{
-									list2[0] = new TextBounds(textBounds.Left, textBounds.Top, 1000000.0 - textBounds.Left, textBounds.Height, textBounds.FlowDirection);
+									lineBounds[0] = new TextBounds(textBounds.Left, textBounds.Top, 1000000.0 - textBounds.Left, textBounds.Height, textBounds.FlowDirection);
 								}
 								else
 								{
-									TextBounds characterBounds = editorViewLine2.GetCharacterBounds(editorViewLine2.EndOffset);
-									list2.Add(new TextBounds(characterBounds.Left, characterBounds.Top, 1000000.0 - characterBounds.Left, characterBounds.Height, characterBounds.FlowDirection));
+									TextBounds characterBounds = visibleLine.GetCharacterBounds(visibleLine.EndOffset);
+									lineBounds.Add(new TextBounds(characterBounds.Left, characterBounds.Top, 1000000.0 - characterBounds.Left, characterBounds.Height, characterBounds.FlowDirection));
 								}
 							}
 						}
-						list.Add(list2);
-						foreach (TextBounds textBounds2 in list2)
+						boundsList.Add(lineBounds);
+						foreach (TextBounds bounds in lineBounds)
 						{
-							if (textBounds2.IsYValid)
+							if (bounds.IsYValid)
 							{
-								Rect rect = new Rect(Math.Round(textBounds2.Left) + 0.5, Math.Round(textBounds2.Top) + 0.5, Math.Max(0.0, Math.Round(textBounds2.Right) - Math.Round(textBounds2.Left) - 1.0), Math.Max(0.0, Math.Round(textBounds2.Height - 1.0)));
+								Rect rect = new Rect(Math.Round(bounds.Left) + 0.5, Math.Round(bounds.Top) + 0.5, Math.Max(0.0, Math.Round(bounds.Right) - Math.Round(bounds.Left) - 1.0), Math.Max(0.0, Math.Round(bounds.Height - 1.0)));
 								RectangleGeometry rectangleGeometry = new RectangleGeometry();
 								rectangleGeometry.Rect = rect;
 								RectangleGeometry rectangleGeometry2 = rectangleGeometry;
@@ -159,7 +159,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 					}
 				}
 			}
-			SpanGeometryBuilder.CombineRectsIntoPolygons(pathGeometry, list);
+			SpanGeometryBuilder.CombineRectsIntoPolygons(pathGeometry, boundsList);
 			pathGeometry.Freeze();
 			return pathGeometry.GetOutlinedPathGeometry();
 		}
@@ -180,23 +180,23 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 			{
 				return null;
 			}
-			double num = double.PositiveInfinity;
-			double num2 = double.NegativeInfinity;
+			double top = double.PositiveInfinity;
+			double bottom = double.NegativeInfinity;
 			foreach (IEditorViewLine editorViewLine in visibleViewLines)
 			{
 				if (textRange.IntersectsWith(editorViewLine.TextRange))
 				{
 					Rect bounds = editorViewLine.Bounds;
-					num = Math.Min(num, bounds.Top);
-					num2 = Math.Max(num2, bounds.Bottom);
+					top = Math.Min(top, bounds.Top);
+					bottom = Math.Max(bottom, bounds.Bottom);
 				}
 			}
-			if (double.IsInfinity(num) || double.IsInfinity(num2))
+			if (double.IsInfinity(top) || double.IsInfinity(bottom))
 			{
 				return null;
 			}
 			RectangleGeometry rectangleGeometry = new RectangleGeometry();
-			rectangleGeometry.Rect = new Rect(-1.0, num + 0.5, 1000000.0, num2 - num - 1.0);
+			rectangleGeometry.Rect = new Rect(-1.0, top + 0.5, 1000000.0, bottom - top - 1.0);
 			RectangleGeometry rectangleGeometry2 = rectangleGeometry;
 			rectangleGeometry2.Freeze();
 			return rectangleGeometry2.GetOutlinedPathGeometry();
@@ -213,18 +213,18 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 			int i = 1;
 			while (i < boundsList.Count)
 			{
-				IList<TextBounds> list = boundsList[i];
-				IList<TextBounds> list2 = boundsList[i - 1];
-				if (list2 != null && list2[0].Bottom == list[0].Top)
+				IList<TextBounds> lineBounds = boundsList[i];
+				IList<TextBounds> previousLineBounds = boundsList[i - 1];
+				if (previousLineBounds != null && previousLineBounds[0].Bottom == lineBounds[0].Top)
 				{
-					int num = 0;
+					int previousIndex = 0;
 					int j = 0;
-					while (num < list2.Count && j < list.Count)
+					while (previousIndex < previousLineBounds.Count && j < lineBounds.Count)
 					{
-						Rect previousRect = list2[num].Rect;
-						if (previousRect.IntersectsWith(list[j].Rect))
+						Rect previousRect = previousLineBounds[previousIndex].Rect;
+						if (previousRect.IntersectsWith(lineBounds[j].Rect))
 						{
-							Rect rect = DispatcherHelper.IntersectRects(list2[num].Rect, list[j].Rect);
+							Rect rect = DispatcherHelper.IntersectRects(previousLineBounds[previousIndex].Rect, lineBounds[j].Rect);
 							rect.Width = Math.Max(0.0, Math.Round(rect.Right) - Math.Round(rect.Left) - 1.0);
 							rect.Height += 2.0;
 							rect.X = Math.Round(rect.X) + 0.5;
@@ -235,14 +235,14 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 							rectangleGeometry2.Freeze();
 							pathGeometry.AddGeometry(rectangleGeometry2);
 						}
-						if (list[j].Right == list2[num].Right)
+						if (lineBounds[j].Right == previousLineBounds[previousIndex].Right)
 						{
-							num++;
+							previousIndex++;
 							j++;
 						}
-						else if (list[j].Right > list2[num].Right)
+						else if (lineBounds[j].Right > previousLineBounds[previousIndex].Right)
 						{
-							num++;
+							previousIndex++;
 						}
 						else
 						{
