@@ -43,8 +43,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 			int lastX = (int)Math.Round(lastCharacterBounds.IsLeftToRight ? lastCharacterBounds.Left : lastCharacterBounds.Right);
 			Range xRange = new Range(firstX, lastX);
 			xRange.Normalize();
-			bool flag = xRange.Length == 0;
-			if (flag)
+			if (xRange.Length == 0)
 			{
 				xRange = new Range(0, 3578000);
 			}
@@ -62,7 +61,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 						continue;
 					}
 				}
-				TextPositionRange lineRange = new TextPositionRange(visibleLine.LocationToPosition((double)xRange.Min, LocationToPositionAlgorithm.BestFit, true), visibleLine.LocationToPosition((double)xRange.Max, LocationToPositionAlgorithm.BestFit, true));
+				TextPositionRange lineRange = new TextPositionRange(visibleLine.LocationToPosition(xRange.Min, LocationToPositionAlgorithm.BestFit, true), visibleLine.LocationToPosition(xRange.Max, LocationToPositionAlgorithm.BestFit, true));
 				IList<TextBounds> lineBounds = visibleLine.GetTextBounds(lineRange);
 				if (lineBounds.Count > 0)
 				{
@@ -74,9 +73,8 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 							Rect rect = new Rect(Math.Round(bounds.Left) + 0.5, Math.Round(bounds.Top) + 0.5, Math.Max(0.0, Math.Round(bounds.Right) - Math.Round(bounds.Left) - 1.0), Math.Max(0.0, Math.Round(bounds.Height - 1.0)));
 							RectangleGeometry rectangleGeometry = new RectangleGeometry();
 							rectangleGeometry.Rect = rect;
-							RectangleGeometry rectangleGeometry2 = rectangleGeometry;
-							rectangleGeometry2.Freeze();
-							pathGeometry.AddGeometry(rectangleGeometry2);
+							rectangleGeometry.Freeze();
+							pathGeometry.AddGeometry(rectangleGeometry);
 						}
 					}
 				}
@@ -151,9 +149,8 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 								Rect rect = new Rect(Math.Round(bounds.Left) + 0.5, Math.Round(bounds.Top) + 0.5, Math.Max(0.0, Math.Round(bounds.Right) - Math.Round(bounds.Left) - 1.0), Math.Max(0.0, Math.Round(bounds.Height - 1.0)));
 								RectangleGeometry rectangleGeometry = new RectangleGeometry();
 								rectangleGeometry.Rect = rect;
-								RectangleGeometry rectangleGeometry2 = rectangleGeometry;
-								rectangleGeometry2.Freeze();
-								pathGeometry.AddGeometry(rectangleGeometry2);
+								rectangleGeometry.Freeze();
+								pathGeometry.AddGeometry(rectangleGeometry);
 							}
 						}
 					}
@@ -197,9 +194,8 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 			}
 			RectangleGeometry rectangleGeometry = new RectangleGeometry();
 			rectangleGeometry.Rect = new Rect(-1.0, top + 0.5, 1000000.0, bottom - top - 1.0);
-			RectangleGeometry rectangleGeometry2 = rectangleGeometry;
-			rectangleGeometry2.Freeze();
-			return rectangleGeometry2.GetOutlinedPathGeometry();
+			rectangleGeometry.Freeze();
+			return rectangleGeometry.GetOutlinedPathGeometry();
 		}
 
 		private static void CombineRectsIntoPolygons(PathGeometry pathGeometry, IList<IList<TextBounds>> boundsList)
@@ -231,9 +227,8 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation
 							rect.Y -= 1.0;
 							RectangleGeometry rectangleGeometry = new RectangleGeometry();
 							rectangleGeometry.Rect = rect;
-							RectangleGeometry rectangleGeometry2 = rectangleGeometry;
-							rectangleGeometry2.Freeze();
-							pathGeometry.AddGeometry(rectangleGeometry2);
+							rectangleGeometry.Freeze();
+							pathGeometry.AddGeometry(rectangleGeometry);
 						}
 						if (lineBounds[j].Right == previousLineBounds[previousIndex].Right)
 						{
