@@ -179,7 +179,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation {
 
 
         public class NormalizedTextVersionRangeCollection {
-            private const TextRangeTrackingModes RegionTrackingModes = (TextRangeTrackingModes)12;
+            private const TextRangeTrackingModes RegionTrackingModes = TextRangeTrackingModes.DeleteWhenZeroLength | TextRangeTrackingModes.DeleteWhenEdgeDeleted;
 
             private List<QuaneniaSoftware.Text.ITextVersionRange> _ranges = new List<QuaneniaSoftware.Text.ITextVersionRange>();
 
