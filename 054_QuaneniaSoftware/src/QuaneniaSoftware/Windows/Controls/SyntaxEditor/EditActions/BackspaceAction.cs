@@ -28,12 +28,12 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions
             string text = view.GetVirtualCharacterFillString(view.Selection.EndPosition, true);
             if (!string.IsNullOrEmpty(text))
             {
-                int num = 1;
+                int columnsToRemove = 1;
                 if (!text.EndsWith(" ", StringComparison.OrdinalIgnoreCase))
                 {
-                    num = view.SyntaxEditor.Document.TabSize;
+                    columnsToRemove = view.SyntaxEditor.Document.TabSize;
                 }
-                view.Selection.StartPosition = new TextPosition(view.Selection.EndPosition.Line, Math.Max(0, view.Selection.EndPosition.Character - num));
+                view.Selection.StartPosition = new TextPosition(view.Selection.EndPosition.Line, Math.Max(0, view.Selection.EndPosition.Character - columnsToRemove));
                 return;
             }
             int length = Math.Max(1, normalizedTextRange.EndOffset - Helper.a(view, new TextSnapshotOffset(view.CurrentSnapshot, normalizedTextRange.EndOffset - 1), true));

@@ -101,10 +101,10 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions
                     IEditAction current = enumerator.Current;
                     writer.WriteStartElement("");
                     string text = current.GetType().Assembly.FullName;
-                    int num = text.IndexOf(',');
-                    if (num > 0)
+                    int commaIndex = text.IndexOf(',');
+                    if (commaIndex > 0)
                     {
-                        text = text.Substring(0, num);
+                        text = text.Substring(0, commaIndex);
                     }
                     writer.WriteAttributeString("", text);
                     writer.WriteAttributeString("", current.GetType().FullName);

@@ -57,10 +57,10 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions
             }
             if (view.SyntaxEditor.Document != null && (view.SyntaxEditor.Document.WhitespaceTrimModes & WhitespaceTrimModes.TrailingOnPaste) == WhitespaceTrimModes.TrailingOnPaste)
             {
-                string text3 = pasteDragDropEventArgs.Text;
-                if (StringHelper.TrimTrailingWhitespace(ref text3))
+                string pastedText = pasteDragDropEventArgs.Text;
+                if (StringHelper.TrimTrailingWhitespace(ref pastedText))
                 {
-                    pasteDragDropEventArgs.Text = text3;
+                    pasteDragDropEventArgs.Text = pastedText;
                 }
             }
             global::BlockSelectionData blockSelectionData = null;

@@ -274,8 +274,8 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions
 
       // The flag passed here is the opposite of the one in MoveToNextWordAction. Keep the two
       // paired if either one changes.
-      int num = Helper.ToViewOffset(view, new TextSnapshotOffset(view.CurrentSnapshot, view.FindPreviousWordStart()), true);
-      view.Selection.StartOffset = num;
+      int wordStartOffset = Helper.ToViewOffset(view, new TextSnapshotOffset(view.CurrentSnapshot, view.FindPreviousWordStart()), true);
+      view.Selection.StartOffset = wordStartOffset;
     }
   }
   #endregion
@@ -302,8 +302,8 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions
         return;
       }
 
-      int num = Helper.ToViewOffset(view, new TextSnapshotOffset(view.CurrentSnapshot, view.FindNextWordStart()), false);
-      view.Selection.StartOffset = num;
+      int wordStartOffset = Helper.ToViewOffset(view, new TextSnapshotOffset(view.CurrentSnapshot, view.FindNextWordStart()), false);
+      view.Selection.StartOffset = wordStartOffset;
     }
   }
   #endregion
@@ -788,8 +788,8 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions
       }
       // The word start is mapped to a view offset and then to a position. The flag matches the one
       // in MoveToNextWordAction.
-      int num = Helper.ToViewOffset(view, new TextSnapshotOffset(view.CurrentSnapshot, view.FindNextWordStart()), false);
-      view.Selection.SelectRange(view.Selection.StartPosition, view.OffsetToPosition(num), SelectionModes.Block);
+      int wordStartOffset = Helper.ToViewOffset(view, new TextSnapshotOffset(view.CurrentSnapshot, view.FindNextWordStart()), false);
+      view.Selection.SelectRange(view.Selection.StartPosition, view.OffsetToPosition(wordStartOffset), SelectionModes.Block);
     }
   }
   #endregion
