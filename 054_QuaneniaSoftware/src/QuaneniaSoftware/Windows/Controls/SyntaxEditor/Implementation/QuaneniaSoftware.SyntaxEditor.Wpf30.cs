@@ -149,8 +149,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Implementation {
                 }
 
                 if (snapshotRangeList == null) return null;
-                var result = new QuaneniaSoftware.Text.NormalizedTextSnapshotRangeCollection(snapshotRangeList, false);
-                return result;
+                return new QuaneniaSoftware.Text.NormalizedTextSnapshotRangeCollection(snapshotRangeList, false);
             }
         }
 

@@ -150,7 +150,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.TextFormatting
 			this.InvalidateAll();
 
 			if (this.layoutInvalidated != null)
-				this.layoutInvalidated((object) this, EventArgs.Empty);
+				this.layoutInvalidated(this, EventArgs.Empty);
 		}
 
 		public void InvalidateRange(TextSnapshotRange snapshotRange)
@@ -162,7 +162,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.TextFormatting
 				this.IncludeVisualLineRange(unprocessedRangeTranslated, 0);
 
 				if (this.layoutInvalidated != null)
-					this.layoutInvalidated((object) this, EventArgs.Empty);
+					this.layoutInvalidated(this, EventArgs.Empty);
 			}
 			else
 				this.RaiseLayoutInvalidated();
@@ -271,7 +271,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.TextFormatting
 
 			this.pendingSnapshot = snapshot;
 			if (this.snapshotUpdated != null)
-				this.snapshotUpdated((object) this, EventArgs.Empty);
+				this.snapshotUpdated(this, EventArgs.Empty);
 		}
 
 		private struct PendingChange
