@@ -32,10 +32,10 @@ namespace Daltemex.SystemManager
         {
             // Text that is not a known application maps to the player entry.
             KnownMoxieFullTrustApps.KnownMoxieApp app = KnownMoxieFullTrustApps.GetKnownMoxieAppEnumFromString<KnownMoxieFullTrustApps.KnownMoxieApp>(value, KnownMoxieFullTrustApps.KnownMoxieApp.MoxiePlayerID);
-            string str = KnownMoxieFullTrustApps.GetMoxieKnowAppString(app);
-            if (string.IsNullOrEmpty(str) == false)
+            string appText = KnownMoxieFullTrustApps.GetMoxieKnowAppString(app);
+            if (string.IsNullOrEmpty(appText) == false)
             {
-                return str;
+                return appText;
             }
 
             // Used when the known application has no text.

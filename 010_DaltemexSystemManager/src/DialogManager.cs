@@ -1471,17 +1471,17 @@ namespace Daltemex.SystemManager
                         }
                         break;
                     case PlayerIdPropertySettings.SpotContentInterrupt:
-                            var val = (int)value;
+                            var spotContentInterrupt = (int)value;
                             foreach (var playRec in _playerRecs)
                             {
-                                playRec.SpotContentInterrupt = val;
+                                playRec.SpotContentInterrupt = spotContentInterrupt;
                             }
                         break;
                     case PlayerIdPropertySettings.SpotContentSchedulePath:
-                            var sVal = (string)value;
+                            var schedulePath = (string)value;
                             foreach (var playRec in _playerRecs)
                             {
-                                playRec.SpotContentSchedulePath = sVal;
+                                playRec.SpotContentSchedulePath = schedulePath;
                             }
                             break;
                     case PlayerIdPropertySettings.LogServer:

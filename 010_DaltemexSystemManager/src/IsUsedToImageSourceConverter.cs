@@ -16,10 +16,10 @@ namespace Daltemex.SystemManager
         {
             if (value != null)
             {
-                string value2 = value.ToString();
+                string text = value.ToString();
                 // Any value whose text equals "True", in any case, shows the used mark; everything
                 // else, null included, shows the blank image.
-                if (string.Compare(value2, true.ToString(), true) == 0)
+                if (string.Compare(text, true.ToString(), true) == 0)
                 {
                     return GetIsUSedImage();
                 }
@@ -30,17 +30,17 @@ namespace Daltemex.SystemManager
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            string value2 = value as string;
+            string text = value as string;
 
-            if (!string.IsNullOrEmpty(value2))
+            if (!string.IsNullOrEmpty(text))
             {
                 // Yes wins over No; text that is neither gives null.
-                if (value2.GetEnumFromString(YesNoEnum.Yes) == YesNoEnum.Yes)
+                if (text.GetEnumFromString(YesNoEnum.Yes) == YesNoEnum.Yes)
                 {
                     return true;
                 }
 
-                if (value2.GetEnumFromString(YesNoEnum.No) == YesNoEnum.No)
+                if (text.GetEnumFromString(YesNoEnum.No) == YesNoEnum.No)
                 {
                     return false;
                 }

@@ -859,10 +859,10 @@ namespace Daltemex.SystemManager
             columns.Header = Properties.Resources.Columns;
             columns.Command = SystemManagerCommands.AddRemoveColumns;
 
-            Image img1 = new Image();
-            img1.Height = 16;
-            img1.Source = SystemManagerCommon.GetImageFromLocalResource("images/SelectColumns16.png");
-            columns.Icon = img1;
+            Image imgColumns = new Image();
+            imgColumns.Height = 16;
+            imgColumns.Source = SystemManagerCommon.GetImageFromLocalResource("images/SelectColumns16.png");
+            columns.Icon = imgColumns;
 
             ctxMenu.Items.Add(columns);
             ctxMenu.Items.Add(new Separator());
@@ -873,13 +873,13 @@ namespace Daltemex.SystemManager
                 Command = SystemManagerCommands.GetSettings
             };
 
-            Image img2 = new Image()
+            Image imgGetSettings = new Image()
             {
                 Height = 16,
                 Source = SystemManagerCommon.GetImageFromLocalResource("images/Copy16.png")
             };
 
-            getSettings.Icon = img2;
+            getSettings.Icon = imgGetSettings;
 
             ctxMenu.Items.Add(getSettings);
 
@@ -913,13 +913,13 @@ namespace Daltemex.SystemManager
                 Command = SystemManagerCommands.Delete
             };
 
-            Image img3 = new Image()
+            Image imgDelete = new Image()
             {
                 Height = 16,
                 Source = SystemManagerCommon.GetImageFromLocalResource("images/Delete.png")
             };
 
-            delete.Icon = img3;
+            delete.Icon = imgDelete;
             ctxMenu.Items.Add(delete);
 
             ctxMenu.Items.Add(new Separator());
@@ -1226,8 +1226,7 @@ namespace Daltemex.SystemManager
                 }
                 if (playerId.TryGetValue(col.Name.ToString(), out value))
                 {
-                    object val = MoxieColumnValueConverter.ToString(value, col.Name.ToString());
-                    return val;
+                    return MoxieColumnValueConverter.ToString(value, col.Name.ToString());
                 }
             }
 
@@ -1521,10 +1520,10 @@ namespace Daltemex.SystemManager
                                 var index = column.Attributes().FirstOrDefault(x => String.Compare(x.Name.ToString(), "columnIndex", StringComparison.OrdinalIgnoreCase) == 0);
                                 if (index != null)
                                 {
-                                    int width = 0;
-                                    if (Int32.TryParse(index.Value, out width))
+                                    int columnIndex = 0;
+                                    if (Int32.TryParse(index.Value, out columnIndex))
                                     {
-                                        Columns.SetColumnIndex(colName, width);
+                                        Columns.SetColumnIndex(colName, columnIndex);
                                     }
                                 }
 
@@ -1537,10 +1536,10 @@ namespace Daltemex.SystemManager
                                 }
 
                                 // default is a star size
-                                var width2 = column.Attributes().FirstOrDefault(x => String.Compare(x.Name.ToString(), "width", StringComparison.OrdinalIgnoreCase) == 0);
-                                if (width2 != null && !String.IsNullOrEmpty(width2.Value))
+                                var widthAttr = column.Attributes().FirstOrDefault(x => String.Compare(x.Name.ToString(), "width", StringComparison.OrdinalIgnoreCase) == 0);
+                                if (widthAttr != null && !String.IsNullOrEmpty(widthAttr.Value))
                                 {
-                                    var dataGridLength = GetColumnWidth(width2.Value);
+                                    var dataGridLength = GetColumnWidth(widthAttr.Value);
                                     Columns.SetColumnWidth(colName, dataGridLength);
                                 }
                             }

@@ -652,15 +652,15 @@ namespace Daltemex.SystemManager
                     {
                         if (dataGridColumn.Visibility == Visibility.Visible)
                         {
-                            var val = GetColumnData((MoxieFolderItem)item, dataGridColumn.Header);
+                            var columnData = GetColumnData((MoxieFolderItem)item, dataGridColumn.Header);
                             if (first)
                             {
-                                sb.Append(val);
+                                sb.Append(columnData);
                                 first = false;
                             }
                             else
                             {
-                                sb.Append("\t" + val);
+                                sb.Append("\t" + columnData);
                             }
                         }
                     }
@@ -1176,10 +1176,10 @@ namespace Daltemex.SystemManager
                 return DataGridLength.SizeToCells;
             }
 
-            double val;
-            if (double.TryParse(value, out val))
+            double width;
+            if (double.TryParse(value, out width))
             {
-                return val;
+                return width;
             }
 
             // An unreadable width falls back to SizeToCells rather than failing the load.
@@ -1481,8 +1481,8 @@ namespace Daltemex.SystemManager
             {
                 // Dates are compared as yyyy-MM-dd text, so a filter bound must use that form. For
                 // example, 2024-03-05 compares as "2024-03-05".
-                var val = (DateTime)field.Value;
-                return filter.FitsFilter(val.ToString("yyyy-MM-dd"));
+                var date = (DateTime)field.Value;
+                return filter.FitsFilter(date.ToString("yyyy-MM-dd"));
             }
             else
             {
@@ -1529,14 +1529,14 @@ namespace Daltemex.SystemManager
                         // Every column is hidden first, so only the columns listed in the layout
                         // become visible.
                         Columns.DisableAllColumns();
-                        foreach (var xmlNode1 in outerXml.Elements().Where(x => string.Compare(x.Name.ToString(), "column", StringComparison.OrdinalIgnoreCase) == 0))
+                        foreach (var column in outerXml.Elements().Where(x => string.Compare(x.Name.ToString(), "column", StringComparison.OrdinalIgnoreCase) == 0))
                         {
-                            var name = xmlNode1.Attribute("name");
+                            var name = column.Attribute("name");
                             if (name != null)
                             {
                                 var colName = GetColumn(name.Value);
                                 EnableDataGridColumnFromLoad(colName);
-                                var columnIndexAttr = xmlNode1.Attributes().FirstOrDefault(x => string.Compare(x.Name.ToString(), "columnIndex", StringComparison.OrdinalIgnoreCase) == 0);
+                                var columnIndexAttr = column.Attributes().FirstOrDefault(x => string.Compare(x.Name.ToString(), "columnIndex", StringComparison.OrdinalIgnoreCase) == 0);
                                 if (columnIndexAttr != null)
                                 {
                                     var columnIndex = 0;
@@ -1546,14 +1546,14 @@ namespace Daltemex.SystemManager
                                     }
                                 }
 
-                                var sortAttr = xmlNode1.Attributes().FirstOrDefault(x => string.Compare(x.Name.ToString(), "sort", StringComparison.OrdinalIgnoreCase) == 0);
+                                var sortAttr = column.Attributes().FirstOrDefault(x => string.Compare(x.Name.ToString(), "sort", StringComparison.OrdinalIgnoreCase) == 0);
                                 if (sortAttr != null)
                                 {
                                     var sortDir = GetListSortDirection(sortAttr.Value);
                                     Columns.SetSortDirection(colName, sortDir);
                                 }
 
-                                var widthAttr = xmlNode1.Attributes().FirstOrDefault(x => string.Compare(x.Name.ToString(), "width", StringComparison.OrdinalIgnoreCase) == 0);
+                                var widthAttr = column.Attributes().FirstOrDefault(x => string.Compare(x.Name.ToString(), "width", StringComparison.OrdinalIgnoreCase) == 0);
                                 if (widthAttr != null && !string.IsNullOrEmpty(widthAttr.Value))
                                 {
                                     var width = GetColumnWidth(widthAttr.Value);
