@@ -327,19 +327,19 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
             if (!DatabaseHelper.TableExists("Version", connection))
             {
                 _DiagnosticsTraceSource.TraceData(TraceEventType.Information, 0,
-                        (object)"Is608LogSchema  Version table does not exist");
+                        "Is608LogSchema  Version table does not exist");
                 if (DatabaseHelper.TableExists("Information", connection) && DatabaseHelper.TableExists("LogRecord", connection))
                 {
                     result = true;
                     _DiagnosticsTraceSource.TraceData(TraceEventType.Information, 0,
-                       (object)"Is608LogSchema  Information and LogRecord tables exist"
+                       "Is608LogSchema  Information and LogRecord tables exist"
                         );
                 }
                 else
                 {
                     result = false;
                     _DiagnosticsTraceSource.TraceData(TraceEventType.Information, 0,
-                        (object)"Is608LogSchema  Information and LogRecord tables exist");
+                        "Is608LogSchema  Information and LogRecord tables exist");
                 }
             }
 
