@@ -560,7 +560,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Security
                 bool hasExecute = dbPermissions.Contains("EXECUTE", StringComparer.OrdinalIgnoreCase);
                 // All five rights are required. Each one that is missing is still listed below so
                 // the caller gets the full set.
-                bool hasPerms3 = (hasSelect && hasUpdate && hasInsert && hasDelete && hasExecute);
+                bool hasAllDbPermissions = (hasSelect && hasUpdate && hasInsert && hasDelete && hasExecute);
 
                 if (hasSelect == false)
                 {
@@ -592,8 +592,8 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Security
                     missing.Add(missingPerm);
                     _TraceSource.TraceEvent(TraceEventType.Error, 0, "VerifyWriterReaderDatabaseAccess for {0} determined {1} is missing", config.DatabaseName, missingPerm);
                 }
-                hasPerms = hasPerms3;
-                if (hasPerms3 == false)
+                hasPerms = hasAllDbPermissions;
+                if (hasAllDbPermissions == false)
                 {
                     reasons = DatabaseAccessVerifierResponse.LacksDbUpdatePermissions; // Lacks DbUpdatePermissions.
                 }

@@ -226,14 +226,14 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
                     // as a second error.
                     transaction.Rollback();
                 }
-                catch (Exception ex2)
+                catch (Exception rollBackException)
                 {
-                    if (ex2 is OutOfMemoryException)
+                    if (rollBackException is OutOfMemoryException)
                     {
                         throw;
                     }
                     retVal = false;
-                    Errors.Add(ex2.Message);
+                    Errors.Add(rollBackException.Message);
                 }
 
 
@@ -334,14 +334,14 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
                 {
                     transaction.Rollback();
                 }
-                catch (Exception ex2)
+                catch (Exception rollBackException)
                 {
-                    if (ex2 is OutOfMemoryException)
+                    if (rollBackException is OutOfMemoryException)
                     {
                         throw;
                     }
                     retVal = false;
-                    Errors.Add(ex2.Message);
+                    Errors.Add(rollBackException.Message);
                 }
 
 

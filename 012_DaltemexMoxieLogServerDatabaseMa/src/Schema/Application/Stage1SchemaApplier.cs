@@ -197,10 +197,10 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
                         transaction.Rollback();
                     }
                 }
-                catch (Exception x2)
+                catch (Exception rollBackException)
                 {
-                    if (x2 is System.OutOfMemoryException) { throw; }
-                    errorsList.Add(x2.Message);
+                    if (rollBackException is System.OutOfMemoryException) { throw; }
+                    errorsList.Add(rollBackException.Message);
                     result = false;
                 }
             }

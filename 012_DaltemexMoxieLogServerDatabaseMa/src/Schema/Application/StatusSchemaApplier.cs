@@ -225,14 +225,14 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
                 {
                     sqlTransaction.Rollback();
                 }
-                catch (Exception operatorException)
+                catch (Exception rollBackException)
                 {
-                    if (operatorException is OutOfMemoryException)
+                    if (rollBackException is OutOfMemoryException)
                     {
                         throw;
                     }
 
-                    exceptionMessages.Add(operatorException.Message);
+                    exceptionMessages.Add(rollBackException.Message);
                     isSuccess = false;
                 }
             }

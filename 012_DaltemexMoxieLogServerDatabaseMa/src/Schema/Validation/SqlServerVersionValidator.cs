@@ -186,8 +186,8 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Validation
                 connection = new SqlConnection(connectionStringWithDbName);
                 command = new SqlCommand(query, connection);
 
-                var param1 = new SqlParameter("@dbName", databaseName);
-                command.Parameters.Add(param1);
+                var dbNameParam = new SqlParameter("@dbName", databaseName);
+                command.Parameters.Add(dbNameParam);
 
                 connection.Open();
 
