@@ -42,17 +42,17 @@ namespace Daltemex.Moxie.Serialization
                 return false;
             }
 
-            object obj = null;
+            object serialized = null;
             string[] subErrors = null;
 
-            bool success = serializer.TrySerialize(toSerialize, typeof(T), out obj, out subErrors, context);
+            bool success = serializer.TrySerialize(toSerialize, typeof(T), out serialized, out subErrors, context);
 
 
             // A null result is never "is T", even for reference or nullable T, so a null from the
             // service always takes the failure path.
-            if (obj is T)
+            if (serialized is T)
             {
-                result = (T)obj;
+                result = (T)serialized;
                 errors = subErrors;
                 // The service's own success flag is passed through, so a T result can still come
                 // back with false and the service's errors.
@@ -106,18 +106,18 @@ namespace Daltemex.Moxie.Serialization
                 return false;
             }
 
-            object obj = null;
+            object deserialized = null;
             string[] subErrors = null;
 
             
 
-            bool success = serializer.TryDeserialize(toDeserialize, typeof(T), out obj, out subErrors, context);
+            bool success = serializer.TryDeserialize(toDeserialize, typeof(T), out deserialized, out subErrors, context);
 
 
             // As with serialization, a null result always fails here, whatever T is.
-            if (obj is T)
+            if (deserialized is T)
             {
-                result = (T)obj;
+                result = (T)deserialized;
                 errors = subErrors;
                 return success;
             }
@@ -163,8 +163,8 @@ namespace Daltemex.Moxie.Serialization
         [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0")]
         public static bool TrySerializeToXElement(this ISerializerService serializer, object toSerialize, out XElement result, out string[] errors, object context)
         {
-            object obj = null;
-            bool success = serializer.TrySerialize(toSerialize, typeof(XElement),out obj,out errors, context);
+            object serialized = null;
+            bool success = serializer.TrySerialize(toSerialize, typeof(XElement),out serialized,out errors, context);
 
             if(!success)
             {
@@ -172,11 +172,11 @@ namespace Daltemex.Moxie.Serialization
                 return false;
             }
 
-            XElement XmlResult = obj as XElement;
+            XElement xmlResult = serialized as XElement;
 
             // The service is called a second time with the same arguments. Only this second call's
             // success and errors are used, and the element kept is the one from the first call.
-            success = serializer.TrySerialize(toSerialize, typeof(XElement),out obj, out errors, context);
+            success = serializer.TrySerialize(toSerialize, typeof(XElement),out serialized, out errors, context);
 
             if (!success)
             {
@@ -186,7 +186,7 @@ namespace Daltemex.Moxie.Serialization
 
             // A service that succeeds with a non-XElement result ends up here and gets a fresh
             // single-entry error array.
-            if (XmlResult == null)
+            if (xmlResult == null)
             {
                 result = null;
                 errors = new string[] { "Could not serialize object to XElement." };
@@ -194,7 +194,7 @@ namespace Daltemex.Moxie.Serialization
             }
             else
             {
-                result = XmlResult;
+                result = xmlResult;
                 errors = null;
                 return true;
             }
