@@ -852,8 +852,8 @@ namespace Daltemex.ClientLoggingAgent
                     nameFilter = "$*";
                     if (folderContainers != null)
                     {
-                        var fileInfos2 = folderContainers.EnumerateFiles(nameFilter, SearchOption.AllDirectories);
-                        foreach (var fileInfo in fileInfos2)
+                        var inProcessLogFiles = folderContainers.EnumerateFiles(nameFilter, SearchOption.AllDirectories);
+                        foreach (var fileInfo in inProcessLogFiles)
                         {
                             if (_ShutdownHasBeenCalled) break;                            
                             if (fileInfo.Name.EndsWith(CommonMethods.ContentLogExtension, StringComparison.OrdinalIgnoreCase))
@@ -1104,9 +1104,9 @@ namespace Daltemex.ClientLoggingAgent
                                     }
                                 }
                                 catch (OutOfMemoryException) { throw; }
-                                catch (Exception ex_in)
+                                catch (Exception entryException)
                                 {
-                                    CommonMethods.UpdateEventLog(EventLogEntryType.Error, string.Format(CultureInfo.InvariantCulture, Resources.StatusFileException, statusFileEntry, ex_in.Message), EventLogArea.ContentLogging);
+                                    CommonMethods.UpdateEventLog(EventLogEntryType.Error, string.Format(CultureInfo.InvariantCulture, Resources.StatusFileException, statusFileEntry, entryException.Message), EventLogArea.ContentLogging);
                                 }
                             }
                         }

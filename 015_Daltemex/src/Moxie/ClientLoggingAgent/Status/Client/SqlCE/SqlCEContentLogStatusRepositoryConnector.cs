@@ -264,9 +264,7 @@ namespace Daltemex.Moxie.ClientLoggingAgent.Status.Client.SqlCE
 
                         // ExecuteScalar returns null when no row matches, so any returned name
                         // means the table exists.
-                        object o = command.ExecuteScalar();
-
-                        return (o != null);
+                        return (command.ExecuteScalar() != null);
 
                     } catch(Exception ) {
                     }
