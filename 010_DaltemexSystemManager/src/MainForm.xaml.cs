@@ -102,8 +102,7 @@ namespace Daltemex.SystemManager
         /// <returns></returns>
         public DockWindow AddNewUnfilteredPlayerIDTabView()
         {
-            var newWindow = CreateNewPlayerIDTabView();
-            return newWindow;
+            return CreateNewPlayerIDTabView();
         }
 
         /// <summary>
@@ -112,8 +111,7 @@ namespace Daltemex.SystemManager
         /// <returns></returns>
         public DockWindow AddNewUnfilteredSystemView()
         {
-            var newWindow = CreateNewSystemTabView();
-            return newWindow;
+            return CreateNewSystemTabView();
         }
 
         /// <summary>

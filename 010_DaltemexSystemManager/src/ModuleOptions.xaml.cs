@@ -411,8 +411,7 @@ namespace Daltemex.SystemManager
             {
                 // The text before the first "(" is kept, with trailing spaces trimmed; for
                 // example, "HOST01 (Main)" becomes "HOST01".
-                string result = name.Substring(0, name.IndexOf("(")).TrimEnd();
-                return result;
+                return name.Substring(0, name.IndexOf("(")).TrimEnd();
             }
 
             return name;

@@ -1180,9 +1180,7 @@ namespace Daltemex.SystemManager
             {
                 var eCol = (PlayerIdColumnsEnum)index;
 
-                LocalizedItem colId = new LocalizedItem(eCol.ToString(), eCol.ToString());
-
-                return colId;
+                return new LocalizedItem(eCol.ToString(), eCol.ToString());
             }
             else
             {

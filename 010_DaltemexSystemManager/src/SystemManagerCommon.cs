@@ -78,8 +78,7 @@ namespace Daltemex.SystemManager
 			// for a plain path the extension is dropped.
 			if (LocatorTokenizer.IsLocator(fileName))
 			{
-				string realFile = fileName.Substring(fileName.LastIndexOf("|", StringComparison.OrdinalIgnoreCase) + 1);
-				return realFile;
+				return fileName.Substring(fileName.LastIndexOf("|", StringComparison.OrdinalIgnoreCase) + 1);
 			}
 
 			return System.IO.Path.GetFileNameWithoutExtension(fileName);

@@ -1143,8 +1143,7 @@ namespace Daltemex.SystemManager
 
         private TransmissionSchedule CreateDefaultTrasmissionSchedule()
         {
-			TransmissionSchedule result = TransmissionScheduleFactory.CreateDefaultTransmissionSchedule();
-			return result;
+			return TransmissionScheduleFactory.CreateDefaultTransmissionSchedule();
         }
 
         public void AssignPlayerIdTasks()

@@ -50,8 +50,7 @@ namespace Daltemex.SystemManager.DataPipeSetting
                 return null;
             }
 
-            ClientCertificateViewModel result = GetClientCertificateFromStorage(rawConfigValue);
-            return result;
+            return GetClientCertificateFromStorage(rawConfigValue);
         }
 
         public static ClientCertificateViewModel GetClientCertificateFromStorage(string rawConfigValue)
