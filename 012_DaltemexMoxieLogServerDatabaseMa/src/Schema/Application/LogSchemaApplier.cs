@@ -166,10 +166,9 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
                 return false;
             }
 
-            bool result = this.CanApplySchemaToDatabase(databaseName,
+            return this.CanApplySchemaToDatabase(databaseName,
                                                         connectionString,
                                                        out errors);
-            return result;
         }
 
 

@@ -141,8 +141,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
             }
             // The errors from the database check replace the local list, which is used only when
             // the schema type is rejected.
-            var result = CanApplySchemaToDatabase(databaseName, connectionString, out errors);
-            return result;
+            return CanApplySchemaToDatabase(databaseName, connectionString, out errors);
         }
 
         /// <summary>

@@ -216,8 +216,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema.Application
             }
 
             // The database-level checks are done by the base class.
-            bool isSuccess = this.CanApplySchemaToDatabase(databaseName, connectionString, out errors);
-            return isSuccess;
+            return this.CanApplySchemaToDatabase(databaseName, connectionString, out errors);
         }
 
         /// <summary>

@@ -109,9 +109,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Versioning.SqlClient
             int minor = Convert.ToInt32(cmd.Parameters["@minor"].Value, CultureInfo.InvariantCulture);
             int revision = Convert.ToInt32(cmd.Parameters["@revision"].Value, CultureInfo.InvariantCulture);
             int build = Convert.ToInt32(cmd.Parameters["@build"].Value, CultureInfo.InvariantCulture);
-            Version schemaVersion = new Version(major, minor, build, revision);
-
-            return schemaVersion;
+            return new Version(major, minor, build, revision);
         }
         #endregion
     }
