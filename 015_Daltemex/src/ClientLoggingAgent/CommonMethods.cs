@@ -98,8 +98,7 @@ namespace Daltemex.ClientLoggingAgent
         public static string BuildCacheConfigForLoggingService()
         {
             string personal = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            string logCache = Path.Combine(personal, CommonMethods.LogRootPath);
-            return logCache;
+            return Path.Combine(personal, CommonMethods.LogRootPath);
         }
 
         /// <summary>
