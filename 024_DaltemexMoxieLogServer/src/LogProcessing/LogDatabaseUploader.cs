@@ -417,8 +417,8 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
                     else
                     {
                         // Start a stopwatch to track the amount of time spent processing.
-                        var stopwatch2 = new Stopwatch();
-                        stopwatch2.Start();
+                        var processingStopwatch = new Stopwatch();
+                        processingStopwatch.Start();
 
                         // Filter the status records with data integrity issues right away.
                         var contentLogList = new List<IContentLog>();
@@ -468,17 +468,17 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
                         String[] errors = null;
 
                         // Start a stopwatch to track the amount of time spent processing.
-                        var stopwatch3 = new Stopwatch();
-                        stopwatch3.Start();
+                        var writeLogsStopwatch = new Stopwatch();
+                        writeLogsStopwatch.Start();
 
                         // contentLogList can be empty when every file in the batch was corrupt.
                         var result = _LoggingService.TryWriteLogs(contentLogList.ToArray(), out successfulLogs, out failedLogs, out errors);
-                        stopwatch3.Stop();
-                        LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.LogProcessingWriteLogsTime, stopwatch3.Elapsed.Ticks);
+                        writeLogsStopwatch.Stop();
+                        LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.LogProcessingWriteLogsTime, writeLogsStopwatch.Elapsed.Ticks);
 
                         // Start a stopwatch.
-                        var stopwatch4 = new Stopwatch();
-                        stopwatch4.Start();
+                        var cleanupStopwatch = new Stopwatch();
+                        cleanupStopwatch.Start();
 
                         if (result == WriteLogResut.Failed)
                         {
@@ -503,15 +503,15 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
                         {
                             UpdateStatusesAndDeleteFiles(statusRecords, successfulLogs, failedLogs);
                         }
-                        stopwatch4.Stop();
-                        LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.LogProcessingCleanupTime, stopwatch4.Elapsed.Ticks);
+                        cleanupStopwatch.Stop();
+                        LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.LogProcessingCleanupTime, cleanupStopwatch.Elapsed.Ticks);
 
-                        stopwatch2.Stop();
+                        processingStopwatch.Stop();
                         // Both arrays come from TryWriteLogs and may be null. The counters skip
                         // null and empty arrays.
                         UpdateDatabaseLogsSuccessful(successfulLogs);
                         UpdateDatabaseLogsFailed(failedLogs);
-                        UpdateDatabaseProcessingTime(stopwatch2.Elapsed.Ticks);
+                        UpdateDatabaseProcessingTime(processingStopwatch.Elapsed.Ticks);
 
                         Sleep(_Configuration.Frequency, _CancellationToken);
                     }
