@@ -136,8 +136,7 @@ namespace Daltemex.Moxie.LogServer
             if (logFileName.Length > root.Length && logFileName.StartsWith(root, StringComparison.OrdinalIgnoreCase)
                 && (logFileName[root.Length] == '\\' || logFileName[root.Length] == '/'))
             {
-                string fileName = logFileName.Substring(root.Length + 1);
-                return fileName;
+                return logFileName.Substring(root.Length + 1);
             }
 
             return logFileName;

@@ -237,8 +237,7 @@ namespace Daltemex.Moxie.LogServer.LogProcessing
             // Reduces the cache path to its lowercase drive letter, for example "D:\Cache" gives
             // "d". A path without a root makes GetPathRoot return an empty string, and Substring
             // then throws during startup.
-            string drive = Path.GetPathRoot(CurrentConfiguration.Cache.CacheLocation).Substring(0, 1).ToLower(CultureInfo.InvariantCulture);
-            return drive;
+            return Path.GetPathRoot(CurrentConfiguration.Cache.CacheLocation).Substring(0, 1).ToLower(CultureInfo.InvariantCulture);
         }
 
         /// <summary>
