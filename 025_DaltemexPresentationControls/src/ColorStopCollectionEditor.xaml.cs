@@ -188,9 +188,7 @@ namespace Daltemex.Presentation.Controls
             
             // With no parameter the brush always shows the collection's original colour at the
             // stop's offset; with any parameter the stop's own colour wins when it is set.
-            var result = GetColor(currentSelection, colorStopColl, mode);
-
-            return result;
+            return GetColor(currentSelection, colorStopColl, mode);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes,
@@ -208,8 +206,8 @@ namespace Daltemex.Presentation.Controls
 
             if (string.IsNullOrEmpty(mode))
             {
-                var c1 = colorStopColl.GetOriginalColor(currentSelection.Offset);
-                return new SolidColorBrush(c1);
+                var originalColor = colorStopColl.GetOriginalColor(currentSelection.Offset);
+                return new SolidColorBrush(originalColor);
             }
             else
             {
@@ -217,8 +215,8 @@ namespace Daltemex.Presentation.Controls
                     return new SolidColorBrush((Color)currentSelection.Color);
                 else
                 {
-                    Color c1 = colorStopColl.GetOriginalColor(currentSelection.Offset);
-                    return new SolidColorBrush(c1);
+                    Color originalColor = colorStopColl.GetOriginalColor(currentSelection.Offset);
+                    return new SolidColorBrush(originalColor);
                 }
             }
         }

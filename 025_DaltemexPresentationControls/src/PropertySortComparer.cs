@@ -18,15 +18,15 @@ namespace Daltemex.Presentation.Controls
 
         int IComparer.Compare(object x, object y)
         {
-            PropertyWrapper v1 = x as PropertyWrapper;
-            PropertyWrapper v2 = y as PropertyWrapper;
-            if (v1 == null || v2 == null)
+            PropertyWrapper xWrapper = x as PropertyWrapper;
+            PropertyWrapper yWrapper = y as PropertyWrapper;
+            if (xWrapper == null || yWrapper == null)
             {
                 // A pair that is not two wrappers compares as equal, so such items keep no defined
                 // order among themselves.
                 return 0;
             }
-            return Compare(v1, v2);
+            return Compare(xWrapper, yWrapper);
         }
 
         public int Compare(PropertyWrapper x, PropertyWrapper y)

@@ -19,22 +19,22 @@ namespace Daltemex.Presentation.Controls
             if (zoneEffect == null || zoneEffect.Effects.Count == 0)
                 return string.Empty;
 
-            var str = string.Empty;
+            var names = string.Empty;
             // A failure partway through returns whatever names were already joined.
             try // avoid exception if resources are absent for the current Culture
             {
                 foreach (Effect effect in zoneEffect.Effects)
                 {
                     var effectTypeName = effect.GetType().Name;
-                    var newStr = Resources.Effects.ResourceManager.GetString(effectTypeName, CultureManager.UICulture);
+                    var effectName = Resources.Effects.ResourceManager.GetString(effectTypeName, CultureManager.UICulture);
 
                     // Effects with no non-blank localized name are left out of the list.
-                    if (!string.IsNullOrWhiteSpace(newStr))
+                    if (!string.IsNullOrWhiteSpace(effectName))
                     {
-                        if (string.IsNullOrEmpty(str))
-                            str = newStr;
+                        if (string.IsNullOrEmpty(names))
+                            names = effectName;
                         else
-                            str = $"{str}, {newStr}";
+                            names = $"{names}, {effectName}";
                     }
                 }
             }
@@ -42,7 +42,7 @@ namespace Daltemex.Presentation.Controls
             {
             }
 
-            return str;
+            return names;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
