@@ -578,9 +578,7 @@ namespace Daltemex.Presentation.Controls
 
                 if (xml != null)
                 {
-                    object obj = ActionSerializer.Deserialize(xml, Manager.DataProvider);
-                    ActionCollection actions = obj as ActionCollection;
-                    return actions;
+                    return ActionSerializer.Deserialize(xml, Manager.DataProvider) as ActionCollection;
                 }
                 return null;
             }

@@ -33,8 +33,7 @@ namespace Daltemex.Presentation.Controls{
             // The resource key is "WebBrowser_" plus the tag, e.g. tag "Mixed" gives
             // "WebBrowser_Mixed"; a missing key yields null from the resource manager.
             string resourceTxt = string.Format(culture, "WebBrowser_{0}", tag);
-            string webBrowserTypeName = Resources.PropertyValues.ResourceManager.GetString(resourceTxt, culture);
-            return webBrowserTypeName;
+            return Resources.PropertyValues.ResourceManager.GetString(resourceTxt, culture);
         }
 
     }

@@ -59,8 +59,7 @@ namespace Daltemex.Presentation.Controls
                 {
                     return string.Empty;
                 }
-                var converted = value.ToString();
-                return converted;
+                return value.ToString();
             }
 
             /// <summary>
@@ -88,8 +87,7 @@ namespace Daltemex.Presentation.Controls
                 {
                     var connection = local.Connect(serverId);
                     var ptr = connection.ResolvePointer(strValue);
-                    var drep = new ValueReference(connection, ptr);
-                    return drep;
+                    return new ValueReference(connection, ptr);
                 }
                 return null;
             }

@@ -132,8 +132,7 @@ namespace Daltemex.Presentation.Controls
 
     private Effect CreateEffect(string name, Effect effect)
     {
-      var copy = effect;
-      return copy;
+      return effect;
     }
 
     void EffectsView_MouseDoubleClick(object sender, MouseButtonEventArgs e)

@@ -27,10 +27,9 @@ namespace Daltemex.Presentation.Controls.Dialogs
 		/// </summary>
 		public static CultureInfo GetCultureInfo(string cultureName)
 		{
-			CultureInfo ci = CultureInfo.GetCultures(CultureTypes.AllCultures)
+			return CultureInfo.GetCultures(CultureTypes.AllCultures)
 										.Where(c => string.Compare(c.Name, cultureName, StringComparison.OrdinalIgnoreCase) == 0)
 										.FirstOrDefault();
-			return ci;
 		}
 
 		public static IList<CultureInfo> GetCultureList()
