@@ -80,9 +80,8 @@ namespace Daltemex.SystemManager
             }
             set
             {
-                string test = value;
                 // Any text other than "yes" in any case means false; a null value throws here.
-                _defaultContentLogging = test.Equals("yes", StringComparison.OrdinalIgnoreCase);
+                _defaultContentLogging = value.Equals("yes", StringComparison.OrdinalIgnoreCase);
                 DefaultContentLoggingSetting = _defaultContentLogging;
                 OnPropertyChanged("DefaultContentLogging");
             }
