@@ -1890,14 +1890,14 @@ namespace Daltemex.SystemManager
                     var sp = players.First().SecondaryDataPipePort;
                     return players.All(p => p.SecondaryDataPipePort == sp);
                 case PlayerIdPropertySettings.ScriptTaskExecutionEnabled:
-                    var ste = players.First().ScriptTaskExecutionEnabled;
-                    return players.All(p => p.ScriptTaskExecutionEnabled == ste);
+                    var scriptTasksEnabled = players.First().ScriptTaskExecutionEnabled;
+                    return players.All(p => p.ScriptTaskExecutionEnabled == scriptTasksEnabled);
                 case PlayerIdPropertySettings.ScriptTasks:
                     var sct = players.First().ScriptTasks;
                     return players.All(p => p.ScriptTasks == sct);
                 case PlayerIdPropertySettings.TransmissionSchedule:
-                    var trsceh = players.First().TransmissionSchedule;
-                    return players.All(p => p.TransmissionSchedule == trsceh);
+                    var trSchedule = players.First().TransmissionSchedule;
+                    return players.All(p => p.TransmissionSchedule == trSchedule);
                 default:
                     return false;
                 }
@@ -2255,8 +2255,8 @@ namespace Daltemex.SystemManager
                     var sp = players.First().SecondaryDataPipePort;
                     return players.All(p => p.SecondaryDataPipePort == sp);
                 case ApplicationPropertySettings.ScriptTaskExecutionEnabled:
-                    var screnabled = players.First().ScriptTaskExecutionEnabled;
-                    return players.All(p => p.ScriptTaskExecutionEnabled == screnabled);
+                    var scriptTasksEnabled = players.First().ScriptTaskExecutionEnabled;
+                    return players.All(p => p.ScriptTaskExecutionEnabled == scriptTasksEnabled);
                 case ApplicationPropertySettings.TransmissionSchedule:
                     var trSchedule = players.First().TransmissionSchedule;
                     return players.All(p => p.TransmissionSchedule == trSchedule);
