@@ -16,8 +16,8 @@ namespace DPServerAuthConfig
         {
             // Version 10 or later of the operating system is required, as well as .NET 4.5 or
             // later and PowerShell 5.
-            Version v = Environment.OSVersion.Version;
-            int major = v.Major;
+            Version osVersion = Environment.OSVersion.Version;
+            int major = osVersion.Major;
 
             if (major >= 10 && RegistryDetection.DetectNET45orNewerInstalled() && RegistryDetection.DetectPowershell50Installed())
             {
