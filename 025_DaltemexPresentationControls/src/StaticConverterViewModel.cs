@@ -706,8 +706,7 @@ namespace Daltemex.Presentation.Controls
 					var clipboardData = Clipboard.GetDataObject();
 					if ((clipboardData != null) && (clipboardData.GetDataPresent(_MoxieDataConverter)))
 					{
-						var ob = clipboardData.GetData(_MoxieDataConverter);
-						contents = ob.ToString();
+						contents = clipboardData.GetData(_MoxieDataConverter).ToString();
 					}
 				}
 				if (!string.IsNullOrEmpty(contents))
