@@ -185,11 +185,11 @@ namespace Daltemex.Presentation.Controls.ChartControls
             }
 
             // A type missing from SupportedChartTypes leaves the current selection unchanged.
-            var test = ChartTypeWrapper.SupportedChartTypes.Where(w => w.NativeChartType == ch).FirstOrDefault();
-            if (test != null)
+            var supportedType = ChartTypeWrapper.SupportedChartTypes.Where(w => w.NativeChartType == ch).FirstOrDefault();
+            if (supportedType != null)
             {
-                _SelectorChartSubType.SelectedItem = test;
-                SelectGroup(test.ChartGroupType);
+                _SelectorChartSubType.SelectedItem = supportedType;
+                SelectGroup(supportedType.ChartGroupType);
             }
         }
 
