@@ -180,7 +180,7 @@ namespace Daltemex.ClientLoggingAgent
                     case ServerPipeMessage.ConfigStatus:
                         if (_ServiceConfigurationMonitor != null && _ServiceConfigurationMonitor.Configuration != null)
                         {
-                            SendStatusToMonitorApplication(new IPCMessageData() { Key = 0, Value = Resources.ConfigurationCurrent });
+                            SendStatusToMonitorApplication(new IPCMessageData() { Key = IPCMessageType.StatusInformation, Value = Resources.ConfigurationCurrent });
                             _ServiceConfigurationMonitor.SendConfigToMonitor();
                         }
                         break;
@@ -321,13 +321,13 @@ namespace Daltemex.ClientLoggingAgent
                         if (_UploadContainersEnabled)
                         {
                             _UploadContainersEnabled = false;
-                            SendStatusToMonitorApplication(new IPCMessageData { Key = 0, Value = string.Format(CultureInfo.InvariantCulture, Resources.MaxLogsInProcess, CommonMethods.LogsInProcessWithLogServer()) });
+                            SendStatusToMonitorApplication(new IPCMessageData { Key = IPCMessageType.StatusInformation, Value = string.Format(CultureInfo.InvariantCulture, Resources.MaxLogsInProcess, CommonMethods.LogsInProcessWithLogServer()) });
                         }
                     }
                     else if (!_UploadContainersEnabled)
                     {
                         _UploadContainersEnabled = true;
-                        SendStatusToMonitorApplication(new IPCMessageData { Key = 0, Value = string.Format(CultureInfo.InvariantCulture, Resources.ResumingContainerLogs, CommonMethods.LogsInProcessWithLogServer()) });
+                        SendStatusToMonitorApplication(new IPCMessageData { Key = IPCMessageType.StatusInformation, Value = string.Format(CultureInfo.InvariantCulture, Resources.ResumingContainerLogs, CommonMethods.LogsInProcessWithLogServer()) });
                     }
                 }
             }
@@ -352,7 +352,7 @@ namespace Daltemex.ClientLoggingAgent
                 {
                     if(_ServiceContentLogContainer != null) _ServiceContentLogContainer.Pause();
                     TaskMainLogicTimerStop();
-                    SendStatusToMonitorApplication(new IPCMessageData() { Key = 0, Value = Resources.ConfigurationHasChanged });
+                    SendStatusToMonitorApplication(new IPCMessageData() { Key = IPCMessageType.StatusInformation, Value = Resources.ConfigurationHasChanged });
                     _ServiceConfigurationMonitor.SendSwitchingConfigToMonitor();
                     _NextReconcileRequest = DateTime.UtcNow.AddMinutes(10);
                     Thread.Sleep(10000);
@@ -371,7 +371,7 @@ namespace Daltemex.ClientLoggingAgent
             else
                 if (_ServiceConfigurationMonitor != null && _ServiceConfigurationMonitor.HasConfig)
                 {
-                    SendStatusToMonitorApplication(new IPCMessageData() { Key = 0, Value = Resources.ConfigurationHasChanged });
+                    SendStatusToMonitorApplication(new IPCMessageData() { Key = IPCMessageType.StatusInformation, Value = Resources.ConfigurationHasChanged });
                     _ServiceConfigurationMonitor.SendConfigToMonitor();
                     SetupHTTPComService();
                     InitializeSettingsFromConfigurationFile();
@@ -383,7 +383,7 @@ namespace Daltemex.ClientLoggingAgent
 
         private void ConfigurationMonitorService_StatusEvent(object sender, EventArgs<IPCMessageData> e)
         {
-            SendStatusToMonitorApplication(new IPCMessageData() { Key = 0, Value = e.Data.Value });
+            SendStatusToMonitorApplication(new IPCMessageData() { Key = IPCMessageType.StatusInformation, Value = e.Data.Value });
         }
 
         private static void DecompressStatusFile(string compressedStatusFilePath, out string statusFilePath)
@@ -656,7 +656,7 @@ namespace Daltemex.ClientLoggingAgent
 
         private void NoLogsToProcess()
         {
-            SendStatusToMonitorApplication(new IPCMessageData { Key = 0, Value = Resources.MonitorNoLogs });
+            SendStatusToMonitorApplication(new IPCMessageData { Key = IPCMessageType.StatusInformation, Value = Resources.MonitorNoLogs });
             if (_ServiceConfigurationMonitor.SwitchingLogServers) _switchingLogServersStatusCount++;
             
         }
@@ -756,7 +756,7 @@ namespace Daltemex.ClientLoggingAgent
         {
             if (_ServiceContentLogRepository != null)
             {
-                SendStatusToMonitorApplication(new IPCMessageData { Key = 0, Value = Resources.MonitorReconcileStarted });
+                SendStatusToMonitorApplication(new IPCMessageData { Key = IPCMessageType.StatusInformation, Value = Resources.MonitorReconcileStarted });
                 string[] errors;
 
                 ContentLogRecord[] contentLogRecords;
@@ -778,14 +778,14 @@ namespace Daltemex.ClientLoggingAgent
                         if (!currentContainers.Contains(currentLog.ContainerId))
                         {
                             statusRequestRecords.Add(new StatusRequestRecord(currentLog.Guid, currentLog.ContainerId));
-                            SendStatusToMonitorApplication(new IPCMessageData { Key = 0, Value = string.Format(CultureInfo.InvariantCulture, Resources.MonitorRequestingInfoOnLogFile, currentLog.FileName) });
+                            SendStatusToMonitorApplication(new IPCMessageData { Key = IPCMessageType.StatusInformation, Value = string.Format(CultureInfo.InvariantCulture, Resources.MonitorRequestingInfoOnLogFile, currentLog.FileName) });
                             _reconcileList.Add(currentLog.Guid);
                             maxReconcile--;
                             if (maxReconcile == 0) break;
                         }
                         else
                         {
-                            SendStatusToMonitorApplication(new IPCMessageData { Key = 0, Value = string.Format(CultureInfo.InvariantCulture, Resources.MonitorLogFileFoundInCompressed, currentLog.FileName) });
+                            SendStatusToMonitorApplication(new IPCMessageData { Key = IPCMessageType.StatusInformation, Value = string.Format(CultureInfo.InvariantCulture, Resources.MonitorLogFileFoundInCompressed, currentLog.FileName) });
                         }
                     }
                     if (statusRequestRecords.Count > 0 && _TaskStatusReconcileRequest == null)
@@ -1170,7 +1170,7 @@ namespace Daltemex.ClientLoggingAgent
 
         private void ProcessStrandedLogFilesOnFileSystem(string containerFolderPath)
         {
-            SendStatusToMonitorApplication(new IPCMessageData { Key = 0, Value = Resources.ProcessStrandedLogFiles });
+            SendStatusToMonitorApplication(new IPCMessageData { Key = IPCMessageType.StatusInformation, Value = Resources.ProcessStrandedLogFiles });
             var folderContentLogsRoot = new DirectoryInfo(containerFolderPath);
             var nameFilter = "$*";
 
@@ -1275,7 +1275,7 @@ namespace Daltemex.ClientLoggingAgent
             var mins = _ServiceContentLogContainer.FrequencyToPackageContainersInSeconds / 60;
             var secs = _ServiceContentLogContainer.FrequencyToPackageContainersInSeconds - (mins * 60);
             var msg = string.Format(CultureInfo.InvariantCulture, "   " + Resources.ConfigurationPackageContainerFrequency, string.Format(CultureInfo.InvariantCulture, "{0}:{1,2:00}", mins, secs));
-            SendStatusToMonitorApplication(new IPCMessageData { Key = 0, Value = msg });
+            SendStatusToMonitorApplication(new IPCMessageData { Key = IPCMessageType.StatusInformation, Value = msg });
         }
 
         private void SendStatusToMonitorApplication(IPCMessageData message)
@@ -2260,7 +2260,7 @@ namespace Daltemex.ClientLoggingAgent
                             }
                             else
                             {
-                                SendStatusToMonitorApplication(new IPCMessageData { Key = 0, Value = Resources.MonitorNoContainersAvailable });
+                                SendStatusToMonitorApplication(new IPCMessageData { Key = IPCMessageType.StatusInformation, Value = Resources.MonitorNoContainersAvailable });
                             }
                         }
                     }
