@@ -873,7 +873,7 @@ namespace Daltemex.Moxie.LogServer
 
 					if (!string.IsNullOrEmpty(performanceCounterData))
 					{
-						_NamedPipeServer.SendMessageToClient(new IPCMessageData { Key = 2, Value = performanceCounterData });
+						_NamedPipeServer.SendMessageToClient(new IPCMessageData { Key = (int)LogServerNamedPipeMessage.RunningStats, Value = performanceCounterData });
 					}
 
 					if (_SendConfigToMonitorRequest && _CurrentConfiguration != null)
