@@ -25,7 +25,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Schema
         /// The daltemex log production schema.
         /// </summary>
         DaltemexLog,
-        // The names the configuration wizard (060) gives the schemas above.
+        // The names the configuration wizard gives the schemas above.
         Status = DaltemexLogStatus,
         Stage1 = DaltemexLogStage1,
         Stage2 = DaltemexLogStage2,

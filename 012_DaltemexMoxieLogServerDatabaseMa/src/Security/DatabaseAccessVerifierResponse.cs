@@ -69,7 +69,7 @@ namespace Daltemex.Moxie.LogServer.Database.Management.Security
         /// The configuration wizard's state before its first check.
         /// </summary>
         DatabaseNamePrefix_Has_Extra_Underscore,
-        // The names the configuration wizard (060) gives the responses above.
+        // The names the configuration wizard gives the responses above.
         General_Error = ErrorAscertainingDbPermissions,
         General_ErrorSupportServerPermissions = ErrorAscertainingServerPermissions,
         NotReachable_RemoteServer_Or_Instance = CouldNotConnectToServer,
