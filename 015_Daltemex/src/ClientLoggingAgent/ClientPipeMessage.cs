@@ -1,7 +1,7 @@
 namespace Daltemex.ClientLoggingAgent
 {
     /// <summary>
-    /// The requests the agent's monitor (076) sends over the pipe, and the keys of their answers:
+    /// The requests the agent's monitor sends over the pipe, and the keys of their answers:
     /// the numbers of the agent's ServerPipeMessage requests.
     /// </summary>
     public enum ClientPipeMessage

@@ -81,7 +81,7 @@ namespace Daltemex.ClientLoggingAgent {
         /// </summary>
         ServiceStartTime = StartTime,
 
-        // The names the agent's monitor (076) gives the same messages.
+        // The names the agent's monitor gives the same messages.
         InformationMessage = StatusMessage,
         Configuration = ConfigRequest,
         LogWritten = LogsProcessed,
