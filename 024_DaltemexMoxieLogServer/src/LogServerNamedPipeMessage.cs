@@ -37,10 +37,10 @@ namespace Daltemex.Moxie.LogServer
         ConfigResponse = ConfigRequest,
         /// <summary>
         /// The key of the answer to ConfigurationUpdate (value "ACK") and to unknown requests ("NAK"): the
-        /// configuration wizard (060) reads it as its UpdateConfigurationComplete.
+        /// configuration wizard reads it as its UpdateConfigurationComplete.
         /// </summary>
         ACK = 99,
-        // The names the log server monitor (049) gives the same messages.
+        // The names the log server monitor gives the same messages.
         Status = StatusMessage,
         ConfigurationText = ConfigRequest,
         RequestCountersStatsText = RunningStats,
