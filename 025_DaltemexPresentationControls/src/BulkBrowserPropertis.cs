@@ -51,11 +51,11 @@ namespace Daltemex.Presentation.Controls
         CustomFace,
         CustomHands,
         KenBurnEffect,
-        // The groups the layout designer's (044) property pages name.
+        // The groups the layout designer's property pages name.
         Advanced, Analog, Basic, CalendarClock, ChartSettings, CustomAnalog, CustomCenter, Data, DualClock, GaugeBullet,
         General, ImageData, ImageFolder, ImageGeneral, Inner, Labels, Layout, LayoutZone, Legend, MapZone, MediaSound,
         Metrics, MultipleClocks, PDF, PdfZone, Position, ShapeBG, Size, Source, Style, Table, TextStyle, Video,
-        // The Map Builder's (017) one group of point and link properties.
+        // The Map Builder's one group of point and link properties.
         StdDesigner
     }
 
