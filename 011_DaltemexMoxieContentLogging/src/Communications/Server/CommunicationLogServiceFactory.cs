@@ -167,12 +167,12 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Server
 
                 var storeLocation = StoreLocation.LocalMachine;
                 var storeName = StoreName.My;
-                var tp = configuration.Certificate.Substring(configuration.Certificate.IndexOf(") [", StringComparison.OrdinalIgnoreCase) + 3, 40);
+                var thumbprint = configuration.Certificate.Substring(configuration.Certificate.IndexOf(") [", StringComparison.OrdinalIgnoreCase) + 3, 40);
                 host.Credentials.ServiceCertificate.SetCertificate(
                     storeLocation,
                     storeName,
                     X509FindType.FindByThumbprint,
-                    tp);
+                    thumbprint);
 
                 return host;
             }
@@ -215,9 +215,9 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Server
 
         private static HashSet<IDisposable> _CachedWebServiceHosts = new HashSet<IDisposable>();
 
-        private static System.Net.IPEndPoint ParseIpEndPoint(string str)
+        private static System.Net.IPEndPoint ParseIpEndPoint(string address)
         {
-            var args = str.Split(':');
+            var args = address.Split(':');
             return new System.Net.IPEndPoint(IPAddress.Parse(args[0]), int.Parse(args[1]));
         }
 
@@ -237,22 +237,22 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Server
 
         private static void UpdateHttpsBiding(ICommunicationLoggerServerEndPointConfig config)
         {
-            var tp = string.Empty;
+            var thumbprint = string.Empty;
             try
             {            
                 var sockAddr = ParseIpEndPoint(string.Format(CultureInfo.InvariantCulture, "0.0.0.0:{0}", config.PortNumber));
-                tp = config.Certificate.Substring(config.Certificate.LastIndexOf("[", StringComparison.OrdinalIgnoreCase) + 1, 40);
+                thumbprint = config.Certificate.Substring(config.Certificate.LastIndexOf("[", StringComparison.OrdinalIgnoreCase) + 1, 40);
                 var storeName = StoreName.My;
 
-                _configuration.Bind(new CertificateBinding(tp, storeName, sockAddr, Guid.Parse("52ec673e-0e39-442b-b521-ee78c686d3e5"), null));
+                _configuration.Bind(new CertificateBinding(thumbprint, storeName, sockAddr, Guid.Parse("52ec673e-0e39-442b-b521-ee78c686d3e5"), null));
                 System.Diagnostics.Trace.WriteLine("The binding record has been successfully applied.");
 
-                EventLog.WriteEntry("Daltemex Moxie Log Server", string.Format("Successful Port Binding Port: {0} Thumprint: {1}", config.PortNumber, tp), EventLogEntryType.Information, 1200);
+                EventLog.WriteEntry("Daltemex Moxie Log Server", string.Format("Successful Port Binding Port: {0} Thumprint: {1}", config.PortNumber, thumbprint), EventLogEntryType.Information, 1200);
 
             }
             catch (Exception exp)
             {
-                EventLog.WriteEntry("Daltemex Moxie Log Server", string.Format("Binding Failed for Port: {0} Thumprint: {1} Error: {2}", config.PortNumber, tp, exp.Message), EventLogEntryType.Error, 14001);
+                EventLog.WriteEntry("Daltemex Moxie Log Server", string.Format("Binding Failed for Port: {0} Thumprint: {1} Error: {2}", config.PortNumber, thumbprint, exp.Message), EventLogEntryType.Error, 14001);
             }
         }
     }
