@@ -817,7 +817,7 @@ namespace Daltemex.SystemManager
         /// </summary>
         private void BuildAllMenu()
         {
-            var temp = new List<FilterField>();
+            var menuList = new List<FilterField>();
 
             foreach (var field in _fieldList)
             {
@@ -826,14 +826,14 @@ namespace Daltemex.SystemManager
                 {
                     FilterField ff = new FilterField(field.FieldName, field.DisplayString, field.FullName, field.Type, field.Table, field.Format, "All", field.Default, field.XMLStorage);
                     ff.ReadOnly = true;
-                    temp.Add(ff);
+                    menuList.Add(ff);
                 }
             }
 
-            temp = SortHelpers.FilterFieldRemoveDuplicatesAndSort(temp);
+            menuList = SortHelpers.FilterFieldRemoveDuplicatesAndSort(menuList);
 
             //Sort removes readonly, transfer over to a new collection without the 'All' values
-            foreach (FilterField field in temp)
+            foreach (FilterField field in menuList)
             {
                 _fieldList.Add(field);
             }

@@ -1434,7 +1434,7 @@ namespace Daltemex.SystemManager
                         // whole list.
                         try
                         {
-                            var RecentField = new FilterField(field,
+                            var metadataField = new FilterField(field,
                                                               elementField.Attribute("name").Value,
                                                               field,
                                                               elementField.Attribute("type").Value,
@@ -1443,7 +1443,7 @@ namespace Daltemex.SystemManager
                                                               groupName,
                                                               false,
                                                               false);
-                            myList.Add(RecentField);
+                            myList.Add(metadataField);
                         }
                         catch (Exception)
                         {
