@@ -674,34 +674,33 @@ namespace Daltemex.MapBuilder.Controls
             Double height = (Double)values[6];
             // This is the offset from the marker's top-left corner to its centre. For a 20x10
             // marker it is (10, 5).
-            Point resultPoint = new Point(width / 2, height / 2);
+            Point centerOffset = new Point(width / 2, height / 2);
 
             switch (at)
             {
                 // With no arrowheads, or arrowheads at both ends, the line runs centre to centre.
                 // Only the other arrow types pull the end back to the marker's edge.
-                case default(ArrowEnds):
+                case ArrowEnds.None:
                 case ArrowEnds.BothOpen:
                     {
-                        Point result1 = new Point(left + resultPoint.X, top + resultPoint.Y);
-                        return result1;
+                        return new Point(left + centerOffset.X, top + centerOffset.Y);
                     }
             }
             
-            Point result = new Point(left + resultPoint.X, top + resultPoint.Y);
+            Point center = new Point(left + centerOffset.X, top + centerOffset.Y);
             // The other marker's raw top-left corner is used without its centre offset, so the
             // direction is measured towards that corner.
-            Point result2 = new Point(left2, top2);
+            Point otherCorner = new Point(left2, top2);
 
             // The reference vector only needs to point straight up (0, positive). Its length is
             // irrelevant to AngleBetween, but it must not be zero. When the two Y values differ,
             // their difference is used. Otherwise top2 is used, which stays non-zero unless the
             // head sits at Y 0.
-            Vector verticalRef = new Vector(0, Math.Abs((result.Y != result2.Y) ? result.Y - result2.Y : result2.Y));
+            Vector verticalRef = new Vector(0, Math.Abs((center.Y != otherCorner.Y) ? center.Y - otherCorner.Y : otherCorner.Y));
 
-            // Y is flipped (result.Y - result2.Y) because canvas Y grows downward. This makes the
+            // Y is flipped (center.Y - otherCorner.Y) because canvas Y grows downward. This makes the
             // angle below match the usual up-is-positive compass sense measured from vertical.
-            Vector lineRef = new Vector(result2.X - result.X, result.Y - result2.Y);
+            Vector lineRef = new Vector(otherCorner.X - center.X, center.Y - otherCorner.Y);
 
             Double angle = Vector.AngleBetween(lineRef, verticalRef);
 
@@ -709,12 +708,10 @@ namespace Daltemex.MapBuilder.Controls
             // half-width/half-height ellipse, so the line ends on the marker's edge. For example,
             // a 20x10 marker with the other point straight to the right (angle 90) gives xCenter
             // 10 and yCenter about 0.
-            Double xCenter = resultPoint.X * Math.Sin(angle * Math.PI / 180);
-            Double yCenter = resultPoint.Y * Math.Cos(angle * Math.PI / 180);
+            Double xCenter = centerOffset.X * Math.Sin(angle * Math.PI / 180);
+            Double yCenter = centerOffset.Y * Math.Cos(angle * Math.PI / 180);
 
-            Point resultCenter = new Point(result.X + xCenter, result.Y - yCenter);
-            
-            return resultCenter;
+            return new Point(center.X + xCenter, center.Y - yCenter);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
