@@ -128,12 +128,12 @@ namespace Daltemex.Presentation.Design
         /// </summary>
         private object GetTextProperty(TextSelection textSelection, DependencyProperty property)
         {
-            object obj = textSelection.GetPropertyValue(property);
-            if (obj == DependencyProperty.UnsetValue)
+            object value = textSelection.GetPropertyValue(property);
+            if (value == DependencyProperty.UnsetValue)
             {
-                return (object)null;
+                return null;
             }
-            return obj;
+            return value;
         }
 
         private bool GetHasUnderlineTextDecoration(TextSelection textSelection)

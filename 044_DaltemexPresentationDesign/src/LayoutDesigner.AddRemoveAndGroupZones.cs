@@ -506,25 +506,24 @@ namespace Daltemex.Presentation.Design
 		static string CreateZoneName(IEnumerable<BaseZone> zones, string beginString)
 		{
 			// Add to the existing zone names.
-			int num = 1;
+			int nextNumber = 1;
 			foreach (var zone in zones)
 			{
-				BaseZone baseZone = zone;
-				if (baseZone != null)
+				if (zone != null)
 				{
 					// Group number.
-					if (baseZone.Name.StartsWith(beginString) &&
-						int.TryParse(baseZone.Name.Substring(beginString.Length).TrimEnd(), out int grpNum) && 
-						grpNum >= num)
+					if (zone.Name.StartsWith(beginString) &&
+						int.TryParse(zone.Name.Substring(beginString.Length).TrimEnd(), out int grpNum) && 
+						grpNum >= nextNumber)
 					{
 						// The result is one past the highest number in use, not the first gap.
 						// With "Group 1" and "Group 5" present the new name is "Group 6", and with
 						// no match it stays "Group 1".
-						num = grpNum + 1;
+						nextNumber = grpNum + 1;
 					}
 				}
 			}
-			return string.Format("{0} {1}", beginString, num);
+			return string.Format("{0} {1}", beginString, nextNumber);
 		}
 
 		/// <summary>
@@ -534,37 +533,37 @@ namespace Daltemex.Presentation.Design
 		string CreateZoneNameForPaste(List<BaseZone> zones, string originalName)
 		{
             string beginString = originalName + " - Copy";
-			int num = -1;
+			int copyNumber = -1;
 			foreach (var zone in zones)
 			{
 				if (zone != null && zone.Name.StartsWith(originalName) && zone.Name.StartsWith(beginString))
 				{
                     string subStr = zone.Name.Substring(beginString.Length);
                     // An exact "<name> - Copy" already exists, so the next copy needs at least
-                    // "(2)". Setting num to 2 only when it is below 1 keeps a higher number found
+                    // "(2)". Setting copyNumber to 2 only when it is below 1 keeps a higher number found
                     // earlier.
                     if (subStr.Length == 0)
                     {
-                        if (num < 1)
-                            num = 2;
+                        if (copyNumber < 1)
+                            copyNumber = 2;
 
                         continue;
                     }
 
 					// The parentheses and spaces are trimmed so that " (3)" parses as 3, which
 					// makes the next copy "(4)".
-					if (int.TryParse(subStr.Trim(' ', '(', ')'), out int grpNum) && grpNum >= num)
+					if (int.TryParse(subStr.Trim(' ', '(', ')'), out int grpNum) && grpNum >= copyNumber)
 					{
-						num = grpNum + 1;
+						copyNumber = grpNum + 1;
 					}
 				}
 			}
 
-            // When num is still -1, no copy exists yet and the plain "- Copy" name is returned
+            // When copyNumber is still -1, no copy exists yet and the plain "- Copy" name is returned
             // without a number.
-            if (num > 1)
+            if (copyNumber > 1)
             {
-                return $"{beginString} ({num})";
+                return $"{beginString} ({copyNumber})";
             }
             
             return beginString;

@@ -500,12 +500,11 @@ namespace Daltemex.Presentation.Design
 
 		public Boolean TryChangePropertyType(IEnumerable<DependencyObject> targets, DependencyProperty property, PropertyType propertyType)
 		{
-			Boolean flag;
-            PropertyBinding propertyBinding1 = null;
+			Boolean changed;
+            PropertyBinding newBinding = null;
 			try
 			{
-				PropertyType propertyType1 = propertyType;
-				if (propertyType1 != PropertyType.Data && propertyType1 != PropertyType.Expression)
+				if (propertyType != PropertyType.Data && propertyType != PropertyType.Expression)
 				{
 					this.BeginUpdate();
 					foreach (DependencyObject target in targets)
@@ -513,9 +512,9 @@ namespace Daltemex.Presentation.Design
 						this.ClearPropertyExtension(target, property);
 					}
 					this.EndUpdate();
-					flag = true;
+					changed = true;
 				}
-				else if (propertyType1 == PropertyType.Data)
+				else if (propertyType == PropertyType.Data)
 				{
 					PropertyBinding binding = null;
 					// An existing binding is offered for editing only when exactly one target is
@@ -525,33 +524,33 @@ namespace Daltemex.Presentation.Design
 					{
 						binding = targets.Where<DependencyObject>((DependencyObject t) => PropertyExtensionManager.GetPropertyType(t, property) == PropertyType.Data).Select<DependencyObject, PropertyBinding>((DependencyObject t) => PropertyExtensionManager.GetBinding(t, property)).FirstOrDefault<PropertyBinding>();
 					}
-					if (this.Dialogs.SelectDataBinding(binding, property, targets, out propertyBinding1, true))
+					if (this.Dialogs.SelectDataBinding(binding, property, targets, out newBinding, true))
 					{
 						this.BeginUpdate();
 						foreach (DependencyObject dependencyObject in targets)
 						{
 							// Each target gets its own clone, so editing one target's binding
 							// later does not change the others.
-							this.SetBinding(dependencyObject, property, propertyBinding1.Clone());
+							this.SetBinding(dependencyObject, property, newBinding.Clone());
 						}
 						this.EndUpdate();
-						flag = true;
+						changed = true;
 					}
 					else
 					{
-						flag = false;
+						changed = false;
 					}
 				}
 				else
 				{
-					flag = false;
+					changed = false;
 				}
 			}
 			catch (Exception)
 			{
 				throw;
 			}
-			return flag;
+			return changed;
 		}
 
 		//

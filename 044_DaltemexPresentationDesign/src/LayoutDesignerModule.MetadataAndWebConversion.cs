@@ -320,13 +320,13 @@ namespace Daltemex.Presentation.Design
     {
       try
       {
-        bool flag = false;
+        bool anyConverted = false;
 
-        ZoneCollection ZoneCol = ((ContainerZone)_currentDesigner.PresentationFile.Content).Children;
+        ZoneCollection zones = _currentDesigner.PresentationFile.Content.Children;
 
 
 
-        foreach (BaseZone zone in ZoneCol.ToList())
+        foreach (BaseZone zone in zones.ToList())
         {
           if (zone.ZoneType == ZoneType.WebBrowser)
           {
@@ -339,12 +339,12 @@ namespace Daltemex.Presentation.Design
               // A detached copy takes the old zone's settings before removal. The new zone is then
               // filled from this copy, not from the removed zone.
               WebZoneModern webZoneModern = CopyZoneToWebZoneModren(webZone);
-              ElementFactory Zonefactory = CreateWebZoneModrenFactoryForConversionProcess(webZone);
-              if (Zonefactory != null)
+              ElementFactory zoneFactory = CreateWebZoneModrenFactoryForConversionProcess(webZone);
+              if (zoneFactory != null)
               {
                 // The new zone is added before the old one is removed, because AddZone uses the
                 // old zone's Parent.
-                BaseZone addedZone = _layoutDesigner.AddZone(webZone.Parent, Zonefactory);
+                BaseZone addedZone = _layoutDesigner.AddZone(webZone.Parent, zoneFactory);
                 if (addedZone != null)
                 {
                   _layoutDesigner.RemoveZone(webZone);
@@ -354,7 +354,7 @@ namespace Daltemex.Presentation.Design
                     CopyDataToNewWebZone(webZoneModern, newWebZone);
                     // SetIndex restores the stacking position captured from the removed zone.
                     newWebZone.Parent.SetIndex(newWebZone, zindex);
-                    flag = true;
+                    anyConverted = true;
                   }
                 }
               }
@@ -372,10 +372,10 @@ namespace Daltemex.Presentation.Design
               int zindex = Panel.GetZIndex(oldiEWebZone);
               WebZoneModern webZoneModern = CopyZoneToWebZoneModren(oldiEWebZone);
 
-              ElementFactory Zonefactory = CreateWebZoneModrenFactoryForConversionProcess(oldiEWebZone);
-              if (Zonefactory != null)
+              ElementFactory zoneFactory = CreateWebZoneModrenFactoryForConversionProcess(oldiEWebZone);
+              if (zoneFactory != null)
               {
-                BaseZone addedZone = _layoutDesigner.AddZone(oldiEWebZone.Parent, Zonefactory);
+                BaseZone addedZone = _layoutDesigner.AddZone(oldiEWebZone.Parent, zoneFactory);
                 if (addedZone != null)
                 {
                   _layoutDesigner.RemoveZone(oldiEWebZone);
@@ -384,7 +384,7 @@ namespace Daltemex.Presentation.Design
                   {
                     CopyDataToNewWebZone(webZoneModern, webZoneModernNew);
                     webZoneModernNew.Parent.SetIndex(webZoneModernNew, zindex);
-                    flag = true;
+                    anyConverted = true;
                   }
                 }
 
@@ -399,10 +399,10 @@ namespace Daltemex.Presentation.Design
 
         // After any conversion, every zone's z-index is applied again through the designer in
         // ascending order. Zones keep their relative stacking after the add and remove steps.
-        if (flag == true)
+        if (anyConverted == true)
         {
           List<KeyValuePair<int, BaseZone>> zoneAndZoneIndex =
-            ZoneCol.Select(z => new KeyValuePair<int, BaseZone>(Panel.GetZIndex(z), z))
+            zones.Select(z => new KeyValuePair<int, BaseZone>(Panel.GetZIndex(z), z))
               .OrderBy(a => a.Key).ToList();
           foreach (KeyValuePair<int, BaseZone> item in zoneAndZoneIndex)
           {

@@ -94,7 +94,7 @@ namespace Daltemex.Presentation.Design
                 {
                     // The enum name serves as both the command name and its display text, and
                     // DesignCommands is given as the owner type.
-                    string name = ((object)designCommandId).ToString();
+                    string name = designCommandId.ToString();
                     command = new RoutedUICommand(name, name, typeof(Daltemex.Presentation.Controls.DesignCommands));
                     _InternalCommands[commandId] = command;
                 }

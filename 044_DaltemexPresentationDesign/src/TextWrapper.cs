@@ -185,7 +185,7 @@ namespace Daltemex.Presentation.Design
         private static bool ValidateFontSizeProperty(object value)
         {
             double? size = (double?)value;
-            return !size.HasValue ? true : size.Value >= 1.0 && size.Value <= (double)MAX_FONTSIZE_USERDEFINED;
+            return !size.HasValue ? true : size.Value >= 1.0 && size.Value <= MAX_FONTSIZE_USERDEFINED;
         }
 
         /// <summary>
@@ -198,22 +198,22 @@ namespace Daltemex.Presentation.Design
           DependencyObject item = items.FirstOrDefault();
           if (item == null)
           {
-            return (object) null;
+            return null;
           }
-          object propertyValue1 = this.GetPropertyValue(item, property);
-          if (propertyValue1 == null)
+          object firstValue = this.GetPropertyValue(item, property);
+          if (firstValue == null)
           {
-            return (object) null;
+            return null;
           }
-          foreach (DependencyObject obj in items.Skip(1))
+          foreach (DependencyObject otherItem in items.Skip(1))
           {
-            object propertyValue2 = this.GetPropertyValue(obj, property);
-            if (!object.ReferenceEquals((object) propertyValue1, (object) propertyValue2) && !propertyValue1.Equals((object) propertyValue2))
+            object otherValue = this.GetPropertyValue(otherItem, property);
+            if (!object.ReferenceEquals(firstValue, otherValue) && !firstValue.Equals(otherValue))
             {
-              return (object) null;
+              return null;
             }
           }
-          return propertyValue1;
+          return firstValue;
         }
 
         /// <summary>
@@ -226,8 +226,7 @@ namespace Daltemex.Presentation.Design
 
         protected T GetReferenceProperty<T>(IEnumerable<DependencyObject> items, DependencyProperty property) where T : class
         {
-            object obj = this.GetProperty(items, property);
-            return obj as T;
+            return this.GetProperty(items, property) as T;
         }
 
         /// <summary>
@@ -236,10 +235,10 @@ namespace Daltemex.Presentation.Design
         /// </summary>
         protected T? GetStructProperty<T>(IEnumerable<DependencyObject> items, DependencyProperty property) where T : struct
         {
-            object obj = this.GetProperty(items, property);
-            if (obj != null)
+            object value = this.GetProperty(items, property);
+            if (value != null)
             {
-                return new T?((T)obj);
+                return new T?((T)value);
             }
             return new T?();
         }
