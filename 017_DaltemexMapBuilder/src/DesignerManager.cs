@@ -1053,26 +1053,24 @@ namespace Daltemex.MapBuilder
                  // Old width and height are captured before Commit applies the new values, so
                  // points can later be moved by the old-to-new ratio. Each modified Height or
                  // Width item gives one entry, so an area with both changed is processed twice.
-                 List<q<MapArea, double, double>> tmpMapAreas = (from p in items 
+                 List<ResizedArea<MapArea, double, double>> resizedAreas = (from p in items 
                                                                  where (p.PropertyId == MapAreaPropertyItemName.Height 
                                                                  || p.PropertyId == MapAreaPropertyItemName.Width) 
                                                                  && p.IsModified
-                                                                 select new q<MapArea, double, double>(p.MapAreaDef, p.MapAreaDef.Width, p.MapAreaDef.Height)).ToList();
+                                                                 select new ResizedArea<MapArea, double, double>(p.MapAreaDef, p.MapAreaDef.Width, p.MapAreaDef.Height)).ToList();
         
                  foreach(MapAreaPropertyItem item in items)
                  {
-                     MapAreaPropertyItem propertyItem = item;
-            
-                     if (propertyItem.IsModified)
+                     if (item.IsModified)
                      {
                          CurrentDesigner.IsModified = true;
                      }
                      item.Commit();
                  }
                
-                 foreach (q<MapArea, double, double> resize in tmpMapAreas)
+                 foreach (ResizedArea<MapArea, double, double> resize in resizedAreas)
                  {
-                     CurrentDesigner.EnforcePointsCoordOnAreaSizeChange(resize.area, resize.oldw, resize.oldh);
+                     CurrentDesigner.EnforcePointsCoordOnAreaSizeChange(resize.area, resize.oldWidth, resize.oldHeight);
                  }
 
                  return retVal.Value;

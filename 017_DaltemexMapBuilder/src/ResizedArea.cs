@@ -4,17 +4,17 @@ namespace Daltemex.MapBuilder
     /// An area together with the width and height it had before its properties dialog changed them
     /// (DesignerManager.DoMapAreaProperties moves its points after the change).
     /// </summary>
-    internal sealed class q<TArea, TWidth, THeight>
+    internal sealed class ResizedArea<TArea, TWidth, THeight>
     {
         public readonly TArea area;
-        public readonly TWidth oldw;
-        public readonly THeight oldh;
+        public readonly TWidth oldWidth;
+        public readonly THeight oldHeight;
 
-        public q(TArea area, TWidth oldw, THeight oldh)
+        public ResizedArea(TArea area, TWidth oldWidth, THeight oldHeight)
         {
             this.area = area;
-            this.oldw = oldw;
-            this.oldh = oldh;
+            this.oldWidth = oldWidth;
+            this.oldHeight = oldHeight;
         }
     }
 }
