@@ -321,10 +321,10 @@ namespace Daltemex.Presentation.Design
         var wrapper = s as PropertyWrapper;
         // This assumes the sender is always a PropertyWrapper. Any other sender makes wrapper
         // null.
-        var o = wrapper.Value;
+        var value = wrapper.Value;
         // Only a boolean true enables the dependents. A null value, for example a mixed
         // multi-selection, disables them.
-        source.IsEnabled = (o != null && (bool)o) ? true : false;
+        source.IsEnabled = (value != null && (bool)value) ? true : false;
       });
     }
 
@@ -334,30 +334,28 @@ namespace Daltemex.Presentation.Design
       {
         // The source parameter is not used. The state is recomputed from the number of selected
         // zones instead.
-        var nSelectedZonesCount = this.SelectedZones.Count;
-
-        this.CheckMediaZoneEnabledStates(nSelectedZonesCount);
+        this.CheckMediaZoneEnabledStates(this.SelectedZones.Count);
       });
     }
 
     ///  <summary>
-    ///Gets the value change event handler12.
+    ///Gets the timer mode change event handler.
     ///  </summary>
     ///  <param name="source">The source.</param>
     ///  <returns>EventHandler.</returns>
-    private EventHandler GetValueChangeEventHandler12 (PropertyDependencySource source)
+    private EventHandler GetTimerModeChangeEventHandler (PropertyDependencySource source)
     {
       return new EventHandler((s, e) =>
       {
         var wrapper = s as PropertyWrapper;
-        var o = wrapper.Value;
+        var value = wrapper.Value;
         // A null timer mode, for example a mixed selection, disables the dependents.
-        if (o == null)
+        if (value == null)
         {
           source.IsEnabled = false;
           return;
         }
-        var mode = (TimerMode)o;
+        var mode = (TimerMode)value;
         // Only the CountUp and CountDown timer modes enable the dependents. Every other mode
         // disables them.
         source.IsEnabled = (mode == TimerMode.CountUp || mode == TimerMode.CountDown) ? true : false;
