@@ -342,12 +342,12 @@ namespace Daltemex.Presentation.Design
 					if(SelectFolder(path, out pointer))
 					{
 						IDataReference reference = new ValueReference(CurrentConnection, pointer);
-						GalleryMediaSelector newSelector1;
+						GalleryMediaSelector newSelector;
 
 						GalleryMediaSelector selectorValue = selector.Value as GalleryMediaSelector;
 						if(selectorValue != null)
 						{
-							newSelector1 = new GalleryMediaSelector(reference)
+							newSelector = new GalleryMediaSelector(reference)
 							{
 								Filter = selectorValue.Filter,
 								IncludeSubItems = selectorValue.IncludeSubItems,
@@ -359,7 +359,7 @@ namespace Daltemex.Presentation.Design
 						else
 						{
 							// Defaults
-							newSelector1 = new GalleryMediaSelector(reference)
+							newSelector = new GalleryMediaSelector(reference)
 							{
 								Filter = ImageFilters[0],
 								IncludeSubItems = true,
@@ -368,7 +368,7 @@ namespace Daltemex.Presentation.Design
 							};
 						}
 
-						selector.Value = newSelector1;
+						selector.Value = newSelector;
 					}
 				}
 			}
@@ -447,25 +447,25 @@ namespace Daltemex.Presentation.Design
 				{
 					// For any other property the predicate stays null, but this block is entered
 					// only for the two data-range properties, which both set it.
-					Predicate<IDataReference> predicate1 = null;
+					Predicate<IDataReference> predicate = null;
 
 					if(selector.Property == ChartZone.DataRangeProperty)
 					{
-						predicate1 = delegate(IDataReference reference) { return ((reference != null) && (reference.DataSource != null) && ((reference.Pointer.Type == PointerType.Spreadsheet) || (reference.Pointer.Type == PointerType.Cell))); };
+						predicate = delegate(IDataReference reference) { return ((reference != null) && (reference.DataSource != null) && ((reference.Pointer.Type == PointerType.Spreadsheet) || (reference.Pointer.Type == PointerType.Cell))); };
 					}
 
 					if(selector.Property == ChartLegendZone.DataRangeProperty)
 					{
 						// A legend range must be a one-dimensional sheet range: exactly one row or
 						// one column, e.g. 1x5 or 5x1 but not 2x3.
-						predicate1 = p => (p != null) && p.Pointer.Type == PointerType.Spreadsheet && p.GetDataItem() is BackboneDataSheetRange && ((p.GetDataItem() as BackboneDataSheetRange).Rows == 1 || (p.GetDataItem() as BackboneDataSheetRange).Columns == 1);
+						predicate = p => (p != null) && p.Pointer.Type == PointerType.Spreadsheet && p.GetDataItem() is BackboneDataSheetRange && ((p.GetDataItem() as BackboneDataSheetRange).Rows == 1 || (p.GetDataItem() as BackboneDataSheetRange).Columns == 1);
 					}
 
-					IDataReference uitemp;
+					IDataReference dataReference;
 
-					if(SelectData(selector.Value as IDataReference, predicate1, out uitemp, true))
+					if(SelectData(selector.Value as IDataReference, predicate, out dataReference, true))
 					{
-						selector.Value = uitemp;
+						selector.Value = dataReference;
 					}
 				}
 			}

@@ -484,20 +484,20 @@ namespace Daltemex.Presentation.Design
         /// </summary>
         public void ShowChartEditDialog(object context)
         {
-            PropertyWrapper wrp2 = context as PropertyWrapper;
+            PropertyWrapper wrapper = context as PropertyWrapper;
 
-            if (wrp2 != null
-                && wrp2.Property.Name == "GaugeKind")
+            if (wrapper != null
+                && wrapper.Property.Name == "GaugeKind")
             {
-                GaugeTypeSelector typeSelector1 = new GaugeTypeSelector();
-                typeSelector1.SourceProperty = wrp2;
-                typeSelector1.SelectedGaugeType = (GaugeType?)wrp2.Value;
+                GaugeTypeSelector gaugeTypeSelector = new GaugeTypeSelector();
+                gaugeTypeSelector.SourceProperty = wrapper;
+                gaugeTypeSelector.SelectedGaugeType = (GaugeType?)wrapper.Value;
 
-                ShowDialog(typeSelector1);
+                ShowDialog(gaugeTypeSelector);
             }
 
-            if (wrp2 != null
-            && wrp2.Property == GaugeZone.ScaleColorStopsProperty)
+            if (wrapper != null
+            && wrapper.Property == GaugeZone.ScaleColorStopsProperty)
             {
                 // The editor only opens when exactly one zone is selected. Even so, every selected
                 // GaugeZone is snapshotted so that cancelling can restore them all.
@@ -547,7 +547,7 @@ namespace Daltemex.Presentation.Design
                         }
                         // The wrapper is invalidated so the property grid reads the restored stops
                         // again.
-                        wrp2.InvalidatePropertyWrapper();
+                        wrapper.InvalidatePropertyWrapper();
 
                         if (modified == false && _Manager.CurrentDesign.IsModified == true)
                             _Manager.CurrentDesign.IsModified = false;
@@ -568,8 +568,8 @@ namespace Daltemex.Presentation.Design
             if (elm != null
                 && elm.ElementType == ChartElements.ChartElementType.Chart)
             {
-                ChartTypeSelector typeSelector2 = new ChartTypeSelector();
-                ShowDialog(typeSelector2);
+                ChartTypeSelector chartTypeSelector = new ChartTypeSelector();
+                ShowDialog(chartTypeSelector);
             }
         }
 

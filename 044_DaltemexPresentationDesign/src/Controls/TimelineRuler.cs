@@ -289,7 +289,7 @@ namespace Daltemex.Presentation.Design.Controls
                 if (_ShowLabels)
                 {
                     // Draw time labels.
-                    TimeSpan time1 = _BeginTime + beginTime;
+                    TimeSpan labelTime = _BeginTime + beginTime;
                     TimeSpan increment = TimeSpan.FromSeconds(scaleAmount);
                     for (double pos = beginPos; pos < this.RenderSize.Width; pos += block)
                     {
@@ -299,12 +299,12 @@ namespace Daltemex.Presentation.Design.Controls
                             // 17, 11 and 7 pixels, which leaves the top free for text.
                             drawingContext.DrawLine(TimelineRuler._LargePen, new Point(pos, this.RenderSize.Height - TimelineRuler.LargeLineHeight), new Point(pos, this.RenderSize.Height));
 
-                            string text = GetTimeSpanString(time1, scaleAmount);
+                            string text = GetTimeSpanString(labelTime, scaleAmount);
                             // The text is offset 3 pixels right of the tick, at a fixed top
                             // margin.
                             drawingContext.DrawText(new FormattedText(text, System.Globalization.CultureInfo.CurrentUICulture, this.FlowDirection, _Typeface, FontSize, Foreground), new Point(pos + 3, 2.0));
 
-                            time1 += increment;
+                            labelTime += increment;
                         }
                         else if (count % half == 0)
                         {

@@ -196,7 +196,7 @@ namespace Daltemex.Presentation.Design.Dialogs
         /// </summary>
         private static void AddChartDataPoints(List<IPropertyEditDescriptor> list)
         {
-            var groupName2 = PropertyDialogGroupNameResource.PointLables;
+            var labelsGroupName = PropertyDialogGroupNameResource.PointLables;
 
             var typeBool = typeof(bool);
             var typeBrush = typeof(Brush);
@@ -217,7 +217,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("ShowPointLabels")
             {
                 CategoryLocator = "ChartDataPoints",
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 110000,
                 PropertyType = typeBool,
                 IsBindable = true
@@ -227,7 +227,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("DataPointLabelFontFamily")
             {
                 CategoryLocator = "ChartDataPoints",
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 120000,
                 PropertyType = typeof(FontFamily),
                 IsBindable = true,
@@ -238,7 +238,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("DataPointLabelFontSize")
             {
                 CategoryLocator = "ChartDataPoints",
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 130000,
                 PropertyType = typeof(double),
                 IsBindable = true,
@@ -249,7 +249,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("DataPointLabelFontStyle")
             {
                 CategoryLocator = "ChartDataPoints",
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 150000,
                 PropertyType = typeof(FontStyle),
                 IsBindable = true,
@@ -260,7 +260,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("DataPointLabelFontWeight")
             {
                 CategoryLocator = "ChartDataPoints",
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 160000,
                 PropertyType = typeof(FontWeight),
                 IsBindable = true,
@@ -271,7 +271,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("DataPointLabelForeground")
             {
                 CategoryLocator = "ChartDataPoints",
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 170000,
                 PropertyType = typeBrush,
                 IsBindable = true
@@ -281,7 +281,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("DataPointLabelBackground")
             {
                 CategoryLocator = "ChartDataPoints",
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 180000,
                 PropertyType = typeBrush,
                 IsBindable = true
@@ -340,7 +340,7 @@ namespace Daltemex.Presentation.Design.Dialogs
         /// </summary>
         private static void AddChartAxis(List<IPropertyEditDescriptor> list)
         {
-            var groupName2 = PropertyDialogGroupNameResource.AxisLabels;
+            var labelsGroupName = PropertyDialogGroupNameResource.AxisLabels;
             const string axisCategoryName = "ChartAxis";
 
             //Axis Labels
@@ -348,7 +348,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             var ped = new PropertyEditDescriptor("ShowLabels")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 110000,
                 PropertyType = typeof(bool),
                 IsBindable = true
@@ -358,7 +358,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("FontFamily")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 120000,
                 PropertyType = typeof(FontFamily),
                 IsBindable = true,
@@ -369,7 +369,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("FontSize")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 130000,
                 PropertyType = typeof(double),
                 IsBindable = true,
@@ -380,7 +380,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("FontStyle")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 140000,
                 PropertyType = typeof(FontStyle),
                 IsBindable = true,
@@ -391,7 +391,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("FontWeight")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 160000,
                 PropertyType = typeof(FontWeight),
                 IsBindable = true,
@@ -402,7 +402,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("Foreground")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 170000,
                 PropertyType = typeof(Brush),
                 IsBindable = true
@@ -412,7 +412,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("LabelRotation")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 180000,
                 PropertyType = typeof(double),
                 IsBindable = true,
@@ -423,7 +423,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("LabelFormat")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 190000,
                 PropertyType = typeof(string),
                 IsBindable = true,
@@ -457,7 +457,7 @@ namespace Daltemex.Presentation.Design.Dialogs
         private static IPropertyEditDescriptor[] CreateChartAxisPropertyDescriptors(AxisType axisType)
         {
             var list = new List<IPropertyEditDescriptor>(20);
-            var groupName2 = PropertyDialogGroupNameResource.AxisLabels;
+            var labelsGroupName = PropertyDialogGroupNameResource.AxisLabels;
 
             var axisCategoryName = "ChartAxis";
 
@@ -476,7 +476,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             var ped = new PropertyEditDescriptor("ShowLabels")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 110000,
                 PropertyType = typeof(bool),
                 IsBindable = true
@@ -486,7 +486,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("FontFamily")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 120000,
                 PropertyType = typeof(FontFamily),
                 IsBindable = true,
@@ -497,7 +497,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("FontSize")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 130000,
                 PropertyType = typeof(double),
                 IsBindable = true,
@@ -508,7 +508,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("FontStyle")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 140000,
                 PropertyType = typeof(FontStyle),
                 IsBindable = true,
@@ -519,7 +519,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("FontWeight")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 160000,
                 PropertyType = typeof(FontWeight),
                 IsBindable = true,
@@ -530,7 +530,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("Foreground")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 170000,
                 PropertyType = typeof(Brush),
                 IsBindable = true
@@ -540,7 +540,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("LabelRotation")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 180000,
                 PropertyType = typeof(double),
                 IsBindable = true,
@@ -551,7 +551,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             ped = new PropertyEditDescriptor("LabelFormat")
             {
                 CategoryLocator = axisCategoryName,
-                GroupName = groupName2,
+                GroupName = labelsGroupName,
                 SortKey = 190000,
                 PropertyType = typeof(string),
                 IsBindable = true,
@@ -575,7 +575,7 @@ namespace Daltemex.Presentation.Design.Dialogs
                 ped = new PropertyEditDescriptor("Origin")
                 {
                     CategoryLocator = axisCategoryName,
-                    GroupName = groupName2,
+                    GroupName = labelsGroupName,
                     SortKey = 210000,
                     PropertyType = typeof(string),
                     IsBindable = true
@@ -585,7 +585,7 @@ namespace Daltemex.Presentation.Design.Dialogs
                 ped = new PropertyEditDescriptor("MaxValue")
                 {
                     CategoryLocator = axisCategoryName,
-                    GroupName = groupName2,
+                    GroupName = labelsGroupName,
                     SortKey = 260000,
                     PropertyType = typeof(string),
                     IsBindable = true
@@ -595,7 +595,7 @@ namespace Daltemex.Presentation.Design.Dialogs
                 ped = new PropertyEditDescriptor("MinValue")
                 {
                     CategoryLocator = axisCategoryName,
-                    GroupName = groupName2,
+                    GroupName = labelsGroupName,
                     SortKey = 270000,
                     PropertyType = typeof(string),
                     IsBindable = true
