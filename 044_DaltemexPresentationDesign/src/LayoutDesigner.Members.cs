@@ -10,7 +10,7 @@ namespace Daltemex.Presentation.Design
 	/// </summary>
 	internal sealed partial class LayoutDesigner
 	{
-		private EventHandler<PropertyTypeChangedEventArgs> hb;
+		private EventHandler<PropertyTypeChangedEventArgs> _itemPropertyTypeChanged;
 
 		/// <summary>A new image zone asks for its picture (unless it has one): the picked picture becomes its source.</summary>
 		private void NewImageZoneCreated(ImageZone imageZone)

@@ -734,13 +734,13 @@ namespace Daltemex.Presentation.Design
 		/// </summary>
 		public event EventHandler<PropertyTypeChangedEventArgs> ItemPropertyTypeChanged
 		{
-			add { hb += value; }
-			remove { hb -= value; }
+			add { _itemPropertyTypeChanged += value; }
+			remove { _itemPropertyTypeChanged -= value; }
 		}
 
 		private void OnPropertyTypeChanged(DependencyObject target)
 		{
-			var handler = hb;
+			var handler = _itemPropertyTypeChanged;
 			if (handler != null)
 			{
 				handler(this, new PropertyTypeChangedEventArgs(target));
