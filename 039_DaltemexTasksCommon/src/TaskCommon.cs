@@ -13,10 +13,10 @@ namespace Daltemex.Tasks.Common
 			var converter = TypeDescriptor.GetConverter(typeof(TaskColumnsEnum));
 			try
 			{
-				var obj2 = converter.ConvertFromString(text);
-				if (obj2 != null)
+				var column = converter.ConvertFromString(text);
+				if (column != null)
 				{
-					return (TaskColumnsEnum)obj2;
+					return (TaskColumnsEnum)column;
 				}
 				return TaskColumnsEnum.TaskPath;
 			}

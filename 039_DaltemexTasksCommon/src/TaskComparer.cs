@@ -41,23 +41,23 @@ namespace Daltemex.Tasks.Common
 			{
 			    return 1;
 			}
-			var num = 0;
+			var result = 0;
 			// Keys are visited in the dictionary's enumeration order, which decides column
 			// priority.
-			foreach (var str in _sortDescriptions.Keys)
+			foreach (var key in _sortDescriptions.Keys)
 			{
-			    var childItemValue = this.GetChildItemValue((ScriptTask) x, str);
-			    var strA = this.GetChildItemValue((ScriptTask) y, str);
-			    var listSortDirection = _sortDescriptions[str];
+			    var leftValue = this.GetChildItemValue((ScriptTask) x, key);
+			    var rightValue = this.GetChildItemValue((ScriptTask) y, key);
+			    var direction = _sortDescriptions[key];
 			    // Descending is handled by swapping the operands. A null direction sorts
 			    // ascending.
-			    num = (listSortDirection.HasValue && (listSortDirection.GetValueOrDefault() == ListSortDirection.Descending)) ? this.CompareTokens(strA, childItemValue) : this.CompareTokens(childItemValue, strA);
-			    if (num != 0)
+			    result = (direction.HasValue && (direction.GetValueOrDefault() == ListSortDirection.Descending)) ? this.CompareTokens(rightValue, leftValue) : this.CompareTokens(leftValue, rightValue);
+			    if (result != 0)
 			    {
 			        break;
 			    }
 			}
-			return num;
+			return result;
 		}
 
 		private string CapturedStringFromMatch(Match match)
@@ -71,27 +71,27 @@ namespace Daltemex.Tasks.Common
 		/// </summary>
 		private int CompareTokens(string left, string right)
 		{
-			double num;
-			double num2;
-			var flag = double.TryParse(left, out num);
-			var flag2 = double.TryParse(right, out num2);
-			if (flag)
+			double leftNumber;
+			double rightNumber;
+			var leftIsNumber = double.TryParse(left, out leftNumber);
+			var rightIsNumber = double.TryParse(right, out rightNumber);
+			if (leftIsNumber)
 			{
-				if (!flag2)
+				if (!rightIsNumber)
 				{
 					return -1;
 				}
-				if (num < num2)
+				if (leftNumber < rightNumber)
 				{
 					return -1;
 				}
-				if (num2 < num)
+				if (rightNumber < leftNumber)
 				{
 					return 1;
 				}
 				return Math.Sign(right.Length - left.Length);
 			}
-			if (flag2)
+			if (rightIsNumber)
 			{
 				return 1;
 			}
@@ -102,10 +102,10 @@ namespace Daltemex.Tasks.Common
 
 		private string GetChildItemValue(ScriptTask task, string itemToFind)
 		{
-			string str;
-			if (task.TryGetValue(itemToFind, out str))
+			string value;
+			if (task.TryGetValue(itemToFind, out value))
 			{
-				return str;
+				return value;
 			}
 			// An unknown key gives an empty string, so that key makes the tasks compare as equal
 			// rather than throwing.
