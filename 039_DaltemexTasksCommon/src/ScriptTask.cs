@@ -190,9 +190,9 @@ namespace Daltemex.Tasks.Common
 					// old event with the new one.
 					var propertyChanges = this.GetPropertyChanges(this._scriptEvent, value);
 					this._scriptEvent = value;
-					foreach (var str in propertyChanges)
+					foreach (var propertyName in propertyChanges)
 					{
-						this.OnPropertyChanged(str);
+						this.OnPropertyChanged(propertyName);
 					}
 				}
 			}
@@ -346,56 +346,56 @@ namespace Daltemex.Tasks.Common
 
 		private List<string> GetPropertyChanges(ScriptEvent originalScript, ScriptEvent updatedScript)
 		{
-			var list = new List<string>();
+			var changedProperties = new List<string>();
 			// Any null side marks every property changed, so a first assignment refreshes all
 			// bindings.
 			if (((originalScript == null) || (updatedScript == null)) || (originalScript.IsActive != updatedScript.IsActive))
 			{
-				list.Add("IsActive");
+				changedProperties.Add("IsActive");
 			}
 			if (((originalScript == null) || (updatedScript == null)) || (originalScript.RunMode != updatedScript.RunMode))
 			{
-				list.Add("RunMode");
-				list.Add("RunModeString");
-				list.Add("Days");
-				list.Add("AllDay");
-				list.Add("EndTime");
-				list.Add("Interval");
-				list.Add("StartTime");
-				list.Add("Days");
-				list.Add("Selected");
+				changedProperties.Add("RunMode");
+				changedProperties.Add("RunModeString");
+				changedProperties.Add("Days");
+				changedProperties.Add("AllDay");
+				changedProperties.Add("EndTime");
+				changedProperties.Add("Interval");
+				changedProperties.Add("StartTime");
+				changedProperties.Add("Days");
+				changedProperties.Add("Selected");
 			}
 			if (((originalScript == null) || (updatedScript == null)) || (originalScript.ScriptName != updatedScript.ScriptName))
 			{
-				list.Add("ScriptName");
+				changedProperties.Add("ScriptName");
 			}
 			if (((originalScript == null) || (updatedScript == null)) || (originalScript.TaskId != updatedScript.TaskId))
 			{
-				list.Add("TaskId");
+				changedProperties.Add("TaskId");
 			}
 			// These TimedSettings and DaysOfWeek comparisons assume both events carry settings. A
 			// null TimedSettings here throws.
 			if (((originalScript == null) || (updatedScript == null)) || (originalScript.TimedSettings.AllDay != updatedScript.TimedSettings.AllDay))
 			{
-				list.Add("AllDay");
+				changedProperties.Add("AllDay");
 			}
 			if (((originalScript == null) || (updatedScript == null)) || (originalScript.TimedSettings.EndTime != updatedScript.TimedSettings.EndTime))
 			{
-				list.Add("EndTime");
+				changedProperties.Add("EndTime");
 			}
 			if (((originalScript == null) || (updatedScript == null)) || (originalScript.TimedSettings.Interval != updatedScript.TimedSettings.Interval))
 			{
-				list.Add("Interval");
+				changedProperties.Add("Interval");
 			}
 			if (((originalScript == null) || (updatedScript == null)) || (originalScript.TimedSettings.StartTime != updatedScript.TimedSettings.StartTime))
 			{
-				list.Add("StartTime");
+				changedProperties.Add("StartTime");
 			}
 			if ((((((originalScript == null) || (updatedScript == null)) || (originalScript.TimedSettings.DaysOfWeek.Monday != updatedScript.TimedSettings.DaysOfWeek.Monday)) || ((originalScript.TimedSettings.DaysOfWeek.Tuesday != updatedScript.TimedSettings.DaysOfWeek.Tuesday) || (originalScript.TimedSettings.DaysOfWeek.Wednesday != updatedScript.TimedSettings.DaysOfWeek.Wednesday))) || (((originalScript.TimedSettings.DaysOfWeek.Thursday != updatedScript.TimedSettings.DaysOfWeek.Thursday) || (originalScript.TimedSettings.DaysOfWeek.Friday != updatedScript.TimedSettings.DaysOfWeek.Friday)) || (originalScript.TimedSettings.DaysOfWeek.Saturday != updatedScript.TimedSettings.DaysOfWeek.Saturday))) || (originalScript.TimedSettings.DaysOfWeek.Sunday != updatedScript.TimedSettings.DaysOfWeek.Sunday))
 			{
-				list.Add("Days");
+				changedProperties.Add("Days");
 			}
-			return list;
+			return changedProperties;
 		}
 
 		private string GetStartTimeString(ScriptEvent scriptEvent)

@@ -40,10 +40,10 @@ namespace Daltemex.Tasks.Common
 			var converter = TypeDescriptor.GetConverter(typeof(T));
 			try
 			{
-				var str = converter.ConvertToString(value);
-				if (!string.IsNullOrEmpty(str))
+				var text = converter.ConvertToString(value);
+				if (!string.IsNullOrEmpty(text))
 				{
-					return str;
+					return text;
 				}
 			}
 			catch (Exception)

@@ -18,22 +18,22 @@ namespace Daltemex.Tasks.Common
 		{
 			if (value != null)
 			{
-				var str = value.ToString();
+				var stateName = value.ToString();
 				// Matches the TaskActiveState names case-insensitively. An unrecognised value or
 				// null falls back to the false image.
-				if (string.Compare(str, "true", StringComparison.OrdinalIgnoreCase) == 0)
+				if (string.Compare(stateName, "true", StringComparison.OrdinalIgnoreCase) == 0)
 				{
 					return this.GetTrueImage();
 				}
-				if (string.Compare(str, "truefalse", StringComparison.OrdinalIgnoreCase) == 0)
+				if (string.Compare(stateName, "truefalse", StringComparison.OrdinalIgnoreCase) == 0)
 				{
 					return this.GetTrueFalseImage();
 				}
-				if (string.Compare(str, "false", StringComparison.OrdinalIgnoreCase) == 0)
+				if (string.Compare(stateName, "false", StringComparison.OrdinalIgnoreCase) == 0)
 				{
 					return this.GetFalseImage();
 				}
-				if (string.Compare(str, "missing", StringComparison.OrdinalIgnoreCase) == 0)
+				if (string.Compare(stateName, "missing", StringComparison.OrdinalIgnoreCase) == 0)
 				{
 					return this.GetMissingImage();
 				}

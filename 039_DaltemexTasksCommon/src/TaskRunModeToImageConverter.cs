@@ -13,24 +13,24 @@ namespace Daltemex.Tasks.Common
 			{
 				try
 				{
-					var str = value.ToString();
-					if (str != null)
+					var runMode = value.ToString();
+					if (runMode != null)
 					{
 						// Matching is by lowercase substring and checked in this order. Anything
 						// unmatched, or any exception, shows the Manual image.
-						if (str.ToLower().Contains("value"))
+						if (runMode.ToLower().Contains("value"))
 						{
 							return AppImageHelper.GetImageForKnownType(ScriptRunMode.Value);
 						}
-						if (str.ToLower().Contains("timed"))
+						if (runMode.ToLower().Contains("timed"))
 						{
 							return AppImageHelper.GetImageForKnownType(ScriptRunMode.Timed);
 						}
-						if (str.ToLower().Contains("player"))
+						if (runMode.ToLower().Contains("player"))
 						{
 							return AppImageHelper.GetImageForKnownType(ScriptRunMode.Player);
 						}
-						if (str.ToLower().Contains("start"))
+						if (runMode.ToLower().Contains("start"))
 						{
 							return AppImageHelper.GetImageForKnownType(ScriptRunMode.OnStartup);
 						}
