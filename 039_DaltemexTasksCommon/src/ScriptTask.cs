@@ -269,8 +269,7 @@ namespace Daltemex.Tasks.Common
 		/// </summary>
 		public bool TryGetValue(string itemToFind, out string value)
 		{
-			var str = itemToFind;
-			switch (str)
+			switch (itemToFind)
 			{
 			case "ActiveState":
 				value = this.ActiveState.ToString();

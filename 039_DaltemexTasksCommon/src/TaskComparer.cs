@@ -96,8 +96,7 @@ namespace Daltemex.Tasks.Common
 				return 1;
 			}
 			// Non-numeric text compares ordinally ignoring case, so it is culture-independent.
-			var num4 = string.Compare(left, right, StringComparison.OrdinalIgnoreCase);
-			return num4;
+			return string.Compare(left, right, StringComparison.OrdinalIgnoreCase);
 		}
 
 		private string GetChildItemValue(ScriptTask task, string itemToFind)
