@@ -673,10 +673,10 @@ namespace Daltemex.Communication.DataPipe
     {
       // Each cell is cleared on the server from a snapshot before the local table is emptied;
       // cells added in between stay on the server.
-      DataPipeDataStruct[] array = SortHashTableByLocators();
-      for (int i = 0; i < array.Length; i++)
+      DataPipeDataStruct[] sortedCells = SortHashTableByLocators();
+      for (int i = 0; i < sortedCells.Length; i++)
       {
-        UpdateDataPipeServer(array[i].Locator, "");
+        UpdateDataPipeServer(sortedCells[i].Locator, "");
       }
       lock (dataPipeData.SyncRoot)
       {

@@ -138,18 +138,18 @@ namespace Daltemex.Communication.DataPipe
 		/// </summary>
 		public static bool LocatorHasCorrectOrder(string Locator)
 		{
-			int index1 = Locator.IndexOf("S", 0, Locator.Length);
-			int index2 = Locator.IndexOf("R", 0, Locator.Length);
-			int index3 = Locator.IndexOf("C", 0, Locator.Length);
-			if (index1 == -1 || index2 == -1 || index3 == -1)
+			int positionOfS = Locator.IndexOf("S", 0, Locator.Length);
+			int positionOfR = Locator.IndexOf("R", 0, Locator.Length);
+			int positionOfC = Locator.IndexOf("C", 0, Locator.Length);
+			if (positionOfS == -1 || positionOfR == -1 || positionOfC == -1)
 			{
 				return false;
 			}
-			if (index2 <= index1)
+			if (positionOfR <= positionOfS)
 			{
 				return false;
 			}
-			if (index3 <= index2)
+			if (positionOfC <= positionOfR)
 			{
 				return false;
 			}
@@ -210,9 +210,9 @@ namespace Daltemex.Communication.DataPipe
         public static int CheckRowNumber(string Locator, out int RowNum)
         {
             RowNum = -1;
-            int index1 = Locator.IndexOf("R", 0, Locator.Length);
-            int index2 = Locator.IndexOf("C", 0, Locator.Length);
-            if (!int.TryParse(Locator.Substring(index1 + 1, index2 - index1 - 1), out RowNum))
+            int positionOfR = Locator.IndexOf("R", 0, Locator.Length);
+            int positionOfC = Locator.IndexOf("C", 0, Locator.Length);
+            if (!int.TryParse(Locator.Substring(positionOfR + 1, positionOfC - positionOfR - 1), out RowNum))
             {
                 return -1;
             }
