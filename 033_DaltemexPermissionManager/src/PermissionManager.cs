@@ -2341,14 +2341,14 @@ namespace Daltemex.Permission.Manager
                         var pmtItem = item as PermissionPropertyItem;
                         if (pmtItem.PermissionType == PermissionType.ApplyToAllDescendants)
                         {
-                            bool? result2 = null;
+                            bool? applyToAll = null;
                             // An ApplyToAllDescendants value that does not parse, or parses to
                             // null (mixed), keeps the tab's default.
-                            if (AccessAtributesContainer.TryParseNullable(pmtItem.Value, ref result2))
+                            if (AccessAtributesContainer.TryParseNullable(pmtItem.Value, ref applyToAll))
                             {
-                                if (result2 != null)
+                                if (applyToAll != null)
                                 {
-                                    applyToSubDescendants = (bool) result2;
+                                    applyToSubDescendants = (bool) applyToAll;
                                 }
                             }
                         }
@@ -2475,12 +2475,12 @@ namespace Daltemex.Permission.Manager
 					    var pmtItem = item as PermissionPropertyItem;
 					    if (pmtItem.PermissionType == PermissionType.ApplyToAllDescendants)
 					    {
-						    bool? result2 = null;
-						    if (AccessAtributesContainer.TryParseNullable(pmtItem.Value, ref result2))
+						    bool? applyToAll = null;
+						    if (AccessAtributesContainer.TryParseNullable(pmtItem.Value, ref applyToAll))
 						    {
-							    if (result2 != null)
+							    if (applyToAll != null)
 							    {
-								    applyToSubDescendants = (bool) result2;
+								    applyToSubDescendants = (bool) applyToAll;
 							    }
 						    }
 					    }
