@@ -17,7 +17,7 @@ namespace Daltemex.DataManager
             string newString = "!";
             // The parameter must be a boxed OffsetType; null or any other type throws here.
             OffsetType ot = (OffsetType)parameter;
-            string str = (value as BackboneData).Name;
+            string name = (value as BackboneData).Name;
             if (value is BackboneDataCell)
             {
                 switch (ot)
@@ -27,20 +27,20 @@ namespace Daltemex.DataManager
                         // a one-letter column and a one-digit row: "A1" with RowColumnOffset gives
                         // "!A^1^". Longer names put the marks in the wrong places, and a name that
                         // is too short throws.
-                        str = str.Insert(2, "^");
+                        name = name.Insert(2, "^");
                         break;
                     case OffsetType.ColumnOffset:
-                        str = str.Insert(1, "^");
+                        name = name.Insert(1, "^");
                         break;
                     case OffsetType.RowColumnOffset:
-                        str = str.Insert(2, "^");
-                        str = str.Insert(1, "^");
+                        name = name.Insert(2, "^");
+                        name = name.Insert(1, "^");
                         break;
                     case OffsetType.None:
                     default:
                         break;
                 }
-                return newString + str;
+                return newString + name;
             }
             // A range name is assumed to be "A1:B2" (five characters). The later insert comes
             // first so the earlier index stays valid. In the row-and-column case, the indices 7
@@ -52,24 +52,24 @@ namespace Daltemex.DataManager
                     case OffsetType.None:
                         break;
                     case OffsetType.RowOffset:
-                        str = str.Insert(5, "^");
-                        str = str.Insert(2, "^");
+                        name = name.Insert(5, "^");
+                        name = name.Insert(2, "^");
                         break;
                     case OffsetType.ColumnOffset:
-                        str = str.Insert(4, "^");
-                        str = str.Insert(1, "^");
+                        name = name.Insert(4, "^");
+                        name = name.Insert(1, "^");
                         break;
                     case OffsetType.RowColumnOffset:
-                        str = str.Insert(4, "^");
-                        str = str.Insert(1, "^");
-                        str = str.Insert(7, "^");
-                        str = str.Insert(3, "^");
+                        name = name.Insert(4, "^");
+                        name = name.Insert(1, "^");
+                        name = name.Insert(7, "^");
+                        name = name.Insert(3, "^");
                         break;
                 }
             }
             // Any other BackboneData is returned as its name with the "!" prefix; a value that is
             // not BackboneData throws a NullReferenceException.
-            return newString + str;
+            return newString + name;
         }
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

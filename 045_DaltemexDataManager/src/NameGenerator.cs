@@ -67,33 +67,33 @@ namespace Daltemex.DataManager
         /// </summary>
         private static String GenerateNameWithSpace(List<String> list, String prefixString)
         {
-            int num = 0;
+            int highestSuffix = 0;
             int stringIndex = prefixString.Length;
-            foreach (String str in list)
+            foreach (String name in list)
             {
-                if (stringIndex != str.Length)
+                if (stringIndex != name.Length)
                 {
                     int numResult =0;
                     // This assumes one separator character after the prefix. "Doc 7" yields "7"
                     // and "Docx" yields "", which does not parse and is skipped.
-                    String numLocation = str.Substring(stringIndex + 1);
+                    String numLocation = name.Substring(stringIndex + 1);
 
                     bool isValid = int.TryParse(numLocation, out numResult);
                     if (isValid == true)
                     {
-                        if (numResult > num)
+                        if (numResult > highestSuffix)
                         {
-                            num = numResult;
+                            highestSuffix = numResult;
                         }
-                        // The scan stops early once num+1 is free in the list, so later larger
-                        // suffixes may not be checked.
-                        if (!list.Contains(String.Format(_FormatName, prefixString, num + 1)))
+                        // The scan stops early once highestSuffix+1 is free in the list, so later
+                        // larger suffixes may not be checked.
+                        if (!list.Contains(String.Format(_FormatName, prefixString, highestSuffix + 1)))
                             break;
                     }
                 }
             }
-            num++;
-            return String.Format(_FormatName, prefixString, num);
+            highestSuffix++;
+            return String.Format(_FormatName, prefixString, highestSuffix);
         }
 
         /// <summary>

@@ -3369,10 +3369,10 @@ namespace Daltemex.DataManager
 							// An existing upload row for the same item guid is reused and reset to
 							// zero progress rather than duplicated. This keeps one row per item
 							// when the same file is imported again.
-							var item2 = _PendingTransferItems.
+							var existingUpload = _PendingTransferItems.
 								Where(p => p.DataItem.Pointer.Guid == item.DataItem.Pointer.Guid && p.TransferType == FileItemTransferType.Upload).
 								FirstOrDefault();
-							if (item2 == null)
+							if (existingUpload == null)
 							{
 								// memory based items, e.g. script files the progress is 100%
 								if (this.IsDataItemMemoryBased(item.DataItem))
@@ -3389,8 +3389,8 @@ namespace Daltemex.DataManager
 							}
 							else
 							{
-								item2.Progress = 0;
-								item2.TransmissionCompletedStatus = null;
+								existingUpload.Progress = 0;
+								existingUpload.TransmissionCompletedStatus = null;
 							}
 						}
 						break;
