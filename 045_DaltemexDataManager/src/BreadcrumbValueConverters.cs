@@ -98,17 +98,17 @@ namespace Daltemex.DataManager
                             return string.Empty;
                         }
                     }
-                    MetaDataField metaDataField = new MetaDataField(metaDataFieldName, (object)string.Empty);
+                    MetaDataField metaDataField = new MetaDataField(metaDataFieldName, string.Empty);
                     // TryGetValue overwrites the placeholder with null when the key is missing,
                     // which the null check below handles.
                     metaDataDictionary.TryGetValue(metaDataFieldName, out metaDataField);
-                    if (metaDataField == null || (object)metaDataField.Value == null)
+                    if (metaDataField == null || metaDataField.Value == null)
                     {
                         return string.Empty;
                     }
                     if (metaDataField != null)
                     {
-                        if ((object)metaDataField.DataType == (object)BackboneDataType.DateTimeDataType)
+                        if (metaDataField.DataType == BackboneDataType.DateTimeDataType)
                         {
                             // Date values may come as DateTime or as text in a fixed invariant
                             // format, for example "2020-01-31 14:05:00". Either form is shown as a
@@ -118,20 +118,20 @@ namespace Daltemex.DataManager
                             try
                             {
                                 result = (DateTime)metaDataField.Value;
-                                return (object)result.ToShortDateString();
+                                return result.ToShortDateString();
                             }
                             catch (Exception ex)
                             {
-                                if (DateTime.TryParseExact(metaDataField.Value.ToString(), "yyyy-MM-dd HH:mm:ss", (IFormatProvider)CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out result))
+                                if (DateTime.TryParseExact(metaDataField.Value.ToString(), "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out result))
                                 {
-                                    return (object)result.ToShortDateString();
+                                    return result.ToShortDateString();
                                 }
                                 return string.Empty;
                             }
                         }
-                        else if ((object)metaDataField.DataType == (object)BackboneDataType.BooleanDataType && (object)_BoolConv != null)
+                        else if (metaDataField.DataType == BackboneDataType.BooleanDataType && _BoolConv != null)
                         {
-                            return _BoolConv.Convert(metaDataField.Value, targetType, (object)null, culture);
+                            return _BoolConv.Convert(metaDataField.Value, targetType, null, culture);
                         }
                         else
                         {
@@ -143,7 +143,7 @@ namespace Daltemex.DataManager
             catch (Exception ex)
             {
             }
-            return (object)string.Empty;
+            return string.Empty;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
@@ -273,7 +273,7 @@ namespace Daltemex.DataManager
                 FileInfo fi = new FileInfo(uri.LocalPath);
                 if (fi.Exists)
                 {
-                    double size = (double)fi.Length;
+                    double size = fi.Length;
                     string metric = Daltemex.DataManager.Properties.Resources.SysMetadataFileSizeUOMBytes;
                     string fileSize = String.Format("{0} {1}", "0", metric);
                     if (size < 1024.0f)
