@@ -2708,9 +2708,9 @@ namespace Daltemex.DataManager
                 {
                     atrs = AccessAttributes.AllPermissions;
                 }
-                // Every bit of the mask 5 must be set in the folder's attributes. A folder that
-                // has only some of those bits set is refused.
-                return (((int)atrs & 5) == 5);
+                // Every bit of WriteData (0x05) must be set in the folder's attributes. A folder
+                // that has only some of those bits set is refused.
+                return ((atrs & AccessAttributes.WriteData) == AccessAttributes.WriteData);
             }
             return false;
         }
