@@ -362,7 +362,7 @@ namespace Daltemex.Communication.DataPipe
         /// </summary>
         public static DataPipeCell Parse(string data)
         {
-            string[] strArray = data.Replace("[", "").Replace("]", "").Replace('T', 'S').Split(new string[3]
+            string[] numbers = data.Replace("[", "").Replace("]", "").Replace('T', 'S').Split(new string[3]
             {
                 "S",
                 "R",
@@ -370,9 +370,9 @@ namespace Daltemex.Communication.DataPipe
             }, StringSplitOptions.RemoveEmptyEntries);
             return new DataPipeCell()
             {
-                sheet = Convert.ToInt32(strArray[0]),
-                row = Convert.ToInt32(strArray[1]),
-                column = Convert.ToInt32(strArray[2])
+                sheet = Convert.ToInt32(numbers[0]),
+                row = Convert.ToInt32(numbers[1]),
+                column = Convert.ToInt32(numbers[2])
             };
         }
 
