@@ -50,10 +50,10 @@ namespace Daltemex.Tasks.Common
 		{
 			// The assembly's simple name is the text before the first comma of its full name, and
 			// it builds a pack-style component URI.
-			var strArray = Assembly.GetExecutingAssembly().FullName.Split(new[] {','});
-			if (strArray.Length != 0)
+			var assemblyNameParts = Assembly.GetExecutingAssembly().FullName.Split(new[] {','});
+			if (assemblyNameParts.Length != 0)
 			{
-				var uri = new Uri(string.Format("/{0};Component/{1}", strArray[0], imageFileName), UriKind.Relative);
+				var uri = new Uri(string.Format("/{0};Component/{1}", assemblyNameParts[0], imageFileName), UriKind.Relative);
 				return new BitmapImage(uri);
 			}
 			return null;
