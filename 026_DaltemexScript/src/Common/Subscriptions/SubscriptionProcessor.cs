@@ -123,11 +123,11 @@ namespace Daltemex.Script.Common.Subscriptions {
             // the root would fail on the attribute lookups.
             foreach (XmlNode subNode in xmlDocument["Subscriptions"].ChildNodes) {
                 Subscription sub = new Subscription();
-                DateTime temp = new DateTime();
+                DateTime parsedDateTime = new DateTime();
                 // An empty or unparsable DateTime leaves sub.DateTime unset rather than failing.
                 // Parsing uses the current culture.
-                if (DateTime.TryParse(subNode.Attributes["DateTime"].InnerText, out temp)) {
-                    sub.DateTime = temp;
+                if (DateTime.TryParse(subNode.Attributes["DateTime"].InnerText, out parsedDateTime)) {
+                    sub.DateTime = parsedDateTime;
                 }
                 // A child without a FullPath attribute throws here.
                 sub.FullPath = subNode.Attributes["FullPath"].InnerText;
