@@ -20,8 +20,7 @@ namespace Daltemex.Permission.Manager
 				return Binding.DoNothing;
 			// The query is deferred, so it is evaluated by whoever enumerates the result; a null
 			// list or identity yields no value.
-			var _temp = from _InAccess in _PermList where _InAccess.CoreIdentity.Name == _Id.Name select _InAccess;
-			return _temp;
+			return from _InAccess in _PermList where _InAccess.CoreIdentity.Name == _Id.Name select _InAccess;
 		}
 		public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
 		{

@@ -13,8 +13,7 @@ namespace Daltemex.Permission.Manager
 	{
 		public override object GroupNameFromItem(object item, int level, CultureInfo culture)
 		{
-			object _result = Resources.PropertyWindowHeader;
-			return _result;
+			return Resources.PropertyWindowHeader;
 		}
 	}
 }
