@@ -21,8 +21,7 @@ namespace Daltemex.DataManager.Views
                 {
                     // An opaque green used for the non-error state.
                     var c = Color.FromArgb(255, 6, 176, 37);
-                    SolidColorBrush scb = new SolidColorBrush(c);
-                    return scb;
+                    return new SolidColorBrush(c);
                 }
             }
             // Values that are not bool pass through unchanged.
