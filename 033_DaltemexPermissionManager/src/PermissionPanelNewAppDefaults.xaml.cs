@@ -265,48 +265,39 @@ namespace Daltemex.Permission.Manager
             // Matches the neutral-culture header text; any other text returns an empty string.
             if (_column.Equals("Read"))
             {
-                Object o = ((Boolean)_item.Permission.Read);
-                return o.ToString();
+                return ((Boolean)_item.Permission.Read).ToString();
             }
             if (_column.Equals("Access"))
             {
-                Object o = ((Boolean)_item.Permission.AppAccess);
-                return o.ToString();
+                return ((Boolean)_item.Permission.AppAccess).ToString();
             }
             if (_column.Equals("Manage Metadata"))
             {
-                Object o = ((Boolean)_item.Permission.ChangeMetadata);
-                return o.ToString();
+                return ((Boolean)_item.Permission.ChangeMetadata).ToString();
             }
             if (_column.Equals("Change Permissions"))
             {
-                Object o = ((Boolean)_item.Permission.ChangePermission);
-                return o.ToString();
+                return ((Boolean)_item.Permission.ChangePermission).ToString();
             }
             if (_column.Equals("Delete"))
             {
-                Object o = ((Boolean)_item.Permission.Delete);
-                return o.ToString();
+                return ((Boolean)_item.Permission.Delete).ToString();
             }
             if (_column.Equals("None"))
             {
-                Object o = ((Boolean)_item.Permission.None);
-                return o.ToString();
+                return ((Boolean)_item.Permission.None).ToString();
             }
             if (_column.Equals("Player Access"))
             {
-                Object o = ((Boolean)_item.Permission.PlayerAccess);
-                return o.ToString();
+                return ((Boolean)_item.Permission.PlayerAccess).ToString();
             }
             if (_column.Equals("View Permissions"))
             {
-                Object o = ((Boolean)_item.Permission.ViewPermission);
-                return o.ToString();
+                return ((Boolean)_item.Permission.ViewPermission).ToString();
             }
             if (_column.Equals("Write"))
             {
-                Object o = ((Boolean)_item.Permission.Write);
-                return o.ToString();
+                return ((Boolean)_item.Permission.Write).ToString();
             }
             return String.Empty;
         }
