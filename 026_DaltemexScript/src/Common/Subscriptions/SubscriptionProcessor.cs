@@ -65,20 +65,20 @@ namespace Daltemex.Script.Common.Subscriptions {
                 rootNode.AppendChild(child);
                 // The attribute is always written, empty when DateTime is null, so loading can
                 // read it without a null check.
-                XmlAttribute att1 = xmlDocument.CreateAttribute("DateTime");
+                XmlAttribute dateTimeAttribute = xmlDocument.CreateAttribute("DateTime");
                 if (sub.DateTime != null) {
                     // Seconds precision, no time zone; for example 2:05:09 PM on the 3rd of March
                     // is written as "yyyy-03-03 14:05:09". Milliseconds are lost on a round trip.
-                    att1.InnerText = sub.DateTime.Value.ToString("yyyy-MM-dd HH:mm:ss");
+                    dateTimeAttribute.InnerText = sub.DateTime.Value.ToString("yyyy-MM-dd HH:mm:ss");
                 }
-                child.Attributes.Append(att1);
+                child.Attributes.Append(dateTimeAttribute);
 
-                XmlAttribute att2 = xmlDocument.CreateAttribute("FullPath");
+                XmlAttribute fullPathAttribute = xmlDocument.CreateAttribute("FullPath");
                 // Always true here because of the filter above.
                 if (!String.IsNullOrWhiteSpace(sub.FullPath)) {
-                    att2.InnerText = sub.FullPath;
+                    fullPathAttribute.InnerText = sub.FullPath;
                 }
-                child.Attributes.Append(att2);
+                child.Attributes.Append(fullPathAttribute);
             }
 
             //save the document
