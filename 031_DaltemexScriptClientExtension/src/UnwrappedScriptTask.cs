@@ -37,7 +37,7 @@ namespace Daltemex.ScriptClientExtension
                 throw new ArgumentNullException(nameof(id));
             }
 
-            if ((object)scriptEvent == null)
+            if (scriptEvent == null)
             {
                 throw new ArgumentNullException(nameof(scriptEvent));
             }
