@@ -190,9 +190,9 @@ namespace Daltemex.Player.Manager
         //------------------------------------------------------------------------------------
         public void DeleteFilter()
         {
-            string uStr = PlayerViewResources.AreYouSureYouWantToDeleteTheFilterForThisPlayerView;
+            string confirmation = PlayerViewResources.AreYouSureYouWantToDeleteTheFilterForThisPlayerView;
 
-            var results = System.Windows.Forms.MessageBox.Show(uStr, PlayerViewResources.DeleteFilter, System.Windows.Forms.MessageBoxButtons.YesNoCancel, System.Windows.Forms.MessageBoxIcon.Question);
+            var results = System.Windows.Forms.MessageBox.Show(confirmation, PlayerViewResources.DeleteFilter, System.Windows.Forms.MessageBoxButtons.YesNoCancel, System.Windows.Forms.MessageBoxIcon.Question);
             if (results == System.Windows.Forms.DialogResult.Yes)
             {
                 // An empty Filters element clears every condition; the view is then marked

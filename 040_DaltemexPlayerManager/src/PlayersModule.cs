@@ -225,8 +225,8 @@ namespace Daltemex.Player.Manager
       // The assembly full name is "Name, Version=…, Culture=…", so the first comma-separated part
       // is the untranslated simple name.
       var name = Assembly.GetExecutingAssembly().FullName;
-      var st = name.Split(new char[] { ',' });
-      return st[0];
+      var nameParts = name.Split(new char[] { ',' });
+      return nameParts[0];
     }
 
     public void GotFocus(object sender, ModuleEventArgs e)
