@@ -60,13 +60,13 @@ namespace Daltemex.ErrorHandling.IReport
 
             // Expects the command line to begin with a quoted executable path; without quotes no
             // arguments are found.
-            var rrgs = Regex.Match(rawString, "[\\s]*\"[^\"]+\"[\\s]*(?<args>.*)[\\s]*");
-            if (!rrgs.Success)
+            var argsMatch = Regex.Match(rawString, "[\\s]*\"[^\"]+\"[\\s]*(?<args>.*)[\\s]*");
+            if (!argsMatch.Success)
             {
                 return null;
             }
 
-            return rrgs.Groups["args"].Value.Trim();
+            return argsMatch.Groups["args"].Value.Trim();
         }
 
         private static IDictionary<string, string> ExtractOptions(string rawArgs)
