@@ -304,7 +304,7 @@ namespace Daltemex.DataManager
                 return ConvertColumnIndexToString(columnIndex / 26) + ConvertColumnIndexToString(columnIndex % 26 + 1);
             }
             // Zero and negative indexes come out as text, not as an exception.
-            return "Invalid Column #" + ((int)(columnIndex + 1)).ToString();
+            return "Invalid Column #" + (columnIndex + 1).ToString();
         }
 
         /// <summary>
