@@ -205,7 +205,7 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
 
                 // The enum name is the counter key. It must match the string registered in
                 // SetupPerformanceCounters, or the indexer lookup fails.
-                string cname = name.ToString();
+                string counterName = name.ToString();
 
                 switch (name)
                 {
@@ -214,7 +214,7 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                     case PerfCounterName.LogUnpacked:
                     case PerfCounterName.LogCorrupt:
                     case PerfCounterName.FilesConverted:
-                        _LogsCategory.Counters[cname].IncrementBy(value);
+                        _LogsCategory.Counters[counterName].IncrementBy(value);
                         break;
                     case PerfCounterName.ContainerReceived:
                     case PerfCounterName.ContainerProcessed:
@@ -226,7 +226,7 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                     case PerfCounterName.MscuDecompressErrorsPerSec:
                     case PerfCounterName.MscuDecompressFilesErrorsPerSec:
                     case PerfCounterName.NumberOfUploadedContainers:
-                        _ContainerCategory.Counters[cname].IncrementBy(value);
+                        _ContainerCategory.Counters[counterName].IncrementBy(value);
                         break;
 
                     case PerfCounterName.DatabaseConnectionStage1Success:
@@ -259,7 +259,7 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                     case PerfCounterName.DatabaseLogsFailedRetry:
                     case PerfCounterName.DatabaseProcessingTimeRetry:
 
-                        _DatabaseCategory.Counters[cname].IncrementBy(value);
+                        _DatabaseCategory.Counters[counterName].IncrementBy(value);
                         break;
 
                     case PerfCounterName.LogProcessingHashTime:
@@ -291,7 +291,7 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                     case PerfCounterName.LogSvrReconcileContentLogXMLParseTime:
                     case PerfCounterName.LogSvrReconcileContentLogExtractFieldsTime:
                     case PerfCounterName.LogSvrReconcileContentLogTime:
-                        _RecordProcessingCategory.Counters[cname].IncrementBy(value);
+                        _RecordProcessingCategory.Counters[counterName].IncrementBy(value);
                         break;
 
                     case PerfCounterName.StatusFilesTotal:
@@ -309,7 +309,7 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                     case PerfCounterName.StatusFileRecordsDeleted:
                     case PerfCounterName.StatusFileRecordsWritten:
                     case PerfCounterName.StatusFileSumTimeOfDbQueryAndDeletes:
-                        _StatusCategory.Counters[cname].IncrementBy(value);
+                        _StatusCategory.Counters[counterName].IncrementBy(value);
                         break;
 
                     case PerfCounterName.StatusRequestProcessingTotal:
@@ -320,7 +320,7 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
                     case PerfCounterName.AverageStatusRequestFileProcessingTimeBase:
                     case PerfCounterName.FilesCsvProcessed:
                     case PerfCounterName.InternalErrorsCsvProcessing:
-                        _StatusRequestCategory.Counters[cname].IncrementBy(value);
+                        _StatusRequestCategory.Counters[counterName].IncrementBy(value);
                         break;
 
                     // Names with no case here, such as None and StatusFileAlreadyExist, are
@@ -332,13 +332,13 @@ namespace Daltemex.Moxie.LogServer.PerformanceCounters
 
                 // This adds the key the first time a counter changes and sets the flag again on
                 // later changes. The key set only grows.
-                if (!_ModifiedPerfCounters.ContainsKey(cname))
+                if (!_ModifiedPerfCounters.ContainsKey(counterName))
                 {
-                    _ModifiedPerfCounters.Add(cname, true);
+                    _ModifiedPerfCounters.Add(counterName, true);
                 }
                 else
                 {
-                    _ModifiedPerfCounters[cname] = true;
+                    _ModifiedPerfCounters[counterName] = true;
                 }
 
                 // This global flag lets GetPerformanceCounterDataAsString skip serialization when
