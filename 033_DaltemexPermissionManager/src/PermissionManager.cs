@@ -891,24 +891,24 @@ namespace Daltemex.Permission.Manager
                             // right on, so adding alone grants access.
                             if (selectedIdentity == null)
                             {
-                                var tmp = new IdentityAccessHolder(item);
+                                var newHolder = new IdentityAccessHolder(item);
                                 if (dialog.ActivePanel == PermissionTabEnum.Players)
                                 {
-                                    tmp.Permission.PlayerAccess = true;
+                                    newHolder.Permission.PlayerAccess = true;
                                 }
                                 if (dialog.ActivePanel == PermissionTabEnum.SyncServices)
                                 {
-                                    tmp.Permission.AppAccess = true;
+                                    newHolder.Permission.AppAccess = true;
                                 }
                                 if (dialog.ActivePanel == PermissionTabEnum.ScriptServices)
                                 {
-                                    tmp.Permission.AppAccess = true;
+                                    newHolder.Permission.AppAccess = true;
                                 }
 								if (dialog.ActivePanel == PermissionTabEnum.NewAppsDefault)
 								{
-									tmp.Permission.AppAccess = true;
+									newHolder.Permission.AppAccess = true;
 								}
-                                selectedIdentityList.Add(tmp);
+                                selectedIdentityList.Add(newHolder);
                             }
                             else
                             {
