@@ -44,14 +44,14 @@ namespace Daltemex.Login
 
         public bool Validate()
         {
-            AuthErrorEnum tmp = Request();
+            AuthErrorEnum result = Request();
 
             // Only Good counts as success. Every other result shows one of the two messages and
             // returns false.
-            if (tmp == AuthErrorEnum.Good)
+            if (result == AuthErrorEnum.Good)
                 return true;
 
-            if (tmp == AuthErrorEnum.ConnectionProblem)
+            if (result == AuthErrorEnum.ConnectionProblem)
                 MessageBox.Show("Could not connect to the Data Server");
             else
                 MessageBox.Show("Incorrect credentials");
