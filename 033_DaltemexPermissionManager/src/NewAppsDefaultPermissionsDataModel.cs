@@ -114,8 +114,7 @@ namespace Daltemex.Permission.Manager
                 DataItemPermissions cachedItem = _NewAppsDefaultCachedPermissions.Where(permList => permList.ItemGuid == item.Pointer.Guid).FirstOrDefault();
                 if (cachedItem == null)
                 {
-                    DataItemPermissions tmp = DataItemPermissions.GetPermissions(item.Pointer);
-                    _NewAppsDefaultCachedPermissions.Add(tmp);
+                    _NewAppsDefaultCachedPermissions.Add(DataItemPermissions.GetPermissions(item.Pointer));
                     OnPropertyChanged("NewAppsDefaultCachedPermissions");
                 }
                 // Connection is not null-checked here, so this must only run after a connection
@@ -130,8 +129,7 @@ namespace Daltemex.Permission.Manager
             DataItemPermissions cachedItem = _NewAppsDefaultCachedPermissions.Where(permList => permList.ItemGuid == pointer.Guid).FirstOrDefault();
             if (cachedItem == null)
             {
-                DataItemPermissions tmp = DataItemPermissions.GetPermissions(pointer);
-                _NewAppsDefaultCachedPermissions.Add(tmp);
+                _NewAppsDefaultCachedPermissions.Add(DataItemPermissions.GetPermissions(pointer));
                 OnPropertyChanged("NewAppsDefaultCachedPermissions");
             }
             Connection.RequestAllPermissions(pointer, pointer.Guid);
