@@ -3172,15 +3172,15 @@ namespace Daltemex.DataManager
                     sviewer = GetParentScrollPanel(_TreeView);
                 if (sviewer == null)
                     sviewer = GetChildScrollPanel(_TreeView);
-                var pos2 = e.GetPosition(_TreeView);
+                var position = e.GetPosition(_TreeView);
                 // During a left-button drag, the tree scrolls by 19 units when the pointer is
                 // within 5 of the top. The bottom test uses 100 units.
-                if (pos2.Y < 5)
+                if (position.Y < 5)
                 {
                     sviewer.ScrollToVerticalOffset(sviewer.VerticalOffset - 19);
 
                 }
-                if (Math.Abs(_TreeView.RenderSize.Height - pos2.Y) < 100)
+                if (Math.Abs(_TreeView.RenderSize.Height - position.Y) < 100)
                 {
                     sviewer.ScrollToVerticalOffset(sviewer.VerticalOffset + 19);
                 }

@@ -627,10 +627,10 @@ namespace Daltemex.DataManager
             else
                 if(( e.Range.Height > 1 || e.Range.Width > 1 ) && e.Range.IsCells )
                 {
-                    var hCell1 = new CellLocation(e.Range.Top, e.Range.Left);
-                    var hCell2 = new CellLocation(e.Range.Bottom, e.Range.Right);
+                    var topLeftCell = new CellLocation(e.Range.Top, e.Range.Left);
+                    var bottomRightCell = new CellLocation(e.Range.Bottom, e.Range.Right);
 
-                    CurrentSelectionString = "!" + hCell1.ToString() + ":" + hCell2.ToString();
+                    CurrentSelectionString = "!" + topLeftCell.ToString() + ":" + bottomRightCell.ToString();
                 }
         }
 

@@ -1896,9 +1896,9 @@ namespace Daltemex.DataManager
 			windowMetadata.PropertyTemplateSelector = new DefaultPropertyTemplateSelector();
 			windowMetadata.Owner = Application.Current.MainWindow;
 			windowMetadata.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-			var res1 = windowMetadata.ShowDialog();
+			var dialogResult = windowMetadata.ShowDialog();
 
-			if (res1.HasValue && res1.Value == true)
+			if (dialogResult.HasValue && dialogResult.Value == true)
 			{
 				if (currUserHaveWritePermissions)
 				{
