@@ -205,20 +205,20 @@ namespace Daltemex.Permission.Manager
                     if (scrollViewer != null)
                     {
                         // Example of getting the y cordinate of the bottom of the item.
-                        Transform generalTransform1 = expandedTreeItem.TransformToAncestor(scrollViewer) as Transform;
+                        Transform itemTransform = expandedTreeItem.TransformToAncestor(scrollViewer) as Transform;
                         // Estimates the expanded height as item height times children plus one.
                         // For example, a 20-unit item with 4 children gives 100.
                         double expandedItemsTotalHeight = expandedTreeItem.ActualHeight * (expandedTreeItem.Items.Count + 1);
-                        double scrollHeight1 = expandedTreeItem.RenderSize.Height;
+                        double scrollHeight = expandedTreeItem.RenderSize.Height;
                         // The scroll distance is capped at the viewport height so a large subtree
                         // does not push the expanded node itself out of view.
-                        scrollHeight1 = Math.Min(expandedItemsTotalHeight, scrollViewer.ViewportHeight);
+                        scrollHeight = Math.Min(expandedItemsTotalHeight, scrollViewer.ViewportHeight);
 
                         // The size of the Tree View, when it gets far down enough, extends the height of the scroll viewer.  We can see how far the bottom of the 
                         // expanded item is from the top of the tree view, and if we scroll down by that far, it puts it in view.
-                        if ((generalTransform1.Value.OffsetY + scrollHeight1) > scrollViewer.ViewportHeight)
+                        if ((itemTransform.Value.OffsetY + scrollHeight) > scrollViewer.ViewportHeight)
                         {
-                            scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset + (generalTransform1.Value.OffsetY + scrollHeight1 - scrollViewer.ViewportHeight));
+                            scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset + (itemTransform.Value.OffsetY + scrollHeight - scrollViewer.ViewportHeight));
                         }
                     }
                 }

@@ -150,7 +150,7 @@ namespace Daltemex.Permission.Manager
             if (TreeView != null)
             {
                 var transform = item.TransformToAncestor(TreeView) as Transform;
-                var itemRect1 = VisualTreeHelper.GetDescendantBounds(item);
+                var itemRect = VisualTreeHelper.GetDescendantBounds(item);
 
                 // if it's above the visible part...
                 if (transform.Value.OffsetY < 0)
