@@ -51,10 +51,10 @@ namespace Daltemex.Moxie.PerformanceCounters.Snapshotting.Collections
             // compare unequal.
             for (var i = 0; i < x.Count; i++)
             {
-                var x1 = x[i];
-                var y1 = y[i];
+                var xCategory = x[i];
+                var yCategory = y[i];
 
-                result = comparer.Compare(x1, y1);
+                result = comparer.Compare(xCategory, yCategory);
 
                 if (result != 0)
                 {

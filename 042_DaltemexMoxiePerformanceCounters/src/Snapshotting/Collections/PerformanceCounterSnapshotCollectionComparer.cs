@@ -51,10 +51,10 @@ namespace Daltemex.Moxie.PerformanceCounters.Snapshotting.Collections
             // order compares unequal.
             for (var i = 0; i < x.Count; i++)
             {
-                var x1 = x[i];
-                var y1 = y[i];
+                var xCounter = x[i];
+                var yCounter = y[i];
 
-                result = comparer.Compare(x1, y1);
+                result = comparer.Compare(xCounter, yCounter);
 
                 if (result != 0)
                 {
