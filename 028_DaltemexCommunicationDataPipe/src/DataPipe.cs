@@ -886,15 +886,15 @@ namespace Daltemex.Communication.DataPipe
             break;
           }
           string locator = data.Substring(pos, newPos - pos);
-          int newPos2 = newPos + 1;
-          newPos = data.IndexOf("\r", newPos2);
+          int dataStart = newPos + 1;
+          newPos = data.IndexOf("\r", dataStart);
           string aData = "";
           if (newPos == -1)
           {
             buffer = data.Substring(pos);
             break;
           }
-          aData = data.Substring(newPos2, newPos - newPos2);
+          aData = data.Substring(dataStart, newPos - dataStart);
           pos = newPos + 1;
 
           if (LocatorHasCorrectOrder(locator))
