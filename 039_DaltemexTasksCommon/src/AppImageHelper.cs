@@ -11,8 +11,7 @@ namespace Daltemex.Tasks.Common
 		/// </summary>
 		public static BitmapImage GetImageForKnownType(ScriptRunMode runMode)
 		{
-			var runMode2 = runMode;
-			switch (runMode2)
+			switch (runMode)
 			{
 			case ScriptRunMode.Manual:
 				return ImageDpiHelper.GetImageResourse("Modules/ScriptManager/Tasks/Manual_small_144.png");
