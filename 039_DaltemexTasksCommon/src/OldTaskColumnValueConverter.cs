@@ -10,8 +10,8 @@ namespace Daltemex.Tasks.Common
 		{
 			// The parameter must be a boxed TaskColumnsEnum. A string parameter makes this cast
 			// throw.
-			TaskColumnsEnum enum2 = (TaskColumnsEnum)parameter;
-			return ToString(value, enum2);
+			TaskColumnsEnum column = (TaskColumnsEnum)parameter;
+			return ToString(value, column);
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
