@@ -1760,7 +1760,7 @@ namespace Daltemex.DataManager
 		{
 			System.Collections.Generic.IEnumerable<MetaDataDictionary> metadataCollection = new List<MetaDataDictionary>();
 
-			string mainwindowTitlee = string.Empty;
+			string windowTitle = string.Empty;
 
 			// The metadata selection is lazy, so it is re-evaluated each time it is enumerated
 			// below and reflects the selection list at that moment.
@@ -1788,17 +1788,17 @@ namespace Daltemex.DataManager
 					singleName = singleItem.Name;
 				}
 
-				mainwindowTitlee = string.Format("{0}", singleName);
+				windowTitle = string.Format("{0}", singleName);
 			}
 			else if (groupMetatadaDictionaries.Count() > 1)
 			{
-				mainwindowTitlee = Properties.Resources.MultipleItems;
+				windowTitle = Properties.Resources.MultipleItems;
 			}
 
 			MetaDataDictionary mainNameValue = new MetaDataDictionary();
 			mainNameValue.Add(
 				"Name",
-				new MetaDataField("Name", mainwindowTitlee, BackboneDataType.StringDataType));
+				new MetaDataField("Name", windowTitle, BackboneDataType.StringDataType));
 
 			((List<MetaDataDictionary>)metadataCollection).Add(mainNameValue);
 
@@ -1874,7 +1874,7 @@ namespace Daltemex.DataManager
 			metadataGroupDescriptions.GroupNames.Add(MetadataHeaderTemplateSelector.GroupName.Metadata);
 			theView.GroupDescriptions.Add(metadataGroupDescriptions);
 
-			PropertyWindow windowMetadata = new PropertyWindow(mainwindowTitlee, !currUserHaveWritePermissions);
+			PropertyWindow windowMetadata = new PropertyWindow(windowTitle, !currUserHaveWritePermissions);
 			windowMetadata.SelectedGroupChanged += this.PropertyWindowSelectedGroupChanged;
 
 			// Make the property browser window displaying user metadata to be multiselect
@@ -2767,7 +2767,7 @@ namespace Daltemex.DataManager
 				DataUtil.SetWorkspacePermission(draftAreaFolder, true);
 				
 				BackboneDataFolder sheetsFolder = null;
-				BackboneDataFolder scriptingFeldet = null;
+				BackboneDataFolder scriptingFolder = null;
 
 				// Subfolders are created in array order. Any single failure aborts and removes the
 				// workspace, including folders already made in the other area.
@@ -2784,13 +2784,13 @@ namespace Daltemex.DataManager
 
 						if (newSubFolder.Name == ServerExplorer.ScriptingFolderName)
 						{
-							scriptingFeldet = newSubFolder;
-							foreach (string folderName2 in ServerExplorer._ScriptingSubFolderNames)
+							scriptingFolder = newSubFolder;
+							foreach (string scriptingSubFolderName in ServerExplorer._ScriptingSubFolderNames)
 							{
-								BackboneDataFolder newSubFolder2;
-								if (Connection.TryAppendPublishFolder(scriptingFeldet, folderName2, out newSubFolder2))
+								BackboneDataFolder newScriptingSubFolder;
+								if (Connection.TryAppendPublishFolder(scriptingFolder, scriptingSubFolderName, out newScriptingSubFolder))
 								{
-									DataUtil.SetWorkspacePermission(newSubFolder2, true);
+									DataUtil.SetWorkspacePermission(newScriptingSubFolder, true);
 								}
 							}
 						}
