@@ -518,7 +518,7 @@ namespace Daltemex.Moxie.ServiceProcess
 				return;
 			}
 
-			_DefaultDataServerAlias = _LocalServer.DataServers[0].ToString();
+			_DefaultDataServerAlias = _LocalServer.DataServers[DefaultDataServerIndex].ToString();
 
 			_TraceSource.TraceInformation("OnLocalServerInitialized.DataServers[0] is {0}", _DefaultDataServerAlias);
 			_TraceSource.TraceInformation("OnLocalServerInitialized.IsDataServerConnected value is {0}", _LocalServer.IsDataServerConnected);
