@@ -201,7 +201,7 @@ namespace Daltemex.ScriptClientExtension
                         var locators = kv.Value.ScriptEvent.WatchedLocators.ToArray();
                         // Only tasks watching at least one locator with sheet offset settings are
                         // refreshed after an offset change.
-                        var result = locators.Where(l1 => l1 != null).Select(loc => loc.Path).Any(ScriptTaskParser.LocatorHasSheetOffsetSettings);
+                        var result = locators.Where(locator => locator != null).Select(loc => loc.Path).Any(ScriptTaskParser.LocatorHasSheetOffsetSettings);
 
                         if (result)
                         {
