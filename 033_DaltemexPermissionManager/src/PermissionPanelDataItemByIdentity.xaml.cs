@@ -223,10 +223,10 @@ namespace Daltemex.Permission.Manager
                 return null;
             }
 
-            IdentityAccessHolder pi = permList.PermissionList.Where(pi1 => string.Compare(pi1.CoreIdentity.Name, rController.Name) == 0
-                                                                && string.Compare(pi1.CoreIdentity.Domain, rController.Domain) == 0
-                                                                && string.Compare(pi1.CoreIdentity.Forest, rController.Forest) == 0
-                                                                && pi1.CoreIdentity.TypeOfIdentity == rController.TypeOfIdentity).FirstOrDefault<IdentityAccessHolder>();
+            IdentityAccessHolder pi = permList.PermissionList.Where(holder => string.Compare(holder.CoreIdentity.Name, rController.Name) == 0
+                                                                && string.Compare(holder.CoreIdentity.Domain, rController.Domain) == 0
+                                                                && string.Compare(holder.CoreIdentity.Forest, rController.Forest) == 0
+                                                                && holder.CoreIdentity.TypeOfIdentity == rController.TypeOfIdentity).FirstOrDefault<IdentityAccessHolder>();
 
             return pi;
         }
@@ -455,10 +455,10 @@ namespace Daltemex.Permission.Manager
                 return null;
             }
 
-            IdentityAccessHolder pi = PermList.PermissionList.Where(pi1 => string.Compare(pi1.CoreIdentity.Name, rController.Name) == 0
-                                                                && string.Compare(pi1.CoreIdentity.Domain, rController.Domain) == 0
-                                                                && string.Compare(pi1.CoreIdentity.Forest, rController.Forest) == 0
-                                                                && pi1.CoreIdentity.TypeOfIdentity == rController.TypeOfIdentity).FirstOrDefault<IdentityAccessHolder>();
+            IdentityAccessHolder pi = PermList.PermissionList.Where(holder => string.Compare(holder.CoreIdentity.Name, rController.Name) == 0
+                                                                && string.Compare(holder.CoreIdentity.Domain, rController.Domain) == 0
+                                                                && string.Compare(holder.CoreIdentity.Forest, rController.Forest) == 0
+                                                                && holder.CoreIdentity.TypeOfIdentity == rController.TypeOfIdentity).FirstOrDefault<IdentityAccessHolder>();
             if (pi != null)
             {
                 if (attribute == "Read")
@@ -513,10 +513,10 @@ namespace Daltemex.Permission.Manager
                 return null;
             }
 
-            IdentityAccessHolder pi = PermList.PermissionList.Where(pi1 => string.Compare(pi1.CoreIdentity.Name, rController.Name) == 0
-                                                                && string.Compare(pi1.CoreIdentity.Domain, rController.Domain) == 0
-                                                                && string.Compare(pi1.CoreIdentity.Forest, rController.Forest) == 0
-                                                                && pi1.CoreIdentity.TypeOfIdentity == rController.TypeOfIdentity).FirstOrDefault<IdentityAccessHolder>();
+            IdentityAccessHolder pi = PermList.PermissionList.Where(holder => string.Compare(holder.CoreIdentity.Name, rController.Name) == 0
+                                                                && string.Compare(holder.CoreIdentity.Domain, rController.Domain) == 0
+                                                                && string.Compare(holder.CoreIdentity.Forest, rController.Forest) == 0
+                                                                && holder.CoreIdentity.TypeOfIdentity == rController.TypeOfIdentity).FirstOrDefault<IdentityAccessHolder>();
             if (pi != null)
             {
                 return pi.Permission;
