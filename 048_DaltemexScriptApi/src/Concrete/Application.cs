@@ -419,8 +419,7 @@ namespace Daltemex.Script.Api.Concrete
             {
                 if (useLocators)
                 {
-                    IMoxieApplication[] response = BuildResponseFromApplicationSet(appSet, locators);
-                    return response;
+                    return BuildResponseFromApplicationSet(appSet, locators);
                 }
                 else
                 {
@@ -490,8 +489,7 @@ namespace Daltemex.Script.Api.Concrete
             // caller's order. A locator with no matching app, or whose app is deleted, stays null.
             if (useLocators)
             {
-                IMoxieApplication[] response = BuildResponseFromApplicationSet(appSet, locators);
-                return response;
+                return BuildResponseFromApplicationSet(appSet, locators);
             }
             else
             {

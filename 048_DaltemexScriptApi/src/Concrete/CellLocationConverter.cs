@@ -49,8 +49,7 @@ namespace Daltemex.Script.Api.Concrete
                 throw new ArgumentOutOfRangeException("rowNumber");
             }
 
-            string cellName = this.ToColumnName(columnNumber) + rowNumber;
-            return cellName;
+            return this.ToColumnName(columnNumber) + rowNumber;
         }
 
         /// <summary>
@@ -70,8 +69,7 @@ namespace Daltemex.Script.Api.Concrete
             int columnNumber = this.ToColumnNumber(column);
             int row = int.Parse(match.Groups["Row"].Value);
 
-            var cellLocation = new CellLocation(columnNumber, row);
-            return cellLocation;
+            return new CellLocation(columnNumber, row);
         }
 
         #endregion

@@ -665,8 +665,7 @@ namespace Daltemex.Script.Api.Concrete
                 var configValue = _configItem.Value as string;
                 if (!string.IsNullOrEmpty(configValue))
                 {
-                    var configData = new ClientConfigData(configValue);
-                    return configData;
+                    return new ClientConfigData(configValue);
                 }
             }
 
@@ -691,8 +690,7 @@ namespace Daltemex.Script.Api.Concrete
 
                 if (!string.IsNullOrEmpty(statusValue))
                 {
-                    var statusData = new CurrentStatusData(statusValue);
-                    return statusData;
+                    return new CurrentStatusData(statusValue);
                 }
             }
 
@@ -742,8 +740,7 @@ namespace Daltemex.Script.Api.Concrete
 
                 if (!string.IsNullOrEmpty(statusValue))
                 {
-                    var statusData = new CurrentStatusData(statusValue);
-                    return statusData;
+                    return new CurrentStatusData(statusValue);
                 }
             }
 
@@ -783,8 +780,7 @@ namespace Daltemex.Script.Api.Concrete
 
                 if (!string.IsNullOrEmpty(statusValue))
                 {
-                    var statusData = new CurrentStatusData(statusValue);
-                    return statusData;
+                    return new CurrentStatusData(statusValue);
                 }
             }
 

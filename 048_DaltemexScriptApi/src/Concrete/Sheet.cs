@@ -129,8 +129,7 @@ namespace Daltemex.Script.Api.Concrete
 
         public ICellRange GetCellRange(string anchorCell, string lastCell)
         {
-            ICellRange cellRange = new CellRange(this, anchorCell, lastCell);
-            return cellRange;
+            return new CellRange(this, anchorCell, lastCell);
         }
     }
 }

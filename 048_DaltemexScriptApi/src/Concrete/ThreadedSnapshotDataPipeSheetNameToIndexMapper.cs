@@ -25,15 +25,13 @@ namespace Daltemex.Script.Api.Concrete
 		public String GetGlobalSheetNameForIndex(Int32 sheetIndex)
 		{
 			EnsureInitialization();
-			var result = GetSheetNameInternalResult(_globalIndexes, sheetIndex);
-			return result;
+			return GetSheetNameInternalResult(_globalIndexes, sheetIndex);
 		}
 
 		public String GetLocalSheetNameForIndex(Int32 sheetIndex)
 		{
 			EnsureInitialization();
-			var result = GetSheetNameInternalResult(_localIndexes, sheetIndex);
-			return result;
+			return GetSheetNameInternalResult(_localIndexes, sheetIndex);
 		}
 
 		public Int32 GetSheetIndexForGlobalSheetName(String sheetName)

@@ -491,8 +491,7 @@ namespace Daltemex.Script.Api.Concrete.V3
             if (type != null)
             {
                 var newVal = NormalizeValue(type, value);
-                var retVal = new MetaDataField(name, newVal, type);
-                return retVal;
+                return new MetaDataField(name, newVal, type);
             }
 
             return null;

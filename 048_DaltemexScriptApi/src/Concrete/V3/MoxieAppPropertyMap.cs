@@ -214,8 +214,7 @@ namespace Daltemex.Script.Api.Concrete.V3
                 return null;
             }
 
-            var retVal = $"{appLocator}{AllPropertiesMap[propertyName]}";
-            return retVal;
+            return $"{appLocator}{AllPropertiesMap[propertyName]}";
         }
 
         /// <summary>

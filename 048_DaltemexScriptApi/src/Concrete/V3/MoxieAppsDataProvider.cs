@@ -390,8 +390,7 @@ namespace Daltemex.Script.Api.Concrete.V3
             {
                 // The type must be one of the GUIDs listed in InitializeValidTypes, and it must be
                 // stored as a Guid, not as its text.
-                bool folderValidType = field.Value is Guid && _allValidTypes.Contains((Guid)field.Value);
-                return folderValidType;
+                return field.Value is Guid && _allValidTypes.Contains((Guid)field.Value);
             }
 
             return false;
@@ -655,8 +654,7 @@ namespace Daltemex.Script.Api.Concrete.V3
             }
 
             string propertyName = applicationPropertyDataItem.Name;
-            string parentLocator = MoxieAppPropertyMap.GetParentLocatorForDataItem(locator, propertyName);
-            return parentLocator;
+            return MoxieAppPropertyMap.GetParentLocatorForDataItem(locator, propertyName);
         }
 
         /// <summary>
