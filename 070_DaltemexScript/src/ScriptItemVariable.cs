@@ -161,14 +161,12 @@ namespace Daltemex.Script
 
         public static Boolean IsValidClrType(String type)
         {
-            Boolean result = ValidClrTypes.FirstOrDefault(t => t.Name == type) != null;
-            return result;
+            return ValidClrTypes.FirstOrDefault(t => t.Name == type) != null;
         }
 
         public static Boolean IsValidMoxieBackboneDataItemType(String type)
         {
-            Boolean result = ValidMoxieBackboneDataItemTypes.FirstOrDefault(t => t.Name == type) != null;
-            return result;
+            return ValidMoxieBackboneDataItemTypes.FirstOrDefault(t => t.Name == type) != null;
         }
 
         /// <summary>

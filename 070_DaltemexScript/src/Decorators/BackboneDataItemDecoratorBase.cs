@@ -242,8 +242,7 @@ namespace Daltemex.Script.Decorators
             {
                 // Enum.Parse throws on null, empty or unknown names, and all of these map to
                 // Unknown. A numeric string still parses even when no member has that value.
-                ScriptEventStatus result = (ScriptEventStatus)Enum.Parse(typeof(ScriptEventStatus), GetMetaDataStringValue(key));
-                return result;
+                return (ScriptEventStatus)Enum.Parse(typeof(ScriptEventStatus), GetMetaDataStringValue(key));
             }
             catch (Exception)
             {
