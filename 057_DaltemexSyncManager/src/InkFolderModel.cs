@@ -41,13 +41,11 @@ namespace Daltemex.SyncManager
       {
         if (useOpen)
         {
-          BitmapSource image = ImageDpiHelper.GetImageResourse("Common/Tree/FolderOpen_Small_96.png");
-          return image;
+          return ImageDpiHelper.GetImageResourse("Common/Tree/FolderOpen_Small_96.png");
         }
         else
         {
-          BitmapSource image = ImageDpiHelper.GetImageResourse("Common/Tree/FolderClose_Small_96.png"); 
-          return image;
+          return ImageDpiHelper.GetImageResourse("Common/Tree/FolderClose_Small_96.png");
         }
       }
 

@@ -578,8 +578,7 @@ namespace Daltemex.SyncManager
                 return string.Format(CultureInfo.InvariantCulture, "{0} {1}", MessageResources.TaskNameDefaultValue, "1");
             }
 
-            string candidateName = GenerateNameWithSpace(newTaskList.ToList(), MessageResources.TaskNameDefaultValue);
-            return candidateName;
+            return GenerateNameWithSpace(newTaskList.ToList(), MessageResources.TaskNameDefaultValue);
         }
 
         /// <summary>

@@ -118,8 +118,7 @@ namespace Daltemex.SyncManager
             {
                 try
                 {
-                    string s = Clipboard.GetText().Trim();
-                    return s;
+                    return Clipboard.GetText().Trim();
                 }
                 catch (System.Exception)
                 {
