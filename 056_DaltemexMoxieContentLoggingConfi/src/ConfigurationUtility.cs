@@ -93,8 +93,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration
                 new LogServerCacheConfigurationSerializer()
             };
 
-            ISerializerService result = new SerializerService(serializers);
-            return result;
+            return new SerializerService(serializers);
         }
 
         /// <summary>
