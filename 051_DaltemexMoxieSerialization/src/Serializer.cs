@@ -185,8 +185,7 @@ namespace Daltemex.Moxie.Serialization
         {
             // RoundtripKind keeps the DateTimeKind: UTC values end in "Z", local values carry an
             // offset, and unspecified values carry neither.
-            string text = System.Xml.XmlConvert.ToString(dateTime, XmlDateTimeSerializationMode.RoundtripKind);
-            return text;
+            return System.Xml.XmlConvert.ToString(dateTime, XmlDateTimeSerializationMode.RoundtripKind);
         }
 
         /// <summary>
@@ -215,8 +214,7 @@ namespace Daltemex.Moxie.Serialization
         {
             // TimeSpan formatting writes the magnitude only, so the sign is added here. For
             // example, minus 90 minutes gives "-0.01:30:00.0000000".
-            string text = (timeSpan < TimeSpan.Zero ? "-" : "") + timeSpan.ToString(TimeSpanFormat, CultureInfo.InvariantCulture);
-            return text;
+            return (timeSpan < TimeSpan.Zero ? "-" : "") + timeSpan.ToString(TimeSpanFormat, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
