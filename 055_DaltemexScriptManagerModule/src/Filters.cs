@@ -117,8 +117,7 @@ namespace Daltemex.Script.Manager.Module
 
             // Two non-numeric values are compared ordinally, ignoring case, so "abc" and "ABC" are
             // equal.
-            var compareValue = string.Compare(left, right, StringComparison.OrdinalIgnoreCase);
-            return compareValue;
+            return string.Compare(left, right, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>

@@ -148,8 +148,7 @@ namespace Daltemex.Script.Manager.Module
                 return 1;
             }
             // if both are not numbers then we will make simple string compare
-            var stringComparer = string.Compare(left, right, StringComparison.OrdinalIgnoreCase);
-            return stringComparer;
+            return string.Compare(left, right, StringComparison.OrdinalIgnoreCase);
         }
 
         private string GetChildItemValue(MoxieFolderItem task, string itemToFind)
