@@ -421,8 +421,7 @@ namespace Daltemex.Schedule
             var lastAptEnd = lastApt.Start;
             var aptInterval = lastAptStart - lastAptEnd;
 
-            var retVal = startDateTime.Add(aptInterval);
-            return retVal;
+            return startDateTime.Add(aptInterval);
         }
         /// <summary>
         /// Conflictses the exist.
@@ -1416,8 +1415,7 @@ namespace Daltemex.Schedule
         private static byte[] StringToUTF8ByteArray(String pXmlString)
         {
             var encoding = new UTF8Encoding();
-            var byteArray = encoding.GetBytes(pXmlString);
-            return byteArray;
+            return encoding.GetBytes(pXmlString);
         }
 
         #endregion _StaticMethods
