@@ -213,8 +213,7 @@ namespace Daltemex.Studio
                 Properties.Resources.StudioUpgradeUserConsent2);
             var dlgTitle = Properties.Resources.StudioUpgradeUserConsentTitle;
             var dlgResult = MessageBox.Show(MainForm, dlgMessage, dlgTitle, MessageBoxButton.YesNo, MessageBoxImage.Question);
-            var ret = dlgResult == MessageBoxResult.Yes;
-            return ret;
+            return dlgResult == MessageBoxResult.Yes;
         }
 
         /// <summary>
@@ -276,13 +275,11 @@ namespace Daltemex.Studio
             UpdateProgressUserInterface(string.Format(Properties.Resources.StudioUpgradeS1LocatingPackageDataItem, _remotepath));
             Func<string, BackboneDataPointer> pointerResolution = dataServerPath =>
                                                                       {
-                                                                          var ret = _dataServer.ResolvePointer(dataServerPath);
-                                                                          return ret;
+                                                                          return _dataServer.ResolvePointer(dataServerPath);
                                                                       };
             Func<BackboneDataPointer, BackboneDataItem> itemResolution = pointer =>
                                                             {
-                                                                var ret = _dataServer[pointer] as BackboneDataItem;
-                                                                return ret;
+                                                                return _dataServer[pointer] as BackboneDataItem;
                                                             };
 
             // The progress handler is attached only once because the data server connection
@@ -682,8 +679,7 @@ namespace Daltemex.Studio
             {
                 Assembly assem = Assembly.GetExecutingAssembly();
                 AssemblyName assemName = assem.GetName();
-                Version ver = assemName.Version;
-                return ver;
+                return assemName.Version;
             }
         }
 
@@ -815,8 +811,7 @@ namespace Daltemex.Studio
         public static Version GetVersion(Assembly assembly)
         {
             AssemblyName assemName = assembly.GetName();
-            Version ver = assemName.Version;
-            return ver;
+            return assemName.Version;
         }
 
 

@@ -308,8 +308,7 @@ namespace Daltemex.Studio
                 }
             }
 
-            var returnValue = sb.ToString();
-            return returnValue;
+            return sb.ToString();
         }
 
         /// <summary>

@@ -57,8 +57,7 @@ namespace Daltemex.Studio.Modules
         {
             // The host is tied to whatever window is the main window at the moment the module is
             // set up.
-            StudioHost host = new StudioHost(addIn) { ApplicationMainForm = Application.Current.MainWindow };
-            return host;
+            return new StudioHost(addIn) { ApplicationMainForm = Application.Current.MainWindow };
         }
 
         /// <summary>
@@ -70,8 +69,7 @@ namespace Daltemex.Studio.Modules
         {
             // All three strings start empty; the module's Init and SetupModule fill in name,
             // version and path afterwards.
-            ModuleProperties studioProperties = new ModuleProperties(string.Empty, string.Empty, string.Empty);
-            return studioProperties;
+            return new ModuleProperties(string.Empty, string.Empty, string.Empty);
         }
 
         /// <summary>

@@ -56,8 +56,7 @@ namespace Daltemex.Studio.RSS
                 if (String.Compare(segments[i], "Click here to read more", true) == 0)
                 {
                     //Get RSS Link
-                    Uri rssLink = GetHRef(segments[i - 1]);
-                    return rssLink;
+                    return GetHRef(segments[i - 1]);
                 }
             }
 

@@ -14,8 +14,7 @@ namespace Daltemex.Studio.Upgrade
 		public static string BuildMsiCommandLineArguments(string msilocalPath)
 		{
 			var msiArgs = new RemoteDeploymentArgs();
-			var result = msiArgs.BuildMSIArguments(Client.Studio, msilocalPath);
-			return result;
+			return msiArgs.BuildMSIArguments(Client.Studio, msilocalPath);
 		}
 
 		public static string GetStudioRestartArguments(string studioPath, string studioArguments, Version newVersion, double windowLeft, double windowTop)
@@ -32,15 +31,13 @@ namespace Daltemex.Studio.Upgrade
 			var x = Math.Round(windowLeft).ToString(CultureInfo.InvariantCulture);
 			var y = Math.Round(windowTop).ToString(CultureInfo.InvariantCulture);
 			var point = String.Format("{0},{1}", x, y);
-			var arguments = String.Format("{0}=\"{1}\" {2}=\"{3}\" {4}={5} {6}={7}", StudioPathKey, studioPath, StudioArguments, studioArguments, StudioNewVersion, vs, MonitorWindowPosision, point);
-			return arguments;
+			return String.Format("{0}=\"{1}\" {2}=\"{3}\" {4}={5} {6}={7}", StudioPathKey, studioPath, StudioArguments, studioArguments, StudioNewVersion, vs, MonitorWindowPosision, point);
 		}
 
 		public static string FormatForDialogBox(string part1, string part2)
 		{
 			// Yields part1, a newline, then part2.
-			var message = String.Format("{1}{0}{2}", Environment.NewLine, part1, part2);
-			return message;
+			return String.Format("{1}{0}{2}", Environment.NewLine, part1, part2);
 		}
 	}
 }
