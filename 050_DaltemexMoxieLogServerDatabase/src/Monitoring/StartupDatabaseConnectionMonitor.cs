@@ -488,8 +488,7 @@ namespace Daltemex.Moxie.LogServer.Database.Monitoring
             var connectionString =
                 new SqlClientConnectionStringFactory().GetAConnectionStringNoCatalog(dbConfig);
         
-            var dbFound = DatabaseExistsInternal(dbConfig.DatabaseName, connectionString);
-            return dbFound;
+            return DatabaseExistsInternal(dbConfig.DatabaseName, connectionString);
         }
 
 

@@ -252,8 +252,7 @@ namespace Daltemex.Moxie.LogServer.Database.SqlClient
         protected string GetConnectionString()
         {
             SqlClientConnectionStringFactory connectionStringFactory = new SqlClientConnectionStringFactory();
-            string connectionString = connectionStringFactory.GetAConnectionStringWithCatalog(this._DatabaseConfiguration);
-            return connectionString;
+            return connectionStringFactory.GetAConnectionStringWithCatalog(this._DatabaseConfiguration);
         }
 
         #endregion Methods

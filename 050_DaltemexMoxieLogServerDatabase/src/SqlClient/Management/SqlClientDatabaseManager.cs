@@ -289,8 +289,7 @@ namespace Daltemex.Moxie.LogServer.Database.SqlClient.Management
             // cache.
             using (var conn = new System.Data.SqlClient.SqlConnection(_CreatorConnectionString))
             {
-                var exists = DatabaseHelper.DatabaseExists(databaseName, conn);
-                return exists;
+                return DatabaseHelper.DatabaseExists(databaseName, conn);
             }
         }
 
