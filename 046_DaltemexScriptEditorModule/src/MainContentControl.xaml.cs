@@ -809,8 +809,7 @@ namespace Daltemex.Script.Editor.Module
  {
  // Locators use '|' separators, so "||Data|Workspaces|Foo" gives "Foo". Other paths lose their
  // directory and extension.
- var itemName = fileName.Substring(fileName.LastIndexOf("|", StringComparison.Ordinal) + 1);
- return itemName;
+ return fileName.Substring(fileName.LastIndexOf("|", StringComparison.Ordinal) + 1);
  }
  return Path.GetFileNameWithoutExtension(fileName);
  }

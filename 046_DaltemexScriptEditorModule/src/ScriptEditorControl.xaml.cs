@@ -137,8 +137,7 @@ namespace Daltemex.Script.Editor.Module
                         // control.
                         try
                         {
-                            var result = IronPythonScriptValidator.GetAllErrors(scriptText);
-                            return result;
+                            return IronPythonScriptValidator.GetAllErrors(scriptText);
                         }
                         catch (Exception)
                         {
