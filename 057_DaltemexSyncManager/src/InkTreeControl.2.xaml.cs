@@ -1,4 +1,0 @@
-namespace Daltemex.SyncManager
-{
-
-}
