@@ -118,13 +118,13 @@ namespace Daltemex.Script.Api.Concrete
                 }
 
                 // Get the uncommitted value.
-                string val = _Sheet.Data.GetPendingUpdates(this.Sheet.FullPath, ColumnNumber, RowNumber);
+                string pendingValue = _Sheet.Data.GetPendingUpdates(this.Sheet.FullPath, ColumnNumber, RowNumber);
                 // Null means no pending update; an empty string is a real pending value and is
                 // returned as is.
-                if (val != null)
+                if (pendingValue != null)
                 {
                     // We have an uncommitted value.
-                    return val;
+                    return pendingValue;
                 }
 
                 // Get the host value.

@@ -125,7 +125,7 @@ namespace Daltemex.Script.Api.Concrete.V3
 		/// <returns>The MetadataFieldLite obtained from the input raw string</returns>
 		internal static HashSet<MetadataFieldLite> GetFields(string metaDataStringRaw)
 		{
-			object d;
+			object fieldValue;
 			if (string.IsNullOrEmpty(metaDataStringRaw))
 			{
 				// Null or empty text gives null rather than an empty set, and callers must handle
@@ -133,8 +133,8 @@ namespace Daltemex.Script.Api.Concrete.V3
 				return null;
 			}
 
-			TelvidorMetaDataCollection o;
-			if (!TelvidorMetaDataCollection.TryParse(metaDataStringRaw, out o))
+			TelvidorMetaDataCollection metaData;
+			if (!TelvidorMetaDataCollection.TryParse(metaDataStringRaw, out metaData))
 			{
 				Trace.TraceError("Metadata value not set or corrupt.");
 				// Text that cannot be parsed also gives null, so callers cannot tell it apart from
@@ -142,24 +142,24 @@ namespace Daltemex.Script.Api.Concrete.V3
 				return null;
 			}
 
-			var date = new HashSet<MetadataFieldLite>(new MetadataFieldLiteComparer());
+			var fields = new HashSet<MetadataFieldLite>(new MetadataFieldLiteComparer());
 			BackboneDataType dataType;
-			string str;
-			foreach (var md in o.MetaDataFields)
+			string rawValue;
+			foreach (var md in metaData.MetaDataFields)
 			{
 				// Unknown type names give null and fall back to a string field holding the raw
 				// text.
 				dataType = BackboneDataType.GetDataType(md.DataType, StorageType.XmlString);
-				str = md.Value;
+				rawValue = md.Value;
 				if (dataType != null)
 				{
 					try
 					{
-						if (!dataType.TryDeserializeFromString(str, out d))
+						if (!dataType.TryDeserializeFromString(rawValue, out fieldValue))
 						{
 							// A value that does not parse keeps its declared type but holds the
 							// raw string.
-							d = str;
+							fieldValue = rawValue;
 						}
 					}
 					catch (Exception exception)
@@ -171,18 +171,18 @@ namespace Daltemex.Script.Api.Concrete.V3
 						// Non-critical deserialization exceptions downgrade the field to a plain
 						// string rather than failing the whole read.
 						dataType = BackboneDataType.StringDataType;
-						d = md.Value;
+						fieldValue = md.Value;
 						LogMessage.WriteTrace(string.Concat("Deserialization Error: ", exception.Message));
 					}
 				}
 				else
 				{
 					dataType = BackboneDataType.StringDataType;
-					d = str;
+					fieldValue = rawValue;
 				}
-				date.Add(new MetadataFieldLite(md.Name, dataType, d));
+				fields.Add(new MetadataFieldLite(md.Name, dataType, fieldValue));
 			}
-			return date;
+			return fields;
 		}
 
 		/// <summary>

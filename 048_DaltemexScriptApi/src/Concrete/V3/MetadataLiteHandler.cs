@@ -530,16 +530,16 @@ namespace Daltemex.Script.Api.Concrete.V3
                 }
                 else if (type == BackboneDataType.StringChoiceDataType)
                 {
-                    var fType = MetadataFieldTypeFormat.GetFieldTypeFormat(name, MetadataStorage());
+                    var fieldTypeFormat = MetadataFieldTypeFormat.GetFieldTypeFormat(name, MetadataStorage());
 
-                    if (value is string vS)
+                    if (value is string stringValue)
                     {
                         // A multi-choice value is a comma-separated list; every element must be
                         // one of the allowed choices, compared without regard to case. Example:
                         // the format "a,b,c" accepts the value "A,c" but rejects "a,d".
-                        var choice = fType.FieldFormat.Split(',');
-                        var val = vS.Split(',');
-                        foreach (var item in val)
+                        var choice = fieldTypeFormat.FieldFormat.Split(',');
+                        var values = stringValue.Split(',');
+                        foreach (var item in values)
                         {
                             if (!choice.Contains(item, StringComparer.OrdinalIgnoreCase))
                             {
@@ -554,12 +554,12 @@ namespace Daltemex.Script.Api.Concrete.V3
                 }
                 else if (type == BackboneDataType.StringSingleChoiceDataType)
                 {
-                    var fType = MetadataFieldTypeFormat.GetFieldTypeFormat(name, MetadataStorage());
+                    var fieldTypeFormat = MetadataFieldTypeFormat.GetFieldTypeFormat(name, MetadataStorage());
 
-                    if (value is string vS)
+                    if (value is string stringValue)
                     {
-                        var choice = fType.FieldFormat.Split(',');
-                        if (!choice.Contains(vS, StringComparer.OrdinalIgnoreCase))
+                        var choice = fieldTypeFormat.FieldFormat.Split(',');
+                        if (!choice.Contains(stringValue, StringComparer.OrdinalIgnoreCase))
                         {
                             return false;
                         }
