@@ -36,10 +36,10 @@ namespace Daltemex.Moxie.Serialization
 			while (reader.NodeType != XmlNodeType.EndElement)
 			{
 				object key = reader.GetAttribute("SheetName");
-				object val = reader.GetAttribute("Value");
+				object value = reader.GetAttribute("Value");
                 // Attribute values are strings, so the casts work only when TKey and TValue are
                 // string. A repeated SheetName makes Add throw.
-                this.Add((TKey)key, (TValue)val);
+                this.Add((TKey)key, (TValue)value);
 				reader.Read();
 			}
 			reader.ReadEndElement();
