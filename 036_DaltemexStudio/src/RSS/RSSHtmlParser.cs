@@ -369,11 +369,11 @@ namespace Daltemex.Studio.RSS
             char[] charString = inputString.ToCharArray();
             for(int i = 0; i < charString.Length; i++)
             {            
-                char val = charString[i];
-                if (val == 150 || val == 151)
+                char character = charString[i];
+                if (character == 150 || character == 151)
                 {
                     charString[i] = '-';
-                }else if (val == 146){
+                }else if (character == 146){
                     charString[i] = '\'';
                 }
             }
