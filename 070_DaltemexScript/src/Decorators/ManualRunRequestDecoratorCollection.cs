@@ -26,22 +26,22 @@ namespace Daltemex.Script.Decorators
         {
             get
             {
-                StringBuilder str = new StringBuilder();
+                StringBuilder details = new StringBuilder();
                 for (var i = 0; i < this.Count; i++)
                 {
-                    string cur = this[i].Item.RequestDateTime.Value.ToString("MMM d, yyyy hh:mmtt") + " - " + this[i].Item.EventName;
+                    string line = this[i].Item.RequestDateTime.Value.ToString("MMM d, yyyy hh:mmtt") + " - " + this[i].Item.EventName;
                     // The last line gets no trailing newline, and an empty collection yields an
                     // empty string.
                     if (i < this.Count - 1)
                     {
-                        str.AppendLine(cur);
+                        details.AppendLine(line);
                     }
                     else
                     {
-                        str.Append(cur);
+                        details.Append(line);
                     }
                 }
-                return str.ToString();
+                return details.ToString();
             }
         }
 
