@@ -511,7 +511,7 @@ namespace Daltemex.Studio
 
                 IEnumerable<string> favorites =
                     from el in favoritesSetting.Elements("FavoriteItem").Attributes("Label")
-                    select (string)el.Value;
+                    select el.Value;
 
                 foreach (var favorite in favorites)
                 {
@@ -636,7 +636,7 @@ namespace Daltemex.Studio
 
                 IEnumerable<string> DefaultQATCommands =
                     from el in QATSetting.Elements("QuickAccessToolbarItem").Attributes("Command")
-                    select (string)el.Value;
+                    select el.Value;
 
                 // set the selected ones to qat
                 foreach (var item in DefaultQATCommands)
