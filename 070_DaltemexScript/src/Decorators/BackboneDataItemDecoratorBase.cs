@@ -199,14 +199,14 @@ namespace Daltemex.Script.Decorators
                 {
                     // A missing date is stored as an empty string, which GetMetaDataDateTimeValue
                     // reads back as null.
-                    SetMetaDataValue(key, (object)string.Empty);
+                    SetMetaDataValue(key, string.Empty);
                 }
                 else
                 {
                     // Converted to UTC first and written in the "u" pattern, yyyy-MM-dd HH:mm:ssZ.
                     // This keeps stored values independent of the local time zone, and
                     // GetMetaDataDateTimeValue converts them back to local time.
-                    SetMetaDataValue(key, (object)value.Value.ToUniversalTime().ToString("u"));
+                    SetMetaDataValue(key, value.Value.ToUniversalTime().ToString("u"));
                 }
             }
             catch (Exception)
