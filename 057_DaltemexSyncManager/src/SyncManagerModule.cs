@@ -220,7 +220,7 @@ namespace Daltemex.SyncManager
             DoLocaltization();
             // Properties.Name holds the fixed English application name, not the localized one, so
             // the host can identify the module by it.
-            HostExtras.LanguageChanged((string)Properties.Name);
+            HostExtras.LanguageChanged(Properties.Name);
         }
 
         private void DoLocaltization()
