@@ -831,16 +831,16 @@ namespace Daltemex.Studio
                 // already have a default value, so we don't need to do anything here.
             }
 
-            var cmColumeum = xmlIn.GetAttribute("ClassicViewMainColumnWidth");
+            var classicViewMainColumnWidth = xmlIn.GetAttribute("ClassicViewMainColumnWidth");
 
             try
             {
-                if (!string.IsNullOrEmpty(cmColumeum))
+                if (!string.IsNullOrEmpty(classicViewMainColumnWidth))
                 {
-                    var cmVauoeo = gridLengthConverter.ConvertFromString(null, System.Globalization.CultureInfo.InvariantCulture, cmColumeum);
-                    if (cmVauoeo != null)
+                    var mainColumnWidthValue = gridLengthConverter.ConvertFromString(null, System.Globalization.CultureInfo.InvariantCulture, classicViewMainColumnWidth);
+                    if (mainColumnWidthValue != null)
                     {
-                        Current.ClassicViewMainColumnWidth = (GridLength)cmVauoeo;
+                        Current.ClassicViewMainColumnWidth = (GridLength)mainColumnWidthValue;
                     }
                 }
             }
