@@ -60,7 +60,7 @@ namespace Daltemex.Script.Decorators
         {
             get
             {
-                var items = from bdisd in this select bdisd.BackboneDataItem;
+                var items = from decorator in this select decorator.BackboneDataItem;
                 return items.ToArray();
             }
         }
@@ -82,7 +82,7 @@ namespace Daltemex.Script.Decorators
                 {
                     throw new ArgumentOutOfRangeException("The collection does not contain a decorator for the backbone data item " + dataItem.Pointer.FullPath);
                 }
-                return (from bdisd in this where object.ReferenceEquals(bdisd.BackboneDataItem, dataItem) select bdisd).FirstOrDefault();
+                return (from decorator in this where object.ReferenceEquals(decorator.BackboneDataItem, dataItem) select decorator).FirstOrDefault();
             }
         }
 
@@ -97,7 +97,7 @@ namespace Daltemex.Script.Decorators
                 {
                     throw new ArgumentOutOfRangeException("The collection does not contain a decorator for the specified item.");
                 }
-                return (from bdisd in this where object.ReferenceEquals(bdisd.Item, item) select bdisd).FirstOrDefault();
+                return (from decorator in this where object.ReferenceEquals(decorator.Item, item) select decorator).FirstOrDefault();
             }
         }
 
@@ -143,12 +143,12 @@ namespace Daltemex.Script.Decorators
 
         public bool Contains(BackboneDataItem backboneDataItem)
         {
-            return (from bdisd in this where object.ReferenceEquals(bdisd.BackboneDataItem, backboneDataItem) select bdisd).FirstOrDefault() != null;
+            return (from decorator in this where object.ReferenceEquals(decorator.BackboneDataItem, backboneDataItem) select decorator).FirstOrDefault() != null;
         }
 
         public bool Contains(TItem item)
         {
-            return (from bdisd in this where object.ReferenceEquals(bdisd.Item, item) select bdisd).FirstOrDefault() != null;
+            return (from decorator in this where object.ReferenceEquals(decorator.Item, item) select decorator).FirstOrDefault() != null;
         }
 
         /// <summary>
