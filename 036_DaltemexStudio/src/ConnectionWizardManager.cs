@@ -35,7 +35,7 @@ namespace Daltemex.Studio
             SetupConnection(true);
             // ShowWizard returns a nullable result. Only an explicit true counts as success, so
             // both cancel and null give false.
-            var r = ((Wizard)ConnectionWizard).ShowWizard(window);
+            var r = ConnectionWizard.ShowWizard(window);
 
             return r.HasValue && r.Value;
         }
@@ -49,7 +49,7 @@ namespace Daltemex.Studio
         public static bool Show(Window window, string title)
         {
             SetupConnection(false);
-            var r = ((Wizard)ConnectionWizard).ShowWizard(window);
+            var r = ConnectionWizard.ShowWizard(window);
 
             return r.HasValue && r.Value;
         }

@@ -29,7 +29,7 @@ namespace Daltemex.Studio
                 moduleProperties = value;
                 // Keeps the typed copy here and also hands it to the add-in as its base
                 // properties.
-                AddIn.Properties = ((Daltemex.Module.PropertiesBase)value);
+                AddIn.Properties = value;
             }
         }
         public PropertiesBase Properties { get { return AddIn.Properties; } set { AddIn.Properties = value; } }
@@ -44,7 +44,7 @@ namespace Daltemex.Studio
                 studioHost = value;
                 // Setting StudioHost also replaces the add-in's Host; setting Host alone leaves
                 // the studioHost field unchanged.
-                AddIn.Host = ((Daltemex.Module.HostBase)value);
+                AddIn.Host = value;
             }
         }
 

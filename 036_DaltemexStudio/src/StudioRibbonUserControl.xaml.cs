@@ -130,7 +130,7 @@ namespace Daltemex.Studio
                 // which is the reason for the delay
                 var timer = new System.Windows.Threading.DispatcherTimer()
                                 {
-                                    Interval = new TimeSpan((long)100)
+                                    Interval = new TimeSpan(100)
                                 };
 
                 // This will have to be called in a timer event because the ribbon has to re-arrang its internals first -- if we change the settings here, they don't show

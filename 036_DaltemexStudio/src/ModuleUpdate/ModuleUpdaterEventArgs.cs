@@ -28,7 +28,7 @@ namespace Daltemex.Studio.ModuleUpdate
 			DataItem = dataItem;
 			Change = change;
 			// The data item must be a BackboneData, or this cast throws InvalidCastException.
-			Name = ((BackboneData)dataItem).Name;
+			Name = dataItem.Name;
 		}
 
 		public ModuleUpdaterEventArgs(ModuleInfo moduleInfo, ModuleUpdaterChange change)

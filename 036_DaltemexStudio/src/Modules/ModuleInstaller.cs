@@ -60,7 +60,7 @@ namespace Daltemex.Studio.Modules
 			EventHandler<OperationResultEventArgs<bool>> installCompleted = InstallCompleted;
 			if (installCompleted != null)
 			{
-				installCompleted(this, new OperationResultEventArgs<bool>(succeeded, (OperationError)null, false, userState));
+				installCompleted(this, new OperationResultEventArgs<bool>(succeeded, null, false, userState));
 			}
 		}
 

@@ -328,7 +328,7 @@ namespace Daltemex.Studio.SimplifiedUi
         /// </summary>
         private void NavigationRequest(object sender, NavigationPanelEventArgs e)
         {
-            DataService dataService = App.ServiceManager.GetDataService() as DataService;
+            DataService dataService = App.ServiceManager.GetDataService();
             // Records whether the request came from the home page. The back panel then leads to
             // Home if so, and to My Resources otherwise.
             bool onHomePage = Equals(e.Source, _pageHome);
