@@ -266,7 +266,7 @@ namespace Daltemex.Script.Editor.Module
  {
  var changed = _Documents[idx].IsChangedSinceLastSave;
  // Returns at the first changed document. An empty collection gives false.
- if (changed is bool && (bool)changed == true)
+ if (changed is bool && changed == true)
  return true;
  }
  return false;

@@ -237,7 +237,7 @@ namespace Daltemex.Script.Editor.Module {
                 if (child.IsChangedSinceLastSave) {
                     // Selects the tab by its header so the user can see which script the prompt is
                     // about.
-                    HostExtras.Select(this.ApplicationName, ((HeaderedContentControl)child.DockWindow).Header.ToString());
+                    HostExtras.Select(this.ApplicationName, child.DockWindow.Header.ToString());
                     var result = MoxieTabControl.SaveTabPrompt(_mainContentControl.GetTabHeader(child.DockWindow));
                     switch (result) {
                         case System.Windows.Forms.DialogResult.Cancel:
