@@ -635,9 +635,7 @@ namespace Daltemex.Script.Api.Concrete
                         foreach (var property in _coreApp.GetAppProperties())
                         {
                             var canUpdate = MoxieAppPropertyMap.CanItemValueBeUpdated(property.Name);
-                            // The cast throws if the core app gives a property that is not a
-                            // BackboneDataItem.
-                            var item = new MoxieItem((BackboneDataItem)property, canUpdate, this);
+                            var item = new MoxieItem(property, canUpdate, this);
                             _applicationItems.Add(item.Name, item);
                         }
 
