@@ -527,7 +527,7 @@ namespace Daltemex.Script.Manager.Module {
 		void EditTask(string taskData, string filename) {
 			if (!string.IsNullOrEmpty(taskData)) {
 				// Returns quietly when the task data does not parse into a script event.
-				ScriptEvent sEvent = (ScriptEvent)ScriptEventProcessor.GetScriptTask(filename, taskData);
+				ScriptEvent sEvent = ScriptEventProcessor.GetScriptTask(filename, taskData);
 				if (sEvent is null)
 					return;
 

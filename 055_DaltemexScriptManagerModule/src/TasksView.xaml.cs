@@ -265,7 +265,7 @@ namespace Daltemex.Script.Manager.Module
          Daltemex.Tasks.Common.DataServerScriptTasks.InitializeDataServerScriptTaskCollection(_moduleRef.DataServer);
          _tasksGrid.BindData(Daltemex.Tasks.Common.DataServerScriptTasks.AllScriptTasks());
          _tasksGrid.PreviewKeyDown += TasksGrid_PreviewKeyDown;
-         _allTasks = new Daltemex.Tasks.Common.TaskColumnController("AllTasks", (StandardGridControl)_tasksGrid, _moduleRef.LocalServer);
+         _allTasks = new Daltemex.Tasks.Common.TaskColumnController("AllTasks", _tasksGrid, _moduleRef.LocalServer);
          _allTasks.SetupDefaultProperties(false);
          _allTasks.LoadTaskViewFromStorage();
          // The first two columns are hidden only when there are at least two columns.
@@ -278,7 +278,7 @@ namespace Daltemex.Script.Manager.Module
 
          // Tasks already present at binding time get a PropertyChanged handler here; later adds
          // and removes are handled by the collection notification.
-         SetupTaskEvents(Daltemex.Tasks.Common.DataServerScriptTasks.AllScriptTasks() as IList);
+         SetupTaskEvents(Daltemex.Tasks.Common.DataServerScriptTasks.AllScriptTasks());
          Daltemex.Tasks.Common.DataServerScriptTasks.AllScriptTasks().CollectionChanged += TaskCollection_Changed;
       }
 
