@@ -22,7 +22,7 @@ namespace Daltemex.SyncManager
         public bool SyncLoggingEnabled
         {
             // An indeterminate (null) check state reads as logging disabled.
-            get { return (bool)(_useLogging.IsChecked == null ? false : (bool)_useLogging.IsChecked); }
+            get { return _useLogging.IsChecked == null ? false : (bool)_useLogging.IsChecked; }
             set { _useLogging.IsChecked = value; }
         }
 

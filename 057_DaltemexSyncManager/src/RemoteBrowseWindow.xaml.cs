@@ -30,7 +30,7 @@ namespace Daltemex.SyncManager
         //static member, so we hook onto this class type
         public static readonly DependencyProperty SelectedPathProperty =
             DependencyProperty.Register("SelectedPath", typeof(RemoteResource), typeof(RemoteBrowseWindow),
-            new UIPropertyMetadata((RemoteResource)null,
+            new UIPropertyMetadata(null,
             new PropertyChangedCallback(SelectionPropertyChanged)));
 
         /// <summary>

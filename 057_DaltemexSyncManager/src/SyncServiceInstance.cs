@@ -750,7 +750,7 @@ namespace Daltemex.SyncManager
 
             foreach (SyncTaskItem gridItem in SelectedItems)
             {
-                SyncTaskItem task = gridItem as SyncTaskItem;
+                SyncTaskItem task = gridItem;
 
                 if (task != null)
                 {

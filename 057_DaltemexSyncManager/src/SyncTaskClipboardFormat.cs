@@ -77,7 +77,7 @@ namespace Daltemex.SyncManager
 
             // Mode is read back as an int, so the enum's numeric values must stay stable.
             Mode = (SelectionMode)info.GetInt32("Mode");
-            taskCount = (int)info.GetInt32("TaskListCount");
+            taskCount = info.GetInt32("TaskListCount");
 
             for (int i = 0; i < taskCount; i++)
             {
