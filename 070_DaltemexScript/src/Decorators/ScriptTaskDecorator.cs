@@ -73,7 +73,7 @@ namespace Daltemex.Script.Decorators
         public string LastRunFailErrorMessage
         {
             get { return GetMetaDataStringValue("LastRunFailErrorMessage"); }
-            set { SetMetaDataValue("LastRunFailErrorMessage", (object)(value ?? string.Empty)); }
+            set { SetMetaDataValue("LastRunFailErrorMessage", value ?? string.Empty); }
         }
 
         protected override ScriptEvent GetItem(BackboneDataItem backboneDataItem)

@@ -43,7 +43,7 @@ namespace Daltemex.Script.RunRequests
             DateTime requestDateTime;
             var text = (string)root.Element("RequestDateTime");
             request.RequestDateTime = text != null && DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out requestDateTime)
-                ? requestDateTime : (DateTime?)null;
+                ? requestDateTime : null;
         }
     }
 }
