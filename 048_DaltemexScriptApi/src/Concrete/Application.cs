@@ -275,7 +275,7 @@ namespace Daltemex.Script.Api.Concrete
 
         /// <summary>
         /// The kind is read again at call time rather than taken from _kind. The screen is powered
-        /// off only for kinds 2 and 0, and the call is posted to the connection's dispatcher
+        /// off only for the Player and Studio kinds, and the call is posted to the connection's dispatcher
         /// without waiting for it to finish.
         /// </summary>
         private void InvokeScreenOff()
@@ -283,7 +283,7 @@ namespace Daltemex.Script.Api.Concrete
             int kind = HostExtendedContextInformation.GetApplicationKind();
             if (_Connection != null)
             {
-                if (kind == 2 || kind == 0)
+                if (kind == (int)ApplicationKind.Player || kind == (int)ApplicationKind.Studio)
                 {
                     _Connection.Dispatcher.BeginInvoke(
                         (Action)(() =>
@@ -299,7 +299,7 @@ namespace Daltemex.Script.Api.Concrete
             int kind = HostExtendedContextInformation.GetApplicationKind();
             if (_Connection != null)
             {
-                if (kind == 2 || kind == 0)
+                if (kind == (int)ApplicationKind.Player || kind == (int)ApplicationKind.Studio)
                 {
                     _Connection.Dispatcher.BeginInvoke(
                         (Action)(() =>
