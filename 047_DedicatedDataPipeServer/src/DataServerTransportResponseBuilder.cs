@@ -52,29 +52,29 @@ namespace DedicatedDataPipeServer
         public void GetTransportData(List<ItemPayload> batchItems, bool isResolveRequest, out MemoryStream result, out bool wasEncrypted)
         {
             result = null;
-            MemoryStream ms1 = null;
-            MemoryStream ms4 = null;
+            MemoryStream containerStream = null;
+            MemoryStream formattedStream = null;
             try
             {
                 wasEncrypted = false;
-                ms1 = new MemoryStream();
-                BinaryWriter binaryWriter = new BinaryWriter(ms1);
+                containerStream = new MemoryStream();
+                BinaryWriter binaryWriter = new BinaryWriter(containerStream);
                 ITransportContainer container = BuildContainer(batchItems, _dataServerRid, _dataServerMachineName, isResolveRequest);
                 container.Write(binaryWriter);
                 // Both flushes must happen before formatting so that every buffered byte of the
-                // container is in ms1 when it is compressed.
+                // container is in containerStream when it is compressed.
                 binaryWriter.Flush();
-                ms1.Flush();
+                containerStream.Flush();
 
-                ms4 = ApplyTransportFormat(ms1, out wasEncrypted);
+                formattedStream = ApplyTransportFormat(containerStream, out wasEncrypted);
 
-                result = ms4;
+                result = formattedStream;
 
-                ms1.Close();
-                ms1 = null;
-                // Clearing ms4 after handing it to result keeps the finally block from closing the
-                // stream being returned; ms1 is cleared so it is not closed twice.
-                ms4 = null;
+                containerStream.Close();
+                containerStream = null;
+                // Clearing formattedStream after handing it to result keeps the finally block from closing the
+                // stream being returned; containerStream is cleared so it is not closed twice.
+                formattedStream = null;
             }
             catch (Exception ex)
             {
@@ -85,14 +85,14 @@ namespace DedicatedDataPipeServer
             }
             finally
             {
-                if (ms1 != null)
+                if (containerStream != null)
                 {
-                    ms1.Close();
+                    containerStream.Close();
                 }
 
-                if (ms4 != null)
+                if (formattedStream != null)
                 {
-                    ms4.Close();
+                    formattedStream.Close();
                 }
             }
         }
@@ -104,25 +104,25 @@ namespace DedicatedDataPipeServer
         public void GetTransportData(List<TelvidorCellItem> cells, string guid, out MemoryStream result, out bool wasEncrypted)
         {
             result = null;
-            MemoryStream ms1 = null;            
-            MemoryStream ms4 = null;
+            MemoryStream containerStream = null;            
+            MemoryStream formattedStream = null;
             try
             {
                 wasEncrypted = false;
-                ms1 = new MemoryStream();
-                BinaryWriter binaryWriter = new BinaryWriter(ms1);
+                containerStream = new MemoryStream();
+                BinaryWriter binaryWriter = new BinaryWriter(containerStream);
                 ITransportContainer container = BuildContainer(cells, guid, _dataServerRid, _dataServerMachineName);
                 container.Write(binaryWriter);
                 binaryWriter.Flush();
-                ms1.Flush();
+                containerStream.Flush();
 
-                ms4 = ApplyTransportFormat(ms1, out wasEncrypted);
+                formattedStream = ApplyTransportFormat(containerStream, out wasEncrypted);
 
-                result = ms4;
+                result = formattedStream;
 
-                ms1.Close();
-                ms1 = null;
-                ms4 = null;
+                containerStream.Close();
+                containerStream = null;
+                formattedStream = null;
             }
             catch (Exception ex)
             {
@@ -131,14 +131,14 @@ namespace DedicatedDataPipeServer
             }
             finally
             {
-                if (ms1 != null)
+                if (containerStream != null)
                 {
-                    ms1.Close();
+                    containerStream.Close();
                 }               
 
-                if (ms4 != null)
+                if (formattedStream != null)
                 {
-                    ms4.Close();
+                    formattedStream.Close();
                 }
             }
         }

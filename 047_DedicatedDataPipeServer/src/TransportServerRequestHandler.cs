@@ -101,9 +101,9 @@ namespace DedicatedDataPipeServer
                 {
                     // ContactData is decrypted in place on the caller's args object, so the same
                     // message must not be handled twice or it would be decrypted again.
-                    string encR = message.ContactData;
-                    string decR = _formatter.StringDecrypt(encR);
-                    message.ContactData = decR;
+                    string encryptedContactData = message.ContactData;
+                    string decryptedContactData = _formatter.StringDecrypt(encryptedContactData);
+                    message.ContactData = decryptedContactData;
                 }
                 
 
@@ -125,26 +125,26 @@ namespace DedicatedDataPipeServer
                     return;
                 }
 
-                MemoryStream ms2 = null;
+                MemoryStream compressedStream = null;
                 
                 // Decryption must come before decompression because the sender compresses first
                 // and then encrypts.
                 if (message.IsEncrypted)
                 {
-                    ms2 = _formatter.Decryptor(ms);
+                    compressedStream = _formatter.Decryptor(ms);
                 }
                 else
                 {
-                    ms2 = ms;
+                    compressedStream = ms;
                 }
 
-                MemoryStream ms3 = _formatter.Decompressor(ms2);
+                MemoryStream decompressedStream = _formatter.Decompressor(compressedStream);
 
                 // The routed args are marked unencrypted and keep the original client, contact
                 // data and type, so the router sees plaintext tied to the same connection.
-                ServerReceivedDataEventArgs args2 = new ServerReceivedDataEventArgs(ms3, false, message.Priority) { ClientCommunication = message.ClientCommunication, ContactData = message.ContactData, ContactType = message.ContactType };
+                ServerReceivedDataEventArgs routedArgs = new ServerReceivedDataEventArgs(decompressedStream, false, message.Priority) { ClientCommunication = message.ClientCommunication, ContactData = message.ContactData, ContactType = message.ContactType };
 
-               _serverMessageRouter.Route(args2);
+               _serverMessageRouter.Route(routedArgs);
 
                 // Only the input copy is closed; the decrypted and decompressed streams are left
                 // open.
