@@ -52,19 +52,19 @@ namespace Daltemex.Script.Api.Concrete
             // This RegEx matches carriage-return, line-feed pairs (CRLF) in the string
             // that are followed by another character.
             string regexCRLF = @"\r\n(?=.)";
-            string s1 = string.Empty;
+            string indentedText = string.Empty;
             if (Regex.IsMatch(s, regexCRLF))
             {                
-                s1 = GetIndent() + Regex.Replace(
+                indentedText = GetIndent() + Regex.Replace(
                     s, 
                     regexCRLF, 
                     "\r\n" + GetIndent() + _Indent + GetIndent());
             }
             else
             {
-                s1 = GetIndent() + s;
+                indentedText = GetIndent() + s;
             }
-            _writeStringBuffer += s1;
+            _writeStringBuffer += indentedText;
         }
 
         public void WriteLine(string s)
