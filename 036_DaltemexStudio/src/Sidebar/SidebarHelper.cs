@@ -446,17 +446,17 @@ namespace Daltemex.Studio.Sidebar
             // back to the top.
             if (moduleProperties != null)
             {
-                SidebarItem sbi1 = FindItem(items, App.ModuleManager.StudioModuleProperties.ModuleName, string.Empty);
-                if (sbi1 != null)
+                SidebarItem studioItem = FindItem(items, App.ModuleManager.StudioModuleProperties.ModuleName, string.Empty);
+                if (studioItem != null)
                 {
-                    sbi1.DownloadProgress = 1;
-                    sbi1.ItemState = ModuleLoadState.Loaded;
+                    studioItem.DownloadProgress = 1;
+                    studioItem.ItemState = ModuleLoadState.Loaded;
                     // Moved only when out of place, to avoid needless collection change
                     // notifications.
-                    if(items.IndexOf(sbi1) != 0)
+                    if(items.IndexOf(studioItem) != 0)
                     {
-                        items.Remove(sbi1);
-                        items.Insert(0, sbi1);
+                        items.Remove(studioItem);
+                        items.Insert(0, studioItem);
                     }
                 }
             }
