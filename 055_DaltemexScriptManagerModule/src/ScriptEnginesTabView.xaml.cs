@@ -887,80 +887,80 @@ namespace Daltemex.Script.Manager.Module
             {
                 var contMenu = new ContextMenu();
                 //Copy Contents
-                var mMenuItem = new MenuItem();
-                mMenuItem.Header = PlayerViewResources.Copy;
-                mMenuItem.Command = PlayerCommands.Copy;
+                var copyMenuItem = new MenuItem();
+                copyMenuItem.Header = PlayerViewResources.Copy;
+                copyMenuItem.Command = PlayerCommands.Copy;
 
-                Image icon = new Image();
-                icon.Height = 16;
-                icon.SnapsToDevicePixels = true;
-                icon.Source = ImageDpiHelper.GetImageResourse("common/Edit/Copy_Small");
-                mMenuItem.Icon = icon;
+                Image copyIcon = new Image();
+                copyIcon.Height = 16;
+                copyIcon.SnapsToDevicePixels = true;
+                copyIcon.Source = ImageDpiHelper.GetImageResourse("common/Edit/Copy_Small");
+                copyMenuItem.Icon = copyIcon;
 
-                contMenu.Items.Add(mMenuItem);
+                contMenu.Items.Add(copyMenuItem);
 
-                var mMenuItem1 = new MenuItem();
-                mMenuItem1.Header = PlayerViewResources.GoToTop;
-                mMenuItem1.InputGestureText = "Ctrl+Home";
-                mMenuItem1.Click += MnuTop_TopClick;
+                var goToTopMenuItem = new MenuItem();
+                goToTopMenuItem.Header = PlayerViewResources.GoToTop;
+                goToTopMenuItem.InputGestureText = "Ctrl+Home";
+                goToTopMenuItem.Click += MnuTop_TopClick;
 
-                Image icon1 = new Image();
-                icon1.Height = 16;
-                icon1.SnapsToDevicePixels = true;
-                icon1.Source = ImageDpiHelper.GetImageResourse("Common/Arrange/MoveUp_Small");
-                mMenuItem1.Icon = icon1;
+                Image goToTopIcon = new Image();
+                goToTopIcon.Height = 16;
+                goToTopIcon.SnapsToDevicePixels = true;
+                goToTopIcon.Source = ImageDpiHelper.GetImageResourse("Common/Arrange/MoveUp_Small");
+                goToTopMenuItem.Icon = goToTopIcon;
 
-                contMenu.Items.Add(mMenuItem1);
+                contMenu.Items.Add(goToTopMenuItem);
 
-                var mMenuItem2 = new MenuItem();
-                mMenuItem2.Header = PlayerViewResources.GoToBottom;
-                mMenuItem2.InputGestureText = "Ctrl+End";
-                mMenuItem2.Click += MnuTop_BottomClick;
+                var goToBottomMenuItem = new MenuItem();
+                goToBottomMenuItem.Header = PlayerViewResources.GoToBottom;
+                goToBottomMenuItem.InputGestureText = "Ctrl+End";
+                goToBottomMenuItem.Click += MnuTop_BottomClick;
 
-                Image icon2 = new Image();
-                icon2.Height = 16;
-                icon2.SnapsToDevicePixels = true;
-                icon2.Source = ImageDpiHelper.GetImageResourse("Common/Arrange/MoveDown_Small");
-                mMenuItem2.Icon = icon2;
+                Image goToBottomIcon = new Image();
+                goToBottomIcon.Height = 16;
+                goToBottomIcon.SnapsToDevicePixels = true;
+                goToBottomIcon.Source = ImageDpiHelper.GetImageResourse("Common/Arrange/MoveDown_Small");
+                goToBottomMenuItem.Icon = goToBottomIcon;
 
-                contMenu.Items.Add(mMenuItem2);
+                contMenu.Items.Add(goToBottomMenuItem);
 
                 contMenu.Items.Add(new Separator());
-                var mMenuItem3 = new MenuItem();
-                mMenuItem3.Header = PlayerViewResources.CopyPath;
-                mMenuItem3.Command = PlayerCommands.CopyPath;
+                var copyPathMenuItem = new MenuItem();
+                copyPathMenuItem.Header = PlayerViewResources.CopyPath;
+                copyPathMenuItem.Command = PlayerCommands.CopyPath;
 
-                Image icon3 = new Image();
-                icon3.Height = 16;
-                icon3.SnapsToDevicePixels = true;
-                icon3.Source = ImageDpiHelper.GetImageResourse("common/Edit/Copy_Small");
-                mMenuItem3.Icon = icon3;
+                Image copyPathIcon = new Image();
+                copyPathIcon.Height = 16;
+                copyPathIcon.SnapsToDevicePixels = true;
+                copyPathIcon.Source = ImageDpiHelper.GetImageResourse("common/Edit/Copy_Small");
+                copyPathMenuItem.Icon = copyPathIcon;
 
-                contMenu.Items.Add(mMenuItem3);
+                contMenu.Items.Add(copyPathMenuItem);
 
-                var mMenuItem4 = new MenuItem();
-                mMenuItem4.Header = PlayerViewResources.Relationships;
-                mMenuItem4.Command = PlayerCommands.Relationships;
+                var relationshipsMenuItem = new MenuItem();
+                relationshipsMenuItem.Header = PlayerViewResources.Relationships;
+                relationshipsMenuItem.Command = PlayerCommands.Relationships;
 
-                Image icon4 = new Image();
-                icon4.Height = 16;
-                icon4.SnapsToDevicePixels = true;
-                icon4.Source = ImageDpiHelper.GetImageResourse("Modules/DataManager/Misc/Relationship_Small");
-                mMenuItem4.Icon = icon4;
+                Image relationshipsIcon = new Image();
+                relationshipsIcon.Height = 16;
+                relationshipsIcon.SnapsToDevicePixels = true;
+                relationshipsIcon.Source = ImageDpiHelper.GetImageResourse("Modules/DataManager/Misc/Relationship_Small");
+                relationshipsMenuItem.Icon = relationshipsIcon;
 
-                contMenu.Items.Add(mMenuItem4);
+                contMenu.Items.Add(relationshipsMenuItem);
 
-                var mMenuItem5 = new MenuItem();
-                mMenuItem5.Header = PlayerViewResources.Find;
-                mMenuItem5.Command = PlayerCommands.Find;
+                var findMenuItem = new MenuItem();
+                findMenuItem.Header = PlayerViewResources.Find;
+                findMenuItem.Command = PlayerCommands.Find;
 
-                Image icon5 = new Image();
-                icon5.Height = 16;
-                icon5.SnapsToDevicePixels = true;
-                icon5.Source = ImageDpiHelper.GetImageResourse("Modules/ScriptEditor/Edit/Find_Small");
-                mMenuItem5.Icon = icon5;
+                Image findIcon = new Image();
+                findIcon.Height = 16;
+                findIcon.SnapsToDevicePixels = true;
+                findIcon.Source = ImageDpiHelper.GetImageResourse("Modules/ScriptEditor/Edit/Find_Small");
+                findMenuItem.Icon = findIcon;
 
-                contMenu.Items.Add(mMenuItem5);
+                contMenu.Items.Add(findMenuItem);
 
                 parentView.ContextMenu = contMenu;
 
@@ -979,59 +979,59 @@ namespace Daltemex.Script.Manager.Module
         {
             var siteSubMenu = new ContextMenu();
 
-            var appMenuItem1 = new MenuItem();
+            var assignTasksMenuItem = new MenuItem();
 
-            appMenuItem1.Header = PlayerViewResources.AssignTasks;
-            appMenuItem1.Command = PlayerCommands.AssignTasks;
+            assignTasksMenuItem.Header = PlayerViewResources.AssignTasks;
+            assignTasksMenuItem.Command = PlayerCommands.AssignTasks;
 
-            Image icon1 = new Image();
-            icon1.Height = 16;
-            icon1.SnapsToDevicePixels = true;
-            icon1.Source = ImageDpiHelper.GetImageResourse("Modules/ScriptManager/PlayerTasks/AssignTask_Small");
-            appMenuItem1.Icon = icon1;
+            Image assignTasksIcon = new Image();
+            assignTasksIcon.Height = 16;
+            assignTasksIcon.SnapsToDevicePixels = true;
+            assignTasksIcon.Source = ImageDpiHelper.GetImageResourse("Modules/ScriptManager/PlayerTasks/AssignTask_Small");
+            assignTasksMenuItem.Icon = assignTasksIcon;
 
-            siteSubMenu.Items.Add(appMenuItem1);
+            siteSubMenu.Items.Add(assignTasksMenuItem);
 
-            var appMenuItem2 = new MenuItem();
+            var copyMenuItem = new MenuItem();
 
-            appMenuItem2.Header = PlayerViewResources.Copy;
-            appMenuItem2.Command = PlayerCommands.Copy;
+            copyMenuItem.Header = PlayerViewResources.Copy;
+            copyMenuItem.Command = PlayerCommands.Copy;
 
-            Image icon2 = new Image();
-            icon2.Height = 16;
-            icon2.SnapsToDevicePixels = true;
-            icon2.Source = ImageDpiHelper.GetImageResourse("Common/Edit/Copy_Small");
-            appMenuItem2.Icon = icon2;
+            Image copyIcon = new Image();
+            copyIcon.Height = 16;
+            copyIcon.SnapsToDevicePixels = true;
+            copyIcon.Source = ImageDpiHelper.GetImageResourse("Common/Edit/Copy_Small");
+            copyMenuItem.Icon = copyIcon;
 
-            siteSubMenu.Items.Add(appMenuItem2);
+            siteSubMenu.Items.Add(copyMenuItem);
 
-            var appMenuItem3 = new MenuItem();
+            var purgeScriptLogsMenuItem = new MenuItem();
 
-            appMenuItem3.Header = PlayerViewResources.PurgeScriptLogs;
-            appMenuItem3.Command = PlayerCommands.PurgeScriptLogs;
+            purgeScriptLogsMenuItem.Header = PlayerViewResources.PurgeScriptLogs;
+            purgeScriptLogsMenuItem.Command = PlayerCommands.PurgeScriptLogs;
 
-            Image icon3 = new Image();
-            icon3.Height = 16;
-            icon3.SnapsToDevicePixels = true;
-            icon3.Source = ImageDpiHelper.GetImageResourse("Modules/ScriptManager/Statistics/ScriptLog_Small");
-            appMenuItem3.Icon = icon3;
+            Image purgeScriptLogsIcon = new Image();
+            purgeScriptLogsIcon.Height = 16;
+            purgeScriptLogsIcon.SnapsToDevicePixels = true;
+            purgeScriptLogsIcon.Source = ImageDpiHelper.GetImageResourse("Modules/ScriptManager/Statistics/ScriptLog_Small");
+            purgeScriptLogsMenuItem.Icon = purgeScriptLogsIcon;
 
-            siteSubMenu.Items.Add(appMenuItem3);
+            siteSubMenu.Items.Add(purgeScriptLogsMenuItem);
             
             siteSubMenu.Items.Add(new Separator());
 
-            var appMenuItem4 = new MenuItem();
+            var restartMenuItem = new MenuItem();
 
-            appMenuItem4.Header = Properties.Resources.RestartScriptEngine;
-            appMenuItem4.Command = PlayerCommands.Restart;
+            restartMenuItem.Header = Properties.Resources.RestartScriptEngine;
+            restartMenuItem.Command = PlayerCommands.Restart;
 
-            Image icon4 = new Image();
-            icon4.Height = 16;
-            icon4.SnapsToDevicePixels = true;
-            icon4.Source = ImageDpiHelper.GetImageResourse("Common/Sync/Sync_Small");
-            appMenuItem4.Icon = icon4;
+            Image restartIcon = new Image();
+            restartIcon.Height = 16;
+            restartIcon.SnapsToDevicePixels = true;
+            restartIcon.Source = ImageDpiHelper.GetImageResourse("Common/Sync/Sync_Small");
+            restartMenuItem.Icon = restartIcon;
 
-            siteSubMenu.Items.Add(appMenuItem4);
+            siteSubMenu.Items.Add(restartMenuItem);
 
             return siteSubMenu;
         }
