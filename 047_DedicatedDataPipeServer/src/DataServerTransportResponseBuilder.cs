@@ -221,8 +221,7 @@ namespace DedicatedDataPipeServer
             if (_formatter.IsSendingEncrypted())
             {
                 wasEncrypted = true;
-                MemoryStream msToEncrypt = compressed;
-                compressed = _formatter.Encryptor(msToEncrypt);
+                compressed = _formatter.Encryptor(compressed);
             }
 
 
