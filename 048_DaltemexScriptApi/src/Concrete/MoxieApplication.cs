@@ -322,8 +322,7 @@ namespace Daltemex.Script.Api.Concrete
                         var taskStatus = currentStatusData.CurrentTasksStatus.TaskStatusCollection[taskIdentifier];
                         if (taskStatus != null)
                         {
-                            var result = taskStatus.UtcTime;
-                            return result.ToLocalTime();
+                            return taskStatus.UtcTime.ToLocalTime();
                         }
                     }
 
