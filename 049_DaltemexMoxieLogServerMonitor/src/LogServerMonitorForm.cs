@@ -424,8 +424,7 @@ namespace Daltemex.Moxie.LogServerMonitor
         private void PipeConnectionChanged(Object sender, EventArgs<ServerConnectionState> e)
         {
             // check e.Data for the current state information
-            ServerConnectionState data = e.Data;
-            if (data == ServerConnectionState.Connected)
+            if (e.Data == ServerConnectionState.Connected)
             {
                 UpdateUIStatusListBox(string.Format(CultureInfo.InvariantCulture, "{0}   {1}", DateTime.Now, "Connection: Connected"));
                 statusConnected.Text = "Connected";
