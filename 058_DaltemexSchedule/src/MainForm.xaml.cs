@@ -417,9 +417,9 @@ namespace Daltemex.Schedule
             // The offset between this item and the previous one is taken from their original
             // starts, for example 10:00 and 08:30 give 1h30. Adding it to the previous pasted
             // start keeps the gaps between pasted items the same.
-            var lastAptStart = apt.Start;
-            var lastAptEnd = lastApt.Start;
-            var aptInterval = lastAptStart - lastAptEnd;
+            var aptStart = apt.Start;
+            var lastAptStart = lastApt.Start;
+            var aptInterval = aptStart - lastAptStart;
 
             return startDateTime.Add(aptInterval);
         }
