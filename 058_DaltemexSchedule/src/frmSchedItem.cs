@@ -827,8 +827,8 @@ namespace Daltemex.Schedule
         /// </summary>
         private bool IsValidMoxieExtension(string path, string extensions)
         {
-            string guid = extensions.ToUpper();
-            return !(guid.IndexOf(path.ToUpper()) == -1);
+            string upperExtensions = extensions.ToUpper();
+            return !(upperExtensions.IndexOf(path.ToUpper()) == -1);
         }
 
         private void openFileDialog_FileOk(object sender, System.ComponentModel.CancelEventArgs e)
