@@ -338,8 +338,8 @@ namespace Daltemex.SyncManager
 			}
 
 			actionDataView.SortDescriptions.Clear();
-			SortDescription urlSD = new SortDescription(sortBy, direction);
-			actionDataView.SortDescriptions.Add(urlSD);
+			SortDescription sortDescription = new SortDescription(sortBy, direction);
+			actionDataView.SortDescriptions.Add(sortDescription);
 			actionDataView.Refresh();
 
         }

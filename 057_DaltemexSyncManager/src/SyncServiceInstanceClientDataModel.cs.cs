@@ -764,8 +764,8 @@ namespace Daltemex.SyncManager
 
         private void CheckRemoteStatusDataItem(BackboneDataFolder folder)
         {
-            BackboneDataFolder f = folder.FindChild("Data");
-            _RemoteStatusDataItem = f.FindItem("Log");
+            BackboneDataFolder dataFolder = folder.FindChild("Data");
+            _RemoteStatusDataItem = dataFolder.FindItem("Log");
             RemoteStatusDataItem.ValueChanged += RemoteStatusDataItem_ValueChanged;
         }
 
@@ -817,10 +817,10 @@ namespace Daltemex.SyncManager
             if (_Folder != null)
             {
                 string pointerText = _Folder.Pointer.Path;
-                string[] arr = pointerText.Split('|');
-                if (arr.Length > 2)
+                string[] pathSegments = pointerText.Split('|');
+                if (pathSegments.Length > 2)
                 {
-                    return arr[arr.Length - 2];
+                    return pathSegments[pathSegments.Length - 2];
                 }
             }
             return string.Empty;
