@@ -24,9 +24,7 @@ namespace Daltemex.Studio
         public override object GetService(Type serviceType)
         {            
             //Get the service from the static service manager
-            object service = ServiceFactory.GetService(serviceType);
-
-            return service;
+            return ServiceFactory.GetService(serviceType);
         }
 
         public override List<string> QueryServices()

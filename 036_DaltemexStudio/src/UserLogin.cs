@@ -213,9 +213,7 @@ namespace Daltemex.Studio
                 DoEvents(); //process text updates
             }
 
-            bool retSuccess = AzureAdUserHelpers.Success;
-
-            return retSuccess;
+            return AzureAdUserHelpers.Success;
         }
 
         /// <summary>

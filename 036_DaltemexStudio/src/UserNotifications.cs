@@ -30,9 +30,7 @@ namespace Daltemex.Studio
         public MessageBoxResult ShowAMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image)
         {
             Window mainwindow = Application.Current.MainWindow;
-            var retVal = MessageBox.Show(mainwindow, message, title, buttons, image);
-
-            return retVal;
+            return MessageBox.Show(mainwindow, message, title, buttons, image);
         }
     }
 }
