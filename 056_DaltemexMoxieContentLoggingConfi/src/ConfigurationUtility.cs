@@ -71,9 +71,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration
             result = null;
             errors = null;
 
-            bool operationResult = service.TrySerializeToXmlString(config, out result, out errors);
-
-            return operationResult;
+            return service.TrySerializeToXmlString(config, out result, out errors);
         }
 
         /// <summary>
