@@ -72,8 +72,9 @@ namespace DedicatedDataPipeServer
 
                 containerStream.Close();
                 containerStream = null;
-                // Clearing formattedStream after handing it to result keeps the finally block from closing the
-                // stream being returned; containerStream is cleared so it is not closed twice.
+                // Clearing formattedStream after handing it to result keeps the finally block from
+                // closing the stream being returned; containerStream is cleared so it is not closed
+                // twice.
                 formattedStream = null;
             }
             catch (Exception ex)
