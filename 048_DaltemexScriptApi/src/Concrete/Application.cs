@@ -275,8 +275,8 @@ namespace Daltemex.Script.Api.Concrete
 
         /// <summary>
         /// The kind is read again at call time rather than taken from _kind. The screen is powered
-        /// off only for the Player and Studio kinds, and the call is posted to the connection's dispatcher
-        /// without waiting for it to finish.
+        /// off only for the Player and Studio kinds, and the call is posted to the connection's
+        /// dispatcher without waiting for it to finish.
         /// </summary>
         private void InvokeScreenOff()
         {
