@@ -160,7 +160,7 @@ namespace Daltemex.Studio
             // The modal loop is deferred to Background priority, so the caller returns before the
             // dialog blocks. Any exceptions from ShowDialog are swallowed.
             Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background,
-                new DispatcherOperationCallback(param0 =>
+                new DispatcherOperationCallback(arg =>
                 {
                     try
                     {

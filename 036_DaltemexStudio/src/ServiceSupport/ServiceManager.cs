@@ -114,12 +114,12 @@ namespace Daltemex.Studio.ServiceSupport
 
         public void AddEvent(BasicItem item)
         {
-            EventService e = GetEventService();
-            if (e == null)
+            EventService eventService = GetEventService();
+            if (eventService == null)
             {
                 return;
             }
-            e.AddEvent(item);
+            eventService.AddEvent(item);
         }
 
         public void ChildItemsAdd(string moduleName, object sender)
@@ -180,9 +180,9 @@ namespace Daltemex.Studio.ServiceSupport
         /// </summary>
         public EventService GetEventService()
         {
-            EventService s = GetService(typeof(IEventService)) as EventService;
-            s.SetDispatcher(App.MainForm.Dispatcher);
-            return s;
+            EventService eventService = GetService(typeof(IEventService)) as EventService;
+            eventService.SetDispatcher(App.MainForm.Dispatcher);
+            return eventService;
         }
 
         public HostExtrasService GetHostExtrasService()
@@ -195,9 +195,9 @@ namespace Daltemex.Studio.ServiceSupport
         /// </summary>
         public object GetService(Type serviceType)
         {
-            object o = ServiceFactory.GetService(serviceType);
+            object service = ServiceFactory.GetService(serviceType);
             RegisterClient(serviceType, null);
-            return o;
+            return service;
         }
 
         public TabItemsService GetTabItemsService()
@@ -207,12 +207,12 @@ namespace Daltemex.Studio.ServiceSupport
 
         public void HostExtrasSetFocus()
         {
-            HostExtrasService s = GetHostExtrasService();
-            if (s == null)
+            HostExtrasService hostExtras = GetHostExtrasService();
+            if (hostExtras == null)
             {
                 return;
             }
-            s.SetFocus();
+            hostExtras.SetFocus();
         }
 
         /// <summary>
@@ -229,22 +229,22 @@ namespace Daltemex.Studio.ServiceSupport
 
         public void RemoveEvent(BasicItem item)
         {
-            EventService e = GetEventService();
-            if (e == null)
+            EventService eventService = GetEventService();
+            if (eventService == null)
             {
                 return;
             }
-            e.RemoveEvent(item);
+            eventService.RemoveEvent(item);
         }
 
         public void ShutdownEvents()
         {
-            EventService e = GetEventService();
-            if (e == null)
+            EventService eventService = GetEventService();
+            if (eventService == null)
             {
                 return;
             }
-            e.Stop();
+            eventService.Stop();
         }
 
         /// <summary>
