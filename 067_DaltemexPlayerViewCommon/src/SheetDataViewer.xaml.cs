@@ -193,26 +193,26 @@ namespace Daltemex.PlayerView.Common
             // The offset kind is read before the markers are removed, because the "^" markers are
             // what tell a row offset from a column offset.
             DynamicPointerOffsets dynamicPointerOffsets = LayoutZoneHelper.GetDynamicOffsets(cell);
-            string text = cell.Replace("^", "");
-            int num = TelvidorCellItem.GetRowFromString(text);
-            int num2 = TelvidorCellItem.GetColumnFromString(text);
+            string cellText = cell.Replace("^", "");
+            int row = TelvidorCellItem.GetRowFromString(cellText);
+            int column = TelvidorCellItem.GetColumnFromString(cellText);
             // Example: with a row offset of 2 and a column offset of 0, a row-offset cell at row
             // 5, column 3 becomes row 7, column 3. Unknown offset kinds fall through and return
             // the cell without markers.
             switch (dynamicPointerOffsets)
             {
                 case DynamicPointerOffsets.RowOffset:
-                    num += _rowOffset;
-                    return new CellLocation(num, num2).ToString();
+                    row += _rowOffset;
+                    return new CellLocation(row, column).ToString();
                 case DynamicPointerOffsets.ColumnOffset:
-                    num2 += _columnOffset;
-                    return new CellLocation(num, num2).ToString();
+                    column += _columnOffset;
+                    return new CellLocation(row, column).ToString();
                 case DynamicPointerOffsets.RowAndColumnOffset:
-                    num += _rowOffset;
-                    num2 += _columnOffset;
-                    return new CellLocation(num, num2).ToString();
+                    row += _rowOffset;
+                    column += _columnOffset;
+                    return new CellLocation(row, column).ToString();
                 default:
-                    return text;
+                    return cellText;
             }
         }
 
@@ -226,23 +226,23 @@ namespace Daltemex.PlayerView.Common
             }
             // The index text is taken from position 2 up to the first "]", so it assumes a
             // two-character prefix before the number.
-            string text = refItem.CellRange.Substring(2, refItem.CellRange.IndexOf("]") - 2);
+            string indexText = refItem.CellRange.Substring(2, refItem.CellRange.IndexOf("]") - 2);
             int sheetIndex = 1;
-            if (int.TryParse(text, out sheetIndex))
+            if (int.TryParse(indexText, out sheetIndex))
             {
-                int num = sheetIndex;
+                int unshiftedIndex = sheetIndex;
                 // Example: index 4 with a sheet offset of 3 gives sheet 7. A result above 19 falls
                 // back to the unshifted index rather than pointing past the sheet table.
-                sheetIndex = num + _sheetOffet;
+                sheetIndex = unshiftedIndex + _sheetOffet;
                 if (sheetIndex > 19)
                 {
-                    sheetIndex = num;
+                    sheetIndex = unshiftedIndex;
                 }
                 string sheetName = GetSheetName(refItem.Path, sheetIndex);
                 // Only the last path segment is replaced by the resolved sheet name; the folder
                 // part up to and including the final "|" is kept.
-                string text2 = refItem.Path.Substring(0, refItem.Path.LastIndexOf("|") + 1);
-                return string.Format("{0}{1}", text2, sheetName);
+                string folderPath = refItem.Path.Substring(0, refItem.Path.LastIndexOf("|") + 1);
+                return string.Format("{0}{1}", folderPath, sheetName);
             }
             return refItem.Path;
         }
@@ -260,12 +260,12 @@ namespace Daltemex.PlayerView.Common
                 {
                     // A "!" separates path from cell range when present; otherwise the last "|"
                     // does. This avoids splitting at a "|" inside the cell text.
-                    string text = (!item.Contains("!")) ? item.Substring(0, item.LastIndexOf("|")) : item.Substring(0, item.LastIndexOf("!"));
+                    string path = (!item.Contains("!")) ? item.Substring(0, item.LastIndexOf("|")) : item.Substring(0, item.LastIndexOf("!"));
                     string cellRange = (!item.Contains("!")) ? item.Substring(item.LastIndexOf("|") + 1, item.Length - item.LastIndexOf("|") - 1) : item.Substring(item.LastIndexOf("!") + 1, item.Length - item.LastIndexOf("!") - 1);
                     dataReference = new DataReference
                     {
                         CellRange = cellRange,
-                        Path = text,
+                        Path = path,
                         FullPath = item
                     };
                 }
@@ -275,11 +275,11 @@ namespace Daltemex.PlayerView.Common
                     // as the range. The full lookup expression stays in FullPath for later
                     // parsing.
                     string key = item.Substring(0, item.IndexOf("!"));
-                    string text2 = item.Substring(item.IndexOf("!") + 1);
-                    text2 = text2.Substring(0, text2.IndexOf("<"));
+                    string lookupRange = item.Substring(item.IndexOf("!") + 1);
+                    lookupRange = lookupRange.Substring(0, lookupRange.IndexOf("<"));
                     dataReference = new DataReference
                     {
-                        CellRange = text2,
+                        CellRange = lookupRange,
                         Path = key,
                         FullPath = item
                     };
@@ -340,29 +340,29 @@ namespace Daltemex.PlayerView.Common
                 // but the method then returns without updating SelectedString.
                 if (dataGrid.SelectedItems.Count > 1)
                 {
-                    BackboneDataCell backboneDataCell = dataGrid.SelectedItems[0] as BackboneDataCell;
-                    BackboneDataCell backboneDataCell2 = backboneDataCell;
+                    BackboneDataCell topLeftCell = dataGrid.SelectedItems[0] as BackboneDataCell;
+                    BackboneDataCell bottomRightCell = topLeftCell;
                     for (int i = 1; i < dataGrid.SelectedItems.Count; i++)
                     {
-                        if (dataGrid.SelectedItems[i] is BackboneDataCell backboneDataCell3)
+                        if (dataGrid.SelectedItems[i] is BackboneDataCell selectedCell)
                         {
-                            if (backboneDataCell != null && backboneDataCell3.Location.Row <= backboneDataCell.Location.Row && backboneDataCell3.Location.Column <= backboneDataCell.Location.Column)
+                            if (topLeftCell != null && selectedCell.Location.Row <= topLeftCell.Location.Row && selectedCell.Location.Column <= topLeftCell.Location.Column)
                             {
-                                backboneDataCell = backboneDataCell3;
+                                topLeftCell = selectedCell;
                             }
-                            if (backboneDataCell2 != null && backboneDataCell3.Location.Row >= backboneDataCell2.Location.Row && backboneDataCell3.Location.Column >= backboneDataCell2.Location.Column)
+                            if (bottomRightCell != null && selectedCell.Location.Row >= bottomRightCell.Location.Row && selectedCell.Location.Column >= bottomRightCell.Location.Column)
                             {
-                                backboneDataCell2 = backboneDataCell3;
+                                bottomRightCell = selectedCell;
                             }
                         }
                     }
                     return;
                 }
-                if (dataGrid.SelectedItems[0] is BackboneDataCell backboneDataCell4)
+                if (dataGrid.SelectedItems[0] is BackboneDataCell singleCell)
                 {
                     // The cast assumes a single selected cell's pointer is a BackboneDataPointer;
                     // any other pointer type would throw here.
-                    SelectedString = ((BackboneDataPointer)backboneDataCell4.Pointer).Path;
+                    SelectedString = ((BackboneDataPointer)singleCell.Pointer).Path;
                 }
             }
         }
@@ -431,7 +431,7 @@ namespace Daltemex.PlayerView.Common
         /// </summary>
         private string GetSheetName(string lastToken, int sheetIndex)
         {
-            string text = string.Empty;
+            string sheetName = string.Empty;
             if (_connection != null)
             {
                 IDataPipeSheetNameToIndexMapper dataPipeSheetNameIndexMapper = _connection.LocalServer.DataPipeSheetNameIndexMapper;
@@ -439,24 +439,24 @@ namespace Daltemex.PlayerView.Common
                 // IsLocalSheet would also accept it.
                 if (IsGlobalSheet(lastToken))
                 {
-                    text = dataPipeSheetNameIndexMapper.GetGlobalSheetNameForIndex(sheetIndex);
+                    sheetName = dataPipeSheetNameIndexMapper.GetGlobalSheetNameForIndex(sheetIndex);
                 }
                 else if (IsLocalSheet(lastToken))
                 {
-                    text = dataPipeSheetNameIndexMapper.GetLocalSheetNameForIndex(sheetIndex);
+                    sheetName = dataPipeSheetNameIndexMapper.GetLocalSheetNameForIndex(sheetIndex);
                 }
                 else
                 {
-                    text = GetWorskpaceSheetNameFromSheetIndex(sheetIndex);
+                    sheetName = GetWorskpaceSheetNameFromSheetIndex(sheetIndex);
                 }
             }
             // When no name is found for the index, the original token is returned, so callers
             // always get a non-null string when the token is non-null.
-            if (text == null)
+            if (sheetName == null)
             {
-                text = lastToken;
+                sheetName = lastToken;
             }
-            return text;
+            return sheetName;
         }
 
         private string GetWorskpaceSheetNameFromSheetIndex(int index)
@@ -660,7 +660,7 @@ namespace Daltemex.PlayerView.Common
 
         private void ProcessLocalSheet(string name)
         {
-            int num = 0;
+            int index = 0;
             // Matching uses only the last path segment and ignores case.
             name = name.Substring(name.LastIndexOf("|") + 1);
             foreach (string sheetName in _sheetNames)
@@ -669,15 +669,15 @@ namespace Daltemex.PlayerView.Common
                 {
                     break;
                 }
-                num++;
+                index++;
             }
             BackboneDataSheet sheet = null;
             // When no name matches, the counter reaches 20, and an empty sheet is shown instead of
             // indexing past the table.
-            if (num < 20)
+            if (index < 20)
             {
-                sheet = _sheets[num];
-                _selectedLocalSheetName = _sheetNames[num];
+                sheet = _sheets[index];
+                _selectedLocalSheetName = _sheetNames[index];
             }
             else
             {
@@ -715,12 +715,12 @@ namespace Daltemex.PlayerView.Common
             if (e.AddedItems.Count == 0 && e.RemovedItems.Count == 1)
             {
                 DataReference dataReference = e.RemovedItems[0] as DataReference;
-                foreach (object item2 in this._ReferencesList.Items)
+                foreach (object listItem in this._ReferencesList.Items)
                 {
-                    if ((item2 as DataReference).CellRange.Equals(dataReference.CellRange))
+                    if ((listItem as DataReference).CellRange.Equals(dataReference.CellRange))
                     {
-                        this._ReferencesList.SelectedItem = item2;
-                        this.SelectContent(item2 as DataReference);
+                        this._ReferencesList.SelectedItem = listItem;
+                        this.SelectContent(listItem as DataReference);
                         break;
                     }
                 }
@@ -791,8 +791,8 @@ namespace Daltemex.PlayerView.Common
             // Lookup mode is switched on before selecting; SelectRange switches it off for plain
             // ranges.
             this._dataSheetGrid.LookupRangeMode = true;
-            bool flag = this.SelectLookupValues(this._dataSheetGrid, _selectedReference, sheet);
-            if (!flag)
+            bool valuesSelected = this.SelectLookupValues(this._dataSheetGrid, _selectedReference, sheet);
+            if (!valuesSelected)
             {
                 GridRangeInfo lookupRange = GridRangeInfo.Cells(range.Start.Row, range.Start.Column, range.End.Row, range.End.Column);
                 this._dataSheetGrid.Model.SelectedRanges.Add(lookupRange);
@@ -802,7 +802,7 @@ namespace Daltemex.PlayerView.Common
                 this._dataSheetGrid.LookupColumnRange = lookupColumnRange;
                 this._dataSheetGrid.ShowLookupColumn();
             }
-            return flag;
+            return valuesSelected;
         }
 
         /// <summary>
@@ -811,43 +811,43 @@ namespace Daltemex.PlayerView.Common
         /// </summary>
         private bool SelectLookupValues(MoxieDataSheetGrid dataSheetGrid, DataReference selectedReference, BackboneDataSheet sheet)
         {
-            string text = selectedReference.FullPath;
-            LocatorTokenCollection locatorTokenCollection = LocatorTokenizer.Parse(text);
-            int num = locatorTokenCollection.Count - 1;
+            string fullPath = selectedReference.FullPath;
+            LocatorTokenCollection locatorTokenCollection = LocatorTokenizer.Parse(fullPath);
+            int lookupTokenIndex = locatorTokenCollection.Count - 1;
             // The scan goes backward to the last token whose name contains "Lookup". It expects
             // such a token to exist.
-            while (locatorTokenCollection[num].Name.IndexOf("Lookup", StringComparison.OrdinalIgnoreCase) < 0)
+            while (locatorTokenCollection[lookupTokenIndex].Name.IndexOf("Lookup", StringComparison.OrdinalIgnoreCase) < 0)
             {
-                num--;
+                lookupTokenIndex--;
             }
-            LocatorToken locatorToken = locatorTokenCollection[num];
+            LocatorToken lookupToken = locatorTokenCollection[lookupTokenIndex];
             // The token just before the lookup holds the range as "start:end"; inner token 1 holds
             // the result column, and inner token 2 holds the key.
-            string name = locatorTokenCollection[num - 1].Name;
-            string name2 = locatorToken.InnerTokens[1].Name;
-            int columnFromString = CellLocation.GetColumnFromString(name2);
+            string rangeText = locatorTokenCollection[lookupTokenIndex - 1].Name;
+            string resultColumnName = lookupToken.InnerTokens[1].Name;
+            int columnFromString = CellLocation.GetColumnFromString(resultColumnName);
             // No match is possible without a player, because the key comes from the player's
             // metadata.
             if (this._player == null)
             {
                 return false;
             }
-            LocatorToken locatorToken2 = locatorToken.InnerTokens[2];
-            string name3 = locatorToken2.Name;
-            object obj = null;
-            LocatorTokenType type = locatorToken2.Type;
+            LocatorToken keyToken = lookupToken.InnerTokens[2];
+            string keyName = keyToken.Name;
+            object keyValue = null;
+            LocatorTokenType type = keyToken.Type;
             // Only user-metadata keys are resolved. For any other key type the value stays null,
             // so no branch below matches and false is returned.
             if (type == LocatorTokenType.IdentifierUserMetadata)
             {
-                obj = _player.GetUserMetadataValue(name3);
+                keyValue = _player.GetUserMetadataValue(keyName);
             }
-            LocatorTokenCollection args = locatorTokenCollection.Subset(0, num - 1);
+            LocatorTokenCollection args = locatorTokenCollection.Subset(0, lookupTokenIndex - 1);
             args.ToString();
             CellLocation start = default(CellLocation);
-            CellLocation.TryParse(name.Substring(0, name.IndexOf(":")), out start);
+            CellLocation.TryParse(rangeText.Substring(0, rangeText.IndexOf(":")), out start);
             CellLocation end = default(CellLocation);
-            CellLocation.TryParse(name.Substring(name.IndexOf(":") + 1), out end);
+            CellLocation.TryParse(rangeText.Substring(rangeText.IndexOf(":") + 1), out end);
             try
             {
                 BackboneDataSheetRange backboneDataSheetRange = sheet.CreateRange(start, end);
@@ -856,12 +856,12 @@ namespace Daltemex.PlayerView.Common
                     BackboneDataCell cell = backboneDataSheetRange.GetCell(i, 0);
                     // For boolean keys, true matches "true", "yes", "t" or "1", and false matches
                     // "false", "no", "f" or "0", all ignoring case.
-                    if (obj is bool)
+                    if (keyValue is bool)
                     {
-                        string text2 = cell.Value.ToString();
-                        if ((bool)obj)
+                        string cellText = cell.Value.ToString();
+                        if ((bool)keyValue)
                         {
-                            if (text2.Equals("true", StringComparison.OrdinalIgnoreCase) || text2.Equals("yes", StringComparison.OrdinalIgnoreCase) || text2.Equals("t", StringComparison.OrdinalIgnoreCase) || text2.Equals("1", StringComparison.OrdinalIgnoreCase))
+                            if (cellText.Equals("true", StringComparison.OrdinalIgnoreCase) || cellText.Equals("yes", StringComparison.OrdinalIgnoreCase) || cellText.Equals("t", StringComparison.OrdinalIgnoreCase) || cellText.Equals("1", StringComparison.OrdinalIgnoreCase))
                             {
                                 this.SelectCells(cell, sheet.CreateCell(new CellLocation(cell.Location.Row, columnFromString)));
                                 return true;
@@ -869,16 +869,16 @@ namespace Daltemex.PlayerView.Common
                         }
                         // This skips the row unless the key is false and the cell holds one of the
                         // false words.
-                        if ((bool)obj || (!text2.Equals("false", StringComparison.OrdinalIgnoreCase) && !text2.Equals("no", StringComparison.OrdinalIgnoreCase) && !text2.Equals("f", StringComparison.OrdinalIgnoreCase) && !text2.Equals("0", StringComparison.OrdinalIgnoreCase)))
+                        if ((bool)keyValue || (!cellText.Equals("false", StringComparison.OrdinalIgnoreCase) && !cellText.Equals("no", StringComparison.OrdinalIgnoreCase) && !cellText.Equals("f", StringComparison.OrdinalIgnoreCase) && !cellText.Equals("0", StringComparison.OrdinalIgnoreCase)))
                         {
                             continue;
                         }
                         this.SelectCells(cell, sheet.CreateCell(new CellLocation(cell.Location.Row, columnFromString)));
                         return true;
                     }
-                    if (obj is string)
+                    if (keyValue is string)
                     {
-                        if (!cell.Value.ToString().Equals(obj.ToString(), StringComparison.OrdinalIgnoreCase))
+                        if (!cell.Value.ToString().Equals(keyValue.ToString(), StringComparison.OrdinalIgnoreCase))
                         {
                             continue;
                         }
@@ -887,24 +887,24 @@ namespace Daltemex.PlayerView.Common
                     }
                     // Numeric keys match only cells whose text parses as the same number; text
                     // that does not parse is skipped.
-                    if (obj is int)
+                    if (keyValue is int)
                     {
-                        int num2 = 0;
-                        if (!int.TryParse(cell.Value.ToString(), out num2) || num2 != (int)obj)
+                        int cellInt = 0;
+                        if (!int.TryParse(cell.Value.ToString(), out cellInt) || cellInt != (int)keyValue)
                         {
                             continue;
                         }
                         this.SelectCells(cell, sheet.CreateCell(new CellLocation(cell.Location.Row, columnFromString)));
                         return true;
                     }
-                    if (!(obj is double))
+                    if (!(keyValue is double))
                     {
                         continue;
                     }
-                    double num3 = 0.0;
+                    double cellDouble = 0.0;
                     // Doubles are compared exactly, so values that differ only by rounding do not
                     // match.
-                    if (double.TryParse(cell.Value.ToString(), out num3) && num3 == (double)obj)
+                    if (double.TryParse(cell.Value.ToString(), out cellDouble) && cellDouble == (double)keyValue)
                     {
                         this.SelectCells(cell, sheet.CreateCell(new CellLocation(cell.Location.Row, columnFromString)));
                         return true;
@@ -939,8 +939,7 @@ namespace Daltemex.PlayerView.Common
             // to show rather than keeping the previous one.
             if (di != null && di.DataType == Daltemex.Data.BackboneDataType.DataSheetDataType && di.Value == null)
             {
-                BackboneDataSheet value = new BackboneDataSheet();
-                di.Value = value;
+                di.Value = new BackboneDataSheet();
             }
             ClearSelectedDataPipeItem();
             if (di != null && di.Value != null && di.Value is BackboneDataSheet)
@@ -962,86 +961,86 @@ namespace Daltemex.PlayerView.Common
         /// </summary>
         private List<string> SortOutSheets(List<string> dataPipeReferences)
         {
-            List<string> list = new List<string>();
+            List<string> sortedReferences = new List<string>();
             if (dataPipeReferences.Count > 0)
             {
-                List<string> list2 = new List<string>();
-                foreach (string item in dataPipeReferences)
+                List<string> sheetReferences = new List<string>();
+                foreach (string reference in dataPipeReferences)
                 {
-                    if (IsGlobalSheet(item))
+                    if (IsGlobalSheet(reference))
                     {
-                        list2.Add(item);
+                        sheetReferences.Add(reference);
                     }
                 }
                 for (int i = 1; i < 21; i++)
                 {
-                    string text = "|Sheet " + i;
-                    foreach (string item2 in list2)
+                    string sheetSegment = "|Sheet " + i;
+                    foreach (string reference in sheetReferences)
                     {
                         // The "|" or "!" after the number stops "Sheet 1" from also matching
                         // "Sheet 10" to "Sheet 19".
-                        if (item2.Contains(text + "|") || item2.Contains(text + "!"))
+                        if (reference.Contains(sheetSegment + "|") || reference.Contains(sheetSegment + "!"))
                         {
-                            list.Add(item2);
+                            sortedReferences.Add(reference);
                         }
                     }
                 }
-                foreach (string item3 in list2)
+                foreach (string reference in sheetReferences)
                 {
                     // Items without any "|Sheet" segment are appended after the numbered sheets,
                     // so they are not lost.
-                    if (!item3.Contains("|Sheet"))
+                    if (!reference.Contains("|Sheet"))
                     {
-                        list.Add(item3);
+                        sortedReferences.Add(reference);
                     }
                 }
-                list2 = new List<string>();
-                foreach (string item4 in dataPipeReferences)
+                sheetReferences = new List<string>();
+                foreach (string reference in dataPipeReferences)
                 {
-                    if (IsLocalSheet(item4))
+                    if (IsLocalSheet(reference))
                     {
-                        list2.Add(item4);
+                        sheetReferences.Add(reference);
                     }
                 }
                 for (int j = 1; j < 21; j++)
                 {
-                    string text2 = "|Sheet " + j;
-                    foreach (string item5 in list2)
+                    string sheetSegment = "|Sheet " + j;
+                    foreach (string reference in sheetReferences)
                     {
-                        if (item5.Contains(text2 + "|") || item5.Contains(text2 + "!"))
+                        if (reference.Contains(sheetSegment + "|") || reference.Contains(sheetSegment + "!"))
                         {
-                            list.Add(item5);
+                            sortedReferences.Add(reference);
                         }
                     }
                 }
-                foreach (string item6 in list2)
+                foreach (string reference in sheetReferences)
                 {
-                    if (!item6.Contains("|Sheet"))
+                    if (!reference.Contains("|Sheet"))
                     {
-                        list.Add(item6);
+                        sortedReferences.Add(reference);
                     }
                 }
-                list2 = new List<string>();
-                foreach (string item7 in dataPipeReferences)
+                sheetReferences = new List<string>();
+                foreach (string reference in dataPipeReferences)
                 {
-                    if (item7.Contains("|Data|Workspaces|"))
+                    if (reference.Contains("|Data|Workspaces|"))
                     {
-                        list2.Add(item7);
+                        sheetReferences.Add(reference);
                     }
                 }
                 for (int k = 1; k < 4; k++)
                 {
-                    string text3 = "|Sheet " + k;
-                    foreach (string item8 in list2)
+                    string sheetSegment = "|Sheet " + k;
+                    foreach (string reference in sheetReferences)
                     {
-                        if (item8.Contains(text3 + "|") || item8.Contains(text3 + "!"))
+                        if (reference.Contains(sheetSegment + "|") || reference.Contains(sheetSegment + "!"))
                         {
-                            list.Add(item8);
+                            sortedReferences.Add(reference);
                         }
                     }
                 }
             }
-            return list;
+            return sortedReferences;
         }
 
         private void StartResolver(BackboneDataPointer pointer)
@@ -1069,8 +1068,7 @@ namespace Daltemex.PlayerView.Common
                 return new SecureString();
             }
             SecureString secureString = new SecureString();
-            char[] array = source.ToCharArray();
-            foreach (char c in array)
+            foreach (char c in source.ToCharArray())
             {
                 secureString.AppendChar(c);
             }
@@ -1079,13 +1077,12 @@ namespace Daltemex.PlayerView.Common
 
         private void UpdateSheetCollection()
         {
-            int num = 0;
+            int slot = 0;
             // With no snapshots, a loaded grid is reset to an empty sheet. Without a grid there is
             // nothing to show, so the method just returns.
             if (_player.LocalDataSheets.Count == 0 && _dataSheetGrid != null)
             {
-                BackboneDataSheet backboneDataSheet = new BackboneDataSheet();
-                _dataSheetGrid.DataSheet = backboneDataSheet;
+                _dataSheetGrid.DataSheet = new BackboneDataSheet();
                 ClearSelectedDataPipeItem();
                 return;
             }
@@ -1102,17 +1099,17 @@ namespace Daltemex.PlayerView.Common
                 if (!string.IsNullOrEmpty(localDataSheet.Value))
                 {
                     TelvidorCellItemCollection collection = TelvidorCellItemCollection.Parse(localDataSheet.Value);
-                    BackboneDataSheet backboneDataSheet2 = new BackboneDataSheet(collection);
-                    _sheets[num] = backboneDataSheet2;
+                    BackboneDataSheet snapshotSheet = new BackboneDataSheet(collection);
+                    _sheets[slot] = snapshotSheet;
                     // The local sheet on display is replaced live with the new snapshot. A null
                     // grid here would throw.
                     if (localDataSheet.Key.Equals(_selectedLocalSheetName))
                     {
-                        _dataSheetGrid.DataSheet = backboneDataSheet2;
+                        _dataSheetGrid.DataSheet = snapshotSheet;
                     }
                 }
-                _sheetNames[num] = localDataSheet.Key;
-                num++;
+                _sheetNames[slot] = localDataSheet.Key;
+                slot++;
             }
             // Marks sheet data as ready, so a pending initial selection can run.
             _sheetDataArrived = (_player.LocalDataSheets.Count > 0);
@@ -1141,26 +1138,26 @@ namespace Daltemex.PlayerView.Common
                 }
                 else if (_selectedReference.CellRange.Contains(":"))
                 {
-                    CellLocation start2 = default(CellLocation);
+                    CellLocation rangeStart = default(CellLocation);
                     CellLocation end = default(CellLocation);
                     // Each end of the range has the offsets applied separately, so a range shifts
                     // as a whole.
-                    string range = _selectedReference.CellRange.Substring(0, _selectedReference.CellRange.IndexOf(":"));
-                    CellLocation.TryParse(ApplyOffsetsToCell(range), out start2);
-                    string range2 = _selectedReference.CellRange.Substring(_selectedReference.CellRange.IndexOf(":") + 1, _selectedReference.CellRange.Length - _selectedReference.CellRange.IndexOf(":") - 1);
-                    CellLocation.TryParse(ApplyOffsetsToCell(range2), out end);
-                    BackboneDataSheetRange range3 = _dataSheetGrid.DataSheet.CreateRange(start2, end);
-                    if (range3 != null && _dataSheetGrid != null)
+                    string startText = _selectedReference.CellRange.Substring(0, _selectedReference.CellRange.IndexOf(":"));
+                    CellLocation.TryParse(ApplyOffsetsToCell(startText), out rangeStart);
+                    string endText = _selectedReference.CellRange.Substring(_selectedReference.CellRange.IndexOf(":") + 1, _selectedReference.CellRange.Length - _selectedReference.CellRange.IndexOf(":") - 1);
+                    CellLocation.TryParse(ApplyOffsetsToCell(endText), out end);
+                    BackboneDataSheetRange sheetRange = _dataSheetGrid.DataSheet.CreateRange(rangeStart, end);
+                    if (sheetRange != null && _dataSheetGrid != null)
                     {
                         // Lookup references get the lookup highlighting; other ranges become a
                         // plain cell selection.
                         if (_selectedReference.FullPath.Contains("<Lookup"))
                         {
-                            SelectLookupColumn(_selectedReference, range3, sheet);
+                            SelectLookupColumn(_selectedReference, sheetRange, sheet);
                         }
                         else
                         {
-                            SelectRange(_dataSheetGrid, range3);
+                            SelectRange(_dataSheetGrid, sheetRange);
                         }
                         _dataSelectionActive = false;
                     }
