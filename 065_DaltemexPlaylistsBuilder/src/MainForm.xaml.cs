@@ -3273,19 +3273,19 @@ namespace Daltemex.Playlists.Builder
         {
             if (origTree != newTree)
             {
-                foreach (TreeViewColumn t2 in origTree.Columns)
+                foreach (TreeViewColumn origColumn in origTree.Columns)
                 {
-                    foreach (TreeViewColumn t in newTree.Columns)
+                    foreach (TreeViewColumn newColumn in newTree.Columns)
                     {
-                        if (t2.Header.ToString().Equals(t.Header.ToString()))
+                        if (origColumn.Header.ToString().Equals(newColumn.Header.ToString()))
                         {
                             // Columns are matched by header text. A column whose width already
                             // matches is left alone, which avoids another layout pass.
-                            if (t.Width == t2.ActualWidth)
+                            if (newColumn.Width == origColumn.ActualWidth)
                             {
                                 break;
                             }
-                            t.Width = t2.ActualWidth;
+                            newColumn.Width = origColumn.ActualWidth;
                             break;
                         }
                     }
@@ -3310,13 +3310,13 @@ namespace Daltemex.Playlists.Builder
                 XElement element = XElement.Parse(cols);
                 if (tree != null && element != null)
                 {
-                    foreach (XElement xe2 in element.Elements())
+                    foreach (XElement columnElement in element.Elements())
                     {
-                        string colname = xe2.Name.ToString();
+                        string colname = columnElement.Name.ToString();
                         
                         try
                         {
-                            double colsize = double.Parse(xe2.Value);
+                            double colsize = double.Parse(columnElement.Value);
                             foreach (TreeViewColumn tvc in tree.Columns)
                             {
                                 // Stored names are compared with headers that have their spaces

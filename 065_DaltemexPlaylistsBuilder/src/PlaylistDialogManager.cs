@@ -613,11 +613,11 @@ namespace Daltemex.Playlists.Builder
                     case ResourceEnums.PlaylistSettings.PlaybackMode:
                         try
                         {
-                            int itemCount1 = (int)value;
+                            int playbackMode = (int)value;
 
                             foreach (var playItem in _SelectedItems)
                             {
-                                (playItem as Playlist).PlayBackMode = (PlaylistModeType)itemCount1;
+                                (playItem as Playlist).PlayBackMode = (PlaylistModeType)playbackMode;
                             }
                         }
                         catch (Exception)
@@ -629,11 +629,11 @@ namespace Daltemex.Playlists.Builder
                     case ResourceEnums.PlaylistSettings.PlaybackCycle:
                         try
                         {
-                            int itemCount1 = (int)value;
+                            int playbackCycle = (int)value;
 
                             foreach (var playItem in _SelectedItems)
                             {
-                                (playItem as Playlist).PlayBackCycle = (PlaylistItemCycleType)itemCount1;
+                                (playItem as Playlist).PlayBackCycle = (PlaylistItemCycleType)playbackCycle;
                             }
                         }
                         catch (Exception)
@@ -644,11 +644,11 @@ namespace Daltemex.Playlists.Builder
 
                         if (value == null) break;
 
-                        double itemCount2 = (double)value;
+                        double cycleItemCount = (double)value;
 
                         foreach (var playItem in _SelectedItems)
                         {
-                            (playItem as Playlist).PlayCycleItemCount = (int)itemCount2;
+                            (playItem as Playlist).PlayCycleItemCount = (int)cycleItemCount;
                         }
 
                         break;
@@ -1362,11 +1362,11 @@ namespace Daltemex.Playlists.Builder
 
                 if (value != null)
                 {
-                    object value2 = GetEditorValue(_Editors, ResourceEnums.PlaylistSettings.PlayListType);
+                    object playlistType = GetEditorValue(_Editors, ResourceEnums.PlaylistSettings.PlayListType);
 
-                    if (value != null && value2 != null)
+                    if (value != null && playlistType != null)
                     {
-                        UpdatePlaybackMode((PlaylistModeType)value, (PlaylistType)value2);
+                        UpdatePlaybackMode((PlaylistModeType)value, (PlaylistType)playlistType);
                     }
                 }
                 else

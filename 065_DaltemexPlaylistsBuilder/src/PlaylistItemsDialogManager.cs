@@ -701,18 +701,18 @@ namespace Daltemex.Playlists.Builder
                             SetEditorState(_editors, ResourceEnums.PlayItemSettings.DataTrigger, false);
                         break;
                     case ResourceEnums.PlayItemSettings.RuleApplied:
-                        var editor2 = GetEditorValue(_editors, ResourceEnums.PlayItemSettings.RuleApplied);
+                        var ruleUsage = GetEditorValue(_editors, ResourceEnums.PlayItemSettings.RuleApplied);
                         // The rule editor is enabled only when the mode is Require. A null mode
                         // disables it.
-                        SetEditorState(_editors, ResourceEnums.PlayItemSettings.ItemsRule, editor2 != null && (RuleUsageType)editor2 == RuleUsageType.Require);
+                        SetEditorState(_editors, ResourceEnums.PlayItemSettings.ItemsRule, ruleUsage != null && (RuleUsageType)ruleUsage == RuleUsageType.Require);
                         break;
                     case ResourceEnums.PlayItemSettings.MediaPlayerType:
                        
-                        var editor3 = GetEditorValue(_editors, ResourceEnums.PlayItemSettings.MediaPlayerType);
+                        var playerType = GetEditorValue(_editors, ResourceEnums.PlayItemSettings.MediaPlayerType);
 
-                        if (editor3 != null)
+                        if (playerType != null)
                         {
-                            if (editor3.ToString().Equals("3"))
+                            if (playerType.ToString().Equals("3"))
                             {
                                 // Under player type "3", values are forced before the editors are
                                 // locked, so the locked fields show the forced values.
@@ -878,10 +878,10 @@ namespace Daltemex.Playlists.Builder
                     case ResourceEnums.PlayItemSettings.AudioVolume:
                         try
                         {
-                            var num = (double)value;
+                            var volume = (double)value;
                             foreach (var playItem in _selectedItems)
                             {
-                                playItem.AudioVolume = num;
+                                playItem.AudioVolume = volume;
                             }
                         }
                         catch (Exception) { }
@@ -900,10 +900,10 @@ namespace Daltemex.Playlists.Builder
                     case ResourceEnums.PlayItemSettings.AudioBalance:
                         try
                         {
-                            var num = (double)value;
+                            var balance = (double)value;
                             foreach (var playItem in _selectedItems)
                             {
-                                playItem.AudioBalance = num;
+                                playItem.AudioBalance = balance;
                             }
                         }
                         catch (Exception) { }
@@ -911,10 +911,10 @@ namespace Daltemex.Playlists.Builder
                     case ResourceEnums.PlayItemSettings.MediaPlayerType:
                         try
                         {
-                            var num = (int)value;
+                            var playerType = (int)value;
                             foreach (var playItem in _selectedItems)
                             {
-                                playItem.MediaPlayerType = (MediaPlayerTypes)num;
+                                playItem.MediaPlayerType = (MediaPlayerTypes)playerType;
                             }
                         }
                         catch (Exception) { }
@@ -922,10 +922,10 @@ namespace Daltemex.Playlists.Builder
                     case ResourceEnums.PlayItemSettings.MediaRenderer:
                         try
                         {
-                            var num = (int)value;
+                            var renderType = (int)value;
                             foreach (var playItem in _selectedItems)
                             {
-                                playItem.MediaRenderType = (MediaRenderer)num;
+                                playItem.MediaRenderType = (MediaRenderer)renderType;
                             }
                         }
                         catch (Exception) { }

@@ -343,12 +343,12 @@ namespace Daltemex.Playlists.Builder
         {
             try
             {
-                IDataObject obj2 = System.Windows.Clipboard.GetDataObject();
-                if (obj2 != null)
+                IDataObject dataObject = System.Windows.Clipboard.GetDataObject();
+                if (dataObject != null)
                 {
                     // Paste is only reported as available when the custom clipboard format is
                     // present and a tree node is selected.
-                    return obj2.GetDataPresent(_PlaylistClipboardStr) && (_PlaylistTree.SelectedItem != null);
+                    return dataObject.GetDataPresent(_PlaylistClipboardStr) && (_PlaylistTree.SelectedItem != null);
                 }
             }
             catch (Exception)
@@ -365,11 +365,11 @@ namespace Daltemex.Playlists.Builder
             {
                 if (ClipboardHasMoxieAppointments())
                 {
-                    IDataObject obj2 = System.Windows.Clipboard.GetDataObject();
-                    if ((obj2 != null) && obj2.GetDataPresent(_PlaylistClipboardStr))
+                    IDataObject dataObject = System.Windows.Clipboard.GetDataObject();
+                    if ((dataObject != null) && dataObject.GetDataPresent(_PlaylistClipboardStr))
                     {
-                        object obj3 = obj2.GetData(_PlaylistClipboardStr);
-                        return obj3.ToString();
+                        object xmlData = dataObject.GetData(_PlaylistClipboardStr);
+                        return xmlData.ToString();
                     }
                 }
                 
@@ -950,13 +950,13 @@ namespace Daltemex.Playlists.Builder
             try
             {
                 string xml = SelectedToXml();
-                DataObject obj2 = new DataObject(_PlaylistClipboardStr, xml);
-                if (obj2 != null)
+                DataObject dataObject = new DataObject(_PlaylistClipboardStr, xml);
+                if (dataObject != null)
                 {
                     // The clipboard holds only the custom XML format after this. Clipboard errors
                     // are swallowed, leaving the previous contents.
                     System.Windows.Clipboard.Clear();
-                    System.Windows.Clipboard.SetDataObject(obj2);
+                    System.Windows.Clipboard.SetDataObject(dataObject);
                     _ClipboardCopied = !string.IsNullOrEmpty(xml);
                 }                
             }

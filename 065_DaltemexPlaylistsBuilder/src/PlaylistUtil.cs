@@ -146,63 +146,63 @@ namespace Daltemex.Playlists.Builder
             {
                 return false;
             }
-            var flag = false;
-            var flag1 = false;
-            var flag2 = false;
+            var favoritesAdded = false;
+            var defaultsAdded = false;
+            var additionalAdded = false;
             var logicMenuItem = new LogicMenuItem(Properties.Resources.All, "", "", "", "", LogicMenuItem.ExpressionType.Default, "");
             logicMenuItem.Header = Properties.Resources.All;
 
-            var separator = new Separator();
-            var separator1 = new Separator();
-            var xElement = metadataStorage.FavoriteFieldsMetaData;
-            if (xElement != null)
+            var favoritesSeparator = new Separator();
+            var additionalSeparator = new Separator();
+            var favoriteFields = metadataStorage.FavoriteFieldsMetaData;
+            if (favoriteFields != null)
             {
-                flag = LoadMenuItems(menuItem, xElement, validType, logicMenuItem);
-                if (flag)
+                favoritesAdded = LoadMenuItems(menuItem, favoriteFields, validType, logicMenuItem);
+                if (favoritesAdded)
                 {
-                    menuItem.Items.Add(separator);
+                    menuItem.Items.Add(favoritesSeparator);
                 }
             }
 
-            var xElement1 = metadataStorage.DefaultFieldsMetaData;
-            if (xElement1 != null)
+            var defaultFields = metadataStorage.DefaultFieldsMetaData;
+            if (defaultFields != null)
             {
-                flag1 = LoadMenuItems(menuItem, xElement1, validType, logicMenuItem);
+                defaultsAdded = LoadMenuItems(menuItem, defaultFields, validType, logicMenuItem);
             }
 
-            var xElement2 = metadataStorage.AdditionalFieldsMetaData;
-            if (xElement2 != null)
+            var additionalFields = metadataStorage.AdditionalFieldsMetaData;
+            if (additionalFields != null)
             {
-                if (flag1)
+                if (defaultsAdded)
                 {
-                    menuItem.Items.Add(separator1);
+                    menuItem.Items.Add(additionalSeparator);
                 }
-                flag2 = LoadMenuItems(menuItem, xElement2, validType, logicMenuItem);
+                additionalAdded = LoadMenuItems(menuItem, additionalFields, validType, logicMenuItem);
             }
             // The separator after the favorites is added before it is known whether the default
             // fields produce anything, so separators are taken back out here when the section
             // after them stayed empty. Remove on a separator that was never added has no effect.
-            if (!flag2)
+            if (!additionalAdded)
             {
-                menuItem.Items.Remove(separator1);
+                menuItem.Items.Remove(additionalSeparator);
             }
-            if (!flag1)
+            if (!defaultsAdded)
             {
-                menuItem.Items.Remove(separator);
+                menuItem.Items.Remove(favoritesSeparator);
             }
-            var separator3 = new Separator();
+            var allSeparator = new Separator();
             // The "All" submenu collects every field from every section. Duplicates and ordering
             // are handled once here, after all three sections have been merged.
             logicMenuItem = SortHelpers.MenuRemoveDuplicatesAndSort(logicMenuItem) as LogicMenuItem;
             // The "All" submenu and its separator are always appended, even when no section added
             // a field.
-            menuItem.Items.Add(separator3);
+            menuItem.Items.Add(allSeparator);
             menuItem.Items.Add(logicMenuItem);
             // True when at least one of the three metadata sections contributed a group with
             // fields.
-            if (!flag1 && !flag)
+            if (!defaultsAdded && !favoritesAdded)
             {
-                return flag2;
+                return additionalAdded;
             }
             return true;
         }
@@ -276,10 +276,10 @@ namespace Daltemex.Playlists.Builder
             }
             // Always uses the first data server. Callers return early when the list is empty.
             BackboneConnection currentConnection = localServer.Connect(localServer.DataServers[0]);
-            string str = "Default Data Path";
+            string pathKey = "Default Data Path";
             // Reads the remembered path, creating it with the root default on first use. It is
             // only used as the opening selection when the caller gives no location.
-            string str1 = SetupParam(localServer, str, DataPathUtils.DefaultDataServerPath(DataPathUtils.DestinationType.Root));
+            string dataPath = SetupParam(localServer, pathKey, DataPathUtils.DefaultDataServerPath(DataPathUtils.DestinationType.Root));
             SelectBackboneDataDialog selectBackboneDataDialog;
             if (window == null)
             {
@@ -324,17 +324,17 @@ namespace Daltemex.Playlists.Builder
             }
             else
             {
-                selectBackboneDataDialog.Selection = str1;
+                selectBackboneDataDialog.Selection = dataPath;
             }
-            bool? nullable = selectBackboneDataDialog.ShowDialog();
-            if (nullable.HasValue && nullable.Value)
+            bool? dialogResult = selectBackboneDataDialog.ShowDialog();
+            if (dialogResult.HasValue && dialogResult.Value)
             {
                 // Only the part before the first "!" is remembered as the default data path, so
                 // the next dialog opens at the data file rather than at a sub-item. For example
                 // "Data|Sales.xlsx!Sheet1" stores "Data|Sales.xlsx". The pointer returned still
                 // resolves the full selection, including the "!" suffix.
-                str1 = (!selectBackboneDataDialog.Selection.Contains("!") ? selectBackboneDataDialog.Selection : selectBackboneDataDialog.Selection.Substring(0, selectBackboneDataDialog.Selection.IndexOf("!")));
-                UpdateBackboneValue(localServer, str, str1);
+                dataPath = (!selectBackboneDataDialog.Selection.Contains("!") ? selectBackboneDataDialog.Selection : selectBackboneDataDialog.Selection.Substring(0, selectBackboneDataDialog.Selection.IndexOf("!")));
+                UpdateBackboneValue(localServer, pathKey, dataPath);
                 return currentConnection.ResolvePointer(selectBackboneDataDialog.Selection);
             }
             return null;
@@ -370,8 +370,8 @@ namespace Daltemex.Playlists.Builder
                 }
                 openFolderDialog.InitialFolder = initialFolder;
                 openFolderDialog.Server = backboneConnection;
-                bool? nullable = openFolderDialog.ShowDialog();
-                if (nullable.HasValue && nullable.Value && openFolderDialog.SelectedFolder != null)
+                bool? dialogResult = openFolderDialog.ShowDialog();
+                if (dialogResult.HasValue && dialogResult.Value && openFolderDialog.SelectedFolder != null)
                 {
                     // The remembered folder is only updated after a confirmed selection, so
                     // cancelling keeps the previous default.
@@ -389,17 +389,17 @@ namespace Daltemex.Playlists.Builder
                 return null;
             }
             localServer.Connect(localServer.DataServers[0]);
-            List<PlayItem> list = new List<PlayItem>();
+            List<PlayItem> playItems = new List<PlayItem>();
             FileOpenSaveDialog fileOpenSaveDialog = new FileOpenSaveDialog("LayoutPath", Properties.Resources.AddMoxieLayout, Daltemex.Playlists.Builder.Properties.Resources.Add, false, true, localServer, FileOpenSaveDialog.FileViews.DetailsView);
             fileOpenSaveDialog.DefaultDirectory = DataPathUtils.DefaultDataServerPath(DataPathUtils.DestinationType.Layout);
             fileOpenSaveDialog.AddFileFilter(Properties.Resources.MoxieLayouts + "|*.Layout");
             fileOpenSaveDialog.AddFileFilter(Properties.Resources.AllFiles + " (*.*)|*.*");
             fileOpenSaveDialog.AllowMultiSelect = true;
             fileOpenSaveDialog.ModuleReference = moduleRef;
-            bool? nullable = fileOpenSaveDialog.ShowDialog();
+            bool? dialogResult = fileOpenSaveDialog.ShowDialog();
             // UserFoundItem counts as success even when ShowDialog did not return true. Otherwise
             // the dialog must be confirmed with a non-empty item name.
-            if (fileOpenSaveDialog.UserFoundItem || (nullable.HasValue && nullable.Value && !string.IsNullOrEmpty(fileOpenSaveDialog.SelectedItemName)))
+            if (fileOpenSaveDialog.UserFoundItem || (dialogResult.HasValue && dialogResult.Value && !string.IsNullOrEmpty(fileOpenSaveDialog.SelectedItemName)))
             {
                 foreach (string selectedItem in fileOpenSaveDialog.SelectedItems)
                 {
@@ -413,12 +413,12 @@ namespace Daltemex.Playlists.Builder
                             Name = backboneDataPointer.ToString().Substring(backboneDataPointer.ToString().LastIndexOf("|") + 1)
                         };
                         parentPlaylist.GetThumbnail(playItem);
-                        list.Add(playItem);
+                        playItems.Add(playItem);
                     }
                 }
                 // An empty list means the dialog succeeded but no selection resolved. Null means
                 // the dialog was cancelled or the arguments were unusable.
-                return list;
+                return playItems;
             }
             return null;
         }
@@ -429,7 +429,7 @@ namespace Daltemex.Playlists.Builder
         /// </summary>
         public static List<PlayItem> SelectNewPlayItem(Presentation.Playlists.Playlist playlist, LocalBackboneServer localServer, string OkString, bool multiSelect, string selectedItem, ResourceEnums.MediaType mediaType, AddInBase moduleRef)
         {
-            List<PlayItem> list = new List<PlayItem>();
+            List<PlayItem> playItems = new List<PlayItem>();
             if (localServer != null && localServer.DataServers.Count > 0)
             {
                 BackboneConnection connection = localServer.Connect(localServer.DataServers[0]);
@@ -459,8 +459,8 @@ namespace Daltemex.Playlists.Builder
                 {
                     fileOpenSaveDialog.AddpdfFilter();
                 }
-                bool? nullable = fileOpenSaveDialog.ShowDialog();
-                if (fileOpenSaveDialog.UserFoundItem || (nullable.HasValue && nullable.Value && !string.IsNullOrEmpty(fileOpenSaveDialog.SelectedItemName)))
+                bool? dialogResult = fileOpenSaveDialog.ShowDialog();
+                if (fileOpenSaveDialog.UserFoundItem || (dialogResult.HasValue && dialogResult.Value && !string.IsNullOrEmpty(fileOpenSaveDialog.SelectedItemName)))
                 {
                     // With a null playlist, the dialog is still shown but an empty list is
                     // returned.
@@ -471,24 +471,24 @@ namespace Daltemex.Playlists.Builder
                             PlayItem playItem = ProcessMediaItem(fileOpenSaveDialog.SelectedItemFullName, connection, playlist, mediaType);
                             if (playItem != null)
                             {
-                                list.Add(playItem);
+                                playItems.Add(playItem);
                             }
                         }
                         else
                         {
-                            foreach (string selectedItem2 in fileOpenSaveDialog.SelectedItems)
+                            foreach (string itemPath in fileOpenSaveDialog.SelectedItems)
                             {
-                                PlayItem playItem2 = ProcessMediaItem(selectedItem2, connection, playlist, mediaType);
-                                if (playItem2 != null)
+                                PlayItem playItem = ProcessMediaItem(itemPath, connection, playlist, mediaType);
+                                if (playItem != null)
                                 {
-                                    list.Add(playItem2);
+                                    playItems.Add(playItem);
                                 }
                             }
                         }
                     }
                 }
             }
-            return list;
+            return playItems;
         }
 
         /// <summary>
@@ -502,8 +502,8 @@ namespace Daltemex.Playlists.Builder
                 localServer.Connect(localServer.DataServers[0]);
                 // The remembered-path entry is ensured to exist, but its value does not affect
                 // which folder the dialog opens.
-                string str = isLayout ? "Default Layout Path" : "Default Content Path";
-                SetupParam(localServer, str, DataPathUtils.DefaultDataServerPath((isLayout ? DataPathUtils.DestinationType.Layout : DataPathUtils.DestinationType.Folder)));
+                string pathKey = isLayout ? "Default Layout Path" : "Default Content Path";
+                SetupParam(localServer, pathKey, DataPathUtils.DefaultDataServerPath((isLayout ? DataPathUtils.DestinationType.Layout : DataPathUtils.DestinationType.Folder)));
                 FileOpenSaveDialog fileOpenSaveDialog = new FileOpenSaveDialog("ImagePath",
                                                    isLayout ? Properties.Resources.AddLayout : Properties.Resources.AddContent,
                                                    Daltemex.Playlists.Builder.Properties.Resources.Add,
@@ -525,8 +525,8 @@ namespace Daltemex.Playlists.Builder
                     fileOpenSaveDialog.AddMediaFilters();
                 }
                 fileOpenSaveDialog.AddAllFilesFilter();
-                bool? nullable = fileOpenSaveDialog.ShowDialog();
-                if (fileOpenSaveDialog.UserFoundItem || (nullable.HasValue && nullable.Value && !string.IsNullOrEmpty(fileOpenSaveDialog.SelectedItemName)))
+                bool? dialogResult = fileOpenSaveDialog.ShowDialog();
+                if (fileOpenSaveDialog.UserFoundItem || (dialogResult.HasValue && dialogResult.Value && !string.IsNullOrEmpty(fileOpenSaveDialog.SelectedItemName)))
                 {
                     return fileOpenSaveDialog.SelectedItemFullName;
                 }
@@ -581,8 +581,8 @@ namespace Daltemex.Playlists.Builder
                     fileOpenSaveDialog.AddMediaFilters();
                 }
                 fileOpenSaveDialog.AddAllFilesFilter();
-                bool? nullable = fileOpenSaveDialog.ShowDialog();
-                if (fileOpenSaveDialog.UserFoundItem || (nullable.HasValue && nullable.Value && !string.IsNullOrEmpty(fileOpenSaveDialog.SelectedItemName)))
+                bool? dialogResult = fileOpenSaveDialog.ShowDialog();
+                if (fileOpenSaveDialog.UserFoundItem || (dialogResult.HasValue && dialogResult.Value && !string.IsNullOrEmpty(fileOpenSaveDialog.SelectedItemName)))
                 {
                     return fileOpenSaveDialog.SelectedItemFullName;
                 }
@@ -601,7 +601,7 @@ namespace Daltemex.Playlists.Builder
             {
                 return value;
             }
-            string str = value;
+            string paramValue = value;
             BackboneDataItem backboneDataItem = localServer.Private.FindItem(id);
             if (backboneDataItem == null)
             {
@@ -609,9 +609,9 @@ namespace Daltemex.Playlists.Builder
             }
             else
             {
-                str = (string)backboneDataItem.Value;
+                paramValue = (string)backboneDataItem.Value;
             }
-            return str;
+            return paramValue;
         }
 
         /// <summary>
@@ -816,8 +816,8 @@ namespace Daltemex.Playlists.Builder
                 {
                     continue;
                 }
-                XAttribute attribute2 = xElement.Attribute("format");
-                string format = (attribute2 != null) ? attribute2.Value : string.Empty;
+                XAttribute formatAttribute = xElement.Attribute("format");
+                string format = (formatAttribute != null) ? formatAttribute.Value : string.Empty;
                 // The expression path joins the top menu header and the field name with ":" and
                 // the assigned value joins them with a space. For example, under "Weather" the
                 // field "Temp" gets the path "Weather:Temp" and the value "Weather Temp".
