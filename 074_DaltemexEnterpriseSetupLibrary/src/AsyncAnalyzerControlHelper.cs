@@ -351,8 +351,7 @@ namespace Daltemex.EnterpriseSetupLibrary {
 							builder.Append(status);
 							builder.Append(Environment.NewLine);
 							builder.Append(exception.Message);
-							var s2 = builder.ToString();
-							_AnalyzerResults.Add(s2);
+							_AnalyzerResults.Add(builder.ToString());
 							// Keeps the error on screen for five seconds before completion is
 							// signalled.
 							System.Threading.Thread.Sleep(5000);
@@ -379,8 +378,7 @@ namespace Daltemex.EnterpriseSetupLibrary {
 						builder.Append(status);
 						builder.Append(Environment.NewLine);
 						builder.Append(exception.Message);
-						var s2 = builder.ToString();
-						_AnalyzerResults.Add(s2);
+						_AnalyzerResults.Add(builder.ToString());
 						System.Threading.Thread.Sleep(3000);
 						return;
 					}

@@ -300,8 +300,8 @@ namespace Daltemex.EnterpriseSetupLibrary
             // Demand throws SecurityException when the current code lacks read/write permission on
             // the path. This happens before the existence check, so callers see a security failure
             // rather than false.
-            FileIOPermission f2 = new FileIOPermission(FileIOPermissionAccess.Read | FileIOPermissionAccess.Write, path);
-            f2.Demand();
+            FileIOPermission permission = new FileIOPermission(FileIOPermissionAccess.Read | FileIOPermissionAccess.Write, path);
+            permission.Demand();
             try
             {
                 // Reading LastAccessTime forces DirectoryInfo to load its state. Refresh then
@@ -323,8 +323,8 @@ namespace Daltemex.EnterpriseSetupLibrary
 
             // This has the same permission demand as CheckValidDirectoryExists, applied to the
             // database file path.
-            FileIOPermission f2 = new FileIOPermission(FileIOPermissionAccess.Read | FileIOPermissionAccess.Write, mySqlCEDatabaseDbFullPath);
-            f2.Demand();
+            FileIOPermission permission = new FileIOPermission(FileIOPermissionAccess.Read | FileIOPermissionAccess.Write, mySqlCEDatabaseDbFullPath);
+            permission.Demand();
             try
             {
                 // Reading CreationTime populates the FileInfo state before Exists is returned. A
@@ -478,14 +478,14 @@ namespace Daltemex.EnterpriseSetupLibrary
 
             foreach (FileInfo fiSource in sourceFiles)
             {
-                foreach (FileInfo fiSource2 in targetFiles)
+                foreach (FileInfo fiTarget in targetFiles)
                 {
                     // Names are compared case-insensitively, matching Windows file name rules. A
                     // target file is added once per matching source, so duplicate source names
                     // produce duplicate entries.
-                    if (string.Compare(fiSource.Name, fiSource2.Name, ignoreCase: true) == 0)
+                    if (string.Compare(fiSource.Name, fiTarget.Name, ignoreCase: true) == 0)
                     {
-                        listIntersection.Add(fiSource2);
+                        listIntersection.Add(fiTarget);
                     }
                 }
             }
