@@ -64,22 +64,16 @@ internal static class ModelUtilities
         {
             xmlString = null;
             errors    = null;
-            bool flag = false;
 
-            flag      = ConfigurationUtility.GetStringFromClientConfig(instance, out xmlString, out errors);
-
-            return flag;
+            return ConfigurationUtility.GetStringFromClientConfig(instance, out xmlString, out errors);
         }
 
         public static bool GetCLSConfigFromString(string xmlString, out IClientLogServerConfiguration instance, out string[] errors)
         {
             instance = null;
-            bool flag = false;
             errors    = null;
 
-            flag      = ConfigurationUtility.GetClientConfigFromString(xmlString, out instance, out errors);
-
-            return flag;
+            return ConfigurationUtility.GetClientConfigFromString(xmlString, out instance, out errors);
         }
 
 

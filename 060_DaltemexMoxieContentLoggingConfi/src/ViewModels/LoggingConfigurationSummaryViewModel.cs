@@ -105,56 +105,56 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.ViewModels
                 summaryFlowDocument.Blocks.Add ( paragraph );
             }
 
-		    var paragraph2 = new Paragraph();
-            paragraph2.Inlines.Add(new Bold(new Run(Resources.SummaryCommunication + Environment.NewLine)));
-            paragraph2.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1}", prefix, Resources.SummaryLogServer + Environment.NewLine));
-            paragraph2.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{0}{1} {2} {3}", prefix, Resources.SummaryName, configurationOptions.LogServerName, Environment.NewLine));
-            paragraph2.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{0}{1} {2} {3}", prefix, Resources.SummaryProtocol, configurationOptions.LogServerCommunicationProtocol == LogServerProtocol.Https ? Resources.SummaryHTTPS : Resources.SummaryHTTP, Environment.NewLine));
+		    var communicationParagraph = new Paragraph();
+            communicationParagraph.Inlines.Add(new Bold(new Run(Resources.SummaryCommunication + Environment.NewLine)));
+            communicationParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1}", prefix, Resources.SummaryLogServer + Environment.NewLine));
+            communicationParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{0}{1} {2} {3}", prefix, Resources.SummaryName, configurationOptions.LogServerName, Environment.NewLine));
+            communicationParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{0}{1} {2} {3}", prefix, Resources.SummaryProtocol, configurationOptions.LogServerCommunicationProtocol == LogServerProtocol.Https ? Resources.SummaryHTTPS : Resources.SummaryHTTP, Environment.NewLine));
             // The port, certificate store and certificate lines appear only for HTTPS; HTTP shows
             // just its own port.
             if ( configurationOptions.LogServerCommunicationProtocol == LogServerProtocol.Https ) {
-                paragraph2.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{0}{1} {2}{3}", prefix, Resources.PortNumber, configurationOptions.LogServerHttpsPort, Environment.NewLine));
-                paragraph2.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{0}{1} {2}{3}", prefix, Resources.SslCertificateStore, configurationOptions.CertificateStore, Environment.NewLine));
+                communicationParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{0}{1} {2}{3}", prefix, Resources.PortNumber, configurationOptions.LogServerHttpsPort, Environment.NewLine));
+                communicationParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{0}{1} {2}{3}", prefix, Resources.SslCertificateStore, configurationOptions.CertificateStore, Environment.NewLine));
                 // The certificate text is cut just after the ")" that comes before " [", dropping
                 // the rest. If " [" is missing, IndexOf returns -1 and Substring(0, 0) gives an
                 // empty string.
-                paragraph2.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{0}{1} {2}{3}", prefix, Resources.SslLogServerCertificate, configurationOptions.Certificate.Substring(0, configurationOptions.Certificate.IndexOf(") [", StringComparison.OrdinalIgnoreCase) + 1), Environment.NewLine));
+                communicationParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{0}{1} {2}{3}", prefix, Resources.SslLogServerCertificate, configurationOptions.Certificate.Substring(0, configurationOptions.Certificate.IndexOf(") [", StringComparison.OrdinalIgnoreCase) + 1), Environment.NewLine));
             } else {
-                paragraph2.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{0}{1} {2}{3}", prefix, Resources.PortNumber, configurationOptions.LogServerHttpPort, Environment.NewLine));
+                communicationParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{0}{1} {2}{3}", prefix, Resources.PortNumber, configurationOptions.LogServerHttpPort, Environment.NewLine));
             }
 
-		    summaryFlowDocument.Blocks.Add ( paragraph2 );
+		    summaryFlowDocument.Blocks.Add ( communicationParagraph );
 
-		    var paragraph3 = new Paragraph();
-            paragraph3.Inlines.Add(new Bold(new Run(Resources.SummaryCache + Environment.NewLine)));
-            paragraph3.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3} ", prefix, Resources.CacheLocation, configurationOptions.LogServerCacheLocation, Environment.NewLine));
+		    var cacheParagraph = new Paragraph();
+            cacheParagraph.Inlines.Add(new Bold(new Run(Resources.SummaryCache + Environment.NewLine)));
+            cacheParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3} ", prefix, Resources.CacheLocation, configurationOptions.LogServerCacheLocation, Environment.NewLine));
             // The cache and log database lines end without a newline because they are the last
             // line of their paragraph.
-            paragraph3.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}", prefix, Resources.CacheDiskSpace, configurationOptions.LogServerMinDiskSpace));
+            cacheParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}", prefix, Resources.CacheDiskSpace, configurationOptions.LogServerMinDiskSpace));
 		
-            summaryFlowDocument.Blocks.Add ( paragraph3 );
+            summaryFlowDocument.Blocks.Add ( cacheParagraph );
 
-		    var paragraph4 = new Paragraph();
-            paragraph4.Inlines.Add(new Bold(new Run(Resources.SummarySqlDatabases + Environment.NewLine)));
-            paragraph4.Inlines.Add ( string.Format ( CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.SqlInfoServerName, configurationOptions.DatabaseServerName , Environment.NewLine ));
-            paragraph4.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.SummaryStatusDatabaseName, configurationOptions.StatusDatabaseName, Environment.NewLine));
-            paragraph4.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.SummaryStage1DatabaseName, configurationOptions.Stage1DatabaseName, Environment.NewLine));
-            paragraph4.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.SummaryStage2DatabaseName, configurationOptions.Stage2DatabaseName, Environment.NewLine));
-            paragraph4.Inlines.Add ( string.Format ( CultureInfo.InvariantCulture , "{0}{1} {2}" , prefix , Resources.SummaryLogDatabaseName , configurationOptions.LogDatabaseName ) );
+		    var databasesParagraph = new Paragraph();
+            databasesParagraph.Inlines.Add(new Bold(new Run(Resources.SummarySqlDatabases + Environment.NewLine)));
+            databasesParagraph.Inlines.Add ( string.Format ( CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.SqlInfoServerName, configurationOptions.DatabaseServerName , Environment.NewLine ));
+            databasesParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.SummaryStatusDatabaseName, configurationOptions.StatusDatabaseName, Environment.NewLine));
+            databasesParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.SummaryStage1DatabaseName, configurationOptions.Stage1DatabaseName, Environment.NewLine));
+            databasesParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.SummaryStage2DatabaseName, configurationOptions.Stage2DatabaseName, Environment.NewLine));
+            databasesParagraph.Inlines.Add ( string.Format ( CultureInfo.InvariantCulture , "{0}{1} {2}" , prefix , Resources.SummaryLogDatabaseName , configurationOptions.LogDatabaseName ) );
 
-		    summaryFlowDocument.Blocks.Add ( paragraph4 );
+		    summaryFlowDocument.Blocks.Add ( databasesParagraph );
 
-		    var paragraph5 = new Paragraph();
-            paragraph5.Inlines.Add(new Bold(new Run(Resources.SummarySqlGeneralOperation + Environment.NewLine)));
+		    var generalOperationParagraph = new Paragraph();
+            generalOperationParagraph.Inlines.Add(new Bold(new Run(Resources.SummarySqlGeneralOperation + Environment.NewLine)));
             // The user name line appears only with SQL Server authentication.
             if ( configurationOptions.UseWindowsAuthenticationForGenOperations ) {
-                paragraph5.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.SummaryAuthentication, Resources.SqlWindowsAuthentication, Environment.NewLine));
+                generalOperationParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.SummaryAuthentication, Resources.SqlWindowsAuthentication, Environment.NewLine));
             } else {
-                paragraph5.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.SummaryAuthentication, Resources.SqlServerAuthentication, Environment.NewLine));
-                paragraph5.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.UserName, configurationOptions.SqlServerUserNameForGenOperations, Environment.NewLine));
+                generalOperationParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.SummaryAuthentication, Resources.SqlServerAuthentication, Environment.NewLine));
+                generalOperationParagraph.Inlines.Add(string.Format(CultureInfo.InvariantCulture, "{0}{1} {2}{3}", prefix, Resources.UserName, configurationOptions.SqlServerUserNameForGenOperations, Environment.NewLine));
             }
 
-            summaryFlowDocument.Blocks.Add ( paragraph5 );
+            summaryFlowDocument.Blocks.Add ( generalOperationParagraph );
 
 			return summaryFlowDocument;
 		}
