@@ -116,7 +116,7 @@ namespace Daltemex.Moxie.LogServer.FileSystem
             }
 
             var sw = new Stopwatch();
-            var sw2 = new Stopwatch();
+            var statusStopwatch = new Stopwatch();
             string[] errors;
 
             string[] unzipfiles = null;
@@ -199,14 +199,14 @@ namespace Daltemex.Moxie.LogServer.FileSystem
 
                     sw.Stop();
 
-                    sw2.Start();
+                    statusStopwatch.Start();
                     this._StatusRepository.AddContentLogStatuses(
                         clientActions.ToArray(),
                         containerFile.Forest,
                         containerFile.Domain,
                         containerFile.ComputerName
                         );
-                    sw2.Stop();
+                    statusStopwatch.Stop();
 
                     allIsSuccess = true;
                 }
