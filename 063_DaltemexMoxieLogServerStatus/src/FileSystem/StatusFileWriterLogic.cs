@@ -114,28 +114,28 @@ public class StatusFileWriterLogic
             }
 
             //First we search for compressed file
-            string message2;
+            string compressedFileExistsMessage;
             // While a compressed status file is present, no new file is built for this computer
             // and no records are read or deleted. A new batch is only produced once that file has
             // been removed.
             if (File.Exists(compressedStatusFilePath))
             {
-                message2 = string.Format(CultureInfo.InvariantCulture, Resources.StatusFileWriterServiceStatusFileAlreadyExists,
+                compressedFileExistsMessage = string.Format(CultureInfo.InvariantCulture, Resources.StatusFileWriterServiceStatusFileAlreadyExists,
                     claRecord.ComputerName);
-                LogServerStatusTraceSources.StatusTraceSource.TraceEvent(TraceEventType.Verbose, 0, message2);
+                LogServerStatusTraceSources.StatusTraceSource.TraceEvent(TraceEventType.Verbose, 0, compressedFileExistsMessage);
                 LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.StatusFileAlreadyExists, 1);
                 return;
             }
 
-            string message1;
+            string statusFileExistsMessage;
             //if there is no compressed status file lets check for non-compressed.
             if (File.Exists(statusFilePath))
             {
                 //cmpress status file and exit 
                 CompressStatusFile(statusFilePath, tempCompressedStatusFilePath, compressedStatusFilePath);
-                message1 = string.Format(CultureInfo.InvariantCulture, Resources.StatusFileWriterServiceStatusFileAlreadyExists,
+                statusFileExistsMessage = string.Format(CultureInfo.InvariantCulture, Resources.StatusFileWriterServiceStatusFileAlreadyExists,
                     claRecord.ComputerName);
-                LogServerStatusTraceSources.StatusTraceSource.TraceEvent(TraceEventType.Verbose, 0, message1);
+                LogServerStatusTraceSources.StatusTraceSource.TraceEvent(TraceEventType.Verbose, 0, statusFileExistsMessage);
                 LogServerPerformanceCounter.IncreasePerformanceCounter(PerfCounterName.StatusFileAlreadyExists, 1);
                 _EventLogWriter.StatusFileWriterCompressedCompletedStatusFile(statusFilePath, claRecord.Forest, claRecord.Domain,
                     claRecord.ComputerName);
