@@ -164,10 +164,10 @@ namespace RemoteDeployConsole
                 RegistryKey installKey = microsoftKey.OpenSubKey(@"SOFTWARE\Daltemex\Moxie\Install", false);
                 if (installKey != null)
                 {
-                    object obj = installKey.GetValue("InstallDirectory", null);
-                    if (obj != null)
+                    object installDirectory = installKey.GetValue("InstallDirectory", null);
+                    if (installDirectory != null)
                     {
-                        installFolder = obj.ToString();
+                        installFolder = installDirectory.ToString();
                     }
                 }
             }
@@ -204,9 +204,9 @@ namespace RemoteDeployConsole
                         string.Compare(ProductVal.ToString().ToLower(), "daltemex moxie player", StringComparison.InvariantCultureIgnoreCase) == 0 ||
                         string.Compare(ProductVal.ToString().ToLower(), "daltemex moxie studio", StringComparison.InvariantCultureIgnoreCase) == 0)
                     {
-                        int len1 = 1024;
-                        StringBuilder InstallLocation = new StringBuilder(len1);
-                        int retCode = MsiGetProductInfo(sb.ToString(), "InstallLocation", InstallLocation, ref len1);
+                        int installLocationLength = 1024;
+                        StringBuilder InstallLocation = new StringBuilder(installLocationLength);
+                        int retCode = MsiGetProductInfo(sb.ToString(), "InstallLocation", InstallLocation, ref installLocationLength);
                         if (retCode == 0)
                         {
                             // Keeps the part of InstallLocation before the first "Moxie", for
@@ -543,8 +543,7 @@ namespace RemoteDeployConsole
                         // First() throws when WMI returns no row, for example when the process has
                         // already exited, and ToString() throws when ExecutablePath is null. Both
                         // cases are caught and the method returns an empty string.
-                        string tmp = moc.Cast<ManagementObject>().Select(mo1 => mo1["ExecutablePath"]).First().ToString();
-                        MethodResult = tmp;
+                        MethodResult = moc.Cast<ManagementObject>().Select(processObject => processObject["ExecutablePath"]).First().ToString();
                     }
                 }
             }
