@@ -667,7 +667,7 @@ namespace Daltemex.Controls.Dialogs
 
             if (!string.IsNullOrEmpty((string)comboBox.SelectedValue))
             {
-                var col1 = CellLocation.GetColumnFromString((string)comboBox.SelectedValue);
+                var lookupColumn = CellLocation.GetColumnFromString((string)comboBox.SelectedValue);
                 
                 if (_dataSheetGrid != null)
                 {
@@ -676,8 +676,8 @@ namespace Daltemex.Controls.Dialogs
                     {
                         // The lookup column takes its rows from the current selection, and its
                         // column from the combo box.
-                        var gridRange = GridRangeInfo.Cells(_dataSheetGrid.SelectedRange.Top, col1,
-                            _dataSheetGrid.SelectedRange.Bottom, col1);
+                        var gridRange = GridRangeInfo.Cells(_dataSheetGrid.SelectedRange.Top, lookupColumn,
+                            _dataSheetGrid.SelectedRange.Bottom, lookupColumn);
 
                         _dataSheetGrid.LookupColumnRange = gridRange;
                     }
@@ -907,10 +907,10 @@ namespace Daltemex.Controls.Dialogs
         {           
             if (_dataSheetGrid.LookupRangeMode && !string.IsNullOrEmpty((string)LookupColumn.SelectedValue))
             {
-                var col1 = CellLocation.GetColumnFromString((string)LookupColumn.SelectedValue);
+                var lookupColumn = CellLocation.GetColumnFromString((string)LookupColumn.SelectedValue);
                 // A default two-row range in the chosen column, rows 1 to 2, until a real
                 // selection gives the rows.
-                var gridRange = GridRangeInfo.Cells(1, col1, 2, col1);
+                var gridRange = GridRangeInfo.Cells(1, lookupColumn, 2, lookupColumn);
                 
                 _dataSheetGrid.LookupColumnRange = gridRange;
                 UpdateLookupColumn();

@@ -70,7 +70,7 @@ namespace Daltemex.Controls.Dialogs
             const Key PasteKey = Key.V;
 
             // KeyGesture Objects
-            KeyGesture kg1 = new KeyGesture(PasteKey, ModifierKeys.Control);
+            KeyGesture pasteGesture = new KeyGesture(PasteKey, ModifierKeys.Control);
             // Create a command binding for the local Paste command.
             CommandBinding binding = new CommandBinding(
                 Paste,
@@ -78,7 +78,7 @@ namespace Daltemex.Controls.Dialogs
                 new CanExecuteRoutedEventHandler(OnCanExecutePaste));
 
             CommandBindings.Add(binding);
-            Paste.InputGestures.Add(kg1);
+            Paste.InputGestures.Add(pasteGesture);
             btnClose.Click += BtnClose_Click;
         }
 
@@ -206,8 +206,7 @@ namespace Daltemex.Controls.Dialogs
             // the checkbox.
             factory.SetValue(ContentProperty, "All");
             factory.SetValue(FlowDirectionProperty, FlowDirection.LeftToRight);
-            Thickness p000 = new Thickness(19, 0, 0, 0);
-            factory.SetValue(FrameworkElement.MarginProperty, p000);
+            factory.SetValue(FrameworkElement.MarginProperty, new Thickness(19, 0, 0, 0));
             if (with_rel)
             {
                 factory.AddHandler(CheckBox.CheckedEvent, new RoutedEventHandler(Checked_Changed_WithRel));

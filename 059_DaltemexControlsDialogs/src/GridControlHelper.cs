@@ -471,27 +471,27 @@ namespace Daltemex.Controls.Dialogs
                 return GetColumnImageWithTextCellTemplate(column);
             }
             DataTemplate valueTemplate = new DataTemplate();
-            FrameworkElementFactory factory1 = new FrameworkElementFactory(typeof(TextBlock));
-            factory1.SetValue(TextBlock.MarginProperty, new Thickness(6, 0, 6, 0));
-            factory1.SetValue(TextBlock.TextWrappingProperty, TextWrapping.NoWrap);
-            factory1.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.CharacterEllipsis);
+            FrameworkElementFactory textFactory = new FrameworkElementFactory(typeof(TextBlock));
+            textFactory.SetValue(TextBlock.MarginProperty, new Thickness(6, 0, 6, 0));
+            textFactory.SetValue(TextBlock.TextWrappingProperty, TextWrapping.NoWrap);
+            textFactory.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.CharacterEllipsis);
             // With no path, the binding takes the whole row, so opacity can depend on the item's
             // state.
             Binding opacity = new Binding();
             opacity.Converter = ReferenceOpacityConverter;
             opacity.Mode = BindingMode.OneWay;
-            factory1.SetBinding(UIElement.OpacityProperty, opacity);
+            textFactory.SetBinding(UIElement.OpacityProperty, opacity);
 
             //add text for mouse over
             if (ToolTipStyle != null)
             {
                 // Setting Style on the factory replaces any implicit TextBlock style.
-                factory1.SetValue(TextBlock.StyleProperty,ToolTipStyle);
+                textFactory.SetValue(TextBlock.StyleProperty,ToolTipStyle);
             }
             
             BindingBase columnBinding = GetColumnCellBinding(column);
-            factory1.SetBinding(TextBlock.TextProperty, columnBinding);
-            valueTemplate.VisualTree = factory1;
+            textFactory.SetBinding(TextBlock.TextProperty, columnBinding);
+            valueTemplate.VisualTree = textFactory;
             return valueTemplate;
         }
 
@@ -501,30 +501,30 @@ namespace Daltemex.Controls.Dialogs
             FrameworkElementFactory factorypanel = new FrameworkElementFactory(typeof(StackPanel));
             factorypanel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
 
-            FrameworkElementFactory factory1 = new FrameworkElementFactory(typeof(Image));
+            FrameworkElementFactory childFactory = new FrameworkElementFactory(typeof(Image));
             BindingBase columnBinding = GetColumnImageCellBinding(column);
-            factory1.SetBinding(Image.SourceProperty, columnBinding);
-            factory1.SetValue(FrameworkElement.WidthProperty, (double)16);
-            factory1.SetValue(FrameworkElement.HeightProperty, (double)16);
-            factory1.SetValue(FrameworkElement.MarginProperty, new Thickness(4, 0, 0, 0));
-            factorypanel.AppendChild(factory1);
+            childFactory.SetBinding(Image.SourceProperty, columnBinding);
+            childFactory.SetValue(FrameworkElement.WidthProperty, (double)16);
+            childFactory.SetValue(FrameworkElement.HeightProperty, (double)16);
+            childFactory.SetValue(FrameworkElement.MarginProperty, new Thickness(4, 0, 0, 0));
+            factorypanel.AppendChild(childFactory);
 
-            factory1 = new FrameworkElementFactory(typeof(TextBlock));
+            childFactory = new FrameworkElementFactory(typeof(TextBlock));
 
-            factory1.SetValue(TextBlock.MarginProperty, new Thickness(6, 0, 6, 0));
-            factory1.SetValue(TextBlock.TextWrappingProperty, TextWrapping.NoWrap);
-            factory1.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.CharacterEllipsis);
+            childFactory.SetValue(TextBlock.MarginProperty, new Thickness(6, 0, 6, 0));
+            childFactory.SetValue(TextBlock.TextWrappingProperty, TextWrapping.NoWrap);
+            childFactory.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.CharacterEllipsis);
             if (ToolTipStyle != null)
             {
-                factory1.SetValue(TextBlock.StyleProperty,ToolTipStyle);
+                childFactory.SetValue(TextBlock.StyleProperty,ToolTipStyle);
             }
             // With no path, the text binding receives the whole row, and the converter turns it
             // into the type name shown next to the icon.
             Binding binding  = new Binding();
             binding.Mode = BindingMode.OneWay;
             binding.Converter = ReferenceTypeNameConverter;
-            factory1.SetBinding(TextBlock.TextProperty, binding);
-            factorypanel.AppendChild(factory1);
+            childFactory.SetBinding(TextBlock.TextProperty, binding);
+            factorypanel.AppendChild(childFactory);
             valueTemplate.VisualTree = factorypanel;
             return valueTemplate;
         }
@@ -908,20 +908,20 @@ namespace Daltemex.Controls.Dialogs
         {
 
             DataTemplate valueTemplate = new DataTemplate();
-            FrameworkElementFactory factory1 = new FrameworkElementFactory(typeof(TextBlock));
-            factory1.SetValue(TextBlock.MarginProperty, new Thickness(6, 0, 6, 0));
-            factory1.SetValue(TextBlock.TextWrappingProperty, TextWrapping.NoWrap);
-            factory1.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.CharacterEllipsis);
+            FrameworkElementFactory textFactory = new FrameworkElementFactory(typeof(TextBlock));
+            textFactory.SetValue(TextBlock.MarginProperty, new Thickness(6, 0, 6, 0));
+            textFactory.SetValue(TextBlock.TextWrappingProperty, TextWrapping.NoWrap);
+            textFactory.SetValue(TextBlock.TextTrimmingProperty, TextTrimming.CharacterEllipsis);
             Binding binding = new Binding();
             binding.Mode = BindingMode.OneWay;
             binding.Converter = new LocalizedEnumConverter(typeof(ReferenceColumnsEnum));
-            factory1.SetBinding(TextBlock.TextProperty, binding);
+            textFactory.SetBinding(TextBlock.TextProperty, binding);
 
             if (ToolTipStyle != null)
             {
-                factory1.SetValue(TextBlock.StyleProperty, ToolTipStyle);
+                textFactory.SetValue(TextBlock.StyleProperty, ToolTipStyle);
             }
-            valueTemplate.VisualTree = factory1;
+            valueTemplate.VisualTree = textFactory;
             return valueTemplate;
         }
 

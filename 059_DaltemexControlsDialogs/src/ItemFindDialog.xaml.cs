@@ -253,47 +253,47 @@
             _commandCopyFoundItems = GridControlHelper.NewCopyFoundItemsCommand(_studioModuleReference) as DelegateCommand<object>;
 
             ContextMenu ctxMenu = new ContextMenu();
-            MenuItem mi1 = new MenuItem();
-            mi1.Header = Daltemex.Controls.Dialogs.Properties.Resources.MenuOpen;
-            mi1.Command = _commandOpen;
-            mi1.CommandParameter = grid;
+            MenuItem openMenuItem = new MenuItem();
+            openMenuItem.Header = Daltemex.Controls.Dialogs.Properties.Resources.MenuOpen;
+            openMenuItem.Command = _commandOpen;
+            openMenuItem.CommandParameter = grid;
             Image openImage = new Image();
             openImage.Height = 16;
             openImage.SnapsToDevicePixels = true;
             openImage.Source = ImageDpiHelper.GetImageResourse("Common/HeaderToolbar/Open_Small");
-            mi1.Icon = openImage;
-            ctxMenu.Items.Add(mi1);
+            openMenuItem.Icon = openImage;
+            ctxMenu.Items.Add(openMenuItem);
             // Open closes the dialog after the command runs.
-            mi1.Click += CloseDialogClick;
-            MenuItem mi2 = new MenuItem();
-            mi2.Header = Daltemex.Controls.Dialogs.Properties.Resources.MenuCopy;
-            mi2.Command = _commandCopyFoundItems;
-            mi2.CommandParameter = grid;
+            openMenuItem.Click += CloseDialogClick;
+            MenuItem copyMenuItem = new MenuItem();
+            copyMenuItem.Header = Daltemex.Controls.Dialogs.Properties.Resources.MenuCopy;
+            copyMenuItem.Command = _commandCopyFoundItems;
+            copyMenuItem.CommandParameter = grid;
             Image copyImage = new Image();
             copyImage.SnapsToDevicePixels = true;
             copyImage.Height = 16;
             copyImage.Source = ImageDpiHelper.GetImageResourse("Common/Edit/Copy_Small");
-            mi2.Icon = copyImage;
-            ctxMenu.Items.Add(mi2);
+            copyMenuItem.Icon = copyImage;
+            ctxMenu.Items.Add(copyMenuItem);
 
-            MenuItem mi3 = new MenuItem();
-            mi3.Header = Daltemex.Controls.Dialogs.Properties.Resources.MenuCopyLocation;
-            mi3.Command = _commandCopyLocation;
-            mi3.CommandParameter = grid;
-            ctxMenu.Items.Add(mi3);
+            MenuItem copyLocationMenuItem = new MenuItem();
+            copyLocationMenuItem.Header = Daltemex.Controls.Dialogs.Properties.Resources.MenuCopyLocation;
+            copyLocationMenuItem.Command = _commandCopyLocation;
+            copyLocationMenuItem.CommandParameter = grid;
+            ctxMenu.Items.Add(copyLocationMenuItem);
 
             ctxMenu.Items.Add(new Separator());
 
-            MenuItem mi5 = new MenuItem();
-            mi5.Header = Daltemex.Controls.Dialogs.Properties.Resources.MenuRelationshipInNewWindow;
-            mi5.Command = _commandRelationshipsDialog;
-            mi5.CommandParameter = grid;
+            MenuItem relationshipsMenuItem = new MenuItem();
+            relationshipsMenuItem.Header = Daltemex.Controls.Dialogs.Properties.Resources.MenuRelationshipInNewWindow;
+            relationshipsMenuItem.Command = _commandRelationshipsDialog;
+            relationshipsMenuItem.CommandParameter = grid;
             Image realtionshipImage = new Image();
             realtionshipImage.Height = 16;
             realtionshipImage.SnapsToDevicePixels = true;
             realtionshipImage.Source = ImageDpiHelper.GetImageResourse("Modules/Datamanager/Misc/Relationship_Small");
-            mi5.Icon = realtionshipImage;
-            ctxMenu.Items.Add(mi5);
+            relationshipsMenuItem.Icon = realtionshipImage;
+            ctxMenu.Items.Add(relationshipsMenuItem);
             return ctxMenu;
         }
         bool ExtensionPassesFilter(string extension)
@@ -407,14 +407,14 @@
                     {
                         // The sources folder is searched through the items of its first two child
                         // folders, not through its own items. This expects at least two children.
-                        BackboneDataFolder bdFolder1 = _dataFolder.Children[0];
-                        BackboneDataFolder bdFolder2 = _dataFolder.Children[1];
-                        foreach (BackboneDataItem bdItem in bdFolder1.Items)
+                        BackboneDataFolder firstChildFolder = _dataFolder.Children[0];
+                        BackboneDataFolder secondChildFolder = _dataFolder.Children[1];
+                        foreach (BackboneDataItem bdItem in firstChildFolder.Items)
                         {
                             BackboneDataSheet sheet = bdItem.Value as BackboneDataSheet;
                             lsFullText.AddRange(sheet.FindText(_locatorToFind.Text));
                         }
-                        foreach (BackboneDataItem bdItem in bdFolder2.Items)
+                        foreach (BackboneDataItem bdItem in secondChildFolder.Items)
                         {
                             BackboneDataSheet sheet = bdItem.Value as BackboneDataSheet;
                             lsFullText.AddRange(sheet.FindText(_locatorToFind.Text));

@@ -597,7 +597,7 @@ namespace Daltemex.Controls.Dialogs
             bool doAdd = false;
             int counter = 0;
 
-            foreach (string str in LocatorSearchHistory)
+            foreach (string locator in LocatorSearchHistory)
             {
                 // counter is never incremented, so only the entry at index 0 can match here.
                 if (counter == _locatorSearchIndex)
@@ -607,9 +607,9 @@ namespace Daltemex.Controls.Dialogs
                 }
 
                 if (doAdd)
-                    ForwardItems.Add(str);
+                    ForwardItems.Add(locator);
                 else
-                    BackItems.Insert(0, str);
+                    BackItems.Insert(0, locator);
             }
 
             this.OnPropertyChanged("BackItems");

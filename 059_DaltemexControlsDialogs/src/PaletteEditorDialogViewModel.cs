@@ -432,9 +432,9 @@ namespace Daltemex.Controls.Dialogs
 
             try
             {
-                List<Color> colorList2 = new List<Color>(colorList.Select(c => c.Color));
+                List<Color> colors = new List<Color>(colorList.Select(c => c.Color));
 
-                string textValue = _ToClipboardFormatTransformer(colorList2);
+                string textValue = _ToClipboardFormatTransformer(colors);
 
                 IDataObject clipBoardData = new DataObject();
                 clipBoardData.SetData(DataFormats.UnicodeText, textValue);
