@@ -224,7 +224,7 @@ namespace Daltemex.Controls.Dialogs
                     {
                         if (item.Name.Equals(_SelectedItemName))
                         {
-                            _BackboneListView.SelectedItem = (object)item;
+                            _BackboneListView.SelectedItem = item;
                             return;
                         }
                     }
