@@ -526,25 +526,25 @@ namespace CustomBootstrapperShared
             const int PeHeaderOffset = 60;
             const int LinkerTimestampOffset = 8;
 
-            byte[] b = new byte[2048];
-            Stream s = null;
+            byte[] headerBytes = new byte[2048];
+            Stream stream = null;
             try
             {
-                s = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                stream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 // Only 2048 bytes are read. If the header offset plus 12 exceeds that,
                 // BitConverter.ToInt32 throws.
-                s.Read(b, 0, 2048);
+                stream.Read(headerBytes, 0, 2048);
 
             }
             finally
             {
-                if (s != null)
+                if (stream != null)
                 {
-                    s.Close();
+                    stream.Close();
                 }
             }
-            int i = BitConverter.ToInt32(b, PeHeaderOffset);
-            int linkerTimestamp = BitConverter.ToInt32(b, (i + LinkerTimestampOffset));
+            int peHeaderStart = BitConverter.ToInt32(headerBytes, PeHeaderOffset);
+            int linkerTimestamp = BitConverter.ToInt32(headerBytes, (peHeaderStart + LinkerTimestampOffset));
 
             // The timestamp counts seconds from the Unix epoch, in UTC.
             DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0);
