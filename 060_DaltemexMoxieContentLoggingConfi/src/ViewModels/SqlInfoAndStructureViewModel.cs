@@ -504,8 +504,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.ViewModels
 		{
 			var now = DateTime.Now;
 
-			var sb = String.Format(CultureInfo.InvariantCulture, "{0:HH:mm:ss} {1}", now, message);
-			return sb;
+			return String.Format(CultureInfo.InvariantCulture, "{0:HH:mm:ss} {1}", now, message);
 		}
 
 		/// <summary>
