@@ -1,166 +1,251 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
+using System.Linq;
 using System.Windows;
-using System.Windows.Input;
 using System.Windows.Media;
-using CursorEx = Daltemex.Controls.EyeDropperTool.Cursor;
-using SWM = System.Windows.Media;
+using Color = System.Windows.Media.Color;
+using Point = System.Windows.Point;
+using Size = System.Drawing.Size;
 
 namespace Daltemex.Controls.EyeDropperTool
 {
-    public static class DPIHelper
+    /// <summary>
+    /// The masks only tint the live screen, so captured pixels include the overlay and are
+    /// corrected for it.
+    /// </summary>
+    public class EyeDropperToolWithTranparentMaskWindow : EyeDropperSelectorMainView
     {
-        public static readonly DPI SystemDPI = GetSystemDPI();
-
         /// <summary>
-        /// Gets the DPI of the provided visual.
+        /// Nearly transparent overlay. ColorCorrection also uses this value, so changing it changes
+        /// every picked colour.
         /// </summary>
-        /// <param name="visual">The visual to get the DPI of.</param>
-        /// <returns>The DPI of the provided visual</returns>
-        public static DPI GetDPI(Visual visual)
+        private Color _overlay = Color.FromArgb(2, 1, 1, 1);
+        private CursorColorPosition? _previouscolorIndicatorPosition;
+        private const double MarginThreshold = 60;
+
+        protected override void OnCreateMaskWindows()
         {
-            if (visual == null)
+            //only cursor movement
+            base.OnCreateMaskWindows();
+
+            // Used as the primary screen's mask, and referenced as PrimaryMaskWindow by every
+            // record.
+            var temp = new WpfScreenDesktopMask();
+            var dpifactor = DPIHelper.GetDPIScaleFactor(this);
+            var DPIFactor = dpifactor.X;
+
+            var screens = System.Windows.Forms.Screen.AllScreens.Take(2);
+            foreach (var screen in screens)
             {
-                throw new ArgumentNullException("visual");
+                WpfScreenDesktopMask window;
+                if (screen.Primary)
+                {
+                    window = temp;
+                }
+                else
+                {
+                    window = new WpfScreenDesktopMask();
+                }
+
+                var Bounds = screen.Bounds;
+               
+
+                int x = Bounds.X;
+                int y = Bounds.Y;
+
+                var rect = new Rect(new Point(x, y), new System.Windows.Size(Bounds.Width, Bounds.Height));
+
+                window.SnapsToDevicePixels = true;
+
+                window.Left = Bounds.Left / dpifactor.X;
+                window.Top = Bounds.Top / dpifactor.Y;
+                window.Width = Bounds.Width / dpifactor.X;
+                window.Height = Bounds.Height / dpifactor.Y;
+
+                var nscreen = new ScreenSnapshotRecord()
+                {
+                    MaskWindow = window,
+                    ScreenBounds = rect,
+                    DPIFactor = DPIFactor,
+                    PrimaryMaskWindow = temp,
+                    Screen = screen,
+                    VirtualScreenWidth = SystemParameters.VirtualScreenWidth
+                };
+
+                // On the primary screen the factor is forced to 1, so GetColor uses pS unscaled
+                // there.
+                if (screen.Primary)
+                {
+                    nscreen.DPIFactor = 1;
+                    window.Background = new SolidColorBrush(_overlay);
+                }
+                else
+                {
+                    window.Background = new SolidColorBrush(_overlay);
+                    window.Width = Bounds.Width / dpifactor.X;
+                    window.Height = Bounds.Height / dpifactor.Y;
+                }
+
+                window.ScreenRecord = nscreen;
+
+                _screenRecords.Add(nscreen);
             }
-
-            // A visual not attached to a window has no source, so default DPI is returned.
-            PresentationSource presentationSource = PresentationSource.FromVisual(visual);
-
-            if (presentationSource == null)
-            {
-                return DPI.Default;
-            }
-
-            // TransformToDevice scales device-independent units to pixels; M11 is the X scale and
-            // M22 the Y scale.
-            Matrix m = presentationSource.CompositionTarget.TransformToDevice;
-
-            // Example: a 1.25 scale gives 96 * 1.25 = 120 DPI.
-            int dpiX = (int)Math.Round(DPI.Default.X * m.M11);
-            int dpiY = (int)Math.Round(DPI.Default.Y * m.M22);
-
-            return new DPI(dpiX, dpiY);
         }
 
-        /// <summary>
-        /// Gets the system DPI.
-        /// </summary>
-        /// <returns>The system DPI</returns>
-        public static DPI GetSystemDPI()
+        protected override void GetColor(ScreenSnapshotRecord screenRecord, Point point)
         {
-            // A zero handle asks GetDC for the screen device context.
-            IntPtr desktopWnd = IntPtr.Zero;
-            IntPtr dc = IntPtr.Zero;
-
             try
             {
-                // The context must be released in finally, even when GetDeviceCaps fails.
-                dc = UnsafeNativeMethods.GetDC(desktopWnd);
+                var window = screenRecord.MaskWindow;
 
-                if (dc == IntPtr.Zero)
+                double x = screenRecord.ScreenBounds.X;
+                double y = screenRecord.ScreenBounds.Y;
+
+                var pS = DPIHelper.TransformToScreen(window, point);
+
+                var DPIFactor = screenRecord.DPIFactor;
+               
+
+
+                // Primary screen example: origin 0, pS.X 100, factor 1 gives colorX 100.
+                int colorX = (int)(x + pS.X * DPIFactor);
+                int colorY = (int)(y + pS.Y * DPIFactor);
+
+                //this code explicitly detects different DPIS
+                if (!screenRecord.Screen.Primary)
                 {
-                    // This can happen when the window is not visible
-                    return DPI.Default;
+                    // The mask window's own scale is compared with the view's factor to choose the
+                    // origin used for the secondary screen.
+                    var result2 = DPIHelper.GetDPIScaleFactor(window).X;
+
+                    if (result2 == 1) //normal 100% dpi
+                    {
+                        x = screenRecord.Screen.Bounds.X;
+                        y = screenRecord.Screen.Bounds.Y;
+                    }
+                    else if (DPIFactor == 1) //cursor shows 100% pixel format so we use offset of position.
+                    {
+                        x = screenRecord.Screen.Bounds.X / result2;
+                        y = screenRecord.Screen.Bounds.Y / result2;
+                    }
+                    else if (DPIFactor == result2) //cursor screenshot and mask window show 100% offset is of pixel position.
+                    {
+                        x = screenRecord.Screen.Bounds.X;
+                        y = screenRecord.Screen.Bounds.Y;
+                    }
+                    else if (result2 > DPIFactor) //Aligns position and uses screen factor values.
+                    {
+                        // For example, factor 1.25 against window scale 1.5 gives ratio 0.833, so
+                        // an origin of 1920 becomes 1600.
+                        var ratio = (double)DPIFactor / result2;
+                        x = screenRecord.Screen.Bounds.X * ratio;
+                        y = screenRecord.Screen.Bounds.Y * ratio;
+                    }
+                    else//Screen shot shows @@200%DPI but mask shows 100% Scale. Weird case.
+                    {
+                        var ratio = (double)1;
+                        x = screenRecord.Screen.Bounds.X * ratio;
+                        y = screenRecord.Screen.Bounds.Y * ratio;
+
+                    }
+
+                    // When both scales match, this reduces to origin plus pS.X.
+                    colorX = (int)(x + (pS.X * DPIFactor) / result2);
+                    colorY = (int)(y + (pS.Y * DPIFactor) / result2);
                 }
 
-                int dpiX = UnsafeNativeMethods.GetDeviceCaps(dc, Constants.LOGPIXELSX);
-                int dpiY = UnsafeNativeMethods.GetDeviceCaps(dc, Constants.LOGPIXELSY);
+                var result = _singlePixelBitMap;
 
-                return new DPI(dpiX, dpiY);
+                _graphics.CopyFromScreen(
+                    colorX, colorY,
+                    0, 0,
+                    SinglePixelSize,
+                    CopyPixelOperation.SourceCopy);
+
+                var pixelColor = result.GetPixel(0, 0);
+
+                var capturedColor = Color.FromArgb(pixelColor.A, pixelColor.R, pixelColor.G, pixelColor.B);
+
+                var distanceFromLeftSide = screenRecord.ScreenBounds.Width - pS.X;
+
+                // Correction runs before the cursor and Color are set, so both show the corrected
+                // colour.
+                var color = ColorCorrection.GetColorCorrection(capturedColor, _overlay);
+
+                UpdateMouseCursor(distanceFromLeftSide, window, color, point);
+
+                Color = color;
             }
-            catch (Exception e)
+            catch (Exception ex)
             {
-                // Out-of-memory is rethrown; other failures are traced and fall back to 96 DPI.
-                if (e is OutOfMemoryException)
-                {
+                if (ex is OutOfMemoryException)
                     throw;
-                }
-
-                System.Diagnostics.Trace.TraceError("GetSystemDPI {0}", e);
-
-                return DPI.Default;
+                Trace.TraceError("{0}", ex);
             }
-            finally
-            {
-                if (dc != IntPtr.Zero)
-                {
-                    UnsafeNativeMethods.ReleaseDC(desktopWnd, dc);
-                }
-            }
+
         }
+
 
         /// <summary>
-        /// Gets the DPI scale factor for the provided visual.
+        /// Together with the stored corner, this stops the cursor being rebuilt for an unchanged
+        /// colour.
         /// </summary>
-        /// <param name="visual">The visual to meassure the factor for.</param>
-        /// <returns>The DPI scale factor for the provided visual</returns>
-        public static System.Windows.Point GetDPIScaleFactor(Visual visual)
-        {
-            if (visual == null)
-            {
-                throw new ArgumentNullException("visual");
-            }
-
-            PresentationSource presentationSource = PresentationSource.FromVisual(visual);
-
-            if (presentationSource == null)
-            {
-                // An unattached visual is treated as unscaled.
-                return new System.Windows.Point(1, 1);
-            }
-
-            Matrix m = presentationSource.CompositionTarget.TransformToDevice;
-
-            return new System.Windows.Point(m.M11, m.M22);
-        }
-
-        public static System.Windows.Point TransformToScreen(Visual visual, System.Windows.Point p)
-        {
-            var factor = GetDPIScaleFactor(visual);
-
-            // Pixel coordinates are cut toward zero, not rounded: 10.6 at 1.5 gives 15, not 16.
-            return new System.Windows.Point((int)(p.X * factor.X), (int)(p.Y * factor.Y));
-        }
-
-        public static int TransformToScreen(Visual visual, double value, bool xAxis)
-        {
-            // Unlike the Point overload, this has no null checks; a visual without a presentation
-            // source throws here.
-            var presentationSource = PresentationSource.FromVisual(visual);
-            double dfactorx = presentationSource.CompositionTarget.TransformToDevice.M11;
-            double dfactory = presentationSource.CompositionTarget.TransformToDevice.M22;
-            double factor = xAxis ? dfactorx : dfactory;
-
-            return (int)(value * factor);
-        }
-    }
-
-    public struct DPI
-    {
-        private int _x;
-        private int _y;
+        private Color _previouscolor = new Color();
 
         /// <summary>
-        /// 96 DPI is the unscaled reference WPF uses for device-independent units.
+        /// Same corner rules as the snapshot variant. In addition, within 120 of the right edge the
+        /// tooltip moves 80 to the left of the pointer.
         /// </summary>
-        public static readonly DPI Default = new DPI(96, 96);
-
-        public DPI(int x, int y)
+        private void UpdateMouseCursor(double distanceFromMargin, Window window, Color color, Point point)
         {
-            this._x = x;
-            this._y = y;
+            var newPosition = CursorColorPosition.TopRight;
+
+            var mmx = point.Y;
+            var ypos = -20;
+            int xpos = 40;
+
+            if (distanceFromMargin < MarginThreshold &&
+                mmx < MarginThreshold)
+            {
+                newPosition = CursorColorPosition.BottomLeft;
+                ypos = 20;
+            }
+            else if (distanceFromMargin < MarginThreshold)
+            {
+                newPosition = CursorColorPosition.TopLeft;
+                ypos = -10;
+            }
+            else if (point.Y < MarginThreshold)
+            {
+                newPosition = CursorColorPosition.BottomRight;
+                ypos = 20;
+            }
+            else
+            {
+                newPosition = CursorColorPosition.TopRight;
+            }
+
+            if (distanceFromMargin < 120)
+            {
+                xpos = -80;
+            }
+
+            var mask = window as WpfScreenDesktopMask;
+            // Non-mask windows skip the tooltip, but their cursor is still updated.
+            if (mask != null)
+                mask.UpdateToolTipLocation(FormatColor(color), point.X, point.Y, xpos, ypos);
+
+            if (_previouscolorIndicatorPosition != null &&
+                _previouscolorIndicatorPosition.Value == newPosition && _previouscolor == color)
+                return;
+
+            _previouscolorIndicatorPosition = newPosition;
+            _previouscolor = color;
+            window.Cursor = _mouseCursorFactory.CreateCursor(color, newPosition);
+            window.ForceCursor = true;
         }
 
-        public int X
-        {
-            get { return this._x; }
-        }
-
-        public int Y
-        {
-            get { return this._y; }
-        }
+      
     }
-
 }
