@@ -581,31 +581,31 @@ namespace Daltemex.Controls
         /// <returns></returns>
         public bool ExistField(string fieldName)
         {
-            bool flag = false;
+            bool found = false;
             var metadataFields = _metaDataFile.Elements("group").Select(gr => new { Group = gr, Fields = gr.Elements("field") }).ToList();
             foreach (var grp in metadataFields)
             {
-                flag = grp.Fields.Any(f => f.FirstAttribute.Value.Equals(fieldName, StringComparison.OrdinalIgnoreCase));
-                if (flag)
+                found = grp.Fields.Any(f => f.FirstAttribute.Value.Equals(fieldName, StringComparison.OrdinalIgnoreCase));
+                if (found)
                 {
                     break;
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 //Search the field in the default file.
                 var defaultMetadataFields = _defaultMetadataFile.Elements("group").Select(gr => new { Group = gr, Fields = gr.Elements("field") }).ToList();
                 foreach (var grp in defaultMetadataFields)
                 {
-                    flag = grp.Fields.Any(f => f.FirstAttribute.Value.Equals(fieldName, StringComparison.OrdinalIgnoreCase));
-                    if (flag)
+                    found = grp.Fields.Any(f => f.FirstAttribute.Value.Equals(fieldName, StringComparison.OrdinalIgnoreCase));
+                    if (found)
                     {
                         break;
                     }
                 }
             }
 
-            return flag;
+            return found;
         }
         #endregion
         #region CheckUniqueFieldOnGroup
@@ -614,7 +614,7 @@ namespace Daltemex.Controls
         /// </summary>
         public List<string> CheckUniqueFieldsOnGroup()
         {
-            bool flag = false;
+            bool sharedWithOtherGroup = false;
             var list_fields = new List<string>();
             var xFields = _metaDataFile.Elements("group").Select(gr => new { Group = gr, Fields = gr.Elements("field") }).ToList();
             var xFields_Default = _defaultMetadataFile.Elements("group").Select(gr => new { Group = gr, Fields = gr.Elements("field") }).ToList();
@@ -623,35 +623,35 @@ namespace Daltemex.Controls
             var fieldsOnGroup = xFields.Where(f => f.Group.FirstAttribute.Value.Equals(SelectedGroup.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase)).FirstOrDefault().Fields;
             foreach (var field in fieldsOnGroup)
             {
-                flag = false;
+                sharedWithOtherGroup = false;
                 foreach (var item in xFields)
                 {
                     // The selected group itself is skipped, so a field only counts as shared when
                     // it appears under another group name.
                     if (!item.Group.FirstAttribute.Value.Equals(SelectedGroup.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase))
                     {
-                        flag = item.Fields.Any(f => f.FirstAttribute.Value.Equals(field.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase));
+                        sharedWithOtherGroup = item.Fields.Any(f => f.FirstAttribute.Value.Equals(field.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase));
                     }
-                    if (flag)
+                    if (sharedWithOtherGroup)
                     {
                         break;
                     }
                 }
-                if (!flag)
+                if (!sharedWithOtherGroup)
                 {
                     //Search the field in the default file.
                     foreach (var item in xFields_Default)
                     {
                         if (!item.Group.FirstAttribute.Value.Equals(SelectedGroup.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase))
                         {
-                            flag = item.Fields.Any(f => f.FirstAttribute.Value.Equals(field.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase));
+                            sharedWithOtherGroup = item.Fields.Any(f => f.FirstAttribute.Value.Equals(field.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase));
                         }
-                        if (flag)
+                        if (sharedWithOtherGroup)
                         {
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!sharedWithOtherGroup)
                     {
                         list_fields.Add(field.FirstAttribute.Value.ToString());
                     }
@@ -667,37 +667,37 @@ namespace Daltemex.Controls
         /// </summary>
         public bool CheckFieldOnGroup()
         {
-            bool flag = false;
+            bool sharedWithOtherGroup = false;
             var xFields = _metaDataFile.Elements("group").Select(gr => new { Group = gr, Fields = gr.Elements("field") }).ToList();
             var xFields_Default = _defaultMetadataFile.Elements("group").Select(gr => new { Group = gr, Fields = gr.Elements("field") }).ToList();
             foreach (var item in xFields)
             {
                 if (!item.Group.FirstAttribute.Value.Equals(SelectedGroup.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase))
                 {
-                    flag = item.Fields.Any(f => f.FirstAttribute.Value.Equals(SelectedField.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase));
+                    sharedWithOtherGroup = item.Fields.Any(f => f.FirstAttribute.Value.Equals(SelectedField.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase));
                 }
-                if (flag)
+                if (sharedWithOtherGroup)
                 {
                     break;
                 }
             }
-            if (!flag)
+            if (!sharedWithOtherGroup)
             {
                 //Search the field in the default file.
                 foreach (var item in xFields_Default)
                 {
                     if (!item.Group.FirstAttribute.Value.Equals(SelectedGroup.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase))
                     {
-                        flag = item.Fields.Any(f => f.FirstAttribute.Value.Equals(SelectedField.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase));
+                        sharedWithOtherGroup = item.Fields.Any(f => f.FirstAttribute.Value.Equals(SelectedField.FirstAttribute.Value, StringComparison.OrdinalIgnoreCase));
                     }
-                    if (flag)
+                    if (sharedWithOtherGroup)
                     {
                         break;
                     }
                 }
 
             }
-            return flag;
+            return sharedWithOtherGroup;
         }
         #endregion
         #region Delete

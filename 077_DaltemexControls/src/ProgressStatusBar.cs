@@ -77,9 +77,9 @@ namespace Daltemex.Controls
 
     private static void ProgressPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      var obj = d as ProgressStatusBar;
+      var statusBar = d as ProgressStatusBar;
 
-      obj.OnProgressChanged(e.NewValue as IGroupProgress, e.OldValue as IGroupProgress);
+      statusBar.OnProgressChanged(e.NewValue as IGroupProgress, e.OldValue as IGroupProgress);
     }
 
     private void OnProgressChanged(IGroupProgress newProgress, IGroupProgress oldProgress)
@@ -166,9 +166,9 @@ namespace Daltemex.Controls
 
     private static void HideOnCompletePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      var obj = d as ProgressStatusBar;
+      var statusBar = d as ProgressStatusBar;
 
-      obj.OnHideOnCompleteChanged((bool)e.NewValue);
+      statusBar.OnHideOnCompleteChanged((bool)e.NewValue);
     }
 
     private void OnHideOnCompleteChanged(bool newValue)

@@ -65,13 +65,13 @@ namespace Daltemex.Controls.BreadcrumbBar
 
             if (e.TargetType == BreadcrumbConvertItemTargetType.String)
             {
-                var obj = e.Item;
+                var item = e.Item;
 
                 // With no item set, the last trail entry is used, so the path reflects the deepest
                 // crumb.
-                if (obj == null && e.Trail != null && e.Trail.Count > 0) obj = e.Trail[e.Trail.Count - 1];
+                if (item == null && e.Trail != null && e.Trail.Count > 0) item = e.Trail[e.Trail.Count - 1];
 
-                e.Path = GetPath(obj, offset, connection);
+                e.Path = GetPath(item, offset, connection);
             }
             else if (e.TargetType == BreadcrumbConvertItemTargetType.TreeNode)
             {

@@ -31,7 +31,7 @@ namespace Daltemex.Controls.EyeDropperTool
 
             // Used as the primary screen's mask, and referenced as PrimaryMaskWindow by every
             // record.
-            var temp = new WpfScreenDesktopMask();
+            var primaryMask = new WpfScreenDesktopMask();
             var dpifactor = DPIHelper.GetDPIScaleFactor(this);
             var DPIFactor = dpifactor.X;
 
@@ -41,7 +41,7 @@ namespace Daltemex.Controls.EyeDropperTool
                 WpfScreenDesktopMask window;
                 if (screen.Primary)
                 {
-                    window = temp;
+                    window = primaryMask;
                 }
                 else
                 {
@@ -68,7 +68,7 @@ namespace Daltemex.Controls.EyeDropperTool
                     MaskWindow = window,
                     ScreenBounds = rect,
                     DPIFactor = DPIFactor,
-                    PrimaryMaskWindow = temp,
+                    PrimaryMaskWindow = primaryMask,
                     Screen = screen,
                     VirtualScreenWidth = SystemParameters.VirtualScreenWidth
                 };
@@ -117,28 +117,28 @@ namespace Daltemex.Controls.EyeDropperTool
                 {
                     // The mask window's own scale is compared with the view's factor to choose the
                     // origin used for the secondary screen.
-                    var result2 = DPIHelper.GetDPIScaleFactor(window).X;
+                    var maskScaleFactor = DPIHelper.GetDPIScaleFactor(window).X;
 
-                    if (result2 == 1) //normal 100% dpi
+                    if (maskScaleFactor == 1) //normal 100% dpi
                     {
                         x = screenRecord.Screen.Bounds.X;
                         y = screenRecord.Screen.Bounds.Y;
                     }
                     else if (DPIFactor == 1) //cursor shows 100% pixel format so we use offset of position.
                     {
-                        x = screenRecord.Screen.Bounds.X / result2;
-                        y = screenRecord.Screen.Bounds.Y / result2;
+                        x = screenRecord.Screen.Bounds.X / maskScaleFactor;
+                        y = screenRecord.Screen.Bounds.Y / maskScaleFactor;
                     }
-                    else if (DPIFactor == result2) //cursor screenshot and mask window show 100% offset is of pixel position.
+                    else if (DPIFactor == maskScaleFactor) //cursor screenshot and mask window show 100% offset is of pixel position.
                     {
                         x = screenRecord.Screen.Bounds.X;
                         y = screenRecord.Screen.Bounds.Y;
                     }
-                    else if (result2 > DPIFactor) //Aligns position and uses screen factor values.
+                    else if (maskScaleFactor > DPIFactor) //Aligns position and uses screen factor values.
                     {
                         // For example, factor 1.25 against window scale 1.5 gives ratio 0.833, so
                         // an origin of 1920 becomes 1600.
-                        var ratio = (double)DPIFactor / result2;
+                        var ratio = (double)DPIFactor / maskScaleFactor;
                         x = screenRecord.Screen.Bounds.X * ratio;
                         y = screenRecord.Screen.Bounds.Y * ratio;
                     }
@@ -151,8 +151,8 @@ namespace Daltemex.Controls.EyeDropperTool
                     }
 
                     // When both scales match, this reduces to origin plus pS.X.
-                    colorX = (int)(x + (pS.X * DPIFactor) / result2);
-                    colorY = (int)(y + (pS.Y * DPIFactor) / result2);
+                    colorX = (int)(x + (pS.X * DPIFactor) / maskScaleFactor);
+                    colorY = (int)(y + (pS.Y * DPIFactor) / maskScaleFactor);
                 }
 
                 var result = _singlePixelBitMap;
