@@ -16,8 +16,8 @@ namespace Daltemex.Controls
         /// <summary>
         /// A combined flag mask. The item must hold every bit in it, not just one of them.
         /// </summary>
-        private const AccessAttributes ChangeMetadataRights = (AccessAttributes)9;
-        private const AccessAttributes NewItemRights = (AccessAttributes)5;
+        private const AccessAttributes ChangeMetadataRights = AccessAttributes.ChangeMetadata;
+        private const AccessAttributes NewItemRights = AccessAttributes.CanAddItems;
 
         /// <summary>
         /// Replaces any existing rights entry, so the item ends up with AllAccess whatever it held

@@ -79,7 +79,7 @@ namespace Daltemex.Controls
                 // Ascending is 0 in ListSortDirection, so ascending multiplies by 1 and
                 // descending by -1. For "a" against "b", CompareTo gives -1, ascending yields -1 and
                 // descending yields 1.
-                return (((int) this._SortDirection == 0 ? 1 : -1)*  strProperty1Value.CompareTo(strProperty2Value));
+                return ((this._SortDirection == ListSortDirection.Ascending ? 1 : -1)*  strProperty1Value.CompareTo(strProperty2Value));
             }
         }
         #endregion
