@@ -31,9 +31,7 @@ namespace Daltemex.Controls
 
                 // Inverse of Convert: 25 becomes 0.25. Input above 100 or below 0 gives an offset
                 // outside 0..1, and nothing here clamps it.
-                double progress = (double)val / 100;
-
-                return progress;
+                return val / 100;
             }
             
             return value;

@@ -76,7 +76,7 @@ namespace Daltemex.Controls
         /// </returns>
         public bool CanSelectMultipleItems
         {
-            get { return (bool)base.CanSelectMultipleItems; }
+            get { return base.CanSelectMultipleItems; }
             set { base.CanSelectMultipleItems = value; }
         }
         #endregion

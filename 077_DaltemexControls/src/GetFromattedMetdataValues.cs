@@ -103,7 +103,7 @@ namespace Daltemex.Controls
                         strValue = string.Format("{0} x {1} {2}", mdf.Value, height , Resources.SysMetadataResUOMPixels);
                         string name = Resources.SysMetadataDimensions;
                         return new
-                        KeyValuePair<string, object>(name, (object)strValue);
+                        KeyValuePair<string, object>(name, strValue);
                     }
                     return null;
 
@@ -199,7 +199,7 @@ namespace Daltemex.Controls
                         strValue = string.Format("{0} x {1} {2}", mdf.Value, height, Resources.SysMetadataResUOMPixels);
                         string name = Resources.SysMetadataResolution;
                         return new
-                        KeyValuePair<string, object>(name, (object)strValue);
+                        KeyValuePair<string, object>(name, strValue);
                     }
                     return null;
                 }

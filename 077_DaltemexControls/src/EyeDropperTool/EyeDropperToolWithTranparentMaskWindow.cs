@@ -138,7 +138,7 @@ namespace Daltemex.Controls.EyeDropperTool
                     {
                         // For example, factor 1.25 against window scale 1.5 gives ratio 0.833, so
                         // an origin of 1920 becomes 1600.
-                        var ratio = (double)DPIFactor / maskScaleFactor;
+                        var ratio = DPIFactor / maskScaleFactor;
                         x = screenRecord.Screen.Bounds.X * ratio;
                         y = screenRecord.Screen.Bounds.Y * ratio;
                     }
