@@ -1067,53 +1067,51 @@ namespace CustomBootstrapperMoxie
         /// </summary>
         private void item_TreeViewItemChecked(object sender, EventArgs e)
         {
-            var ketchup = (ComponentSelectionViewModel)sender;
+            var clickedItem = (ComponentSelectionViewModel)sender;
             DeterminePrerequisites();
 
-            if (ketchup.Name.Equals(CustomBootstrapperMoxie.Properties.Resources.MoxieComponents))
+            if (clickedItem.Name.Equals(CustomBootstrapperMoxie.Properties.Resources.MoxieComponents))
             {
                 foreach (var child in this._MoxieRoot.Children[0].Children)
                 {
-                    var dog = child;
-                    if (!dog.IsUpgrade)
+                    if (!child.IsUpgrade)
                     {
-                        if ((!dog.IsInstalled && !dog.IsPreviouslyChecked.GetValueOrDefault()) && ketchup.IsChecked.GetValueOrDefault())
+                        if ((!child.IsInstalled && !child.IsPreviouslyChecked.GetValueOrDefault()) && clickedItem.IsChecked.GetValueOrDefault())
                         {
-                            this.requiredSpace += dog.Cost;
+                            this.requiredSpace += child.Cost;
                         }
                         else
                         {
-                            if ((!dog.IsInstalled && dog.IsPreviouslyChecked.GetValueOrDefault()) && !ketchup.IsChecked.GetValueOrDefault())
+                            if ((!child.IsInstalled && child.IsPreviouslyChecked.GetValueOrDefault()) && !clickedItem.IsChecked.GetValueOrDefault())
                             {
-                                this.requiredSpace -= dog.Cost;
+                                this.requiredSpace -= child.Cost;
                             }
                         }
                     }
                     // IsPreviouslyChecked is recorded for upgrade items as well. The next group
                     // toggle then compares against the current state.
-                    dog.IsPreviouslyChecked = ketchup.IsChecked.GetValueOrDefault();
+                    child.IsPreviouslyChecked = clickedItem.IsChecked.GetValueOrDefault();
                 }
             }
-            else if (ketchup.Name.Equals(CustomBootstrapperMoxie.Properties.Resources.DataSuiteComponents))
+            else if (clickedItem.Name.Equals(CustomBootstrapperMoxie.Properties.Resources.DataSuiteComponents))
             {
                 foreach (var child in this._MoxieRoot.Children[1].Children)
                 {
-                    var dog = child;
-                    if (!dog.IsUpgrade)
+                    if (!child.IsUpgrade)
                     {
-                        if ((!dog.IsInstalled && !dog.IsPreviouslyChecked.GetValueOrDefault()) && ketchup.IsChecked.GetValueOrDefault())
+                        if ((!child.IsInstalled && !child.IsPreviouslyChecked.GetValueOrDefault()) && clickedItem.IsChecked.GetValueOrDefault())
                         {
-                            this.requiredSpace += dog.Cost;
+                            this.requiredSpace += child.Cost;
                         }
                         else
                         {
-                            if ((!dog.IsInstalled && dog.IsPreviouslyChecked.GetValueOrDefault()) && !ketchup.IsChecked.GetValueOrDefault())
+                            if ((!child.IsInstalled && child.IsPreviouslyChecked.GetValueOrDefault()) && !clickedItem.IsChecked.GetValueOrDefault())
                             {
-                                this.requiredSpace -= dog.Cost;
+                                this.requiredSpace -= child.Cost;
                             }
                         }
                     }
-                    dog.IsPreviouslyChecked = ketchup.IsChecked.GetValueOrDefault();
+                    child.IsPreviouslyChecked = clickedItem.IsChecked.GetValueOrDefault();
                 }
             }
 
@@ -1122,30 +1120,30 @@ namespace CustomBootstrapperMoxie
             if (this._MainViewModel.ClientPackage.InstallType == CustomBootstrapperShared.InstallType.Complete)
             {
                 // For upgrade no change to free space required.
-                if (!ketchup.IsUpgrade)
+                if (!clickedItem.IsUpgrade)
                 {
-                    if (ketchup.IsChecked.GetValueOrDefault() == true && ketchup.IsInstalled == false)
+                    if (clickedItem.IsChecked.GetValueOrDefault() == true && clickedItem.IsInstalled == false)
                     {
-                        this.requiredSpace += ketchup.Cost;
+                        this.requiredSpace += clickedItem.Cost;
                     }
-                    else if (ketchup.IsChecked.GetValueOrDefault() == false && ketchup.IsInstalled == false)
+                    else if (clickedItem.IsChecked.GetValueOrDefault() == false && clickedItem.IsInstalled == false)
                     {
-                        this.requiredSpace -= ketchup.Cost;
+                        this.requiredSpace -= clickedItem.Cost;
                     }
                 }
             }
             else if (this._MainViewModel.ClientPackage.InstallType == CustomBootstrapperShared.InstallType.Custom)
             {
                 // For upgrade no change to free space required.
-                if (!ketchup.IsUpgrade)
+                if (!clickedItem.IsUpgrade)
                 {
-                    if (ketchup.IsChecked.GetValueOrDefault() == true && ketchup.IsInstalled == false)
+                    if (clickedItem.IsChecked.GetValueOrDefault() == true && clickedItem.IsInstalled == false)
                     {
-                        this.requiredSpace += ketchup.Cost;
+                        this.requiredSpace += clickedItem.Cost;
                     }
-                    else if (ketchup.IsChecked.GetValueOrDefault() == false && ketchup.IsInstalled == false)
+                    else if (clickedItem.IsChecked.GetValueOrDefault() == false && clickedItem.IsInstalled == false)
                     {
-                        this.requiredSpace -= ketchup.Cost;
+                        this.requiredSpace -= clickedItem.Cost;
                     }
                 }
             }
