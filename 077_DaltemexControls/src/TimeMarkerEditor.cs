@@ -144,7 +144,7 @@ namespace Daltemex.Controls
         {
             // A click focuses the smallest shown field, so the up/down buttons step seconds in
             // HH:MM:SS and minutes otherwise.
-            if (DateTimeType == default(DateTimeEditTypeEnum) || DateTimeType == DateTimeEditTypeEnum.TimeHHMMSS)
+            if (DateTimeType == DateTimeEditTypeEnum.DateTime || DateTimeType == DateTimeEditTypeEnum.TimeHHMMSS)
             {
                 _Seconds.Focus();
             }
