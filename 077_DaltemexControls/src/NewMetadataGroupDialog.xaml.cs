@@ -92,18 +92,18 @@ namespace Daltemex.Controls
             else
             {
                 string invalidChars = Properties.Resources.InvalidChars;
-                bool reemplazarNombre = false;
+                bool containsInvalidChar = false;
                 foreach (char ch in _NameEdit.Text)
                 {
                     if (invalidChars.Contains(ch))
                     {
-                        reemplazarNombre = true;
+                        containsInvalidChar = true;
                         break;
                     }
 
                 }
 
-                if (reemplazarNombre) 
+                if (containsInvalidChar) 
                 {
                     _NameWarning.Visibility = System.Windows.Visibility.Visible;
                     _TextWarning.Text = Properties.Resources.InvalidWarning;
