@@ -204,13 +204,13 @@ namespace Daltemex.Moxie.DSConfiguration.BusinessLogic
       _dbCredentialsViewModel.DatabaseServerPort = port;
 
       string auth = DatabaseSettings.FindValue("UseWinAuth");
-      bool bauth = false;
+      bool useWindowsAuth = false;
 
-      bool.TryParse(auth, out bauth);
+      bool.TryParse(auth, out useWindowsAuth);
 
-      _dbCredentialsViewModel.IsWindowsAuth = bauth;
+      _dbCredentialsViewModel.IsWindowsAuth = useWindowsAuth;
       // The two flags are kept opposite, so exactly one auth mode is selected after loading.
-      _dbCredentialsViewModel.IsSqlAuth = !bauth;
+      _dbCredentialsViewModel.IsSqlAuth = !useWindowsAuth;
 
       _dbCredentialsViewModel.SQLAuthUserName = DatabaseSettings.FindValue("SqlAuthUsername");
       _dbCredentialsViewModel.SQLAuthPassword = DatabaseSettings.FindValue("SqlAuthPassword");
@@ -325,7 +325,7 @@ namespace Daltemex.Moxie.DSConfiguration.BusinessLogic
 
         _BackboneCommon = new TelvidorBackboneCommon();
 
-        string serv = _dbCredentialsViewModel.DatabaseServerName;
+        string serverName = _dbCredentialsViewModel.DatabaseServerName;
         int port = _dbCredentialsViewModel.DatabaseServerPort;
         string dbname = _dbCredentialsViewModel.DatabaseName;
                 
@@ -337,12 +337,12 @@ namespace Daltemex.Moxie.DSConfiguration.BusinessLogic
           }
           else
           {
-            result = PerformTest_WinAuth(serv, dbname, port, winUser, winPass);
+            result = PerformTest_WinAuth(serverName, dbname, port, winUser, winPass);
           }
         }
         else
         {
-          result = PerformTest_SqlAuth(serv, dbname, port, sqlUser, sqlPass);
+          result = PerformTest_SqlAuth(serverName, dbname, port, sqlUser, sqlPass);
         }
       }
       catch (Exception ex)
