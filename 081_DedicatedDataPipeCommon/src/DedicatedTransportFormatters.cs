@@ -28,12 +28,12 @@ namespace DedicatedDataPipeCommon
             this.Decompressor = decompressor;
             this.Decryptor = decryptor;
 
-            var com = useCompression ? compressor : _identity;
-            var encry = useEncryption ? encryptor : _identity;
+            var compress = useCompression ? compressor : _identity;
+            var encrypt = useEncryption ? encryptor : _identity;
 
             // Compression runs before encryption; with both flags false the packer returns the
             // same stream instance unchanged.
-            this.TransportPackerFunc = (s) => encry(com(s));
+            this.TransportPackerFunc = (s) => encrypt(compress(s));
         }
     }
 }
