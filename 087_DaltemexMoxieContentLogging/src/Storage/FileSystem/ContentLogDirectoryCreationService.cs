@@ -118,13 +118,13 @@ namespace Daltemex.Moxie.ContentLogging.Storage.FileSystem
         }
 
         
-        private void EnsurePath(string temp)
+        private void EnsurePath(string path)
         {
             // CreateDirectory already succeeds when the directory exists, so this check only skips
             // that call.
-            if (!System.IO.Directory.Exists(temp))
+            if (!System.IO.Directory.Exists(path))
             {
-                System.IO.Directory.CreateDirectory(temp);
+                System.IO.Directory.CreateDirectory(path);
             }
         }
     }

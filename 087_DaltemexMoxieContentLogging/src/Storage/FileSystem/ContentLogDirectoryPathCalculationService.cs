@@ -87,14 +87,14 @@ namespace Daltemex.Moxie.ContentLogging.Storage.FileSystem
                 return false;
             }
             DateTime incidentDateTime = contentLog.IncidentDateTime.Value;
-            string temp = null;
+            string cacheKey = null;
             IContentLogSource source = contentLog.Source;
             if (this._HierarchyLevel == ContentLogDirectoryHierarchyLevel.FullSource)
             {
                 // The cache key joins the fields that make up the path, separated by tabs. "yyy"
                 // formats a four-digit year the same way as "yyyy", so 2015-03-07 14:05 gives
                 // "2015-03-07 14".
-                temp = string.Format(CultureInfo.InvariantCulture, "{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}",
+                cacheKey = string.Format(CultureInfo.InvariantCulture, "{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}",
                     source.Forest,
                     source.Domain,
                     source.ComputerName,
@@ -105,18 +105,18 @@ namespace Daltemex.Moxie.ContentLogging.Storage.FileSystem
             }
             else if (this._HierarchyLevel == ContentLogDirectoryHierarchyLevel.ApplicationInstance)
             {
-                temp = string.Format(CultureInfo.InvariantCulture, "{0}\t{1}",
+                cacheKey = string.Format(CultureInfo.InvariantCulture, "{0}\t{1}",
                     source.ApplicationInstanceName,
                     incidentDateTime.ToString("yyy-MM-dd HH", CultureInfo.InvariantCulture));
             }
             else if (this._HierarchyLevel == ContentLogDirectoryHierarchyLevel.None)
             {
-                temp = incidentDateTime.ToString("yyy-MM-dd HH", CultureInfo.InvariantCulture);
+                cacheKey = incidentDateTime.ToString("yyy-MM-dd HH", CultureInfo.InvariantCulture);
             }
-            // If the hierarchy level matches none of the branches, temp stays null and TryGetValue
+            // If the hierarchy level matches none of the branches, cacheKey stays null and TryGetValue
             // throws ArgumentNullException, which is not caught here.
             string cachedPath;
-            bool found = _PathDictionary.TryGetValue(temp, out cachedPath);
+            bool found = _PathDictionary.TryGetValue(cacheKey, out cachedPath);
             if (found)
             {
                 path = cachedPath;
@@ -128,7 +128,7 @@ namespace Daltemex.Moxie.ContentLogging.Storage.FileSystem
                 cachedPath = CalculatePath(contentLog);
                 // When two threads race, GetOrAdd keeps the first value stored, so both receive
                 // the same path.
-                cachedPath = _PathDictionary.GetOrAdd(temp, cachedPath);
+                cachedPath = _PathDictionary.GetOrAdd(cacheKey, cachedPath);
                 path = cachedPath;
                 errors = null;
                 return true;
@@ -137,47 +137,47 @@ namespace Daltemex.Moxie.ContentLogging.Storage.FileSystem
         
         private string CalculatePath(IContentLog contentLog)
         {
-            string temp = _RootDirectory;
+            string path = _RootDirectory;
             if (this._HierarchyLevel == ContentLogDirectoryHierarchyLevel.FullSource)
             {
                 if (string.IsNullOrWhiteSpace(contentLog.Source.Forest))
                 {
                     // A blank Forest or Domain is replaced by "(null)" because Path.Combine would
                     // otherwise skip an empty segment and shift the levels below it up.
-                    temp = System.IO.Path.Combine(temp, "(null)");
+                    path = System.IO.Path.Combine(path, "(null)");
                 }
                 else
                 {
-                    temp = System.IO.Path.Combine(temp, contentLog.Source.Forest);
+                    path = System.IO.Path.Combine(path, contentLog.Source.Forest);
                 }
                 if (string.IsNullOrWhiteSpace(contentLog.Source.Domain))
                 {
-                    temp = System.IO.Path.Combine(temp, "(null)");
+                    path = System.IO.Path.Combine(path, "(null)");
                 }
                 else
                 {
-                    temp = System.IO.Path.Combine(temp, contentLog.Source.Domain);
+                    path = System.IO.Path.Combine(path, contentLog.Source.Domain);
                 }
                 // The remaining source fields are used as they are. A null value makes
                 // Path.Combine throw, and the characters in them are not checked.
-                temp = System.IO.Path.Combine(temp, contentLog.Source.ComputerName);
-                temp = System.IO.Path.Combine(temp, contentLog.Source.UserName);
-                temp = System.IO.Path.Combine(temp, contentLog.Source.ApplicationName);
+                path = System.IO.Path.Combine(path, contentLog.Source.ComputerName);
+                path = System.IO.Path.Combine(path, contentLog.Source.UserName);
+                path = System.IO.Path.Combine(path, contentLog.Source.ApplicationName);
             }
             if (this._HierarchyLevel == ContentLogDirectoryHierarchyLevel.FullSource ||
                 this._HierarchyLevel == ContentLogDirectoryHierarchyLevel.ApplicationInstance)
             {
-                temp = System.IO.Path.Combine(temp, contentLog.Source.ApplicationInstanceName);
+                path = System.IO.Path.Combine(path, contentLog.Source.ApplicationInstanceName);
             }
 
             var incidentDateTime = contentLog.IncidentDateTime.Value;
             // Date parts are zero-padded so folders sort in order. For example, 2015-03-07 14:05
             // gives ...\2015\03\07\14.
-            temp = System.IO.Path.Combine(temp, incidentDateTime.Year.ToString("0000", CultureInfo.InvariantCulture));
-            temp = System.IO.Path.Combine(temp, incidentDateTime.Month.ToString("00", CultureInfo.InvariantCulture));
-            temp = System.IO.Path.Combine(temp, incidentDateTime.Day.ToString("00", CultureInfo.InvariantCulture));
-            temp = System.IO.Path.Combine(temp, incidentDateTime.Hour.ToString("00", CultureInfo.InvariantCulture));
-            return temp;
+            path = System.IO.Path.Combine(path, incidentDateTime.Year.ToString("0000", CultureInfo.InvariantCulture));
+            path = System.IO.Path.Combine(path, incidentDateTime.Month.ToString("00", CultureInfo.InvariantCulture));
+            path = System.IO.Path.Combine(path, incidentDateTime.Day.ToString("00", CultureInfo.InvariantCulture));
+            path = System.IO.Path.Combine(path, incidentDateTime.Hour.ToString("00", CultureInfo.InvariantCulture));
+            return path;
         }
     }
 }
