@@ -74,9 +74,7 @@ namespace Daltemex.Moxie.ContentLogging.Status.Request
             {
                 throw new System.ArgumentNullException("encoding");
             }
-            var temp = GetCsvString(records);
-            var output = encoding.GetBytes(temp);
-            return output;
+            return encoding.GetBytes(GetCsvString(records));
         }
 
         public StatusRequestRecord[] GetRecords(byte[] b, Encoding encoding)
@@ -95,8 +93,7 @@ namespace Daltemex.Moxie.ContentLogging.Status.Request
             {
                 throw new System.ArgumentNullException("encoding");
             }
-            var temp = encoding.GetString(b);
-            return GetRecords(temp);
+            return GetRecords(encoding.GetString(b));
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Reliability",
@@ -139,8 +136,7 @@ namespace Daltemex.Moxie.ContentLogging.Status.Request
             }
             // ToArray copies the whole buffer regardless of Position, so resetting the position
             // above does not change the result.
-            var temp = stream.ToArray();
-            return GetRecords(temp, encoding);
+            return GetRecords(stream.ToArray(), encoding);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Daltemex.Moxie.ContentLogging.Storage.FileSystem
             {
                 throw new System.ArgumentNullException("directoryService");
             }
-            if ((object) serializerService == null)
+            if (serializerService == null)
             {
                 throw new System.ArgumentNullException("serializerService");
             }
