@@ -129,8 +129,7 @@ namespace Daltemex.Splash
             // The native handle exists only once the window is loaded, which is why the style
             // change waits for this event.
             var extendedStyle = new WindowInteropHelper(_HiddenWindow);
-            IntPtr handle2 = GetWindowLong(extendedStyle.Handle, GWL_EXSTYLE);
-            IntPtr currentStyle = handle2;
+            IntPtr currentStyle = GetWindowLong(extendedStyle.Handle, GWL_EXSTYLE);
 
             var newValue = (int)currentStyle;
             // The tool-window style keeps the hidden window out of Alt+Tab as well as the taskbar.
