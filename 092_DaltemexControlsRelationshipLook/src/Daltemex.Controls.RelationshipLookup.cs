@@ -304,7 +304,7 @@ namespace Daltemex.Controls.RelationshipLookup {
             ret += random.Next(-variance, variance);
             while (ret < 0 && originalPosition + variance - 1 >= 0) {
                 ret = originalPosition;
-                ret += random.Next((int)-variance, (int)variance);
+                ret += random.Next(-variance, variance);
             }
             return ret;
         }
@@ -315,9 +315,9 @@ namespace Daltemex.Controls.RelationshipLookup {
         /// </summary>
         private void GetUserPreferedSettings() {
             if (_viewModel != null) {
-                Width = (double)_viewModel.GetUserSavedSetting("width", 900);
-                Height = (double)_viewModel.GetUserSavedSetting("height", 800);
-                var splitterGridLength = new GridLength((double)_viewModel.GetUserSavedSetting("splitter", 230));
+                Width = _viewModel.GetUserSavedSetting("width", 900);
+                Height = _viewModel.GetUserSavedSetting("height", 800);
+                var splitterGridLength = new GridLength(_viewModel.GetUserSavedSetting("splitter", 230));
                 // Only an absolute height is applied to the row above the splitter. Auto or star
                 // lengths leave the XAML value in place.
                 if (splitterGridLength.IsAbsolute) {
