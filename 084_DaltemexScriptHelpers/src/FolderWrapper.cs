@@ -442,8 +442,8 @@ namespace Daltemex.Script.Helpers
                  || property.PropertyType.IsSubclassOf(typeof(ItemWrapper)))
             {
                 // Child is an ItemWrapper
-                object c = Activator.CreateInstance(property.PropertyType, value);
-                property.SetValue(this, c, null);
+                object wrapper = Activator.CreateInstance(property.PropertyType, value);
+                property.SetValue(this, wrapper, null);
                 return true;
             }
             else if (property.PropertyType == typeof(BackboneDataItem))
@@ -544,8 +544,8 @@ namespace Daltemex.Script.Helpers
             if (property.PropertyType.IsSubclassOf(typeof(FolderWrapper)))
             {
                 // Child is a folder wrapper
-                object c = Activator.CreateInstance(property.PropertyType, Connection, value, Mode);
-                property.SetValue(this, c, null);
+                object wrapper = Activator.CreateInstance(property.PropertyType, Connection, value, Mode);
+                property.SetValue(this, wrapper, null);
                 return true;
             }
             else if (property.PropertyType == typeof(BackboneDataFolder))
