@@ -780,13 +780,13 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Client
             // when the converter succeeds. If the folder cannot be ensured, the bare
             // FileStoragePath is returned instead.
             string path = this.FileStoragePath + Path.DirectorySeparatorChar + _forest + Path.DirectorySeparatorChar + _domain + Path.DirectorySeparatorChar + _clientIdentifier;
-            var nconverter = new FileSystemSafeNameConverter();
+            var nameConverter = new FileSystemSafeNameConverter();
 
-            string f, d, c;
+            string safeForest, safeDomain, safeClientIdentifier;
             string[] aliases;
-            if (nconverter.TryGetSafeActiveDirectoryFolderNames(_forest, out f, _domain, out d, _clientIdentifier, out c, out aliases))
+            if (nameConverter.TryGetSafeActiveDirectoryFolderNames(_forest, out safeForest, _domain, out safeDomain, _clientIdentifier, out safeClientIdentifier, out aliases))
             {
-                path = this.FileStoragePath + Path.DirectorySeparatorChar + f + Path.DirectorySeparatorChar + d + Path.DirectorySeparatorChar + c;
+                path = this.FileStoragePath + Path.DirectorySeparatorChar + safeForest + Path.DirectorySeparatorChar + safeDomain + Path.DirectorySeparatorChar + safeClientIdentifier;
             }
 
             if (EnsureStorageFolder(path))
