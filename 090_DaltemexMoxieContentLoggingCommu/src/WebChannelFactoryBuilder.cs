@@ -48,9 +48,7 @@ namespace Daltemex.Moxie.ContentLogging.Communications.Client
             // before any factory is created.
             EndpointAddress address = new EndpointAddress(communicationConfiguration.ServerConfig.EndPointAddress);
             ServiceEndpoint serviceEndpoint = new ServiceEndpoint(contract, binding, address);
-            WebChannelFactory<ICommunicationLoggerServer> result = new WebChannelFactory<ICommunicationLoggerServer>(serviceEndpoint);
-
-            return result;
+            return new WebChannelFactory<ICommunicationLoggerServer>(serviceEndpoint);
         }
 
         #endregion //Public methods
