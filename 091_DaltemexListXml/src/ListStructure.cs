@@ -303,8 +303,8 @@ namespace Daltemex.ListXml
             // this is a KX8 playlist - just a list of names with the version and count.
 
             // count
-            string[] retval = Regex.Split(text, "\r\n");
-            if (retval.Length < 2)
+            string[] lines = Regex.Split(text, "\r\n");
+            if (lines.Length < 2)
             {
                 return false;
             }
@@ -312,7 +312,7 @@ namespace Daltemex.ListXml
             int count = 0;
             // If the count line is not a number, TryParse leaves count at 0, so the list is
             // rejected below.
-            Int32.TryParse(retval[1], out count);
+            Int32.TryParse(lines[1], out count);
 
             // a playlist of 0 elements yields no structure.
             if (count == 0)
@@ -330,7 +330,7 @@ namespace Daltemex.ListXml
             {
                 try
                 {
-                    string guid = retval[j + 2];
+                    string guid = lines[j + 2];
                     children.Add(new Child { ChildGuid = new Guid(guid) });
                 }
                 catch (Exception)
