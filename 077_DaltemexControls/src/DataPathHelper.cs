@@ -18,8 +18,7 @@ namespace Daltemex.Controls
 
         public static LocatorTokenCollection FindPath(string selectionString)
         {
-            var tokens = LocatorTokenizer.Parse(selectionString);
-            return tokens;
+            return LocatorTokenizer.Parse(selectionString);
         }
 
         public static IList FindPathItems(BackboneConnection connection, LocatorTokenCollection tokens)

@@ -406,8 +406,7 @@ namespace Daltemex.Controls
         public static bool IsMultiMediaContent(BackboneDataItem dItem)
         {
             string fileExtension = GetFileExtension(dItem);
-            var result = KnownFileTypes.IsValidImageExtension(fileExtension) || IsValidMediaExtension(fileExtension);
-            return result;
+            return KnownFileTypes.IsValidImageExtension(fileExtension) || IsValidMediaExtension(fileExtension);
         }
 
         public static bool IsValidMediaExtension(String extension)

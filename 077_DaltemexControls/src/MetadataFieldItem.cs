@@ -16,8 +16,7 @@ namespace Daltemex.Controls
             public object Convert(Object value, Type targetType, Object parameter, CultureInfo culture)
             {
                 // Converts true when the bound value equals the parameter; a null value throws.
-                bool equal = value.Equals(parameter);
-                return equal;
+                return value.Equals(parameter);
             }
 
             public Object ConvertBack(Object value, Type targetType, Object parameter, CultureInfo culture)
@@ -290,8 +289,7 @@ namespace Daltemex.Controls
                 }
                 else if (_TypeAndFormatDescriptor.FieldType == BackboneDataType.TimeSpanDataType)
                 {
-                    TimeSpan ts = new TimeSpan(0, 0, 0);
-                    return ts;
+                    return new TimeSpan(0, 0, 0);
                 }
                 else if (_TypeAndFormatDescriptor.FieldType == BackboneDataType.BooleanDataType)
                 {
@@ -326,8 +324,7 @@ namespace Daltemex.Controls
                 {
                     if (commonValue is TimeSpan)
                     {
-                        TimeSpan ival = (TimeSpan)commonValue;
-                        return ival;
+                        return (TimeSpan)commonValue;
                     }
                 }
             }

@@ -23,8 +23,7 @@ namespace Daltemex.Controls
 
             // Example: left 2 and visible 3 give 5, so with 6 tabs the result is true and with 5
             // tabs it is false.
-            var result = (leftTabIndec + maxVisibleTabs) < totalTabs;
-            return result;
+            return (leftTabIndec + maxVisibleTabs) < totalTabs;
         }
         #endregion
 

@@ -733,8 +733,7 @@ namespace Daltemex.Controls.BreadcrumbBar
         {
             if (!string.IsNullOrEmpty(cellStr))
             {
-                var s = cellStr.Substring(0, FirstNonCharacter(cellStr));
-                return s;
+                return cellStr.Substring(0, FirstNonCharacter(cellStr));
             }
 
             return cellStr;
@@ -744,8 +743,7 @@ namespace Daltemex.Controls.BreadcrumbBar
         {
             if (!string.IsNullOrEmpty(cellStr))
             {
-                var s = cellStr.Substring(FirstNonCharacter(cellStr));
-                return s;
+                return cellStr.Substring(FirstNonCharacter(cellStr));
             }
 
             return cellStr;

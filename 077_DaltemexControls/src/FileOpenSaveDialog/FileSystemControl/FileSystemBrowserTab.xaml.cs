@@ -45,8 +45,7 @@ namespace Daltemex.Controls.FileOpenSaveDialog.FileSystemControl
                     {
                     try
                         {
-                        string combinedPath = System.IO.Path.Combine(this.CurrentSelectedFolder, CurrentSelectedFileName);
-                        return combinedPath;
+                        return System.IO.Path.Combine(this.CurrentSelectedFolder, CurrentSelectedFileName);
                         }
                     catch (Exception)
                         {
