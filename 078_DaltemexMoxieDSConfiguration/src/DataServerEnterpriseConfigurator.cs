@@ -230,8 +230,7 @@ namespace Daltemex.Moxie.DSConfiguration
 
         private ICommand BuildHelpCommand()
         {
-            var helpCommand = new DelegateCommand<object>(s => UtilityHelper.ProcessPageHelpRequest());
-            return helpCommand;
+            return new DelegateCommand<object>(s => UtilityHelper.ProcessPageHelpRequest());
         }
 
         private ICommand BuildDatabaseSetupNextCommand()
@@ -244,15 +243,13 @@ namespace Daltemex.Moxie.DSConfiguration
 
         private ICommand BuildDatabaseCredentialsNextCommand()
         {
-            DelegateCommand<object> nextCommand = new DelegateCommand<object>(s => DatabaseCredentialsGoNext(),
+            return new DelegateCommand<object>(s => DatabaseCredentialsGoNext(),
                                                               s => CanGoToNextPage(_databaseCredentialsBL));
-            return nextCommand;
         }
 
         private ICommand BuildDatabaseCredentialsPreviousCommand()
         {
-            DelegateCommand<object> previousCommand = new DelegateCommand<object>(s => ShowEnterpriseDataBaseSetupPage());
-            return previousCommand;
+            return new DelegateCommand<object>(s => ShowEnterpriseDataBaseSetupPage());
         }
 
 
@@ -346,14 +343,12 @@ namespace Daltemex.Moxie.DSConfiguration
 
         private ICommand BuildCachePreviousCommand()
         {
-            DelegateCommand<object> previousCommand = new DelegateCommand<object>(s => ShowEnterprisePortsPage());
-            return previousCommand;
+            return new DelegateCommand<object>(s => ShowEnterprisePortsPage());
         }
 
         private ICommand BuildClientConfigPreviousCommand()
         {
-            DelegateCommand<object> previousCommand = new DelegateCommand<object>(s => ShowEnterpriseFileCachePage());
-            return previousCommand;
+            return new DelegateCommand<object>(s => ShowEnterpriseFileCachePage());
         }
 
         /// <summary>
@@ -416,8 +411,7 @@ namespace Daltemex.Moxie.DSConfiguration
 
         private ICommand BuildFailOverPreviousCommand()
         {
-            DelegateCommand<object> previousCommand = new DelegateCommand<object>(s => ShowEnterpriseEncryptionPage());
-            return previousCommand;
+            return new DelegateCommand<object>(s => ShowEnterpriseEncryptionPage());
         }
 
         private ICommand BuildPermisionsFinishCommand()
@@ -484,8 +478,7 @@ namespace Daltemex.Moxie.DSConfiguration
         /// </summary>
         private bool CanGoToNextPage(ConfigurationBusinessLogic currentConfiguration)
         {
-            bool valid = currentConfiguration.IsValid();
-            return valid;
+            return currentConfiguration.IsValid();
         }
 
         private void DatabaseCredentialsGoNext()
@@ -533,8 +526,7 @@ namespace Daltemex.Moxie.DSConfiguration
 
         private bool CanFinish(ConfigurationBusinessLogic currentConfiguration)
         {
-            bool valid = currentConfiguration.IsValid();
-            return valid;
+            return currentConfiguration.IsValid();
         }
     }
 }

@@ -376,8 +376,7 @@ namespace Daltemex.Moxie.DSConfiguration.BusinessLogic
         DoEvents();
       }
 
-      bool success = AzureAdUserHelpers.Success;
-      return success;
+      return AzureAdUserHelpers.Success;
     }
 
     public static bool AzureActiveGetUserGroups()
@@ -396,8 +395,7 @@ namespace Daltemex.Moxie.DSConfiguration.BusinessLogic
         DoEvents();
       }
 
-      bool success = AzureAdUserHelpers.Success;
-      return success;
+      return AzureAdUserHelpers.Success;
     }
 
     /// <summary>

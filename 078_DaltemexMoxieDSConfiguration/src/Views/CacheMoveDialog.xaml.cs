@@ -341,8 +341,7 @@ namespace Daltemex.Moxie.DSConfiguration.Views
         /// </summary>
         private string FormatFileSize(long value)
         {
-            string stVal = string.Format("{0} MB", (value / MBSize));
-            return stVal;
+            return string.Format("{0} MB", (value / MBSize));
         }
 
         private void _ButtonStartMove_Click(object sender, EventArgs e)
