@@ -386,8 +386,7 @@ namespace Daltemex.Moxie.Compression
             {
                 invalidPathCharacters.Add((char)i);
             }
-            var invalidPathCharacterArray = invalidPathCharacters.ToArray();
-            return invalidPathCharacterArray;
+            return invalidPathCharacters.ToArray();
         }
     }
 }

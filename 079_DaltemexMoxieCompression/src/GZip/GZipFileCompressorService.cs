@@ -49,8 +49,7 @@ namespace Daltemex.Moxie.Compression.GZip
                         zipStream.CopyTo(rawStream);
                     }
 
-                    var rawBytes = rawStream.ToArray();
-                    return rawBytes;
+                    return rawStream.ToArray();
                 }
             }
             finally

@@ -306,8 +306,7 @@ namespace Daltemex.Moxie.Compression.Raw
         {
             if (sourceFileName == null) throw new ArgumentNullException("sourceFileName");
 
-            var rawBytes = File.ReadAllBytes(sourceFileName);
-            return rawBytes;
+            return File.ReadAllBytes(sourceFileName);
         }
     }
 
