@@ -439,60 +439,50 @@ namespace CustomBootstrapperMoxie
 		
 		private ICommand BuildHelpCommand()
 		{			
-			DelegateCommand<object> command = new DelegateCommand<object>((s) => ShowHelp(), (s) => CanShowHelp());
-			return command;
+			return new DelegateCommand<object>((s) => ShowHelp(), (s) => CanShowHelp());
 		}
 
 		private ICommand BuildMinimizeCommand()
 		{
-			var command = new DelegateCommand<object>((s) => Minimize(), (s) => CanMinimize());
-			return command;
+			return new DelegateCommand<object>((s) => Minimize(), (s) => CanMinimize());
 		}
 		private ICommand BuildCloseCommand()
 		{
-			var command = new DelegateCommand<object>((s) => Close(), (s) => CanClose());
-			return command;
+			return new DelegateCommand<object>((s) => Close(), (s) => CanClose());
 		}
 		private ICommand BuildWelcomeNextCommand()
 		{
-			var command = new DelegateCommand<object>((s) => WelcomeGoNext(), (s) => CanGoToNextPage());
-			return command;
+			return new DelegateCommand<object>((s) => WelcomeGoNext(), (s) => CanGoToNextPage());
 		}
 
 		private ICommand BuildEulaPreviousCommand()
 		{
-			var command = new DelegateCommand<object>((s) => EulaGoBack(), (s) => CanGoToPreviousPage());
-			return command;
+			return new DelegateCommand<object>((s) => EulaGoBack(), (s) => CanGoToPreviousPage());
 		}
 
 		private ICommand BuildEulaNextCommand()
 		{
-			var command = new DelegateCommand<object>((s) => EulaGoNext(), (s) => CanGoToNextPage());
-			return command;
+			return new DelegateCommand<object>((s) => EulaGoNext(), (s) => CanGoToNextPage());
 		}
 
 		private ICommand BuildComponentsPreviousCommand()
 		{
-			var command = new DelegateCommand<object>((s) => ComponentsGoBack(), (s) => CanGoToPreviousPage());
-			return command;
+			return new DelegateCommand<object>((s) => ComponentsGoBack(), (s) => CanGoToPreviousPage());
 		}
 
 		private ICommand BuildComponentsNextCommand()
 		{
-			var command = new DelegateCommand<object>((s) => ComponentsGoNext(), (s) => CanGoToNextPage());
-			return command;
+			return new DelegateCommand<object>((s) => ComponentsGoNext(), (s) => CanGoToNextPage());
 		}
 
 		private ICommand BuildComponentsBrowseCommand()
 		{
-			var command = new DelegateCommand<object>((s) => ComponentsGoBrowse(), (s) => CanGoBrowse());
-			return command;
+			return new DelegateCommand<object>((s) => ComponentsGoBrowse(), (s) => CanGoBrowse());
 		}
 
 		private ICommand BuildFinishCommand()
 		{
-			var command = new DelegateCommand<object>((s) => this.Finish(), (s) => this.CanFinish());
-			return command;
+			return new DelegateCommand<object>((s) => this.Finish(), (s) => this.CanFinish());
 		}
 
 		private bool CanGoToPreviousPage()
