@@ -164,12 +164,11 @@ namespace DedicatedDataPipeCommon
         private Thread CreatePumpThread()
         {
             // Background thread, so it cannot keep the process alive if Stop is never called.
-            var pumpThread = new Thread(RunPump)
+            return new Thread(RunPump)
                                  {
                                      Name = "DedicatedDatePipe Message Handler",
                                      IsBackground = true,
                                  };
-            return pumpThread;
         }
 
         public void Dispose()
