@@ -354,7 +354,7 @@ namespace Daltemex.BackboneShared
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Usage", "CA1806:DoNotIgnoreMethodResults", MessageId = "System.Diagnostics.CounterCreationDataCollection.Add(System.Diagnostics.CounterCreationData)", Justification = "Refactoring considered significant risk in context of deadlines.")]
     private static CounterCreationDataCollection GetCounterCreationData()
     {
-      CounterCreationDataCollection counters = new CounterCreationDataCollection()
+      return new CounterCreationDataCollection()
                                  {						 
                                    new CounterCreationData(
                                      MessageBufferCountPC,
@@ -402,7 +402,6 @@ namespace Daltemex.BackboneShared
                                      DirtyRecordsCountPCHelp,
                                      PerformanceCounterType.NumberOfItems32)
                                  };
-      return counters;
     }
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Refactoring considered significant risk in context of deadlines.")]

@@ -106,14 +106,13 @@ namespace Daltemex.BackboneShared
     /// </summary>
     public static TelvidorCellItem Copy(TelvidorCellItem cellItem)
     {
-      var newCellItem = new TelvidorCellItem()
+      return new TelvidorCellItem()
       {
         Cell = cellItem.Cell,
         IdType = cellItem.IdType,
         StateChange = cellItem.StateChange,
         Value = cellItem.Value
       };
-      return newCellItem;
     }
 
     /// <summary>
