@@ -8,8 +8,7 @@ namespace Daltemex.Moxie.ContentLogging.Factory
         {
             // Each new entry gets a fresh Guid, so ContentLogComparer orders such entries by Id
             // alone.
-            ContentLog contentLog = new ContentLog() { Id = System.Guid.NewGuid() };
-            return contentLog;
+            return new ContentLog() { Id = System.Guid.NewGuid() };
         }
     }
 }

@@ -190,7 +190,7 @@ namespace Daltemex.Moxie.ContentLogging.Serialization
 
             // The element name is always the default here, even when a context gave another name
             // for reading.
-            var result = new XElement(
+            return new XElement(
                 ContentLogKeyValuePairRootElementName,
                 new XElement(
                     "Name",
@@ -201,7 +201,6 @@ namespace Daltemex.Moxie.ContentLogging.Serialization
                 new XElement(
                     "DataType",
                     this.GetDataTypeString(kvp.DataType)));
-            return result;
         }
 
         private string GetDataTypeString(LogKeyValuePairDataType dataType)
@@ -229,8 +228,7 @@ namespace Daltemex.Moxie.ContentLogging.Serialization
             // The value's runtime type follows the DataType element, not anything in the value
             // text.
             object value = LogKeyValueConverter.ConvertStringToDataType(rawValue, dataType);
-            var kvp = new ContentLogKeyValuePair(name, value, dataType);
-            return kvp;
+            return new ContentLogKeyValuePair(name, value, dataType);
         }
         #endregion
     }
