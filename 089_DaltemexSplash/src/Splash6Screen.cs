@@ -129,8 +129,7 @@ namespace Daltemex.Splash
             vCompileDate = Convert.ToDateTime("2000/01/01");
             vCompileDate = vCompileDate.AddDays(Convert.ToInt32(vparts[2]));
             string vVersion = Environment.Is64BitProcess ? PlayerResources.Bitness_64 : PlayerResources.Bitness_32;
-            string vBuildVersion = vparts[0] + "." + vparts[1].PadLeft(2, '0') + "." + vparts[2] + "." + vparts[3] + vVersion + "  " + GetDate(vCompileDate);
-            return vBuildVersion;
+            return vparts[0] + "." + vparts[1].PadLeft(2, '0') + "." + vparts[2] + "." + vparts[3] + vVersion + "  " + GetDate(vCompileDate);
         }
 
         public static string GetVersion()
