@@ -372,8 +372,7 @@ namespace Daltemex.ListXml
             byte j = data[14];
             byte k = data[15];
 
-            Guid guid = new Guid(a, b, c, d, e, f, g, h, i, j, k);
-            return guid;
+            return new Guid(a, b, c, d, e, f, g, h, i, j, k);
         }
 
         private static bool TryParse6_07(string text, out ListStructure stucture)
@@ -493,8 +492,7 @@ namespace Daltemex.ListXml
         static byte[] StringToUTF8ByteArray(string pXmlString)
         {
             UTF8Encoding encoding = new UTF8Encoding();
-            byte[] byteArray = encoding.GetBytes(pXmlString);
-            return byteArray;
+            return encoding.GetBytes(pXmlString);
         }
 
         #region IDisposable Members
