@@ -55,8 +55,8 @@ namespace Daltemex.Moxie.DSConfiguration.Views
         /// </summary>
         void CheckCapsLockStatus()
         {
-            var caplableStatus = Keyboard.GetKeyStates(Key.Capital);
-            if (caplableStatus == KeyStates.Toggled)
+            var capsLockState = Keyboard.GetKeyStates(Key.Capital);
+            if (capsLockState == KeyStates.Toggled)
             {
                 CapsLockOn = Visibility.Visible;
             }
