@@ -1196,15 +1196,15 @@ namespace Daltemex.BackboneShared
 
             // Writes into the per-setting subkey layout that GetKey reads. A name that is missing
             // from the read side is stored but never loaded back.
-            RegistryKey sk1 = root.OpenSubKey(name, true);
+            RegistryKey subKey = root.OpenSubKey(name, true);
      
             //create or change the sub key
-            if (sk1 == null)
-                sk1 = root.CreateSubKey(name);
+            if (subKey == null)
+                subKey = root.CreateSubKey(name);
      
             //save the value
-            sk1.SetValue(name, value);
-            sk1.Close();
+            subKey.SetValue(name, value);
+            subKey.Close();
         }
         #endregion
         
@@ -1250,7 +1250,7 @@ namespace Daltemex.BackboneShared
             // Starts at empty and false, so a caller that ignores the return value never sees
             // null.
             value = string.Empty;
-            bool retrived = false;
+            bool retrieved = false;
             RegistryKey installTypeRegistryKey = null;
             RegistryKey softwareKey;
 
@@ -1271,11 +1271,11 @@ namespace Daltemex.BackboneShared
                    if (regValue != null)
                    {
                        value = regValue.ToString();
-                       retrived = true;
+                       retrieved = true;
                    }
                }
             }
-            return retrived;
+            return retrieved;
         }
         #endregion
 
