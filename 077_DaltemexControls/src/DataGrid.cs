@@ -474,7 +474,7 @@ namespace Daltemex.Controls
             StringBuilder sb = new StringBuilder();
             while (column >= 0)
             {
-                int index = (int)(column % 26);
+                int index = column % 26;
                 column -= index;
                 sb.Insert(0, (char)('A' + index));
                 column /= 26;

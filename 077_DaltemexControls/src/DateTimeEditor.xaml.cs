@@ -868,9 +868,9 @@ namespace Daltemex.Controls
                 {
                     // Splits the minimum into hours, minutes and seconds. For example, 3725 gives
                     // 1 hour, (3725 - 3600) / 60 = 2 minutes and 3725 - 3600 - 120 = 5 seconds.
-                    int hour = (int)tse.MinimumTotalSeconds / (3600);
-                    int minute = (int)(tse.MinimumTotalSeconds - (hour * 3600)) / (60);
-                    int seconds = (int)(tse.MinimumTotalSeconds - (hour * 3600) - (minute * 60));
+                    int hour = tse.MinimumTotalSeconds / (3600);
+                    int minute = (tse.MinimumTotalSeconds - (hour * 3600)) / (60);
+                    int seconds = tse.MinimumTotalSeconds - (hour * 3600) - (minute * 60);
                     _Hour.Value = hour;
                     _Minute.Value = minute;
                     _Seconds.Value = seconds;

@@ -471,7 +471,7 @@ namespace Daltemex.Controls
                         {
                             if (_value1 is ComboBox)
                             {
-                                (_value1 as ComboBox).Text = (string) newFilter.Bounds[0];
+                                (_value1 as ComboBox).Text = newFilter.Bounds[0];
                             }
                         }
                         break;
@@ -491,7 +491,7 @@ namespace Daltemex.Controls
                     default:
                         if (_value1 is TextBox)
                         {
-                            (_value1 as TextBox).Text = (string) newFilter.Bounds[0];
+                            (_value1 as TextBox).Text = newFilter.Bounds[0];
                         }
                         break;
                 }
@@ -958,7 +958,7 @@ namespace Daltemex.Controls
                     // unit combos are shown for any spelling of the type.
                     if (_type.ToLower() != "disksize")
                     {
-                        _panel.Children.Add((UIElement)_value1);
+                        _panel.Children.Add(_value1);
                         _panel.Children.Add(new TextBlock
                                                 {
                                                     Text = Properties.Resources.MoxieCommon_To,
@@ -966,12 +966,12 @@ namespace Daltemex.Controls
                                                     Margin = new Thickness(8, 0, 8, 0), 
                                                     VerticalAlignment = VerticalAlignment.Center
                                                 });
-                        _panel.Children.Add((UIElement)_value2);
+                        _panel.Children.Add(_value2);
                     }
                     else
                     {
-                        _panel.Children.Add((UIElement)_value1);
-                        _panel.Children.Add((UIElement)_value1Combo);
+                        _panel.Children.Add(_value1);
+                        _panel.Children.Add(_value1Combo);
                         _value1Combo.Margin = new Thickness(8,0,0,0);
                         _value1Combo.MinWidth = GetPreferedSize(_type);
                         _panel.Children.Add(new TextBlock
@@ -981,9 +981,9 @@ namespace Daltemex.Controls
                                                     Margin = new Thickness(8, 0, 8, 0),
                                                     VerticalAlignment = VerticalAlignment.Center
                                                 });
-                        _panel.Children.Add((UIElement)_value2);
+                        _panel.Children.Add(_value2);
                         _value2Combo.MinWidth = GetPreferedSize(_type);
-                        _panel.Children.Add((UIElement)_value2Combo);
+                        _panel.Children.Add(_value2Combo);
                         _value2Combo.Margin = new Thickness(8, 0, 0, 0);
                     }
                 }
@@ -995,14 +995,14 @@ namespace Daltemex.Controls
                 _value1.MinWidth = GetPreferedSize(_type.ToLower());
                 if (_type.ToLower() != "disksize")
                 {
-                    _panel.Children.Add((UIElement)_value1);
+                    _panel.Children.Add(_value1);
                 }
                 else
                 {
-                    _panel.Children.Add((UIElement)_value1);
+                    _panel.Children.Add(_value1);
                     _value1Combo.Margin = new Thickness(8, 0, 0, 0);
                     _value1Combo.MinWidth = GetPreferedSize(_type);
-                    _panel.Children.Add((UIElement)_value1Combo);
+                    _panel.Children.Add(_value1Combo);
                 }
             }
             _GridValue.Children.Add(_panel);

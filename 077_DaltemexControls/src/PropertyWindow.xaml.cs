@@ -109,7 +109,7 @@ namespace Daltemex.Controls
         }
 
         public PropertyWindow(string propertyWindowContext, Boolean hasClosedButtonOnly)
-            : this((System.Collections.Generic.IEnumerable<string>)(string.IsNullOrEmpty(propertyWindowContext)
+            : this((string.IsNullOrEmpty(propertyWindowContext)
                     ? new string[0]
                     : (new string[] { propertyWindowContext })),
                 hasClosedButtonOnly)

@@ -860,7 +860,7 @@ namespace Daltemex.Controls.StandardGrid {
             var http = VisualTreeHelper.HitTest(this, location);
 
             if ((http != null) && (http.VisualHit != null) && (http.VisualHit is FrameworkElement)) {
-                DependencyObject d = (DependencyObject)http.VisualHit;
+                DependencyObject d = http.VisualHit;
 
                 if (d != null) {
                     DependencyObject e = VisualTreeHelper.GetParent(d);
