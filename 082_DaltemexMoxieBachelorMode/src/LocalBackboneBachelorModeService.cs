@@ -42,7 +42,7 @@ namespace Daltemex.Moxie.BachelorMode
         {
             // An item found under the key that is not a BackboneDataItem counts as absent here, so
             // a new item is added alongside it.
-            var item = _LocalBackboneServer.Private.FindItem(key) as BackboneDataItem;
+            var item = _LocalBackboneServer.Private.FindItem(key);
 
             if (ReferenceEquals(item, null))
             {
@@ -57,7 +57,7 @@ namespace Daltemex.Moxie.BachelorMode
 
         protected override bool OnTryGetValue(string key, out string value)
         {
-            var item = _LocalBackboneServer.Private.FindItem(key) as BackboneDataItem;
+            var item = _LocalBackboneServer.Private.FindItem(key);
 
             if (ReferenceEquals(item, null))
             {
@@ -82,7 +82,7 @@ namespace Daltemex.Moxie.BachelorMode
 
         protected override bool OnRemove(string key)
         {
-            var item = _LocalBackboneServer.Private.FindItem(key) as BackboneDataItem;
+            var item = _LocalBackboneServer.Private.FindItem(key);
 
             if (ReferenceEquals(item, null))
             {
