@@ -59,14 +59,14 @@ namespace Daltemex.Splash
             }
             try
             {
-                form.BeginInvoke((Action)(() =>
+                form.BeginInvoke(() =>
                 {
                     _Pending = 0;
                     if (_Timer != null)
                     {
                         OnTick();
                     }
-                }));
+                });
             }
             catch (InvalidOperationException)
             {
