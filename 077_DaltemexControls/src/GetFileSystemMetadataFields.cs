@@ -42,7 +42,7 @@ namespace Daltemex.Controls
                 }
             }
 
-            MetaDataField field2;
+            MetaDataField systemField;
 
             foreach (string item in systemSelectedItms)
             {
@@ -108,10 +108,10 @@ namespace Daltemex.Controls
                         propName = "VideoLength";
                         break;
                 }
-                backboneDataItem.SystemMetadata.TryGetValue(propName, out field2);
-                if (field2 != null)
+                backboneDataItem.SystemMetadata.TryGetValue(propName, out systemField);
+                if (systemField != null)
                 {
-                    metadataFields.Add(field2);
+                    metadataFields.Add(systemField);
                 }
             }
 

@@ -53,8 +53,8 @@ namespace Daltemex.Controls
             animation.DecelerationRatio = 0.2;
             
             // Fades the node in, since SetVisibility sets the opacity of hidden nodes to 0.
-            DoubleAnimation animation2 = new DoubleAnimation(1, new Duration(TimeSpan.FromSeconds(1)));
-            this.Node.BeginAnimation(UIElement.OpacityProperty, animation2);
+            DoubleAnimation fadeInAnimation = new DoubleAnimation(1, new Duration(TimeSpan.FromSeconds(1)));
+            this.Node.BeginAnimation(UIElement.OpacityProperty, fadeInAnimation);
             
             // With constant acceleration the time grows with the square root of distance: 500 px
             // gives sqrt(500/125) = 2 s. Zero distance gives zero duration.

@@ -781,9 +781,9 @@ namespace Daltemex.Controls.StandardGrid {
         private void GridControl_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
             if (GridColumHeadersModified != null) {
                 selectedColumnHeader = null;
-                DependencyObject object1 = GetDependencyObject(e.OriginalSource);
-                if (object1 != null && object1 is DataGridColumnHeader) {
-                    selectedColumnHeader = object1 as DataGridColumnHeader;
+                DependencyObject originalSource = GetDependencyObject(e.OriginalSource);
+                if (originalSource != null && originalSource is DataGridColumnHeader) {
+                    selectedColumnHeader = originalSource as DataGridColumnHeader;
                     selectedColumnHeaderOriginalWidth = selectedColumnHeader.ActualWidth;
                     selectedColumnPos = e.GetPosition(this);
                 }
@@ -796,9 +796,9 @@ namespace Daltemex.Controls.StandardGrid {
 
         private void GridControl_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e) {
             if (GridColumHeadersModified != null && selectedColumnHeader != null) {
-                DependencyObject object1 = GetDependencyObject(e.OriginalSource);
-                if (object1 != null && object1 is DataGridColumnHeader) {
-                    DataGridColumnHeader columnHeader = object1 as DataGridColumnHeader;
+                DependencyObject originalSource = GetDependencyObject(e.OriginalSource);
+                if (originalSource != null && originalSource is DataGridColumnHeader) {
+                    DataGridColumnHeader columnHeader = originalSource as DataGridColumnHeader;
                     if (columnHeader.Equals(selectedColumnHeader)) {
                         Point endPos = e.GetPosition(this);
                         // A changed width means the column was resized, and a changed pointer X
