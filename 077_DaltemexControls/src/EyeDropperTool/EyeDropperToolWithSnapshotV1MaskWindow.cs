@@ -154,22 +154,22 @@ namespace Daltemex.Controls.EyeDropperTool
         /// </summary>
         private void CreateDesktopMaskWindowsSnapShots()
         {
-            var dpifactor = DPIHelper.GetDPIScaleFactor(this);
+            var scaleFactor = DPIHelper.GetDPIScaleFactor(this);
 
             var screens = System.Windows.Forms.Screen.AllScreens.Take(2);
             foreach (var screen in screens)
             {
-                var Bounds = screen.Bounds;
-                double DPIFactor = dpifactor.X;
+                var bounds = screen.Bounds;
+                double dpiFactorX = scaleFactor.X;
                 var window = new WpfScreenDesktopMask();
 
-                int x = Bounds.X;
-                int y = Bounds.Y;
+                int x = bounds.X;
+                int y = bounds.Y;
 
                 // The bitmap is scaled by the factor. For example, 1920x1080 at 1.5 gives
                 // 2880x1620.
-                int width = (int)(Bounds.Width * DPIFactor);
-                int height = (int)(Bounds.Height * DPIFactor);
+                int width = (int)(bounds.Width * dpiFactorX);
+                int height = (int)(bounds.Height * dpiFactorX);
                 Size s = new Size(width, height);
                 Bitmap result = new Bitmap(width, height);
                 System.Drawing.Graphics g = Graphics.FromImage(result);
@@ -180,21 +180,21 @@ namespace Daltemex.Controls.EyeDropperTool
                     s,
                     CopyPixelOperation.SourceCopy);
 
-                var rect = new Rect(new Point(x, y), new System.Windows.Size(Bounds.Width, Bounds.Height));
+                var rect = new Rect(new Point(x, y), new System.Windows.Size(bounds.Width, bounds.Height));
 
                 // Window placement divides bounds by the factor. For example, 1920 / 1.5 gives
                 // Left 1280.
-                window.Left = Bounds.Left / dpifactor.X;
-                window.Top = Bounds.Top / dpifactor.Y;
-                window.Width = Bounds.Width / dpifactor.X;
-                window.Height = Bounds.Height / dpifactor.Y;
+                window.Left = bounds.Left / scaleFactor.X;
+                window.Top = bounds.Top / scaleFactor.Y;
+                window.Width = bounds.Width / scaleFactor.X;
+                window.Height = bounds.Height / scaleFactor.Y;
 
                 window.Opacity = .01;
 
                 window.Opacity = 1;
 
-                window.image.Width = Bounds.Width;
-                window.image.Height = Bounds.Height;
+                window.image.Width = bounds.Width;
+                window.image.Height = bounds.Height;
                 window.image.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                 window.image.VerticalAlignment = System.Windows.VerticalAlignment.Top;
                 window.SnapsToDevicePixels = true;
@@ -214,7 +214,7 @@ namespace Daltemex.Controls.EyeDropperTool
                     ScreenSnapshot = result,
                     ScreenGDIGraphics = g,
                     GDIPtr = ptr,
-                    DPIFactor = DPIFactor
+                    DPIFactor = dpiFactorX
                 };
 
                 _screenRecords.Add(nscreen);
@@ -225,13 +225,13 @@ namespace Daltemex.Controls.EyeDropperTool
         {
             var window = record.MaskWindow as WpfScreenDesktopMask;
 
-            var DPIFactor = record.DPIFactor;
+            var dpiFactor = record.DPIFactor;
 
             int x = (int)record.ScreenBounds.X;
             int y = (int)record.ScreenBounds.Y;
 
-            int width = (int)(record.ScreenBounds.Width * DPIFactor);
-            int height = (int)(record.ScreenBounds.Height * DPIFactor);
+            int width = (int)(record.ScreenBounds.Width * dpiFactor);
+            int height = (int)(record.ScreenBounds.Height * dpiFactor);
             Size s = new Size(width, height);
             // The mask is made fully transparent for the capture and set back to 1 afterwards.
             window.Opacity = 0;

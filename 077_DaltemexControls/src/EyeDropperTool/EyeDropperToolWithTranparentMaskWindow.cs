@@ -32,8 +32,8 @@ namespace Daltemex.Controls.EyeDropperTool
             // Used as the primary screen's mask, and referenced as PrimaryMaskWindow by every
             // record.
             var primaryMask = new WpfScreenDesktopMask();
-            var dpifactor = DPIHelper.GetDPIScaleFactor(this);
-            var DPIFactor = dpifactor.X;
+            var scaleFactor = DPIHelper.GetDPIScaleFactor(this);
+            var dpiFactorX = scaleFactor.X;
 
             var screens = System.Windows.Forms.Screen.AllScreens.Take(2);
             foreach (var screen in screens)
@@ -48,26 +48,26 @@ namespace Daltemex.Controls.EyeDropperTool
                     window = new WpfScreenDesktopMask();
                 }
 
-                var Bounds = screen.Bounds;
+                var bounds = screen.Bounds;
                
 
-                int x = Bounds.X;
-                int y = Bounds.Y;
+                int x = bounds.X;
+                int y = bounds.Y;
 
-                var rect = new Rect(new Point(x, y), new System.Windows.Size(Bounds.Width, Bounds.Height));
+                var rect = new Rect(new Point(x, y), new System.Windows.Size(bounds.Width, bounds.Height));
 
                 window.SnapsToDevicePixels = true;
 
-                window.Left = Bounds.Left / dpifactor.X;
-                window.Top = Bounds.Top / dpifactor.Y;
-                window.Width = Bounds.Width / dpifactor.X;
-                window.Height = Bounds.Height / dpifactor.Y;
+                window.Left = bounds.Left / scaleFactor.X;
+                window.Top = bounds.Top / scaleFactor.Y;
+                window.Width = bounds.Width / scaleFactor.X;
+                window.Height = bounds.Height / scaleFactor.Y;
 
                 var nscreen = new ScreenSnapshotRecord()
                 {
                     MaskWindow = window,
                     ScreenBounds = rect,
-                    DPIFactor = DPIFactor,
+                    DPIFactor = dpiFactorX,
                     PrimaryMaskWindow = primaryMask,
                     Screen = screen,
                     VirtualScreenWidth = SystemParameters.VirtualScreenWidth
@@ -83,8 +83,8 @@ namespace Daltemex.Controls.EyeDropperTool
                 else
                 {
                     window.Background = new SolidColorBrush(_overlay);
-                    window.Width = Bounds.Width / dpifactor.X;
-                    window.Height = Bounds.Height / dpifactor.Y;
+                    window.Width = bounds.Width / scaleFactor.X;
+                    window.Height = bounds.Height / scaleFactor.Y;
                 }
 
                 window.ScreenRecord = nscreen;
@@ -104,13 +104,13 @@ namespace Daltemex.Controls.EyeDropperTool
 
                 var pS = DPIHelper.TransformToScreen(window, point);
 
-                var DPIFactor = screenRecord.DPIFactor;
+                var dpiFactor = screenRecord.DPIFactor;
                
 
 
                 // Primary screen example: origin 0, pS.X 100, factor 1 gives colorX 100.
-                int colorX = (int)(x + pS.X * DPIFactor);
-                int colorY = (int)(y + pS.Y * DPIFactor);
+                int colorX = (int)(x + pS.X * dpiFactor);
+                int colorY = (int)(y + pS.Y * dpiFactor);
 
                 //this code explicitly detects different DPIS
                 if (!screenRecord.Screen.Primary)
@@ -124,21 +124,21 @@ namespace Daltemex.Controls.EyeDropperTool
                         x = screenRecord.Screen.Bounds.X;
                         y = screenRecord.Screen.Bounds.Y;
                     }
-                    else if (DPIFactor == 1) //cursor shows 100% pixel format so we use offset of position.
+                    else if (dpiFactor == 1) //cursor shows 100% pixel format so we use offset of position.
                     {
                         x = screenRecord.Screen.Bounds.X / maskScaleFactor;
                         y = screenRecord.Screen.Bounds.Y / maskScaleFactor;
                     }
-                    else if (DPIFactor == maskScaleFactor) //cursor screenshot and mask window show 100% offset is of pixel position.
+                    else if (dpiFactor == maskScaleFactor) //cursor screenshot and mask window show 100% offset is of pixel position.
                     {
                         x = screenRecord.Screen.Bounds.X;
                         y = screenRecord.Screen.Bounds.Y;
                     }
-                    else if (maskScaleFactor > DPIFactor) //Aligns position and uses screen factor values.
+                    else if (maskScaleFactor > dpiFactor) //Aligns position and uses screen factor values.
                     {
                         // For example, factor 1.25 against window scale 1.5 gives ratio 0.833, so
                         // an origin of 1920 becomes 1600.
-                        var ratio = DPIFactor / maskScaleFactor;
+                        var ratio = dpiFactor / maskScaleFactor;
                         x = screenRecord.Screen.Bounds.X * ratio;
                         y = screenRecord.Screen.Bounds.Y * ratio;
                     }
@@ -151,8 +151,8 @@ namespace Daltemex.Controls.EyeDropperTool
                     }
 
                     // When both scales match, this reduces to origin plus pS.X.
-                    colorX = (int)(x + (pS.X * DPIFactor) / maskScaleFactor);
-                    colorY = (int)(y + (pS.Y * DPIFactor) / maskScaleFactor);
+                    colorX = (int)(x + (pS.X * dpiFactor) / maskScaleFactor);
+                    colorY = (int)(y + (pS.Y * dpiFactor) / maskScaleFactor);
                 }
 
                 var result = _singlePixelBitMap;
