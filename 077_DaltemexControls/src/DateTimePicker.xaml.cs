@@ -71,11 +71,11 @@ namespace Daltemex.Controls
             {
                 // Splitting at the first space relies on the fixed format that places a single
                 // space between date and time.
-                string OldDate = OldValue.Substring(0, OldValue.IndexOf(' '));
-                string NewDate = NewValue.Substring(0, NewValue.IndexOf(' '));
-                if (OldDate != NewDate)
+                string oldDate = OldValue.Substring(0, OldValue.IndexOf(' '));
+                string newDate = NewValue.Substring(0, NewValue.IndexOf(' '));
+                if (oldDate != newDate)
                 {
-                    NewValue = NewDate + OldValue.Substring(OldValue.IndexOf(' '));
+                    NewValue = newDate + OldValue.Substring(OldValue.IndexOf(' '));
                 }
             }
 

@@ -125,16 +125,16 @@ namespace Daltemex.Controls
                     {
                         value = mdf.Value.ToString();
                     }
-                    string HorizontalResolution;
-                    double vDecimal, hDecima;
+                    string horizontalResolution;
+                    double vDecimal, hDecimal;
                     MetaDataField dm = null;
                     if (bbi.SystemMetadata.TryGetValue("HorizontalResolution", out dm) && dm != null && dm.Value != null)
                     {
-                        HorizontalResolution = dm.Value.ToString();
+                        horizontalResolution = dm.Value.ToString();
                         // When both values parse, the vertical value is rounded to a whole number,
                         // for example 71.99 gives "72"; otherwise the raw value is shown
                         // unchanged.
-                        if (double.TryParse(value, out vDecimal) && double.TryParse(HorizontalResolution, out hDecima))
+                        if (double.TryParse(value, out vDecimal) && double.TryParse(horizontalResolution, out hDecimal))
                         {
                             resolutionResult = string.Format("{0} {1}", Math.Round(vDecimal), Resources.SysMetadataResUOMDPI);
                         }

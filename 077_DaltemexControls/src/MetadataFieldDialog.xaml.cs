@@ -250,16 +250,16 @@ namespace Daltemex.Controls
 
         private ChoiceItem GetItemAfterSelected()
         {
-            bool ItemFound = false;
+            bool itemFound = false;
             foreach (ChoiceItem choice in ChoiceList)
             {
-                if (ItemFound == true)
+                if (itemFound == true)
                 {
                     return choice;
                 }
                 if (choice.IsSelected == Visibility.Visible)
                 {
-                    ItemFound = true;
+                    itemFound = true;
                 }
             }
             return null;
@@ -566,9 +566,9 @@ namespace Daltemex.Controls
         private void UpdateFieldTypeSelection()
         {
             //Enable the ChoicesEditor for Choice fields
-            bool Enabled = ChoiceTypeSelected();
-            ((CustomMetadataViewModel)this.DataContext).ChoiceEnabled = Enabled;
-            _ChoicesListView.IsEnabled = Enabled;    
+            bool enabled = ChoiceTypeSelected();
+            ((CustomMetadataViewModel)this.DataContext).ChoiceEnabled = enabled;
+            _ChoicesListView.IsEnabled = enabled;    
         }
 
 
