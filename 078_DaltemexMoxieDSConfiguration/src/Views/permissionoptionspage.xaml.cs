@@ -23,32 +23,32 @@ namespace Daltemex.Moxie.DSConfiguration.Views
         {
             // Items must be plain strings matching the literals below exactly. Any other item type
             // yields null and takes the fallback branch.
-            string LoginSelected = (sender as System.Windows.Controls.ComboBox).SelectedItem as string;
-            if (LoginSelected == "Active Directory")
+            string selectedLogin = (sender as System.Windows.Controls.ComboBox).SelectedItem as string;
+            if (selectedLogin == "Active Directory")
             {
                 ADGrid.Visibility = Visibility.Visible;
                 AADGrid.Visibility = Visibility.Collapsed;
                 LdapGrid.Visibility = Visibility.Collapsed;
             }
-            else if (LoginSelected == "Azure Active Directory/Entra ID")
+            else if (selectedLogin == "Azure Active Directory/Entra ID")
             {
                 LdapGrid.Visibility = Visibility.Collapsed;
                 ADGrid.Visibility = Visibility.Collapsed;
                 AADGrid.Visibility = Visibility.Visible;
             }
-            else if (LoginSelected == "LDAP")
+            else if (selectedLogin == "LDAP")
             {
                 LdapGrid.Visibility = Visibility.Visible;
                 ADGrid.Visibility = Visibility.Collapsed;
                 AADGrid.Visibility = Visibility.Collapsed;
             }
-            else if (LoginSelected == "NT (local users and groups)")
+            else if (selectedLogin == "NT (local users and groups)")
             {
                 LdapGrid.Visibility = Visibility.Collapsed;
                 ADGrid.Visibility = Visibility.Collapsed;
                 AADGrid.Visibility = Visibility.Collapsed;
             }
-            else if (LoginSelected == "No permissions")
+            else if (selectedLogin == "No permissions")
             {
                 LdapGrid.Visibility = Visibility.Collapsed;
                 ADGrid.Visibility = Visibility.Collapsed;
