@@ -372,7 +372,7 @@ namespace Daltemex.Script.Helpers
                 {
                     var p = _ItemFindCreateList[i];
 
-                    bool FindCreateItem = false;
+                    bool foundItem = false;
                     var attribute = p.GetCustomAttributes(typeof(ChildItemAttribute), true)
                         .Select(a => (ChildItemAttribute)a).First();
                     var itemName = attribute.ItemName;
@@ -380,7 +380,7 @@ namespace Daltemex.Script.Helpers
                     // A property that already holds a value counts as found and leaves the list.
                     if (p.GetValue(this, null) != null)
                     {
-                        FindCreateItem = true;
+                        foundItem = true;
                     }
                     else
                     {
@@ -390,7 +390,7 @@ namespace Daltemex.Script.Helpers
                         {
                             if (TrySetItemProperty(p, item))
                             {
-                                FindCreateItem = true;
+                                foundItem = true;
                             }
                         }
                         else if (Mode.HasFlag(Mode.Create))
@@ -411,7 +411,7 @@ namespace Daltemex.Script.Helpers
 
                                     if (TrySetItemProperty(p, backboneItem))
                                     {
-                                        FindCreateItem = true;
+                                        foundItem = true;
                                     }
                                 }
                             }
@@ -420,7 +420,7 @@ namespace Daltemex.Script.Helpers
 
                     // ItemFound is raised after the property has left the list. This happens
                     // whether the item was already set, found or created.
-                    if (FindCreateItem)
+                    if (foundItem)
                     {
                         _ItemFindCreateList.RemoveAt(i);
                         OnItemFound(itemName);
@@ -479,7 +479,7 @@ namespace Daltemex.Script.Helpers
                     var p = _FolderFindCreateList[i];
 
                     bool foundChildFolder = false;
-                    var FolderName = p.GetCustomAttributes(typeof(ChildFolderAttribute), true)
+                    var folderName = p.GetCustomAttributes(typeof(ChildFolderAttribute), true)
                         .Select(a => ((ChildFolderAttribute)a).FolderName).First();
 
                     if (p.GetValue(this, null) != null)
@@ -488,7 +488,7 @@ namespace Daltemex.Script.Helpers
                     }
                     else
                     {
-                        var folder = Folder.FindChild(FolderName);
+                        var folder = Folder.FindChild(folderName);
                         if (folder != null)
                         {
                             if (TrySetFolderProperty(p, folder))
@@ -505,12 +505,12 @@ namespace Daltemex.Script.Helpers
                                 {
                                     // The folder is published first. Its access attributes are set
                                     // on the returned instance afterwards.
-                                    var backboneFolder = Connection.AppendPublishFolder(Folder, FolderName);
+                                    var backboneFolder = Connection.AppendPublishFolder(Folder, folderName);
 
                                     backboneFolder.SetAccessAttributes(Daltemex.Common.AccessAttributes.All);
                                     // FolderCreated is raised before the property is assigned.
                                     // FolderFound follows for the same name.
-                                    OnFolderCreated(FolderName);
+                                    OnFolderCreated(folderName);
 
                                     if (TrySetFolderProperty(p, backboneFolder))
                                     {
@@ -526,7 +526,7 @@ namespace Daltemex.Script.Helpers
                     if (foundChildFolder)
                     {
                         _FolderFindCreateList.RemoveAt(i);
-                        OnFolderFound(FolderName);
+                        OnFolderFound(folderName);
                     }
                 }
                 catch (Exception)
