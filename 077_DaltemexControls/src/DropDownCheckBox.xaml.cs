@@ -20,19 +20,19 @@ namespace Daltemex.Controls
         /// </summary>
         public List<string> CheckedItems 
         {	get
-			{	List<string> RetList = new List<string>();
+			{	List<string> checkedTexts = new List<string>();
 				
-				foreach(CheckListItem ChkItem in SplitButton.Items)
-				{	if (ChkItem.Checked)
-					{	RetList.Add(ChkItem.Text);	}
+				foreach(CheckListItem item in SplitButton.Items)
+				{	if (item.Checked)
+					{	checkedTexts.Add(item.Text);	}
 				}
-				return RetList;
+				return checkedTexts;
 			}
 			set 
-				{	foreach (string Str in value)
-					{	foreach(CheckListItem ChkItem in SplitButton.Items)
-						{	if (ChkItem.Text == Str)
-							{	ChkItem.Checked = true;
+				{	foreach (string text in value)
+					{	foreach(CheckListItem item in SplitButton.Items)
+						{	if (item.Text == text)
+							{	item.Checked = true;
 								break;
 							}
 						}
@@ -54,23 +54,23 @@ namespace Daltemex.Controls
 
         private static void FormatPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            DropDownCheckBox CheckBox = d as DropDownCheckBox;
+            DropDownCheckBox dropDown = d as DropDownCheckBox;
             try
             {
-                if (CheckBox != null && !string.IsNullOrEmpty((string)e.NewValue))
+                if (dropDown != null && !string.IsNullOrEmpty((string)e.NewValue))
                 {
-                    string[] Arr = ((string)e.NewValue).Split(new char[] { ',' });
-                    CheckBox.ClearItems();
+                    string[] names = ((string)e.NewValue).Split(new char[] { ',' });
+                    dropDown.ClearItems();
 
-                    foreach (var Str in Arr)
+                    foreach (var name in names)
                     {
-                        CheckListItem Item = new CheckListItem();
-                        Item.Text = Str;
-                        CheckBox.AddItem(Item);
+                        CheckListItem item = new CheckListItem();
+                        item.Text = name;
+                        dropDown.AddItem(item);
                     }
                 }
             }
-            catch (InvalidCastException Es)
+            catch (InvalidCastException)
             {  }
         }
 
@@ -87,37 +87,37 @@ namespace Daltemex.Controls
 
         private static void ValuePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            DropDownCheckBox CheckBox = d as DropDownCheckBox;
+            DropDownCheckBox dropDown = d as DropDownCheckBox;
             try
             {
-                if (CheckBox != null && !string.IsNullOrEmpty((string)e.NewValue))
+                if (dropDown != null && !string.IsNullOrEmpty((string)e.NewValue))
                 {
                     // Counts matched names, not every checked item: "a,b,x" against items a and b
                     // shows "2 items selected". Names without a match are ignored.
                     int count = 0;
-                    string[] Arr = ((string)e.NewValue).Split(new char[] { ',' });
+                    string[] names = ((string)e.NewValue).Split(new char[] { ',' });
 
-                    foreach (var Str in Arr)
+                    foreach (var name in names)
                     {
-                        foreach (CheckListItem Item in CheckBox.SplitButton.Items)
+                        foreach (CheckListItem item in dropDown.SplitButton.Items)
                         {
-                            if (String.Compare(Item.Text, Str, StringComparison.OrdinalIgnoreCase) == 0)
+                            if (String.Compare(item.Text, name, StringComparison.OrdinalIgnoreCase) == 0)
                             {
-                                Item.Checked = true;
+                                item.Checked = true;
                                 count++;
                                 break;
                             }
                         }
                     }
-                    CheckBox._TXTHeader.Text = string.Format("{0} items selected", count);
+                    dropDown._TXTHeader.Text = string.Format("{0} items selected", count);
                 }
                 else
                 {
                     // Shows zero without unchecking any item.
-                    CheckBox._TXTHeader.Text = "0 items selected";
+                    dropDown._TXTHeader.Text = "0 items selected";
                 }
             }
-            catch (InvalidCastException Es)
+            catch (InvalidCastException)
             { }
         }
         #endregion  //Properties
@@ -174,8 +174,8 @@ namespace Daltemex.Controls
         private void UpdateCount()
         {   string ret = string.Empty;
 
-			foreach (CheckListItem ChkItem in SplitButton.Items)
-			{   if (ChkItem.Checked) { ret += string.Format("{0},", ChkItem.Text); }
+			foreach (CheckListItem item in SplitButton.Items)
+			{   if (item.Checked) { ret += string.Format("{0},", item.Text); }
 			}
 
 			if (!string.IsNullOrEmpty(ret))
