@@ -190,9 +190,9 @@ namespace CustomBootstrapperMoxie
 			
 
 
-				string MsiPath = Path.Combine(extractDirectoryTemp, "AttachedContainer", "Daltemex Moxie Setup.msi");
+				string msiPath = Path.Combine(extractDirectoryTemp, "AttachedContainer", "Daltemex Moxie Setup.msi");
 
-				msiBitnessProperty = MSIPropertyReader.GetMsiPropertyUsingLINQ(MsiPath, "MOXIEBITNESS");
+				msiBitnessProperty = MSIPropertyReader.GetMsiPropertyUsingLINQ(msiPath, "MOXIEBITNESS");
 
 				_Engine.Log(LogLevel.Verbose, " msi bitness is " + msiBitnessProperty);
 				// _MainViewModel is built on the UI thread after this task starts, so this line
