@@ -437,13 +437,13 @@ namespace Daltemex.Controls
         {
             // Matches the path without regard to case, the same rule that add and lookup use, so
             // each path appears at most once whatever its case.
-            ModuleDefaultViewItem View = _ItemList.FirstOrDefault(s => s != null &&
+            ModuleDefaultViewItem view = _ItemList.FirstOrDefault(s => s != null &&
                                                                         string.Compare(s.ViewFullPath, path, StringComparison.OrdinalIgnoreCase) == 0);
 
-            if (View != null)
+            if (view != null)
             {
-                int index = _ItemList.IndexOf(View);
-                _ItemList.Remove(View);
+                int index = _ItemList.IndexOf(view);
+                _ItemList.Remove(view);
 
                 // Selects the row that takes the removed row's place. When the last row was
                 // removed, index equals Count and the selection is left as it was.
@@ -471,13 +471,13 @@ namespace Daltemex.Controls
                 return;
             }
 
-            ModuleDefaultViewItem View = _ItemList.FirstOrDefault(s => s != null &&
+            ModuleDefaultViewItem view = _ItemList.FirstOrDefault(s => s != null &&
                                                                         string.Compare(s.ViewFullPath, item.ViewFullPath, StringComparison.OrdinalIgnoreCase) == 0);
 
-            if (View != null)
+            if (view != null)
             {
-                int index = _ItemList.IndexOf(View);
-                _ItemList.Remove(View);
+                int index = _ItemList.IndexOf(view);
+                _ItemList.Remove(view);
 
                 if (index < _ItemList.Count && index > -1)
                 {
@@ -504,12 +504,12 @@ namespace Daltemex.Controls
                 return;
             }
 
-            ModuleDefaultViewItem View = _ItemList.FirstOrDefault(s => s != null &&
+            ModuleDefaultViewItem view = _ItemList.FirstOrDefault(s => s != null &&
                                                                         string.Compare(s.ViewFullPath, path, StringComparison.OrdinalIgnoreCase) == 0);
 
             // A duplicate path, even one that differs only in case, is ignored without any signal
             // to the caller.
-            if (View == null)
+            if (view == null)
             {
                 ModuleDefaultViewItem item = new ModuleDefaultViewItem(path);
                 // Appends at the end; because ranks run 0 through Count - 1, the new rank is
@@ -570,10 +570,10 @@ namespace Daltemex.Controls
 
             if (_ItemList != null)
             {
-                ModuleDefaultViewItem View = _ItemList.FirstOrDefault(s => s != null &&
+                ModuleDefaultViewItem view = _ItemList.FirstOrDefault(s => s != null &&
                                                                             string.Compare(s.ViewFullPath, path, StringComparison.OrdinalIgnoreCase) == 0);
 
-                rc = View != null;
+                rc = view != null;
             }
 
             return rc;
