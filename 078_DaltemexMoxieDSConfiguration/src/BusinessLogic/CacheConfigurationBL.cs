@@ -353,8 +353,8 @@ namespace Daltemex.Moxie.DSConfiguration.BusinessLogic
         // create a temp file
         using( FileStream fs = File.Create( healthCheckFile))
         {
-          Byte[] Contents = new UTF8Encoding(true).GetBytes( "This test.");
-          fs.Write( Contents, 0, Contents.Length);
+          Byte[] contents = new UTF8Encoding(true).GetBytes( "This test.");
+          fs.Write( contents, 0, contents.Length);
         }
         
         // does the temp file exist?
