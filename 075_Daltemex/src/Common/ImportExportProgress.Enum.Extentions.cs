@@ -10,14 +10,12 @@ namespace Daltemex.Common
         /// </summary>
         public static string GetName( this ImportExportProgress.OperationError opError )
         {
-            string name = opError.ToString( "G" );
-            return name;
+            return opError.ToString( "G" );
         }
 
         public static string GetName( this ImportExportProgress.OperationWarning opWarning )
         {
-            string name = opWarning.ToString( "G" );
-            return name;
+            return opWarning.ToString( "G" );
         }
         #endregion ----
     }

@@ -45,8 +45,7 @@ namespace Daltemex.Common
                     break;
             }
             var logFile = $@"/l*v ""{logDir}{componentName} Upgrade {DateTime.Now.ToString("yyyy-MM-dd")}.log""";
-            var fullArguments = $@"{quietAndNoReboot} ""{locationPath}"" /quiet {finalArgs} {logFile}";
-            return fullArguments;
+            return $@"{quietAndNoReboot} ""{locationPath}"" /quiet {finalArgs} {logFile}";
         }
     }
 }

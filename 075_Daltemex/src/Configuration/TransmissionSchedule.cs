@@ -249,8 +249,7 @@ namespace Daltemex.Configuration
         public WeekdayHourlyEnabledIntervals[] GetAllIntervals()
         {
             // The order follows the dictionary, not the Monday-first order of SortedDaysOfTheWeek.
-            WeekdayHourlyEnabledIntervals[] result = _allowedSchedule.Values.ToArray();
-            return result;
+            return _allowedSchedule.Values.ToArray();
         }
 
         private void Init()
@@ -473,8 +472,7 @@ namespace Daltemex.Configuration
             }
             const string timeSpanFormat = "c";
             // The "c" format accepts "00:59:59.999", the form that GetXElement writes.
-            bool result = TimeSpan.TryParseExact(attribute.Value, timeSpanFormat, CultureInfo.InvariantCulture, out value);
-            return result;
+            return TimeSpan.TryParseExact(attribute.Value, timeSpanFormat, CultureInfo.InvariantCulture, out value);
         }
     }
 }

@@ -218,8 +218,7 @@ namespace Daltemex.Undo
 		public override string ToString()
 		{
 			// Reads Count without the lock; it is used for display only.
-			string value = "Multiple Undo Actions: Total=" + _UndoActions.Count;
-			return value;
+			return "Multiple Undo Actions: Total=" + _UndoActions.Count;
 		}
 	}
 }
