@@ -104,13 +104,11 @@ namespace Daltemex.Common
             _ResultArgs = new FileSystemPathValidatorEventArgs(false, false, string.Empty);
 
             BackgroundWorker bw = new BackgroundWorker();
-            bw.DoWork += (sender1, e) =>
+            bw.DoWork += (sender, e) =>
             {
                           // The path and credential are read from fields when the worker runs, not
                           // the values given at construction if they were changed since.
-                          var p  = _uncPath;
-                          var nc = _networkCredential;
-                          GetUNCPath(p, nc);
+                          GetUNCPath(_uncPath, _networkCredential);
             };
             // RunWorkerCompleted runs on the thread that started the worker when it has a
             // synchronization context, such as the WPF UI thread.
@@ -141,7 +139,7 @@ namespace Daltemex.Common
         {
             _ResultArgs = new FileSystemPathValidatorEventArgs(false, false, string.Empty);
             BackgroundWorker bw = new BackgroundWorker();
-            bw.DoWork += (sender1, e) =>
+            bw.DoWork += (sender, e) =>
             {
                 // The nc argument is not used inside; GetFileShare reads the credential field.
                 GetFileShare(computer, nc);
