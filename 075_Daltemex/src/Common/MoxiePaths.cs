@@ -106,13 +106,13 @@ namespace Daltemex.Common
 				{
 						if (String.IsNullOrEmpty(source)) return String.Empty;
 						String result;
-						string[] temp = source.Split('\\');
-						if (temp == null) return @"C:\";
-						if (temp.Length == 0) return @"C:\";
+						string[] parts = source.Split('\\');
+						if (parts == null) return @"C:\";
+						if (parts.Length == 0) return @"C:\";
 						result = String.Empty;
-						for (int i = 0; i < temp.Length - 1; ++i)
+						for (int i = 0; i < parts.Length - 1; ++i)
 						{
-								result += temp[i] + @"\";
+								result += parts[i] + @"\";
 						}
 						return result;
 				}

@@ -66,8 +66,8 @@ namespace Daltemex.Common
         /// <param name="data2">The data2.</param>
         public static void EncryptSecure(string fileIn, string fileOut, SecureString data2)
         {
-            string value2 = SecureStringToStringInternal(data2);
-            EncryptFile(fileIn, fileOut, value2);
+            string password = SecureStringToStringInternal(data2);
+            EncryptFile(fileIn, fileOut, password);
         }
 
         /// <summary>

@@ -540,11 +540,11 @@ namespace Daltemex.Diagnostics
                                 ProcessorInformation processorInformation = new ProcessorInformation();
                                 processorInformation.Name = processor[ "Name" ] as string;
 
-                                object o;
+                                object numberOfCores;
                                 // Missing NumberOfCores leaves Cores at its default instead of
                                 // failing the call.
-                                if (TryGetProperty(processor, "NumberOfCores", out o)) {
-                                    processorInformation.Cores = (uint)o;
+                                if (TryGetProperty(processor, "NumberOfCores", out numberOfCores)) {
+                                    processorInformation.Cores = (uint)numberOfCores;
                                 }
 
                                 temp[ index ] = processorInformation;

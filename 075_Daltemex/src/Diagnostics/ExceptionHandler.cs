@@ -318,11 +318,11 @@ namespace Daltemex.Diagnostics
 		/// </summary>
 		static void CreateXmlError(object obj)
 		{
-			object[] array = obj as object[];
+			object[] exceptionAndHandle = obj as object[];
 
-            Exception e = array[0] as Exception;
+            Exception e = exceptionAndHandle[0] as Exception;
 
-			ManualResetEvent finished = array[1] as ManualResetEvent;
+			ManualResetEvent finished = exceptionAndHandle[1] as ManualResetEvent;
 
 			try
 			{

@@ -17,8 +17,8 @@ namespace Daltemex.IO
         /// <returns><c>true</c> if is successful; otherwise, <c>false</c>.</returns>
         public static SetFullControlForEveryoneOprationResult SetFullPermissionForEveryone(string pathToDirectory)
         {
-            var allowEveryone1 = new FileSystemAccessRule(EveryoneSI, FileSystemRights.FullControl, AccessControlType.Allow);
-            var allowEveryone2 = new FileSystemAccessRule(EveryoneSI,
+            var allowEveryoneOnDirectory = new FileSystemAccessRule(EveryoneSI, FileSystemRights.FullControl, AccessControlType.Allow);
+            var allowEveryoneInherited = new FileSystemAccessRule(EveryoneSI,
                 FileSystemRights.FullControl,
                 InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit,
                 PropagationFlags.InheritOnly,
@@ -37,8 +37,8 @@ namespace Daltemex.IO
             {
                 var directoryInfo = new DirectoryInfo(pathToDirectory);
                 var security = directoryInfo.GetAccessControl();
-                security.AddAccessRule(allowEveryone1);
-                security.AddAccessRule(allowEveryone2);
+                security.AddAccessRule(allowEveryoneOnDirectory);
+                security.AddAccessRule(allowEveryoneInherited);
 
                 directoryInfo.SetAccessControl(security);
 

@@ -184,13 +184,13 @@ namespace Daltemex.Common.Diagnostics
             var converter = TypeDescriptor.GetConverter(typeof(EventLogArea));
             try
             {
-                string value2 = converter.ConvertToString(value);
-                if (!string.IsNullOrEmpty(value2))
+                string memberName = converter.ConvertToString(value);
+                if (!string.IsNullOrEmpty(memberName))
                 {
                     // idResources is static and assigned only by the constructor, so before any
                     // EventLogWriter exists this throws and the method ends at the return of 0
                     // below.
-                    var resourceValue = idResources.GetString(value2);
+                    var resourceValue = idResources.GetString(memberName);
                     int eventLogValue = 0;
                     // TryParse leaves 0 when the key is missing or its value is not an integer.
                     int.TryParse(resourceValue, out eventLogValue);
