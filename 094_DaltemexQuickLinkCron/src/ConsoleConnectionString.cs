@@ -26,8 +26,7 @@ namespace Daltemex.QuickLink.Cron
 
                 // A missing "QuickLinkConnection" entry makes ToString throw a
                 // NullReferenceException.
-                var conKey = ConfigurationManager.ConnectionStrings[CONNECTION_KEY].ToString();
-                return conKey;
+                return ConfigurationManager.ConnectionStrings[CONNECTION_KEY].ToString();
             }
             catch
             {
