@@ -125,8 +125,7 @@ namespace Daltemex.QuickLink.DataPipe
 		{
 			// ToArray takes a snapshot, so later updates from the server do not change a result
 			// already returned.
-			IEnumerable<DataPipeCell> sheetCells = DataPipeLocal.DataPipeCellCollection.Where(x => x.Sheet == sheetIndex).ToArray();
-			return sheetCells;
+			return DataPipeLocal.DataPipeCellCollection.Where(x => x.Sheet == sheetIndex).ToArray();
 		}
 
 		/// <summary>
