@@ -292,8 +292,7 @@ namespace Daltemex.QuickLink.WebSite.Areas.Options.Controllers
         {
             // AllowGet is required because MVC refuses JSON for GET requests by default; this
             // endpoint only reports whether the primary and backup connections are up.
-            var result = Json(new { isPrimaryConnected = _dataPipeService.IsPrimaryConnected, isBackupConnected = _dataPipeService.IsBackupConnected }, "text/html", JsonRequestBehavior.AllowGet);
-            return result;
+            return Json(new { isPrimaryConnected = _dataPipeService.IsPrimaryConnected, isBackupConnected = _dataPipeService.IsBackupConnected }, "text/html", JsonRequestBehavior.AllowGet);
         }
 
         [ValidateAntiForgeryToken]
@@ -391,8 +390,8 @@ namespace Daltemex.QuickLink.WebSite.Areas.Options.Controllers
             {
                 string message = string.Empty;
                 IRequestContext context = GetCurrentRequestContext(null, "Index", "AppSetting", "Options");
-                bool ingoreError = _mediaFolderManager.TryCreateMediaFolder(context, mediaFolder, ref message);
-                if (ingoreError)
+                bool created = _mediaFolderManager.TryCreateMediaFolder(context, mediaFolder, ref message);
+                if (created)
                 {
                     return Json(new { status = "OK" }, "text/html");
                 }
