@@ -190,7 +190,7 @@ namespace nsoftware.IPWorks
       if ((mask & 192) != 0) { protocols |= SslProtocols.Tls; }
       if ((mask & 768) != 0) { protocols |= SslProtocols.Tls11; }
       if ((mask & 3072) != 0) { protocols |= SslProtocols.Tls12; }
-      if ((mask & 12288) != 0) { protocols |= (SslProtocols)12288; }
+      if ((mask & 12288) != 0) { protocols |= SslProtocols.Tls13; }
       return protocols;
     }
 
