@@ -34,32 +34,32 @@ namespace Daltemex.Common.IO.Watching
                 return 0;
             }
 
-            var rv = 0;
+            var comparison = 0;
 
             // The path decides first, ignoring case, so the later keys only order snapshots of the
             // same file.
-            rv = String.Compare(x.FullName, y.FullName, StringComparison.OrdinalIgnoreCase);
-            if (rv != 0)
+            comparison = String.Compare(x.FullName, y.FullName, StringComparison.OrdinalIgnoreCase);
+            if (comparison != 0)
             {
-                return rv;
+                return comparison;
             }
 
-            rv = x.CreationTimeUtc.CompareTo(y.CreationTimeUtc);
-            if (rv != 0)
+            comparison = x.CreationTimeUtc.CompareTo(y.CreationTimeUtc);
+            if (comparison != 0)
             {
-                return rv;
+                return comparison;
             }
 
-            rv = x.LastWriteTimeUtc.CompareTo(y.LastWriteTimeUtc);
-            if (rv != 0)
+            comparison = x.LastWriteTimeUtc.CompareTo(y.LastWriteTimeUtc);
+            if (comparison != 0)
             {
-                return rv;
+                return comparison;
             }
 
-            rv = x.Length.CompareTo(y.Length);
-            if (rv != 0)
+            comparison = x.Length.CompareTo(y.Length);
+            if (comparison != 0)
             {
-                return rv;
+                return comparison;
             }
 
             // Equal on all four keys means the file counts as unchanged.
