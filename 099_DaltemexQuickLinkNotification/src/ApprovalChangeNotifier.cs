@@ -46,8 +46,8 @@ namespace Daltemex.QuickLink.Notification
             {
                 if (SmtpConfiguration.UseEmail)
                 {
-                    var pa = _pendingApprovalNotificationRepository.GetPedningApprovalNotificationById(pendingApprovalNotificationId);
-                    if(pa == null)
+                    var notification = _pendingApprovalNotificationRepository.GetPedningApprovalNotificationById(pendingApprovalNotificationId);
+                    if(notification == null)
                     {
                         return false;
                     }
@@ -55,7 +55,7 @@ namespace Daltemex.QuickLink.Notification
                     var subject = String.Empty;
                     var body = String.Empty;
 
-                    var zone = _zoneRepository.GetZoneById(pa.ZoneId);
+                    var zone = _zoneRepository.GetZoneById(notification.ZoneId);
                     if(zone == null)
                     {
                         return false;
@@ -63,19 +63,19 @@ namespace Daltemex.QuickLink.Notification
 
                     // Need to generate the email text
                     // then filter the recipients and add that amount to the recipient list
-                    if (pa.EditorActionPerformed == ChangeApprovalType.Approved)
+                    if (notification.EditorActionPerformed == ChangeApprovalType.Approved)
                     {
-                        EmailTextGenerator.GenerateChangeAcceptedText(zone.Name, pa.ApprovedBy, pa.AssetName, context.ActionUri.ToString(), pa.Created, out subject, out body);
+                        EmailTextGenerator.GenerateChangeAcceptedText(zone.Name, notification.ApprovedBy, notification.AssetName, context.ActionUri.ToString(), notification.Created, out subject, out body);
                     }
                     
-                    else if (pa.EditorActionPerformed == ChangeApprovalType.Denied)
+                    else if (notification.EditorActionPerformed == ChangeApprovalType.Denied)
                     {
-                        EmailTextGenerator.GenerateChangeRejectedText(zone.Name, pa.ApprovedBy, pa.AssetName, context.ActionUri.ToString(), pa.Created, pa.Comment, out subject, out body);
+                        EmailTextGenerator.GenerateChangeRejectedText(zone.Name, notification.ApprovedBy, notification.AssetName, context.ActionUri.ToString(), notification.Created, notification.Comment, out subject, out body);
                     }
 
-                    else if (pa.EditorActionPerformed == ChangeApprovalType.PendingApproval)
+                    else if (notification.EditorActionPerformed == ChangeApprovalType.PendingApproval)
                     {
-                        EmailTextGenerator.GenerateApprovalRequiredText(zone.Name, pa.PendingApprovalCreatedBy, pa.AssetName, context.ActionUri.ToString(), pa.Created, pa.ActionPerformed, out subject, out body);
+                        EmailTextGenerator.GenerateApprovalRequiredText(zone.Name, notification.PendingApprovalCreatedBy, notification.AssetName, context.ActionUri.ToString(), notification.Created, notification.ActionPerformed, out subject, out body);
                     }
 
                     var emailRecipients = new List<IEmailRecipient>();
@@ -84,11 +84,11 @@ namespace Daltemex.QuickLink.Notification
                     // user that
                     // a) created the change when it was approved or denied
                     // b) to all InApproval zone users when the change is pending
-                    if (pa.EditorActionPerformed != ChangeApprovalType.PendingApproval)
+                    if (notification.EditorActionPerformed != ChangeApprovalType.PendingApproval)
                     {
-                        if (EmailNotificationFilter.WantsNotification(pa.CreatedByUniqueIdentifier, NotificationType.ZoneApproval))
+                        if (EmailNotificationFilter.WantsNotification(notification.CreatedByUniqueIdentifier, NotificationType.ZoneApproval))
                         {
-                            var recipient = EmailRecipientFactory.GetUserEmailByUniqueIdentifier(pa.CreatedByUniqueIdentifier);
+                            var recipient = EmailRecipientFactory.GetUserEmailByUniqueIdentifier(notification.CreatedByUniqueIdentifier);
                             if (recipient != null)
                             {
                                 emailRecipients.Add(recipient);
@@ -97,7 +97,7 @@ namespace Daltemex.QuickLink.Notification
                     }
                     else
                     {
-                        var recipients = EmailRecipientFactory.GetPendingApprovalRecipients(pa.ZoneId);
+                        var recipients = EmailRecipientFactory.GetPendingApprovalRecipients(notification.ZoneId);
                         EmailNotificationFilter.FilterEmailRecipientsByNotificationType(NotificationType.ApprovalRequired, ref recipients);
                         if (recipients.Count() > 0)
                         {
@@ -117,7 +117,7 @@ namespace Daltemex.QuickLink.Notification
                     // Marks as sent even when no recipient was found. If saving fails part-way,
                     // this line is not reached and earlier entries stay stored unmarked, so a
                     // retry can store them again.
-                    _pendingApprovalNotificationRepository.UpdateEmailSentById(new[] { pa.Id });
+                    _pendingApprovalNotificationRepository.UpdateEmailSentById(new[] { notification.Id });
                 }
 
                 return true;
