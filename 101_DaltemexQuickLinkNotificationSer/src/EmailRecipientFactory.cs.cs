@@ -350,11 +350,11 @@ namespace Daltemex.QuickLink.Notification.Service
 
                 if (groupUsers != null)
                 {
-                    foreach (GroupUsersCache guc in groupUsers)
+                    foreach (GroupUsersCache groupUser in groupUsers)
                     {
-                        if (!String.IsNullOrEmpty(guc.EmailAddress))
+                        if (!String.IsNullOrEmpty(groupUser.EmailAddress))
                         {
-                            var recipient = new EmailRecipient(guc.Name, guc.EmailAddress, guc.UniqueIdentifier);
+                            var recipient = new EmailRecipient(groupUser.Name, groupUser.EmailAddress, groupUser.UniqueIdentifier);
                             recipients.Add(recipient);
                         }
                     }
@@ -376,18 +376,18 @@ namespace Daltemex.QuickLink.Notification.Service
                     return new IEmailRecipient[] {};
                 }
 
-                var list = new HashSet<EmailRecipient>();
+                var recipients = new HashSet<EmailRecipient>();
                 
                 foreach (IUser user in users)
                 {
                     IEnumerable<EmailRecipient> toAdd = GetRecipient(user);
                         foreach (EmailRecipient emailRecipient in toAdd)
                         {
-                            list.Add(emailRecipient);
+                            recipients.Add(emailRecipient);
                         }
                 }
 
-                return list.ToArray();
+                return recipients.ToArray();
             }
             catch
             {
