@@ -120,11 +120,11 @@ namespace Daltemex.QuickLink.WebSite.Handlers
             {
                 var buffer = new byte[1024];
 
-                var l = inputStream.Read(buffer, 0, 1024);
-                while (l > 0)
+                var bytesRead = inputStream.Read(buffer, 0, 1024);
+                while (bytesRead > 0)
                 {
-                    fs.Write(buffer, 0, l);
-                    l = inputStream.Read(buffer, 0, 1024);
+                    fs.Write(buffer, 0, bytesRead);
+                    bytesRead = inputStream.Read(buffer, 0, 1024);
                 }
                 fs.Flush();
                 fs.Close();

@@ -93,8 +93,8 @@ namespace Daltemex.QuickLink.WebSite.Areas.Options.Controllers
                 // Enum.Parse on the number's string form accepts any integer, including values
                 // that name no FolderType member.
                 FolderType folder = (FolderType)Enum.Parse(typeof(FolderType), folderType.ToString());
-                IEnumerable<MediaFolder> mf = _mediaFolderManager.GetMediaFolderCollectionByFolderType(folder);
-                return PartialView(mf);
+                IEnumerable<MediaFolder> mediaFolders = _mediaFolderManager.GetMediaFolderCollectionByFolderType(folder);
+                return PartialView(mediaFolders);
             }
             catch (Exception exc)
             {
