@@ -296,12 +296,12 @@ namespace Daltemex.QuickLink.Configuration.Models
         /// </summary>
         private string ExtractHostNameNoTld(Regex regex)
         {
-            var mc = regex.Matches(HostName);
+            var matches = regex.Matches(HostName);
             var tldLessHostName = string.Empty;
 
-            if (mc.Count >= 1 && mc[0].Groups.Count >= 2)
+            if (matches.Count >= 1 && matches[0].Groups.Count >= 2)
             {
-                tldLessHostName = mc[0].Groups[1].Value;
+                tldLessHostName = matches[0].Groups[1].Value;
             }
 
             return tldLessHostName;

@@ -212,8 +212,8 @@ namespace Daltemex.QuickLink.Configuration.ViewModels
             {
                 // AsyncState is the delegate itself, passed as the last BeginInvoke argument, so
                 // EndInvoke can be called on it here.
-                var deleg = result.AsyncState as Func<SiteModel, TestCredentialResult>;
-                var resultModel = deleg.EndInvoke(result);
+                var testCredential = result.AsyncState as Func<SiteModel, TestCredentialResult>;
+                var resultModel = testCredential.EndInvoke(result);
 
                 System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
