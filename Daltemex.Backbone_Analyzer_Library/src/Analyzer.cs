@@ -151,8 +151,7 @@ namespace Daltemex.Backbone_Analyzer_Library
 
         public static bool Contains(string list, int id)
         {
-            var text = id.ToString();
-            return Entries(list).Contains(text);
+            return Entries(list).Contains(id.ToString());
         }
 
         public static string Add(string list, int id)
