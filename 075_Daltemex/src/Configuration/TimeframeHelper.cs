@@ -49,7 +49,7 @@ namespace Daltemex.Configuration
             // GetAllIntervals must return seven entries in that order.
             int startVectorIndex = (int)currentDateTime.DayOfWeek;
 			
-			int currentDayOfTheMonth = (int)currentDateTime.Day;
+			int currentDayOfTheMonth = currentDateTime.Day;
 
             int currentVectorIndex = startVectorIndex;
 

@@ -405,7 +405,7 @@ namespace Daltemex.Common.IO.Watching
                         .AvailableFreeSpace;
                     this._TotalDriveSize = this._DriveInfoCachedObject.TotalSize;
 
-                    var ratio = (100 * ((decimal)this._CurrentAvaliableFreeSpace / (decimal)this._TotalDriveSize));
+                    var ratio = (100 * ((decimal)this._CurrentAvaliableFreeSpace / this._TotalDriveSize));
                     var availablePercentage = Convert.ToInt32(ratio);
                     this.PercentAvailableFreeSpace = availablePercentage;
 
