@@ -23,16 +23,16 @@ namespace Daltemex.QuickLink.DataAccess.ConnectionProvider
         {
             lock (_connectionDictionary)
             {
-                SqlCeConnection _connection = null;
+                SqlCeConnection connection = null;
 
                 if (connectionInformation == null)
                     throw new ArgumentNullException("connectionInformation");
 
                 // A missing key leaves the connection null, which sends the call down the open-new
                 // path below.
-                _connectionDictionary.TryGetValue(connectionInformation.ConnectionKey, out _connection);
+                _connectionDictionary.TryGetValue(connectionInformation.ConnectionKey, out connection);
 
-                if (_connection == null)
+                if (connection == null)
                 {
                     SqlCeConnection tempConnection = new SqlCeConnection(connectionInformation.GetConnectionString());
 
@@ -49,19 +49,19 @@ namespace Daltemex.QuickLink.DataAccess.ConnectionProvider
                     // null, so callers must check the result.
                     if (File.Exists(physicalPath))
                     {
-                        _connection = tempConnection;
-                        _connection.Open();
+                        connection = tempConnection;
+                        connection.Open();
 
                         // A closed cached connection is reopened only when its resolved Database
                         // path exists as a file.
                         if (!_connectionDictionary.ContainsKey(connectionInformation.ConnectionKey))
-                            _connectionDictionary.Add(connectionInformation.ConnectionKey, _connection);
+                            _connectionDictionary.Add(connectionInformation.ConnectionKey, connection);
                     }
                 }
-                else if (_connection.State == System.Data.ConnectionState.Closed && File.Exists(_connection.Database.Contains("|DataDirectory|") ? AppDomain.CurrentDomain.BaseDirectory + _connection.Database.Replace("|DataDirectory|", "\\App_Data") : _connection.Database))
-                    _connection.Open();
+                else if (connection.State == System.Data.ConnectionState.Closed && File.Exists(connection.Database.Contains("|DataDirectory|") ? AppDomain.CurrentDomain.BaseDirectory + connection.Database.Replace("|DataDirectory|", "\\App_Data") : connection.Database))
+                    connection.Open();
 
-                return _connection;
+                return connection;
             }
         }
 
