@@ -246,12 +246,12 @@ namespace Daltemex.Diagnostics
 
             public int IndexOf(TraceProvider item)
             {
-                int r;
+                int index;
                 lock (_Owner._SyncRoot)
                 {
-                    r = _Owner._Providers.IndexOf(item);
+                    index = _Owner._Providers.IndexOf(item);
                 }
-                return r;
+                return index;
             }
 
             public void Insert(int index, TraceProvider item)
@@ -274,12 +274,12 @@ namespace Daltemex.Diagnostics
             {
                 get
                 {
-                    TraceProvider r;
+                    TraceProvider provider;
                     lock (_Owner._SyncRoot)
                     {
-                        r = _Owner._Providers[index];
+                        provider = _Owner._Providers[index];
                     }
-                    return r;
+                    return provider;
                 }
                 set
                 {
@@ -312,12 +312,12 @@ namespace Daltemex.Diagnostics
 
             public bool Contains(TraceProvider item)
             {
-                bool r;
+                bool contains;
                 lock (_Owner._SyncRoot)
                 {
-                    r = _Owner._Providers.Contains(item);
+                    contains = _Owner._Providers.Contains(item);
                 }
-                return r;
+                return contains;
             }
 
             public void CopyTo(TraceProvider[] array, int arrayIndex)
@@ -332,12 +332,12 @@ namespace Daltemex.Diagnostics
             {
                 get
                 {
-                    int r;
+                    int count;
                     lock (_Owner._SyncRoot)
                     {
-                        r = _Owner._Providers.Count;
+                        count = _Owner._Providers.Count;
                     }
-                    return r;
+                    return count;
                 }
             }
 
@@ -345,23 +345,23 @@ namespace Daltemex.Diagnostics
             {
                 get
                 {
-                    bool r;
+                    bool readOnly;
                     lock (_Owner._SyncRoot)
                     {
-                        r = _Owner._Providers.IsReadOnly;
+                        readOnly = _Owner._Providers.IsReadOnly;
                     }
-                    return r;
+                    return readOnly;
                 }
             }
 
             public bool Remove(TraceProvider item)
             {
-                bool r;
+                bool removed;
                 lock (_Owner._SyncRoot)
                 {
-                    r = _Owner._Providers.Remove(item);
+                    removed = _Owner._Providers.Remove(item);
                 }
-                return r;
+                return removed;
             }
 
             #endregion
@@ -370,12 +370,12 @@ namespace Daltemex.Diagnostics
 
             public IEnumerator<TraceProvider> GetEnumerator()
             {
-                IEnumerator<TraceProvider> r;
+                IEnumerator<TraceProvider> enumerator;
                 lock (_Owner._SyncRoot)
                 {
-                    r = _Owner._Providers.GetEnumerator();
+                    enumerator = _Owner._Providers.GetEnumerator();
                 }
-                return r;
+                return enumerator;
             }
 
             #endregion

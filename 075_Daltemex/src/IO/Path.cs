@@ -20,24 +20,24 @@ namespace Daltemex.IO
         {
             try
             {
-                string s = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+                string appPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                 string drive = "Drive ";
 
-                if (s.Length > 0)
+                if (appPath.Length > 0)
                 {
-                    char c = s[0];
+                    char c = appPath[0];
                     drive += c.ToString().ToUpper();
                 }
 
                 //Create the applications directory
-                string applicationDir = s + "\\Daltemex\\Moxie";
+                string applicationDir = appPath + "\\Daltemex\\Moxie";
                 if (!Directory.Exists(applicationDir))
                 {
                     Directory.CreateDirectory(applicationDir);
                     DirectoryPermissionHelper.SetFullPermissionForEveryone(applicationDir);
                 }
 
-                s = s + "\\Daltemex\\Moxie\\" + drive;
+                appPath = appPath + "\\Daltemex\\Moxie\\" + drive;
 
                 string moxiePath = assembly.Location;
 
@@ -46,25 +46,25 @@ namespace Daltemex.IO
                 moxiePath = moxiePath.Remove(0, moxiePath.IndexOf(':') + 1);
 
                 //Add Moxie path to AppDataPath
-                s = s + moxiePath;
+                appPath = appPath + moxiePath;
 
                 //End with a '\'
-                if (s.EndsWith("\\") == false)
+                if (appPath.EndsWith("\\") == false)
                 {
-                    s = s + "\\";
+                    appPath = appPath + "\\";
                 }
 
                 //Add the directory
-                if (!Directory.Exists(s))
+                if (!Directory.Exists(appPath))
                 {
-                    Directory.CreateDirectory(s);
-                    DirectoryPermissionHelper.SetFullPermissionForEveryone(s);
+                    Directory.CreateDirectory(appPath);
+                    DirectoryPermissionHelper.SetFullPermissionForEveryone(appPath);
                 }
 
                 //Add Assembly name
-                s = s + assembly.GetName().Name + "\\";
+                appPath = appPath + assembly.GetName().Name + "\\";
 
-                return s;
+                return appPath;
             }
             catch (Exception)
             {
