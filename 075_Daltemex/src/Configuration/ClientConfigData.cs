@@ -479,12 +479,12 @@ namespace Daltemex.Configuration
 
             if (currentAttribute != null)
             {
-                int intVal = 0;
+                int mode = 0;
                 // A non-numeric value gives a mode of 0, because TryParse sets its output to 0 on
                 // failure.
-                int.TryParse(currentAttribute.Value, out intVal);
+                int.TryParse(currentAttribute.Value, out mode);
 
-                SpotInterruptMode = intVal;
+                SpotInterruptMode = mode;
             }
         }
 

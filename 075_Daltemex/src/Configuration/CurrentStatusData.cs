@@ -348,32 +348,32 @@ namespace Daltemex.Configuration
 
             if (currentAttribute != null)
             {
-                int intVal = 0;
+                int serverId = 0;
 
                 // Any value that is not an integer becomes 0.
-                int.TryParse(currentAttribute.Value, out intVal);
+                int.TryParse(currentAttribute.Value, out serverId);
 
-                _localDataPipeServerId = intVal;
+                _localDataPipeServerId = serverId;
             }
 
             currentAttribute = data.Attribute(LocalDataPipeConnectedStatusAttributeName);
 
             if (currentAttribute != null)
             {
-                int intVal = 0;
-                int.TryParse(currentAttribute.Value, out intVal);
+                int connectionStatus = 0;
+                int.TryParse(currentAttribute.Value, out connectionStatus);
 
-                _localDataPipeConnectionStatus = intVal;
+                _localDataPipeConnectionStatus = connectionStatus;
             }
 
             currentAttribute = data.Attribute(DedicatedDataPipeConnectedStatusAttributeName);
 
             if (currentAttribute != null)
             {
-                int intVal = 0;
-                int.TryParse(currentAttribute.Value, out intVal);
+                int connectionStatus = 0;
+                int.TryParse(currentAttribute.Value, out connectionStatus);
 
-                DedicatedDataPipeConnectionStatus = intVal;
+                DedicatedDataPipeConnectionStatus = connectionStatus;
             }
         }
 
