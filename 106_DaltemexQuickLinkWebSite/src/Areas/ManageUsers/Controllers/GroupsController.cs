@@ -273,11 +273,11 @@ namespace Daltemex.QuickLink.WebSite.Areas.ManageUsers.Controllers
                     return Json(customError);
                 }
 
-                // Blocks removing every member from a group whose permission level is 1, so the
+                // Blocks removing every member from a group whose permission level is Administrator, so the
                 // administrators group is never emptied. The check compares counts only: with 3
                 // members and 3 sids posted, it refuses, but 3 sids that are not all current
                 // members would also be refused.
-                if (mngGroup.PermissionLevelId == 1 && mngGroup.UserCollection.Count() == sids.Length)
+                if (mngGroup.PermissionLevelId == (int)PermissionLevel.Administrator && mngGroup.UserCollection.Count() == sids.Length)
                 {
                     customError.ErrorCode = "E10006";
                     customError.ErrorMessage = ErrorLogResources.E10006;
@@ -452,7 +452,7 @@ namespace Daltemex.QuickLink.WebSite.Areas.ManageUsers.Controllers
                 memberList.Add(new User { UniqueIdentifier = sids[i], IsGroup = isUserMap[i] });
             }
 
-            if (mngGroup.PermissionLevelId == 1 && mngGroup.UserCollection.Any() && mngGroup.UserCollection.All(w => !memberList.Select(o => o.UniqueIdentifier).Contains(w.UniqueIdentifier)))
+            if (mngGroup.PermissionLevelId == (int)PermissionLevel.Administrator && mngGroup.UserCollection.Any() && mngGroup.UserCollection.All(w => !memberList.Select(o => o.UniqueIdentifier).Contains(w.UniqueIdentifier)))
             {
                 customError.ErrorCode = "E10006";
                 customError.ErrorMessage = ErrorLogResources.E10006;
