@@ -60,7 +60,7 @@ namespace Daltemex.Common
 			LogServerService,
             DataConverter,
             Unknown,
-            // Two kinds 077's icon helper names that have no other name here.
+            // Two kinds that 077's icon helper names and that have no other name here.
             DataManagerQuickEdit,
             PlayerDisplayMode,
             // 010's names: the player, the Studio, the data server and the log server under the names of another
