@@ -320,7 +320,7 @@ namespace Daltemex.Common
 				try
 				{
 					byte[] bytes = StrToByteArray(msg);
-					pipeClient.Write(bytes, (0), bytes.Length);
+					pipeClient.Write(bytes, 0, bytes.Length);
 					return true;
 				}
 				catch
