@@ -111,9 +111,7 @@ namespace Daltemex.Common
 
 
             //check if we have any overlapping Moxie features
-            var result = _MoxieFeatures.Intersect(_NotAllowedMoxieFeatures).Any();
-
-            return result;
+            return _MoxieFeatures.Intersect(_NotAllowedMoxieFeatures).Any();
         }
 
     }

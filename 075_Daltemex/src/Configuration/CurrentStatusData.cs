@@ -209,9 +209,7 @@ namespace Daltemex.Configuration
                 elemts.Add(CurrentTasksStatus.Value);
             }
 
-            var retstr = elemts.ToString();
-
-            return retstr;
+            return elemts.ToString();
         }
 
         /// <summary>

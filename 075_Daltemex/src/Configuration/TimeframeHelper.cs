@@ -24,9 +24,7 @@ namespace Daltemex.Configuration
             WeekdayHourlyEnabledIntervals weekdayIntervals = ts.GetWeekdayIntervals(dayOfTheWeek);
             
             // A weekday with no intervals means transfer is not allowed on that day.
-            bool timeMatches = (weekdayIntervals != null) &&  (IsTimeInEnabledInterval(weekdayIntervals, currentTime));
-    
-            return timeMatches;
+            return (weekdayIntervals != null) &&  (IsTimeInEnabledInterval(weekdayIntervals, currentTime));
         }
 
         /// <summary>

@@ -41,9 +41,7 @@ namespace Daltemex.Common.ScriptTask
                 if (string.IsNullOrEmpty(rawTaskDefinition)) return null;
                 XElement rootNode = XElement.Parse(rawTaskDefinition);
                 
-                var scriptName = rootNode.Descendants(SCRIPTNAME).Select(el => el).First().Value;
-
-                return scriptName;
+                return rootNode.Descendants(SCRIPTNAME).Select(el => el).First().Value;
             }
             catch (Exception)
             {
