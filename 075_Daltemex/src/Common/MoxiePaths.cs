@@ -29,15 +29,15 @@ namespace Daltemex.Common
 						StringBuilder builder = new StringBuilder(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Daltemex\\Moxie"));
 						String path = Application.StartupPath;
 						var root = Directory.GetDirectoryRoot(path);
-						var indx = root.IndexOf(':');
+						var colonIndex = root.IndexOf(':');
 						// With no drive colon, e.g. a UNC root, only the base folder is returned,
 						// without drive, directory or assembly name.
-						if (indx > 0)
+						if (colonIndex > 0)
 						{
-								builder.AppendFormat("\\Drive {0}", root.Substring(0, indx));
+								builder.AppendFormat("\\Drive {0}", root.Substring(0, colonIndex));
 								// The startup path minus "C:" is appended, e.g. "C:\Apps\Moxie"
 								// gives "...\Drive C\Apps\Moxie\App".
-								builder.Append(path.Substring(indx + 1));
+								builder.Append(path.Substring(colonIndex + 1));
 								builder.Append(String.Format("\\{0}", assemblyName));
 						}
 						return builder.ToString();

@@ -497,12 +497,12 @@ namespace Daltemex.Configuration
 
                 if (currentAttribute != null)
                 {
-                    bool boolVal;
+                    bool useScheduledTransmission;
                     // An unparsable "enabled" value leaves UseScheduledTransmission unchanged
                     // rather than turning it off.
-                    if (bool.TryParse(currentAttribute.Value, out boolVal))
+                    if (bool.TryParse(currentAttribute.Value, out useScheduledTransmission))
                     {
-                        UseScheduledTransmission = boolVal;
+                        UseScheduledTransmission = useScheduledTransmission;
                     }
                 }
                 foreach (var transmissionData in transmissionElem.Elements())
@@ -620,7 +620,7 @@ namespace Daltemex.Configuration
                     }
                     else
                     {
-                        string tname = string.Empty;
+                        string taskName = string.Empty;
                         bool enabled = false; //default state is false
 
                         currentAttribute = elem.Attribute(ScriptTaskPathAttributeName);
@@ -633,7 +633,7 @@ namespace Daltemex.Configuration
 
                         if (currentAttribute != null)
                         {
-                            tname = currentAttribute.Value;
+                            taskName = currentAttribute.Value;
 
                             currentAttribute = elem.Attribute(TaskActiveAttributeName);
 
@@ -643,11 +643,11 @@ namespace Daltemex.Configuration
                             }
                         }
 
-                        if (!String.IsNullOrEmpty(tname))
+                        if (!String.IsNullOrEmpty(taskName))
                         {
                             // Add throws on a duplicate task name. Inside BuildFromString that
                             // aborts parsing of all remaining sections.
-                            _taskList.Add(tname, enabled);
+                            _taskList.Add(taskName, enabled);
                         }
                     }
                 }

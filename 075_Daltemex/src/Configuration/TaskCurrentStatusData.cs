@@ -109,17 +109,17 @@ namespace Daltemex.Configuration {
 
       // Everything from the first "=GUID=" onward is dropped, so "job=GUID=abc" and "job=GUID=xyz"
       // share the key "job" and the later update replaces the earlier one.
-      string trimedId = id.Contains("=GUID=") ? id.Substring(0, id.IndexOf("=GUID=")) : id;
+      string trimmedId = id.Contains("=GUID=") ? id.Substring(0, id.IndexOf("=GUID=")) : id;
 
       // Adding a new id and overwriting an existing one both leave exactly one entry per trimmed
       // id.
-      if (!this.TaskStatusCollection.ContainsKey(trimedId))
+      if (!this.TaskStatusCollection.ContainsKey(trimmedId))
       {
-        this.TaskStatusCollection.Add(trimedId, taskStatus);
+        this.TaskStatusCollection.Add(trimmedId, taskStatus);
       }
       else
       {
-        this.TaskStatusCollection[trimedId] = taskStatus;
+        this.TaskStatusCollection[trimmedId] = taskStatus;
       }
     }
     #endregion Public Methods

@@ -448,14 +448,14 @@ namespace Daltemex.Diagnostics
                     _ServicePath = Attributes["servicePath"];
 
                 var scheme = "http";
-                var service_url = string.Format("{0}://{1}:{2}", scheme, _Hostname, _PortNumber);
+                var serviceUrl = string.Format("{0}://{1}:{2}", scheme, _Hostname, _PortNumber);
 
                 // WSDualHttpBinding carries the callback contract over HTTP. Each send and receive
                 // is limited to 15 seconds.
                 var tcpBinding = new WSDualHttpBinding();
                 tcpBinding.SendTimeout = new TimeSpan(0, 0, 15);
                 tcpBinding.ReceiveTimeout = new TimeSpan(0, 0, 15);
-                _ServiceHost = new ServiceHost(this, new Uri(service_url));
+                _ServiceHost = new ServiceHost(this, new Uri(serviceUrl));
                 _ServiceHost.AddServiceEndpoint(typeof(ITraceListenerService), tcpBinding, _ServicePath);
                 _ServiceHost.Open();
             }

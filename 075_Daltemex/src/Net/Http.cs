@@ -216,11 +216,11 @@ namespace Daltemex.Net
 				// The lookbehind needs a dot, so input without one matches nothing and yields an
 				// empty key, which is never in the table.
 				var ext = Regex.Match( extension, @"(?<=\.)[a-zA-Z0-9]+", RegexOptions.RightToLeft ).Value.ToLower();
-				string mimeVal;
+				string mimeType;
 				// Unknown extensions leave the content type unchanged.
-				if ( _MimeTypes.Value.TryGetValue( ext, out mimeVal ) )
+				if ( _MimeTypes.Value.TryGetValue( ext, out mimeType ) )
 				{
-					operationContext.OutgoingResponse.ContentType = mimeVal;
+					operationContext.OutgoingResponse.ContentType = mimeType;
 				}
 			}
 		}

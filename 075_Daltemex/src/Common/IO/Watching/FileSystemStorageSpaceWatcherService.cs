@@ -146,10 +146,10 @@ namespace Daltemex.Common.IO.Watching
         }
         private void OnFaulted()
         {
-            var eHandler = this._Faulted;
-            if (eHandler != null)
+            var handler = this._Faulted;
+            if (handler != null)
             {
-                eHandler(this, new EventArgs());
+                handler(this, new EventArgs());
             }
         }
         #endregion
