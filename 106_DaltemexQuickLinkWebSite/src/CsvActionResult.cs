@@ -118,17 +118,17 @@ namespace Daltemex.QuickLink.WebSite
 
         public static string GetPropertyValue(object src, string propName)
         {
-            var pinfo = src.GetType().GetProperty(propName);
+            var property = src.GetType().GetProperty(propName);
             // A DateTime is written in a fixed format with a " UTC" suffix, e.g. "2020-01-02
             // 03:04:05 UTC". This assumes the stored value is UTC.
-            if (pinfo.PropertyType == typeof(DateTime))
+            if (property.PropertyType == typeof(DateTime))
             {
-                object dateTimeObj = pinfo.GetValue(src, null);
+                object dateTimeObj = property.GetValue(src, null);
                 if (dateTimeObj == null) return string.Empty;
                 return ((DateTime)dateTimeObj).ToString("yyyy-MM-dd HH:mm:ss") + " UTC";
             }
 
-            var value = pinfo.GetValue(src, null);
+            var value = property.GetValue(src, null);
             return value == null ? "" : value.ToString() ?? "";
         }
     }

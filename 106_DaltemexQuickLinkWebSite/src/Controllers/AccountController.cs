@@ -91,12 +91,12 @@ namespace Daltemex.QuickLink.WebSite.Controllers
                         RegisterAuthenticationCookieForUser(logOnUser);
                         // LoginSessionCount maps session id to true for every signed-in session
                         // and is shared by all requests in the application.
-                        var httpappObj = HttpContext.ApplicationInstance.Application;
+                        var applicationState = HttpContext.ApplicationInstance.Application;
                         // The map is only updated, and the feed only opened, when some other code
                         // has already put the map in application state.
-                        if (httpappObj["LoginSessionCount"] != null)
+                        if (applicationState["LoginSessionCount"] != null)
                         {
-                            var loginSessionCount = (Dictionary<string, bool>)httpappObj["LoginSessionCount"];
+                            var loginSessionCount = (Dictionary<string, bool>)applicationState["LoginSessionCount"];
                             lock (loginSessionCount)
                             {
                                 // A second sign-in from the same session overwrites its entry, so each
@@ -110,7 +110,7 @@ namespace Daltemex.QuickLink.WebSite.Controllers
                                     loginSessionCount[Session.SessionID] = true;
                                 }
                             }
-                            httpappObj["LoginSessionCount"] = loginSessionCount;
+                            applicationState["LoginSessionCount"] = loginSessionCount;
                             // Open is called on every sign-in, even when the feed is already open.
                             _dataPipeService.Open();
                         }
@@ -147,10 +147,10 @@ namespace Daltemex.QuickLink.WebSite.Controllers
             try
             {
                 _formAuthService.SignOut();
-                var httpappObj = HttpContext.ApplicationInstance.Application;
-                if (httpappObj["LoginSessionCount"] != null)
+                var applicationState = HttpContext.ApplicationInstance.Application;
+                if (applicationState["LoginSessionCount"] != null)
                 {
-                    var loginSessionCount = (Dictionary<string, bool>)httpappObj["LoginSessionCount"];
+                    var loginSessionCount = (Dictionary<string, bool>)applicationState["LoginSessionCount"];
                     // Remove does nothing when the session never signed in, so a repeated sign-off
                     // is harmless.
                     bool anySignedIn;
@@ -159,7 +159,7 @@ namespace Daltemex.QuickLink.WebSite.Controllers
                         loginSessionCount.Remove(Session.SessionID);
                         anySignedIn = loginSessionCount.ContainsValue(true);
                     }
-                    httpappObj["LoginSessionCount"] = loginSessionCount;
+                    applicationState["LoginSessionCount"] = loginSessionCount;
                     // When no signed-in session is left, the feed is shut down unless its config
                     // is set to stay connected; a missing config leaves it open.
                     if (!anySignedIn)

@@ -348,7 +348,7 @@ namespace Daltemex.QuickLink.WebSite.Areas.DefineMessages.Controllers
                 zone.Id = model.Id;
                 zoneTypeDetail.Id = model.ZoneTypeDetailId;
 
-                var dictonary = new Dictionary<string, object> { { "layoutId", zone.LayoutId }, {"zoneId", zone.Id } };
+                var dictionary = new Dictionary<string, object> { { "layoutId", zone.LayoutId }, {"zoneId", zone.Id } };
                 
                 var page = string.Empty;
 
@@ -359,7 +359,7 @@ namespace Daltemex.QuickLink.WebSite.Areas.DefineMessages.Controllers
                 else
                     page = "Text";
                 
-                var result = _zoneManager.UpdateZone(GetCurrentRequestContext(dictonary, "Index", page, "EditMessages"), zone, zoneTypeDetail);
+                var result = _zoneManager.UpdateZone(GetCurrentRequestContext(dictionary, "Index", page, "EditMessages"), zone, zoneTypeDetail);
 
                 if (!result)
                 {

@@ -203,15 +203,15 @@ namespace Daltemex.QuickLink.WebSite.Areas.EditMessages.Controllers
                         {
                             // Only the first pending entry for this mapping is shown, even if more
                             // exist.
-                            var cData =
+                            var pendingEntry =
                                 dataPipeCell.ContentDataPipe.Where(
                                     c => c.ZoneDataPipeMappingId == dataPipeCell.Id)
                                     .FirstOrDefault();
-                            if (cData != null)
+                            if (pendingEntry != null)
                             {
                                 recordModel.IsPendingApproval = true;
-                                recordModel.PendingApproval = cData.PendingApproval;
-                                recordModel.PendingValue = cData.PendingValue;
+                                recordModel.PendingApproval = pendingEntry.PendingApproval;
+                                recordModel.PendingValue = pendingEntry.PendingValue;
                             }
                         }
 

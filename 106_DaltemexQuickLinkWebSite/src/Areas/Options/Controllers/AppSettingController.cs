@@ -267,9 +267,9 @@ namespace Daltemex.QuickLink.WebSite.Areas.Options.Controllers
                 string message = string.Empty;
                 // The manager returns true when the folder passes its test; otherwise it fills
                 // message with the reason shown to the user.
-                bool ingoreError = _mediaFolderManager.TestMediaFolder(mediaFolder, ref message);
+                bool passed = _mediaFolderManager.TestMediaFolder(mediaFolder, ref message);
 
-                if (ingoreError)
+                if (passed)
                 {
                     return Json(new { status = "OK" }, "text/html");
                 }
