@@ -650,8 +650,8 @@ namespace Daltemex.QuickLink.Configuration.Business
 				// FriendlyName may be empty for certificates that have none.
 				var localMachineCertificates = new X509Store(StoreLocation.LocalMachine);
 				localMachineCertificates.Open(OpenFlags.ReadOnly);
-				var x509Certificate2s = localMachineCertificates.Certificates;
-				foreach (var certificate in x509Certificate2s)
+				var certificates = localMachineCertificates.Certificates;
+				foreach (var certificate in certificates)
 				{
 					sslCertificates.Add(new SslCertificateModel
 					{
