@@ -322,7 +322,7 @@ namespace Daltemex.Presentation.Design
       {
         bool anyConverted = false;
 
-        ZoneCollection zones = _currentDesigner.PresentationFile.Content.Children;
+        ZoneCollection zones = ((ContainerZone)_currentDesigner.PresentationFile.Content).Children;
 
 
 

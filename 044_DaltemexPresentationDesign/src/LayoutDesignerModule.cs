@@ -466,7 +466,7 @@ namespace Daltemex.Presentation.Design
                 _currentDesigner.WebZoneCheckCompleted = true;
                 // Assumes the design's root content is a ContainerZone; only its direct children
                 // are scanned, so web zones nested inside groups do not trigger the question.
-                ZoneCollection zones = _currentDesigner.PresentationFile.Content.Children;
+                ZoneCollection zones = ((ContainerZone)(object)_currentDesigner.PresentationFile.Content).Children;
                 foreach(BaseZone zone in zones)
                 {
                     if (zone.ZoneType == ZoneType.Web)
