@@ -28,7 +28,7 @@ namespace Daltemex.Studio.Tests
         public void LaidPackages_AreListedForTheStudiosVersion_AndOneIsDownloadedWithItsModule()
         {
             var bin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\'));
-            var laid = Path.Combine(bin.Parent.Parent.Parent.Parent.Parent.FullName, "036_DaltemexStudio", "bin", bin.Parent.Name, bin.Name, "DataServerData", "System", "Installed");
+            var laid = Path.Combine(bin.Parent.Parent.Parent.Parent.Parent.FullName, "Studio", "bin", bin.Parent.Name, bin.Name, "DataServerData", "System", "Installed");
             foreach (var file in Directory.GetFiles(laid))
             {
                 File.Copy(file, Path.Combine(_Fixture.Folder, "server", "System", "Installed", Path.GetFileName(file)));
