@@ -359,6 +359,9 @@ namespace QuaneniaSoftware.Windows.Controls.Editors
 				// Calculate actual size according to scaling factor.
 				Size actual = root.DesiredSize;
 				double scale = CalculateScaleFactor(availableSize, actual);
+				// Unbounded in both directions: keep the preferable size unscaled.
+				if (double.IsInfinity(scale))
+					scale = 1;
 				return new Size(actual.Width * scale, actual.Height * scale);
 			}
 
