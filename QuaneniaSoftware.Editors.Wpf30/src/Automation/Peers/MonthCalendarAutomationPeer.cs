@@ -71,6 +71,8 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Automation.Peers {
 		[SuppressMessage("Microsoft.Design", "CA1002:DoNotExposeGenericLists")]
 		protected override List<AutomationPeer> GetChildrenCore() {
 			List<AutomationPeer> peers = base.GetChildrenCore();
+			if (peers == null)
+				peers = new List<AutomationPeer>();
 			MonthCalendar monthCalendar = (MonthCalendar)this.Owner;
 
 			foreach (DateTime d in monthCalendar.SelectedDates.Days) {
