@@ -87,9 +87,11 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Automation.Peers {
 			// If the MaskedTextBox exposes its ScrollViewer, it will provide access to that individually
 			if (textBox.ScrollViewer != null) {
 				if (PatternInterface.Scroll == patternInterface) {
-					AutomationPeer transferPeer = UIElementAutomationPeer.FromElement(textBox.ScrollViewer);
-					transferPeer.EventsSource = this;
-					return transferPeer;
+					AutomationPeer transferPeer = UIElementAutomationPeer.CreatePeerForElement(textBox.ScrollViewer);
+					if (transferPeer != null) {
+						transferPeer.EventsSource = this;
+						return transferPeer;
+					}
 				}
 			}
 

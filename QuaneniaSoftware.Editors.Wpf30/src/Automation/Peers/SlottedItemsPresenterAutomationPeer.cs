@@ -48,9 +48,11 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Automation.Peers{
             if (PatternInterface.Scroll == patternInterface) {
                 var owner = (SlottedItemsPresenter)this.Owner;
                 if (owner.ScrollViewer != null) {
-                    var peer = UIElementAutomationPeer.FromElement(owner.ScrollViewer);
-                    peer.EventsSource = this;
-                    return peer;
+                    var peer = UIElementAutomationPeer.CreatePeerForElement(owner.ScrollViewer);
+                    if (peer != null) {
+                        peer.EventsSource = this;
+                        return peer;
+                    }
                 }
             }
             return null;
