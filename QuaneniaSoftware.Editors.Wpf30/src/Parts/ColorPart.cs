@@ -155,7 +155,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
                     else
                     {
                         var alpha = value.Value.A;
-						alphaStr = alpha.ToString("D2", System.Globalization.CultureInfo.CurrentCulture);
+						alphaStr = alpha.ToString("X2", System.Globalization.CultureInfo.CurrentCulture);
                     }
 				}
 				if ((ColorEditableParts.Red & this.EditableParts) == ColorEditableParts.Red)
@@ -165,7 +165,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 				else
                 {
                     var red = value.Value.R;
-					redStr = red.ToString("D2", System.Globalization.CultureInfo.CurrentCulture);
+					redStr = red.ToString("X2", System.Globalization.CultureInfo.CurrentCulture);
                 }
 				if ((ColorEditableParts.Green & this.EditableParts) == ColorEditableParts.Green)
 				{
@@ -174,7 +174,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 				else
                 {
                     var green = value.Value.G;
-					greenStr = green.ToString("D2", System.Globalization.CultureInfo.CurrentCulture);
+					greenStr = green.ToString("X2", System.Globalization.CultureInfo.CurrentCulture);
                 }
 				if ((ColorEditableParts.Blue & this.EditableParts) == ColorEditableParts.Blue)
 				{
@@ -183,7 +183,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 				else
                 {
                     var blue = value.Value.B;
-					blueStr = blue.ToString("D2", System.Globalization.CultureInfo.CurrentCulture);
+					blueStr = blue.ToString("X2", System.Globalization.CultureInfo.CurrentCulture);
 				}
 				stringToAppend = string.Format(System.Globalization.CultureInfo.CurrentCulture, "#{0}{1}{2}{3}", new object[] { alphaStr, redStr, greenStr, blueStr });
 			}
