@@ -180,8 +180,8 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts {
 		/// <param name="value">The value to coerce.</param>
 		/// <returns>The coerced value.</returns>
 		protected override string CoerceFormat(string value) {
-			if ((value != null) && (value.StartsWith("d", StringComparison.Ordinal)))
-				return "d";
+			if ((value != null) && (value.StartsWith("dddd", StringComparison.Ordinal)))
+				return "dddd";
 			return "ddd";
 		}
 
