@@ -70,11 +70,9 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts {
             var hour = currentValue.Value.Hour;
             var wrapHour = 23;
             if (Is12HourClock) {
-                if (hour == 0) return GetClampedHourValue(11, true);
-                if (hour == 12) return GetClampedHourValue(23, true);
-                if ((hour == 1) || (hour == 13)) {
+                if ((hour == 0) || (hour == 12)) {
                     if (SpinBehavior == SpinBehavior.Stop) return currentValue;
-                    return GetClampedHourValue(hour - 1, true);
+                    return GetClampedHourValue(hour + 11, true);
                 }
                 if (hour < 12) wrapHour = 11;
             }
@@ -99,11 +97,9 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts {
             var hour = currentValue.Value.Hour;
             var wrapHour = 0;
             if (Is12HourClock) {
-                if (hour == 11) return GetClampedHourValue(0, true);
-                if (hour == 23) return GetClampedHourValue(12, true);
-                if ((hour == 0) || (hour == 12)) {
+                if ((hour == 11) || (hour == 23)) {
                     if (SpinBehavior == SpinBehavior.Stop) return currentValue;
-                    return GetClampedHourValue(hour + 1, true);
+                    return GetClampedHourValue(hour - 11, true);
                 }
                 if (hour >= 12) wrapHour = 12;
             }
