@@ -189,7 +189,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 		private static void OnTextPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e) {
 			MaskedTextBox maskedTextBox = obj as MaskedTextBox;
 			if (maskedTextBox != null) {
-				if (maskedTextBox.processTextChange) {
+				if (maskedTextBox.processTextChange && (maskedTextBox.inputStateProvider != null)) {
 					maskedTextBox.UpdateInputStateProvider((string)e.NewValue);
 				}
 
