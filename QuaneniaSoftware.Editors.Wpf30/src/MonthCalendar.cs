@@ -483,13 +483,13 @@ namespace QuaneniaSoftware.Windows.Controls.Editors {
 			// Forward
 			if (direction) {
 				span = (range.LastDate - date);
-				days = (Int32)span.TotalDays;
+				days = (Int32)span.TotalDays + 1;
 			}
 
 			// Backward
 			else {
 				span = date - range.FirstDate;
-				days = (Int32)span.TotalDays;
+				days = (Int32)span.TotalDays + 1;
 			}
 
 			return false;
