@@ -145,6 +145,8 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 
 					if (editableColor.HasValue)
 						value = BrushHelper.ConvertColorToBrush(editableColor.Value);
+					else
+						return false; // Parsed to no color
 				}
 				catch (FormatException) { return false; } // Couldn't parse string as brush
 			}
