@@ -306,7 +306,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 			if (text == "M")
 				return true;
 			if (text == "MM")
-				return false;
+				return true;
 
 			int monthValue;
 			return Parse(text, out monthValue);
