@@ -285,8 +285,10 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 					return val.Ticks.ToString(CultureInfo.CurrentCulture);
 					
 				} else {
+					// The format's 't'/'T' digits stand for the fraction of a second ('f'/'F'); one letter alone needs '%' to be read as a custom format
 					DateTime val = value.Value;
-					formatStr = val.ToString(formatCopy, CultureInfo.CurrentCulture);
+					string fractionFormat = formatCopy.Replace('t', 'f').Replace('T', 'F');
+					formatStr = val.ToString((fractionFormat.Length == 1) ? "%" + fractionFormat : fractionFormat, CultureInfo.CurrentCulture);
 					
 				}
 				if (string.IsNullOrEmpty(formatStr)) {
