@@ -323,6 +323,10 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 					return true;
 				}
 				return false;
+			} else if ((stringValue.Length <= 7) && long.TryParse(stringValue.PadRight(7, '0'), NumberStyles.None, CultureInfo.CurrentCulture, out ticksOut)) {
+				// With a format, the digits are the fraction of a second as shown, so pad them to the seven digits of ticks
+				value = this.CreateSafeDateTimeWithBaseTicks(ticksOut);
+				return true;
 			} else if (DateTime.TryParseExact(stringValue, dateTimeFormats, CultureInfo.CurrentCulture.DateTimeFormat, DateTimeStyles.AllowWhiteSpaces, out dateTime)) {
 				// Get only the ticks amount in the value
 				value = this.CreateSafeDateTimeWithBaseTicks(dateTime.Ticks % 10000000);
