@@ -32,18 +32,24 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 
 		private static Regex formatPatternParser = new Regex(
 			@"\G(?:
-\\.                # Escaped character
-|'(?:[^']|'')*'    # Quoted string (single quotes)
-|""(?:[^""]|"""")*""  # Quoted string (double quotes)
-|(?<time>(?:hh|HH|h|H|mm|m|ss|s|tt|t|z)+)  # Time element
-|(?<day>(?:dddd|ddd|dd|d)+)                # Day element
+\\(?<literal>.)     # Escaped character
+|'(?<literal>[^']*)'    # Quoted string (single quotes)
+|""(?<literal>[^""]*)""  # Quoted string (double quotes)
+|%                  # Marks a single custom specifier
+|(?<hour>(?:hh|h)+|(?:HH|H)+)              # Hour element
+|(?<minute>m+)                             # Minute element
+|(?<second>s+)                             # Second element
+|(?<ticks>f+|F+)                           # Fraction of a second element
+|(?<ampm>t+)                               # AM/PM designator element
+|(?<dayOfWeek>d{3,})                       # Day of week element
+|(?<day>dd|d)                              # Day element
 |(?<month>(?:MMMM|MMM|MM|M)+)              # Month element
 |(?<year>(?:yyyy|yy|y)+)                   # Year element
-|(?<era>(?:gg|g))                          # Era (ignored; does not generate a pattern)
-|(?<zone>(?:zzz|zz|z))                     # Time zone (ignored; does not generate a pattern)
-|:                  # Default time separator (custom date/time patterns default)
-|/                  # Default date separator (custom date/time patterns default)
-|(?<error>.)         # Invalid character
+|(?<era>(?:gg|g))                          # Era element
+|(?<zone>(?:zzz|zz|z))                     # Time zone element
+|(?<timeSeparator>:)  # Default time separator (custom date/time patterns default)
+|(?<dateSeparator>/)  # Default date separator (custom date/time patterns default)
+|(?<literal>.)       # Any other character is copied as is
 )",
 			RegexOptions.IgnorePatternWhitespace | RegexOptions.CultureInvariant | RegexOptions.ExplicitCapture | RegexOptions.Compiled | RegexOptions.Singleline
 		);
