@@ -277,7 +277,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts {
 		/// </summary>
 		private void UpdateFormat() {
 			// Update the format based on the minimum digits
-			this.hoursFormat = string.Format(CultureInfo.InvariantCulture, "h{0}", Math.Min(this.MinDigits, 2));
+			this.hoursFormat = string.Format(CultureInfo.InvariantCulture, "D{0}", Math.Min(this.MinDigits, 2));
 
 			// Update the string value
 			this.BeginStringValueUpdate();
