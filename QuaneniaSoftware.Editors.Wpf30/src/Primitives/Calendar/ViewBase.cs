@@ -118,9 +118,9 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives.Calendar {
 			private Transition SelectTransition(TransitionPresenter presenter, object oldContent, object newContent) {
 				if (this.AreTransitionAnimationsEnabled) {
 					if (this.PreviousDate < this.Date)
-						return this.BackwardTransition;
-					else if (this.PreviousDate > this.Date)
 						return this.ForwardTransition;
+					else if (this.PreviousDate > this.Date)
+						return this.BackwardTransition;
 				}
 
 				return null;
