@@ -123,7 +123,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 			base.GenerateDefaultItems(defaultItems);
 
 			// Determine the decimal separator to use for the move focus characters
-			var decimalSeparator = DoubleHelper.NumberDecimalSeparator + ",";
+			var decimalSeparator = DoubleHelper.NumberDecimalSeparator.ToString();
 
 			// Add the width part
 			SizeWidthPart width = new SizeWidthPart();
