@@ -1,3 +1,5 @@
+using QuaneniaSoftware.Windows.Controls.Editors;
+using QuaneniaSoftware.Windows.Controls.Editors.Primitives;
 using QuaneniaSoftware.Windows.Controls.Editors.Primitives.RegularExpressions;
 using Xunit;
 
@@ -58,6 +60,17 @@ namespace QuaneniaSoftware.Editors.Wpf30.Tests
 
             Assert.Equal(DfaMatchType.MatchTerminal, provider.Append("AB", false).MatchType);
             Assert.Equal(DfaMatchType.NoMatch, provider.Append("AB", true).MatchType);
+        }
+
+        [Fact]
+        public void An_integer_part_with_no_format_gets_the_default_mask()
+        {
+            // Every Int32 part starts with no format: its mask comes from the default "D".
+            string mask;
+            Int32ProcessMode processMode;
+            Int32Helper.ParseMask(null, true, out mask, out processMode);
+
+            Assert.Equal(DfaMatchType.Match, new DfaInputStateProvider(mask).Append("-12", true).MatchType);
         }
 
         [Fact]

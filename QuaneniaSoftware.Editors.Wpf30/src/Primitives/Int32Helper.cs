@@ -359,7 +359,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 		/// <param name="processMode">The resulting <see cref="Int32ProcessMode"/>.</param>
 		public static void ParseMask(string format, bool allowNegative, out string mask, out Int32ProcessMode processMode)
 		{
-			if (!Int32Helper.ValidateFormat(format))
+			if ((format == null) || !Int32Helper.ValidateFormat(format))
 				format = "D";
 			Int32Helper.ParseCustomMask(format, allowNegative, out mask, out processMode);
 		}
