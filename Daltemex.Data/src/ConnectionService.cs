@@ -15,6 +15,14 @@ namespace Daltemex.Data
         private readonly List<IObserver<bool>> _Observers = new List<IObserver<bool>>();
         private bool _Started;
 
+        static ConnectionService()
+        {
+            // Mono closes its network-change socket when the process's last handler is removed, and
+            // the socket's finalizer later closes that descriptor number again, shutting whatever
+            // socket or file holds it by then. This handler stays, so that socket is never closed.
+            NetworkChange.NetworkAvailabilityChanged += (sender, e) => { };
+        }
+
         public IObservable<bool> Connected
         {
             get { return new Stream(this); }

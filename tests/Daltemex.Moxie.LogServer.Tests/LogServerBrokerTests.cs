@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Xml.Linq;
+using Daltemex.Moxie.ContentLogging.Communications.Common;
 using Daltemex.Moxie.ContentLogging.Configuration;
 using Daltemex.Moxie.LogServer;
 using Daltemex.Moxie.LogServer.PerformanceCounters;
@@ -143,6 +144,18 @@ public class LogServerBrokerTests : IDisposable
         host.Startup();
         try
         {
+            // Mono's service host serves only once its listener loop runs, a moment after Startup
+            // returns, and closing it before then waits out the close timeout (a minute). Its
+            // answer to a request shows the host is running.
+            try
+            {
+                WebRequest.Create(CommunicationConfigAdapter.CreateCommunicationServer(configuration.Communication).EndPointAddress).GetResponse().Close();
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                e.Response.Close();
+            }
+
             // The host the broker would have started once its databases were there.
             var broker = new LogServerBroker("Log Server");
             typeof(LogServerBroker).GetField("_CommLoggingServerHost", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(broker, host);
