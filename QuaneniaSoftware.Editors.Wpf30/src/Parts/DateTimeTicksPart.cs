@@ -285,8 +285,10 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 					return val.Ticks.ToString(CultureInfo.CurrentCulture);
 					
 				} else {
+					// The format's 't'/'T' digits stand for the fraction of a second ('f'/'F'); one letter alone needs '%' to be read as a custom format
 					DateTime val = value.Value;
-					formatStr = val.ToString(formatCopy, CultureInfo.CurrentCulture);
+					string fractionFormat = formatCopy.Replace('t', 'f').Replace('T', 'F');
+					formatStr = val.ToString((fractionFormat.Length == 1) ? "%" + fractionFormat : fractionFormat, CultureInfo.CurrentCulture);
 					
 				}
 				if (string.IsNullOrEmpty(formatStr)) {
@@ -321,6 +323,10 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 					return true;
 				}
 				return false;
+			} else if ((stringValue.Length <= 7) && long.TryParse(stringValue.PadRight(7, '0'), NumberStyles.None, CultureInfo.CurrentCulture, out ticksOut)) {
+				// With a format, the digits are the fraction of a second as shown, so pad them to the seven digits of ticks
+				value = this.CreateSafeDateTimeWithBaseTicks(ticksOut);
+				return true;
 			} else if (DateTime.TryParseExact(stringValue, dateTimeFormats, CultureInfo.CurrentCulture.DateTimeFormat, DateTimeStyles.AllowWhiteSpaces, out dateTime)) {
 				// Get only the ticks amount in the value
 				value = this.CreateSafeDateTimeWithBaseTicks(dateTime.Ticks % 10000000);
