@@ -43,8 +43,9 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 			if (!IsFormat(format))
 				format = "D";
 
-			// Generate the standard string value
-			result = guid.Value.ToString(format);
+			// Generate the standard string value ('C' has no framework specifier; it takes the form its mask takes)
+			Parse(format, out string standardFormat);
+			result = guid.Value.ToString(standardFormat);
 
 			// If the first character of format is not uppercase, force the string into lowercase
 			if (!char.IsUpper(format[0]))

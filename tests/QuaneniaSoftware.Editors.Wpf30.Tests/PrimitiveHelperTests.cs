@@ -1,0 +1,30 @@
+using System;
+using System.Globalization;
+using System.Threading;
+using System.Windows;
+using QuaneniaSoftware.Windows.Controls.Editors.Primitives;
+using Xunit;
+
+namespace QuaneniaSoftware.Editors.Wpf30.Tests
+{
+    // The part groups and edit boxes show a value as text through these helpers and read it back from the same text
+    // (the automation peers hand that text on). The list separator is ',' or, where ',' is the decimal separator, ';'.
+    public class PrimitiveHelperTests
+    {
+        private static void InCulture(string name, Action action)
+        {
+            var old = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
+            try { action(); }
+            finally { Thread.CurrentThread.CurrentCulture = old; }
+        }
+
+        [Fact]
+        public void Guid_C_format_is_written_in_the_D_form_its_mask_takes()
+        {
+            var guid = new Guid("0f8fad5b-d9cb-469f-a165-70867728950e");
+            Assert.Equal("0F8FAD5B-D9CB-469F-A165-70867728950E", GuidHelper.ToString(guid, "C"));
+            Assert.Equal("0f8fad5b-d9cb-469f-a165-70867728950e", GuidHelper.ToString(guid, "c"));
+        }
+    }
+}
