@@ -26,5 +26,14 @@ namespace QuaneniaSoftware.Editors.Wpf30.Tests
             Assert.Equal("0F8FAD5B-D9CB-469F-A165-70867728950E", GuidHelper.ToString(guid, "C"));
             Assert.Equal("0f8fad5b-d9cb-469f-a165-70867728950e", GuidHelper.ToString(guid, "c"));
         }
+
+        [Fact]
+        public void Int32Rect_text_is_read_number_by_number()
+        {
+            InCulture("en-US", () => {
+                Assert.Equal(new Int32Rect(-1, 20, 300, 4), Int32RectHelper.Parse("-1 20 300 4", "D"));
+                Assert.Equal(new Int32Rect(-1, 20, 300, 4), Int32RectHelper.Parse(Int32RectHelper.ToString(new Int32Rect(-1, 20, 300, 4), "D"), "D"));
+            });
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 		public static Int32Rect? Parse(string text, string propertyName)
 		{
 			// Use a regex to find 4 numbers
-			String pattern = @"^\s*(-?(\d+(" + Int32Helper.NumberDecimalSeparator + @"\d+)?))\s+(-?(\d+(" + Int32Helper.NumberDecimalSeparator + @"\d+)?))\s+(-?(\d+(" + Int32Helper.NumberDecimalSeparator + @"\d+)?))\s+(-?(\d+(" + Int32Helper.NumberDecimalSeparator + @"\d+)?))\s*$";
+			String pattern = @"^\s*(-?(?:\d+(?:" + Int32Helper.NumberDecimalSeparator + @"\d+)?))[\s" + Int32Helper.NumberDecimalSeparator + @"]+(-?(?:\d+(?:" + Int32Helper.NumberDecimalSeparator + @"\d+)?))[\s" + Int32Helper.NumberDecimalSeparator + @"]+(-?(?:\d+(?:" + Int32Helper.NumberDecimalSeparator + @"\d+)?))[\s" + Int32Helper.NumberDecimalSeparator + @"]+(-?(?:\d+(?:" + Int32Helper.NumberDecimalSeparator + @"\d+)?))\s*$";
 
 			if (!String.IsNullOrEmpty(text)) {
 				// Parse
