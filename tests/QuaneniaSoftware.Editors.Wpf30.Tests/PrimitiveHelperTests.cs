@@ -35,5 +35,15 @@ namespace QuaneniaSoftware.Editors.Wpf30.Tests
                 Assert.Equal(new Int32Rect(-1, 20, 300, 4), Int32RectHelper.Parse(Int32RectHelper.ToString(new Int32Rect(-1, 20, 300, 4), "D"), "D"));
             });
         }
+
+        [Fact]
+        public void Double_pairs_and_rects_read_back_their_own_text()
+        {
+            foreach (var culture in new[] { "en-US", "de-DE" }) {
+                InCulture(culture, () => {
+                    Assert.Equal(new Vector(-12.5, 340), VectorHelper.Parse(VectorHelper.ToString(new Vector(-12.5, 340), "G"), "G"));
+                });
+            }
+        }
     }
 }

@@ -40,7 +40,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 		public static string ToString(Vector? value, string cultureString) {
 			if (!value.HasValue) return null;
 
-			string sJoin = DoubleHelper.NumberDecimalSeparator + ", ";
+			string sJoin = DoubleHelper.NumberDecimalSeparator + " ";
 			StringBuilder sb = new StringBuilder();
 			sb.Append(DoubleHelper.ToString(value.Value.X, cultureString));
 			sb.Append(sJoin);
