@@ -41,9 +41,18 @@ namespace QuaneniaSoftware.Editors.Wpf30.Tests
         {
             foreach (var culture in new[] { "en-US", "de-DE" }) {
                 InCulture(culture, () => {
+                    Assert.Equal(new Size(12.5, 340), SizeHelper.Parse(SizeHelper.Format(new Size(12.5, 340), "G"), "G"));
+                    Assert.Equal(new Point(-12.5, 340), PointHelper.Parse(PointHelper.Format(new Point(-12.5, 340), "G"), "G"));
+                    Assert.Equal(new Rect(-1.5, 20, 300, 4), RectHelper.Parse(RectHelper.Format(new Rect(-1.5, 20, 300, 4), "G"), "G"));
                     Assert.Equal(new Vector(-12.5, 340), VectorHelper.Parse(VectorHelper.ToString(new Vector(-12.5, 340), "G"), "G"));
                 });
             }
+        }
+
+        [Fact]
+        public void Point_with_one_number_is_no_point()
+        {
+            InCulture("en-US", () => Assert.Null(PointHelper.Parse("12,", "G")));
         }
     }
 }

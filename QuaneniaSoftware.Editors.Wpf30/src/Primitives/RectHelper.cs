@@ -28,7 +28,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 			if (!string.IsNullOrEmpty(text)) {
 				string pattern = string.Format(
 					CultureInfo.InvariantCulture,
-					@"^\s*({0})[\s,]+?({0})[\s,]+?({0})[\s,]+?({0})\s*$",
+					@"^\s*([^\s{0}]+)[\s{0}]+?([^\s{0}]+)[\s{0}]+?([^\s{0}]+)[\s{0}]+?([^\s{0}]+)\s*$",
 					DoubleHelper.NumberDecimalSeparator
 				);
 				Regex regex = new Regex(pattern, RegexOptions.Singleline);
