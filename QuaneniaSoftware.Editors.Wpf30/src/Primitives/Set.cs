@@ -201,11 +201,13 @@ internal class Set<T> : ICollection<T>, ICollection
 
     public bool IsSubsetOf(IEnumerable<T> items)
     {
-        using IEnumerator<T> enumerator = items.GetEnumerator();
+        Set<T> set = new Set<T>(dictionary.Comparer);
+        set.Add(items);
+        using IEnumerator<T> enumerator = GetEnumerator();
         while (enumerator.MoveNext())
         {
             T current = enumerator.Current;
-            if (!Contains(current))
+            if (!set.Contains(current))
             {
                 return false;
             }
