@@ -1,3 +1,4 @@
+using QuaneniaSoftware.Internal.ComponentModel.Regular.Expressions;
 using QuaneniaSoftware.Windows.Controls.Editors.Primitives;
 using Xunit;
 
@@ -15,5 +16,16 @@ namespace QuaneniaSoftware.Editors.Wpf30.Tests
             Assert.True(set.IsSubsetOf(new[] { 1, 2, 3, 4 }));
         }
 
+        [Fact]
+        public void Removing_a_range_takes_it_out_of_every_interval_it_covers()
+        {
+            var set = new RegularExpressionCharacterSet();
+            set.AddRange('a', 'c');
+            set.AddRange('x', 'z');
+
+            Assert.True(set.Remove(new CharacterInterval('b', 'y')));
+
+            Assert.Equal("az", string.Concat(set));
+        }
     }
 }

@@ -744,6 +744,7 @@ namespace QuaneniaSoftware.Internal.ComponentModel.Regular.Expressions
         [SuppressMessage("Microsoft.Naming", "CA1725:ParameterNamesShouldMatchBaseDeclaration", MessageId = "0#")]
         public Boolean Remove(CharacterInterval interval)
         {
+            Boolean removed = false;
             for (Int32 i = 0; i < this.Intervals.Count; i++)
             {
                 CharacterInterval localInterval = this[i];
@@ -768,11 +769,13 @@ namespace QuaneniaSoftware.Internal.ComponentModel.Regular.Expressions
                     if (localInterval.Maximum > interval.Maximum)
                         Add(new CharacterInterval((Char)(interval.Maximum + 1), localInterval.Maximum));
 
-                    return true;
+                    // Look again at this index: later intervals may overlap the removed interval too
+                    removed = true;
+                    i--;
                 }
             }
 
-            return false;
+            return removed;
         }
 
         /// <summary>
