@@ -35,19 +35,19 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
 			RelativeSource templatedParent = new RelativeSource();
 			templatedParent.AncestorType = typeof(SlottedItemsControl);
 
-			Binding bindingMarginLeft = new Binding("Margin");
+			Binding bindingMarginLeft = new Binding("LeftSlotMargin");
 			bindingMarginLeft.RelativeSource = templatedParent;
 			SlottedItemsPresenter.bindingMarginLeft = bindingMarginLeft;
 
-			Binding bindingMargin = new Binding("Margin");
+			Binding bindingMargin = new Binding("CenterSlotMargin");
 			bindingMargin.RelativeSource = templatedParent;
 			SlottedItemsPresenter.bindingMargin = bindingMargin;
 
-			Binding bindingMarginRight = new Binding("Margin");
+			Binding bindingMarginRight = new Binding("CenterSlotHorizontalAlignment");
 			bindingMarginRight.RelativeSource = templatedParent;
 			SlottedItemsPresenter.bindingHorizontalAlignment = bindingMarginRight;
 
-			Binding bindingMarginContent = new Binding("Margin");
+			Binding bindingMarginContent = new Binding("RightSlotMargin");
 			bindingMarginContent.RelativeSource = templatedParent;
 			SlottedItemsPresenter.bindingMarginRight = bindingMarginContent;
 
