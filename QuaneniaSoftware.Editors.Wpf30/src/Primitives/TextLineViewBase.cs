@@ -93,7 +93,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives {
           IList<TextBounds> textBoundsCollection = textLine.GetTextBounds(index, length);
           foreach (TextBounds textBounds in textBoundsCollection) {
             Rect rect = textBounds.Rectangle;
-            if ((lastRect.Width > 0) && (rect.Left - lastRect.Right < 0.01))
+            if ((lastRect.Width > 0) && (Math.Abs(rect.Left - lastRect.Right) < 0.01))
               resultRects[resultRects.Count - 1] = lastRect = new Rect(lastRect.Left, lastRect.Top, rect.Right - lastRect.Left, lastRect.Height);
             else {
               resultRects.Add(rect);
