@@ -50,7 +50,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
     /// Identifies the <see cref="IsNullAllowed"/> dependency property.
     /// </summary>
     [SuppressMessage(@"Microsoft.Design", "CA1000:DoNotDeclareStaticMembersOnGenericTypes")]
-    public static readonly DependencyProperty IsNullAllowedProperty = TypeSpecificPartGroupBase<T>.IsNullAllowedProperty.AddOwner(typeof(TypeSpecificEditBoxBase<T>), new FrameworkPropertyMetadata(null));
+    public static readonly DependencyProperty IsNullAllowedProperty = TypeSpecificPartGroupBase<T>.IsNullAllowedProperty.AddOwner(typeof(TypeSpecificEditBoxBase<T>), new FrameworkPropertyMetadata(false));
 
     /// <summary>
     /// Identifies the <see cref="PartValueCommitTriggers"/> dependency property.
