@@ -59,7 +59,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Themes {
 		/// </summary>
 		public override string Group {
 			get {
-				return "";
+				return EditorsBaseDictionary.GroupName;
 			}
 		}
 
