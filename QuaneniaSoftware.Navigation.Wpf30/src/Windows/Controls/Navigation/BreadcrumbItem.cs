@@ -1168,12 +1168,12 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation {
 		/// </summary>
 		/// <param name="e">Details concerning the item collection change that has occurred.</param>
 		protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e) {
-			// If the expanded item was removed, close off the chain; otherwise refresh its container
+			// If the expanded item was removed, close off the chain; otherwise keep its container, making one only if it has none
 			if (ExpandedItem != null) {
-				if (Items.Contains(ExpandedItem))
-					UpdateExpandedContainer();
-				else
+				if (!Items.Contains(ExpandedItem))
 					ExpandedItem = null;
+				else if (ExpandedContainer == null)
+					UpdateExpandedContainer();
 			}
 			base.OnItemsChanged(e);
 		}
