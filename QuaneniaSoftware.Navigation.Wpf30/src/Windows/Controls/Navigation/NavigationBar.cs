@@ -225,7 +225,7 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation
 		/// <summary>
 		/// Identifies the MaxLargePaneCount dependency property.
 		/// </summary>
-		public static readonly DependencyProperty MaxLargePaneCountProperty = DependencyProperty.Register("MaxLargePaneCount", typeof(int), typeof(NavigationBar), new FrameworkPropertyMetadata(5, new PropertyChangedCallback(MaxLargePaneCountProperty_Changed)), ValidationHelper.ValidateDoubleIsPositive);
+		public static readonly DependencyProperty MaxLargePaneCountProperty = DependencyProperty.Register("MaxLargePaneCount", typeof(int), typeof(NavigationBar), new FrameworkPropertyMetadata(5, new PropertyChangedCallback(MaxLargePaneCountProperty_Changed)), ValidationHelper.ValidateInt32IsPositive);
 
 		#endregion
 		#region MaxPopupHeightProperty

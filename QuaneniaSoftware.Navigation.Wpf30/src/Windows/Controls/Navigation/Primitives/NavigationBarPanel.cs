@@ -31,7 +31,7 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
             typeof(int), 
             typeof(NavigationBarPanel),
             new FrameworkPropertyMetadata(0),
-            ValidationHelper.ValidateDoubleIsPositive
+            ValidationHelper.ValidateInt32IsPositive
         );
         private static readonly DependencyPropertyKey paneHeightPropertyKey = DependencyProperty.RegisterReadOnly(
             "PaneHeight",
@@ -45,7 +45,7 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation.Primitives {
             typeof(int), 
             typeof(NavigationBarPanel),
             new FrameworkPropertyMetadata(0),
-            ValidationHelper.ValidateDoubleIsPositive
+            ValidationHelper.ValidateInt32IsPositive
         );
         private static readonly DependencyPropertyKey smallPaneWidthPropertyKey = DependencyProperty.RegisterReadOnly(
             "SmallPaneWidth",
