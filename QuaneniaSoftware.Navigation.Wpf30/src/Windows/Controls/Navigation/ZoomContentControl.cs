@@ -1719,12 +1719,16 @@ namespace QuaneniaSoftware.Windows.Controls.Navigation {
 			this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(ZoomContentControlCommands.StartZoomIn, new MouseGesture(MouseAction.LeftClick, ModifierKeys.Control)));
 			this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(ZoomContentControlCommands.StartZoomOut, new MouseGesture(MouseAction.LeftClick, ModifierKeys.Control | ModifierKeys.Shift)));
 
-			// Mouse Wheel
-			double wheelDelta = 120 / SystemParameters.WheelScrollLines;
-			this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(ScrollBar.LineUpCommand, new MouseWheelGesture(MouseWheelAction.WheelUp)) { CommandParameter = wheelDelta });
-			this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(ScrollBar.LineDownCommand, new MouseWheelGesture(MouseWheelAction.WheelDown)) { CommandParameter = wheelDelta });
-			this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(ScrollBar.LineLeftCommand, new MouseWheelGesture(MouseWheelAction.WheelUp, ModifierKeys.Shift)) { CommandParameter = wheelDelta });
-			this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(ScrollBar.LineRightCommand, new MouseWheelGesture(MouseWheelAction.WheelDown, ModifierKeys.Shift)) { CommandParameter = wheelDelta });
+			// Mouse Wheel (the system setting scrolls no lines at 0, and a page at a time at -1)
+			int wheelScrollLines = SystemParameters.WheelScrollLines;
+			if (wheelScrollLines != 0) {
+				bool isWheelPaging = (wheelScrollLines < 0);
+				double wheelDelta = (isWheelPaging ? 1 : 120 / wheelScrollLines);
+				this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(isWheelPaging ? ScrollBar.PageUpCommand : ScrollBar.LineUpCommand, new MouseWheelGesture(MouseWheelAction.WheelUp)) { CommandParameter = wheelDelta });
+				this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(isWheelPaging ? ScrollBar.PageDownCommand : ScrollBar.LineDownCommand, new MouseWheelGesture(MouseWheelAction.WheelDown)) { CommandParameter = wheelDelta });
+				this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(isWheelPaging ? ScrollBar.PageLeftCommand : ScrollBar.LineLeftCommand, new MouseWheelGesture(MouseWheelAction.WheelUp, ModifierKeys.Shift)) { CommandParameter = wheelDelta });
+				this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(isWheelPaging ? ScrollBar.PageRightCommand : ScrollBar.LineRightCommand, new MouseWheelGesture(MouseWheelAction.WheelDown, ModifierKeys.Shift)) { CommandParameter = wheelDelta });
+			}
 			this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(ZoomContentControlCommands.ZoomInToPoint, new MouseWheelGesture(MouseWheelAction.WheelUp, ModifierKeys.Control)));
 			this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(ZoomContentControlCommands.ZoomInToPoint, new MouseWheelGesture(MouseWheelAction.WheelUp, ModifierKeys.Control | ModifierKeys.Shift)));
 			this.InputBindings.Add(new ZoomContentControl.CustomInputBinding(ZoomContentControlCommands.ZoomOutFromPoint, new MouseWheelGesture(MouseWheelAction.WheelDown, ModifierKeys.Control)));
