@@ -1229,9 +1229,9 @@
                 if (!this.IsVirtualSpaceEnabled) {
                     ScrollViewer scrollViewer = LogicalTreeHelper.GetParent(this) as ScrollViewer;
                     if (scrollViewer != null) {
-                        if (scrollViewer.ComputedHorizontalScrollBarVisibility != Visibility.Collapsed)
-                            viewportSize.Width += SystemParameters.VerticalScrollBarWidth;
                         if (scrollViewer.ComputedVerticalScrollBarVisibility != Visibility.Collapsed)
+                            viewportSize.Width += SystemParameters.VerticalScrollBarWidth;
+                        if (scrollViewer.ComputedHorizontalScrollBarVisibility != Visibility.Collapsed)
                             viewportSize.Height += SystemParameters.HorizontalScrollBarHeight;
                     }
                 }
