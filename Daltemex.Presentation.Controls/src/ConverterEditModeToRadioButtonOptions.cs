@@ -29,9 +29,9 @@ namespace Daltemex.Presentation.Controls
     {
       if (parameter is ConverterEditMode)
       {
-        // Called when a radio button changes, so the mode it stands for is returned whether the
-        // button was checked or unchecked.
-        return (ConverterEditMode)parameter;
+        // Called when a radio button changes. Only the checked button writes the mode it stands
+        // for; the button being unchecked leaves the source as it is.
+        return Equals(value, true) ? parameter : Binding.DoNothing;
       }
       
       // Returned when the parameter is not an edit mode.

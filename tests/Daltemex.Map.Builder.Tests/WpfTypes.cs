@@ -7,9 +7,10 @@ namespace Daltemex.MapBuilder.Tests
 {
     /// <summary>
     /// Test support, not a stand-in of the program: Mono has no PresentationFramework, and 017's validation rules and
-    /// thumb-state converter derive from its ValidationRule and implement its IMultiValueConverter. For them to load in
-    /// a test, that assembly is answered, when Mono asks for it, with a dynamic assembly holding only ValidationRule,
-    /// ValidationResult and IMultiValueConverter (same names and members). The tests name none of these types.
+    /// thumb-state converter derive from its ValidationRule and implement its IMultiValueConverter (025's converters its
+    /// IValueConverter, giving back its Binding.DoNothing). For them to load in a test, that assembly is answered, when
+    /// Mono asks for it, with a dynamic assembly holding only ValidationRule, ValidationResult, IMultiValueConverter,
+    /// IValueConverter and Binding.DoNothing (same names and members). The tests name none of these types.
     /// </summary>
     internal static class WpfTypes
     {
@@ -73,6 +74,19 @@ namespace Daltemex.MapBuilder.Tests
             converter.DefineMethod("Convert", Abstract, typeof(object), new[] { typeof(object[]), typeof(Type), typeof(object), typeof(CultureInfo) });
             converter.DefineMethod("ConvertBack", Abstract, typeof(object[]), new[] { typeof(object), typeof(Type[]), typeof(object), typeof(CultureInfo) });
             converter.CreateType();
+
+            var valueConverter = module.DefineType("System.Windows.Data.IValueConverter", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract);
+            valueConverter.DefineMethod("Convert", Abstract, typeof(object), new[] { typeof(object), typeof(Type), typeof(object), typeof(CultureInfo) });
+            valueConverter.DefineMethod("ConvertBack", Abstract, typeof(object), new[] { typeof(object), typeof(Type), typeof(object), typeof(CultureInfo) });
+            valueConverter.CreateType();
+
+            var binding = module.DefineType("System.Windows.Data.Binding", TypeAttributes.Public | TypeAttributes.Class);
+            var doNothing = binding.DefineField("DoNothing", typeof(object), FieldAttributes.Public | FieldAttributes.Static | FieldAttributes.InitOnly);
+            il = binding.DefineTypeInitializer().GetILGenerator();
+            il.Emit(OpCodes.Newobj, typeof(object).GetConstructor(Type.EmptyTypes));
+            il.Emit(OpCodes.Stsfld, doNothing);
+            il.Emit(OpCodes.Ret);
+            binding.CreateType();
             return assembly;
         }
 
