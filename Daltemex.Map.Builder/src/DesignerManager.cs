@@ -1953,9 +1953,9 @@ namespace Daltemex.MapBuilder
                  if (parentFolder == null)
                  {
                      // save state to file system
-                     SaveDesignerToFileSystem(designer, fullName);
+                     bool saved = SaveDesignerToFileSystem(designer, fullName);
                      UpdateDesignerVars(designer);
-                     return true;
+                     return saved;
                  }
                  else if (parentFolder != null) // save to the data server
                  {
@@ -2130,6 +2130,8 @@ namespace Daltemex.MapBuilder
                           designer.IsModified = false;
                           return true;
                       }
+                      // The definition was not saved, whatever the images' result.
+                      retVal = false;
                       UpdateDesignerVars(designer);
                   }
 
