@@ -42,8 +42,10 @@ namespace ComponentArt.Win.UI.Input
         #endregion
 
         #region SingleValueRangeMultiplier DP
+        // Zero or negative multipliers are refused before they are stored; a zero step would
+        // never advance the master point loop.
         public static readonly DependencyProperty SingleValueRangeMultiplierProperty = DependencyProperty.Register(
-      "SingleValueRangeMultiplier", typeof(int), typeof(DateChartAxis), new PropertyMetadata((int)1, new PropertyChangedCallback(OnSingleValueRangeMultiplierPropertyChanged)));
+      "SingleValueRangeMultiplier", typeof(int), typeof(DateChartAxis), new PropertyMetadata((int)1, new PropertyChangedCallback(OnSingleValueRangeMultiplierPropertyChanged)), new ValidateValueCallback(v => (int)v >= 1));
 
         private static void OnSingleValueRangeMultiplierPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

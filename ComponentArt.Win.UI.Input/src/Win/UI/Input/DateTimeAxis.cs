@@ -178,8 +178,10 @@ namespace ComponentArt.Win.UI.Input
         #endregion
 
         #region TickMarkIntervalMultiplier DP
+        // Zero or negative multipliers are refused before they are stored; a zero step would
+        // never advance the tick loop.
         public static readonly DependencyProperty TickMarkIntervalMultiplierProperty = DependencyProperty.Register(
-      "TickMarkIntervalMultiplier", typeof(int), typeof(DateTimeAxis), new PropertyMetadata(1, new PropertyChangedCallback(OnTickMarkIntervalMultiplierPropertyChanged)));
+      "TickMarkIntervalMultiplier", typeof(int), typeof(DateTimeAxis), new PropertyMetadata(1, new PropertyChangedCallback(OnTickMarkIntervalMultiplierPropertyChanged)), new ValidateValueCallback(v => (int)v >= 1));
 
         private static void OnTickMarkIntervalMultiplierPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
