@@ -1177,10 +1177,11 @@ namespace Daltemex.MapBuilder
 
                 var originVisual = this.DrawingSurface.GetObjectWithId(origin.Id);
                 ConnectionVisual conV = null;
-                // If the head is null or has no arch from the origin, conV stays null and only the
-                // model link is removed. Null request args also mean the completion handler does
-                // not touch visuals.
-                originVisual.Arches.TryGetValue(head, out conV);
+                // If the head is null, the origin is not shown on the current area, or it has no
+                // arch to the head, conV stays null and only the model link is removed. Null
+                // request args also mean the completion handler does not touch visuals.
+                if (originVisual != null && head != null)
+                    originVisual.Arches.TryGetValue(head, out conV);
 
                 this._MapContainer.RemoveMapLink(origin, head, null);
                 this.IsModified = true;
