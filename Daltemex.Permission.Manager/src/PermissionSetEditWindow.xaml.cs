@@ -344,6 +344,15 @@ namespace Daltemex.Permission.Manager
                             {
                                 accessSet |= AccessAttributes.BackboneCoreSystemReadPermission;
                             }
+
+                            if (PermissionSetting.Write == null && existingDetail.Write == true)
+                            {
+                                accessSet |= AccessAttributes.Write;
+                            }
+                            if (PermissionSetting.Write == true)
+                            {
+                                accessSet |= AccessAttributes.Write;
+                            }
                             #endregion
                         }
 
