@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -89,8 +90,17 @@ namespace Daltemex.Permission.Manager
                             PermissionData.PermissionSet.PermissionList.Clear();
                         }
 
-                        // The selected identities are never put into the list. The list box is
-                        // only bound to the current permission list.
+                        // Each selected identity not yet in the list is added with default rights,
+                        // matched on name, type, forest and domain, and tracked as added.
+                        foreach (var identity in selectedIdentities)
+                        {
+                            if (!PermissionData.PermissionSet.PermissionList.Any(id => id.CoreIdentity.Name == identity.Name && id.CoreIdentity.TypeOfIdentity == identity.TypeOfIdentity && id.CoreIdentity.Forest == identity.Forest && id.CoreIdentity.Domain == identity.Domain))
+                            {
+                                var holder = new IdentityAccessHolder(identity);
+                                PermissionData.PermissionSet.PermissionList.Add(holder);
+                                _AddedItems.Add(holder);
+                            }
+                        }
                         listBoxUsersOrGroups.ItemsSource = PermissionData.PermissionSet.PermissionList;
                     }
                 }
