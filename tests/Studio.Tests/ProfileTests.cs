@@ -1,5 +1,6 @@
 using System.IO;
 using System.Xml;
+using System.Xml.Serialization;
 using Daltemex.Studio.Modules;
 using Xunit;
 
@@ -38,6 +39,24 @@ namespace Daltemex.Studio.Tests
             }
 
             Assert.Equal("Kept", read.ModuleName);
+        }
+
+        [Fact]
+        public void LastUsed_RoundTripsThroughXmlSerializer()
+        {
+            var serializer = new XmlSerializer(typeof(LastUsed));
+            var text = new StringWriter();
+            serializer.Serialize(text, new LastUsed { ModuleName = "Schedule Builder", DateTime = "6/10/2025 9:00 AM", Version = "8.01.0.0" });
+
+            using (var reader = XmlReader.Create(new StringReader(text.ToString())))
+            {
+                var read = (LastUsed)serializer.Deserialize(reader);
+
+                Assert.Equal("Schedule Builder", read.ModuleName);
+                Assert.Equal("8.01.0.0", read.Version);
+                // The element is read to its end, as a list of them needs.
+                Assert.True(reader.EOF);
+            }
         }
     }
 }

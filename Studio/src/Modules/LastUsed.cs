@@ -19,13 +19,18 @@ namespace Daltemex.Studio.Modules
 
         public void ReadXml(XmlReader reader)
         {
-            // Reads attributes only and does not advance the reader; an element other than
-            // LastUsedItem leaves all properties unchanged.
+            // The profile's setting hands the LastUsedItem itself; XmlSerializer hands the element
+            // around it that WriteXml writes into, which is entered here and read to its end.
+            bool wrapped = !reader.IsStartElement("LastUsedItem") && reader.NodeType == XmlNodeType.Element && !reader.IsEmptyElement;
+            if (wrapped) reader.ReadStartElement();
+            // An element other than LastUsedItem leaves all properties unchanged.
             if (!reader.IsStartElement("LastUsedItem")) return;
 
             ModuleName = reader.GetAttribute("ModuleName");
             DateTime = reader.GetAttribute("DateTime");
             Version = reader.GetAttribute("Version");
+            reader.Skip();
+            if (wrapped) reader.ReadEndElement();
         }
 
         public void WriteXml(XmlWriter writer)
