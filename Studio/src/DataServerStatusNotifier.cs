@@ -78,9 +78,10 @@ namespace Daltemex.Studio
             CloseExistingMessage();
 
             //The dataserver is special as it carries a user option
-            //for the status change dialog.
-            if (source == ConnectChangeSource.DataServer && Profile.Current.ShowConnectionStatusChangeDialog)
+            //for the status change dialog; with the option off nothing is shown.
+            if (source == ConnectChangeSource.DataServer)
             {
+                if (!Profile.Current.ShowConnectionStatusChangeDialog) return;
                 if (connected)
                 {
                     //Only show that we're connected
@@ -92,7 +93,7 @@ namespace Daltemex.Studio
             }
             else
             {
-                //Other sources, or the data server with the option off
+                //Other sources
 
                 if (connected) ShowSourceConnected(source);
                 else ShowSourceNotConnected(source);
