@@ -147,16 +147,16 @@ namespace Daltemex.Studio.Modules
         }
 
         /// <summary>
-        /// A module with no code is always available; otherwise it needs ShowServices on, or its
-        /// first ';' field equal to "SERVICE" (case-sensitive), e.g. "SERVICE;x" passes,
-        /// "service;x" does not.
+        /// A module with no code is always available; a service module, whose first ';' field is
+        /// "SERVICE" (case-sensitive: "SERVICE;x" is one, "service;x" is not), needs ShowServices
+        /// on; any other code is available.
         /// </summary>
         private static bool IsUserAvailable(ModuleProperties studioProperties)
         {
             if (string.IsNullOrEmpty(studioProperties.Code)) return true;
             if (ModuleManager.ShowServices) return true;
             string[] codes = studioProperties.Code.Split(';');
-            return codes[0] == "SERVICE";
+            return codes[0] != "SERVICE";
         }
 
         private static void StudioModuleSuccessfully(
