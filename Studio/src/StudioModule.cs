@@ -81,12 +81,11 @@ namespace Daltemex.Studio
 
             var newsService = new NewsService();
 
-            // Both fields take the same NewsAndAnnouncements property of one service, so both
-            // handlers may see the same sender and the feed is only read when it matches _Feed.
+            // Both fields take the same NewsAndAnnouncements feed of one service, so it is handled
+            // once; each refresh builds a document for each view from it.
             _Feed = newsService.NewsAndAnnouncements;
             _Feed.Refreshed += NewsAndAnnouncements_Loaded;
             _FeedClassic = newsService.NewsAndAnnouncements;
-            _FeedClassic.Refreshed += NewsAndAnnouncements_Loaded;
 
             // Runs once now and again on every UI culture change, which rebuilds the
             // getting-started tree in the new language.
