@@ -225,7 +225,7 @@ namespace Daltemex.DataManager
 
             // Inside a newly created folder nothing can exist yet, so the file is appended
             // straight away without waiting for resolution.
-            if (isParentNewFolder || String.Compare(pointer.Path, parentFolder.Pointer.FullPath, true) != 0)
+            if (pointer != null && (isParentNewFolder || String.Compare(pointer.Path, parentFolder.Pointer.FullPath, true) != 0))
             {
                 FileImportContainer container = new FileImportContainer() { State = FileImportState.Resolved, FilePath = filePath, Pointer = pointer, Parent = parentFolder};
                 _CurrentFiles.Add(pointer.FullPath, container);
