@@ -28,6 +28,7 @@ namespace Daltemex.Presentation.Design
         public ArrangeOperation Operation { get; private set; }
         
         IServiceProvider _ServiceProvider;
+        List<KeyValuePair<int, string>> _RedoZones;
 
         public ArrangeZoneUndoAction(IEnumerable<KeyValuePair<int, string>> orderedZones, ArrangeOperation operation, IServiceProvider serviceProvider)
         {
@@ -50,6 +51,12 @@ namespace Daltemex.Presentation.Design
                 throw new Exception("OrderedZones is null");
             }
 
+            // A SetIndex action keeps no target index, so the indexes it left are taken here for redo.
+            if (Operation == ArrangeOperation.SetIndex)
+            {
+                _RedoZones = OrderedZones.Select(kv => new KeyValuePair<int, string>(System.Windows.Controls.Panel.GetZIndex(GetZone(kv.Value)), kv.Value)).OrderBy(kv => kv.Key).ToList();
+            }
+
             // Indexes are restored in the enumeration order of OrderedZones, so each SetIndex can
             // shift zones already placed; the order the pairs were supplied in matters.
             foreach (KeyValuePair<int, string> kv in OrderedZones)
@@ -70,7 +77,7 @@ namespace Daltemex.Presentation.Design
         }
 
         /// <summary>
-        /// SetIndex has no case here, so redoing a SetIndex action changes nothing.
+        /// SetIndex puts the zones back at the indexes UndoCore found them at, lowest first.
         /// </summary>
         void PerformOperation(ArrangeOperation operation)
         {
@@ -115,6 +122,13 @@ namespace Daltemex.Presentation.Design
                             Daltemex.Presentation.Zones.BaseZone z = GetZone(kv.Value);
                             z.Parent.SetIndex(z, index);
                         }
+                    }
+                    break;
+                case ArrangeOperation.SetIndex:
+                    foreach (KeyValuePair<int, string> kv in _RedoZones)
+                    {
+                        Daltemex.Presentation.Zones.BaseZone z = GetZone(kv.Value);
+                        z.Parent.SetIndex(z, kv.Key);
                     }
                     break;
             }
