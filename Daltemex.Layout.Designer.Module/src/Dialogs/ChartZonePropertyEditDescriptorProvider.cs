@@ -662,8 +662,7 @@ namespace Daltemex.Presentation.Design.Dialogs
             {
                 switch (zone.ChartType.Value)
                 {
-                    // Funnel charts hide every style entry and the grid, including FunnelStyle
-                    // itself.
+                    // Funnel charts keep FunnelStyle but hide the other styles and the grid.
                     case ChartType.HorizontalFunnel:
                     case ChartType.HorizontalFunnel100XAxis:
                     case ChartType.VerticalFunnel:
@@ -671,20 +670,20 @@ namespace Daltemex.Presentation.Design.Dialogs
                         {
                             var excludeProperNames = new[]
                             {
-                                "FunnelStyle", "BarStyle", "AreaStyle", "PointMarkerStyle", "LineStyle", "ShowGrid"
+                                "BarStyle", "AreaStyle", "PointMarkerStyle", "LineStyle", "ShowGrid"
                             };
                             Func<IPropertyEditDescriptor, bool> filterFunc = ped => !excludeProperNames.Contains(ped.Name, StringComparer.OrdinalIgnoreCase);
                             filtered = allDescriptors.Where(filterFunc).ToArray();
                         }
                         break;
-                    // Pie and doughnut charts keep FunnelStyle but hide the other styles and the
-                    // grid.
+                    // Pie and doughnut charts hide every style entry and the grid, including
+                    // FunnelStyle.
                     case ChartType.Pie:
                     case ChartType.Doughnut:
                         {
                             var excludeProperNames = new[]
                             {
-                                "BarStyle", "AreaStyle", "PointMarkerStyle", "LineStyle", "ShowGrid"
+                                "FunnelStyle", "BarStyle", "AreaStyle", "PointMarkerStyle", "LineStyle", "ShowGrid"
                             };
                             Func<IPropertyEditDescriptor, bool> filterFunc = ped => !excludeProperNames.Contains(ped.Name, StringComparer.OrdinalIgnoreCase);
                             filtered = allDescriptors.Where(filterFunc).ToArray();
