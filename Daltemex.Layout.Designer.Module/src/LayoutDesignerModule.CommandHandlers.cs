@@ -465,7 +465,7 @@ namespace Daltemex.Presentation.Design
         private void ExecuteToggleSnapLines(object sender, ExecutedRoutedEventArgs e)
         {
             if (_currentDesigner != null)
-                _currentDesigner.SnapToGridEnabled = !_currentDesigner.SnapToGridEnabled;
+                _currentDesigner.SnapManager.SnapToZone = !_currentDesigner.SnapManager.SnapToZone;
         }
 
         private void ExecuteToggleSnapToGrid(object sender, ExecutedRoutedEventArgs e)
