@@ -1,12 +1,17 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 using Daltemex.Moxie.PropertyEditor;
 using Daltemex.Presentation.Design;
 using Daltemex.Presentation.Design.Dialogs;
 using Strings = Daltemex.Presentation.Design.Properties.Resources;
 using Daltemex.Presentation.Design.Views.Ribbon;
+using Daltemex.Presentation.Design.Views.Ribbon.Dimensions;
 using Daltemex.Presentation.Design.Views.Ribbon.WebZoneTypeSelector;
 using Daltemex.Data;
 using Daltemex.Data.Tests;
+using Daltemex.Presentation;
+using Daltemex.Presentation.Controls;
 using Daltemex.Presentation.Players;
 using Daltemex.Presentation.Zones;
 using Daltemex.Presentation.Zones.Resources;
@@ -155,6 +160,51 @@ namespace Daltemex.LayoutDesigner.Tests
                 Assert.Null(model.SelectedPlayer);
                 Assert.False(model.OKCommand.CanExecute(null));
             }
+        }
+    }
+
+    public class DimensionRibbonTests
+    {
+        public DimensionRibbonTests()
+        {
+            WpfTypes.Register();
+        }
+
+        sealed class DimensionView : IDimensionPropertiesView
+        {
+            public IDimensionPropertiesViewModel Model { get; set; }
+        }
+
+        sealed class ZoneManager : IZonePropertyManager
+        {
+            public PropertyType Requested = PropertyType.Unset;
+            public event System.EventHandler<PropertyTypeChangedEventArgs> ItemPropertyTypeChanged { add { } remove { } }
+            public IList<PropertyWrapper> PropertyWrappers { get; } = new List<PropertyWrapper>();
+            public IItemList<DependencyObject> SelectedItems { get; } = new ItemList<DependencyObject>();
+            public void ClearPropertyExtension(DependencyObject target, DependencyProperty property) { }
+            public void SetProperty(IEnumerable<DependencyObject> zones, DependencyProperty property, object value) { }
+            public void SetProperty(DependencyObject target, DependencyProperty property, object value) { }
+            public bool TrySetProperty(DependencyObject target, DependencyProperty property, object value) { return false; }
+            public void SetBinding(DependencyObject target, DependencyProperty property, PropertyBinding binding) { }
+            public void SetAnimation(DependencyObject target, DependencyProperty property, System.Windows.Media.Animation.AnimationTimeline animation) { }
+            public PropertyType GetPropertyType(DependencyObject target, DependencyProperty property) { return PropertyType.Static; }
+            public bool CanSetProperty(DependencyObject target, DependencyProperty property) { return true; }
+            public bool TryChangePropertyType(IEnumerable<DependencyObject> targets, DependencyProperty property, PropertyType propertyType)
+            {
+                Requested = propertyType;
+                return true;
+            }
+        }
+
+        [Fact]
+        public void TheTypeMenuSwitchesADimensionToAnimated()
+        {
+            var manager = new ZoneManager();
+            var model = new DimensionPropertiesViewModel(new DimensionView(), manager);
+            var top = DependencyProperty.Register("Top", typeof(double), typeof(DimensionRibbonTests));
+
+            model.ChangePropertyTypeAnimated.Execute(new PropertyWrapper("Top", null, top, default(PropertyGroup), manager));
+            Assert.Equal(PropertyType.Animated, manager.Requested);
         }
     }
 }

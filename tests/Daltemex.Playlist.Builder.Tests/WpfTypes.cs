@@ -6,10 +6,11 @@ using System.Reflection.Emit;
 /// <summary>
 /// Test support, not a stand-in of the program: Mono has no PresentationCore or PresentationFramework, and the
 /// builder's converters and validation rules implement WPF's converter interfaces and rule class, its helpers keep
-/// cursors in fields, and one converter answers a Visibility. For those classes to load in a test, Mono's requests for
-/// the two assemblies are answered with dynamic assemblies holding only these types (same names and members); nothing
-/// of a window is in them. Mono remembers a reference it could not resolve, so Register runs before any of them loads
-/// and the tests name no WPF type themselves.
+/// cursors in fields, one converter answers a Visibility, and the designer's property manager takes an animation. For
+/// those classes to load in a test, Mono's requests for the two assemblies are answered with dynamic assemblies holding
+/// only these types (same names and members); nothing of a window is in them. Mono remembers a reference it could not
+/// resolve, so Register runs before any of them loads and the tests name no WPF type themselves, but in a signature
+/// they implement.
 /// </summary>
 internal static class WpfTypes
 {
@@ -52,6 +53,7 @@ internal static class WpfTypes
         visibility.DefineLiteral("Collapsed", 2);
         visibility.CreateType();
         module.DefineType("System.Windows.Input.Cursor", TypeAttributes.Public | TypeAttributes.Sealed).CreateType();
+        module.DefineType("System.Windows.Media.Animation.AnimationTimeline", TypeAttributes.Public | TypeAttributes.Abstract).CreateType();
         return module.Assembly;
     }
 

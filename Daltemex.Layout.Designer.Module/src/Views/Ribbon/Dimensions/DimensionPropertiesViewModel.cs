@@ -49,6 +49,7 @@ namespace Daltemex.Presentation.Design.Views.Ribbon.Dimensions
         public DimensionPropertiesViewModel(IDimensionPropertiesView view, IZonePropertyManager propertyManager)
         {
             _StaticCommand = new DelegateCommand<PropertyWrapper>(ExecuteStatic);
+            _AnimatedCommand = new DelegateCommand<PropertyWrapper>(ExecuteAnimated);
             _DataBoundCommand = new DelegateCommand<PropertyWrapper>(ExecuteDataBound);
 
             // Each wrapper may be absent from the manager, so it is null-checked before its
@@ -83,6 +84,14 @@ namespace Daltemex.Presentation.Design.Views.Ribbon.Dimensions
             }
         }
 
+        private void ExecuteAnimated(PropertyWrapper wrapper)
+        {
+            if (wrapper != null)
+            {
+                wrapper.TryChangeProperty(PropertyType.Animated);
+            }
+        }
+
         private void ExecuteDataBound(PropertyWrapper wrapper)
         {
             if (wrapper != null)
@@ -91,9 +100,6 @@ namespace Daltemex.Presentation.Design.Views.Ribbon.Dimensions
             }
         }
 
-        /// <summary>
-        /// The animated command is never assigned here, so ChangePropertyTypeAnimated stays null.
-        /// </summary>
         private DelegateCommand<PropertyWrapper> _StaticCommand, _AnimatedCommand, _DataBoundCommand;
     }
 }
