@@ -4,8 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Daltemex.Script.Execution.ScriptExecutionLogs;
+using Daltemex.Common;
 using Daltemex.Data;
 using Daltemex.Data.Tests;
+using Daltemex.IdType.IdTypeConstants;
 using Daltemex.Script.Execution.Validation;
 using Xunit;
 
@@ -131,6 +133,32 @@ namespace Daltemex.Script.Execution.Tests
 
             Assert.True(errors == null, errors == null ? null : string.Join("\n", errors));
             Assert.Contains("folders: True True", lines);
+        }
+
+        [Fact]
+        public void Run_ApplicationListCleared_LaterRunListsNoApplication()
+        {
+            var player = _Fixture.Connect(new Guid(KnownMoxieFullTrustApps.PlayerApplicationGuid), "Cleared Player", new Version(6, 0));
+            // An empty Data folder: the properties asked for are answered as not found.
+            _Fixture.On(() => player.AppendPublishFolder(player.ApplicationRemoteFolder, "Data"));
+            DataServerFixture.WaitFor(() => _Fixture.On(() => _Connection.ResolvePointer("||System|Installed|Cleared Player|Data").IsValid));
+            var lines = new List<string>();
+            Func<bool> listed = () =>
+            {
+                string[] errors = null;
+                var runner = new ScriptRunner("Application.SetResponseTimeOut(5)\nDebug.WriteLine('apps: %s' % [a.Name for a in Application.GetMoxieApplications()])\n");
+                runner.DebugMessageWritten += (s, e) => lines.Add(e.Message);
+                runner.RunFailed += (s, e) => errors = e.Errors;
+                runner.Run(_Connection, null, null, false);
+                Assert.True(errors == null, errors == null ? null : string.Join("\n", errors));
+                return lines.Last(l => l.StartsWith("apps: ")) == "apps: ['Cleared Player']";
+            };
+            DataServerFixture.WaitFor(listed);
+
+            _Fixture.On(() => _Connection.GetDynamicList(IdTypeConstants.DynamicApplicationListConstant).DataFolders.Clear());
+
+            listed();
+            Assert.Equal("apps: []", lines.Last(l => l.StartsWith("apps: ")));
         }
 
         [Fact]

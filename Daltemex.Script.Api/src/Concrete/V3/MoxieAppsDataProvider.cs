@@ -332,8 +332,10 @@ namespace Daltemex.Script.Api.Concrete.V3
             else if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Reset)
             {
                 // This filter keeps only removed folders of a known type; null entries are left
-                // out.
-                BackboneDataFolder[] removedFolders = e.OldItems.Cast<BackboneDataFolder>().Where(f => f != null
+                // out. A Reset carries no old items: the cached applications whose folders are no
+                // longer in the list are the removed ones.
+                BackboneDataFolder[] removedFolders = (e.OldItems != null ? e.OldItems.Cast<BackboneDataFolder>()
+                    : _appStorage.Values.Select(a => a.Folder).Where(f => !_dynamicList.DataFolders.Contains(f))).Where(f => f != null
                     && GetFolderKnownApplicationType(f) != KnownMoxieFullTrustApps.KnownMoxieApp.Unknown).ToArray<BackboneDataFolder>();
                 if (removedFolders.Length > 0)
                 {
