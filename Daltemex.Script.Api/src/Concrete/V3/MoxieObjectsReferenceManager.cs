@@ -49,11 +49,12 @@ namespace Daltemex.Script.Api.Concrete.V3
 
 			string locator = dataItem.Pointer.FullPath;
 			ReferenceCounter<BackboneDataItem> cnt = null;
-			// An existing entry is left unchanged. A new entry starts with no increment and no
-			// property-change subscription, unlike entries added through AddReference.
+			// An existing entry is left unchanged. A new entry starts with no increment, unlike
+			// entries added through AddReference, and is followed through renames and deletion.
 			if (!this._allItemsUsedByScripts.TryGetValue(locator, out cnt))
 			{
 				this._allItemsUsedByScripts.Add(locator, new ReferenceCounter<BackboneDataItem>(locator, dataItem));
+				dataItem.PropertyChanged += this.DataItem_PropertyChanged;
 			}
 		}
 
@@ -70,6 +71,7 @@ namespace Daltemex.Script.Api.Concrete.V3
 			if (!this._allFoldersUsedByScripts.TryGetValue(locator, out cnt))
 			{
 				this._allFoldersUsedByScripts.Add(locator, new ReferenceCounter<BackboneDataFolder>(locator, folder));
+				folder.PropertyChanged += this.Folder_PropertyChanged;
 			}
 		}
 
