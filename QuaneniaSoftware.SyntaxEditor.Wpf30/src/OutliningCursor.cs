@@ -730,9 +730,11 @@ internal class OutliningCursor
 				continue;
 			}
 
-			this.PopNode();
 			if (!removed)
+			{
+				this.PopNode();
 				this.childIndex++;
+			}
 
 			if (this.childIndex < this.node.Children.Count)
 				this.SelectChild(this.childIndex);
