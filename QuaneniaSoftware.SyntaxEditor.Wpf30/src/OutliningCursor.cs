@@ -694,7 +694,10 @@ internal class OutliningCursor
 					}
 					else
 					{
+						// The kept children lie before the deleted text: go on after them
+						int keptCount = this.node.Children.Count;
 						this.SetCollapsed(true);
+						this.childIndex += keptCount;
 						removed = true;
 					}
 				}

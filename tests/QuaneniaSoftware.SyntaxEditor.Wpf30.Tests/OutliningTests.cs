@@ -31,5 +31,12 @@ namespace QuaneniaSoftware.SyntaxEditor.Wpf30.Tests {
 
 			Assert.Equal("0-26 2-5", nodes);
 		}
+
+		[Fact]
+		public void DeletingThroughTheEndOfANodeKeepsTheInnerNodesBeforeTheDeletedText() {
+			string nodes = DeleteAndListNodes(new[] { new TextRange(0, 30), new TextRange(5, 20), new TextRange(7, 9) }, 12, 13);
+
+			Assert.Equal("0-17 7-9", nodes);
+		}
 	}
 }
