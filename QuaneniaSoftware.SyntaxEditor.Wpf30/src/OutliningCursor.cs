@@ -757,7 +757,7 @@ internal class OutliningCursor
 		if ((!this.node.IsRoot) && this.node.IsCollapsed && (offset > this.StartOffset))
 			this.host.SetNodeCollapsed(this, false);
 
-		if ((offset > this.StartOffset) && (this.childIndex < this.node.Children.Count))
+		if ((this.node.IsRoot || (offset > this.StartOffset)) && (this.childIndex < this.node.Children.Count))
 			this.SelectChild(this.childIndex);
 
 		while (!this.node.IsRoot)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace QuaneniaSoftware.SyntaxEditor.Wpf30.Tests {
 
-	/// <summary>Manual outlining nodes kept in step with deletions (OutliningCursor.ApplyTextDeletion).</summary>
+	/// <summary>Manual outlining nodes kept in step with the text changes (OutliningCursor).</summary>
 	public class OutliningTests {
 
 		private static string DeleteAndListNodes(TextRange[] nodes, int offset, int length) {
@@ -37,6 +37,19 @@ namespace QuaneniaSoftware.SyntaxEditor.Wpf30.Tests {
 			string nodes = DeleteAndListNodes(new[] { new TextRange(0, 30), new TextRange(5, 20), new TextRange(7, 9) }, 12, 13);
 
 			Assert.Equal("0-17 7-9", nodes);
+		}
+
+		[Fact]
+		public void TypingAtTheStartOfTheDocumentMovesTheNodesAlong() {
+			EditorDocument document = new EditorDocument();
+			document.SetText(new string('x', 40));
+			IOutliningManager manager = document.OutliningManager;
+			manager.AddManualNode(new TextSnapshotRange(document.CurrentSnapshot, new TextRange(5, 10)), null);
+
+			document.InsertText(TextChangeTypes.Typing, 0, "ab");
+
+			TextRange range = Assert.Single(manager.GetStartingNodes(document.CurrentSnapshot.SnapshotRange)).SnapshotRange.TextRange;
+			Assert.Equal("7-12", range.StartOffset + "-" + range.EndOffset);
 		}
 	}
 }
