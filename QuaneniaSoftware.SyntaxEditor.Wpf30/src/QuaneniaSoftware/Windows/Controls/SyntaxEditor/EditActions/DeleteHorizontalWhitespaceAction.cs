@@ -97,7 +97,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.EditActions {
 					}
 					else if (reader.GetSubstring(startOffset, 1) != "") {
 						// Whitespace between other characters is replaced
-						change.ReplaceText(startOffset, (reader.Offset - 1) - startOffset, "");
+						change.ReplaceText(startOffset, (reader.Offset - 1) - startOffset, " ");
 					}
 				}
 
