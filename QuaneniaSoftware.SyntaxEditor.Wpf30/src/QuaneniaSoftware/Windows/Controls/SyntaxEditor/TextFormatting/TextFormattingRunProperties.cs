@@ -40,13 +40,13 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.TextFormatting
             this.cultureInfo = CultureInfo.CurrentCulture;
 
             // Measure space
-            FormattedText formattedTextSpace = new FormattedText("X", CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface,
+            FormattedText formattedTextSpace = new FormattedText(" ", CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface,
               fontSize, (Brush) Brushes.Black);
 
             this.spaceSize = new Size(formattedTextSpace.WidthIncludingTrailingWhitespace, formattedTextSpace.Height);
 
             // Measure character
-            FormattedText formattedTextChar = new FormattedText("", CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface,
+            FormattedText formattedTextChar = new FormattedText("X", CultureInfo.CurrentCulture, FlowDirection.LeftToRight, typeface,
               fontSize, (Brush) Brushes.Black);
 
             this.characterSize = new Size(formattedTextChar.WidthIncludingTrailingWhitespace, formattedTextChar.Height);
