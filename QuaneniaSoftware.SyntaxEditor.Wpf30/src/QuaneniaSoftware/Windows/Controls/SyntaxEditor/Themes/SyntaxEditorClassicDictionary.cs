@@ -28,7 +28,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Themes {
 		/// </summary>
 		/// <value>The location <see cref="Uri"/> of the assembly-linked resource.</value>
 		public override Uri LocationUri {
-			get { return new Uri(String.Format(CultureInfo.InvariantCulture, "/{0};component/Themes/Classic/Default.xaml", Assembly.GetExecutingAssembly()), UriKind.Relative); }
+			get { return new Uri(String.Format(CultureInfo.InvariantCulture, "/{0};component/Themes/Classic/Default.xaml", Assembly.GetExecutingAssembly().GetName().Name), UriKind.Relative); }
 		}
 
 		/// <summary>
