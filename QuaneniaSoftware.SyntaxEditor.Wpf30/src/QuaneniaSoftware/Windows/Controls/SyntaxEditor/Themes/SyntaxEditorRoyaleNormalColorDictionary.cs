@@ -30,7 +30,7 @@ namespace QuaneniaSoftware.Windows.Controls.SyntaxEditor.Themes
 			get {
 				#region CodeGeneration
 
-				return new Uri(String.Format(CultureInfo.InvariantCulture, @"/{0};component/Themes/RoyaleNormalColor.xaml", Assembly.GetExecutingAssembly()), UriKind.Relative);
+				return new Uri(String.Format(CultureInfo.InvariantCulture, @"/{0};component/Themes/RoyaleNormalColor.xaml", Assembly.GetExecutingAssembly().GetName().Name), UriKind.Relative);
 
 				#endregion // CodeGeneration
 			}
