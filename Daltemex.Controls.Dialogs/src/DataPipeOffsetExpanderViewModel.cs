@@ -148,13 +148,13 @@ namespace Daltemex.Controls.Dialogs
             }
             set
             {
-                // The backing field is written directly, so no change notice is raised for
-                // OffsetMode. Null clears both modes; true here makes offset mode false.
+                // Null clears both modes; true here makes offset mode false.
                 this._offsetMode = value == null ? null : !value;
                 this._lookupMode = value;
                 // Unlike the other setters there is no equality check, so this always notifies,
                 // even when the value is unchanged.
                 this.OnPropertyChanged("LookupMode");
+                this.OnPropertyChanged("OffsetMode");
             }
         }
 
@@ -197,10 +197,10 @@ namespace Daltemex.Controls.Dialogs
             set
             {
                 this._offsetMode = value;
-                // This mirrors LookupMode's setter. Only "OffsetMode" is notified, so bindings to
-                // LookupMode are not refreshed by this change.
+                // This mirrors LookupMode's setter.
                 this._lookupMode = value == null ? null : !value;
                 this.OnPropertyChanged("OffsetMode");
+                this.OnPropertyChanged("LookupMode");
             }
         }
 

@@ -58,4 +58,27 @@ namespace Daltemex.Controls.Tests
             Assert.Equal(1, DialogHelpers.GetRowValue("AB"));
         }
     }
+
+    /// <summary>059's offset and lookup expander: its two modes kept as opposites for the view.</summary>
+    public class DataPipeOffsetExpanderTests
+    {
+        [Fact]
+        public void CheckingAnOffsetBoxInLookupMode_TellsTheViewBothModesChanged()
+        {
+            var model = new DataPipeOffsetExpanderViewModel();
+            model.LookupMode = true;
+            var changed = new System.Collections.Generic.List<string>();
+            model.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            model.ColumnOffsetIsChecked = true;
+            Assert.Equal(false, model.LookupMode);
+            Assert.Contains("OffsetMode", changed);
+            Assert.Contains("LookupMode", changed);
+
+            changed.Clear();
+            model.LookupMode = true;
+            Assert.Equal(false, model.OffsetMode);
+            Assert.Contains("OffsetMode", changed);
+        }
+    }
 }
