@@ -29,10 +29,10 @@ namespace Daltemex.Controls.Dialogs
             CommandBindings.Add(new CommandBinding(ColorCollectionCommands.EditAction,
                 ExecuteEditAction, CanExecuteEditAction));
 
-            // The eye dropper command shares the edit handlers, so it runs SelectColorCommand and
-            // is enabled under the same condition.
+            // The eye dropper command runs SelectColorUsingEyeDropperCommand and is enabled under
+            // the edit condition, which the model gives both commands.
             CommandBindings.Add(new CommandBinding(ColorCollectionCommands.UseEyeDropper,
-                ExecuteEditAction, CanExecuteEditAction));
+                ExecuteUseEyeDropper, CanExecuteEditAction));
 
           // Copy and Paste are bound at window level, so these handlers answer the standard
           // shortcuts for the whole dialog, not just the list.
@@ -169,6 +169,12 @@ namespace Daltemex.Controls.Dialogs
               _Model.SelectColorCommand.Execute(null);
           }
       }
+
+    private void ExecuteUseEyeDropper(object sender, ExecutedRoutedEventArgs e)
+    {
+      if (_Model != null && _Model.SelectColorUsingEyeDropperCommand != null)
+        _Model.SelectColorUsingEyeDropperCommand.Execute(null);
+    }
 
     private void CanExecuteCopy(object sender, CanExecuteRoutedEventArgs e)
     {
