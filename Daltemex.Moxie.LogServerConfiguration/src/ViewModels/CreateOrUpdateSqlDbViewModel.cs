@@ -277,14 +277,12 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.ViewModels
                 return;
             }
 
-            // Every completion event marks the step done and no longer running, whether it carries
-            // one database's trail or the final null trail.
-            UpdateStateOnAllDbActionsCompleted();
-
-            // A null trail carries no database to report, so nothing is added to the history and
-            // only the cursor and command state are reset.
+            // Only the final null trail marks the step done and no longer running; a trail for one
+            // database comes while the later ones are still being processed. The null trail carries
+            // no database to report, so nothing is added to the history.
             if (e.ActionRecordTrail == null)
             {
+                UpdateStateOnAllDbActionsCompleted();
                 EnsureUIUpdatesOnCompleteDbActions();
                 return;
             }
