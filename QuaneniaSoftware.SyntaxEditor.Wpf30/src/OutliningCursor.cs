@@ -694,7 +694,10 @@ internal class OutliningCursor
 					}
 					else
 					{
+						// The kept children lie before the deleted text: go on after them
+						int keptCount = this.node.Children.Count;
 						this.SetCollapsed(true);
+						this.childIndex += keptCount;
 						removed = true;
 					}
 				}
@@ -730,9 +733,11 @@ internal class OutliningCursor
 				continue;
 			}
 
-			this.PopNode();
 			if (!removed)
+			{
+				this.PopNode();
 				this.childIndex++;
+			}
 
 			if (this.childIndex < this.node.Children.Count)
 				this.SelectChild(this.childIndex);
@@ -752,7 +757,7 @@ internal class OutliningCursor
 		if ((!this.node.IsRoot) && this.node.IsCollapsed && (offset > this.StartOffset))
 			this.host.SetNodeCollapsed(this, false);
 
-		if ((offset > this.StartOffset) && (this.childIndex < this.node.Children.Count))
+		if ((this.node.IsRoot || (offset > this.StartOffset)) && (this.childIndex < this.node.Children.Count))
 			this.SelectChild(this.childIndex);
 
 		while (!this.node.IsRoot)
