@@ -26,9 +26,8 @@ namespace Daltemex.EnterpriseSetupLibrary {
 			}
 
 			_configuration = configuration;
-			// The worker starts from the constructor after a 100 ms delay. StopServicesRequest and
-			// StartServicesRequest must be set within that window, or DoWork reads them as false.
-			CreateDelayedWorker();
+			// The worker is started by CreateDelayedWorker, which the caller calls once it has set
+			// StopServicesRequest, StartServicesRequest and its StatusChanged handlers.
 		}
 
 		#region StopServicesRequest:Public bool
@@ -67,9 +66,9 @@ namespace Daltemex.EnterpriseSetupLibrary {
 
 		#endregion
 
-		#region CreateDelayedWorker:Private void CreateDelayedWorker()
+		#region CreateDelayedWorker:Public void CreateDelayedWorker()
 
-		private void CreateDelayedWorker() {
+		public void CreateDelayedWorker() {
 			Action worker = new Action(
 				() => {
 					System.Threading.Thread.Sleep(100);

@@ -14,8 +14,7 @@ namespace MdscConfig
         {
             if (ServicesAreStopped)
             {
-                // Nothing in this method starts the helper; the loop below relies on its status
-                // events to clear the flag.
+                // The loop below relies on the helper's status events to clear the flag.
                 AsyncServiceControlHelper worker = new AsyncServiceControlHelper(configuration);
                 {
                     //setup config so that nothing gets stoped
@@ -26,6 +25,7 @@ namespace MdscConfig
                     worker.StatusChanged -= ServicesStartWorker_StatusChanged;
                     worker.StatusChanged += ServicesStartWorker_StatusChanged;
                 };
+                worker.CreateDelayedWorker();
                 // Waits with no timeout until a status event sets the flag to false.
                 while (ServicesAreStopped)
                 {
@@ -51,6 +51,7 @@ namespace MdscConfig
                 serviceController.StopServicesRequest = true;
                 serviceController.StartServicesRequest = false;
             };
+            serviceController.CreateDelayedWorker();
             // Waits with no timeout until a status event reports completion.
             while (!ServicesAreStopped)
             {

@@ -7,7 +7,7 @@ using Daltemex.Moxie.DSConfiguration.Properties;
 namespace Daltemex.Moxie.DSConfiguration.Utils
 {
   /// <summary>
-  /// Runs the stop and/or start work on a thread-pool task that is started from the constructor, so
+  /// Runs the stop and/or start work on a thread-pool task that CreateDelayedWorker starts, so
   /// every StatusChanged event is raised off the UI thread and handlers must marshal to the
   /// dispatcher.
   /// </summary>
@@ -28,15 +28,14 @@ namespace Daltemex.Moxie.DSConfiguration.Utils
 
       _configuration = configuration;
 
-      // The task starts here, so the two request flags and StatusChanged handlers must be set
-      // immediately after construction; anything set after the 100 ms delay may be missed.
-      CreateDelayedWorker();
+      // The task is started by CreateDelayedWorker, which the caller calls once it has set the two
+      // request flags and its StatusChanged handlers.
     }
 
     /// <summary>
     /// Stop services in a separate thread so as not to block the UI 
     /// </summary>
-    private void CreateDelayedWorker()
+    public void CreateDelayedWorker()
     {
       Action worker = delegate
       {

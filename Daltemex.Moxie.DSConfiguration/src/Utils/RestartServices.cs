@@ -66,6 +66,7 @@ namespace Daltemex.Moxie.DSConfiguration.Utils
             // until the dialog closes.
             serviceControlHelper.StopServicesRequest = true;
             serviceControlHelper.StatusChanged += evntHndlr;
+            serviceControlHelper.CreateDelayedWorker();
 
             // Show the wait window
             view.Owner = owner;
@@ -120,6 +121,7 @@ namespace Daltemex.Moxie.DSConfiguration.Utils
                 });
                 serviceControlHelper.StartServicesRequest = true;
                 serviceControlHelper.StatusChanged += evntHndlr;
+                serviceControlHelper.CreateDelayedWorker();
 
                 // Show the wait window
                 view.Owner = owner;
