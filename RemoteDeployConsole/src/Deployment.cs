@@ -516,11 +516,14 @@ namespace RemoteDeployConsole
                 catch (Exception) { }
             }
 
-            // The main install executable is always added, even when not running, and is not
-            // checked for duplicates. The list therefore never comes back empty, so DoDeployment
-            // always shuts down, copies and restarts, and an already-listed main exe may be
-            // restarted twice.
-            appPaths.Add(string.Format(@"{0}\{1}.exe", _MainInstallPath, appDescription));
+            // The main install executable is always added, even when not running, unless it is
+            // already listed (paths compared ignoring case). The list therefore never comes back
+            // empty, so DoDeployment always shuts down, copies and restarts.
+            string mainAppPath = string.Format(@"{0}\{1}.exe", _MainInstallPath, appDescription);
+            if (!appPaths.Contains(mainAppPath, StringComparer.OrdinalIgnoreCase))
+            {
+                appPaths.Add(mainAppPath);
+            }
 
             return appPaths;
         }//GetRunningApplicationPaths
