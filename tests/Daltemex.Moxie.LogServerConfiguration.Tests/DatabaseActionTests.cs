@@ -4,6 +4,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Daltemex.Moxie.ContentLogging.Configuration;
+using Daltemex.Moxie.ContentLogging.Configuration.Database;
 using Daltemex.Moxie.ContentLogging.Configuration.Enums;
 using Daltemex.Moxie.ContentLogging.Configuration.Model;
 using Xunit;
@@ -68,6 +70,20 @@ public class DatabaseActionTests : IDisposable
         Assert.Equal(DatabaseStatusCheckResult.UnexpectedErrorStatusCheckFailed, database.DatabaseStatusCheckResult);
         Assert.Equal(DatabaseAction.NoFurtherActionIsAllowed, database.NextAction);
         Assert.NotNull(failed.Single(e => e.ActionRecordTrail == null).ExceptionEncountered);
+    }
+
+    [Fact]
+    public void ApplyingOrUpgradingASchemaOnAServerThatCannotBeReachedThrows()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        var config = new LogServerDatabaseConfiguration { DataSource = "127.0.0.1", TcpPort = closedPort, DatabaseName = "MoxieStatus", UserName = "sa", EncryptedPassword = "secret" };
+        var handler = new LogServerDbSchemaHandler(LogServerDatabaseType.StatusDatabase);
+
+        Assert.ThrowsAny<Exception>(() => handler.ApplyCurrentSchema(config));
+        Assert.ThrowsAny<Exception>(() => handler.UpgradeToCurrentSchema(config));
     }
 
     private static int Count(List<DbActionWorkerEventArgs> failed)

@@ -78,8 +78,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Database
 
         /// <summary>
         /// Public entry points check for null and then delegate. Only the status check returns a
-        /// result; the other three log their failures and never rethrow them, except
-        /// OutOfMemoryException.
+        /// result; the other three trace their failures and rethrow them.
         /// </summary>
         public DatabaseStatusCheckResult DetermineStateSchema ( ILogServerDatabaseConfiguration configDetails )
         {
@@ -190,11 +189,12 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Database
                 sqlConn = null;
             }
             catch ( Exception ex ) {
-                // OutOfMemoryException is rethrown; every other failure is only traced, so the
-                // caller sees no error.
+                // OutOfMemoryException is rethrown untraced; every other failure is traced and
+                // then rethrown, so the caller sees the error.
                 if ( ex is OutOfMemoryException )
                     throw;
                 _TraceSource.TraceEvent ( TraceEventType.Error , 0 , "CreateDatabaseAndApplyCurrentSchema {0} exception {1} {2}" , configDetails.DatabaseName , ex.Message , ex.StackTrace );
+                throw;
             }
             finally {
                 if ( sqlConn != null )
@@ -224,8 +224,8 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Database
                         foreach ( var errorMessage in errorMessages )
                             _TraceSource.TraceEvent ( TraceEventType.Error , 0 , "TryApplySchemaToClean reports error: {0}" , errorMessage );
 
-                    // Thrown so the failure reaches the trace in the catch below; it does not
-                    // leave this method.
+                    // Thrown so the failure reaches the trace in the catch below and then the
+                    // caller.
                     throw new InvalidOperationException ( "TryApplySchemaToClean has failed" );
                 }
 
@@ -236,6 +236,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Database
                 if ( ex is OutOfMemoryException )
                     throw;
                 _TraceSource.TraceEvent ( TraceEventType.Error , 0 , "ApplyCurrentSchemaOnExistigDatabase exception {0} {1}" , ex.Message , ex.StackTrace );
+                throw;
             }
             finally {
                 if ( sqlConn != null )
@@ -256,9 +257,10 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Database
 
                 string[] errorMessages = null;
 
-                // The return value is not checked, so a failed upgrade is neither traced nor
-                // thrown.
-                _DefaultSchemaApplier.TryApplySchemaToUpgrade ( _SchemaType , configDetails.DatabaseName , connStrWithCatalog , out errorMessages );
+                // A failed upgrade is thrown, so it reaches the trace in the catch below and then
+                // the caller.
+                if ( !_DefaultSchemaApplier.TryApplySchemaToUpgrade ( _SchemaType , configDetails.DatabaseName , connStrWithCatalog , out errorMessages ) )
+                    throw new InvalidOperationException ( "TryApplySchemaToUpgrade has failed" );
 
                 sqlConn.Close ();
                 sqlConn = null;
@@ -267,6 +269,7 @@ namespace Daltemex.Moxie.ContentLogging.Configuration.Database
                 if ( ex is OutOfMemoryException )
                     throw;
                 _TraceSource.TraceEvent ( TraceEventType.Error , 0 , "UpgradeToCurrentSchema exception {0} {1}" , ex.Message , ex.StackTrace );
+                throw;
             }
             finally {
                 if ( sqlConn != null )
