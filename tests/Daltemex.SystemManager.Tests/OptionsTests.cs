@@ -97,6 +97,23 @@ namespace Daltemex.SystemManager.Tests
         }
 
         [Fact]
+        public void SavingDataPipeSettings_WhenTheDataServerIsGone_Throws()
+        {
+            var studio = _Fixture.Connect();
+            var local = _Fixture.On(() =>
+            {
+                var s = new DataPipeSettings(studio, DataPipeDeploymentType.LocalSettings);
+                s.Refresh();
+                return s;
+            });
+            _Fixture.Server.Stop();
+            DataServerFixture.WaitFor(() => !studio.IsConnected);
+
+            var error = Assert.Throws<InvalidOperationException>(() => _Fixture.On(() => local.SaveSettings(true, "Local", "127.0.0.1", "9093", false, string.Empty, string.Empty, "Open", string.Empty)));
+            Assert.IsType<DataServerException>(error.InnerException);
+        }
+
+        [Fact]
         public void ACertificateRecord_IsReadBack_AndAnUnknownStoreTypeIsRefused()
         {
             var record = new CertificateRecord { StoreType = SupportedCertStoreType.CurrentUser, StoreName = "My", CertSubjectName = "CN=Desk", CertSha1Thumbprint = "CD34" };

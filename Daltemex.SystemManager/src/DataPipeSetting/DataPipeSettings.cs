@@ -264,8 +264,8 @@ namespace Daltemex.SystemManager.DataPipeSetting
         /// </summary>
         public void SaveSettings(bool useDataPipe, string clientIdentifier, string primaryAddress, string primaryPort, bool useSecondary, string secondaryAddress, string secondaryPort, string secure, string clientCertificate)
         {
-            // A failure part way leaves earlier items written and later ones unchanged, because
-            // the exception is swallowed.
+            // A failure part way leaves earlier items written and later ones unchanged; the
+            // exception is rethrown, so the caller learns that the save failed.
             try
             {
                 if (DataItemUseDP3 != null)
@@ -299,7 +299,7 @@ namespace Daltemex.SystemManager.DataPipeSetting
             }
             catch
             {
-                //Non-Critical Excpetion, settings will be retreived upon refresh from database
+                throw;
             }
         }
         #endregion
