@@ -114,6 +114,40 @@ public class ContentLogRulesTests
         Assert.NotEqual(0, new ContentLogComparer().Compare(a, b));
     }
 
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void WatchingGoesOnAfterAHandlerThrows(bool singleDirectory)
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "watch-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        try
+        {
+            using (IDirectoryWatchdog watchdog = singleDirectory ? (IDirectoryWatchdog)new OldSingleDirectoryWatchdog(folder, ".contentlog") : new MultipleDirectoryWatchdog(folder, ".contentlog", SearchOption.AllDirectories))
+            {
+                var first = new ManualResetEventSlim();
+                var second = new ManualResetEventSlim();
+                watchdog.FilesAdded += (s, e) =>
+                {
+                    if (first.IsSet) { second.Set(); return; }
+                    first.Set();
+                    throw new IOException("handler failed");
+                };
+                watchdog.StartWatching();
+                File.WriteAllText(Path.Combine(folder, Guid.NewGuid().ToString("D") + ".contentlog"), "<ContentLog/>");
+                Assert.True(first.Wait(15000));
+                File.WriteAllText(Path.Combine(folder, Guid.NewGuid().ToString("D") + ".contentlog"), "<ContentLog/>");
+
+                Assert.True(second.Wait(15000));
+                watchdog.StopWatching();
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
     [Fact]
     public void WatchingResumesAfterAStop()
     {

@@ -242,7 +242,8 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 
 		/// <summary>
 		/// Waits three one-second slices, checking cancellation between them, then scans under the
-		/// lock. Any exception ends the loop for good; OutOfMemoryException is rethrown.
+		/// lock. A failed pass is dropped and the next one polls again; only disposal ends the loop,
+		/// a stop ends it through the token, and OutOfMemoryException is rethrown.
 		/// </summary>
 		private void TimerCallBack(CancellationToken cancelToken)
 		{
@@ -278,7 +279,7 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 				}
 				catch (Exception exception)
 				{
-					exceptionOccurred = true;
+					exceptionOccurred = exception is ObjectDisposedException;
 					if (exception is OutOfMemoryException)
 					{
 						// MSFT recommends that we do not catch this exception.

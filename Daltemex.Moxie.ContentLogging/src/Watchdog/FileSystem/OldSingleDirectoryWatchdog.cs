@@ -270,7 +270,8 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 
 		/// <summary>
 		/// Unlike the tree watcher, compares every pass even when the folder is empty, so removing
-		/// the last files is reported. Any exception ends polling.
+		/// the last files is reported. A failed pass is dropped and the next one polls again; only
+		/// disposal ends polling, a stop ends it through the token.
 		/// </summary>
 		private void TimerCallBack(CancellationToken cancelToken)
 		{
@@ -294,7 +295,7 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 				}
 				catch (Exception exception)
 				{
-					exceptionOccurred = true;
+					exceptionOccurred = exception is ObjectDisposedException;
 					if (exception is OutOfMemoryException)
 					{
 						// MSFT recommends that we do not catch this exception.
