@@ -149,6 +149,38 @@ public class ContentLogRulesTests
     }
 
     [Fact]
+    public void ARenameToANameTheOldOneHoldsIsReportedAsNewFromOld()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "watch-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        var oldPath = Path.Combine(folder, "clip copy.contentlog");
+        var newPath = Path.Combine(folder, "clip.contentlog");
+        File.WriteAllText(oldPath, "<ContentLog/>");
+        string[] renamed = null;
+        try
+        {
+            using (var watchdog = new OldSingleDirectoryWatchdog(folder, ".contentlog"))
+            {
+                var added = new ManualResetEventSlim();
+                var renamedSeen = new ManualResetEventSlim();
+                watchdog.FilesAdded += (s, e) => added.Set();
+                watchdog.FilesRenamed += (s, e) => { renamed = e.FileChanges; renamedSeen.Set(); };
+                watchdog.StartWatching();
+                Assert.True(added.Wait(15000));
+                File.Move(oldPath, newPath);
+
+                Assert.True(renamedSeen.Wait(15000));
+                watchdog.StopWatching();
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+        Assert.Equal(new[] { newPath + "  From  " + oldPath }, renamed);
+    }
+
+    [Fact]
     public void WatchingResumesAfterAStop()
     {
         var folder = Path.Combine(Path.GetTempPath(), "watch-" + Guid.NewGuid().ToString("N"));

@@ -131,8 +131,8 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 				}
 			}
 
-			// Each rename entry reads "new  From  old", except when the removed name contains the
-			// added one, where the order is swapped.
+			// Each rename entry reads "new  From  old", also when the removed name contains the
+			// added one.
 			List<string> filesRenamed = new List<string>();
 
 			// Backward walk so removals after a match keep the remaining indexes valid.
@@ -167,7 +167,7 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 						}
 						if (fileRemovedName.Contains(fileAddedName))
 						{
-							filesRenamed.Add(filesRemoved[j] + "  From  " + filesAdded[i]);
+							filesRenamed.Add(filesAdded[i] + "  From  " + filesRemoved[j]);
 							filesAdded.Remove(filesAdded[i]);
 							filesRemoved.Remove(filesRemoved[j]);
 							break;
