@@ -249,11 +249,11 @@ namespace Daltemex.Controls
 
         private void UpdateOffsetValue(ColorStopItemModel itemModel)
         {
-            if (itemModel != null)
+            // When Min equals Max every offset maps to the same value, so the offset is kept.
+            if (itemModel != null && Max != Min)
             {
                 double range = Max - Min;
-                // Inverse of the absolute mapping; e.g. 15 in [10,30] gives 0.25. When Min equals
-                // Max the division by zero yields infinity or NaN.
+                // Inverse of the absolute mapping; e.g. 15 in [10,30] gives 0.25.
                 itemModel.Offset = (itemModel.AbsoluteValue - Min) / range;
             }
         }
