@@ -17,10 +17,10 @@ namespace Daltemex.Controls.Converters
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Maps a true back to the parameter, so a radio-style binding stores the parameter
-            // when checked; false or non-bool gives null.
+            // when checked; false or non-bool leaves the source as it is.
             if (value is bool && ((bool) value))
                 return parameter;
-            return null;
+            return Binding.DoNothing;
         }
 
         /// <summary>
