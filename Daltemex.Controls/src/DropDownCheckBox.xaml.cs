@@ -81,7 +81,7 @@ namespace Daltemex.Controls
         }
         /// <summary>
         /// The comma-joined checked texts, written by UpdateCount. Setting it checks items with a
-        /// case-insensitive match and refreshes the header.
+        /// case-insensitive match (empty or null unchecks every item) and refreshes the header.
         /// </summary>
         public static readonly DependencyProperty SelectedValueProperty = DependencyProperty.Register("SelectedValue", typeof(string), typeof(DropDownCheckBox), new UIPropertyMetadata(string.Empty, ValuePropertyChanged));
 
@@ -113,7 +113,9 @@ namespace Daltemex.Controls
                 }
                 else
                 {
-                    // Shows zero without unchecking any item.
+                    // Unchecks every item and shows zero.
+                    foreach (CheckListItem item in dropDown.SplitButton.Items)
+                        item.Checked = false;
                     dropDown._TXTHeader.Text = "0 items selected";
                 }
             }
