@@ -26,8 +26,13 @@ namespace Daltemex.Controls.BreadcrumbBar
                     return FolderOrItemTemplate;
                 }
             }
-            // Everything else, including a container that is not a FrameworkElement, defers to the
-            // base selector.
+            else
+            {
+                // Cells, ranges, metadata fields and any other entry take the cell template.
+                return CellOrMetadataTemplate;
+            }
+            // A folder or item whose container is not a FrameworkElement defers to the base
+            // selector.
             return base.SelectTemplate(item, container);
         }
     }
