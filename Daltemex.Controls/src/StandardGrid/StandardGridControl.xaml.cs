@@ -376,18 +376,20 @@ namespace Daltemex.Controls.StandardGrid {
             RemoveCurrentBinding();
 
             if (data != null) {
-                // Add a collection Changed event to the data
+                // Uses the unfiltered count of the list. Later changes use the view's Count, which
+                // leaves out rows the filter hides.
+                GridContainsData(data.Count > 0);
+
+                _View = new ListCollectionView(data);
+
+                // Add a collection Changed event to the data, after the view's own, so the view has
+                // taken the change in before data_CollectionChanged reads its Count.
                 var observable = data as INotifyCollectionChanged;
 
                 if (observable != null) {
                     observable.CollectionChanged += data_CollectionChanged;
                 }
 
-                // Uses the unfiltered count of the list. Later changes use the view's Count, which
-                // leaves out rows the filter hides.
-                GridContainsData(data.Count > 0);
-
-                _View = new ListCollectionView(data);
                 _View.CurrentChanged += _View_CurrentChanged;
                 // Carries a filter that was set before binding onto the new view.
                 _View.Filter = _Filter;
