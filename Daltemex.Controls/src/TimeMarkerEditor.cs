@@ -23,7 +23,7 @@ namespace Daltemex.Controls
 
         // Show TimeSpan field 
         public static readonly DependencyProperty TimeValueProperty = DependencyProperty.Register(nameof(TimeValue), typeof(TimeSpan),
-            typeof(TimeMarkerEditor), new UIPropertyMetadata(new TimeSpan(1, 1, 1), TimeValuePropertyChanged));
+            typeof(TimeMarkerEditor), new UIPropertyMetadata(new TimeSpan(1, 1, 1), TimeValuePropertyChanged, CoerceTimeValue));
 
         /// <summary>
         /// Setting this from code also raises PropertyChanged for Value, but bindings and styles go
@@ -64,8 +64,8 @@ namespace Daltemex.Controls
         );
 
         /// <summary>
-        /// Changing this coerces TimeValue; the registration of TimeValueProperty gives no coerce
-        /// callback, so the result depends on the base metadata.
+        /// Changing this coerces TimeValue, which CoerceTimeValue raises to at least this many
+        /// seconds.
         /// </summary>
         public int MinimumTotalSeconds
         {
@@ -213,6 +213,13 @@ namespace Daltemex.Controls
         {
             var _Editor = d as TimeMarkerEditor;
             _Editor?.CoerceValue(TimeValueProperty);
+        }
+
+        private static object CoerceTimeValue(DependencyObject d, object baseValue)
+        {
+            var _Editor = d as TimeMarkerEditor;
+            var _Value = (TimeSpan)baseValue;
+            return _Value.TotalSeconds < _Editor.MinimumTotalSeconds ? TimeSpan.FromSeconds(_Editor.MinimumTotalSeconds) : _Value;
         }
 
         #endregion
