@@ -125,9 +125,10 @@ namespace Daltemex.Controls {
             if (oldWizard != null)
                 oldWizard.AttachWindow(null, wizardwnd);
             Wizard wizard = e.NewValue as Wizard;
-            // The new value is not checked for null, so clearing Wizard throws here.
-            wizard.AttachWindow(wizardwnd, null);
-            wizardwnd.CurrentPage = wizard.FirstPage;
+            if (wizard != null) {
+                wizard.AttachWindow(wizardwnd, null);
+                wizardwnd.CurrentPage = wizard.FirstPage;
+            }
         }
 
         private static void CurrentPagePropertyChanged(DependencyObject d,
