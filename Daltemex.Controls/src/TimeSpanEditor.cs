@@ -33,7 +33,7 @@ namespace Daltemex.Controls
         }
         public static readonly DependencyProperty TimeValueProperty =
             DependencyProperty.Register("TimeValue", typeof(TimeSpan), typeof(TimeSpanEditor),
-            new UIPropertyMetadata(new TimeSpan(1, 1, 1), TimeValuePropertyChanged));
+            new UIPropertyMetadata(new TimeSpan(1, 1, 1), TimeValuePropertyChanged, CoerceTimeValue));
 
         public static readonly DependencyProperty MinimumTotalSecondsProperty =
             DependencyProperty.Register("MinimumTotalSeconds", typeof(int), typeof(TimeSpanEditor),
@@ -174,9 +174,15 @@ namespace Daltemex.Controls
         private static void OnMinimumTotalSecondsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var edit = (TimeSpanEditor) d;
-            // TimeValue registers no coerce callback, so this re-runs only the property system's
-            // default coercion.
+            // CoerceTimeValue raises TimeValue to at least the new minimum.
             edit.CoerceValue(TimeValueProperty);
+        }
+
+        private static object CoerceTimeValue(DependencyObject d, object baseValue)
+        {
+            var editor = d as TimeSpanEditor;
+            var time = (TimeSpan)baseValue;
+            return time.TotalSeconds < editor.MinimumTotalSeconds ? TimeSpan.FromSeconds(editor.MinimumTotalSeconds) : time;
         }
 
         private void DoValueChanged()
