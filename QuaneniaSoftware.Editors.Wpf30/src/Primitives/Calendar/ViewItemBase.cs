@@ -277,6 +277,21 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives.Calendar
 		}
 
 		/// <summary>
+		/// Raises the OnKeyUp routed event.
+		/// </summary>
+		/// <param name="e">A KeyEventArgs that contains the event data.</param>
+		protected override void OnKeyUp(KeyEventArgs e) {
+			base.OnKeyUp(e);
+
+			// Release the pressed state when the space key that pressed the item is released
+			if ((e.Key == Key.Space) && (this.IsSpaceKeyDown)) {
+				this.IsSpaceKeyDown = false;
+				this.SetIsMouseCapturedState(false);
+				e.Handled = true;
+			}
+		}
+
+		/// <summary>
 		/// Raises the OnLostMouseCapture routed event.
 		/// </summary>
 		/// <param name="e">A MouseEventArgs that contains the event data.</param>
