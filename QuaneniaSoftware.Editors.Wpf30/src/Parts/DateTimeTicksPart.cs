@@ -242,6 +242,8 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts
 			if (value == null)
 				return null;
 
+			// A date/time format names the fraction of a second with 'f'/'F' digits; this part keeps them as 't'/'T'
+			value = value.Replace('f', 't').Replace('F', 'T');
 			switch (value) {
 				case "t":
 				case "T":
