@@ -112,10 +112,10 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts {
 				return new DateTime?(this.Range(this.DisplayValue.Value.AddDays(-1)));
 
 			DateTime value = this.DisplayValue.Value;
-			if (value.DayOfWeek == DayOfWeek.Sunday) {
+			if (value.DayOfWeek == CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek) {
 				if (this.SpinBehavior == SpinBehavior.Default)
 					return this.DisplayValue;
-				return new DateTime?(this.GetNextDayOfWeek(DayOfWeek.Saturday));
+				return new DateTime?(this.GetNextDayOfWeek(CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 6));
 			}
 
 			DateTime previousValue = this.GetNextDayOfWeek(value.DayOfWeek - 1);
@@ -123,7 +123,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts {
 				return new DateTime?(previousValue);
 
 			if ((this.SpinBehavior != SpinBehavior.Default) && (this.Minimum.HasValue) && (previousValue == this.Minimum.Value))
-				return new DateTime?(this.GetNextDayOfWeek(DayOfWeek.Saturday));
+				return new DateTime?(this.GetNextDayOfWeek(CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 6));
 
 			return this.DisplayValue;
 		}
@@ -144,10 +144,10 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts {
 				return new DateTime?(this.Range(this.DisplayValue.Value.AddDays(1)));
 
 			DateTime value = this.DisplayValue.Value;
-			if (value.DayOfWeek == DayOfWeek.Saturday) {
+			if ((int)(value.DayOfWeek + 1) % 7 == (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek) {
 				if (this.SpinBehavior == SpinBehavior.Default)
 					return this.DisplayValue;
-				return new DateTime?(this.GetNextDayOfWeek(DayOfWeek.Sunday));
+				return new DateTime?(this.GetNextDayOfWeek(CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
 			}
 
 			DateTime nextValue = this.GetNextDayOfWeek(value.DayOfWeek + 1);
@@ -155,7 +155,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Parts {
 				return new DateTime?(nextValue);
 
 			if ((this.SpinBehavior != SpinBehavior.Default) && (this.Maximum.HasValue) && (nextValue == this.Maximum.Value))
-				return new DateTime?(this.GetNextDayOfWeek(DayOfWeek.Sunday));
+				return new DateTime?(this.GetNextDayOfWeek(CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
 
 			return this.DisplayValue;
 		}
