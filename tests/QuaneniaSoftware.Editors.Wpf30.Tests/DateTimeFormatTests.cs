@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -32,6 +33,15 @@ namespace QuaneniaSoftware.Editors.Wpf30.Tests
                 "dayOfWeek=dddd", "literal= ", "day=d", "dateSeparator=/", "month=M", "literal= ", "literal=at", "literal= ",
                 "hour=H", "timeSeparator=:", "minute=mm", "timeSeparator=:", "second=ss", "literal=.", "ticks=fff", "literal= ", "ampm=tt",
             }, pieces);
+        }
+
+        [Fact]
+        public void A_time_typed_with_no_previous_value_keeps_the_time_on_the_first_day()
+        {
+            // Only the time is editable and there is no value to take the date from.
+            var result = DateTimeHelper.UpdateDateTime(DateTimeEditableParts.Hour | DateTimeEditableParts.Minute, null, new DateTime(2024, 5, 6, 14, 30, 0));
+
+            Assert.Equal(new DateTime(1, 1, 1, 14, 30, 0), result);
         }
     }
 }

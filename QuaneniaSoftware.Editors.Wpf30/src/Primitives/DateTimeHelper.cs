@@ -696,15 +696,15 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 			if (target == null)
 				return target;
 
-			int year = (source != null) ? source.Value.Year : 0;
+			int year = (source != null) ? source.Value.Year : 1;
 			if ((editableParts & DateTimeEditableParts.Year) != 0)
 				year = target.Value.Year;
 
-			int month = (source != null) ? source.Value.Month : 0;
+			int month = (source != null) ? source.Value.Month : 1;
 			if ((editableParts & DateTimeEditableParts.Month) != 0)
 				month = target.Value.Month;
 
-			int day = (source != null) ? source.Value.Day : 0;
+			int day = (source != null) ? source.Value.Day : 1;
 			if ((editableParts & DateTimeEditableParts.Day) != 0)
 				day = target.Value.Day;
 
