@@ -43,5 +43,13 @@ namespace QuaneniaSoftware.Editors.Wpf30.Tests
 
             Assert.Equal(new DateTime(1, 1, 1, 14, 30, 0), result);
         }
+
+        [Fact]
+        public void A_month_typed_where_the_day_is_not_editable_keeps_the_day_in_that_month()
+        {
+            var result = DateTimeHelper.UpdateDateTime(DateTimeEditableParts.Year | DateTimeEditableParts.Month, new DateTime(2024, 1, 31), new DateTime(2024, 2, 1));
+
+            Assert.Equal(new DateTime(2024, 2, 29), result);
+        }
     }
 }

@@ -707,6 +707,8 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 			int day = (source != null) ? source.Value.Day : 1;
 			if ((editableParts & DateTimeEditableParts.Day) != 0)
 				day = target.Value.Day;
+			else
+				day = Math.Min(day, DateTime.DaysInMonth(year, month));
 
 			int hour = (source != null) ? source.Value.Hour : 0;
 			if ((editableParts & DateTimeEditableParts.Hour) != 0)
