@@ -74,6 +74,17 @@ namespace QuaneniaSoftware.Editors.Wpf30.Tests
         }
 
         [Fact]
+        public void A_lower_case_hex_format_gets_the_hex_mask()
+        {
+            string mask;
+            Int32ProcessMode processMode;
+            Int32Helper.ParseMask("x", true, out mask, out processMode);
+
+            Assert.Equal(Int32ProcessMode.Hex, processMode);
+            Assert.Equal(DfaMatchType.Match, new DfaInputStateProvider(mask).Append("ff", true).MatchType);
+        }
+
+        [Fact]
         public void A_malformed_repeat_is_refused()
         {
             Assert.Throws<InvalidRegexPatternException>(() => new DfaInputStateProvider("a{x}"));

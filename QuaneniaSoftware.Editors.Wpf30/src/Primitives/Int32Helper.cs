@@ -400,7 +400,7 @@ namespace QuaneniaSoftware.Windows.Controls.Editors.Primitives
 		{
 			if (format == null) return true;
 			if (format.Length < 1) return true;
-			if (!"CDEFGNPX".Contains(format[0].ToString())) return false;
+			if (!"CDEFGNPXcdefgnpx".Contains(format[0].ToString())) return false;
 			if (format.Length < 2) return true;
 			if (!char.IsDigit(format[1])) return false;
 			if (format.Length < 3) return true;
