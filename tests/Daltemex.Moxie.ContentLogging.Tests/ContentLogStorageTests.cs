@@ -114,6 +114,72 @@ public class ContentLogRulesTests
         Assert.NotEqual(0, new ContentLogComparer().Compare(a, b));
     }
 
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void WatchingGoesOnAfterAHandlerThrows(bool singleDirectory)
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "watch-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        try
+        {
+            using (IDirectoryWatchdog watchdog = singleDirectory ? (IDirectoryWatchdog)new OldSingleDirectoryWatchdog(folder, ".contentlog") : new MultipleDirectoryWatchdog(folder, ".contentlog", SearchOption.AllDirectories))
+            {
+                var first = new ManualResetEventSlim();
+                var second = new ManualResetEventSlim();
+                watchdog.FilesAdded += (s, e) =>
+                {
+                    if (first.IsSet) { second.Set(); return; }
+                    first.Set();
+                    throw new IOException("handler failed");
+                };
+                watchdog.StartWatching();
+                File.WriteAllText(Path.Combine(folder, Guid.NewGuid().ToString("D") + ".contentlog"), "<ContentLog/>");
+                Assert.True(first.Wait(15000));
+                File.WriteAllText(Path.Combine(folder, Guid.NewGuid().ToString("D") + ".contentlog"), "<ContentLog/>");
+
+                Assert.True(second.Wait(15000));
+                watchdog.StopWatching();
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
+    public void ARenameToANameTheOldOneHoldsIsReportedAsNewFromOld()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "watch-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        var oldPath = Path.Combine(folder, "clip copy.contentlog");
+        var newPath = Path.Combine(folder, "clip.contentlog");
+        File.WriteAllText(oldPath, "<ContentLog/>");
+        string[] renamed = null;
+        try
+        {
+            using (var watchdog = new OldSingleDirectoryWatchdog(folder, ".contentlog"))
+            {
+                var added = new ManualResetEventSlim();
+                var renamedSeen = new ManualResetEventSlim();
+                watchdog.FilesAdded += (s, e) => added.Set();
+                watchdog.FilesRenamed += (s, e) => { renamed = e.FileChanges; renamedSeen.Set(); };
+                watchdog.StartWatching();
+                Assert.True(added.Wait(15000));
+                File.Move(oldPath, newPath);
+
+                Assert.True(renamedSeen.Wait(15000));
+                watchdog.StopWatching();
+            }
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+        Assert.Equal(new[] { newPath + "  From  " + oldPath }, renamed);
+    }
+
     [Fact]
     public void WatchingResumesAfterAStop()
     {

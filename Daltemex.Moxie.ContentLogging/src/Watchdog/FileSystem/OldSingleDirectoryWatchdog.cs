@@ -131,8 +131,8 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 				}
 			}
 
-			// Each rename entry reads "new  From  old", except when the removed name contains the
-			// added one, where the order is swapped.
+			// Each rename entry reads "new  From  old", also when the removed name contains the
+			// added one.
 			List<string> filesRenamed = new List<string>();
 
 			// Backward walk so removals after a match keep the remaining indexes valid.
@@ -167,7 +167,7 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 						}
 						if (fileRemovedName.Contains(fileAddedName))
 						{
-							filesRenamed.Add(filesRemoved[j] + "  From  " + filesAdded[i]);
+							filesRenamed.Add(filesAdded[i] + "  From  " + filesRemoved[j]);
 							filesAdded.Remove(filesAdded[i]);
 							filesRemoved.Remove(filesRemoved[j]);
 							break;
@@ -270,7 +270,8 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 
 		/// <summary>
 		/// Unlike the tree watcher, compares every pass even when the folder is empty, so removing
-		/// the last files is reported. Any exception ends polling.
+		/// the last files is reported. A failed pass is dropped and the next one polls again; only
+		/// disposal ends polling, a stop ends it through the token.
 		/// </summary>
 		private void TimerCallBack(CancellationToken cancelToken)
 		{
@@ -294,7 +295,7 @@ namespace Daltemex.Moxie.ContentLogging.Watchdog.FileSystem
 				}
 				catch (Exception exception)
 				{
-					exceptionOccurred = true;
+					exceptionOccurred = exception is ObjectDisposedException;
 					if (exception is OutOfMemoryException)
 					{
 						// MSFT recommends that we do not catch this exception.
